@@ -1,0 +1,12 @@
+namespace ATS48PlusServicesCommon
+{
+    /// <summary>
+    /// Outcome of a refresh: success, a timeout, or a lost link that needs a reconnect.
+    /// </summary>
+    public enum RefreshResult
+    {
+        Success,
+        TimeOut,
+        NeedReConnect
+    }
+}

@@ -1,0 +1,13 @@
+using System;
+using System.CodeDom.Compiler;
+using System.Xml.Serialization;
+
+[GeneratedCode("xsd", "2.0.50727.3038")]
+[Serializable()]
+[XmlType(AnonymousType = true)]
+public enum CetControlDownloadDataDownloadInfoServiceType
+{
+    ftp,
+
+    tftp,
+}

@@ -1,0 +1,293 @@
+using ArchitectureLayer;
+using EtherNet;
+using EtherNet.AdvancedEtherNet;
+using KernelInterfaces.Techno;
+using ParametersManager.Architecture;
+using ParametersManager.Valorizations;
+using ParametersManager.Valorizations.Attributes;
+using ParametersManager.Valorizations.Files;
+using ParametersManager.Valorizations.Model;
+using System;
+using System.Collections.Generic;
+
+namespace AdvancedEtherNetFileEncoder
+{
+    /// <summary>
+    /// Encodes the advanced Ethernet settings into a fixed-size binary image of SizeOfConfig bytes
+    /// whose first FileHeader_DataSize bytes form a header carrying a CRC32 of the rest, and
+    /// decodes such images back into the "DeviceParameters" model.
+    /// </summary>
+    public class AdvancedEtherNet : FileEncoder
+    {
+        private const string _DRIVE_LESS_MODE = "DRIVE_LESS";
+        private const string _DRIVE_SUP_MODE = "DRIVE_SUP";
+        private const string DeviceParametersModelPath = "#DEV#Drive#DeviceModule.CD.ParameterModel";
+
+        private const string ExtraDataParametersModelPath = "#SystemDeviceModule#SystemDeviceModule.CD.ExtraData.ParameterModel";
+        private const string DOWNGRADEDCOMPATH = "MDL#Environment|CFG#States|CFG#AdditionnalStates|CFG#CommunicationMode|PRM#DowngradedCom|ATB#value";
+        private const string DOWNGRADEDMODEPATH = "MDL#Environment|CFG#States|CFG#AdditionnalStates|CFG#CommunicationMode|PRM#DowngradedMode|ATB#value";
+        private bool IsUnity = false;
+        private bool initialized = false;
+        /// <summary>
+        /// Expected image length in bytes; derived encoders can override it, and every size check
+        /// and the buffer allocated in EncodeContent follow it.
+        /// </summary>
+        protected virtual int SizeOfConfig => 3046;
+
+        private List<EtherNetSection> listOfEtherNetSection;
+        private EtherNetConfConstants etherNetConfConstants;
+
+
+
+        /// <summary>
+        /// An image of exactly SizeOfConfig bytes is always accepted. Otherwise it is accepted only
+        /// under downgraded communication: DRIVE_SUP allows a longer image, DRIVE_LESS a shorter
+        /// one, and any other mode rejects it.
+        /// </summary>
+        public override bool CanWriteData(IFileContent fileToWriteOn, byte[] fileData)
+        {
+            
+            Initialize();
+            bool flag = false;
+            if (fileData.Length == SizeOfConfig)
+            {
+                flag = true;
+            }
+            else
+            {
+                // Looked up only when the size differs; DowngradedCom dereferences this brick, so
+                // a missing ExtraData model would fail here rather than return false.
+                ParametersManagerBrick element =
+                    kernel.ElementsProvider.GetElement<ParametersManagerBrick>(kernel.DomainId +
+                        ExtraDataParametersModelPath);
+                if (DowngradedCom(element))
+                {
+                    switch (DowngradedMode(element))
+                    {
+                        case _DRIVE_SUP_MODE:
+                            if (fileData.Length >= SizeOfConfig)
+                            {
+                                flag = true;
+                            }
+
+                            break;
+                        case _DRIVE_LESS_MODE:
+                            if (fileData.Length <= SizeOfConfig)
+                            {
+                                flag = true;
+                            }
+
+                            break;
+                    }
+                }
+            }
+
+            return flag;
+        }
+
+        /// <summary>
+        /// Returns an all-zero buffer of SizeOfConfig bytes when there is no content, no attribute,
+        /// or the stored Base64 decodes to another length. A malformed Base64 string throws
+        /// instead.
+        /// </summary>
+        public override byte[] EncodeContent(IFileContent fileToEncode, string confName)
+        {
+            Initialize();
+            byte[] array = new byte[SizeOfConfig];
+            IList<FileContentElement> content = fileToEncode.GetContent();
+            if (content != null && content.Count > 0)
+            {
+                string text = content[0].GetAttribute()?.AsString();
+                if (text != null)
+                {
+                    byte[] array2 = Convert.FromBase64String(text);
+                    if (array2.Length == SizeOfConfig)
+                    {
+                        // The stored image is used as the base, so bytes that no section encodes
+                        // keep their stored values.
+                        array = array2;
+                        AdvancedFileHeader advancedFileHeader = null;
+                        foreach (EtherNetSection etherNetSection in listOfEtherNetSection)
+                        {
+                            // The header is held back and written last, because its CRC must cover
+                            // the payload as rewritten by every other section.
+                            if (etherNetSection is AdvancedFileHeader)
+                            {
+                                advancedFileHeader = (etherNetSection as AdvancedFileHeader);
+                            }
+                            else
+                            {
+                                etherNetSection.EncodeData(ref array);
+                            }
+                        }
+
+                        // The CRC covers everything after the header; with SizeOfConfig 3046 and a
+                        // header of, say, 16 bytes, it is computed over 3030 bytes.
+                        byte[] array3 = new byte[array.Length - etherNetConfConstants.FileHeader_DataSize];
+                        Array.Copy(array, etherNetConfConstants.FileHeader_DataSize, array3, 0, array3.Length);
+                        uint cRC = CRC32.CalculateCRC(array3);
+                        if (advancedFileHeader != null)
+                        {
+                            advancedFileHeader.SetCRC(cRC);
+                            advancedFileHeader.EncodeData(ref array);
+                        }
+                    }
+                }
+            }
+
+            return array;
+        }
+
+        /// <summary>
+        /// Decodes every section from fileData into the model, then stores the raw image as Base64
+        /// in the first content attribute. fileData must be at least FileHeader_DataSize bytes
+        /// long, or the payload length goes negative and the allocation throws.
+        /// </summary>
+        public override void WriteInFile(IFileContent fileToEncode, byte[] fileData, string confName, string currentUsecase)
+        {
+            IList<FileContentElement> content = fileToEncode.GetContent();
+            if (content != null && content.Count > 0)
+            {
+                IAttribute attribute = content[0].GetAttribute();
+                if (attribute != null)
+                {
+                    string value = Convert.ToBase64String(fileData);
+                    int num = fileData.Length - etherNetConfConstants.FileHeader_DataSize;
+                    byte[] array = new byte[num];
+                    Array.Copy(fileData, etherNetConfConstants.FileHeader_DataSize, array, 0, num);
+                    uint num2 = CRC32.CalculateCRC(array);
+                    foreach (EtherNetSection etherNetSection in listOfEtherNetSection)
+                    {
+                        if (etherNetSection is AdvancedFileHeader)
+                        {
+                            AdvancedFileHeader advancedFileHeader =
+                                etherNetSection as AdvancedFileHeader;
+                            // The header is decoded here and, because there is no continue, again
+                            // at the generic DecodeData call below.
+                            advancedFileHeader.DecodeData(ref fileData, currentUsecase);
+                        }
+
+                        // On a ControlInterfacePlus kernel, device name, IPAM and IP settings are
+                        // left out of the model when decoding.
+                        if (kernel.IsControlInterfacePlus && (etherNetSection is AdvancedDeviceName ||
+                                                              etherNetSection is AdvancedIPAM ||
+                                                              etherNetSection is AdvancedInternetProtocol))
+                        {
+                            continue;
+                        }
+
+                        etherNetSection.DecodeData(ref fileData, currentUsecase);
+                    }
+
+                    // An online compare only decodes for comparison; the stored file attribute is
+                    // left as it was.
+                    if (!"OnlineCompare".Equals(currentUsecase))
+                    {
+                        attribute.ChangeFrom(this, value, true);
+                    }
+                }
+            }
+        }
+
+        /// <summary>
+        /// ORs together the change flags of all sections, so one section reporting a change is
+        /// enough; with no content, NoChange is returned.
+        /// </summary>
+        public override TypeOfDatasetChange ValidateFileContent(IFileContent fileToEncode, byte[] fileData, string configName)
+        {
+            TypeOfDatasetChange typeOfDatasetChanges = TypeOfDatasetChange.NoChange;
+            IList<FileContentElement> content = fileToEncode.GetContent();
+            if (content != null && content.Count > 0)
+            {
+                foreach (EtherNetSection etherNetSection in listOfEtherNetSection)
+                {
+                    typeOfDatasetChanges |= etherNetSection.ValidateDecodeData(ref fileData);
+                }
+            }
+
+            return typeOfDatasetChanges;
+        }
+
+        /// <summary>
+        /// Runs its body once; initialized is set even when the models are missing, so a later call
+        /// does not retry and the section list can stay null.
+        /// </summary>
+        private void Initialize()
+        {
+            if (!initialized)
+            {
+                ParametersManagerBrick element = kernel.ElementsProvider.GetElement<ParametersManagerBrick>(kernel.DomainId + DeviceParametersModelPath);
+                ParametersManagerBrick element2 = kernel.ElementsProvider.GetElement<ParametersManagerBrick>(kernel.DomainId + ExtraDataParametersModelPath);
+                if (element != null && element2 != null)
+                {
+                    IModel model = element.GetModel("DeviceParameters");
+                    if (model != null)
+                    {
+                        etherNetConfConstants = new EtherNetConfConstants();
+                        listOfEtherNetSection = new List<EtherNetSection>();
+                        // The order of this list is the order in which sections are encoded,
+                        // decoded and validated.
+                        listOfEtherNetSection.Add(new AdvancedFileHeader(model, etherNetConfConstants));
+                        listOfEtherNetSection.Add(new AdvancedSwitchControl(model, etherNetConfConstants));
+                        listOfEtherNetSection.Add(new AdvancedMasterIP(model, etherNetConfConstants));
+                        listOfEtherNetSection.Add(new RSTP(model, etherNetConfConstants));
+                        listOfEtherNetSection.Add(new AdvancedStormProtection(model, etherNetConfConstants));
+                        listOfEtherNetSection.Add(new AdvancedDNS(model, etherNetConfConstants));
+                        listOfEtherNetSection.Add(new AdvancedSNTP(model, etherNetConfConstants));
+                        listOfEtherNetSection.Add(new AdvancedInternetProtocol(model, etherNetConfConstants));
+                        listOfEtherNetSection.Add(new DeviceControl(model, etherNetConfConstants));
+                        listOfEtherNetSection.Add(new AdvancedDeviceName(model, etherNetConfConstants));
+                        listOfEtherNetSection.Add(new AdvancedIPAM(model, etherNetConfConstants));
+                        listOfEtherNetSection.Add(new TCPUDP(model, etherNetConfConstants));
+                        listOfEtherNetSection.Add(new AdvancedFDR(model, etherNetConfConstants));
+                        listOfEtherNetSection.Add(new AdvancedSNMP(model, etherNetConfConstants));
+                        listOfEtherNetSection.Add(new HoldupTime(model, etherNetConfConstants));
+                        listOfEtherNetSection.Add(new Assem100101(model, etherNetConfConstants));
+                        listOfEtherNetSection.Add(new AdvanceIoScanning(model, etherNetConfConstants));
+                        listOfEtherNetSection.Add(new LLDP(model, etherNetConfConstants));
+                    }
+
+                    IModel model2 = element2.GetModel("Environment");
+                    // The ApplicativeStates reconcile flag must be exactly true to set IsUnity; a
+                    // missing attribute counts as false.
+                    if (model2 != null && (model2.GetChild("CFG#States|CFG#ApplicativeStates|ATB#IsFrameSupportsReconcile") as IAttribute)?.AsBoolean() == true)
+                    {
+                        IsUnity = true;
+                    }
+                }
+
+                initialized = true;
+            }
+        }
+
+        /// <summary>
+        /// A missing DowngradedCom attribute counts as not downgraded.
+        /// </summary>
+        private bool DowngradedCom(ParametersManagerBrick envPm)
+        {
+            bool result = false;
+            IAttribute attribute = envPm.GetElement(DOWNGRADEDCOMPATH) as IAttribute;
+            if (attribute != null)
+            {
+                result = attribute.AsBoolean();
+            }
+
+            return result;
+        }
+
+        /// <summary>
+        /// A missing attribute yields an empty string, which matches neither mode, so a
+        /// non-standard size is rejected.
+        /// </summary>
+        private string DowngradedMode(ParametersManagerBrick envPm)
+        {
+            IAttribute attribute = envPm.GetElement(DOWNGRADEDMODEPATH) as IAttribute;
+            if (attribute != null)
+            {
+                return attribute.AsString();
+            }
+
+            return string.Empty;
+        }
+    }
+}

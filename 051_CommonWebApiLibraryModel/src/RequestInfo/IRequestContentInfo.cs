@@ -1,0 +1,7 @@
+namespace CommonWebApiLibrary.Model.RequestInfo
+{
+    public interface IRequestContentInfo
+    {
+        string RequestContnet { get; set; }
+    }
+}

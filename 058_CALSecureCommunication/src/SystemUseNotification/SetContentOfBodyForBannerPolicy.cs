@@ -1,0 +1,77 @@
+using System;
+using ArchitectureLayer.Architecture;
+using ArchitectureLayer.Architecture.Attributes;
+using RENLAVO.ProtMgr.Communication;
+using QuaveFen;
+using Tools.CyberSecurity;
+
+namespace CALSecureCommunication.SystemUseNotification
+{
+    /// <summary>
+    /// Writes the banner body through the security manager. Execute never throws and always returns
+    /// a one-element array holding an E_SECURITY_CODE.
+    /// </summary>
+    [WriteOperation]
+    public class SetContentOfBodyForBannerPolicy  : Request
+    {
+        #region Constants
+
+        private const string RequestId = "SetContentOfBodyForBannerPolicy";
+
+        #endregion
+        #region Fields
+        private readonly ModbusSecurityManager.SendRequestCallback _sendCommunicationCallback;
+        private readonly ModbusSecurityManager _modbusSecurityManager;
+        #endregion
+
+        public SetContentOfBodyForBannerPolicy(IKernel kernel, Protocol ownerProtocol, ModbusSecurityManager.SendRequestCallback communicationCallback,
+            ModbusSecurityManager securityManager) : base(RequestId, ownerProtocol, kernel)
+        {
+            _sendCommunicationCallback = communicationCallback;
+            _modbusSecurityManager = securityManager;
+        }
+
+        public override byte[] EncodeInNativeFormat(params object[] arguments)
+        {
+            return null;
+        }
+
+        public override object[] DecodeFromNativeFormat(byte[] response)
+        {
+            return null;
+        }
+
+        /// <summary>
+        /// Calls the service to be able to SetContentOfBodyForBannerPolicy 
+        /// </summary>
+        /// <param name="arguments"></param>
+        /// <returns></returns>
+        public override object[] Execute(params object[] arguments)
+        {
+            // Starts as SECURITY_CODE_OK. A null callback, a null manager, no arguments or a first
+            // argument that is not a SystemUseNotificationDataModel therefore all report OK
+            // without anything being sent.
+            var setContentOfBodyForBannerPolicy = ModbusSecurityManager.E_SECURITY_CODE.SECURITY_CODE_OK;
+            try
+            {
+                if (_sendCommunicationCallback != null && _modbusSecurityManager != null && arguments != null && arguments.Length > 0)
+                {
+                    var valueObj = arguments[0] as SystemUseNotificationDataModel;
+                    if (valueObj != null)
+                    {
+                        // The default flag and the UTF flag are passed with the content. Any
+                        // exception from this call is swallowed, and the result then stays at its
+                        // last value, which is OK.
+                        setContentOfBodyForBannerPolicy = _modbusSecurityManager.SetContentOfBodyForBannerPolicy(_sendCommunicationCallback, valueObj.BannerPolicyBodyContent,
+                            valueObj.IsDefaultBodyBannerPolicy, valueObj.IsUTFBodyContent);
+                    }
+                }
+            }
+            catch (Exception)
+            {
+                //Doing nothing simply return operation result.
+            }
+            return new object[] { setContentOfBodyForBannerPolicy };
+        }
+    }
+}

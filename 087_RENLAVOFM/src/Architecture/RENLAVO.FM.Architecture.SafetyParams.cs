@@ -1,0 +1,101 @@
+using System;
+
+
+namespace RENLAVO.FM.Architecture
+{
+    /// <summary>
+    /// Class containing the data needed to display a pop-up window concerning the safety messages.
+    /// </summary>
+    public class SafetyParams
+    {
+        /// <summary>
+        /// Enum that contains the types of pop up that can be displayed.
+        /// </summary>
+        public enum ePopupButtonType
+        {
+            /// <summary>
+            /// The numeric values are explicit; keep them if the values are passed on or stored as
+            /// numbers.
+            /// </summary>
+            Ok_Cancel = 0,
+            AltF_Cancel = 1,
+            Ok = 2,
+            Ok_Cancel_CB = 3,
+            Continue_Cancel = 4,
+            Ok_CB = 5,
+            Confirm_Cancel = 6,
+            Accept_Cancel = 7
+        };
+
+
+        /// <summary>
+        /// Enum that contains the safety levels.
+        /// </summary>
+        public enum eSafetyType
+        {
+            /// <summary>
+            /// Ordinal values are not ordered by severity (Danger is 1, Warning is 2), so do not
+            /// compare levels numerically.
+            /// </summary>
+            Notice = 0,
+            Danger = 1,
+            Warning = 2,
+            Caution = 3,
+            CautionWithoutExclam = 4
+        };
+
+
+        /// <summary>
+        /// Safety level of the message.
+        /// </summary>
+        public eSafetyType SafetyType;
+
+        
+        /// <summary>
+        /// Title of the safety Pop up.
+        /// </summary>
+        public string Title;
+        
+        /// <summary>
+        /// Type of the safety popup window.
+        /// </summary>
+        public ePopupButtonType PopupButtonType;
+
+        /// <summary>
+        /// Statement of hazard of the safety message.
+        /// It explains the criticallity of the potential risk.
+        /// </summary>
+        public string StatementOfHazard;
+
+        /// <summary>
+        /// Statement of avoidance of the safety message.
+        /// </summary>
+        public string StatementOfAvoidance;
+
+        /// <summary>
+        /// Statement of consequence of the safety message.
+        /// </summary>
+        public string StatementOfConsequence;
+
+        /// <summary>
+        /// Statement of user action of the safety message.
+        /// It explains what needs to be done by the user.
+        /// </summary>
+        public string StatementOfUserAction;
+
+
+        /// <summary>
+        /// Stores the given values as they are; null strings are accepted.
+        /// </summary>
+        public SafetyParams(eSafetyType safetyType, string title, ePopupButtonType popupButtonType, string statementOfHazard, string statementOfAvoidance, string statementOfConsequence, string statementOfUserAction)
+        {
+            SafetyType            = safetyType;
+            Title                 = title;
+            PopupButtonType       = popupButtonType;
+            StatementOfHazard     = statementOfHazard;
+            StatementOfAvoidance  = statementOfAvoidance;
+            StatementOfConsequence= statementOfConsequence;
+            StatementOfUserAction = statementOfUserAction;
+        }        
+    }
+}

@@ -1,0 +1,60 @@
+using RENLAVO.FM.Architecture;
+
+
+namespace RENLAVO.FM
+{ 
+    /// <summary>
+    /// Define icons which can be displayed
+    /// within a message box.
+    /// </summary>
+    public enum MsgIco
+    {
+        /// <summary>
+        /// Values are explicit and start at zero; keep them stable if they are passed as numbers.
+        /// </summary>
+        Exclamation = 0,  // Fires an exclamation-point icon.
+        Information = 1,  // Fires a message box that contains a symbol consisting of a lowercase letter i in a circle.
+        Question = 2,     // Fires a message box that contains a question-mark icon
+        Stop = 3         // Fires a message box that contains a stop sign.
+    }
+
+
+    /// <summary>
+    /// Define buttons which can be displayed
+    /// within a message box.
+    /// </summary>
+    public enum MsgBt
+    {
+        /// <summary>
+        /// A returned button is one of these values, and it need not match the button set chosen by
+        /// MsgStyle.
+        /// </summary>
+        Abort = 0,  // Aborts process.
+        Retry = 1,  // Retries process.
+        Ignore = 2,  // Ignores error and continues process.
+        Ok = 3,  // Fires OK button.
+        Cancel = 4,  // Fires cancel button.
+        Yes = 5,   // Fires Yes button.
+        No = 6       // Fires No button.
+    }
+
+
+    /// <summary>
+    /// Define styles of message box to display.
+    /// </summary>
+    public enum MsgStyle
+    {
+        /// <summary>
+        /// ContinueCancel and AcceptCancel have no Windows Forms MessageBoxButtons counterpart, so
+        /// they cannot be mapped one to one onto it.
+        /// </summary>
+        AbortRetryIgnore = 0,
+        Ok = 1,
+        OkCancel = 2,
+        RetryCancel = 3,
+        YesNo = 4,
+        YesNoCancel = 5,
+        ContinueCancel = 6,
+        AcceptCancel = 7
+    }
+}

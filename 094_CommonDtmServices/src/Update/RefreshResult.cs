@@ -1,0 +1,12 @@
+namespace CommonDtmServices.Update
+{
+    /// <summary>
+    /// Members take implicit values 0, 1 and 2, so reordering them changes those numbers.
+    /// </summary>
+    public enum RefreshResult
+    {
+        Success,
+        TimeOut,
+        NeedReConnect
+    }
+}

@@ -1,0 +1,124 @@
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.Linq;
+using System.Text.RegularExpressions;
+using AtsBasicDtmModel;
+using AtsBasicDtmModel.TopologyDataModel;
+
+namespace AtsBasicDtmKernelPresenters.ReferenceFilterRules.Rules
+{
+    public class SearchReferenceRuleContext : BaseRule
+    {
+        public SearchReferenceRuleContext(TopologyModel currentTopology, FirmwareReferenceInfoCollection firmwareReferenceCollection) : base(currentTopology, firmwareReferenceCollection)
+        {
+        }
+
+        /// <summary>
+        /// The search text is upper-cased, but the match is a case-sensitive StartsWith. A null
+        /// search text throws here.
+        /// </summary>
+        public override void Execute()
+        {
+            string searchedText = CurrentTopologyData.SearchedText.ToUpper(CultureInfo.InvariantCulture);
+            List<string> searchReferenceList = new List<string>();
+
+            IEnumerable<ReferenceInfo> deviceReferenceInfoList = GetListOfReferencesForCurrentFirmware();
+
+            // An empty search leaves the reference list and selection as they were.
+            if (!string.IsNullOrEmpty(searchedText))
+            {
+                foreach (ReferenceInfo item in deviceReferenceInfoList)
+                {
+                    if (item.Reference.StartsWith(searchedText) && !searchReferenceList.Contains(item.Reference))
+                    {
+                        searchReferenceList.Add(item.Reference);
+                    }
+                }
+
+                // to sort with reference starting with "D"
+                searchReferenceList.Sort(new ReferenceCompare(StringComparer.InvariantCulture));
+
+                // Replaces the list object, unlike the other rules, which clear and refill it.
+                CurrentTopologyData.AvailableReferenceList = searchReferenceList;
+
+                if (CurrentTopologyData.AvailableReferenceList.Count == 1)
+                {
+                    // A single match is selected only when it equals the search text exactly. For
+                    // example, a partial prefix with one hit clears the selection.
+                    if (CurrentTopologyData.AvailableReferenceList[0].Equals(searchedText))
+                    {
+                        CurrentTopologyData.CurrentReference = CurrentTopologyData.AvailableReferenceList[0];
+                    }
+                    else
+                    {
+                        CurrentTopologyData.CurrentReference = string.Empty;
+                    }
+                }
+                if (CurrentTopologyData.AvailableReferenceList.Count < 1)
+                {
+                    CurrentTopologyData.CurrentReference = string.Empty;
+                    CurrentTopologyData.CurrentMaxCurrent = string.Empty;
+                }
+            }
+        }
+        /// <summary>
+        /// Class used to sort the reference and starting with character "D" appear first in the list
+        /// </summary>
+        private class ReferenceCompare : IComparer<string>
+        {
+            private readonly IComparer<string> _baseComparer;
+
+            public ReferenceCompare(IComparer<string> baseComparer)
+            {
+                _baseComparer = baseComparer;
+            }
+
+            /// <summary>
+            /// References whose prefix match differs are ordered only by whether it ends in "D";
+            /// two non-D prefixes compare equal. Identical prefixes fall back to a full
+            /// invariant-culture comparison. A null argument gives 0.
+            /// </summary>
+            public int Compare(string str1, string str2)
+            {
+                int retVal = 0;
+
+                try
+                {
+                    if (str1 != null && str2 != null)
+                    {
+                        Match match1 = Regex.Match(str1, @"ATS430[a-zA-Z]");
+                        Match match2 = Regex.Match(str2, @"ATS430[a-zA-Z]");
+                        if (_baseComparer.Compare(match1.Value, match2.Value) != 0) // case compare
+                        {
+                            if (match1.ToString().EndsWith("D"))
+                            {
+                                retVal = -1;
+                            }
+                            else if (match2.ToString().EndsWith("D"))
+                            {
+                                retVal = 1;
+                            }
+                            else
+                            {
+                                retVal = 0;
+                            }
+                        }
+                        else
+                        {
+                            retVal = _baseComparer.Compare(str1, str2);
+                        }
+                    }
+                }
+                catch (NullReferenceException)
+                {
+                }
+                catch (Exception)
+                {
+                }
+
+                return retVal;
+            }
+        }
+    }
+}

@@ -1,0 +1,18 @@
+namespace AtsBasicServicesCommon.Utilities
+{
+    /// <summary>
+    /// Class belonging to enum of ATS Basic.
+    /// </summary>
+    public class AtsBasicEnums
+    {
+        /// <summary>
+        /// Stopped is pinned to 0, so a default ServiceState reads as Stopped.
+        /// </summary>
+        public enum ServiceState
+        {
+            Stopped=0,
+            Started,
+            Paused
+        }
+    }
+}

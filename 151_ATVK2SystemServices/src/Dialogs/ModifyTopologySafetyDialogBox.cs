@@ -1,0 +1,14 @@
+namespace ATVK2SystemServices.Dialogs
+{
+	using RENLAVO.FM.Architecture.SafetyParams;
+	using GUIDeviceLibrary.SafetyPopup;
+	
+
+    /// <summary>
+	/// Implement safety pop-up
+	/// </summary>
+    public partial class ModifyTopologySafetyDialogBox : GenericSafetyDialogBox
+    {
+     
+    }
+}
