@@ -1,0 +1,16 @@
+#!/usr/bin/env bash
+# Builds Dtm and its tests, runs them under Xvfb with Mono, and ends with "N passed, N failed".
+set -euo pipefail
+cd "$(dirname "$0")/.."
+export MONO_IOMAP=all
+dotnet build tests/Dtm.Tests.csproj -nologo -v q -clp:ErrorsOnly
+runner="$(find "${NUGET_PACKAGES:-$HOME/.nuget/packages}/xunit.runner.console/2.9.3/tools/net48" -name xunit.console.exe | head -1)"
+result="$(mktemp)"
+status=0
+xvfb-run -a mono "$runner" tests/bin/Debug/net48/Dtm.Tests.dll -noappdomain -nologo -xml "$result" || status=$?
+python3 - "$result" <<'PY'
+import sys, xml.etree.ElementTree as ET
+a = ET.parse(sys.argv[1]).getroot().find('assembly')
+print("%s passed, %s failed" % (a.get('passed'), int(a.get('failed')) + int(a.get('errors', 0))))
+PY
+exit $status
