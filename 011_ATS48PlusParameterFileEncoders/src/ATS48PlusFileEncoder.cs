@@ -7,7 +7,6 @@ using ParametersManager.Valorizations.Files;
 using ParametersManager.Valorizations.Parameters;
 using ParametersManager.Descriptors.DataTypes;
 using ParametersManager.Descriptors.DataTypes.Enums;
-using ParametersManager.Descriptors.DataTypes.Integers;
 using ParametersManager.Descriptors.DataTypes.Mixed;
 using CommonParameterTemplates;
 using ParametersManager.Services;
@@ -307,7 +306,7 @@ namespace ATS48PlusParameterFileEncoders
                 fileData.CopyTo(modifiedData, FileDataIndex);
 
                 //CRC bytes                   
-                byte[] crcValue = Crc32.ComputeCRC(modifiedData);
+                byte[] crcValue = CRC32.ComputeCRC(modifiedData);
 
                 Array.Copy(crcValue, 0, modifiedData, modifiedData.Length - 4, 4);
             }
@@ -341,7 +340,7 @@ namespace ATS48PlusParameterFileEncoders
                         byte[] receivedCrc = new byte[4];
                         Array.Copy(fileData, fileData.Length - 4, receivedCrc, 0, 4);
 
-                        byte[] calculatedCrc = Crc32.ComputeCRC(fileData);
+                        byte[] calculatedCrc = CRC32.ComputeCRC(fileData);
                         if (calculatedCrc[0] == receivedCrc[0] && calculatedCrc[1] == receivedCrc[1] &&
                             calculatedCrc[2] == receivedCrc[2] && calculatedCrc[3] == receivedCrc[3])
                         {

@@ -4,7 +4,6 @@ using ParametersManager.Valorizations.Parameters;
 using Tools.CyberSecurity;
 using ArchitectureLayer.SecureCommunication;
 using ArchitectureLayer.Architecture;
-using ArchitectureLayer.ExceptionControlling;
 
 namespace CommonParameterTemplates
 {

@@ -3,10 +3,8 @@ using ParametersManager.Valorizations.Parameters;
 using ParametersManager.Descriptors.Parameters;
 using ArchitectureLayer.Architecture;
 using System.Xml.Serialization;
-using Tools.Labels;
 using System.Globalization;
 using System.Xml.XPath;
-using Tools.Formulas;
 
 
 namespace CommonParameterTemplates

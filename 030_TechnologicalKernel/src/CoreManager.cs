@@ -11,8 +11,6 @@ using TechnologicalKernel.Shared;
 using CommonTools.IO;
 using Tools.Xml;
 using System.Diagnostics;
-using KernelInterfaces.Misc;
-using KernelInterfaces.Comm;
 using KernelInterfaces.Architecture;
 using Tools;
 
@@ -561,6 +559,8 @@ namespace TechnologicalKernel
         public static void _ThrowError(int errorLevel, string message)
         {
         }
+
+        public static void _ThrowError(ErrorLevel errorLevel, string message) { _ThrowError((int)errorLevel, message); }
 
 
         public void SetSupportedFdtDtmVersion(String fdtVersion)

@@ -1,8 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Xml;
-using TechnologicalKernel.TechnoInterface.Parameter;
-using TechnologicalKernel.TechnoInterface.Topology;
 using CommonTools.IO;
 using TechnologicalKernel.Shared;
 using Tools.Xml;
@@ -33,7 +31,7 @@ namespace TechnologicalKernel
         /// </summary>
         protected delegate string Convertor(IList<String> inputData);
 
-        protected FilesManager c;
+        protected FilesManager filesManager;
         protected string systemTag;
         #endregion
         
@@ -42,7 +40,7 @@ namespace TechnologicalKernel
         public FdtDtmDataConvertor(FilesManager filesManager, string systemTag)
         {
             this.systemTag = systemTag;
-            this.c = filesManager;
+            this.filesManager = filesManager;
 
             this.ps3FormatsToDelegates = new Dictionary<Enum,Convertor>();
             this.fdtFormatsToDelegates = new Dictionary<Enum,Convertor>();

@@ -1,7 +1,6 @@
 using System.Globalization;
 using CommonTools.IO;
 using Jigfdt.Fdt100;
-using KernelInterfaces.Misc;
 using KernelInterfaces.Techno;
 using KernelInterfaces.Architecture;
 

@@ -2,7 +2,6 @@ using System.Collections.Generic;
 
 using AtsOptimumParameterFileEncoders;
 
-using ParametersManager.CdcFilesEncoding;
 
 namespace AtsOptimumCfgHmiConfigurationsNameVarFileEncoder
 {

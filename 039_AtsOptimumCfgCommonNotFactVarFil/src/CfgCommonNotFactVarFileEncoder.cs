@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 
 using ParametersManager;
-using AtsOptimumVariableFileEncoder.FileTypes;
 using AtsOptimumVariableFileEncoder;
 using ParametersManager.Valorizations.Files;
 

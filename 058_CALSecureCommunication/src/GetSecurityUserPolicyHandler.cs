@@ -1,5 +1,5 @@
 using System;
-using QuaveFen.ModbusSecurityManager;
+using static QuaveFen.ModbusSecurityManager;
 using Tools.CyberSecurity;
 
 namespace CALSecureCommunication

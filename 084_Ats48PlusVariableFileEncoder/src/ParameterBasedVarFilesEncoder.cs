@@ -129,7 +129,7 @@ namespace Ats48PlusVariableFileEncoder
 								var stringVal = GetString(filteredFileData);
 								// Stores the raw data as text so the next GetEncodedData call can
 								// start from it.
-								fileContentElement.ChangeFrom(this, stringVal, updateSourceUnconditional:true);
+								fileContentElement.ChangeFrom(this, stringVal, true);
 							}
 						}
 

@@ -2,12 +2,8 @@ using System;
 using System.Runtime.InteropServices;
 using System.Windows.Forms;
 using TechnologicalKernel.Functions;
-using TechnologicalKernel.Functions.Language;
-using TechnologicalKernel.Functions.Panels;
 using System.Runtime.InteropServices.ComTypes;
 using TechnologicalKernel.DtmCore;
-using TechnologicalKernel.Functions.Utils;
-using TechnologicalKernel.Functions.Parameters;
 
 namespace AtsBasicDtm.Kernel
 {

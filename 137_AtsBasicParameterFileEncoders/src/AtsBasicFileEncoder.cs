@@ -11,7 +11,6 @@ using System.IO;
 using CommonParameterTemplates;
 using ParametersManager.Architecture;
 using ParametersManager.Services;
-using ParametersManager.Utilities;
 using System.Resources;
 
 namespace AtsBasicParameterFileEncoders
@@ -130,7 +129,7 @@ namespace AtsBasicParameterFileEncoders
                         int sizeOfCRC = 4;
                         byte[] checkSum = new byte[sizeOfCRC];
                         Array.Copy(fileData, fileData.Length - sizeOfCRC, checkSum, 0, sizeOfCRC);
-                        byte[] crc = Crc32.ComputeCrc(fileData);
+                        byte[] crc = CRC32.ComputeCRC(fileData);
 
                         if (crc[0] == checkSum[0] && 
                             crc[1] == checkSum[1] && 
@@ -414,7 +413,7 @@ namespace AtsBasicParameterFileEncoders
 
                     int crcSize = 4;
 
-                    Array.Copy(Crc32.ComputeCrc(result), 0, result, result.Length - crcSize, crcSize);
+                    Array.Copy(CRC32.ComputeCRC(result), 0, result, result.Length - crcSize, crcSize);
                 }
             }
             catch (Exception e)

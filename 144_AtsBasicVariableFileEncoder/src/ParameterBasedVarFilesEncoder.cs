@@ -6,7 +6,6 @@ namespace AtsBasicVariableFileEncoder
     using ParametersManager.Valorizations.Attributes;
     using ParametersManager.Valorizations.Files;
     using ParametersManager.Descriptors.DataTypes;
-    using ParametersManager.Common;
     using ParametersManager.Descriptors.DataTypes.Enums;
     using ParametersManager.Descriptors.DataTypes.Mixed;
 

@@ -4,7 +4,6 @@ using ParametersManager.Architecture;
 using ParametersManager.Valorizations.Attributes;
 using ParametersManager.Valorizations.Files;
 using ParametersManager.Valorizations.Model;
-using ParametersManager.Valorizations.Notification.EventArgs;
 
 namespace ComOptionFileEncoder
 {

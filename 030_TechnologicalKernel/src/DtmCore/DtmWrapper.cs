@@ -24,7 +24,6 @@ using ArchitectureLayer.Messages;
 using System.Threading;
 using CommonTools.IO;
 using DllCheckSumManager;
-using KernelInterfaces.Settings;
 namespace TechnologicalKernel.DtmCore
 {
     [ComVisible(true)]
@@ -787,7 +786,7 @@ namespace TechnologicalKernel.DtmCore
         /// </summary>
         /// <param name="transitionFunction"></param>
         /// <param name="errorMessage"></param>
-        public void NotifyOnlineStateChanged(Enum transitionFunction, string errorMessage)
+        public void NotifyOnlineStateChanged(Enum transitionFunction, string errorMessage = null)
         {
             // The previous state is captured before the transition, because the apply call
             // overwrites currentState.
@@ -1054,6 +1053,61 @@ namespace TechnologicalKernel.DtmCore
                 this.ApplyNewStateFromDtmFunction(DtmFunctions.Config);
             }
 
+            return functionAccepted;
+        }
+
+        /// <summary>
+        /// Sets the DTM in its frame's environment: reads the config file, creates the managers,
+        /// loads the architecture layer by reflection and hands its services, its messages and its
+        /// UI messaging to the DTM (the wiring PrepareToRelease undoes).
+        /// </summary>
+        /// <param name="systemTag">The tag the frame gives this DTM instance.</param>
+        /// <param name="container">The frame's container of the DTM (IFdtContainer and IDtmEvents).</param>
+        /// <returns>
+        /// Returns true if the function has been accepted, or false if not.
+        /// </returns>
+        /// <exception cref="System.IO.FileNotFoundException">The config file is missing.</exception>
+        public bool Environment(string systemTag, IFdtContainer container)
+        {
+            bool functionAccepted = CanLaunchFunction(DtmFunctions.Environment);
+            if (functionAccepted)
+            {
+                this.systemTag = systemTag;
+                this.fdtContainer = container;
+                this.dtmEvents = container as IDtmEvents;
+                this.dtmEvents2 = container as IDtmEvents2;
+                this.LoadConfigFile();
+                Version version;
+                FdtDtmVersion fdtVersion = Version.TryParse(this.supportedFdtDtmVersion, out version)
+                    ? new FdtDtmVersion(version.Major, version.Minor, Math.Max(version.Build, 0), Math.Max(version.Revision, 0))
+                    : new FdtDtmVersion(0, 0, 0, 0);
+                this.InstanciateManagers(systemTag, container, fdtVersion);
+                this.archiLayer = this.LoadAKByReflection();
+                functionAccepted = this.archiLayer.Initialize(this, this, systemTag);
+                if (functionAccepted)
+                {
+                    this.servicesProvider = this.archiLayer.GetInternalServicesProvider();
+                    this.informationsProvider = this.archiLayer.GetInformationsProvider();
+                    this.akMessager = this.archiLayer.GetMessageExecutor();
+                    foreach (FdtDtmInterfaceManager manager in this.managers)
+                    {
+                        manager.SetIntServicesProvider(this.servicesProvider);
+                        manager.SetAKMessnger(this.akMessager);
+                    }
+                    this.archiLayer.ArchitectureUpdated += OnArchitectureUpdated;
+                    // The UI messaging is the one service that answers an object: { true, messenger }.
+                    object[] messenger = this.servicesProvider.ExecuteInternalService("GetUIMessenger");
+                    if ((messenger != null) && (messenger.Length == 2) && true.Equals(messenger[0]))
+                    {
+                        this.uiMessenger = messenger[1] as IAKUIMessaging;
+                        if (this.uiMessenger != null)
+                        {
+                            this.uiMessenger.DtmSpecificEventOccured += OnEventMessagesOccured;
+                        }
+                    }
+                    this.ApplyNewStateFromDtmFunction(DtmFunctions.Environment);
+                }
+            }
             return functionAccepted;
         }
 

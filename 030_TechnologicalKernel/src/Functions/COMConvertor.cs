@@ -1,16 +1,9 @@
 using System;
 using System.Collections.Generic;
 using KernelInterfaces.Techno;
-using CommonTools.Types;
 using CommonTools.IO;
-using CommonTools.Xml;
 using System.Runtime.InteropServices;
-using CommonTools.Enums;
 using TechnologicalKernel.Shared.TechnoEnums;
-using TechnologicalKernel.Dtm.Ddt;
-using TechnologicalKernel.Dtm.IODDT;
-using TechnologicalKernel.Dtm.IODDT.Enums;
-using TechnologicalKernel.Dtm;
 
 
 namespace TechnologicalKernel.Functions

@@ -6,11 +6,8 @@ using System.IO;
 using CommonTools.IO;
 using TechnologicalKernel.Shared;
 using TechnologicalKernel.Shared.TechnoEnums;
-using CommonTools.Xml;
-using CommonTools.Enums;
 using System.Xml;
 using KernelInterfaces;
-using CommonTools.Tools;
 
 namespace TechnologicalKernel.Functions
 {
@@ -146,14 +143,14 @@ namespace TechnologicalKernel.Functions
             // Read PS3 Request.
             if (isEmbedded)
             {
-                reader = CommonTools.CreateXmlReader(m_FilesManager, ps3OpenScreenrequest, true, true, true,
-                    Path.Combine(m_FilesManager.DataFolderAbsolutePath, "./data/Schemas/DtmFmk/Interface_DD_TL/DDTechnoInt/Services/External/HMI/OpenScreenInEmbbeddedWindowArgs.xsd"));
+                reader = CommonTools.CreateXmlReader(filesManager, ps3OpenScreenrequest, true, true, true,
+                    Path.Combine(filesManager.DataFolderAbsolutePath, "./data/Schemas/DtmFmk/Interface_DD_TL/DDTechnoInt/Services/External/HMI/OpenScreenInEmbbeddedWindowArgs.xsd"));
                 element = "OpenScreenInEmbbeddedWindowArgs";
             }
             else
             {
-                reader = CommonTools.CreateXmlReader(m_FilesManager, ps3OpenScreenrequest, true, true, true,
-                    Path.Combine(m_FilesManager.DataFolderAbsolutePath, "./data/Schemas/DtmFmk/Interface_DD_TL/DDTechnoInt/Services/External/HMI/OpenScreenInModalWindowArgs.xsd"));
+                reader = CommonTools.CreateXmlReader(filesManager, ps3OpenScreenrequest, true, true, true,
+                    Path.Combine(filesManager.DataFolderAbsolutePath, "./data/Schemas/DtmFmk/Interface_DD_TL/DDTechnoInt/Services/External/HMI/OpenScreenInModalWindowArgs.xsd"));
                 element = "OpenScreenInModalWindowArgs";
             }
 
@@ -202,8 +199,8 @@ namespace TechnologicalKernel.Functions
         /// <returns></returns>
         private string GetFdtOpenScreenMessageRequest(string ps3OpenScreenMessage)
         {            
-            XmlReader reader = CommonTools.CreateXmlReader(m_FilesManager, ps3OpenScreenMessage, true, true, true,
-                Path.Combine(m_FilesManager.DataFolderAbsolutePath, "./data/Schemas/DtmFmk/Interface_DD_TL/DDTechnoInt/Services/External/HMI/OpenScreenMessageInModalWindowArgs.xsd"));
+            XmlReader reader = CommonTools.CreateXmlReader(filesManager, ps3OpenScreenMessage, true, true, true,
+                Path.Combine(filesManager.DataFolderAbsolutePath, "./data/Schemas/DtmFmk/Interface_DD_TL/DDTechnoInt/Services/External/HMI/OpenScreenMessageInModalWindowArgs.xsd"));
             string result = null;
             try
             {
@@ -298,7 +295,7 @@ namespace TechnologicalKernel.Functions
                 CoreManager._ThrowError(Errors.ERROR_WRONG_INPUT_DATA, "The inputData must contain one argument : the functions in the ps3 format.");
             else
             {
-                using (XmlReader reader = CommonTools.CreateXmlReader(m_FilesManager, inputData[0], true, true, true, Path.Combine(m_FilesManager.DataFolderAbsolutePath, "./data/Schemas/DtmFmk/Interface_DD_TL/DDTechnoInt/Services/Internal/App/GetFunctionsRet.xsd")))
+                using (XmlReader reader = CommonTools.CreateXmlReader(filesManager, inputData[0], true, true, true, Path.Combine(filesManager.DataFolderAbsolutePath, "./data/Schemas/DtmFmk/Interface_DD_TL/DDTechnoInt/Services/Internal/App/GetFunctionsRet.xsd")))
                 {
                     // We read to the ProvidedFunctions element that contains the functions => it is the topmost element in a Function file.
                     reader.ReadToFollowing("ProvidedFunctions");

@@ -13,7 +13,6 @@ using KernelInterfaces.Architecture;
 using ApplicationForm = TechnologicalKernel.DtmCore.ApplicationForm;
 using TechnologicalKernel.DtmCore;
 using System.ComponentModel;
-using TechnologicalKernel.Graphics;
 
 namespace TechnologicalKernel.Functions
 {

@@ -7,7 +7,6 @@ using ParametersManager.Tools;
 using ParametersManager.Valorizations.Attributes;
 using ParametersManager.Valorizations.Attributes.Enum;
 using ParametersManager.Valorizations.Attributes.Ranges;
-using ParametersManager.Valorizations.Attributes.String;
 using ParametersManager.Valorizations.Configurations;
 using ParametersManager.Valorizations.Groups;
 using ParametersManager.Valorizations.Parameters;

@@ -1,7 +1,7 @@
 using System;
 using ArchitectureLayer.Architecture;
 using RENLAVO.ProtMgr.Communication;
-using QuaveFen.ModbusSecurityManager;
+using static QuaveFen.ModbusSecurityManager;
 
 namespace CALSecureCommunication.SystemUseNotification
 {

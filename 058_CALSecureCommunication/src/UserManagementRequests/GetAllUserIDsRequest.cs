@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using ArchitectureLayer.Architecture;
 using RENLAVO.ProtMgr.Communication;
-using QuaveFen.ModbusSecurityManager;
+using static QuaveFen.ModbusSecurityManager;
 
 namespace CALSecureCommunication.UserManagementRequests
 {

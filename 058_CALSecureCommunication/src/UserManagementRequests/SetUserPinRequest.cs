@@ -2,7 +2,7 @@ using System;
 using ArchitectureLayer.Architecture;
 using ArchitectureLayer.Architecture.Attributes;
 using RENLAVO.ProtMgr.Communication;
-using QuaveFen.ModbusSecurityManager;
+using static QuaveFen.ModbusSecurityManager;
 using Tools.CyberSecurity;
 
 namespace CALSecureCommunication.UserManagementRequests

@@ -8,7 +8,6 @@ using System.Windows.Forms;
 using GUILibraryInterfaces.Common;
 using GUILibraryInterfaces.DialogBox;
 using GUILibraryInterfaces.UIPresenter;
-using KernelInterfaces.Repositories;
 using SecureCommunicationPanel.Properties;
 
 namespace SecureCommunicationPanel.Dialogs

@@ -4,7 +4,6 @@ using KernelInterfaces.Techno;
 using UIMessagesLibrary.UISpecificMessages;
 using System.Timers;
 using System.Windows.Forms;
-using KernelInterfaces.Repositories;
 using SecureCommunicationPanel.Dialogs;
 
 namespace SecureCommunicationPanel.Dialogs

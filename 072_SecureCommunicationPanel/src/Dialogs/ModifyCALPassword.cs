@@ -1,4 +1,5 @@
 using GUILibraryInterfaces.Common;
+using PropertyModel = GUILibraryInterfaces.Common.PropertyModel;
 using GUILibraryInterfaces.DialogBox;
 using GUILibraryInterfaces.UIPresenter;
 using System;

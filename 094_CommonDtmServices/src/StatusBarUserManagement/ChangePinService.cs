@@ -4,7 +4,7 @@ using DD.ProM.Architecture;
 using RENLAVO.SysDev.Architecture;
 using System;
 using System.Security;
-using QuaveFen.ModbusSecurityManager;
+using static QuaveFen.ModbusSecurityManager;
 using GUILibraryInterfaces.DialogBox;
 
 namespace CommonDtmServices.StatusBarUserManagement

@@ -1,7 +1,7 @@
 using System;
 using ArchitectureLayer.Services;
 using RENLAVO.SysDev.Architecture;
-using QuaveFen.ModbusSecurityManager;
+using static QuaveFen.ModbusSecurityManager;
 
 
 namespace CommonDtmServices.StatusBarUserManagement

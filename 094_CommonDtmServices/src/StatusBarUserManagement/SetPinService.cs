@@ -4,7 +4,7 @@ using DD.ProM.Architecture;
 using RENLAVO.SysDev.Architecture;
 using System;
 using Tools.CyberSecurity;
-using QuaveFen.ModbusSecurityManager;
+using static QuaveFen.ModbusSecurityManager;
 using GUILibraryInterfaces.DialogBox;
 
 namespace CommonDtmServices.StatusBarUserManagement

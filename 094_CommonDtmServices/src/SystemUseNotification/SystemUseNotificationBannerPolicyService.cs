@@ -1,4 +1,4 @@
-using QuaveFen.ModbusSecurityManager;
+using static QuaveFen.ModbusSecurityManager;
 using ArchitectureLayer.Services;
 using RENLAVO.SysDev.Architecture;
 using System;

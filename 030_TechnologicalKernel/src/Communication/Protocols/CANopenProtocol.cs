@@ -4,7 +4,6 @@ using System.Text;
 using System.Collections;
 
 using TechnologicalKernel.Shared;
-using KernelInterfaces.Controls;
 using KernelInterfaces.Architecture;
 
 using EDSParser;
@@ -119,7 +118,7 @@ namespace TechnologicalKernel.Communication.Protocols
                 // get connect parameters
                 string timeOutAttributeName = "timeOut";
 
-                reader = CommonTools.CreateXmlReader(communicationManager.FilesManager, connectArgs);
+                reader = Shared.CommonTools.CreateXmlReader(communicationManager.FilesManager, connectArgs);
                 // The first Read may land on the XML declaration; skipping it leaves the reader on
                 // the root element, where the attributes sit.
                 reader.Read();
@@ -150,7 +149,7 @@ namespace TechnologicalKernel.Communication.Protocols
                 // get disconnect parameters
                 string timeOutAttributeName = "timeOut";
 
-                reader = CommonTools.CreateXmlReader(communicationManager.FilesManager, disconnectArgs);
+                reader = Shared.CommonTools.CreateXmlReader(communicationManager.FilesManager, disconnectArgs);
                 reader.Read();
                 if (reader.NodeType == XmlNodeType.XmlDeclaration)
                     reader.Read();
@@ -176,7 +175,7 @@ namespace TechnologicalKernel.Communication.Protocols
                 // get connect parameters
                 string timeOutAttributeName = "timeOut";
 
-                reader = CommonTools.CreateXmlReader(communicationManager.FilesManager, transactionRequest);
+                reader = Shared.CommonTools.CreateXmlReader(communicationManager.FilesManager, transactionRequest);
                 reader.Read();
                 if (reader.NodeType == XmlNodeType.XmlDeclaration)
                     reader.Read();
@@ -211,7 +210,7 @@ namespace TechnologicalKernel.Communication.Protocols
             {
                 // Reading stops at the root element, so the reader is closed here and the
                 // unchanged argument string is handed to the executor.
-                reader = CommonTools.CreateXmlReader(communicationManager.FilesManager, argument);
+                reader = Shared.CommonTools.CreateXmlReader(communicationManager.FilesManager, argument);
                 reader.Read();
                 if (reader.NodeType == XmlNodeType.XmlDeclaration)
                     reader.Read();

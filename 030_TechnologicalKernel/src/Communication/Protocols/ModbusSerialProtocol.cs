@@ -2,7 +2,6 @@ using System;
 using System.Xml;
 
 using TechnologicalKernel.Shared;
-using KernelInterfaces.Controls;
 using KernelInterfaces.Architecture;
 
 namespace TechnologicalKernel.Communication.Protocols
@@ -135,7 +134,7 @@ namespace TechnologicalKernel.Communication.Protocols
                 // get connect parameters
                 string timeOutAttributeName = "timeOut";
 
-                reader = CommonTools.CreateXmlReader(communicationManager.FilesManager, connectArgs);
+                reader = Shared.CommonTools.CreateXmlReader(communicationManager.FilesManager, connectArgs);
                 reader.Read();
                 if (reader.NodeType == XmlNodeType.XmlDeclaration)
                     reader.Read();
@@ -166,7 +165,7 @@ namespace TechnologicalKernel.Communication.Protocols
                 // get disconnect parameters
                 string timeOutAttributeName = "timeOut";
 
-                reader = CommonTools.CreateXmlReader(communicationManager.FilesManager, disconnectArgs);
+                reader = Shared.CommonTools.CreateXmlReader(communicationManager.FilesManager, disconnectArgs);
                 reader.Read();
                 if (reader.NodeType == XmlNodeType.XmlDeclaration)
                     reader.Read();
@@ -193,7 +192,7 @@ namespace TechnologicalKernel.Communication.Protocols
                 // get timeout for transaction 
                 string timeOutAttributeName = "timeOut";
 
-                reader = CommonTools.CreateXmlReader(communicationManager.FilesManager, transactionRequest);
+                reader = Shared.CommonTools.CreateXmlReader(communicationManager.FilesManager, transactionRequest);
                 reader.Read();
                 if (reader.NodeType == XmlNodeType.XmlDeclaration)
                     reader.Read();
@@ -226,7 +225,7 @@ namespace TechnologicalKernel.Communication.Protocols
             string comRequest;
             try
             {
-                reader = CommonTools.CreateXmlReader(communicationManager.FilesManager, argument);
+                reader = Shared.CommonTools.CreateXmlReader(communicationManager.FilesManager, argument);
                 reader.Read();
                 if (reader.NodeType == XmlNodeType.XmlDeclaration)
                     reader.Read();

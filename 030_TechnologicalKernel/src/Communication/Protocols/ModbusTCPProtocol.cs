@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using KernelInterfaces.Architecture;
-using ZallanexInterface.Interop;
 using System.Xml;
 using System.IO.Ports;
 using TechnologicalKernel.Shared;
@@ -94,7 +93,7 @@ namespace TechnologicalKernel.Communication.Protocols
         {
             string timeOutAttribute = "timeOut";
             string timeOutValue;
-            using (XmlReader connectArgReader = CommonTools.CreateXmlReader(communicationManager.FilesManager, connectArgs, true, true, true))
+            using (XmlReader connectArgReader = Shared.CommonTools.CreateXmlReader(communicationManager.FilesManager, connectArgs, true, true, true))
             {
                 // The first Read lands on the XML declaration when one is present, so a second
                 // Read is needed to reach the root element whose attributes are wanted.
@@ -114,7 +113,7 @@ namespace TechnologicalKernel.Communication.Protocols
         {
             string timeOutAttribute = "timeOut";
             string timeOutValue;
-            using (XmlReader disconnectArgReader = CommonTools.CreateXmlReader(communicationManager.FilesManager, disconnectArgs, true, true, true))
+            using (XmlReader disconnectArgReader = Shared.CommonTools.CreateXmlReader(communicationManager.FilesManager, disconnectArgs, true, true, true))
             {
                 disconnectArgReader.Read();
                 if (disconnectArgReader.NodeType == XmlNodeType.XmlDeclaration)
@@ -130,7 +129,7 @@ namespace TechnologicalKernel.Communication.Protocols
         {
             string timeOutAttribute = "timeOut";
             string timeOutValue;
-            using (XmlReader transactionRequestReader = CommonTools.CreateXmlReader(communicationManager.FilesManager, transactionRequest, true, true, true))
+            using (XmlReader transactionRequestReader = Shared.CommonTools.CreateXmlReader(communicationManager.FilesManager, transactionRequest, true, true, true))
             {
                 transactionRequestReader.Read();
                 if (transactionRequestReader.NodeType == XmlNodeType.XmlDeclaration)
@@ -148,7 +147,7 @@ namespace TechnologicalKernel.Communication.Protocols
         public override string ExecuteComRequest(string argument)
         {
             string requestName;
-            using (XmlReader requestReader = CommonTools.CreateXmlReader(communicationManager.FilesManager, argument, true, true, true))
+            using (XmlReader requestReader = Shared.CommonTools.CreateXmlReader(communicationManager.FilesManager, argument, true, true, true))
             {
                 requestReader.Read();
                 if (requestReader.NodeType == XmlNodeType.XmlDeclaration)

@@ -5,7 +5,7 @@ using ArchitectureLayer.Services;
 using RENLAVO.FM;
 using RENLAVO.SysDev.Architecture;
 using GUILibraryInterfaces.DialogBox;
-using QuaveFen.ModbusSecurityManager;
+using static QuaveFen.ModbusSecurityManager;
 
 namespace RENLAVO.SysDev.System.SecureCommunication
 {

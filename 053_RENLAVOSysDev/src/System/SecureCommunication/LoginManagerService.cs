@@ -9,7 +9,7 @@ using ParametersManager.Architecture;
 using ParametersManager.Valorizations;
 using ParametersManager.Valorizations.Attributes;
 using ParametersManager.Valorizations.Configurations;
-using QuaveFen.ModbusSecurityManager;
+using static QuaveFen.ModbusSecurityManager;
 
 namespace RENLAVO.SysDev.System.SecureCommunication
 {

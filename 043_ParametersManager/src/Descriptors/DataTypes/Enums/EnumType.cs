@@ -249,9 +249,8 @@ namespace ParametersManager.Descriptors.DataTypes.Enums
             // Only a boxed value of exactly BaseType matches; other numeric types give null.
             if (possibleValue is BaseType)
             {
-                // The cast calls the string overload; BaseType values are never strings here, so
-                // this is reached only when BaseType is string.
-                itemCode = this.GetCodeFromPossibleValue((BaseType)possibleValue);
+                // Compared through the value's invariant text, as the string overload does.
+                itemCode = this.GetCodeFromPossibleValue(Convert.ToString(possibleValue, System.Globalization.CultureInfo.InvariantCulture));
             }
 
             return itemCode;

@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using ParametersManager.Descriptors.DataTypes;
-using ParametersManager.Descriptors.DataTypes.Enum;
+using ParametersManager.Descriptors.DataTypes.Enums;
 using ParametersManager.Descriptors.DataTypes.Mixed;
 using ParametersManager.Valorizations.Attributes.Enum;
 using ParametersManager.Valorizations.Attributes.Ranges;

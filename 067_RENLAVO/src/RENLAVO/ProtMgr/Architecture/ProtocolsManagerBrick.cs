@@ -8,7 +8,6 @@ using System.Collections.Generic;
 using System.Reflection;
 using RENLAVO.ProtMgr.Communication;
 using ArchitectureLayer.Architecture;
-using ArchitectureLayer.Architecture.Shared;
 using ArchitectureLayer.Architecture.Attributes;
 
 namespace RENLAVO.ProtMgr.Architecture

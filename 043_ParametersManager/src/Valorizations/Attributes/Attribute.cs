@@ -1,0 +1,333 @@
+namespace ParametersManager.Valorizations.Attributes
+{
+    using System;
+    using System.Globalization;
+    using System.Linq;
+    using System.Text;
+    using ParametersManager.Descriptors.DataTypes;
+    using ParametersManager.Valorizations.Attributes.Ranges;
+
+    /// <summary>
+    /// Base of all attributes. The working value is changed by ChangeFrom*; a change made with
+    /// persist = false leaves the attribute Modified until ApplyChanges copies it to the persisted
+    /// value or CancelChanges restores the persisted value. Values outside the range are refused.
+    /// A constant attribute refuses every change.
+    /// </summary>
+    public abstract class Attribute : Element, IExtendedAttribute
+    {
+        private readonly IDataType dataType;
+        private readonly bool constant;
+        private Range range;
+        private object value;
+        private object persistedValue;
+
+        public event IAttributeValueChangedHandler ValueChanged;
+
+        protected Attribute(IDataType myDataType, string myId, bool asConstant, string myInitialValue)
+            : base(myId)
+        {
+            this.dataType = myDataType;
+            this.constant = asConstant;
+            this.RangeCheckRequired = true;
+
+            string initialValue = myInitialValue ?? (myDataType as DataType)?.GetDefaultValue();
+            object converted;
+            if (initialValue == null || !this.TryConvert(initialValue, out converted))
+            {
+                converted = this.EmptyValue;
+            }
+            this.value = converted;
+            this.persistedValue = converted;
+
+            string typeRange = myDataType?.GetRange();
+            if (!string.IsNullOrEmpty(typeRange))
+            {
+                this.UpdateRange(typeRange);
+            }
+        }
+
+        /// <summary>"PPT" for a property of another attribute, "ATB" otherwise.</summary>
+        public override string Kind => this.IsProperty ? AttributsConstants.PropertyKind : AttributsConstants.AttributeKind;
+
+        internal bool IsProperty { get; set; }
+
+        public IDataType DataType => this.dataType;
+
+        public IRange Range => this.range;
+
+        public bool RangeCheckRequired { get; set; }
+
+        public bool IsConstant => this.constant;
+
+        public bool Modified
+        {
+            get
+            {
+                lock (this)
+                {
+                    return !object.Equals(this.value, this.persistedValue);
+                }
+            }
+        }
+
+        /// <summary>The value an attribute holds when its initial text can't be read.</summary>
+        protected virtual object EmptyValue => null;
+
+        protected object StoredValue
+        {
+            get
+            {
+                lock (this)
+                {
+                    return this.value;
+                }
+            }
+        }
+
+        protected object StoredPersistedValue
+        {
+            get
+            {
+                lock (this)
+                {
+                    return this.persistedValue;
+                }
+            }
+        }
+
+        #region Conversions
+        /// <summary>
+        /// Turns an incoming value into the stored form; text goes through the data type's parser,
+        /// other values through their invariant text.
+        /// </summary>
+        protected virtual bool TryConvert(object newValue, out object converted)
+        {
+            converted = null;
+            if (newValue == null || this.dataType == null)
+            {
+                return false;
+            }
+            string text = newValue as string ?? Convert.ToString(newValue, CultureInfo.InvariantCulture);
+            if (!this.dataType.CanParse(text))
+            {
+                return false;
+            }
+            converted = this.dataType.ParseStringValue(text);
+            return converted != null;
+        }
+
+        /// <summary>Text of a stored value, as AsString gives it.</summary>
+        protected virtual string Format(object storedValue)
+        {
+            return Convert.ToString(storedValue, CultureInfo.InvariantCulture);
+        }
+
+        /// <summary>Text of a stored value as it is shown to the user.</summary>
+        protected virtual string Display(object storedValue)
+        {
+            return this.Format(storedValue);
+        }
+
+        /// <summary>Stored text for a value the user typed, null when it can't be read.</summary>
+        protected virtual object FromDisplayed(string displayedValue)
+        {
+            return displayedValue;
+        }
+
+        protected virtual bool IsValueInRange(object storedValue)
+        {
+            return this.range == null || this.range.IsInRange(storedValue);
+        }
+        #endregion
+
+        #region Reading
+        public virtual object AsObject()
+        {
+            return this.StoredValue;
+        }
+
+        public string AsString()
+        {
+            return this.Format(this.StoredValue);
+        }
+
+        public string AsDisplayedValue()
+        {
+            return this.Display(this.StoredValue);
+        }
+
+        public string PersistedValueAsString()
+        {
+            return this.Format(this.StoredPersistedValue);
+        }
+
+        public string PersistedValueAsDisplayedValue()
+        {
+            return this.Display(this.StoredPersistedValue);
+        }
+
+        public bool AsBoolean()
+        {
+            object current = this.AsObject();
+            if (current is bool flag)
+            {
+                return flag;
+            }
+            string text = this.AsString();
+            if (bool.TryParse(text, out flag))
+            {
+                return flag;
+            }
+            decimal number;
+            return decimal.TryParse(text, NumberStyles.Any, CultureInfo.InvariantCulture, out number) && number != 0;
+        }
+
+        /// <summary>Bytes of the value in the machine's order; text gives its UTF-8 bytes.</summary>
+        public virtual byte[] AsBytes()
+        {
+            switch (this.AsObject())
+            {
+                case bool b: return BitConverter.GetBytes(b);
+                case byte b: return new[] { b };
+                case short s: return BitConverter.GetBytes(s);
+                case ushort s: return BitConverter.GetBytes(s);
+                case int i: return BitConverter.GetBytes(i);
+                case uint i: return BitConverter.GetBytes(i);
+                case long l: return BitConverter.GetBytes(l);
+                case ulong l: return BitConverter.GetBytes(l);
+                case float f: return BitConverter.GetBytes(f);
+                case double d: return BitConverter.GetBytes(d);
+                case null: return new byte[0];
+                case var other: return Encoding.UTF8.GetBytes(Convert.ToString(other, CultureInfo.InvariantCulture));
+            }
+        }
+
+        /// <summary>Hexadecimal text of the value, most significant byte first for numbers.</summary>
+        public string AsHexString()
+        {
+            byte[] bytes = this.AsBytes();
+            if (BitConverter.IsLittleEndian && !(this.AsObject() is string))
+            {
+                bytes = Enumerable.Reverse(bytes).ToArray();
+            }
+            return string.Concat(bytes.Select(b => b.ToString("X2", CultureInfo.InvariantCulture)));
+        }
+
+        internal void AddProperty(Attribute property)
+        {
+            this.AddChild(property);
+        }
+
+        public IAttribute GetProperty(string propertyId)
+        {
+            return this.GetChild(AttributsConstants.PropertyKind + KindSeparator + propertyId) as IAttribute;
+        }
+        #endregion
+
+        #region Changing
+        public bool ChangeFrom(object sender, object newValue)
+        {
+            return this.ChangeFrom(sender, newValue, false);
+        }
+
+        public virtual bool ChangeFrom(object sender, object newValue, bool persist)
+        {
+            object converted;
+            if (this.constant || !this.TryConvert(newValue, out converted))
+            {
+                return false;
+            }
+            if (this.RangeCheckRequired && !this.IsValueInRange(converted))
+            {
+                return false;
+            }
+            return this.Store(sender, converted, persist);
+        }
+
+        public bool ChangeFromString(object sender, string newValue)
+        {
+            return this.ChangeFrom(sender, newValue, false);
+        }
+
+        public bool ChangeFromString(object sender, string newValue, bool persist)
+        {
+            return this.ChangeFrom(sender, newValue, persist);
+        }
+
+        public bool ChangeFromDisplayedString(object sender, string displayedValue)
+        {
+            return this.ChangeFromDisplayedString(sender, displayedValue, false);
+        }
+
+        public bool ChangeFromDisplayedString(object sender, string displayedValue, bool persist)
+        {
+            object stored = this.FromDisplayed(displayedValue);
+            return stored != null && this.ChangeFrom(sender, stored, persist);
+        }
+
+        /// <summary>Stores an already checked value and raises ValueChanged when anything moved.</summary>
+        protected bool Store(object sender, object converted, bool persist)
+        {
+            bool changed;
+            lock (this)
+            {
+                bool wasModified = !object.Equals(this.value, this.persistedValue);
+                changed = !object.Equals(this.value, converted) || (persist && !object.Equals(this.persistedValue, converted));
+                this.value = converted;
+                if (persist)
+                {
+                    this.persistedValue = converted;
+                }
+                changed |= wasModified != !object.Equals(this.value, this.persistedValue);
+            }
+            if (changed)
+            {
+                this.OnValueChanged(sender);
+            }
+            return true;
+        }
+
+        public bool ApplyChanges()
+        {
+            bool wasModified;
+            lock (this)
+            {
+                wasModified = !object.Equals(this.value, this.persistedValue);
+                this.persistedValue = this.value;
+            }
+            if (wasModified)
+            {
+                this.OnValueChanged(this);
+            }
+            return true;
+        }
+
+        public bool CancelChanges()
+        {
+            bool wasModified;
+            lock (this)
+            {
+                wasModified = !object.Equals(this.value, this.persistedValue);
+                this.value = this.persistedValue;
+            }
+            if (wasModified)
+            {
+                this.OnValueChanged(this);
+            }
+            return true;
+        }
+
+        public void UpdateRange(string newRange)
+        {
+            Range newOne = this.range ?? new Range();
+            newOne.UpdateRange(this.dataType, newRange);
+            this.range = newOne;
+        }
+
+        protected void OnValueChanged(object sender)
+        {
+            this.ValueChanged?.Invoke(sender, this);
+        }
+        #endregion
+    }
+}

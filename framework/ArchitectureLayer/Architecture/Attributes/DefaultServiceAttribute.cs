@@ -1,0 +1,20 @@
+using System;
+
+namespace ArchitectureLayer.Architecture.Attributes
+{
+    /// <summary>
+    /// Marks a service class as registered by default: a brick whose modules configuration names
+    /// the service's namespace gets every class of it marked enabled. A class marked false (or
+    /// not marked) is registered only when the configuration names the class itself.
+    /// </summary>
+    [AttributeUsage(AttributeTargets.Class, AllowMultiple = false, Inherited = false)]
+    public sealed class DefaultServiceAttribute : Attribute
+    {
+        public DefaultServiceAttribute(bool enabled)
+        {
+            Enabled = enabled;
+        }
+
+        public bool Enabled { get; private set; }
+    }
+}

@@ -1,0 +1,43 @@
+namespace ArchitectureLayer.SecureCommunication
+{
+    /// <summary>
+    /// The slot (board, port or channel) a secure communication setting or security policy belongs
+    /// to. The model stores it by name (ToString), so every name has its own value.
+    /// </summary>
+    public enum SlotId
+    {
+        Invalid,
+        None,
+        NotDefined,
+        MMISlotID,
+        ServiceSlotID,
+        User,
+        Advanced,
+        SecurityPolicy,
+        SlotId3,
+        Background,
+        SLOT_NONE,
+        SLOT_0,
+        SLOT_1,
+        SLOT_APP,
+        SLOT_CPU,
+        Mother_Board,
+        Option_Board,
+        OptionBoard,
+        Slot_Drive,
+        Modbus,
+        MBSL,
+        MBTCP,
+        MBAPPORT,
+        MBPORT0,
+        MBPORT3,
+        COM2,
+        COM3,
+        COM4,
+        CAL_DPAC,
+        Scilogic,
+        PM,
+        Prm,
+        WOB
+    }
+}

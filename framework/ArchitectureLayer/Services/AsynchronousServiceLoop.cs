@@ -1,0 +1,49 @@
+using System.Threading;
+
+namespace ArchitectureLayer.Services
+{
+    /// <summary>
+    /// An asynchronous service that repeats DoOneStep, waiting between two steps, until it calls
+    /// Stop itself or the services manager stops it. While paused it waits before the next step.
+    /// </summary>
+    public abstract class AsynchronousServiceLoop : AsynchronousService
+    {
+        private int waitTime;
+        private volatile bool stopRequested;
+
+        protected AsynchronousServiceLoop(string serviceId, IServiceOwner serviceOwner)
+            : base(serviceId, serviceOwner)
+        {
+        }
+
+        /// <summary>Sets the pause between two steps, in milliseconds.</summary>
+        protected void ChangeWaitTime(int milliseconds)
+        {
+            waitTime = milliseconds;
+        }
+
+        /// <summary>Ends the loop once the current step returns; the run is not counted as interrupted.</summary>
+        public void Stop()
+        {
+            stopRequested = true;
+            CurrentRun?.Wake();
+        }
+
+        protected abstract void DoOneStep();
+
+        protected sealed override void OnRun(params object[] arguments)
+        {
+            stopRequested = false;
+            ServiceRun run = CurrentRun;
+            while (!stopRequested && run.WaitWhilePaused())
+            {
+                DoOneStep();
+                run.StepDone();
+                if (!stopRequested)
+                {
+                    run.Sleep(waitTime);
+                }
+            }
+        }
+    }
+}

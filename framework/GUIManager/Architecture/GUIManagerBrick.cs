@@ -1,0 +1,238 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Threading;
+using System.Xml;
+using ArchitectureLayer.Architecture;
+using ArchitectureLayer.Architecture.Attributes;
+using ArchitectureLayer.Messages;
+using GUILibraryInterfaces.BaseClassContainer;
+using GUILibraryInterfaces.DialogBox;
+using GUILibraryInterfaces.PopUpManager;
+using GUILibraryInterfaces.UIPresenter;
+using GUIManager.Common;
+using KernelInterfaces.Techno;
+using UIMessagesLibrary.UIGenericMessage;
+
+namespace GUIManager.Architecture
+{
+    /// <summary>
+    /// The GUI manager of a device domain ("GUIModule.CD.GUIManager" in module "GUIModule"): knows
+    /// the panels its context declares, creates their panels and business presenters, and is the
+    /// UI messaging between them: each request goes to the business presenter of the panel it
+    /// names, and the presenters' events go to the panels.
+    /// </summary>
+    /// <remarks>
+    /// Context: &lt;Panel id="..." type="panel class" presenter="business presenter class"&gt;
+    /// &lt;Configuration&gt;...&lt;/Configuration&gt;&lt;/Panel&gt;, one per panel.
+    /// </remarks>
+    public class GUIManagerBrick : Brick, IAKUIMessaging
+    {
+        private const string _GUIManagerPortName = "GUIManagerPort";
+
+        [ProvidedPort(_GUIManagerPortName)]
+        public IGUIManagerPort guiManagerPort;
+
+        private readonly Dictionary<string, PanelData> panels = new Dictionary<string, PanelData>();
+        private readonly Dictionary<string, BusinessPresenter> presenters = new Dictionary<string, BusinessPresenter>();
+
+        /// <summary>The events the business presenters send to their panels.</summary>
+        public event DtmEventOccuredEventHandler DtmSpecificEventOccured;
+
+        public PanelData GetPanelData(string panelId)
+        {
+            PanelData panelData;
+            lock (panels)
+                return panelId != null && panels.TryGetValue(panelId, out panelData) ? panelData : null;
+        }
+
+        /// <summary>Declares a panel, as a Panel element of the context does.</summary>
+        public void RegisterPanel(PanelData panelData)
+        {
+            lock (panels)
+                panels[panelData.Id] = panelData;
+        }
+
+        /// <summary>
+        /// The business presenter of the panel, created, given the kernel and initialized on
+        /// first use; null when the panel is unknown, has no presenter or refuses to initialize.
+        /// </summary>
+        public BusinessPresenter GetBusinessPresenter(string panelId)
+        {
+            lock (presenters)
+            {
+                BusinessPresenter presenter;
+                if (panelId != null && presenters.TryGetValue(panelId, out presenter))
+                    return presenter;
+                PanelData panelData = GetPanelData(panelId);
+                if (panelData?.PresenterType == null)
+                    return null;
+                presenter = (BusinessPresenter)Activator.CreateInstance(panelData.PresenterType);
+                presenter.SetKernel(kernel);
+                if (!presenter.InitializePresenter(panelId))
+                    return null;
+                presenter.HMIEventOccured += OnHMIEventOccured;
+                presenters[panelId] = presenter;
+                return presenter;
+            }
+        }
+
+        /// <summary>Creates the panel with the kernel and its configuration, its HMI presenter connected to this messaging.</summary>
+        public PanelContainer CreatePanel(string panelId)
+        {
+            PanelData panelData = GetPanelData(panelId);
+            if (panelData?.PanelType == null)
+                return null;
+            var panel = (PanelContainer)Activator.CreateInstance(panelData.PanelType);
+            panel.SetKernel(kernel);
+            if (!string.IsNullOrEmpty(panelData.Configuration))
+                panel.SetConfiguration(panelData.Configuration);
+            panel.Connect(panelId, this);
+            return panel;
+        }
+
+        /// <summary>Shows a dialog box panel modally; returns its result, null for an unknown id.</summary>
+        public object[] DisplayComplexDialogBox(string panelId, bool showBorder, params object[] userData)
+        {
+            PanelData panelData = GetPanelData(panelId);
+            if (panelData?.PanelType == null)
+                return null;
+            var dialogBox = (PSDialogBoxGeneric)Activator.CreateInstance(panelData.PanelType);
+            dialogBox.SetKernel(kernel);
+            if (!string.IsNullOrEmpty(panelData.Configuration))
+                dialogBox.SetConfiguration(panelData.Configuration);
+            using (dialogBox)
+                return DialogBoxDisplayer.Display(dialogBox, panelId, this, showBorder, null, userData);
+        }
+
+        #region IAKUIMessaging
+
+        /// <summary>Each request goes to the business presenter of its panel; a request nobody treats answers null.</summary>
+        public UiResponseMessage[] SendMessages(UiRequestMessage[] requests)
+        {
+            var responses = new UiResponseMessage[requests.Length];
+            for (int i = 0; i < requests.Length; i++)
+            {
+                BusinessPresenter presenter = GetBusinessPresenter((requests[i] as PanelRequest)?.PanelId);
+                responses[i] = presenter?.TreatCurrentRequest(requests[i]);
+            }
+            return responses;
+        }
+
+        /// <summary>Treats the requests on the thread pool; the callback (an AsyncCallback) gets the result.</summary>
+        public IAsyncResult BeginSendMessages(UiRequestMessage[] requests, Delegate callbackSendComplete, object asyncState)
+        {
+            var asyncResult = new CustomAsyncResult((AsyncCallback)callbackSendComplete, asyncState);
+            ThreadPool.QueueUserWorkItem(state => asyncResult.SetCompleted(SendMessages(requests), false));
+            return asyncResult;
+        }
+
+        public UiResponseMessage[] EndSendMessages(IAsyncResult asyncResult)
+        {
+            asyncResult.AsyncWaitHandle.WaitOne();
+            return (UiResponseMessage[])((CustomAsyncResult)asyncResult).Result;
+        }
+
+        /// <summary>A send cannot be stopped once queued: the call waits for it to end.</summary>
+        public void CancelSendMessages(IAsyncResult asyncResult)
+        {
+            asyncResult.AsyncWaitHandle.WaitOne();
+        }
+
+        #endregion
+
+        private void OnHMIEventOccured(UiEventMessage[] eventMessages)
+        {
+            DtmSpecificEventOccured?.Invoke(eventMessages);
+        }
+
+        #region Brick
+
+        protected override void Loading(XmlDocument architectureElementConfiguration)
+        {
+            guiManagerPort = new GUIManagerPort(this);
+        }
+
+        protected override void OnLoadContext(XmlElement elementContext)
+        {
+            if (elementContext == null)
+                return;
+            foreach (XmlElement panel in elementContext.SelectNodes("Panel"))
+            {
+                string presenter = panel.GetAttribute("presenter");
+                RegisterPanel(new PanelData(panel.GetAttribute("id"), ResolveType(panel.GetAttribute("type")),
+                    presenter.Length > 0 ? ResolveType(presenter) : null,
+                    panel.SelectSingleNode("Configuration")?.InnerXml));
+            }
+        }
+
+        private static Type ResolveType(string typeName)
+        {
+            Type type = Type.GetType(typeName) ??
+                        AppDomain.CurrentDomain.GetAssemblies().Select(a => a.GetType(typeName)).FirstOrDefault(t => t != null);
+            if (type == null)
+                throw new TypeLoadException("The type '" + typeName + "' named in the GUI manager's context cannot be found.");
+            return type;
+        }
+
+        protected override void Initializing()
+        {
+        }
+
+        protected override void LoadingData(XmlElement dataElement)
+        {
+        }
+
+        protected override void Saving(XmlElement savedDataElement)
+        {
+        }
+
+        /// <summary>Releases the business presenters it created.</summary>
+        protected override void Releasing()
+        {
+            lock (presenters)
+            {
+                foreach (BusinessPresenter presenter in presenters.Values)
+                {
+                    presenter.HMIEventOccured -= OnHMIEventOccured;
+                    presenter.ReleasePresenter();
+                }
+                presenters.Clear();
+            }
+        }
+
+        protected override void PortInitialized(string consumedPortId, IFunctionalPort initializedFunctionalPort)
+        {
+        }
+
+        protected override void PortReleasing(string consumedPortId, IFunctionalPort releasingFunctionalPort)
+        {
+        }
+
+        protected override void DomainInformationsListChanged(string domainId, List<string> addedInformations, List<string> removedInformations)
+        {
+        }
+
+        protected override void RemoteDomainAdded(string addedRemoteDomainId, List<string> addedRemoteDomainInformationsList)
+        {
+        }
+
+        protected override void RemoteDomainRemoved(string removedRemoteDomainId)
+        {
+        }
+
+        public override void BeforeRelease()
+        {
+        }
+
+        public override void Start()
+        {
+        }
+
+        public override void Stop()
+        {
+        }
+
+        #endregion
+    }
+}

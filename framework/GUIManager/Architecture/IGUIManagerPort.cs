@@ -1,0 +1,18 @@
+using ArchitectureLayer.Architecture;
+using GUILibraryInterfaces.BaseClassContainer;
+using GUIManager.Common;
+
+namespace GUIManager.Architecture
+{
+    /// <summary>The GUI manager's port: the panels it knows, created and shown on demand.</summary>
+    public interface IGUIManagerPort : IFunctionalPort
+    {
+        PanelData GetPanelData(string panelId);
+
+        /// <summary>Creates the panel, connected to its business presenter; null for an unknown id.</summary>
+        PanelContainer CreatePanel(string panelId);
+
+        /// <summary>Shows a dialog box panel modally and returns its result; null for an unknown id.</summary>
+        object[] DisplayComplexDialogBox(string panelId, bool showBorder, params object[] userData);
+    }
+}

@@ -1,0 +1,30 @@
+using GUILibraryInterfaces.BaseClassContainer;
+using GUILibraryInterfaces.UIPresenter;
+using KernelInterfaces.Techno;
+using UIMessagesLibrary.UISpecificMessages;
+
+namespace HMIDeviceLibrary.SketchView
+{
+    /// <summary>
+    /// The HMI presenter of a sketch view panel: the informations its asynchronous requests bring
+    /// back become the panel's property values of the same names.
+    /// </summary>
+    public class SketchViewBasePresenter : HMIPresenter
+    {
+        public SketchViewBasePresenter(string panelId, PanelContainer panelContainer)
+            : base(panelId, panelContainer)
+        {
+        }
+
+        protected override void NotifyAsyncRequestFinish(UiResponseMessage[] responseMessages)
+        {
+            if (responseMessages == null)
+                return;
+            foreach (UiResponseMessage response in responseMessages)
+            {
+                if (response is GetInfoRsp info && info.InfoId != null)
+                    panelContainer?.UpdatePropertyValue(info.InfoId, info.Value);
+            }
+        }
+    }
+}

@@ -1,0 +1,56 @@
+// Stand-in for the certificate manager library's persistence manager
+// (DD.CertificateManager.PersistenceManagement), outside code that cannot be had. It decrypts a
+// DTM's key file: AES-256-CBC under the SHA-256 of the driver's identifier, the 16-byte IV first.
+// Only the members the DTM calls are here.
+namespace DD.CertificateManager.PersistenceManagement
+{
+    using System.IO;
+    using System.Security.Cryptography;
+    using System.Text;
+
+    public class CertificatePersistenceManager
+    {
+        private const int IV_LENGTH = 16;
+        private string identifier;
+
+        /// <summary>Binds the manager to a driver's identifier and its folder; false when the folder is missing.</summary>
+        public bool Initialize(string identifier, string folderPath)
+        {
+            this.identifier = identifier;
+            return !string.IsNullOrEmpty(identifier) && Directory.Exists(folderPath);
+        }
+
+        /// <summary>The key file's decrypted content; null when the manager is not initialised or the file is missing or does not decrypt.</summary>
+        public byte[] DecryptKeyFile(string keyFilePath)
+        {
+            if (this.identifier == null || !File.Exists(keyFilePath))
+            {
+                return null;
+            }
+            byte[] content = File.ReadAllBytes(keyFilePath);
+            if (content.Length <= IV_LENGTH)
+            {
+                return null;
+            }
+            using (Aes aes = Aes.Create())
+            using (SHA256 sha = SHA256.Create())
+            {
+                aes.Key = sha.ComputeHash(Encoding.UTF8.GetBytes(this.identifier));
+                byte[] iv = new byte[IV_LENGTH];
+                System.Array.Copy(content, iv, IV_LENGTH);
+                aes.IV = iv;
+                try
+                {
+                    using (ICryptoTransform decryptor = aes.CreateDecryptor())
+                    {
+                        return decryptor.TransformFinalBlock(content, IV_LENGTH, content.Length - IV_LENGTH);
+                    }
+                }
+                catch (CryptographicException)
+                {
+                    return null;
+                }
+            }
+        }
+    }
+}

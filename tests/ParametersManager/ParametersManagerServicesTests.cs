@@ -1,0 +1,105 @@
+using System.Collections.Generic;
+using System.Xml;
+using ArchitectureLayer.Kernel;
+using ArchitectureLayer.Services;
+using CommonTools.IO;
+using ParametersManager.Architecture;
+using ParametersManager.Services;
+using ParametersManager.Valorizations.Attributes;
+using Xunit;
+
+namespace Dtm.Tests.ParametersManager
+{
+    /// <summary>The environment parameters manager, owning the parameters manager services as a device brick does.</summary>
+    public class OwningParametersManagerBrick : ParametersManagerBrick, IServiceOwner
+    {
+    }
+
+    public class ParametersManagerServicesTests
+    {
+        private const string Environment =
+            "<Model id='Environment'>" +
+            "  <Configuration id='States'><Configuration id='ApplicativeStates'>" +
+            "    <Attribute id='DtmMode' value='BLOCKED_MODE'/><Attribute id='IsEditing' type='Boolean' value='false'/>" +
+            "    <Parameter id='Synchronized'><Attribute id='value' value='NO'/></Parameter>" +
+            "  </Configuration></Configuration>" +
+            "  <Configuration id='RAM' persistent='true' persistentAttributes='value'>" +
+            "    <Parameter id='ACC' persisted='true'><Attribute id='value' type='Int16' value='3' range='+[0;100]'/></Parameter>" +
+            "  </Configuration>" +
+            "</Model>";
+
+        private readonly ArchitectureKernel kernel;
+        private readonly OwningParametersManagerBrick brick;
+        private readonly List<string> events = new List<string>();
+        private bool validate = true;
+
+        public ParametersManagerServicesTests()
+        {
+            this.kernel = new ArchitectureKernel("DOM", ".", new FilesManager("ParametersManagerServicesTests", null));
+            XmlDocument modules = new XmlDocument();
+            modules.LoadXml(
+                "<Modules><Module id='SystemDeviceModule'>" +
+                "<Brick id='SystemDeviceModule.CD.ExtraData.ParameterModel' type='Dtm.Tests.ParametersManager.OwningParametersManagerBrick'/>" +
+                "</Module></Modules>");
+            this.kernel.LoadModules(modules);
+            this.brick = this.kernel.ElementsProvider.GetElement<OwningParametersManagerBrick>("DOM#SystemDeviceModule#SystemDeviceModule.CD.ExtraData.ParameterModel");
+            this.brick.parameterManagerPort.LoadModelFromResource(Environment, null);
+
+            ServicesManager services = (ServicesManager)this.kernel.ServicesManager;
+            services.RegisterService(new ParametersManagerServices(this.brick));
+            services.ExternalServicesHandler = (id, arguments) => new object[] { this.validate };
+            services.EventNotified += (id, arguments) => this.events.Add(id);
+        }
+
+        private object Run(params object[] arguments)
+        {
+            return this.kernel.ServicesManager.ExecuteInternalService("ParametersManagerServices", this.brick, arguments)[0];
+        }
+
+        private IAttribute Attribute(string path) => this.brick.parameterManagerPort.GetAttribute("MDL#Environment|" + path);
+
+        /// <summary>A user edit in blocked mode waits, marked as editing, until applied or cancelled.</summary>
+        private IAttribute Edit(string value)
+        {
+            IAttribute acc = this.Attribute("CFG#RAM|PRM#ACC|ATB#value");
+            Assert.Equal(true, this.Run(PMServicesType.WriteEditModeValueToAttribute, acc, value));
+            this.Run(PMServicesType.OnAttributeValueChanged, acc, this, "false");
+            Assert.True(acc.Modified);
+            Assert.True(this.Attribute("CFG#States|CFG#ApplicativeStates|ATB#IsEditing").AsBoolean());
+            return acc;
+        }
+
+        [Fact]
+        public void BlockedModeEditIsAppliedThenAnotherIsCancelled()
+        {
+            IAttribute acc = this.Edit("7");
+            Assert.Equal(true, this.Run(PMServicesType.OnApplyActionRequest));
+            Assert.False(acc.Modified);
+            Assert.Equal("7", acc.PersistedValueAsString());
+            Assert.False(this.Attribute("CFG#States|CFG#ApplicativeStates|ATB#IsEditing").AsBoolean());
+            Assert.Contains("SaveRequest", this.events);
+
+            this.Edit("9");
+            Assert.Equal(true, this.Run(PMServicesType.OnCancelActionRequest));
+            Assert.Equal("7", acc.AsString());
+            Assert.False(acc.Modified);
+            Assert.False(this.Attribute("CFG#States|CFG#ApplicativeStates|ATB#IsEditing").AsBoolean());
+        }
+
+        [Fact]
+        public void ApplyRefusedByTheFrameKeepsTheEditPending()
+        {
+            IAttribute acc = this.Edit("7");
+            this.validate = false;
+            Assert.Equal(false, this.Run(PMServicesType.OnApplyActionRequest));
+            Assert.True(acc.Modified);
+            Assert.Equal("3", acc.PersistedValueAsString());
+            Assert.DoesNotContain("SaveRequest", this.events);
+
+            // Out of range edits are refused before anything is queued.
+            Assert.Equal(false, this.Run(PMServicesType.WriteEditModeValueToAttribute, acc, "500"));
+            Assert.Equal(false, this.Run(PMServicesType.IsValueInRangeOfAttribute, acc, "500"));
+            Assert.Equal(true, this.Run(PMServicesType.IsValueInRangeOfAttribute, acc, "50"));
+        }
+    }
+}
