@@ -11,7 +11,7 @@ namespace QuaveFen
     /// <summary>
     /// ISo25 Modbus security class.
     /// </summary>
-    public class ModbusSecurityManager
+    public partial class ModbusSecurityManager
     {
         #region Delegate
         /// <summary>
@@ -31,7 +31,7 @@ namespace QuaveFen
         /// </summary>
         public enum E_USER_ROLE
         {
-            ADMIN, ROOT, UNKNOWN
+            ADMIN, ROOT, UNKNOWN, SERVICE
         }
 
         /// <summary>
@@ -123,6 +123,16 @@ namespace QuaveFen
             MODBUS_CODE_SECURITY_UNEXPECTED_TLV_LENGTH = 843,
             MODBUS_CODE_SECURITY_PASSWORD_ERROR = 844,
             MODBUS_CODE_SECURITY_CLIENT_UNSUPPORTED_CIPHER = 845,
+
+            // Names that the secure communication requests use.
+            OK = MODBUS_CODE_OK,
+            SECURITY_CODE_OK = MODBUS_CODE_OK,
+            SECURITY_CODE_CONNECTION_NOT_ALLOWED = MODBUS_CODE_SECURITY_UNAUTHORIZED_CET,
+            SECURITY_CODE_NO_SECURITY_SERVICES = 846,
+            CRYPTO_FAILURE = 847,
+            SECURITY_CODE_SERVICE_IS_AUTHORISED_TO_MODIFY_FROM_CURRENT_USER_ROLE = 848,
+            SECURITY_CODE_SERVICE_IS_UNAUTHORISED_TO_MODIFY_FROM_CURRENT_USER_ROLE = 849,
+            MODBUS_CODE_DEFAULT_BANNER = 850,
 
             /// <summary>
             /// This code has only the high bit set, so it sits apart from every numeric range

@@ -754,7 +754,7 @@ namespace AtsBasicParameterFileEncoders
 
         private short FromByteToInt16(byte byte0, byte byte1)
         {
-            return Convert.ToInt16(byte1 + (byte0 << 8));
+            return (short)(byte1 + (byte0 << 8));
         }
 
         /// <summary>

@@ -58,12 +58,11 @@ namespace Dtm.Tests.ParametersManager
 
         private IAttribute Attribute(string path) => this.brick.parameterManagerPort.GetAttribute("MDL#Environment|" + path);
 
-        /// <summary>A user edit in blocked mode waits, marked as editing, until applied or cancelled.</summary>
+        /// <summary>A user edit in blocked mode, reported by the manager to its services, waits until applied or cancelled.</summary>
         private IAttribute Edit(string value)
         {
             IAttribute acc = this.Attribute("CFG#RAM|PRM#ACC|ATB#value");
             Assert.Equal(true, this.Run(PMServicesType.WriteEditModeValueToAttribute, acc, value));
-            this.Run(PMServicesType.OnAttributeValueChanged, acc, this, "false");
             Assert.True(acc.Modified);
             Assert.True(this.Attribute("CFG#States|CFG#ApplicativeStates|ATB#IsEditing").AsBoolean());
             return acc;
@@ -100,6 +99,21 @@ namespace Dtm.Tests.ParametersManager
             Assert.Equal(false, this.Run(PMServicesType.WriteEditModeValueToAttribute, acc, "500"));
             Assert.Equal(false, this.Run(PMServicesType.IsValueInRangeOfAttribute, acc, "500"));
             Assert.Equal(true, this.Run(PMServicesType.IsValueInRangeOfAttribute, acc, "50"));
+        }
+
+        [Fact]
+        public void GroupContentChangeIsCancelledWithTheEdits()
+        {
+            this.brick.parameterManagerPort.LoadModelFromResource(
+                "<Model id='Lists'><Configuration id='RAM' persistent='true'><Parameter id='DEC'/></Configuration>" +
+                "<Group id='MyMenu' persistent='true'/></Model>", null);
+            global::ParametersManager.Valorizations.Groups.IGroup menu = this.brick.parameterManagerPort.GetModel("Lists").GetGroup("MyMenu");
+            menu.AddParameter(this.brick.parameterManagerPort.GetModel("Lists").GetConfiguration("RAM").GetParameter("DEC"));
+            Assert.True(this.Attribute("CFG#States|CFG#ApplicativeStates|ATB#IsEditing").AsBoolean());
+
+            Assert.Equal(true, this.Run(PMServicesType.OnCancelActionRequest));
+            Assert.Empty(menu.GetParameters());
+            Assert.False(this.Attribute("CFG#States|CFG#ApplicativeStates|ATB#IsEditing").AsBoolean());
         }
     }
 }

@@ -192,6 +192,36 @@ namespace Dtm.Tests.ParametersManager
         }
 
         [Fact]
+        public void ParameterNamingATemplateClassIsBuiltAsThatTemplate()
+        {
+            using (LoadedModel loaded = new LoadedModel())
+            {
+                loaded.Port.LoadModelFromResource(
+                    "<Model id='Device'><Configuration id='RAM' persistent='true'>" +
+                    "<Parameter id='ACC' template='device parameter' class='CommonParameterTemplates.DeviceParameter'>" +
+                    "<Attribute id='mbAddress' type='UInt16' value='9001'/></Parameter>" +
+                    "<Parameter id='DEC'><AttributeLink id='mbAddress' path='CFG#RAM|PRM#ACC|ATB#mbAddress'/></Parameter>" +
+                    "</Configuration></Model>", null);
+                CommonParameterTemplates.DeviceParameter acc = Assert.IsType<CommonParameterTemplates.DeviceParameter>(
+                    loaded.Port.GetElement("MDL#Device|CFG#RAM|PRM#ACC"));
+                var changed = new System.Collections.Generic.List<string>();
+                acc.AttributeChanged += (sender, e) => changed.Add(e.AttributeName);
+
+                Assert.Equal("9001", acc.GetAttributeValue("mbAddress"));
+                Assert.True(acc.SetAttributeValue("mbAddress", "42", false));
+                Assert.True(acc.GetAttribute("mbAddress").Modified);
+                Assert.True(acc.SetAttributeValue("DisplayedValue", "3 s"));
+                Assert.Equal(new[] { "mbAddress", "DisplayedValue" }, changed);
+                Assert.False(acc.SetAttributeValue("mbAddress", "-1"));
+
+                // A linked attribute is the other parameter's own attribute.
+                IParameter dec = loaded.Port.GetModel("Device").GetConfiguration("RAM").GetParameter("DEC");
+                Assert.Same(acc.GetAttribute("mbAddress"), dec.GetAttribute("mbAddress"));
+                Assert.True(((Parameter)dec).HasLinkedAttributes());
+            }
+        }
+
+        [Fact]
         public void SavedModelDataComesBackWithTheNextLoad()
         {
             XmlDocument saved;

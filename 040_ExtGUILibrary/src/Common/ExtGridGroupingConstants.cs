@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 
 using ParametersManager.Valorizations.Attributes;
-using Syncfusion.Grouping;
 
 namespace ExtGUILibrary.Common
 {

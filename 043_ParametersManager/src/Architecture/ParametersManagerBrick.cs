@@ -8,18 +8,22 @@ namespace ParametersManager.Architecture
     using System.Xml.Schema;
     using ArchitectureLayer.Architecture;
     using ArchitectureLayer.Architecture.Attributes;
+    using ArchitectureLayer.Services;
     using ParametersManager.Descriptors.DataTypes;
     using ParametersManager.Descriptors.Model;
     using ParametersManager.Descriptors.Parameters;
     using ParametersManager.Operations;
+    using ParametersManager.Services;
     using ParametersManager.Valorizations;
     using ParametersManager.Valorizations.Attributes;
+    using ParametersManager.Valorizations.Groups;
     using ParametersManager.Valorizations.Model;
     using ParametersManager.Valorizations.Parameters;
+    using Attribute = ParametersManager.Valorizations.Attributes.Attribute;
 
     /// <summary>
-    /// Brick that holds the models of a module. Its configuration names the model files to load
-    /// (&lt;Model file=".\data\...xml"/&gt;, see ModelReader for their content); the data it saves
+    /// Brick that holds the models of a module. Its configuration names the model files it loads
+    /// when initialized (&lt;Model file=".\data\...xml"/&gt;, see ModelReader for their content); the data it saves
     /// and loads back holds one ModelData element per model. A Parameter element that names a
     /// class is built as that class, from its descriptor and the kernel.
     /// </summary>
@@ -27,6 +31,7 @@ namespace ParametersManager.Architecture
     {
         private const string ModelElementName = "Model";
         private const string ModelDataElementName = "ModelData";
+        private const string ParametersManagerServicesId = "ParametersManagerServices";
 
         [ProvidedPort("ParametersManager")]
         public ParametersManagerPort parameterManagerPort;
@@ -40,6 +45,7 @@ namespace ParametersManager.Architecture
         private readonly Dictionary<string, Model> models = new Dictionary<string, Model>();
         private readonly IDictionary<string, IDataType> dataTypes = ModelReader.BuiltInDataTypes();
         private readonly List<string> supportedDataTypes;
+        private readonly List<string> modelFiles = new List<string>();
         private readonly Dictionary<OperationSignature, IOperation> operations = new Dictionary<OperationSignature, IOperation>();
 
         public ParametersManagerBrick()
@@ -55,7 +61,7 @@ namespace ParametersManager.Architecture
             this.DoLoadConfiguration(architectureElementConfiguration);
         }
 
-        /// <summary>Creates the port, checks the configuration and loads the models it names.</summary>
+        /// <summary>Creates the port, checks the configuration and keeps the model files it names.</summary>
         protected virtual void DoLoadConfiguration(XmlDocument configDocument)
         {
             this.parameterManagerPort = new ParametersManagerPort(this, this);
@@ -64,9 +70,14 @@ namespace ParametersManager.Architecture
                 return;
             }
             this.Validate(configDocument);
-            foreach (XmlElement modelElement in configDocument.GetElementsByTagName(ModelElementName).OfType<XmlElement>().ToList())
+            this.AddModelFiles(configDocument.DocumentElement);
+        }
+
+        private void AddModelFiles(XmlElement element)
+        {
+            foreach (XmlElement modelElement in element.GetElementsByTagName(ModelElementName).OfType<XmlElement>())
             {
-                this.LoadModelFromResource(this.ModuleId, modelElement.GetAttribute("file"), null);
+                this.modelFiles.Add(modelElement.GetAttribute("file"));
             }
         }
 
@@ -93,11 +104,18 @@ namespace ParametersManager.Architecture
         {
             if (elementContext != null)
             {
-                foreach (XmlElement modelElement in elementContext.GetElementsByTagName(ModelElementName).OfType<XmlElement>().ToList())
-                {
-                    this.LoadModelFromResource(this.ModuleId, modelElement.GetAttribute("file"), null);
-                }
+                this.AddModelFiles(elementContext);
             }
+        }
+
+        /// <summary>Loads the model files named by the configuration and the context, once the ports are bound.</summary>
+        protected override void Initializing()
+        {
+            foreach (string modelFile in this.modelFiles)
+            {
+                this.LoadModelFromResource(this.ModuleId, modelFile, null);
+            }
+            this.modelFiles.Clear();
         }
 
         /// <summary>Sets back the values saved by Saving, model by model.</summary>
@@ -154,11 +172,6 @@ namespace ParametersManager.Architecture
         public override void Stop()
         {
             // Nothing runs in the background.
-        }
-
-        protected override void Initializing()
-        {
-            // The models are built while loading; no consumed port is needed.
         }
 
         protected override void PortInitialized(string consumedPortId, IFunctionalPort initializedFunctionalPort)
@@ -219,6 +232,18 @@ namespace ParametersManager.Architecture
         {
             Model model = new ModelReader(this.dataTypes, this.CreateCustomParameter).Read(modelXml, source);
             model.SetPMId(this.FullId);
+            model.Kernel = this.kernel;
+            foreach (IElement element in model.SelfAndDescendants())
+            {
+                if (element is Attribute attribute)
+                {
+                    attribute.StateChanged += this.AttributeStateChanged;
+                }
+                else if (element is IGroup group)
+                {
+                    group.OnGroupModifiedStateChange += this.GroupModifiedStateChanged;
+                }
+            }
             if (!string.IsNullOrEmpty(modelDataBuffer))
             {
                 ModelReader.ApplyData(model, modelDataBuffer);
@@ -242,6 +267,29 @@ namespace ParametersManager.Architecture
                 this.parameterManagerPort?.NotifyAddedTypes(model.DataTypeIds.ToList());
             }
             this.parameterManagerPort?.NotifyModelLoaded(model);
+        }
+
+        /// <summary>
+        /// Reports each change of an attribute to the parameters manager services, which keep the
+        /// modified attributes until they are applied or cancelled.
+        /// </summary>
+        private void AttributeStateChanged(object sender, Attribute attribute, bool persistedValueChanged)
+        {
+            IServicesManager services = this.Kernel?.ServicesManager;
+            if (services != null && services.SynchronousServiceRegistered(ParametersManagerServicesId))
+            {
+                services.ExecuteInternalService(ParametersManagerServicesId, PMServicesType.OnAttributeValueChanged, attribute, sender, persistedValueChanged);
+            }
+        }
+
+        /// <summary>Reports a group whose content changed, so that it is applied or cancelled with the attributes.</summary>
+        private void GroupModifiedStateChanged(IGroup group, bool modified)
+        {
+            IServicesManager services = this.Kernel?.ServicesManager;
+            if (modified && services != null && services.SynchronousServiceRegistered(ParametersManagerServicesId))
+            {
+                services.ExecuteInternalService(ParametersManagerServicesId, PMServicesType.OnGroupMofication, group, modified);
+            }
         }
 
         /// <summary>Builds the parameter class a model file names, found among the loaded assemblies.</summary>

@@ -347,6 +347,8 @@ namespace ParametersManager.Services
                             break;
                         }
                     case PMServicesType.GetDisplayModeValueFromRawValue: // In relation with an attribute (PMServicesType, Attribute, RawValue)
+                    case PMServicesType.ConvertDataFromDslToDict:
+                    case PMServicesType.AttributeValueToStringConversion:
                         {
                             String rawValue = arguments[2] as String;
                             returnedArguments = new Object[] { GetDisplayModeValueFromRawValue(relatedAttribute, rawValue) };

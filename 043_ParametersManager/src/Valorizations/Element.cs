@@ -33,6 +33,23 @@ namespace ParametersManager.Valorizations
 
         protected IList<IElement> Children => this.orderedChildren;
 
+        /// <summary>This element and every element below it.</summary>
+        internal IEnumerable<IElement> SelfAndDescendants()
+        {
+            List<IElement> all = new List<IElement> { this };
+            for (int index = 0; index < all.Count; index++)
+            {
+                if (all[index] is Element element)
+                {
+                    lock (element.children)
+                    {
+                        all.AddRange(element.orderedChildren);
+                    }
+                }
+            }
+            return all;
+        }
+
         public IElement GetChild(string childKey)
         {
             IElement child;

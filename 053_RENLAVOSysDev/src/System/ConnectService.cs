@@ -12,9 +12,6 @@ using KernelInterfaces.Kernel;
 using ParametersManager.Architecture;
 using ParametersManager.Services;
 using ParametersManager.Valorizations.Attributes;
-using Tools.ErrorReporting;
-using Tools.ErrorReporting.Constants;
-using Tools.ErrorReporting.Records;
 
 namespace RENLAVO.SysDev.System
 {

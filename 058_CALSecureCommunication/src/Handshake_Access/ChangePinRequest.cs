@@ -3,9 +3,6 @@ using ArchitectureLayer.Architecture.Attributes;
 using RENLAVO.ProtMgr.Communication;
 using QuaveFen;
 using System.Security;
-using Protocols.Modbus;
-using QuaveFen.LocalZone;
-using Modbus_Security_Manager.Common;
 
 namespace CALSecureCommunication.Handshake_Access
 {

@@ -3,9 +3,6 @@ using ArchitectureLayer.Architecture;
 using RENLAVO.ProtMgr.Communication;
 using QuaveFen;
 using Tools.CyberSecurity;
-using Protocols.Modbus;
-using QuaveFen.LocalZone;
-using Modbus_Security_Manager.Common;
 
 namespace CALSecureCommunication.Handshake_Access
 {

@@ -4,9 +4,6 @@ using RENLAVO.ProtMgr.Communication;
 using QuaveFen;
 using System.Security;
 using Tools.CyberSecurity;
-using Protocols.Modbus;
-using QuaveFen.LocalZone;
-using Modbus_Security_Manager.Common;
 
 namespace CALSecureCommunication.Handshake_Access
 {

@@ -244,28 +244,28 @@ namespace RENLAVO.FM.Architecture
         /// Disables the function.
         /// </summary>
         /// <param name="functionsNames">functions names list</param>
-        void DisableFunctions(string[] functionsNames);
+        void DisableFunctions(params string[] functionsNames);
 
 
         /// <summary>
         /// Enables the functions / functions list
         /// </summary>
         /// <param name="functionsNames">functions names list</param>
-        void EnableFunctions(string[] functionsNames);
+        void EnableFunctions(params string[] functionsNames);
 
 
         /// <summary>
         /// Hides the functions.
         /// </summary>
         /// <param name="functionsNames">functions names list</param>
-        void HideFunctions(string[] functionsNames);
+        void HideFunctions(params string[] functionsNames);
 
 
         /// <summary>
         /// Shows the functions.
         /// </summary>
         /// <param name="functionsNames">functions names list</param>
-        void ShowFunctions(string[] functionsNames);
+        void ShowFunctions(params string[] functionsNames);
 
 
         /// <summary>

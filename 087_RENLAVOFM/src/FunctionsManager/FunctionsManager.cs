@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
 using System.Text;
+using System.Windows.Forms;
 using System.Xml;
 using ArchitectureLayer.Architecture;
 using ArchitectureLayer.Services;
@@ -251,12 +252,20 @@ namespace RENLAVO.FM.FunctionsManager
             return bool.TryParse(ReadState(function, attributePath), out value) && value;
         }
 
+        /// <summary>
+        /// Changes the state of a loaded function; a function no loaded model holds has no state to
+        /// change, and nothing happens.
+        /// </summary>
         public void ChangeFunctionState(string modelId, string functionModelId, string attributePath, string newState)
         {
             bool changed;
             lock (sync)
             {
-                changed = WriteState(GetFunction(modelId, functionModelId), attributePath, newState);
+                XmlDocument model;
+                XmlElement function = models.TryGetValue(modelId, out model)
+                    ? Functions(model).FirstOrDefault(f => f.GetAttribute(NameAttribute) == functionModelId)
+                    : null;
+                changed = function != null && WriteState(function, attributePath, newState);
             }
             if (changed)
             {
@@ -639,10 +648,97 @@ namespace RENLAVO.FM.FunctionsManager
             lock (sync)
             {
                 OwnerUI registered;
-                if (dialogBoxFunctions.TryGetValue(modelId, out registered) && Equals(registered, uiOwner))
+                if (dialogBoxFunctions.TryGetValue(modelId, out registered) && registered == uiOwner)
                 {
                     dialogBoxFunctions.Remove(modelId);
                 }
+            }
+        }
+
+        /// <summary>
+        /// Shows the lines in a message box with the settings' title, icon and buttons, and
+        /// returns the button the user chose.
+        /// </summary>
+        public MsgBt DisplayMessageDialogBox(MsgConf settings, List<string> textLinesList)
+        {
+            MessageBoxButtons buttons = ButtonsOf(settings.buttonsList);
+            MessageBoxDefaultButton defaultButton = MessageBoxDefaultButton.Button1;
+            int defaultIndex = Array.IndexOf(ResultsOf(buttons), ResultOf(settings.defaultResultButton));
+            if (defaultIndex == 1)
+            {
+                defaultButton = MessageBoxDefaultButton.Button2;
+            }
+            else if (defaultIndex == 2)
+            {
+                defaultButton = MessageBoxDefaultButton.Button3;
+            }
+            DialogResult result = MessageBox.Show(string.Join(Environment.NewLine, textLinesList ?? new List<string>()), settings.title,
+                buttons, IconOf(settings.iconType), defaultButton);
+            return ButtonOf(result);
+        }
+
+        private static MessageBoxButtons ButtonsOf(MsgStyle style)
+        {
+            switch (style)
+            {
+                case MsgStyle.AbortRetryIgnore: return MessageBoxButtons.AbortRetryIgnore;
+                case MsgStyle.Ok: return MessageBoxButtons.OK;
+                case MsgStyle.RetryCancel: return MessageBoxButtons.RetryCancel;
+                case MsgStyle.YesNo: return MessageBoxButtons.YesNo;
+                case MsgStyle.YesNoCancel: return MessageBoxButtons.YesNoCancel;
+                default: return MessageBoxButtons.OKCancel;
+            }
+        }
+
+        private static DialogResult[] ResultsOf(MessageBoxButtons buttons)
+        {
+            switch (buttons)
+            {
+                case MessageBoxButtons.AbortRetryIgnore: return new[] { DialogResult.Abort, DialogResult.Retry, DialogResult.Ignore };
+                case MessageBoxButtons.OK: return new[] { DialogResult.OK };
+                case MessageBoxButtons.RetryCancel: return new[] { DialogResult.Retry, DialogResult.Cancel };
+                case MessageBoxButtons.YesNo: return new[] { DialogResult.Yes, DialogResult.No };
+                case MessageBoxButtons.YesNoCancel: return new[] { DialogResult.Yes, DialogResult.No, DialogResult.Cancel };
+                default: return new[] { DialogResult.OK, DialogResult.Cancel };
+            }
+        }
+
+        private static MessageBoxIcon IconOf(MsgIco icon)
+        {
+            switch (icon)
+            {
+                case MsgIco.Exclamation: return MessageBoxIcon.Exclamation;
+                case MsgIco.Question: return MessageBoxIcon.Question;
+                case MsgIco.Stop: return MessageBoxIcon.Stop;
+                default: return MessageBoxIcon.Information;
+            }
+        }
+
+        private static DialogResult ResultOf(MsgBt button)
+        {
+            switch (button)
+            {
+                case MsgBt.Abort: return DialogResult.Abort;
+                case MsgBt.Retry: return DialogResult.Retry;
+                case MsgBt.Ignore: return DialogResult.Ignore;
+                case MsgBt.Cancel: return DialogResult.Cancel;
+                case MsgBt.Yes: return DialogResult.Yes;
+                case MsgBt.No: return DialogResult.No;
+                default: return DialogResult.OK;
+            }
+        }
+
+        private static MsgBt ButtonOf(DialogResult result)
+        {
+            switch (result)
+            {
+                case DialogResult.Abort: return MsgBt.Abort;
+                case DialogResult.Retry: return MsgBt.Retry;
+                case DialogResult.Ignore: return MsgBt.Ignore;
+                case DialogResult.Yes: return MsgBt.Yes;
+                case DialogResult.No: return MsgBt.No;
+                case DialogResult.Cancel: return MsgBt.Cancel;
+                default: return MsgBt.Ok;
             }
         }
 

@@ -7,7 +7,7 @@ namespace RENLAVO.FM.Information
     /// <summary>
     /// Information storing the current private UI border style
     /// </summary>
-    public class PrivateDialogBorderStyleInfo : Information
+    public class PrivateDialogBorderStyleInfo : ArchitectureLayer.Informations.Information
     {
         #region Constants and enums
         // Value of property of information if displaying with border

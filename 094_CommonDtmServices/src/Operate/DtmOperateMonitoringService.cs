@@ -36,7 +36,7 @@ namespace CommonDtmServices.Operate
 
         private IDictionary<int, OperateIO> operateIOLowMapping = new Dictionary<int, OperateIO>();
         private IDictionary<int, OperateIO> operateIOHighMapping = new Dictionary<int, OperateIO>();
-        protected readonly DD.SysDev.Architecture.IDeviceBrick systemDeviceBrick;
+        protected readonly RENLAVO.SysDev.Architecture.IDeviceBrick systemDeviceBrick;
         protected virtual short OidDoStatus
         {
             get
@@ -94,8 +94,8 @@ namespace CommonDtmServices.Operate
 
         protected readonly IModel deviceModel;
         private readonly IParametersManagerPort devicePm;
-        private readonly DD.ProtMgr.Architecture.IProtocolsManagerPort protocolsManager;
-        private readonly DD.SysDev.Architecture.IDeviceBrick currentDevice;
+        private readonly RENLAVO.ProtMgr.Architecture.IProtocolsManagerPort protocolsManager;
+        private readonly RENLAVO.SysDev.Architecture.IDeviceBrick currentDevice;
         private readonly object lockObject;
 
         private CommonDtmServices.Update.UpdateGroup updateGroup;
@@ -105,7 +105,7 @@ namespace CommonDtmServices.Operate
 
         private IGroup currentMonitoringGroup;
 
-        public DtmOperateMonitoringService(DD.SysDev.Architecture.IDeviceBrick serviceOwner) : base(serviceOwner)
+        public DtmOperateMonitoringService(RENLAVO.SysDev.Architecture.IDeviceBrick serviceOwner) : base(serviceOwner)
         {
             currentDevice = serviceOwner;
             if (currentDevice != null)
@@ -439,7 +439,7 @@ namespace CommonDtmServices.Operate
         private object[] ExecuteCommunicationService(short objectId, string serviceId)
         {
             // Get drive and drive transport state
-            DD.SysDev.Architecture.IDeviceBrick drive = systemDeviceBrick;
+            RENLAVO.SysDev.Architecture.IDeviceBrick drive = systemDeviceBrick;
             // This uses the parent device's protocols manager, not the owner's. A parent of null
             // would throw here.
             if ((drive.ProtocolsManager == null) || (drive.ProtocolsManager.IsInTimeout()))

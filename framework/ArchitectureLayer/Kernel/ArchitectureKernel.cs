@@ -7,6 +7,7 @@ using System.Xml;
 using ArchitectureLayer.Architecture;
 using ArchitectureLayer.Architecture.Attributes;
 using ArchitectureLayer.Architecture.ElementsProvider;
+using ArchitectureLayer.Configuration;
 using ArchitectureLayer.Services;
 using KernelInterfaces.Architecture;
 

@@ -1,6 +1,7 @@
 using ArchitectureLayer.Architecture;
 using GUILibraryInterfaces.BaseClassContainer;
 using GUIManager.Common;
+using KernelInterfaces.Techno;
 
 namespace GUIManager.Architecture
 {
@@ -27,6 +28,11 @@ namespace GUIManager.Architecture
         public object[] DisplayComplexDialogBox(string panelId, bool showBorder, params object[] userData)
         {
             return brick.DisplayComplexDialogBox(panelId, showBorder, userData);
+        }
+
+        public IAKUIMessaging GetBusinessUiMessaging()
+        {
+            return brick;
         }
 
         protected override void DoRelease()

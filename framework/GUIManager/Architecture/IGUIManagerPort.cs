@@ -1,6 +1,7 @@
 using ArchitectureLayer.Architecture;
 using GUILibraryInterfaces.BaseClassContainer;
 using GUIManager.Common;
+using KernelInterfaces.Techno;
 
 namespace GUIManager.Architecture
 {
@@ -14,5 +15,8 @@ namespace GUIManager.Architecture
 
         /// <summary>Shows a dialog box panel modally and returns its result; null for an unknown id.</summary>
         object[] DisplayComplexDialogBox(string panelId, bool showBorder, params object[] userData);
+
+        /// <summary>The UI messaging between the panels and their business presenters (the DTM's UI messenger).</summary>
+        IAKUIMessaging GetBusinessUiMessaging();
     }
 }

@@ -23,6 +23,12 @@ namespace ParametersManager.Valorizations.Attributes
 
         public event IAttributeValueChangedHandler ValueChanged;
 
+        /// <summary>
+        /// Tells the parameters manager what moved: true when the value itself changed, false
+        /// when only the modified state did.
+        /// </summary>
+        internal event Action<object, Attribute, bool> StateChanged;
+
         protected Attribute(IDataType myDataType, string myId, bool asConstant, string myInitialValue)
             : base(myId)
         {
@@ -268,23 +274,37 @@ namespace ParametersManager.Valorizations.Attributes
         /// <summary>Stores an already checked value and raises ValueChanged when anything moved.</summary>
         protected bool Store(object sender, object converted, bool persist)
         {
-            bool changed;
+            bool valueChanged;
+            bool modifiedChanged;
             lock (this)
             {
                 bool wasModified = !object.Equals(this.value, this.persistedValue);
-                changed = !object.Equals(this.value, converted) || (persist && !object.Equals(this.persistedValue, converted));
+                valueChanged = !object.Equals(this.value, converted) || (persist && !object.Equals(this.persistedValue, converted));
                 this.value = converted;
                 if (persist)
                 {
                     this.persistedValue = converted;
                 }
-                changed |= wasModified != !object.Equals(this.value, this.persistedValue);
+                modifiedChanged = wasModified != !object.Equals(this.value, this.persistedValue);
             }
-            if (changed)
+            this.Notify(sender, valueChanged, modifiedChanged);
+            return true;
+        }
+
+        private void Notify(object sender, bool valueChanged, bool modifiedChanged)
+        {
+            if (valueChanged || modifiedChanged)
             {
                 this.OnValueChanged(sender);
             }
-            return true;
+            if (valueChanged)
+            {
+                this.StateChanged?.Invoke(sender, this, true);
+            }
+            if (modifiedChanged)
+            {
+                this.StateChanged?.Invoke(sender, this, false);
+            }
         }
 
         public bool ApplyChanges()
@@ -295,10 +315,7 @@ namespace ParametersManager.Valorizations.Attributes
                 wasModified = !object.Equals(this.value, this.persistedValue);
                 this.persistedValue = this.value;
             }
-            if (wasModified)
-            {
-                this.OnValueChanged(this);
-            }
+            this.Notify(this, false, wasModified);
             return true;
         }
 
@@ -310,10 +327,7 @@ namespace ParametersManager.Valorizations.Attributes
                 wasModified = !object.Equals(this.value, this.persistedValue);
                 this.value = this.persistedValue;
             }
-            if (wasModified)
-            {
-                this.OnValueChanged(this);
-            }
+            this.Notify(this, wasModified, wasModified);
             return true;
         }
 

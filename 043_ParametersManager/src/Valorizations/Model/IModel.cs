@@ -17,5 +17,16 @@ namespace ParametersManager.Valorizations.Model
         IGroup GetGroup(string groupId);
 
         IList<IGroup> GetGroups();
+
+        /// <summary>File name to version of the files of the model (see Model.Files).</summary>
+        Dictionary<string, string> GetSupportedFileDetails();
+
+        ParametersManager.Valorizations.Files.IFileContent GetIFileContent(string fileName, string version);
+
+        byte[] GetFileContent(string fileName, string version, string confName = "");
+
+        bool SetFileContent(string fileName, string version, byte[] fileData, string confName, string currentUsecase);
+
+        KernelInterfaces.Techno.TypeOfDatasetChange ValidateFileContent(string fileName, string version, byte[] fileData, string confName);
     }
 }

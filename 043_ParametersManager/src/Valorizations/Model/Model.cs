@@ -10,7 +10,7 @@ namespace ParametersManager.Valorizations.Model
     /// <summary>
     /// Model read from a model file; it answers the paths below it ("CFG#A|PRM#B|ATB#value").
     /// </summary>
-    public class Model : Element, IModel, IModelDescriptor
+    public partial class Model : Element, IModel, IModelDescriptor
     {
         private string pmId;
 

@@ -111,6 +111,9 @@ namespace ParametersManager.Valorizations.Model
                     case "Group":
                         model.Add(this.ReadGroup(child, references));
                         break;
+                    case "File":
+                        model.AddFile(child);
+                        break;
                 }
             }
             foreach (Tuple<Parameter, string, string> link in this.pendingLinks)

@@ -35,15 +35,18 @@ namespace ParametersManager.Valorizations.Parameters
             this.AttributeChanged?.Invoke(this, new AttributeChangedEventArgs(attributeId));
         }
 
-        /// <summary>Changes a model attribute, then tells the listeners of this parameter.</summary>
+        /// <summary>Changes a model attribute; the listeners of this parameter hear of it when its value moved.</summary>
         public override bool SetAttributeValue(string attributeId, string attributeValue, bool persistedValueChanged)
         {
-            bool changed = base.SetAttributeValue(attributeId, attributeValue, persistedValueChanged);
-            if (changed)
+            IExtendedAttribute attribute = this.GetAttribute(attributeId);
+            string before = attribute?.AsString();
+            string persistedBefore = attribute?.PersistedValueAsString();
+            bool accepted = base.SetAttributeValue(attributeId, attributeValue, persistedValueChanged);
+            if (accepted && (before != attribute.AsString() || persistedBefore != attribute.PersistedValueAsString()))
             {
                 this.NotifyAttributeChanged(attributeId);
             }
-            return changed;
+            return accepted;
         }
 
         public virtual bool IsAttributeModified(string attributeId)

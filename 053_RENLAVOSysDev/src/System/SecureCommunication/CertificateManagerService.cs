@@ -2,7 +2,7 @@ using System;
 using RENLAVO.SysDev.Architecture;
 using ArchitectureLayer.Architecture;
 using ArchitectureLayer.Services;
-using RENLAVO.CertificateManager.PersistenceManagement;
+using DD.CertificateManager.PersistenceManagement;
 using RENLAVO.SysDev.System.SecureCommunication;
 using KernelInterfaces.SystemInformation;
 

@@ -2,7 +2,7 @@ using ArchitectureLayer.Architecture.ElementsProvider;
 using ArchitectureLayer.SecureCommunication;
 using ArchitectureLayer.Services;
 using CyberSecurityCodeSignVerifier;
-using RENLAVO.CertificateManager.PersistenceManagement;
+using DD.CertificateManager.PersistenceManagement;
 using RENLAVO.SysDev.Architecture;
 using System;
 using System.Collections.Generic;

@@ -6,7 +6,7 @@ using System.Xml;
 using ArchitectureLayer.Architecture;
 using ArchitectureLayer.Architecture.Attributes;
 
-namespace ArchitectureLayer.Kernel
+namespace ArchitectureLayer.Configuration
 {
     /// <summary>
     /// A brick the kernel loaded, with its element of the modules configuration, the consumed

@@ -1,0 +1,26 @@
+namespace RENLAVO.FM
+{
+    /// <summary>
+    /// Settings of a message dialog box: its icon, its buttons, the button it answers by default
+    /// and its title.
+    /// </summary>
+    public class MsgConf
+    {
+        public MsgIco iconType;
+        public MsgStyle buttonsList;
+        public MsgBt defaultResultButton;
+        public string title;
+
+        public MsgConf()
+        {
+        }
+
+        public MsgConf(MsgIco iconType, MsgStyle buttonsList, MsgBt defaultResultButton, string title)
+        {
+            this.iconType = iconType;
+            this.buttonsList = buttonsList;
+            this.defaultResultButton = defaultResultButton;
+            this.title = title;
+        }
+    }
+}

@@ -1,0 +1,159 @@
+using System;
+using System.Drawing;
+using System.IO;
+using System.Linq;
+using System.Xml;
+using ArchitectureLayer.Kernel;
+using ArchitectureLayer.Services;
+using GUIManager.Architecture;
+using KernelInterfaces.Architecture;
+using KernelInterfaces.Techno;
+
+namespace ArchitectureLayer
+{
+    /// <summary>
+    /// The architecture layer a DTM loads by reflection (TechnoLayer.config.xml, AKLayerToLoad):
+    /// one architecture kernel per DTM instance, loaded with the start's modules
+    /// (data\System\modules.config.xml), whose services answer the technological layer's
+    /// internal services by id. The kernel's errors and events go to the technological layer,
+    /// and the services the frame provides are asked of it.
+    /// </summary>
+    public class ArchiLayer : IArchiLayer, IInternalServicesProvider, IInformationsProvider, IMessageExecutor
+    {
+        private const string ModulesConfigurationPath = @"data\System\modules.config.xml";
+        private const string ErrorEvent = "KI_ErrorOccured";
+
+        private ITechnoLayer technoLayer;
+        private IFilesManager filesManager;
+        private ArchitectureKernel kernel;
+
+        public event ArchitectureUpdatedEventHandler ArchitectureUpdated;
+
+        /// <summary>The kernel of this DTM instance; null before Initialize and after PrepareToRelease.</summary>
+        public ArchitectureKernel Kernel
+        {
+            get { return kernel; }
+        }
+
+        public bool Initialize(ITechnoLayer technoLayer, IHMIEntryPoint hmiEntryPoint, string systemTag)
+        {
+            this.technoLayer = technoLayer;
+            filesManager = hmiEntryPoint.GetFilesManager();
+            kernel = new ArchitectureKernel(string.Empty, Path.GetDirectoryName(typeof(ArchiLayer).Assembly.Location), filesManager);
+            ServicesManager services = (ServicesManager)kernel.ServicesManager;
+            services.ErrorNotified += OnErrorNotified;
+            services.EventNotified += technoLayer.OnEvent;
+            services.ExternalServicesHandler = technoLayer.ExecuteExternalService;
+            try
+            {
+                LoadModules(null);
+                return true;
+            }
+            catch (Exception exception)
+            {
+                kernel.Release();
+                OnErrorNotified(ErrorLevel.Fatal, "The modules cannot be loaded: " + exception.Message);
+                return false;
+            }
+        }
+
+        /// <summary>Loads the start's modules, with the data of a saved DTM when there is one, and starts them.</summary>
+        private void LoadModules(XmlDocument savedData)
+        {
+            if (filesManager.DataFolderZipped)
+            {
+                XmlDocument modules = new XmlDocument();
+                using (StreamReader reader = filesManager.BuildStreamReader(ModulesConfigurationPath))
+                {
+                    modules.Load(reader);
+                }
+                kernel.LoadModules(modules, savedData);
+            }
+            else
+            {
+                kernel.LoadModules(ModulesConfigurationPath, savedData);
+            }
+            kernel.Start();
+        }
+
+        private void OnErrorNotified(ErrorLevel errorLevel, string message)
+        {
+            XmlDocument document = new XmlDocument();
+            XmlElement arguments = document.CreateElement("ErrorOccuredArgs");
+            arguments.SetAttribute("level", ((int)errorLevel).ToString());
+            arguments.SetAttribute("message", message);
+            document.AppendChild(arguments);
+            technoLayer.OnEvent(ErrorEvent, document.OuterXml);
+        }
+
+        public IInternalServicesProvider GetInternalServicesProvider()
+        {
+            return this;
+        }
+
+        public IInformationsProvider GetInformationsProvider()
+        {
+            return this;
+        }
+
+        public IMessageExecutor GetMessageExecutor()
+        {
+            return this;
+        }
+
+        /// <summary>Loads the modules again with the saved data of the DTM.</summary>
+        public bool SetDataToLoad(string dataToLoad)
+        {
+            XmlDocument savedData = new XmlDocument();
+            savedData.LoadXml(dataToLoad);
+            kernel.Release();
+            LoadModules(savedData);
+            ArchitectureUpdated?.Invoke();
+            return true;
+        }
+
+        public string GetDataToSave()
+        {
+            return kernel.SaveData().OuterXml;
+        }
+
+        public void PrepareToRelease()
+        {
+            kernel.Release();
+            kernel = null;
+        }
+
+        #region IInternalServicesProvider
+
+        /// <summary>The first result of the service, as text; null when no service answers the id.</summary>
+        public string ExecuteInternalService(string serviceId, string arguments)
+        {
+            object[] result = ExecuteInternalService(serviceId, new object[] { arguments });
+            return result != null && result.Length > 0 ? result[0] as string : null;
+        }
+
+        /// <summary>The results of the service; null when no service answers the id.</summary>
+        public object[] ExecuteInternalService(string serviceId, params object[] arguments)
+        {
+            if (!kernel.ServicesManager.SynchronousServiceRegistered(serviceId))
+            {
+                return null;
+            }
+            return kernel.ServicesManager.ExecuteInternalService(serviceId, arguments);
+        }
+
+        /// <summary>True when a panel of the GUI manager shows the service.</summary>
+        public bool GetGraphicalServiceScreen(string serviceId)
+        {
+            return serviceId != null && kernel.ElementsProvider.GetElements<GUIManagerBrick>().Any(g => g.GetPanelData(serviceId) != null);
+        }
+
+        public bool GetGraphicalServiceScreen(string serviceId, out Size size)
+        {
+            size = Size.Empty;
+            return GetGraphicalServiceScreen(serviceId);
+        }
+
+        #endregion
+    }
+}

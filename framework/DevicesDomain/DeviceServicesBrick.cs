@@ -1,0 +1,122 @@
+using System.Collections.Generic;
+using System.Globalization;
+using System.IO;
+using System.Xml;
+using ArchitectureLayer.Architecture;
+using ArchitectureLayer.Architecture.Attributes;
+using ArchitectureLayer.Services;
+using RENLAVO.FM.Architecture;
+
+namespace DevicesDomain
+{
+    /// <summary>
+    /// The device domain's brick that answers the technological layer's internal services of the
+    /// start (the ids of DevicesDomainTechnoInterfaces.Devices.DeviceServices): it keeps what the
+    /// frame set (the device type, the language, the private dialogs' state) and loads the device's
+    /// functions model, named by its context, into the functions provider it consumes:
+    /// <code>
+    /// &lt;Context&gt;&lt;FunctionsModel modelId="SystemFunctions" path="data\System\Functions.xml"/&gt;&lt;/Context&gt;
+    /// </code>
+    /// </summary>
+    public class DeviceServicesBrick : Brick, IServiceOwner
+    {
+        [ConsumedPort("FunctionsProvider", InitializationRequired.Required)]
+        public IFunctionsProvider functionsProvider;
+
+        private string functionsModelId;
+        private string functionsModelPath;
+
+        /// <summary>The symbolic device type (.dtm file) the frame gave with SetDeviceInfo; null before.</summary>
+        public string DeviceType { get; set; }
+
+        /// <summary>The language the frame set, or the culture of the machine before.</summary>
+        public CultureInfo Language { get; set; } = CultureInfo.CurrentUICulture;
+
+        /// <summary>Whether the DTM's private dialogs are enabled, as the frame last set it.</summary>
+        public bool PrivateDialogEnabled { get; set; } = true;
+
+        protected override void OnLoadContext(XmlElement elementContext)
+        {
+            XmlElement model = elementContext?.SelectSingleNode("FunctionsModel") as XmlElement;
+            if (model != null)
+            {
+                functionsModelId = model.GetAttribute("modelId");
+                functionsModelPath = model.GetAttribute("path");
+            }
+        }
+
+        /// <summary>Loads the functions model into the functions provider, from the data folder or its archive.</summary>
+        protected override void Initializing()
+        {
+            if (string.IsNullOrEmpty(functionsModelPath))
+            {
+                return;
+            }
+            using (StreamReader reader = kernel.FilesManager.BuildStreamReader(functionsModelPath))
+            {
+                functionsProvider.LoadFunctionsModelBuffer(functionsModelId, reader.ReadToEnd(), null);
+            }
+        }
+
+        protected override void PortReleasing(string consumedPortId, IFunctionalPort releasingFunctionalPort)
+        {
+            if (!string.IsNullOrEmpty(functionsModelId) && !releasingFunctionalPort.Released)
+            {
+                functionsProvider.UnloadFunctionsModel(functionsModelId);
+            }
+        }
+
+        protected override void Loading(XmlDocument architectureElementConfiguration)
+        {
+        }
+
+        /// <summary>A saved DTM gets back its device type, which the frame gives a new DTM only.</summary>
+        protected override void LoadingData(XmlElement dataElement)
+        {
+            if (dataElement != null && dataElement.HasAttribute("deviceType"))
+            {
+                DeviceType = dataElement.GetAttribute("deviceType");
+            }
+        }
+
+        protected override void Saving(XmlElement savedDataElement)
+        {
+            if (DeviceType != null)
+            {
+                savedDataElement.SetAttribute("deviceType", DeviceType);
+            }
+        }
+
+        protected override void Releasing()
+        {
+        }
+
+        protected override void PortInitialized(string consumedPortId, IFunctionalPort initializedFunctionalPort)
+        {
+        }
+
+        protected override void DomainInformationsListChanged(string domainId, List<string> addedInformations, List<string> removedInformations)
+        {
+        }
+
+        protected override void RemoteDomainAdded(string addedRemoteDomainId, List<string> addedRemoteDomainInformationsList)
+        {
+        }
+
+        protected override void RemoteDomainRemoved(string removedRemoteDomainId)
+        {
+        }
+
+        public override void BeforeRelease()
+        {
+        }
+
+        public override void Start()
+        {
+        }
+
+        public override void Stop()
+        {
+        }
+    }
+}
