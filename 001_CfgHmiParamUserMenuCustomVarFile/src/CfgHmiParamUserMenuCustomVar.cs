@@ -1,12 +1,9 @@
 using Ats48PlusVariableFileEncoder;
 using ParametersManager.Valorizations.Configurations;
-using ParametersManager.Valorizations.Factories;
 using ParametersManager.Valorizations.Files;
 using ParametersManager.Valorizations.Groups;
 using ParametersManager.Valorizations.Model;
-using ParametersManager.Valorizations.IO;
 using ParametersManager.Valorizations;
-using ParametersManager.Valorizations.File.Utils;
 using ParametersManager.Architecture;
 
 namespace CfgHmiParamUserMenuCustomVarFileEncoder

@@ -4,7 +4,7 @@ using static CfgParametersProtectionVarFileEncoder.CfgParametersProtectionVar;
 using Ats48PlusVariableFileEncoder;
 
 namespace CfgParametersProtectionVarFileEncoder {
-	public class CfgParametersProtectionVarFileEncoder : ParameterBasedVarFilesEncoder<CfgParametersProtectionVarBytePosition, CfgParametersProtectionVarByteSize> {
+	public class CfgParametersProtectionVarFileEncoder : ParameterBasedVarFilesEncoder<CfgParametersProtectionVar.CfgParametersProtectionVarBytePosition, CfgParametersProtectionVar.CfgParametersProtectionVarByteSize> {
 		private const ushort NumberOfItemsInFile = 1;
 		/// <summary>
 		/// The count is fixed and ignores the supplied elements, so the file always reports one

@@ -41,7 +41,7 @@ namespace EtherNet
 
 		public EtherNetConfConstants EtherNetConfConstants { get; private set; }
 
-		public string CurrentUsecase { get; private set; }
+		public string CurrentUsecase { get; protected set; }
 
 		protected virtual ushort HeaderIndex
 		{

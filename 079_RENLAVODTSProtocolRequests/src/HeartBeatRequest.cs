@@ -1,8 +1,7 @@
 using ArchitectureLayer.Architecture;
 using DriveTransportServices;
 using RENLAVO.ProtMgr.Communication;
-using FMP.Log;
-using static DriveTransportServices.DriveTransportTypes;
+using DriveTransportServices.DriveTransportTypes;
 
 namespace RENLAVO.DTSProtocol.Requests
 {

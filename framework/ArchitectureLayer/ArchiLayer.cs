@@ -40,6 +40,7 @@ namespace ArchitectureLayer
             this.technoLayer = technoLayer;
             filesManager = hmiEntryPoint.GetFilesManager();
             kernel = new ArchitectureKernel(string.Empty, Path.GetDirectoryName(typeof(ArchiLayer).Assembly.Location), filesManager);
+            kernel.InformationsManager.DtmId = systemTag;
             ServicesManager services = (ServicesManager)kernel.ServicesManager;
             services.ErrorNotified += OnErrorNotified;
             services.EventNotified += technoLayer.OnEvent;

@@ -8,7 +8,7 @@ namespace DD.CertificateManager.PersistenceManagement
     using System.Security.Cryptography;
     using System.Text;
 
-    public class CertificatePersistenceManager
+    public class CertificatePersistenceManager : ICertificatePersistenceManager
     {
         private const int IV_LENGTH = 16;
         private string identifier;
@@ -18,6 +18,18 @@ namespace DD.CertificateManager.PersistenceManagement
         {
             this.identifier = identifier;
             return !string.IsNullOrEmpty(identifier) && Directory.Exists(folderPath);
+        }
+
+        /// <summary>A certificate file's decrypted content; the private and the public certificates are kept the same way as the key file.</summary>
+        public byte[] DecryptCertificateFile(string certificateFilePath, bool isPrivateCertificate)
+        {
+            return DecryptKeyFile(certificateFilePath);
+        }
+
+        /// <summary>The DTM's essential key, kept in the folder as the key file "identifier.key".</summary>
+        public byte[] DecryptDTMEssentialKey(string folderPath, string identifier)
+        {
+            return identifier == this.identifier ? DecryptKeyFile(Path.Combine(folderPath, identifier + ".key")) : null;
         }
 
         /// <summary>The key file's decrypted content; null when the manager is not initialised or the file is missing or does not decrypt.</summary>

@@ -4,8 +4,8 @@ namespace DD.CertificateManager.PersistenceManagement
 {
     public interface ICertificateInfo
     {
-        byte[] PrivateCertificateBytes { get; }
+        byte[] PrivateCertificateBytes { get; set; }
 
-        byte[] PublicCertificateBytes { get; }
+        byte[] PublicCertificateBytes { get; set; }
     }
 }

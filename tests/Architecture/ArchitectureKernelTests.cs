@@ -1,9 +1,11 @@
 using System;
+using System.IO;
 using System.Linq;
 using System.Threading;
 using ArchitectureLayer.Kernel;
 using ArchitectureLayer.Services;
 using ArchitectureLayer.Services.Exceptions;
+using CommonTools.IO;
 using Dtm.Tests.Architecture.SampleServices;
 using Xunit;
 
@@ -78,6 +80,26 @@ namespace Dtm.Tests.Architecture
         }
 
         [Fact]
+        public void ModulesFileIsCheckedAgainstItsSchemaBeforeAnyBrickLoads()
+        {
+            // The data folder the program ships beside its binaries (plain, not zipped).
+            ArchitectureKernel kernel = new ArchitectureKernel("DOM", ".", new FilesManager("ArchitectureTests", null));
+            string folder = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
+            Directory.CreateDirectory(folder);
+            string valid = Path.Combine(folder, "modules.config.xml");
+            File.WriteAllText(valid, TwoModules);
+            string invalid = Path.Combine(folder, "invalid.config.xml");
+            File.WriteAllText(invalid, "<Modules><Module id='M'><Brick type='Dtm.Tests.Architecture.ProviderBrick'/></Module></Modules>");
+
+            Assert.Throws<System.Xml.Schema.XmlSchemaValidationException>(() => kernel.LoadModules(invalid));
+            Assert.Empty(kernel.Bricks);
+
+            kernel.LoadModules(valid);
+            Assert.True(kernel.ElementsProvider.ContainsElement("DOM#SystemDeviceModule#Provider"));
+            kernel.Release();
+        }
+
+        [Fact]
         public void MissingRequiredPortOrBrickTypeStopsTheLoadAndLeavesNothingRegistered()
         {
             ArchitectureKernel kernel = new ArchitectureKernel("DOM", ".", null);
@@ -110,6 +132,12 @@ namespace Dtm.Tests.Architecture
             // [DefaultService(false)] keeps a service out until the configuration names it.
             Assert.False(services.SynchronousServiceRegistered("OptIn"));
             kernel.Release();
+
+            ArchitectureKernel named = Modules.Load("<Modules><Module id='M'><Brick id='P' type='Dtm.Tests.Architecture.ProviderBrick'>" +
+                "<Service type='Dtm.Tests.Architecture.SampleServices.OptInService'/></Brick></Module></Modules>");
+            Assert.Equal(new object[] { true }, named.ServicesManager.ExecuteInternalService("OptIn"));
+            Assert.False(named.ServicesManager.SynchronousServiceRegistered("Join"));
+            named.Release();
         }
 
         [Fact]

@@ -201,5 +201,20 @@ namespace Dtm.Tests.Ui
                 Assert.Equal("Pump 1", Find(panel, "txtBoxDeviceName").Text);
             }
         }
+
+        [Fact]
+        public void FunctionalPropertiesReachThePanelsShownAndThoseCreatedLater()
+        {
+            GUIManagerBrick guiManager = LoadGuiManager("Diagnostic.Faults", typeof(TestNotificationPanel).FullName);
+            guiManager.SetFunctionalProperty("Diagnostic.Faults", "SHOW_COLUMN", "Code");
+            PanelContainer panel = guiManager.CreatePanel("Diagnostic.Faults");
+
+            guiManager.SetFunctionalProperty("Diagnostic.Faults", "HIDE_COLUMN", "Time");
+            guiManager.guiManagerPort.DisablePanelsLoading();
+
+            Assert.Equal("Code", panel.GetPropertyValue("SHOW_COLUMN"));
+            Assert.Equal("Time", panel.GetPropertyValue("HIDE_COLUMN"));
+            Assert.Null(guiManager.CreatePanel("Diagnostic.Faults"));
+        }
     }
 }

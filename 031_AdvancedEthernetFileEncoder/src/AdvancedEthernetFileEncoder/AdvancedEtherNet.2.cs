@@ -9,6 +9,21 @@ using ParametersManager.Valorizations.Files;
 using ParametersManager.Valorizations.Model;
 using System;
 using System.Collections.Generic;
+using AdvancedFileHeader = EtherNet.AdvanceEtherNet.AdvancedFileHeader;
+using AdvancedSwitchControl = EtherNet.AdvanceEtherNet.AdvancedSwitchControl;
+using AdvancedMasterIP = EtherNet.AdvanceEtherNet.AdvancedMasterIP;
+using AdvancedStormProtection = EtherNet.AdvanceEtherNet.AdvancedStormProtection;
+using AdvancedDNS = EtherNet.AdvanceEtherNet.AdvancedDNS;
+using AdvancedInternetProtocol = EtherNet.AdvanceEtherNet.AdvancedInternetProtocol;
+using AdvancedDeviceName = EtherNet.AdvanceEtherNet.AdvancedDeviceName;
+using AdvancedIPAM = EtherNet.AdvanceEtherNet.AdvancedIPAM;
+using AdvancedFDR = EtherNet.AdvanceEtherNet.AdvancedFDR;
+using Assem100101 = EtherNet.AdvanceEtherNet.Assem100101;
+using AdvanceIoScanning = EtherNet.AdvanceEtherNet.AdvanceIoScanning;
+using LLDP = EtherNet.AdvanceEtherNet.LLDP;
+using DeviceControl = EtherNet.BasicEtherNet.DeviceControl;
+using TCPUDP = EtherNet.BasicEtherNet.TCPUDP;
+using HoldupTime = EtherNet.BasicEtherNet.HoldupTime;
 
 namespace AdvancedEtherNetFileEncoder
 {
@@ -17,7 +32,7 @@ namespace AdvancedEtherNetFileEncoder
     /// whose first FileHeader_DataSize bytes form a header carrying a CRC32 of the rest, and
     /// decodes such images back into the "DeviceParameters" model.
     /// </summary>
-    public class AdvancedEtherNet : FileEncoder
+    public partial class AdvancedEtherNet : FileEncoder
     {
         private const string _DRIVE_LESS_MODE = "DRIVE_LESS";
         private const string _DRIVE_SUP_MODE = "DRIVE_SUP";

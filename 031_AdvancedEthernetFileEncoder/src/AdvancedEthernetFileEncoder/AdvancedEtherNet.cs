@@ -1,11 +1,8 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
-using ArchitectureLayer.ElementsProvider;
 using EtherNet;
-using KernelInterfaces.Lifecycle;
-using KernelInterfaces.Node;
-using KernelInterfaces.Providers;
+using AdvanceEtherNet = EtherNet.AdvanceEtherNet;
 using KernelInterfaces.Techno;
 using ParametersManager.Architecture;
 using ParametersManager.Valorizations;
@@ -18,7 +15,7 @@ namespace AdvancedEthernetFileEncoder
     /// <summary>
     /// Allows us to encode and decode AdvancedEtherNet.
     /// </summary>
-    public class AdvancedEtherNet : FileEncoder
+    public partial class AdvancedEtherNet : FileEncoder
     {
         #region const
         /// <summary>

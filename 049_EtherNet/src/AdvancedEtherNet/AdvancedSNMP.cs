@@ -1,6 +1,5 @@
 using System;
 using System.Text;
-using EtherNet.EtherNetConfConstants;
 using ParametersManager.Valorizations.Attributes;
 using ParametersManager.Valorizations.Configurations;
 using ParametersManager.Valorizations.Model;
@@ -14,7 +13,7 @@ namespace EtherNet.AdvancedEtherNet
     /// </summary>
     public class AdvancedSNMP:EtherNetSection
     {
-        public AdvancedSNMP(IModel deviceParametersModel,EtherNetConfConstants.EtherNetConfConstants etherNetConfConstants)
+        public AdvancedSNMP(IModel deviceParametersModel,EtherNetConfConstants etherNetConfConstants)
             :base(deviceParametersModel,etherNetConfConstants)
         {
         }

@@ -264,7 +264,7 @@ namespace EtherNet.AdvancedEtherNet
         /// day bits 6-8 (0-7), week bits 9-11 (0-7) and month bits 12-15 (0-15). A missing
         /// parameter or attribute is skipped, and the others are still decoded.
         /// </summary>
-        private void DecodeStartOfDST(ref byte[] startOfDST, IConfiguration sntpConfiguration)
+        protected void DecodeStartOfDST(ref byte[] startOfDST, IConfiguration sntpConfiguration)
         {
             if (sntpConfiguration != null)
             {
@@ -363,7 +363,7 @@ namespace EtherNet.AdvancedEtherNet
         /// Unpacks the DST end word with the same bit layout as the start word: hour 1-5, day 6-8,
         /// week 9-11, month 12-15, with bit 0 unused.
         /// </summary>
-        private void DecodeEndOfDST(ref byte[] endOfDST, IConfiguration sntpConfiguration)
+        protected void DecodeEndOfDST(ref byte[] endOfDST, IConfiguration sntpConfiguration)
         {
             if (sntpConfiguration != null)
             {
@@ -451,7 +451,7 @@ namespace EtherNet.AdvancedEtherNet
         /// (bits 0-4) with month (bits 8-11), minutes (bits 0-5) with hour (bits 8-12), and
         /// milliseconds as a plain 16-bit value.
         /// </summary>
-        private void DecodeUserSetTime(ref byte[] userSetTime, IConfiguration sntpConfiguration)
+        protected void DecodeUserSetTime(ref byte[] userSetTime, IConfiguration sntpConfiguration)
         {
             if (sntpConfiguration != null)
             {
@@ -594,7 +594,7 @@ namespace EtherNet.AdvancedEtherNet
         /// Example: hour 5 with everything else zero sets bits 1 and 3, which is 0x000A before
         /// reversal.
         /// </summary>
-        private void EncodeEndOfDST(ref byte[] endOfDST, IConfiguration sntpConfiguration)
+        protected void EncodeEndOfDST(ref byte[] endOfDST, IConfiguration sntpConfiguration)
         {
             if (sntpConfiguration != null)
             {
@@ -670,7 +670,7 @@ namespace EtherNet.AdvancedEtherNet
         /// <summary>
         /// Packs the DST start fields with the same layout and byte reversal as EncodeEndOfDST.
         /// </summary>
-        private void EncodeStartOfDST(ref byte[] startOfDST, IConfiguration sntpConfiguration)
+        protected void EncodeStartOfDST(ref byte[] startOfDST, IConfiguration sntpConfiguration)
         {
             if (sntpConfiguration != null)
             {
@@ -874,7 +874,7 @@ namespace EtherNet.AdvancedEtherNet
         /// Unpacks the 16-bit control word: time zone bits 0-6 (0-127), polling interval bits 8-13
         /// (0-63), enable SNTP bit 14 and daylight saving bit 15. Bit 7 is not decoded.
         /// </summary>
-        private void DecodeControlData(ref byte[] control, IConfiguration sntpConfiguration, string currentUsecase)
+        protected void DecodeControlData(ref byte[] control, IConfiguration sntpConfiguration, string currentUsecase)
         {
             ushort dayLightSavingMaxIndex = 15;
             ushort enableServiceIndex = 14;
@@ -945,7 +945,7 @@ namespace EtherNet.AdvancedEtherNet
         /// Packs the control word with the same layout the decoder reads. Bit 7 is cleared whenever
         /// EnableSNTP is present, so a stored manual-set request is not sent again.
         /// </summary>
-        private void EncodeControlData(ref byte[] control, IConfiguration sntpConfiguration)
+        protected void EncodeControlData(ref byte[] control, IConfiguration sntpConfiguration)
         {
             ushort timeZoneSelectionMinIndex = 0;
             ushort timeZoneSelectionMaxIndex = 6;
@@ -1011,7 +1011,7 @@ namespace EtherNet.AdvancedEtherNet
         /// userSetTime, so unused bits keep their current value. userSetTime must be at least 8
         /// bytes. When the configuration is null, the existing bytes are only re-packed.
         /// </summary>
-        private void EncodeUserSetTime(ref byte[] userSetTime, IConfiguration sntpConfiguration)
+        protected void EncodeUserSetTime(ref byte[] userSetTime, IConfiguration sntpConfiguration)
         {
             ushort USER_YEAR_MIN_INDEX = 0;
             ushort USER_YEAR_MAX_INDEX = 6;

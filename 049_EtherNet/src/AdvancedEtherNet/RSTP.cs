@@ -1,6 +1,5 @@
 using System;
 using System.Collections;
-using EtherNet.EtherNetConfConstants;
 using ParametersManager.Valorizations.Configurations;
 using ParametersManager.Valorizations.Model;
 
@@ -8,7 +7,7 @@ namespace EtherNet.AdvancedEtherNet
 {
     public class RSTP:EtherNetSection
     {
-        public RSTP(IModel deviceParametersModel,EtherNetConfConstants.EtherNetConfConstants etherNetConfConstants)
+        public RSTP(IModel deviceParametersModel,EtherNetConfConstants etherNetConfConstants)
             :base(deviceParametersModel,etherNetConfConstants)
         {
         }

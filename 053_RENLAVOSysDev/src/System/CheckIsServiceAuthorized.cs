@@ -9,8 +9,6 @@ using RENLAVO.SysDev.Properties;
 using ParametersManager.Valorizations.Attributes.Enum;
 using ParametersManager.Valorizations.Attributes;
 using ParametersManager.Valorizations;
-using DD.Kernel;
-using kernelInterfaces;
 using RENLAVO.FM;
 using System.Text;
 
@@ -263,7 +261,7 @@ namespace RENLAVO.SysDev.System
                     {
                         if (this.isCommandPanelActive.AsBoolean() || this.isControlPanelActive.AsBoolean())
                         {
-                            this.systemDevice.functionManager.DisplayMessageDialogBox(new MsgConf(MsgIco.Warning, MsgStyle.MicrosoftApplication, MsgBt.Ok, Resources.DISCONNECT_REFUSED_DURING_COMMAND_ACTIVE_TITLE), new List<string> { Resources.DISCONNECT_REFUSED_DURING_COMMAND_ACTIVE_MESSAGE });
+                            this.systemDevice.functionManager.DisplayMessageDialogBox(new MsgConf(MsgIco.Exclamation, MsgStyle.Ok, MsgBt.Ok, Resources.DISCONNECT_REFUSED_DURING_COMMAND_ACTIVE_TITLE), new List<string> { Resources.DISCONNECT_REFUSED_DURING_COMMAND_ACTIVE_MESSAGE });
                             // Evaluated right after the dialog, so it yields Cancelled unless the
                             // status left ONLINE while the dialog was open.
                             isServiceAuthorized = this.connectedAtt.AsString() != "ONLINE" ? ServiceResult.ServiceAccepted : ServiceResult.ServiceCancelled;
@@ -282,7 +280,7 @@ namespace RENLAVO.SysDev.System
                             // that is, during an acquisition.
                             if (this.scopeState != null && (scopeState.AsString() == "TRIGGERING" || scopeState.AsString() == "READY"))
                             {
-                                this.systemDevice.functionManager.DisplayMessageDialogBox(new MsgConf(MsgIco.Question, MsgStyle.MicrosoftApplication, MsgBt.Ok, Resources.DISCONNECT_REFUSED_DURING_SCOPE_ACQUISITION_TITLE), new List<string> { Resources.DISCONNECT_REFUSED_DURING_SCOPE_ACQUISITION_MESSAGE });
+                                this.systemDevice.functionManager.DisplayMessageDialogBox(new MsgConf(MsgIco.Question, MsgStyle.Ok, MsgBt.Ok, Resources.DISCONNECT_REFUSED_DURING_SCOPE_ACQUISITION_TITLE), new List<string> { Resources.DISCONNECT_REFUSED_DURING_SCOPE_ACQUISITION_MESSAGE });
                                 isServiceAuthorized = ServiceResult.ServiceRejected;
                             }
                         }
@@ -402,7 +400,7 @@ namespace RENLAVO.SysDev.System
             }
             Tools.Xml.Writing.CloseBuffer(writer);
 
-            ((ArchitectureElement)systemDevice).Kernel.ServicesManager.NotifyEvent(eventName, strb.ToString());
+            ((IArchitectureElement)systemDevice).Kernel.ServicesManager.NotifyEvent(eventName, strb.ToString());
         }
 
         #endregion

@@ -1,9 +1,7 @@
-using RENLAVO.SysDev.Architecture.Attributes;
 using ArchitectureLayer.Architecture.Attributes;
 using ArchitectureLayer.Services;
 using ParametersManager.Valorizations.Attributes;
 using GUILibraryInterfaces.BaseClassContainer;
-using ProtocolsManager.Architecture;
 using ParametersManager.Architecture;
 using RENLAVO.FM.Architecture;
 

@@ -97,7 +97,7 @@ namespace RENLAVO.SysDev.System
             }
             catch (Exception exception)
             {
-                ((ArchitectureLayer.Architecture.ArchitectureElement)m_SystemDevice).Kernel.ServicesManager.NotifyError(ErrorLevel.CriticalError, "Error occured while comparing dtm.\r\nMessage:" + exception.Message);
+                ((ArchitectureLayer.Architecture.IArchitectureElement)m_SystemDevice).Kernel.ServicesManager.NotifyError(ErrorLevel.CriticalError, "Error occured while comparing dtm.\r\nMessage:" + exception.Message);
             }
 
             // The result is returned even after an exception, so a failure still reports false and

@@ -1,21 +1,19 @@
 using ArchitectureLayer.Architecture;
 using ArchitectureLayer.Architecture.Attributes;
 using ArchitectureLayer.Services;
-using ParametersManager.MParameters;
 using Tools;
 using RENLAVO.SysDev.Architecture;
 using ParametersManager.Valorizations.Attributes.Enum;
 using ParametersManager.Valorizations.Attributes;
 using RENLAVO.FM;
 using RENLAVO.SysDev.Properties;
-using RENLAVO.FM.CommandPanel;
 
 namespace RENLAVO.SysDev.System
 {
     /// <summary>
     /// Registers under DisplayCustomTabService and defines no execution logic of its own.
     /// </summary>
-    public class DisplayCustomTabService : SynchronousService
+    public abstract class DisplayCustomTabService : SynchronousService
     {
         private const string _ServiceID = "DisplayCustomTabService";
 

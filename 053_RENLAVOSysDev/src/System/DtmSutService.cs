@@ -4,7 +4,6 @@ using ArchitectureLayer.Services;
 using ArchitectureLayer.Architecture;
 using RENLAVO.SysDev.Architecture;
 using JaldeMex.SutContracts;
-using RENLAVO.SysDev.src.System;
 
 namespace RENLAVO.SysDev.System
 {

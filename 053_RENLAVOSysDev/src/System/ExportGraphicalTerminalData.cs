@@ -2,8 +2,6 @@ using ArchitectureLayer.Architecture;
 using ArchitectureLayer.Architecture.Attributes;
 using ArchitectureLayer.Services;
 using RENLAVO.SysDev.Architecture;
-using RENLAVO.SysDev.Architecture.Attributes;
-using GUILibraryInterfaces.API;
 
 namespace RENLAVO.SysDev.System
 {

@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using System.Text;
 using System.Xml;
 using ArchitectureLayer.Architecture.Attributes;
+using ArchitectureLayer.Services;
 using RENLAVO.SysDev;
 using RENLAVO.SysDev.Architecture;
 using Tools.Xml;

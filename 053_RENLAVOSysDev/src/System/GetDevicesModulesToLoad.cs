@@ -8,7 +8,6 @@ using ArchitectureLayer.Architecture.Attributes;
 using RENLAVO.SysDev.Architecture;
 using ParametersManager.Valorizations.Attributes;
 using ParametersManager.Valorizations.Configurations;
-using FunctionsManager.Functions;
 using System.Xml;
 using ArchitectureLayer.Architecture;
 using System.Threading;
@@ -226,7 +225,7 @@ namespace RENLAVO.SysDev.System
                 // false with an empty format.
                 if (result == false)
                 {
-                    systemDevice.functionManager.DisplayMessageDialogBox(new FM.MsgConf(FM.MsgIco.Error, FM.MsgStyle.OkOnly, FM.MsgBt.Empty, Properties.Resources.MESSAGE_IMPORT_ERROR_TITLE), new List<string>() { Properties.Resources.MESSAGE_IMPORT_ERROR });
+                    systemDevice.functionManager.DisplayMessageDialogBox(new FM.MsgConf(FM.MsgIco.Stop, FM.MsgStyle.Ok, FM.MsgBt.Ok, Properties.Resources.MESSAGE_IMPORT_ERROR_TITLE), new List<string>() { Properties.Resources.MESSAGE_IMPORT_ERROR });
                 }
             }
             return new object[] { result, importExportFormat };

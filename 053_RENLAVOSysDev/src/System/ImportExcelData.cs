@@ -4,8 +4,6 @@ using ArchitectureLayer.Services;
 using ArchitectureLayer.Architecture;
 using ArchitectureLayer.Architecture.Attributes;
 using RENLAVO.SysDev.Architecture;
-using RENLAVO.SysDev.Architecture.Attributes;
-using RENLAVO.SysDev.Project;
 
 
 namespace RENLAVO.SysDev.System

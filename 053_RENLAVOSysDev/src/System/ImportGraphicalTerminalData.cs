@@ -3,12 +3,7 @@ using System.Xml;
 using ArchitectureLayer.Architecture;
 using ArchitectureLayer.Architecture.Attributes;
 using ArchitectureLayer.Services;
-using ArchitectureLayer.Communication;
 using RENLAVO.SysDev.Architecture;
-using RENLAVO.SysDev.Architecture.Attributes;
-using RENLAVO.SysDev.Project;
-using GUILibraryInterfaces.API;
-using KernelInterfaces.Communications;
 
 
 namespace RENLAVO.SysDev.System

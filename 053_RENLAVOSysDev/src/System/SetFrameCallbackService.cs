@@ -2,7 +2,6 @@ using ArchitectureLayer.Services;
 using ArchitectureLayer.Architecture;
 using RENLAVO.SysDev.Architecture;
 using ArchitectureLayer.Architecture.Attributes;
-using RENLAVO.SysDev.Architecture.Attributes;
 
 
 namespace RENLAVO.SysDev.System

@@ -11,6 +11,7 @@ namespace RENLAVO.SysDev.System
     using ParametersManager.Architecture;
 
     using ArchitectureLayer.Architecture.Attributes;
+    using ArchitectureLayer.Services;
     using Tools.Xml;
 
     /// <summary>

@@ -307,7 +307,7 @@ namespace RENLAVO.SysDev.System
             };
 
             return ScopeGUI.Services.DialogService.DisplayMessageDialogBox(
-                new RENLAVO.FM.MsgConf(FM.MsgIco.Warning, FM.MsgStyle.Ok | FM.MsgStyle.No, FM.MsgBt.Yes, Properties.Resources.Message_Title_Warning),
+                new RENLAVO.FM.MsgConf(FM.MsgIco.Exclamation, FM.MsgStyle.YesNo, FM.MsgBt.Yes, Properties.Resources.Message_Title_Warning),
                 kernel,
                 warningMessage) == FM.MsgBt.No;
 
@@ -321,7 +321,7 @@ namespace RENLAVO.SysDev.System
                 FM.Architecture.SafetyParams ap = new FM.Architecture.SafetyParams(
                     FM.Architecture.SafetyParams.eSafetyType.Warning,
                     Properties.Resources.Message_Title_Warning,
-                    FM.Architecture.SafetyParams.ePopupButtonType.YesNo,
+                    FM.Architecture.SafetyParams.ePopupButtonType.Confirm_Cancel,
                     Properties.Resources.Message_StatementOfHazard,
                     Properties.Resources.Message_StatementOfAvoidance,
                     Properties.Resources.Message_StatementOfConsequence,

@@ -7,7 +7,6 @@ namespace RENLAVO.SysDev.System
     using ArchitectureLayer.Services;
 
     using ParametersManager.Architecture;
-    using ParametersManager.IO;
     using ParametersManager.Services;
 
     /// <summary>

@@ -12,15 +12,11 @@ namespace RENLAVO.SysDev.System
     using RENLAVO.ProtMgr.Architecture;
     using RENLAVO.SysDev.Architecture;
 
-    using FilesManager.Architecture;
 
     using ParametersManager.Architecture;
-    using ParametersManager.IO;
 
-    using SutProtocol.ResponseParsing;
 
     using Tools.Xml;
-    using SutProtocol;
 
     /// <summary>
     /// Base for services that rebuild the project topology from a connected device. The owner must
@@ -84,7 +80,7 @@ namespace RENLAVO.SysDev.System
                 {
                     // A failed rebuild is reported to the user and the topology is not applied.
                     this.systemDevice.functionManager.DisplayMessageDialogBox(
-                                new MsgConf(MsgIco.Warning, MsgStyle.Standard, MsgBt.BtOk,
+                                new MsgConf(MsgIco.Exclamation, MsgStyle.Ok, MsgBt.Ok,
                                             Properties.Resources.MESSAGE_IDENTIFICATION_TITLE),
                                     new List<string> { Properties.Resources.MESSAGE_IDENTIFICATION_ERROR });
                     result = new object[] { false };
@@ -130,7 +126,7 @@ namespace RENLAVO.SysDev.System
             if (this.systemDevice.SubDevices.Count == 0)
             {
                 this.systemDevice.functionManager.DisplayMessageDialogBox(
-                        new MsgConf(MsgIco.Warning, MsgStyle.Standard, MsgBt.BtOk,
+                        new MsgConf(MsgIco.Exclamation, MsgStyle.Ok, MsgBt.Ok,
                                     Properties.Resources.MESSAGE_IDENTIFICATION_TITLE),
                             new List<string> { Properties.Resources.MESSAGE_TOPOLOGY_IS_NOT_CONSTISTENT });
                 result = new object[] { false };

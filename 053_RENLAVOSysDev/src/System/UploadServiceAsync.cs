@@ -12,9 +12,7 @@ namespace RENLAVO.SysDev.System
 
     using RENLAVO.SysDev.Architecture;
 
-    using FilesManager.Architecture;
 
-    using ParametersManager.IO;
     using ParametersManager.Services;
 
     using Tools.Xml;
@@ -22,7 +20,6 @@ namespace RENLAVO.SysDev.System
     using ParametersManager.Architecture;
     using ParametersManager.Valorizations.Attributes;
 
-    using FilesManager.Families;
     using RENLAVO.FM;
     using global::System.Collections.Generic;
     using global::System.IO;
@@ -334,7 +331,7 @@ namespace RENLAVO.SysDev.System
         private bool CheckUserPreference()
         {
             bool operationAllowedAfterPreference = true;
-            MsgBt msgPreference = MsgBt.BtUndefined;
+            MsgBt? msgPreference = null;
 
             if (this.systemDevice != null)
             {
@@ -358,7 +355,7 @@ namespace RENLAVO.SysDev.System
                         {
                             if (this.systemDevice.functionManager != null)
                             {
-                                MsgConf msgPreferenceConfig = new MsgConf(MsgIco.Question, MsgStyle.PolicyPersonal, MsgBt.BtOkCancel,
+                                MsgConf msgPreferenceConfig = new MsgConf(MsgIco.Question, MsgStyle.OkCancel, MsgBt.Ok,
                                     Properties.Resources.MESSAGE_UPLOAD_CONFIRMATION_TITLE);
 
                                 List<string> msgPreferenceContent = new List<string>();
@@ -369,7 +366,7 @@ namespace RENLAVO.SysDev.System
                                     msgPreferenceConfig, msgPreferenceContent);
                             }
 
-                            if (msgPreference == MsgBt.BtCancel)
+                            if (msgPreference == MsgBt.Cancel)
                             {
                                 operationAllowedAfterPreference = false;
                             }

@@ -3,7 +3,6 @@ namespace RENLAVO.SysDev.System
     using ArchitectureLayer.Architecture.Attributes;
     using ArchitectureLayer.Services;
     using RENLAVO.SysDev.Architecture;
-    using FilesManager.Architecture;
     using ParametersManager.Valorizations.Attributes;
     using global::System;
     using global::System.Xml;

@@ -1,4 +1,5 @@
 using ArchitectureLayer.Architecture.ElementsProvider;
+using ArchitectureLayer.Informations;
 using ArchitectureLayer.Services;
 using KernelInterfaces.Architecture;
 
@@ -18,6 +19,9 @@ namespace ArchitectureLayer.Architecture
         IServicesManager ServicesManager { get; }
 
         IFilesManager FilesManager { get; }
+
+        /// <summary>What the kernel knows of the DTM instance it runs in.</summary>
+        InformationsManager InformationsManager { get; }
 
         DtmMode DtmMode { get; set; }
 

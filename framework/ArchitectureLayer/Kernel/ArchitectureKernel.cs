@@ -8,6 +8,7 @@ using ArchitectureLayer.Architecture;
 using ArchitectureLayer.Architecture.Attributes;
 using ArchitectureLayer.Architecture.ElementsProvider;
 using ArchitectureLayer.Configuration;
+using ArchitectureLayer.Informations;
 using ArchitectureLayer.Services;
 using KernelInterfaces.Architecture;
 
@@ -66,6 +67,8 @@ namespace ArchitectureLayer.Kernel
         }
 
         public IFilesManager FilesManager { get; private set; }
+
+        public InformationsManager InformationsManager { get; } = new InformationsManager();
 
         public DtmMode DtmMode { get; set; }
 
@@ -255,8 +258,9 @@ namespace ArchitectureLayer.Kernel
                 object information = field.GetValue(brick.Brick);
                 if (information != null && field.IsDefined(typeof(ProvidedInformationAttribute), true))
                 {
-                    elementsProvider.RegisterElement(brick.Brick.FullId + "#" + field.Name, information);
-                    brick.Informations.Add(brick.Brick.FullId + "#" + field.Name);
+                    string informationId = (information as Information)?.FullId ?? brick.Brick.FullId + "#" + field.Name;
+                    elementsProvider.RegisterElement(informationId, information);
+                    brick.Informations.Add(informationId);
                 }
             }
         }
@@ -453,6 +457,10 @@ namespace ArchitectureLayer.Kernel
                 }
                 brick.Brick.BeforeRelease();
             }
+            foreach (LoadedBrick brick in releasing)
+            {
+                StopServices(brick);
+            }
             HashSet<object> releasedPorts = new HashSet<object>(releasing.SelectMany(b => b.ProvidedPorts()).Select(p => p.Value));
             List<LoadedBrick> all;
             lock (bricks)
@@ -483,13 +491,19 @@ namespace ArchitectureLayer.Kernel
             }
         }
 
-        private void Forget(LoadedBrick brick)
+        private void StopServices(LoadedBrick brick)
         {
             IServiceOwner owner = brick.Brick as IServiceOwner;
             if (owner != null)
             {
                 servicesManager.UnregisterServices(owner);
             }
+        }
+
+        /// <summary>Removes the brick, its services and its informations from the kernel.</summary>
+        private void Forget(LoadedBrick brick)
+        {
+            StopServices(brick);
             foreach (string information in brick.Informations)
             {
                 elementsProvider.UnregisterElement(information);

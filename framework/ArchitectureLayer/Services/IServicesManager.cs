@@ -10,6 +10,7 @@ namespace ArchitectureLayer.Services
     /// </summary>
     public interface IServicesManager
     {
+        /// <summary>Adds a service; one of the same kind, id and owner registered before is replaced.</summary>
         void RegisterService(Service service);
 
         /// <summary>Removes every service of the owner, stopping those that run.</summary>

@@ -43,10 +43,9 @@ namespace ArchitectureLayer.Services
             }
             lock (sync)
             {
-                if (services.Any(s => s.Id == service.Id && s.ServiceOwner == service.ServiceOwner && (s is SynchronousService) == (service is SynchronousService)))
-                {
-                    throw new ArgumentException("The service '" + service.Id + "' is already registered for this owner.");
-                }
+                // A later service of the same kind, id and owner replaces the earlier one, as a
+                // product's service takes the place of the common one it refines.
+                services.RemoveAll(s => s.Id == service.Id && s.ServiceOwner == service.ServiceOwner && (s is SynchronousService) == (service is SynchronousService));
                 if (service.kernel == null)
                 {
                     service.kernel = kernel;
@@ -66,7 +65,6 @@ namespace ArchitectureLayer.Services
             foreach (ServiceRun run in ownerRuns)
             {
                 run.Interrupt();
-                (run.Service as AsynchronousServiceLoop)?.Stop();
             }
         }
 

@@ -12,7 +12,7 @@ namespace GUILibraryInterfaces.BaseClassContainer
     /// Base of every panel and dialog box: holds the panel id, its HMI presenter, the properties
     /// the host sets on it, and the steps the host runs (presenter, user data, layout, unload).
     /// </summary>
-    public class PanelContainer : UserControl
+    public class PanelContainer : UserControl, IPanelContainer
     {
         protected string panelId;
         protected HMIPresenter hmiPresenter;
@@ -51,6 +51,10 @@ namespace GUILibraryInterfaces.BaseClassContainer
 
         [Browsable(false)]
         public string Configuration { get; private set; }
+
+        /// <summary>Creates the panels this one shows in its ReferencedPanelContainers.</summary>
+        [Browsable(false)]
+        public IPanelProvider PanelProvider { get; set; }
 
         /// <summary>
         /// Creates the panel's HMI presenter for the panel id and connects it to the messaging.
@@ -138,6 +142,25 @@ namespace GUILibraryInterfaces.BaseClassContainer
             return true;
         }
 
+        /// <summary>
+        /// Puts in the container the panel its PSReferencedPanelId names, created for the given
+        /// UI owner, unless it already shows one.
+        /// </summary>
+        public void GetReferencedPanel(string uiOwner, ReferencedPanelContainer container)
+        {
+            if (container.HasChild() || PanelProvider == null)
+                return;
+            PanelContainer panel = PanelProvider.CreatePanel(container.PSReferencedPanelId.identifierPanel);
+            if (panel == null)
+                return;
+            panel.SetPropertyValue(UiOwnerProperty, uiOwner);
+            container.PanelProvider = PanelProvider;
+            container.SetChild(panel);
+        }
+
+        /// <summary>The property holding the owner a panel is shown for.</summary>
+        public const string UiOwnerProperty = "UI_OWNER_ID_NAME_PROPERTY";
+
         /// <summary>The sub-panel with that panel id (or control name) inside this panel, or null.</summary>
         public PanelContainer GetPanel(string id)
         {
@@ -157,10 +180,13 @@ namespace GUILibraryInterfaces.BaseClassContainer
             return null;
         }
 
-        /// <summary>Help asked on the panel (F1); setting Cancel keeps the default help away.</summary>
+        /// <summary>
+        /// Help asked on the panel (F1): the business side is asked to show the panel's help;
+        /// Cancel is set when it did, which keeps the default help away.
+        /// </summary>
         protected virtual void OnDTMHelpRequested(CancelEventArgs helpEventArgs)
         {
-            helpEventArgs.Cancel = false;
+            helpEventArgs.Cancel = hmiPresenter != null && hmiPresenter.ShowHelp2(panelId);
         }
 
         protected override void OnHelpRequested(HelpEventArgs hevent)

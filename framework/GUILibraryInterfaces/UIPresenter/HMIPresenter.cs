@@ -101,6 +101,18 @@ namespace GUILibraryInterfaces.UIPresenter
             return responses != null && responses.Length > 0 ? (responses[0] as PerformActionRspExt)?.Result : null;
         }
 
+        /// <summary>
+        /// Asks the business side to show the help of a key ("ShowHelp"); true when it did, so
+        /// that the default help is not shown.
+        /// </summary>
+        public bool ShowHelp2(string helpKey)
+        {
+            return SetInfo(ShowHelpInfo, helpKey);
+        }
+
+        /// <summary>The information a panel's help request sets on its business side.</summary>
+        public const string ShowHelpInfo = "ShowHelp";
+
         /// <summary>Called with the responses of the requests sent by SendRequestAsync.</summary>
         protected abstract void NotifyAsyncRequestFinish(UiResponseMessage[] responseMessages);
 

@@ -13,6 +13,7 @@ using GUILibraryInterfaces.UIPresenter;
 using GUIManager.Common;
 using KernelInterfaces.Techno;
 using UIMessagesLibrary.UIGenericMessage;
+using UIMessagesLibrary.UISpecificMessages;
 
 namespace GUIManager.Architecture
 {
@@ -26,7 +27,7 @@ namespace GUIManager.Architecture
     /// Context: &lt;Panel id="..." type="panel class" presenter="business presenter class"&gt;
     /// &lt;Configuration&gt;...&lt;/Configuration&gt;&lt;/Panel&gt;, one per panel.
     /// </remarks>
-    public class GUIManagerBrick : Brick, IAKUIMessaging
+    public class GUIManagerBrick : Brick, IAKUIMessaging, IPanelProvider
     {
         private const string _GUIManagerPortName = "GUIManagerPort";
 
@@ -35,6 +36,14 @@ namespace GUIManager.Architecture
 
         private readonly Dictionary<string, PanelData> panels = new Dictionary<string, PanelData>();
         private readonly Dictionary<string, BusinessPresenter> presenters = new Dictionary<string, BusinessPresenter>();
+        private readonly List<PanelContainer> shownPanels = new List<PanelContainer>();
+        private readonly Dictionary<string, Dictionary<string, object>> functionalProperties = new Dictionary<string, Dictionary<string, object>>();
+
+        /// <summary>The panel id the events for the HMI manager (the frame side of the screens) carry.</summary>
+        public const string HmiManagerId = "HMIManager";
+
+        /// <summary>Whether CreatePanel creates panels; the system device pauses it while the topology changes.</summary>
+        public bool PanelsLoadingEnabled { get; set; } = true;
 
         /// <summary>The events the business presenters send to their panels.</summary>
         public event DtmEventOccuredEventHandler DtmSpecificEventOccured;
@@ -81,14 +90,48 @@ namespace GUIManager.Architecture
         public PanelContainer CreatePanel(string panelId)
         {
             PanelData panelData = GetPanelData(panelId);
-            if (panelData?.PanelType == null)
+            if (panelData?.PanelType == null || !PanelsLoadingEnabled)
                 return null;
             var panel = (PanelContainer)Activator.CreateInstance(panelData.PanelType);
             panel.SetKernel(kernel);
             if (!string.IsNullOrEmpty(panelData.Configuration))
                 panel.SetConfiguration(panelData.Configuration);
+            panel.PanelProvider = this;
             panel.Connect(panelId, this);
+            lock (shownPanels)
+            {
+                Dictionary<string, object> properties;
+                if (functionalProperties.TryGetValue(panelId, out properties))
+                {
+                    foreach (KeyValuePair<string, object> property in properties)
+                        panel.SetPropertyValue(property.Key, property.Value);
+                }
+                shownPanels.Add(panel);
+            }
+            panel.Disposed += (sender, e) => { lock (shownPanels) shownPanels.Remove(panel); };
             return panel;
+        }
+
+        /// <summary>Sets a property of the panels of that id, those shown and those created later.</summary>
+        public void SetFunctionalProperty(string panelId, string propertyName, object propertyValue)
+        {
+            List<PanelContainer> targets;
+            lock (shownPanels)
+            {
+                Dictionary<string, object> properties;
+                if (!functionalProperties.TryGetValue(panelId, out properties))
+                    functionalProperties[panelId] = properties = new Dictionary<string, object>();
+                properties[propertyName] = propertyValue;
+                targets = shownPanels.FindAll(p => p.PanelId == panelId);
+            }
+            foreach (PanelContainer panel in targets)
+                panel.SetPropertyValue(propertyName, propertyValue);
+        }
+
+        /// <summary>Sends an event (e.g. "ShowDtmCHMFile") to the HMI manager, the frame side of the screens.</summary>
+        public void SendEventToHmiManager(string eventName, object value)
+        {
+            OnHMIEventOccured(new UiEventMessage[] { new HMIEventMessage(HmiManagerId, eventName, value) });
         }
 
         /// <summary>Shows a dialog box panel modally; returns its result, null for an unknown id.</summary>
@@ -99,6 +142,7 @@ namespace GUIManager.Architecture
                 return null;
             var dialogBox = (PSDialogBoxGeneric)Activator.CreateInstance(panelData.PanelType);
             dialogBox.SetKernel(kernel);
+            dialogBox.PanelProvider = this;
             if (!string.IsNullOrEmpty(panelData.Configuration))
                 dialogBox.SetConfiguration(panelData.Configuration);
             using (dialogBox)
@@ -174,6 +218,9 @@ namespace GUIManager.Architecture
                 throw new TypeLoadException("The type '" + typeName + "' named in the GUI manager's context cannot be found.");
             return type;
         }
+
+        // The GUI manager consumes no port, keeps no data and runs nothing between Start and
+        // Stop: the life steps below have nothing to do.
 
         protected override void Initializing()
         {

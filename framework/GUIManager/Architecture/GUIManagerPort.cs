@@ -35,6 +35,21 @@ namespace GUIManager.Architecture
             return brick;
         }
 
+        public void SetFunctionalProperty(string panelId, string propertyName, object propertyValue)
+        {
+            brick.SetFunctionalProperty(panelId, propertyName, propertyValue);
+        }
+
+        public void DisablePanelsLoading()
+        {
+            brick.PanelsLoadingEnabled = false;
+        }
+
+        public void EnablePanelsLoading()
+        {
+            brick.PanelsLoadingEnabled = true;
+        }
+
         protected override void DoRelease()
         {
             brick = null;

@@ -13,6 +13,14 @@ namespace GUIManager.Architecture
         /// <summary>Creates the panel, connected to its business presenter; null for an unknown id.</summary>
         PanelContainer CreatePanel(string panelId);
 
+        /// <summary>Sets a property of the panels of that id, those shown and those created later.</summary>
+        void SetFunctionalProperty(string panelId, string propertyName, object propertyValue);
+
+        /// <summary>Stops creating panels (CreatePanel answers null) until EnablePanelsLoading.</summary>
+        void DisablePanelsLoading();
+
+        void EnablePanelsLoading();
+
         /// <summary>Shows a dialog box panel modally and returns its result; null for an unknown id.</summary>
         object[] DisplayComplexDialogBox(string panelId, bool showBorder, params object[] userData);
 

@@ -25,7 +25,7 @@ namespace HMIDeviceLibrary.TopologyPanel
         /// <summary>Asks the business side to show the help of the given context.</summary>
         public void ShowHelp(string helpContext)
         {
-            SetInfo("ShowHelp", helpContext);
+            ShowHelp2(helpContext);
         }
 
         protected override void NotifyAsyncRequestFinish(UiResponseMessage[] responseMessages)

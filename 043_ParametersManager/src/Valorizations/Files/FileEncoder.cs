@@ -24,12 +24,18 @@ namespace ParametersManager.Valorizations.Files
         /// </summary>
         public static FileEncoder Create(string typeName, IKernel kernel)
         {
-            Type type = typeof(FileEncoder).Assembly.GetTypes().FirstOrDefault(t =>
-                typeof(FileEncoder).IsAssignableFrom(t) && !t.IsAbstract && (t.FullName == typeName || t.Name == typeName));
-            if (type == null)
+            Type[] encoders = typeof(FileEncoder).Assembly.GetTypes()
+                .Where(t => typeof(FileEncoder).IsAssignableFrom(t) && !t.IsAbstract).ToArray();
+            Type[] named = encoders.Where(t => t.FullName == typeName).ToArray();
+            if (named.Length == 0)
             {
-                throw new ArgumentException("Unknown file encoder " + typeName, nameof(typeName));
+                named = encoders.Where(t => t.Name == typeName).ToArray();
             }
+            if (named.Length != 1)
+            {
+                throw new ArgumentException((named.Length == 0 ? "Unknown" : "Ambiguous") + " file encoder " + typeName, nameof(typeName));
+            }
+            Type type = named[0];
             FileEncoder encoder = (FileEncoder)Activator.CreateInstance(type);
             encoder.Initialize(kernel);
             return encoder;

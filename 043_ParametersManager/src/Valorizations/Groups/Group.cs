@@ -177,6 +177,39 @@ namespace ParametersManager.Valorizations.Groups
             }
         }
 
+        /// <summary>
+        /// Adds the parameter; the group knows its parameters by their ids, which is the local id
+        /// every caller gives. The added event is raised only when notify is true.
+        /// </summary>
+        public void AddParameter(IParameter parameter, string localId, bool notify = true)
+        {
+            bool endModification = this.EndModification;
+            this.EndModification = endModification && notify;
+            try
+            {
+                this.AddParameter(parameter);
+            }
+            finally
+            {
+                this.EndModification = endModification;
+            }
+        }
+
+        /// <summary>Removes every parameter and sub-group; the cleared event is raised only when notify is true.</summary>
+        public void Clear(bool notify)
+        {
+            bool endModification = this.EndModification;
+            this.EndModification = endModification && notify;
+            try
+            {
+                this.Clear();
+            }
+            finally
+            {
+                this.EndModification = endModification;
+            }
+        }
+
         /// <summary>Keeps the current content; the group is no longer modified.</summary>
         public bool ApplyChanges()
         {

@@ -58,5 +58,9 @@ namespace ParametersManager.Valorizations.Groups
         bool RemoveSubGroup(IGroup subGroup);
 
         void Clear();
+
+        void Clear(bool notify);
+
+        void AddParameter(IParameter parameter, string localId, bool notify = true);
     }
 }

@@ -68,6 +68,7 @@ namespace ParametersManager.Valorizations.Model
                 { "UInt16", UInt16TypeFactory._UInt16Type },
                 { "Int32", Int32TypeFactory._Int32Type },
                 { "UInt32", UInt32TypeFactory._UInt32Type },
+                { "ListOfStrings", ListOfStringsType._ListOfStringsType },
             };
         }
 

@@ -4,7 +4,6 @@ using ArchitectureLayer.Architecture;
 using ArchitectureLayer.Services;
 using DD.CertificateManager.PersistenceManagement;
 using RENLAVO.SysDev.System.SecureCommunication;
-using KernelInterfaces.SystemInformation;
 
 namespace RENLAVO.SysDev.System.SecureCommunication
 {

@@ -1,7 +1,6 @@
 using RENLAVO.SysDev.Architecture;
 using ArchitectureLayer.Services;
 using RENLAVO.SysDev.System.SecureCommunication;
-using KernelInterfaces.Services;
 using Tools.CyberSecurity;
 
 namespace RENLAVO.SysDev.System.SecureCommunication

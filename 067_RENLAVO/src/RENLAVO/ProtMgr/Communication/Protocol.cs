@@ -36,6 +36,22 @@ namespace RENLAVO.ProtMgr.Communication
 
         public ProtocolsManagerBrick ProtocolsManager { get; }
 
+        /// <summary>The kernel, module and full id of a protocol that owns services are those of its protocols manager.</summary>
+        public IKernel Kernel
+        {
+            get { return kernel; }
+        }
+
+        public string ModuleId
+        {
+            get { return ProtocolsManager?.ModuleId; }
+        }
+
+        public string FullId
+        {
+            get { return (ProtocolsManager != null ? ProtocolsManager.FullId : string.Empty) + "#" + Id; }
+        }
+
         public Protocol SubProtocol
         {
             get { return subProtocol; }

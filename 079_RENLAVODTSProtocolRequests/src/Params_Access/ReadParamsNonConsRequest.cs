@@ -1,0 +1,53 @@
+using ArchitectureLayer.Architecture;
+using DriveTransportServices.DriveTransportTypes;
+
+namespace RENLAVO.DTSProtocol.Requests.Params_Access
+{
+    /// <summary>
+    /// Reads parameters at any addresses (the arguments): count, then each address. The device
+    /// answers, for each, its status and 16-bit value. Answers { true, ReadParamResult[] } in the
+    /// order asked, or { false, null }.
+    /// </summary>
+    public class ReadParamsNonConsRequest : DTSRequest
+    {
+        public ReadParamsNonConsRequest(IKernel kernel, DTSProtocol ownerProtocol)
+            : base("ReadParamsNonCons", eDTSService.ReadParamsNonCons, kernel, ownerProtocol)
+        {
+        }
+
+        protected override byte[] EncodeData(object[] arguments)
+        {
+            if (arguments.Length == 0 || arguments.Length > byte.MaxValue)
+            {
+                return null;
+            }
+            byte[] data = new byte[1 + 2 * arguments.Length];
+            data[0] = (byte)arguments.Length;
+            for (int i = 0; i < arguments.Length; i++)
+            {
+                ushort address = ToWord(arguments[i]);
+                data[1 + 2 * i] = (byte)(address >> 8);
+                data[2 + 2 * i] = (byte)address;
+            }
+            return data;
+        }
+
+        protected override object[] DecodeData(eResponseCode code, byte[] data)
+        {
+            if (code != eResponseCode.OK || data.Length < 1 || data.Length != 1 + 3 * data[0])
+            {
+                return new object[] { false, null };
+            }
+            var results = new ReadParamResult[data[0]];
+            for (int i = 0; i < results.Length; i++)
+            {
+                results[i] = new ReadParamResult
+                {
+                    result = (eReadWriteParam)data[1 + 3 * i],
+                    value = (uint)((data[2 + 3 * i] << 8) | data[3 + 3 * i])
+                };
+            }
+            return new object[] { true, results };
+        }
+    }
+}

@@ -1,0 +1,8 @@
+namespace DriveTransportServices.DriveTransportTypes
+{
+    public class ReadParamResult
+    {
+        public eReadWriteParam result;
+        public uint value;
+    }
+}

@@ -1,0 +1,8 @@
+namespace DriveTransportServices.DriveTransportTypes
+{
+    public class WriteParamArgs
+    {
+        public eType type;
+        public uint value;
+    }
+}

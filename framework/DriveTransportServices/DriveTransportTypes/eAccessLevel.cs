@@ -1,0 +1,7 @@
+namespace DriveTransportServices.DriveTransportTypes
+{
+    public enum eAccessLevel : byte
+    {
+        ADMIN = 0
+    }
+}

@@ -1,0 +1,7 @@
+namespace DriveTransportServices.DriveTransportTypes
+{
+    public enum eDeviceType : byte
+    {
+        ALTIVAR = 1
+    }
+}

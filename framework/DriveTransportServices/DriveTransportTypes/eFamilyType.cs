@@ -1,0 +1,7 @@
+namespace DriveTransportServices.DriveTransportTypes
+{
+    public enum eFamilyType : byte
+    {
+        Altivar320 = 1
+    }
+}

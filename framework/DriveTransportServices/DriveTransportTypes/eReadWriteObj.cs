@@ -1,0 +1,8 @@
+namespace DriveTransportServices.DriveTransportTypes
+{
+    /// <summary>What the device answers for each object read or written; 0 is success, other values are its error codes.</summary>
+    public enum eReadWriteObj : byte
+    {
+        OK = 0
+    }
+}

@@ -1,0 +1,8 @@
+namespace DriveTransportServices.DriveTransportTypes
+{
+    /// <summary>What the device answers for each parameter read or written; 0 is success, other values are its error codes.</summary>
+    public enum eReadWriteParam : byte
+    {
+        OK = 0
+    }
+}

@@ -1,0 +1,11 @@
+namespace DriveTransportServices.DriveTransportTypes
+{
+    /// <summary>The type of a parameter value: 32-bit types take two words, the others one.</summary>
+    public enum eType : byte
+    {
+        INT16 = 1,
+        UINT16 = 2,
+        INT32 = 3,
+        UINT32 = 4
+    }
+}

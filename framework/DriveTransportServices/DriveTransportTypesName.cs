@@ -1,0 +1,2 @@
+// Files that import only DriveTransportServices name the types as DriveTransportTypes.X.
+global using DriveTransportTypes = DriveTransportServices.DriveTransportTypes;
