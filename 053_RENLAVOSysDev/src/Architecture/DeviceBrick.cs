@@ -22,6 +22,7 @@ namespace RENLAVO.SysDev.Architecture
     {
         private const string DeviceModulePrefix = "DEV#";
         private const char SubDeviceSeparator = '$';
+        private const string ScopeAcquisitionPath = "MDL#ExtraDataPM|CFG#ScopeAcquisition";
 
         [ConsumedPort("ParametersManager", InitializationRequired.No)]
         public IParametersManagerPort parametersManager;
@@ -86,6 +87,12 @@ namespace RENLAVO.SysDev.Architecture
 
         /// <summary>Whether the device's changes are reported to the frame.</summary>
         public bool NotifyFDTEnabled { get; set; } = true;
+
+        /// <summary>Whether the device supports the oscilloscope: its extra data model holds the scope acquisition.</summary>
+        public bool ScopeSupported
+        {
+            get { return extraDataParametersManager?.GetElement(ScopeAcquisitionPath) != null; }
+        }
 
         /// <summary>Set while the user switches between the standard and the expert mode.</summary>
         public bool ModeChangingBetweenStandardAndExpert { get; set; }

@@ -32,6 +32,9 @@ namespace RENLAVO.SysDev.Architecture
 
         bool NotifyFDTEnabled { get; set; }
 
+        /// <summary>Whether the device supports the oscilloscope.</summary>
+        bool ScopeSupported { get; }
+
         IDeviceBrick GetRootDevice();
 
         bool SynchronousServiceExists(string serviceId);
