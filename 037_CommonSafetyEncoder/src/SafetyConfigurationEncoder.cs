@@ -4,7 +4,6 @@ using System.Linq;
 using System.Text;
 using System.Globalization;
 using System.IO;
-using ArchitectureLayer.Architecture.Bootstrapping;
 using ArchitectureLayer.Architecture;
 using ArchitectureLayer.Architecture.ElementsProvider;
 using ParametersManager.Architecture;

@@ -15,7 +15,8 @@ namespace RENLAVO.FM
         Exclamation = 0,  // Fires an exclamation-point icon.
         Information = 1,  // Fires a message box that contains a symbol consisting of a lowercase letter i in a circle.
         Question = 2,     // Fires a message box that contains a question-mark icon
-        Stop = 3         // Fires a message box that contains a stop sign.
+        Stop = 3,         // Fires a message box that contains a stop sign.
+        IcoInfo = Information  // Another name of Information.
     }
 
 
@@ -35,7 +36,8 @@ namespace RENLAVO.FM
         Ok = 3,  // Fires OK button.
         Cancel = 4,  // Fires cancel button.
         Yes = 5,   // Fires Yes button.
-        No = 6       // Fires No button.
+        No = 6,       // Fires No button.
+        BtOK = Ok     // Another name of Ok.
     }
 
 
@@ -55,6 +57,7 @@ namespace RENLAVO.FM
         YesNo = 4,
         YesNoCancel = 5,
         ContinueCancel = 6,
-        AcceptCancel = 7
+        AcceptCancel = 7,
+        StyleAppModal = Ok // An application-modal box with the OK button.
     }
 }

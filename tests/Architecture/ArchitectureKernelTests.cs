@@ -46,7 +46,7 @@ namespace Dtm.Tests.Architecture
             Assert.Equal("<Chains />", kernel.ReadPS3DBValue("Protocols\\Chains"));
             Assert.Equal(
                 new[] { "Provider.Loading", "Consumer.Loading", "Provider.OnLoadContext", "Consumer.OnLoadContext", "Consumer.PortInitialized:Counter",
-                        "Provider.Initializing", "Consumer.Initializing", "Provider.LoadingData", "Consumer.LoadingData" },
+                        "Provider.Initializing", "Consumer.Initializing" },
                 RecordingBrick.Log);
 
             // An element asked for under the wrong type, or under an unknown id, is null.

@@ -6,7 +6,9 @@ using System.Text;
 using System.Xml;
 using ATS48PlusDtm.Kernel;
 using AtsBasicDtm.Kernel;
+using Jigfdt.COMInterop;
 using Jigfdt.Fdt100;
+using KernelInterfaces.Techno;
 using TechnologicalKernel.DtmCore;
 using Xunit;
 
@@ -35,6 +37,8 @@ namespace Dtm.Tests.Kernel
             Assert.Equal(new[] { "1", "2" }, listed.Select(f => f.GetAttribute("functionId")));
             Assert.Equal(functions, kernel.GetFunctions("<FDT/>"));
             Assert.Contains("name=\"ATS480\"", kernel.GetInformation());
+            // The UI messenger the system device handed on: a request no panel's presenter treats gets no response.
+            Assert.Equal(new UiResponseMessage[] { null }, kernel.SendNoComMessages(new[] { new UiRequestMessage() }));
         }
 
         [Fact]
@@ -45,6 +49,23 @@ namespace Dtm.Tests.Kernel
             Assert.Null(new global::Frame.Frame().StartDtm(kernel));
             Assert.False(kernel.InitNew(DeviceType));
             Assert.Equal("<FDT/>", kernel.GetFunctions("<FDT/>"));
+        }
+
+        [Fact]
+        public void SavedDtm_LoadedAgain_KeepsTheDeviceTypeTheFrameGaveIt()
+        {
+            ATS48PlusDtmKernel kernel = new ATS48PlusDtmKernel();
+            new global::Frame.Frame().StartDtm(kernel);
+            kernel.Config("<FDT><FDTUserInformation userLevel=\"Engineer\" /></FDT>");
+            PropertyBag bag = new PropertyBag();
+            kernel.Save(bag, true, true);
+
+            ATS48PlusDtmKernel loaded = new ATS48PlusDtmKernel();
+            loaded.Load(bag, null);
+            Assert.True(loaded.Environment("tag", new RecordingFrame()));
+            Assert.True(loaded.SetLanguage(1033));
+
+            Assert.Contains("name=\"ATS480\"", loaded.GetInformation());
         }
 
         [Fact]
@@ -87,6 +108,14 @@ namespace Dtm.Tests.Kernel
                 File.Copy(backup, archive, true);
                 File.Delete(backup);
             }
+        }
+
+        private class PropertyBag : UCOMIPropertyBag
+        {
+            private readonly Dictionary<string, object> properties = new Dictionary<string, object>();
+
+            public void Read(string propertyName, out object value, UCOMIErrorLog errorLog) => properties.TryGetValue(propertyName, out value);
+            public void Write(string propertyName, ref object value) => properties[propertyName] = value;
         }
 
         /// <summary>The frame's side of the start: the container and the events it receives.</summary>

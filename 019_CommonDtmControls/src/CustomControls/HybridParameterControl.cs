@@ -1,9 +1,7 @@
 using System;
 using System.ComponentModel;
 using System.Windows.Forms;
-using CommonDtmControls.Extensions;
 using CommonDtmShared.Common;
-using CommonDtmShared.UI.Extensions;
 using Operate.Common;
 using Operate.HMIControls;
 using Label = Operate.HMIControls.Label;
@@ -117,7 +115,7 @@ namespace CommonDtmControls.CustomControls
                 this.settingParameterControl.Enter += this.SettingParameterControl_Enter;
                 // For non-numeric types, ValueIncremented, ValueDecremented and
                 // ControlNotValidatedChanged never fire.
-                if (this.settingParameterControl.ValueControlType == ValueControlType.Numeric)
+                if (this.settingParameterControl.ValueControlType == ValueControlType.NumericUpDown)
                 {
                     this.settingParameterControl.NumericNotValidatedChanged += this.SettingParameterControl_NumericNotValidatedChanged;
                     this.settingParameterControl.NumericIncremented += this.SettingParameterControl_NumericIncremented;

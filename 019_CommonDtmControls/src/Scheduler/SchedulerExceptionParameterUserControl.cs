@@ -3,10 +3,8 @@ using System.ComponentModel;
 using System.Linq;
 using System.Windows.Forms;
 using CommonDtmControls.CustomControls;
-using CommonDtmControls.Common;
 using GUILibraryInterfaces;
 using GUILibraryInterfaces.Common;
-using GUILibraryInterfaces.Common.InterfaceModel;
 using CommonDtmShared;
 using CommonDtmShared.Scheduler;
 

@@ -1,14 +1,51 @@
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Xml;
+using ArchitectureLayer.Kernel;
+using ParametersManager.Architecture;
+using ParametersManager.Valorizations.Attributes;
+using ParametersManager.Valorizations.Configurations;
+using RENLAVO.SysDev.System;
+
 namespace RENLAVO.SysDev.Architecture
 {
     /// <summary>
     /// The system device: the root of the devices tree and the owner of the system services. Its
     /// applicative states are attributes of its extra data parameters model.
+    /// The topology is edited in the configuration MDL#Topology|CFG#System_Temp of its parameters
+    /// model: each device is a configuration CFG#Id_Temp under its parent's, whose attribute
+    /// DeviceModuleToLoad names the module folder of the device (e.g. "data\Drive.V1", which holds
+    /// a modules.config.xml). ApplyTopology loads each named module as the device's module
+    /// (DEV#Drive, DEV#Drive$DEV#OB1 ...) and unloads the modules of the devices that left.
     /// </summary>
     public class SystemDeviceBrick : DeviceBrick
     {
         private const string SynchronizedPath = "MDL#Environment|CFG#States|CFG#ApplicativeStates|PRM#Synchronized|ATB#value";
         private const string TopologyCreatedPath = "MDL#Environment|CFG#States|CFG#ApplicativeStates|ATB#TopologyCreated";
+        private const string IsPS3FdtPath = "MDL#Environment|CFG#States|CFG#ApplicativeStates|ATB#IsPS3Fdt";
         private const string Synchronized = "YES";
+
+        private const string EditedTopologyPath = "MDL#Topology|CFG#System_Temp";
+        private const string DeviceModuleToLoadAttribute = "|ATB#DeviceModuleToLoad";
+        private const string EditedConfigurationSuffix = "_Temp";
+        private const string DeviceModulePrefix = "DEV#";
+        private const string ModulesConfigurationFile = "modules.config.xml";
+        private const string TopologyServiceId = "TopologyService";
+
+        private const string ConversionModuleId = "DeviceConversionModule";
+        private const string ConversionModulePath = @"data\DeviceConversionModule";
+
+        /// <summary>The devices of the applied topology: module id, module folder.</summary>
+        private readonly Dictionary<string, string> topologyDevices = new Dictionary<string, string>();
+
+        private bool editingNewTopology;
+
+        /// <summary>The parameters manager of the device conversion module, while it is loaded.</summary>
+        public IParametersManagerPort deviceConversionPMPort;
+
+        /// <summary>Raised when ApplyTopology has loaded the devices of the topology.</summary>
+        public event TopologyApplied TopologyApplied;
 
         /// <summary>Whether the DTM is connected to the device and its data are synchronized.</summary>
         public bool IsInSynchroMode
@@ -22,10 +59,164 @@ namespace RENLAVO.SysDev.Architecture
             get { return ExtraDataParametersManager.GetAttribute(TopologyCreatedPath).AsBoolean(); }
         }
 
+        /// <summary>Whether a topology has been applied since the system device was loaded.</summary>
+        public bool IsTopologyInitialized { get; private set; }
+
+        /// <summary>Set while the models of the devices load the labels of another language.</summary>
+        public bool IsLoadingTranslations { get; set; }
+
+        /// <summary>Whether the DTM runs in the product's own FDT frame.</summary>
+        public bool IsPS3FDT()
+        {
+            IAttribute isPS3Fdt = ExtraDataParametersManager?.GetAttribute(IsPS3FdtPath);
+            return isPS3Fdt != null && isPS3Fdt.AsBoolean();
+        }
+
+        /// <summary>The functions the user could start are suspended during a transfer, and restored after it.</summary>
+        public void ChangeUserActionsStateDuringTransfer(bool transferInProgress)
+        {
+            if (transferInProgress)
+            {
+                functionManager?.SuspendAllFunctions();
+            }
+            else
+            {
+                functionManager?.RestoreAllFunctions();
+            }
+        }
+
         /// <summary>The system device is under no other device.</summary>
         protected override DeviceBrick FindParentDevice()
         {
             return null;
         }
+
+        #region Topology
+
+        /// <summary>
+        /// Opens an edit of the topology: a new topology replaces every device when it is applied,
+        /// while an edited one keeps the devices whose module did not change.
+        /// </summary>
+        public void PrepareForEditTopology(bool newTopology)
+        {
+            editingNewTopology = newTopology;
+        }
+
+        /// <summary>
+        /// Unloads the devices that left the edited topology (or all of them for a new topology)
+        /// and loads the ones that joined it, telling the TopologyService before and after;
+        /// then marks the topology created and, when asked, raises TopologyApplied.
+        /// </summary>
+        public void ApplyTopology(bool notifyTopologyApplied)
+        {
+            Dictionary<string, string> devices = new Dictionary<string, string>();
+            ReadTopologyDevices(parametersManager?.GetElement(EditedTopologyPath) as Configuration, string.Empty, devices);
+
+            Dictionary<string, string> devicesToBeUnloaded = topologyDevices
+                .Where(d => editingNewTopology || !devices.ContainsKey(d.Key) || devices[d.Key] != d.Value)
+                .ToDictionary(d => d.Key, d => d.Value);
+            Dictionary<string, string> devicesToBeLoaded = devices
+                .Where(d => !topologyDevices.ContainsKey(d.Key) || devicesToBeUnloaded.ContainsKey(d.Key))
+                .ToDictionary(d => d.Key, d => d.Value);
+
+            NotifyTopologyService(TopologyServiceType.BeforeTopologyUpdate, devicesToBeUnloaded, devicesToBeLoaded);
+            foreach (string moduleId in devicesToBeUnloaded.Keys.OrderByDescending(Depth))
+            {
+                ((ArchitectureKernel)kernel).UnloadModule(moduleId);
+                topologyDevices.Remove(moduleId);
+            }
+            foreach (KeyValuePair<string, string> device in devicesToBeLoaded.OrderBy(d => Depth(d.Key)))
+            {
+                LoadModule(device.Key, device.Value);
+                topologyDevices[device.Key] = device.Value;
+            }
+            NotifyTopologyService(TopologyServiceType.AfterTopologyUpdate, devicesToBeUnloaded, devicesToBeLoaded);
+
+            editingNewTopology = false;
+            ExtraDataParametersManager?.GetAttribute(TopologyCreatedPath)?.ChangeFrom(this, true, true);
+            IsTopologyInitialized = true;
+            if (notifyTopologyApplied)
+            {
+                TopologyApplied?.Invoke();
+            }
+        }
+
+        /// <summary>Adds the devices under a configuration of the edited topology: module id, first module named.</summary>
+        private void ReadTopologyDevices(Configuration configuration, string parentModuleId, Dictionary<string, string> devices)
+        {
+            if (configuration == null)
+            {
+                return;
+            }
+            foreach (IConfiguration device in configuration.GetSubConfigurations())
+            {
+                string deviceId = device.Id.EndsWith(EditedConfigurationSuffix) ? device.Id.Substring(0, device.Id.Length - EditedConfigurationSuffix.Length) : device.Id;
+                string moduleId = (parentModuleId.Length == 0 ? string.Empty : parentModuleId + "$") + DeviceModulePrefix + deviceId;
+                ListOfStringsAttribute modules = parametersManager.GetAttribute(device.Path + DeviceModuleToLoadAttribute) as ListOfStringsAttribute;
+                string module = modules?.Values.FirstOrDefault();
+                if (module != null)
+                {
+                    devices[moduleId] = module;
+                }
+                ReadTopologyDevices(device as Configuration, module != null ? moduleId : parentModuleId, devices);
+            }
+        }
+
+        private static int Depth(string moduleId)
+        {
+            return moduleId.Count(c => c == '$');
+        }
+
+        private void NotifyTopologyService(TopologyServiceType notice, Dictionary<string, string> unloaded, Dictionary<string, string> loaded)
+        {
+            if (SynchronousServiceExists(TopologyServiceId))
+            {
+                ExecuteSynchronousDeviceService(TopologyServiceId, notice, unloaded, loaded);
+            }
+        }
+
+        /// <summary>Loads the modules configuration of a module folder under the given module id.</summary>
+        private void LoadModule(string moduleId, string moduleFolder)
+        {
+            string path = moduleFolder + @"\" + ModulesConfigurationFile;
+            XmlDocument modules = new XmlDocument { XmlResolver = null };
+            if (kernel.FilesManager.DataFolderZipped)
+            {
+                using (StreamReader reader = kernel.FilesManager.BuildStreamReader(path))
+                {
+                    modules.Load(reader);
+                }
+            }
+            else
+            {
+                modules.Load(kernel.GetFullAbsoluteDataPath(null, path));
+            }
+            foreach (XmlElement module in modules.DocumentElement.SelectNodes("Module"))
+            {
+                module.SetAttribute("id", moduleId);
+            }
+            ((ArchitectureKernel)kernel).LoadModules(modules);
+        }
+
+        #endregion
+
+        #region Device conversion
+
+        /// <summary>Loads the device conversion module, whose parameters manager holds the models of the DTM to convert.</summary>
+        public void LoadConversionModule()
+        {
+            UnloadConversionModule();
+            LoadModule(ConversionModuleId, ConversionModulePath);
+            deviceConversionPMPort = kernel.ElementsProvider.GetElements<ParametersManagerBrick>()
+                .FirstOrDefault(brick => brick.ModuleId == ConversionModuleId)?.parameterManagerPort;
+        }
+
+        public void UnloadConversionModule()
+        {
+            deviceConversionPMPort = null;
+            ((ArchitectureKernel)kernel).UnloadModule(ConversionModuleId);
+        }
+
+        #endregion
     }
 }

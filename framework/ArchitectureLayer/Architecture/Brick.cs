@@ -6,7 +6,7 @@ namespace ArchitectureLayer.Architecture
     /// <summary>
     /// A piece of a module that the kernel creates from the modules configuration. The kernel
     /// drives its life: Loading (with its BrickDefinition), OnLoadContext, the binding of its
-    /// consumed ports (PortInitialized), Initializing, LoadingData, Start; and at the end Stop,
+    /// consumed ports (PortInitialized), Initializing, LoadingData (saved data only), Start; and at the end Stop,
     /// BeforeRelease, PortReleasing, Releasing. Saving writes its data into the saved document.
     /// </summary>
     public abstract class Brick : IArchitectureElement
@@ -99,7 +99,7 @@ namespace ArchitectureLayer.Architecture
         /// <summary>Called once the consumed ports are bound.</summary>
         protected abstract void Initializing();
 
-        /// <summary>Called with the data the brick saved last time, or null.</summary>
+        /// <summary>Called with the data the brick saved last time; not called when there is none.</summary>
         protected abstract void LoadingData(XmlElement dataElement);
 
         protected abstract void Saving(XmlElement savedDataElement);

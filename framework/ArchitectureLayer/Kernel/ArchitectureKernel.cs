@@ -198,7 +198,10 @@ namespace ArchitectureLayer.Kernel
                 {
                     XmlElement data = savedData?.DocumentElement?.SelectNodes("Element").Cast<XmlElement>()
                         .FirstOrDefault(e => e.GetAttribute("id") == brick.Brick.FullId);
-                    brick.Brick.LoadData(data);
+                    if (data != null)
+                    {
+                        brick.Brick.LoadData(data);
+                    }
                 }
                 foreach (LoadedBrick brick in loaded)
                 {

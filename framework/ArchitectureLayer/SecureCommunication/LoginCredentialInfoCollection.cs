@@ -24,6 +24,12 @@ namespace ArchitectureLayer.SecureCommunication
             }
         }
 
+        /// <summary>The default entry: the slot that a login without a given slot (SlotId.None) uses.</summary>
+        public LoginCredentialInfo GetLoginCredentialInfo()
+        {
+            return GetLoginCredentialInfo(SlotId.None);
+        }
+
         /// <summary>Records the device channel that a slot's secure requests go to.</summary>
         public void UpdateLoginCredentialInfo(uint channelId, SlotId slotId)
         {

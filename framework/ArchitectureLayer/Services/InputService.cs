@@ -16,6 +16,12 @@ namespace ArchitectureLayer.Services
             return EncodeResult(ExecuteService(DecodeParameters(arguments)));
         }
 
+        /// <summary>Stops the decoding of arguments that their schema refuses.</summary>
+        protected static void _OnSchemaValidationFailed(object sender, global::System.Xml.Schema.ValidationEventArgs e)
+        {
+            throw new global::System.Xml.Schema.XmlSchemaValidationException("The service arguments do not match their schema: " + e.Message, e.Exception);
+        }
+
         protected abstract object[] DecodeParameters(object[] parameters);
 
         protected abstract object[] ExecuteService(object[] parameters);

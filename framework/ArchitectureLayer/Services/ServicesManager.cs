@@ -158,6 +158,10 @@ namespace ArchitectureLayer.Services
 
         private bool Start(AsynchronousService service, IAsynchronousServiceLauncher launcher, object[] arguments)
         {
+            if (service.checkAuthorization && !Authorized(service.Id, arguments))
+            {
+                return false;
+            }
             ServiceRun run;
             lock (sync)
             {
@@ -185,6 +189,17 @@ namespace ArchitectureLayer.Services
                 run.Begin();
             }
             return accepted;
+        }
+
+        /// <summary>
+        /// Asks the "CheckIsServiceAuthorized" service, when one is registered, whether a service
+        /// may start: it answers { true, ServiceResult } for { serviceId, arguments }.
+        /// </summary>
+        private bool Authorized(string serviceId, object[] arguments)
+        {
+            SynchronousService authorization = Find<SynchronousService>("CheckIsServiceAuthorized", null, true);
+            object[] answer = authorization?.Execute(serviceId, arguments);
+            return answer == null || answer.Length < 2 || !(answer[1] is ServiceResult) || (ServiceResult)answer[1] == ServiceResult.ServiceAccepted;
         }
 
         private void EndRun(ServiceRun run)

@@ -7,8 +7,6 @@ namespace ArchitectureLayer.Services
     /// </summary>
     public abstract class SynchronousService : Service
     {
-        private readonly object executionLock = new object();
-
         protected SynchronousService(string serviceId, IServiceOwner serviceOwner)
             : base(serviceId, serviceOwner)
         {
@@ -32,13 +30,10 @@ namespace ArchitectureLayer.Services
             Initialized = false;
         }
 
-        /// <summary>Runs DoExecute; two callers never run the same service at once.</summary>
+        /// <summary>Runs the service on the caller's thread.</summary>
         public object[] Execute(params object[] arguments)
         {
-            lock (executionLock)
-            {
-                return DoExecute(arguments);
-            }
+            return DoExecute(arguments);
         }
 
         internal bool Init()

@@ -189,6 +189,12 @@ namespace GUILibraryInterfaces.BaseClassContainer
             helpEventArgs.Cancel = hmiPresenter != null && hmiPresenter.ShowHelp2(panelId);
         }
 
+        /// <summary>Asks the business side to show the help of a key; true when it did.</summary>
+        protected bool ShowHelp(string helpKey)
+        {
+            return hmiPresenter != null && hmiPresenter.ShowHelp2(helpKey);
+        }
+
         protected override void OnHelpRequested(HelpEventArgs hevent)
         {
             var helpEventArgs = new CancelEventArgs();

@@ -13,6 +13,6 @@ namespace UIMessagesLibrary.UISpecificMessages
 
         public string InfoId { get; set; }
 
-        public object arguments { get; set; }
+        public object[] arguments { get; set; }
     }
 }

@@ -172,6 +172,14 @@ namespace ParametersManager.Valorizations.Attributes
             return this.Display(this.StoredPersistedValue);
         }
 
+        public string PersistedValueAsHexString()
+        {
+            object persisted = this.StoredPersistedValue;
+            bool integral = persisted is byte || persisted is sbyte || persisted is short || persisted is ushort
+                || persisted is int || persisted is uint || persisted is long || persisted is ulong;
+            return integral ? ((IFormattable)persisted).ToString("X", CultureInfo.InvariantCulture) : this.PersistedValueAsString();
+        }
+
         public bool AsBoolean()
         {
             object current = this.AsObject();
@@ -209,8 +217,15 @@ namespace ParametersManager.Valorizations.Attributes
         }
 
         /// <summary>Hexadecimal text of the value, most significant byte first for numbers.</summary>
+        /// <summary>An integral value as hex without leading zeros ("0" for zero), as its callers compare it; other values as the hex of their bytes.</summary>
         public string AsHexString()
         {
+            object current = this.AsObject();
+            if (current is byte || current is sbyte || current is short || current is ushort
+                || current is int || current is uint || current is long || current is ulong)
+            {
+                return ((IFormattable)current).ToString("X", CultureInfo.InvariantCulture);
+            }
             byte[] bytes = this.AsBytes();
             if (BitConverter.IsLittleEndian && !(this.AsObject() is string))
             {

@@ -39,6 +39,9 @@ namespace ParametersManager.Valorizations.Attributes
 
         string PersistedValueAsDisplayedValue();
 
+        /// <summary>Hexadecimal text of the persisted value, without leading zeros ("0" for zero).</summary>
+        string PersistedValueAsHexString();
+
         bool ChangeFrom(object sender, object newValue);
 
         bool ChangeFrom(object sender, object newValue, bool persist);

@@ -123,6 +123,13 @@ namespace ParametersManager.Valorizations.Groups
             return removed;
         }
 
+        /// <summary>Removes the parameter known by this local id; false when the group has none.</summary>
+        public bool RemoveParameter(string localId)
+        {
+            IParameter parameter;
+            return this.GetParametersByLocalId().TryGetValue(localId, out parameter) && this.RemoveParameter(parameter);
+        }
+
         public void AddSubGroup(IGroup subGroup)
         {
             lock (this.parameters)

@@ -53,6 +53,8 @@ namespace ParametersManager.Valorizations.Groups
 
         bool RemoveParameter(IParameter parameter);
 
+        bool RemoveParameter(string localId);
+
         void AddSubGroup(IGroup subGroup);
 
         bool RemoveSubGroup(IGroup subGroup);

@@ -1,6 +1,7 @@
 using ArchitectureLayer.Architecture.ElementsProvider;
 using ArchitectureLayer.SecureCommunication;
 using ArchitectureLayer.Services;
+using CyberSecurityCodeSignVerifier;
 using DD.CertificateManager.PersistenceManagement;
 using RENLAVO.SysDev.Architecture;
 using System;
