@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using System.Threading;
 using System.Xml;
@@ -125,10 +126,12 @@ namespace Dtm.Tests.Architecture.SampleServices
     {
         private int steps;
         private int limit;
+        private object[] arguments;
         public CountingLoop(IServiceOwner owner) : base("Counting", owner) { }
 
         public override bool BeforeRun(params object[] arguments)
         {
+            this.arguments = arguments;
             steps = 0;
             limit = (int)arguments[0];
             ChangeWaitTime(1);
@@ -137,6 +140,10 @@ namespace Dtm.Tests.Architecture.SampleServices
 
         protected override void DoOneStep()
         {
+            if (arguments.Length > 1)
+            {
+                throw (Exception)arguments[1];
+            }
             if (++steps == limit)
             {
                 Stop();

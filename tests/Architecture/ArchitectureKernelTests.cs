@@ -168,6 +168,15 @@ namespace Dtm.Tests.Architecture
             Assert.Equal(new object[] { 3, false }, launcher.Result);
             Assert.False(kernel.ServicesManager.IsRunning("Counting"));
 
+            // A step that throws ends the run as interrupted; the error goes to the kernel's listeners.
+            string error = null;
+            ((ServicesManager)kernel.ServicesManager).ErrorNotified += (level, message) => error = message;
+            LoopLauncher failing = new LoopLauncher();
+            Assert.True(kernel.ServicesManager.Start("Counting", consumer, failing, 3, new InvalidOperationException("link lost")));
+            Assert.True(failing.Finished.WaitOne(5000));
+            Assert.Equal(new object[] { 0, true }, failing.Result);
+            Assert.Equal("Counting: link lost", error);
+
             // BeforeRun refusing means no run and no report.
             Assert.False(kernel.ServicesManager.Start("Counting", consumer, new LoopLauncher(), -1));
             kernel.Release();

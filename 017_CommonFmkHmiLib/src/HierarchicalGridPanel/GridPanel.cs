@@ -10,15 +10,11 @@ using GUILibraryInterfaces.Common.PropertyModel;
 using GUILibraryInterfaces.DataObjects;
 using GUILibraryInterfaces.DataObjects.Common;
 using GUILibraryInterfaces.DataObjects.ExtPSGridGrouplingModel;
-using GUILibraryInterfaces.DataObjects.Help;
 using GUILibraryInterfaces.DataObjects.HierarchicalGridPanel;
-using GUILibraryInterfaces.DataObjects.TreeViewScreenPanel;
 using GUILibraryInterfaces.DirectLink;
 using GUILibraryInterfaces.FunctionalPanel;
 using GUILibraryInterfaces.UIPresenter;
 using Syncfusion.Windows.Forms;
-using Syncfusion.Windows.Forms.Grid.Grouping;
-using Syncfusion.Windows.Forms.Tools;
 
 using System.Drawing;
 using System.Windows.Forms;

@@ -58,17 +58,34 @@ namespace ArchitectureLayer.Services
                 catch (Exception exception)
                 {
                     Interrupt();
-                    service.kernel?.ServicesManager.NotifyError(ErrorLevel.Error, service.Id + ": " + exception.Message);
+                    Report(exception);
                 }
                 result = service.AfterRun(interrupted, arguments);
+            }
+            catch (Exception exception)
+            {
+                Report(exception);
             }
             finally
             {
                 service.CurrentRun = null;
                 ReleaseWaiters();
                 ended(this);
+            }
+            try
+            {
                 launcher?.NotifyAsynchronousServiceExecutionFinished(service.Id, service.ServiceOwner, result);
             }
+            catch (Exception exception)
+            {
+                Report(exception);
+            }
+        }
+
+        /// <summary>An exception of the run's thread goes to the kernel's errors, not out of the thread.</summary>
+        private void Report(Exception exception)
+        {
+            service.kernel?.ServicesManager.NotifyError(ErrorLevel.Error, service.Id + ": " + exception.Message);
         }
 
         /// <summary>The run is to end as soon as it can; AfterRun then learns it was interrupted.</summary>
