@@ -7,7 +7,7 @@ dotnet build tests/Dtm.Tests.csproj -nologo -v q -clp:ErrorsOnly
 runner="$(find "${NUGET_PACKAGES:-$HOME/.nuget/packages}/xunit.runner.console/2.9.3/tools/net48" -name xunit.console.exe | head -1)"
 result="$(mktemp)"
 status=0
-xvfb-run -a mono "$runner" tests/bin/Debug/net48/Dtm.Tests.dll -noappdomain -nologo -xml "$result" || status=$?
+xvfb-run -a mono "$runner" tests/bin/Debug/net48/Dtm.Tests.dll -noappdomain -nologo -parallel none -xml "$result" || status=$?
 python3 - "$result" <<'PY'
 import sys, xml.etree.ElementTree as ET
 a = ET.parse(sys.argv[1]).getroot().find('assembly')

@@ -10,6 +10,7 @@ using AtsOptimumInterpreter.Properties;
 using ArchitectureLayer.Architecture;
 using ArchitectureLayer.Services;
 using CommonDtmShared.Common;
+using WrapperFunctions = AtsBasicInterpreter.WrapperFunctions;
 
 
 namespace AtsOptimumInterpreter
@@ -334,7 +335,7 @@ namespace AtsOptimumInterpreter
                 {
                     if (isWrapperAndGpFilesValid)
                     {
-                        WrapperFunctions.is_signed(mParamterManagement, out isSigned, sMnemo);
+                        WrapperFunctions.is_signed(mParamterManagement, ref isSigned, sMnemo);
                     }
                 }
             }
@@ -532,7 +533,7 @@ namespace AtsOptimumInterpreter
                 lock (accessLock)
                 {
                     var numberOfDecimals = 0;
-                    WrapperFunctions.get_number_of_decimals(mParamterManagement, out numberOfDecimals, sMnemo);
+                    WrapperFunctions.get_number_of_decimals(mParamterManagement, ref numberOfDecimals, sMnemo);
                     nbDecimals = Convert.ToUInt32(numberOfDecimals);
                 }
             }
@@ -568,7 +569,7 @@ namespace AtsOptimumInterpreter
                         lock (accessLock)
                         {
                             var numberOfDecimals = 0;
-                            WrapperFunctions.get_number_of_decimals(mParamterManagement, out numberOfDecimals, sMnemo);
+                            WrapperFunctions.get_number_of_decimals(mParamterManagement, ref numberOfDecimals, sMnemo);
                             nbDecimals = Convert.ToUInt32(numberOfDecimals);
                         }
                     }
@@ -767,7 +768,7 @@ namespace AtsOptimumInterpreter
                 case AtlasParameter.EnumType.List:
                 case AtlasParameter.EnumType.ListField:
                     var pBuffer = IntPtr.Zero;
-                    if (isWrapperAndGpFilesValid && WrapperFunctions.get_possible_list_values(mParamterManagement, out nValues, out pBuffer, param.Mnemo))
+                    if (isWrapperAndGpFilesValid && WrapperFunctions.get_possible_list_values(mParamterManagement, ref nValues, ref pBuffer, param.Mnemo))
                     {
                         if (nValues > 0)
                         {
@@ -794,7 +795,7 @@ namespace AtsOptimumInterpreter
             // Initialize the return value
             var bGetAuthorized = false;
 
-            if (isWrapperAndGpFilesValid && WrapperFunctions.get_number_of_mixed_mnemonics(mParamterManagement, out nValues, param.Mnemo))
+            if (isWrapperAndGpFilesValid && WrapperFunctions.get_number_of_mixed_mnemonics(mParamterManagement, ref nValues, param.Mnemo))
             {
                 // idem starts true only when the count matches the cached set, and it is cleared
                 // as soon as a returned mnemonic is not already a key.
@@ -803,7 +804,7 @@ namespace AtsOptimumInterpreter
                 {
                     ushort nValue = 0;
                     var sMnemo = String.Empty;
-                    var pBuffer = WrapperFunctions.get_one_mixed_specific_value(mParamterManagement, out nValue, i, param.Mnemo);
+                    var pBuffer = WrapperFunctions.get_one_mixed_specific_value(mParamterManagement, ref nValue, i, param.Mnemo);
                     if (pBuffer != IntPtr.Zero)
                     {
                         sMnemo = Marshal.PtrToStringAnsi(pBuffer);
@@ -850,7 +851,7 @@ namespace AtsOptimumInterpreter
                 (parameter.Type == AtlasParameter.EnumType.Mix))
             {
                 var buffer = IntPtr.Zero;
-                WrapperFunctions.get_unit_mnemonic(mParamterManagement, parameter.Mnemo, out buffer);
+                WrapperFunctions.get_unit_mnemonic(mParamterManagement, parameter.Mnemo, ref buffer);
                 if (buffer != IntPtr.Zero)
                 {
                     var unitMnemo = Marshal.PtrToStringAnsi(buffer);
@@ -924,7 +925,7 @@ namespace AtsOptimumInterpreter
             var retVal = false;
 
             uint value = 0;
-            if (isWrapperAndGpFilesValid && WrapperFunctions.read_value(mParamterManagement, out value, parameter.Mnemo))
+            if (isWrapperAndGpFilesValid && WrapperFunctions.read_value(mParamterManagement, ref value, parameter.Mnemo))
             {
                 parameter.CurrentValue = Unformat(value, parameter);
 
@@ -941,7 +942,7 @@ namespace AtsOptimumInterpreter
             var retVal = false;
 
             uint value = 0;
-            if (isWrapperAndGpFilesValid && WrapperFunctions.get_default_value(mParamterManagement, out value, parameter.Mnemo))
+            if (isWrapperAndGpFilesValid && WrapperFunctions.get_default_value(mParamterManagement, ref value, parameter.Mnemo))
             {
                 parameter.DefaultValue = Unformat(value, parameter);
                 retVal = true;
@@ -957,7 +958,7 @@ namespace AtsOptimumInterpreter
             var nbDecimal = 0;
             if (isWrapperAndGpFilesValid)
             {
-                retVal = WrapperFunctions.get_number_of_decimals(mParamterManagement, out nbDecimal, parameter.Mnemo);
+                retVal = WrapperFunctions.get_number_of_decimals(mParamterManagement, ref nbDecimal, parameter.Mnemo);
                 parameter.NbDecimal = (uint) nbDecimal;
                
                 // Rewrites the unit as its part before the first underscore plus a scale suffix.
@@ -990,7 +991,7 @@ namespace AtsOptimumInterpreter
             var retVal = false;
 
             uint nMinVal = 0, nMaxVal = 0;
-            if (isWrapperAndGpFilesValid && WrapperFunctions.get_range(mParamterManagement, out nMinVal, out nMaxVal, parameter.Mnemo) &&
+            if (isWrapperAndGpFilesValid && WrapperFunctions.get_range(mParamterManagement, ref nMinVal, ref nMaxVal, parameter.Mnemo) &&
                 UpdateType(parameter))
             {
                 parameter.MinimumValue = Unformat(nMinVal, parameter);
@@ -1007,7 +1008,7 @@ namespace AtsOptimumInterpreter
             var nType1 = 0;
             var nType2 = 0;
             var nType3 = 0;
-            if (isWrapperAndGpFilesValid && WrapperFunctions.get_types(mParamterManagement, out nType1, out nType2, out nType3, parameter.Mnemo))
+            if (isWrapperAndGpFilesValid && WrapperFunctions.get_types(mParamterManagement, ref nType1, ref nType2, ref nType3, parameter.Mnemo))
             {
                 switch (nType1)
                 {
@@ -1032,7 +1033,7 @@ namespace AtsOptimumInterpreter
                 }
 
                 var signed = false;
-                WrapperFunctions.is_signed(mParamterManagement, out signed, parameter.Mnemo);
+                WrapperFunctions.is_signed(mParamterManagement, ref signed, parameter.Mnemo);
                 parameter.IsSigned = signed;
                 parameter.ValueType = parameter.IsSigned ? AtlasParameter.EnumValueType.Signed : AtlasParameter.EnumValueType.Unsigned; 
                 retVal = true;
@@ -1063,7 +1064,7 @@ namespace AtsOptimumInterpreter
                 if (isWrapperAndGpFilesValid)
                 {
                     var pBuffer = IntPtr.Zero;
-                    WrapperFunctions.get_one_list_mnemonic(mParamterManagement, iIndex, param.Mnemo, out pBuffer);
+                    WrapperFunctions.get_one_list_mnemonic(mParamterManagement, iIndex, param.Mnemo, ref pBuffer);
                     if (pBuffer != IntPtr.Zero)
                     {
                         var value = Marshal.PtrToStringAnsi(pBuffer);

@@ -43,13 +43,18 @@ namespace AtsOptimumDtmModel
             /// <summary>
             /// Atlas parameter is a multiple list
             /// </summary>
-            MultipleList
+            MultipleList,
+
+            Num = Numerical,
+            Mix = Mixed,
+            Both = Register,
+            ListField = MultipleList
         }
 
         /// <summary>
         /// Internal type of the parameter
         /// </summary>
-        public enum EnumValueType { ShortValue, UnsignedShortValue }
+        public enum EnumValueType { ShortValue, UnsignedShortValue, Signed = ShortValue, Unsigned = UnsignedShortValue }
         #endregion
 
         #region private properties

@@ -79,6 +79,16 @@ namespace AtsOptimumDtmModel
         /// Gets or sets device name
         /// </summary>
         public string DeviceName { get; set; }
+
+        /// <summary>
+        /// Gets or sets the names the available references are displayed under
+        /// </summary>
+        public List<string> AvailableReferenceDisplayName { get; set; }
+
+        /// <summary>
+        /// Gets or sets the reference displayed for the chosen one
+        /// </summary>
+        public string DisplayedReference { get; set; }
         #endregion
 
         #region constructor
@@ -93,6 +103,7 @@ namespace AtsOptimumDtmModel
             this.AvailableMaxCurrent = new List<string>();
             this.AvailableOptionCards = new List<string>();
             this.AvailableReferenceList = new List<string>();
+            this.AvailableReferenceDisplayName = new List<string>();
         }
         #endregion
     }

@@ -63,7 +63,7 @@ namespace ZenbeLio.OB.SafetyServices.Services
 				// validation is refused.
 				var safetyEnabled = _safetyParameterModel?.GetConfiguration("SafetyParameters")?.GetParameter("SC29")?.GetAttribute("Value");
 				//check if safety functionnality is enabled before testing mandatory params
-				if (safetyEnabled != default(IExtendedAttribute) && !safetyEnabled.AsObject().Equals("0"))
+				if (safetyEnabled != default(IExtendedAttribute) && !safetyEnabled.AsObject().ToString().Equals("0"))
 				{
 					var sectionGroups = _safetyParameterModel?.GetGroup("SectionsParamsList")?.GetSubgroups();
 

@@ -5,17 +5,16 @@ using ArchitectureLayer.Services;
 using System.Xml;
 using ArchitectureLayer;
 using ParametersManager.Valorizations;
-using ParametersManager.Valorizations.Articles;
 using System.IO;
 using ParametersManager.Valorizations.Attributes;
 using ParametersManager.Valorizations.Groups;
 using ParametersManager.Architecture;
 using ParametersManager.Valorizations.Parameters;
 using RENLAVO.SysDev.Architecture;
-using ParametersManager.Valorizations.Values;
 using System.Drawing;
 using ParametersManager.Valorizations.Configurations;
 using ParametersManager.Valorizations.Model;
+using ZenbeLio.OB.Profinet.CAL.V2.ServicesV1.Print;
 
 namespace ZenbeLio.OB.dPAC.ServicesV1
 {

@@ -91,13 +91,19 @@ namespace AtsBasicDtmModel
             List,
             Mixed,
             Register,
-            MultipleList
+            MultipleList,
+            Numeric = Numerical,
+            MappedList = List,
+            MixedList = Mixed,
+            SpecificList = MultipleList
         }
 
         public enum EnumValueType
         {
             ShortValue,
             UnsignedShortValue,
+            SignedValue = ShortValue,
+            UnsignedValue = UnsignedShortValue
         }
     }
 }

@@ -1,4 +1,3 @@
-using CommonDtmShared.Common.Cryptographic;
 using CommonDtmShared.Common;
 using System.Collections.Generic;
 using System.Windows.Forms;

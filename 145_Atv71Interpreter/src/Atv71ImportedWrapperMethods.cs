@@ -263,5 +263,14 @@ namespace Atv71Interpreter
         #endregion DICO BLOCK
 
         #endregion DICO
+
+        /// <summary>The parameter type codes get_types reports.</summary>
+        public enum EnumRsxParamType { C_UNDEFINED = 0, C_NUM = 1, C_LIST = 2, C_MIXED = 3, C_REG = 4, C_MULTLIST = 5, C_BIT = 6 }
+
+        /// <summary>The safeguard codes get_types reports, as Parameter.EnumSafetyType numbers them.</summary>
+        public enum EnumRsxSafeguardType { C_SG_MON = 1, C_SG_SET = 2, C_SG_CONF = 3, C_SG_CMD = 4, C_SG_IDENT = 5 }
+
+        /// <summary>The storage codes get_types reports, as Parameter.EnumStorageType numbers them.</summary>
+        public enum EnumRsxStorageType { C_SAV_EEP_CUS = 1, C_SAV_EEP_POW = 2, C_SAV_EEP_CTRL = 3 }
     }
 }

@@ -55,7 +55,9 @@ namespace Atv71Interpreter
         public enum EnumValueType
         {
             ShortValueType=0,
-            UnsignedShortValueType=1
+            UnsignedShortValueType=1,
+            Signed = ShortValueType,
+            Unsigned = UnsignedShortValueType
         }
 
         public enum EnumType

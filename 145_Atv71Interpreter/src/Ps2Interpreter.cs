@@ -6,8 +6,6 @@ using System.IO.IsolatedStorage;
 using System.Reflection;
 using System.Runtime.InteropServices;
 using ArchitectureLayer.Architecture;
-using ParametersManager.Languages;
-using ParametersManager.Parameters;
 
 namespace Atv71Interpreter
 {

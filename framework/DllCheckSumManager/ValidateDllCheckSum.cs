@@ -41,6 +41,19 @@ namespace DllCheckSumManager
             return true;
         }
 
+        /// <summary>True when the library of that file name is one whose released file is known.</summary>
+        public bool IsKnownDLL(string dllName)
+        {
+            return dllName != null && ThirdPartyDllHashes.ContainsKey(dllName);
+        }
+
+        /// <summary>True when the file is the released file of the known library of that name.</summary>
+        public bool ValidateDllChecksum(string filePath, string dllName)
+        {
+            return IsKnownDLL(dllName) && File.Exists(filePath)
+                && string.Equals(ToHex(ComputeHash(filePath)), ThirdPartyDllHashes[dllName], StringComparison.OrdinalIgnoreCase);
+        }
+
         /// <summary>True when the file exists and its SHA-256 is one of the possible keys.</summary>
         public bool ValidateChecksum(string filePath, List<byte[]> possibleHashKeys)
         {

@@ -6,7 +6,6 @@ using System.Text;
 using System.Xml;
 using System.Drawing;
 
-using ArchitectureLayer.Elements;
 using ArchitectureLayer.Services;
 using ParametersManager.Architecture;
 using ParametersManager.Valorizations.Configurations;

@@ -6,12 +6,10 @@ using RENLAVO.FM;
 using RENLAVO.FM.Architecture;
 using RENLAVO.SysDev.Architecture;
 using GUIDeviceLibrary.TopologyPanel2;
-using KernelInterfaces.Gui;
 using KernelInterfaces.Techno;
 using ParametersManager.Architecture;
 using ParametersManager.Valorizations.Attributes;
 using ParametersManager.Valorizations.Parameters;
-using ParametersManager.Valorizations.Sections;
 using RuleEngine;
 using UIMessagesLibrary.UISpecificMessages;
 
@@ -327,7 +325,7 @@ namespace AtsOptimumDtmKernelPresenters.TopologyPanel
             const string CancelButtonIndex = "0";
             var complexDialogueBoxPath = kernel.DomainId + "#FunctionModule#FunctionModule.DD.UserFunctions";
             var functionManagerBrick = kernel.ElementsProvider.GetElement<FunctionsManagerBrick>(complexDialogueBoxPath);
-            var retValue = functionManagerBrick?.DisplayComplexDialogBoxNoBorder("ModifyTopologySafetyDialogBox", false, MsgStyle.Information);
+            var retValue = functionManagerBrick?.DisplayComplexDialogBoxNoBorder("ModifyTopologySafetyDialogBox", false, MsgStyle.OkCancel);
             // The first returned value is the button index; "0" means cancel and nothing is
             // changed.
             if (retValue != null && (retValue[0].ToString() != CancelButtonIndex))

@@ -4,7 +4,6 @@ using AtsBasicDtmModel;
 using AtsBasicDtmModel.TopologyDataModel;
 using RENLAVO.FM.Architecture;
 using GUIDeviceLibrary.TopologyPanel2;
-using KernelInterfaces.Exceptions;
 using KernelInterfaces.Techno;
 using ParametersManager.Valorizations.Attributes;
 using RuleEngine;

@@ -323,7 +323,7 @@ namespace ArchitectureLayer.Kernel
                 string serviceNamespace = services.GetAttribute("namespace");
                 serviceTypes.AddRange(AppDomain.CurrentDomain.GetAssemblies().SelectMany(LoadableTypes)
                     .Where(t => t.Namespace == serviceNamespace && typeof(Service).IsAssignableFrom(t) && !t.IsAbstract
-                                && ((DefaultServiceAttribute)Attribute.GetCustomAttribute(t, typeof(DefaultServiceAttribute), false))?.Enabled == true
+                                && ((DefaultServiceAttribute)Attribute.GetCustomAttribute(t, typeof(DefaultServiceAttribute), true))?.Enabled == true
                                 && OwnerConstructor(t, brick.Brick) != null));
             }
             foreach (XmlElement service in brick.Configuration.SelectNodes("Service"))

@@ -81,14 +81,14 @@ namespace AtsOptimumDtmKernelPresenters.ReferenceFilterRules.RuleFactory
 
             // The key must match the infoId the presenter switches on; a mismatch makes that UI
             // action run nothing.
-            _rulesManagerObj.AddRules("FirmwareVersionRuleContext", firmWareVersionRuleContext);
+            _rulesManagerObj.AddRule("FirmwareVersionRuleContext", firmWareVersionRuleContext);
         }
 
         private void RegisterInternalReferenceRuleContext()
         {
             var internalReferenceRuleContext = new Rules.ReferenceRuleContext(_currentTopology, _firmWareReferenceCollection);
             
-            _rulesManagerObj.AddRules("ReferenceRuleContext", internalReferenceRuleContext);
+            _rulesManagerObj.AddRule("ReferenceRuleContext", internalReferenceRuleContext);
         }
 
 
@@ -96,7 +96,7 @@ namespace AtsOptimumDtmKernelPresenters.ReferenceFilterRules.RuleFactory
         {
             var maxCurrentRuleContext = new Rules.MaxCurrentRuleContext(_currentTopology, _firmWareReferenceCollection);
 
-            _rulesManagerObj.AddRules("MaxCurrentRuleContext", maxCurrentRuleContext);
+            _rulesManagerObj.AddRule("MaxCurrentRuleContext", maxCurrentRuleContext);
         }
 
         private void RegisterSearchReferenceRuleContext()
@@ -104,14 +104,14 @@ namespace AtsOptimumDtmKernelPresenters.ReferenceFilterRules.RuleFactory
 
             var searchReferenceRuleContext = new Rules.SearchReferenceRuleContext(_currentTopology, _firmWareReferenceCollection);
 
-            _rulesManagerObj.AddRules("SearchReferenceRuleContext", searchReferenceRuleContext);
+            _rulesManagerObj.AddRule("SearchReferenceRuleContext", searchReferenceRuleContext);
         }
         
         private void RegisterOptionBoardRuleContext()
         {
             var optionBoardRuleContext = new Rules.OptionBoardRuleContext(_currentTopology, _firmWareReferenceCollection);
 
-            _rulesManagerObj.AddRules("OptionBoardRuleContext", optionBoardRuleContext);
+            _rulesManagerObj.AddRule("OptionBoardRuleContext", optionBoardRuleContext);
         }
     }
 }

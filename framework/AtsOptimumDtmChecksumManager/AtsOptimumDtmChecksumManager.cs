@@ -1,0 +1,18 @@
+using System.Collections.Generic;
+
+namespace AtsOptimumDtmChecksumManager
+{
+    /// <summary>
+    /// The SHA-256 hashes accepted for the native files the AtsOptimum DTM loads or runs: the
+    /// parameter library (G), its wrapper (W) and the zip tool (Exe). No build of those files
+    /// comes with this code, so no hash is listed and every check refuses the file.
+    /// </summary>
+    public static class AtsOptimumDtmChecksumManager
+    {
+        public static List<byte[]> PossibleGHashKeys = new List<byte[]>();
+
+        public static List<byte[]> PossibleWHashKeys = new List<byte[]>();
+
+        public static List<byte[]> PossibleExeHashKeys = new List<byte[]>();
+    }
+}

@@ -1,0 +1,23 @@
+namespace CommonDtmShared.MyDevice
+{
+    /// <summary>A row of the device structure table: a material of the device and what it is.</summary>
+    public class DeviceInformationStructureModel
+    {
+        public enum Alignment
+        {
+            LEFT,
+            Right
+        }
+
+        public string Material { get; set; }
+
+        public string Reference { get; set; }
+
+        public string Version { get; set; }
+
+        public Alignment DataAlignment { get; set; }
+
+        /// <summary>Whether the user may hide the row.</summary>
+        public bool CanBeHidden { get; set; }
+    }
+}

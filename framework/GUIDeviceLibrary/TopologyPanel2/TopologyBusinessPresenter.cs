@@ -1,0 +1,67 @@
+using GUILibraryInterfaces.UIPresenter;
+using KernelInterfaces.Techno;
+using ParametersManager.Architecture;
+using RENLAVO.SysDev.Architecture;
+using UIMessagesLibrary.UISpecificMessages;
+
+namespace GUIDeviceLibrary.TopologyPanel2
+{
+    /// <summary>
+    /// The business side of a topology creation panel: it finds the system device and its parameters
+    /// model (which holds MDL#Topology), answers whether a new topology is being created (none is yet)
+    /// and whether the DTM runs in the product's own frame, and hands the panel's get and set info
+    /// requests to GetInfoIdValue and SetInfoIdValue.
+    /// </summary>
+    public class TopologyBusinessPresenter : FunctionalBusinessPresenter
+    {
+        protected DeviceBrick systemDevice;
+        protected ParametersManagerBrick topologyPM;
+
+        public override bool InitializePresenter(string id)
+        {
+            base.InitializePresenter(id);
+            if (kernel != null)
+            {
+                string module = kernel.DomainId + "#SystemDeviceModule#SystemDeviceModule.CD.";
+                systemDevice = kernel.ElementsProvider.GetElement<DeviceBrick>(module + "SystemDevice");
+                topologyPM = kernel.ElementsProvider.GetElement<ParametersManagerBrick>(module + "ParameterModel");
+            }
+            return true;
+        }
+
+        public override UiResponseMessage TreatCurrentRequest(UiRequestMessage request)
+        {
+            switch (request)
+            {
+                case GetInfoRqst getInfo:
+                    return GetInfoIdValue(getInfo.InfoId);
+                case SetInfoRqst setInfo:
+                    return SetInfoIdValue(setInfo.InfoId, setInfo.Value);
+                default:
+                    return base.TreatCurrentRequest(request);
+            }
+        }
+
+        protected virtual UiResponseMessage GetInfoIdValue(string infoId)
+        {
+            GetInfoRsp response = new GetInfoRsp(panelId) { InfoId = infoId };
+            SystemDeviceBrick system = systemDevice as SystemDeviceBrick;
+            switch (infoId)
+            {
+                case "CreationModeActivated":
+                    response.Value = system != null && !system.TopologyCreated;
+                    break;
+                case "IsPS3FDT":
+                    response.Value = system != null && system.IsPS3FDT();
+                    break;
+            }
+            return response;
+        }
+
+        /// <summary>No information can be set at this level: the response reports failure.</summary>
+        protected virtual UiResponseMessage SetInfoIdValue(string infoId, object newValue)
+        {
+            return new SetInfoRsp(panelId) { InfoId = infoId, Success = false };
+        }
+    }
+}
