@@ -21,7 +21,32 @@ namespace ATS48PlusDtmModel {
             List,           //[2] 
             Mixed,          //[3] 
             Register,       //[4] 
-            MultipleList    //[5] 
+            MultipleList,   //[5] 
+            // The wrapper library's type codes (1..5) under the interpreter's names.
+            TypeUndefined = Unknown,
+            TypeFloat = Numerical,
+            TypeList = List,
+            TypeMixed = Mixed,
+            TypeMixedText = Register,
+            TypeVoid = MultipleList,
+            // The parameter manager's names (012): each switch there names every code once.
+            Undefined = Unknown,
+            Text = Unknown,
+            Numeric = Numerical,
+            Simple = Numerical,
+            Mapping = Numerical,
+            NumericMixed = Mixed,
+            Bitfield32 = Mixed,
+            Enumerate = List,
+            EnumerateSigned = List,
+            MixedEnum = MultipleList,
+            EnumerateUnsigned = MultipleList,
+            NumericComStat = Register,
+            // Shown as raw integers: the four codes that are neither numerical nor mixed.
+            Int16 = Unknown,
+            Int32 = List,
+            UInt16 = Register,
+            UInt32 = MultipleList
         }
 
         /// <summary>
@@ -33,7 +58,9 @@ namespace ATS48PlusDtmModel {
             /// 0xFFFF is -1 as ShortValue and 65535 as UnsignedShortValue.
             /// </summary>
             ShortValue,         //[0]: signed 16 bits
-            UnsignedShortValue  //[1]: unsigned 16 bits
+            UnsignedShortValue, //[1]: unsigned 16 bits
+            TypeSigned = ShortValue,
+            TypeUnsigned = UnsignedShortValue
         }
 
         #region Atlas Parameter Properties

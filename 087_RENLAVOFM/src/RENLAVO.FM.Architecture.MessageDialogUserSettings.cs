@@ -16,7 +16,9 @@ namespace RENLAVO.FM
         Information = 1,  // Fires a message box that contains a symbol consisting of a lowercase letter i in a circle.
         Question = 2,     // Fires a message box that contains a question-mark icon
         Stop = 3,         // Fires a message box that contains a stop sign.
-        IcoInfo = Information  // Another name of Information.
+        IcoInfo = Information,  // Another name of Information.
+        Error = Stop,  // Another name of Stop.
+        MsgIcoError = Stop  // Another name of Stop.
     }
 
 
@@ -37,7 +39,9 @@ namespace RENLAVO.FM
         Cancel = 4,  // Fires cancel button.
         Yes = 5,   // Fires Yes button.
         No = 6,       // Fires No button.
-        BtOK = Ok     // Another name of Ok.
+        BtOK = Ok,     // Another name of Ok.
+        MsgBtOk = Ok,  // Another name of Ok.
+        NoButton = -1  // No button is answered by default.
     }
 
 
@@ -58,6 +62,8 @@ namespace RENLAVO.FM
         YesNoCancel = 5,
         ContinueCancel = 6,
         AcceptCancel = 7,
-        StyleAppModal = Ok // An application-modal box with the OK button.
+        StyleAppModal = Ok, // An application-modal box with the OK button.
+        ModalApplication = Ok, // Another name of StyleAppModal.
+        OK = Ok // Another name of Ok.
     }
 }

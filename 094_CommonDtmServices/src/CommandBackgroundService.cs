@@ -1,5 +1,4 @@
 using ArchitectureLayer.Architecture;
-using ArchitectureLayer.Exceptions;
 using CommonDtmServiceBase;
 using CommonDtmShared;
 using RENLAVO.FM;

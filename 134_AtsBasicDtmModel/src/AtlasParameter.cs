@@ -95,7 +95,23 @@ namespace AtsBasicDtmModel
             Numeric = Numerical,
             MappedList = List,
             MixedList = Mixed,
-            SpecificList = MultipleList
+            SpecificList = MultipleList,
+            // The names the parameters manager gives the same codes.
+            NONE = Unknown,
+            SIMPLE = Numerical,
+            ENUM = List,
+            INDEXED = List,
+            MIXED = Mixed,
+            ATTCHECK = Mixed,
+            REGISTER = Register,
+            MANAGED = Register,
+            ENUM_MIXED = MultipleList,
+            BOOLEAN = MultipleList,
+            Typefloat = Numerical,
+            Typeint8 = List,
+            Typeint16 = Mixed,
+            Typebool = Register,
+            Typeint32 = MultipleList
         }
 
         public enum EnumValueType

@@ -3,7 +3,6 @@ using ArchitectureLayer.Services;
 using CommonParametersManager;
 using ParametersManager.Architecture;
 using ParametersManager.Valorizations.Attributes;
-using ParametersManager.Valorizations.Attributes.Atomic;
 using ParametersManager.Valorizations.Configurations;
 using ParametersManager.Valorizations.Parameters;
 using System;

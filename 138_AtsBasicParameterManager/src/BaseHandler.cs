@@ -2,7 +2,6 @@ using ArchitectureLayer.Architecture;
 using RENLAVO.FM.Architecture;
 using RENLAVO.SysDev.Architecture;
 using ParametersManager.Architecture;
-using ParametersManager.Valorizations.Attributes.Atomic;
 using ParametersManager.Valorizations.Parameters;
 using System;
 using System.Diagnostics.CodeAnalysis;

@@ -4,6 +4,7 @@ using System.IO;
 using System.Xml;
 using ArchitectureLayer.Architecture;
 using ArchitectureLayer.Architecture.Attributes;
+using ArchitectureLayer.Languages;
 using ArchitectureLayer.Services;
 using RENLAVO.FM.Architecture;
 
@@ -18,7 +19,7 @@ namespace DevicesDomain
     /// &lt;Context&gt;&lt;FunctionsModel modelId="SystemFunctions" path="data\System\Functions.xml"/&gt;&lt;/Context&gt;
     /// </code>
     /// </summary>
-    public class DeviceServicesBrick : Brick, IServiceOwner
+    public class DeviceServicesBrick : Brick, IServiceOwner, ILanguagesManager
     {
         [ConsumedPort("FunctionsProvider", InitializationRequired.Required)]
         public IFunctionsProvider functionsProvider;
@@ -31,6 +32,12 @@ namespace DevicesDomain
 
         /// <summary>The language the frame set, or the culture of the machine before.</summary>
         public CultureInfo Language { get; set; } = CultureInfo.CurrentUICulture;
+
+        /// <summary>The Windows language id of <see cref="Language"/>, as the help manager asks for it.</summary>
+        public string GetCurrentLanguageId()
+        {
+            return Language.LCID.ToString(CultureInfo.InvariantCulture);
+        }
 
         /// <summary>Whether the DTM's private dialogs are enabled, as the frame last set it.</summary>
         public bool PrivateDialogEnabled { get; set; } = true;

@@ -2,6 +2,7 @@ namespace ParametersManager.Tools
 {
     using System.Collections.Generic;
     using ParametersManager.Valorizations.Configurations;
+    using ParametersManager.Valorizations.Groups;
     using ParametersManager.Valorizations.Parameters;
 
     /// <summary>
@@ -12,10 +13,14 @@ namespace ParametersManager.Tools
     {
         private readonly List<KeyValuePair<string, string>> attributesToCopy = new List<KeyValuePair<string, string>>();
 
+        /// <summary>Parameters of this group are left out of CopyConfiguration; Reset clears it.</summary>
+        public IGroup groupToExclude;
+
         /// <summary>Forgets every attribute pair added so far.</summary>
         public void Reset()
         {
             this.attributesToCopy.Clear();
+            this.groupToExclude = null;
         }
 
         public void AddAttributeToCopy(string sourceAttributeId, string targetAttributeId)
@@ -62,6 +67,10 @@ namespace ParametersManager.Tools
             }
             foreach (IParameter parameter in source.GetParameters())
             {
+                if (this.groupToExclude?.GetParameter(parameter.Id) != null)
+                {
+                    continue;
+                }
                 this.CopyParameter(parameter, target.GetParameter(parameter.Id), persist);
             }
         }

@@ -19,7 +19,7 @@ namespace RENLAVO.SysDev.Architecture
     /// a modules.config.xml). ApplyTopology loads each named module as the device's module
     /// (DEV#Drive, DEV#Drive$DEV#OB1 ...) and unloads the modules of the devices that left.
     /// </summary>
-    public class SystemDeviceBrick : DeviceBrick
+    public class SystemDeviceBrick : DeviceBrick, ISystemDevice
     {
         private const string SynchronizedPath = "MDL#Environment|CFG#States|CFG#ApplicativeStates|PRM#Synchronized|ATB#value";
         private const string TopologyCreatedPath = "MDL#Environment|CFG#States|CFG#ApplicativeStates|ATB#TopologyCreated";

@@ -44,7 +44,8 @@ namespace RENLAVO.DTSProtocol.Requests.Params_Access
                 results[i] = new ReadParamResult
                 {
                     result = (eReadWriteParam)data[1 + 3 * i],
-                    value = (uint)((data[2 + 3 * i] << 8) | data[3 + 3 * i])
+                    value = (uint)((data[2 + 3 * i] << 8) | data[3 + 3 * i]),
+                    type = eType.UINT16
                 };
             }
             return new object[] { true, results };

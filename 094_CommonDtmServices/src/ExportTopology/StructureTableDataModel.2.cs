@@ -7,14 +7,9 @@ namespace CommonDtmServices.ExportTopology
     /// One row of the structure table; Material must be set before IsChild, which indents it.
     /// </summary>
     [Serializable]
-public class StructureTableDataModel
+public partial class StructureTableDataModel
     {
-      
-        public string Material { get; set; }
-        public string Reference { get; set; }
-        public string Version { get; set; }
-        public string SerialNumber { get; set; }
-        public string CheckSum { get; set; }
+        // Material, Reference, Version, SerialNumber and CheckSum stand in StructureTableDataModel.cs.
 
         private const int IndentationForChildElement = 4;
 

@@ -3,7 +3,7 @@ namespace CommonDtmServices.ExportTopology
     /// <summary>
     /// The class which holds the structure data
     /// </summary>
-    public class StructureTableDataModel
+    public partial class StructureTableDataModel
     {
         #region Properties
 
@@ -37,10 +37,7 @@ namespace CommonDtmServices.ExportTopology
         /// </summary>
         public bool IsFileAssembly { get; set; }
 
-        /// <summary>
-        /// Gets or sets if the value is a child type
-        /// </summary>
-        public bool IsChild { get; set; }
+        // IsChild, which indents Material, stands in StructureTableDataModel.2.cs.
         #endregion
 
     }

@@ -1,7 +1,6 @@
 using System;
 using System.Threading;
 
-using CommonDtmShared.Utilities;
 using RENLAVO.SysDev.Architecture;
 
 using ParametersManager.Architecture;

@@ -1,7 +1,5 @@
 using ArchitectureLayer.Architecture;
 using ArchitectureLayer.Services;
-using CommonDtmShared.CommonEnums;
-using CommonDtmServiceBase.Services;
 using RENLAVO.FM.Architecture;
 using RENLAVO.SysDev.Architecture;
 using System;

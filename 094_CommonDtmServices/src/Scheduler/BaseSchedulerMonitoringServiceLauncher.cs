@@ -2,7 +2,6 @@ using System;
 using ParametersManager.Valorizations.Attributes;
 using RENLAVO.SysDev.Architecture;
 using ArchitectureLayer.Services;
-using CommonDtmShared.Utilities;
 using ParametersManager.Architecture;
 using CommonDtmShared.Common;
 

@@ -5,7 +5,6 @@ using RENLAVO.SysDev.Architecture;
 using ParametersManager.Architecture;
 using ParametersManager.Valorizations.Attributes;
 using ParametersManager.Valorizations.Configurations;
-using ParametersManager.Valorizations.Models;
 using ParametersManager.Valorizations.Parameters;
 using Tools.CyberSecurity;
 

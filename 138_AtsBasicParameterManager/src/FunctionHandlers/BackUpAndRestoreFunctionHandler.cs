@@ -6,7 +6,6 @@ using RENLAVO.SysDev.Architecture;
 using ParametersManager.Architecture;
 using ParametersManager.Valorizations.Attributes;
 using ParametersManager.Valorizations.Configurations;
-using ParametersManager.Valorizations.Models;
 using ParametersManager.Valorizations.Parameters;
 using ArchitectureLayer.SecureCommunication;
 using Tools.CyberSecurity;

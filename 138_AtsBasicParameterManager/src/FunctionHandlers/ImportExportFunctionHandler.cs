@@ -1,5 +1,4 @@
 using System;
-using KernelInterfaces.Kernel.Services;
 using ParametersManager.Architecture;
 using ParametersManager.Valorizations.Attributes;
 using RENLAVO.SysDev.Architecture;

@@ -1,5 +1,4 @@
 using System;
-using KernelInterfaces.UI.Components;
 using ParametersManager.Architecture;
 using ParametersManager.Valorizations.Attributes;
 

@@ -1,13 +1,9 @@
 using System;
 using ArchitectureLayer.Architecture;
-using ArchitectureLayer.Architecture.Port;
 using RENLAVO.SysDev.Architecture;
-using FunctionsManager.Architecture;
 using ParametersManager.Architecture;
 using ParametersManager.Valorizations;
 using ParametersManager.Valorizations.Attributes;
-using ParametersManager.Valorizations.ElementValorizations;
-using Tools.Files;
 
 namespace AtsBasicParameterManager.FunctionHandlers
 {

@@ -1,7 +1,5 @@
 using RENLAVO.SysDev.Architecture;
-using KernelInterfaces.Parameters.Global;
 using ParametersManager.Architecture;
-using ParametersManager.Exceptions;
 using ParametersManager.Tools;
 using System;
 

@@ -1,7 +1,5 @@
 using AtsBasicParameterManager.Properties;
-using KernelInterfaces.Parameters.Global;
 using ParametersManager.Architecture;
-using ParametersManager.Exceptions;
 using ParametersManager.Valorizations.Attributes;
 using ParametersManager.Valorizations.Configurations;
 using ParametersManager.Valorizations.Parameters;

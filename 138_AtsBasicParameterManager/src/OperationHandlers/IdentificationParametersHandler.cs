@@ -1,6 +1,4 @@
-using KernelInterfaces.Parameters.Global;
 using ParametersManager.Architecture;
-using ParametersManager.Exceptions;
 using ParametersManager.Valorizations.Attributes;
 using ParametersManager.Valorizations.Parameters;
 using System;

@@ -2,7 +2,6 @@ using KernelInterfaces.Architecture;
 using ParametersManager;
 using ParametersManager.Architecture;
 using ParametersManager.Descriptors;
-using ParametersManager.Exceptions;
 using ParametersManager.Valorizations.Groups;
 using ParametersManager.Valorizations.Parameters;
 using System;

@@ -1,7 +1,6 @@
 using System;
 using ParametersManager.Architecture;
 using ParametersManager.Valorizations.Configurations;
-using ParametersManager.Valorizations.Models;
 using ParametersManager.Tools;
 using RENLAVO.SysDev.Architecture;
 

@@ -4,5 +4,6 @@ namespace DriveTransportServices.DriveTransportTypes
     {
         public eReadWriteParam result;
         public uint value;
+        public eType type;
     }
 }

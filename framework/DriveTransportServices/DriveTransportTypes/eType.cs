@@ -6,6 +6,9 @@ namespace DriveTransportServices.DriveTransportTypes
         INT16 = 1,
         UINT16 = 2,
         INT32 = 3,
-        UINT32 = 4
+        UINT32 = 4,
+        // Register-width names for the same types: a 16-bit word and a 32-bit double word.
+        Word = UINT16,
+        DWord = UINT32
     }
 }

@@ -169,6 +169,12 @@ namespace ParametersManager.Valorizations.Groups
             return removed;
         }
 
+        public bool RemoveSubGroup(string subGroupId)
+        {
+            IGroup subGroup = this.GetSubgroup(subGroupId);
+            return subGroup != null && this.RemoveSubGroup(subGroup);
+        }
+
         /// <summary>Removes every parameter and sub-group.</summary>
         public void Clear()
         {

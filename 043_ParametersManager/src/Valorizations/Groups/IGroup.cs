@@ -59,6 +59,8 @@ namespace ParametersManager.Valorizations.Groups
 
         bool RemoveSubGroup(IGroup subGroup);
 
+        bool RemoveSubGroup(string subGroupId);
+
         void Clear();
 
         void Clear(bool notify);

@@ -1,0 +1,10 @@
+namespace CommonDtmShared.PanelBuilder
+{
+    /// <summary>Registration status written as the "DeviceStatus" line of Registration.txt.</summary>
+    public enum DeviceStatusDrive
+    {
+        Deactivated,
+        Normal,
+        DanCommunication
+    }
+}
