@@ -6,25 +6,11 @@ namespace RENLAVO.DTSProtocol.Requests.Config_Access
 {
     /// <summary>Deletes the preset configuration whose index is the argument. Answers { true } when deleted.</summary>
     [WriteOperation]
-    public class DeletePresetConfigRequest : DTSRequest
+    public class DeletePresetConfigRequest : DTSByteCommandRequest
     {
         public DeletePresetConfigRequest(IKernel kernel, DTSProtocol ownerProtocol)
             : base("DeletePresetConfig", eDTSService.DeletePresetConfig, kernel, ownerProtocol)
         {
-        }
-
-        protected override byte[] EncodeData(object[] arguments)
-        {
-            if (arguments.Length == 0)
-            {
-                return null;
-            }
-            return new[] { System.Convert.ToByte(arguments[0]) };
-        }
-
-        protected override object[] DecodeData(eResponseCode code, byte[] data)
-        {
-            return new object[] { code == eResponseCode.OK };
         }
     }
 }

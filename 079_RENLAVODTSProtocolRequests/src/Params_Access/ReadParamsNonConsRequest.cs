@@ -17,19 +17,7 @@ namespace RENLAVO.DTSProtocol.Requests.Params_Access
 
         protected override byte[] EncodeData(object[] arguments)
         {
-            if (arguments.Length == 0 || arguments.Length > byte.MaxValue)
-            {
-                return null;
-            }
-            byte[] data = new byte[1 + 2 * arguments.Length];
-            data[0] = (byte)arguments.Length;
-            for (int i = 0; i < arguments.Length; i++)
-            {
-                ushort address = ToWord(arguments[i]);
-                data[1 + 2 * i] = (byte)(address >> 8);
-                data[2 + 2 * i] = (byte)address;
-            }
-            return data;
+            return EncodeCountedWords(arguments);
         }
 
         protected override object[] DecodeData(eResponseCode code, byte[] data)
