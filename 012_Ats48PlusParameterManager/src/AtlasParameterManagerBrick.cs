@@ -11,15 +11,12 @@ using ParametersManager.Valorizations.Parameters;
 using ArchitectureLayer.Services;
 using Ats48PlusParameterManager.FunctionHandlers;
 using ATS48PlusDtmModel;
-using ArchitectureLayer.Helper;
-using Ats48PlusParameterManager.IoConfigurationHandlers;
 using Ats48PlusParameterManager.Properties;
 using CommonParameterTemplates;
 using Ats48PlusParameterManager.OperationHandlers;
 using RENLAVO.FM.Architecture;
 using RENLAVO.SysDev.Architecture;
 using Ats48PlusSystemServices;
-using Ats48PlusParameterManager.Helper;
 using Ats48PlusParameterManager.OptionBoardParametersHandlers;
 using Ats48PlusParameterManager.ParameterValueHandlers;
 

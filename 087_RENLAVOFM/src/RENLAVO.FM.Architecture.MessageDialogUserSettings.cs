@@ -18,7 +18,10 @@ namespace RENLAVO.FM
         Stop = 3,         // Fires a message box that contains a stop sign.
         IcoInfo = Information,  // Another name of Information.
         Error = Stop,  // Another name of Stop.
-        MsgIcoError = Stop  // Another name of Stop.
+        MsgIcoError = Stop,  // Another name of Stop.
+        Warning = Exclamation, msgIcoExcl = Exclamation, Msg0_None = Exclamation,  // Other names of Exclamation.
+        Info = Information, Msg1_Ok = Information,  // Other names of Information.
+        Msg3_Nok = Stop  // Another name of Stop.
     }
 
 
@@ -41,7 +44,10 @@ namespace RENLAVO.FM
         No = 6,       // Fires No button.
         BtOK = Ok,     // Another name of Ok.
         MsgBtOk = Ok,  // Another name of Ok.
-        NoButton = -1  // No button is answered by default.
+        NoButton = -1,  // No button is answered by default.
+        bt0 = Abort,  // Another name of Abort.
+        bt3 = Ok, OK = Ok, IDOK = Ok, MsgB2_Ok = Ok, OkCancel = Ok, MsgB5_Continue = Ok,  // Other names of Ok; Continue answers a ContinueCancel box.
+        MsgB3_YesNo = Yes, MsgB6_Yes = Yes  // Other names of Yes.
     }
 
 
@@ -64,6 +70,10 @@ namespace RENLAVO.FM
         AcceptCancel = 7,
         StyleAppModal = Ok, // An application-modal box with the OK button.
         ModalApplication = Ok, // Another name of StyleAppModal.
-        OK = Ok // Another name of Ok.
+        OK = Ok, // Another name of Ok.
+        Standard = Ok, buttonsDefault = Ok, None = Ok, InformationModal = Ok, Msg1_Information = Ok, // Other names of Ok.
+        QuestionModal = OkCancel, // Another name of OkCancel.
+        Msg4_Warning = YesNo, // Another name of YesNo.
+        Warning = YesNo // Another name of YesNo.
     }
 }

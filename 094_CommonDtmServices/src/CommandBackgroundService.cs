@@ -1,4 +1,6 @@
+using Ats48PlusSystemServices;
 using ArchitectureLayer.Architecture;
+using ArchitectureLayer.Exceptions;
 using CommonDtmServiceBase;
 using CommonDtmShared;
 using RENLAVO.FM;

@@ -1,4 +1,5 @@
 using ArchitectureLayer.Architecture;
+using ArchitectureLayer.Services.InputOutputData;
 using System;
 using CommonDtmServiceBase;
 

@@ -1,3 +1,4 @@
+using ArchitectureLayer.Services;
 using ArchitectureLayer.Architecture;
 using System;
 using CommonDtmServices.ControlParameters.Handlers;

@@ -20,7 +20,7 @@ namespace ATS48PlusDtmKernelPresenters.InformationTopologyPanel
 
         private RENLAVO.FM.Architecture.FunctionsManagerBrick _functionManager;
 
-        private Dictionary<string, string> _fieldbusReferenceAndHelpFileReferenceDict = null;
+        protected Dictionary<string, string> _fieldbusReferenceAndHelpFileReferenceDict = null;
         private bool _initializedHelpReferences = false;
         #endregion Fields
 
@@ -68,7 +68,7 @@ namespace ATS48PlusDtmKernelPresenters.InformationTopologyPanel
 
                 if (!_initializedHelpReferences)
                 {
-                    Initialize();
+                    _initializedHelpReferences = InitializeHelpFile();
                 }
             }
             catch (Exception)
@@ -185,6 +185,13 @@ namespace ATS48PlusDtmKernelPresenters.InformationTopologyPanel
         #endregion Private methods
 
         #region Private helper methods
+        /// <summary>Fills the table of card references and their manuals; true when it is filled.</summary>
+        protected virtual bool InitializeHelpFile()
+        {
+            Initialize();
+            return _initializedHelpReferences;
+        }
+
         /// <summary>
         /// Copy help file at selected location
         /// </summary>

@@ -25,11 +25,11 @@ namespace Ats48PlusParameterManager.FunctionHandlers
             {
                 if (isOnline && (AllowModificationAttribute?.AsBoolean() ?? false))
                 {
-                    EnableFunctions(_backupRestoreFunctionGroup, _saveBackUpFileService, _restoreBackUpFileService);
+                    EnableFunctions(new[] { _backupRestoreFunctionGroup, _saveBackUpFileService, _restoreBackUpFileService });
                 }
                 else
                 {
-                    DisableFunctions(_backupRestoreFunctionGroup, _saveBackUpFileService, _restoreBackUpFileService);
+                    DisableFunctions(new[] { _backupRestoreFunctionGroup, _saveBackUpFileService, _restoreBackUpFileService });
                 }
             }
             catch (Exception exception)
@@ -46,11 +46,11 @@ namespace Ats48PlusParameterManager.FunctionHandlers
                 // attribute reads "YES".
                 if (isAllowModification && (SynchronizationAttribute?.AsString() == "YES"))
                 {
-                    EnableFunctions(_backupRestoreFunctionGroup, _saveBackUpFileService, _restoreBackUpFileService);
+                    EnableFunctions(new[] { _backupRestoreFunctionGroup, _saveBackUpFileService, _restoreBackUpFileService });
                 }
                 else
                 {
-                   DisableFunctions(_backupRestoreFunctionGroup, _saveBackUpFileService, _restoreBackUpFileService);
+                   DisableFunctions(new[] { _backupRestoreFunctionGroup, _saveBackUpFileService, _restoreBackUpFileService });
                 }
             }
             catch (Exception exception)

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using Ats48PlusInterpreter;
-using CommonParametersManager.Ats48PlusBaseParametersManager;
 using RENLAVO.FM;
 using ParametersManager.Architecture;
 using ParametersManager.Valorizations.Attributes;

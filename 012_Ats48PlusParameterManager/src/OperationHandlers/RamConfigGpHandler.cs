@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Reflection;
 using System.IO;
-using CommonParametersManager.Ats48PlusBaseParametersManager;
 using RENLAVO.FM;
 using RENLAVO.SysDev.Architecture;
 using ParametersManager.Architecture;

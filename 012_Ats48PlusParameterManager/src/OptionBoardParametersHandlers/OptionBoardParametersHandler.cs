@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using RENLAVO.SysDev.Architecture;
-using RENLAVO.SysDev.Interface;
 using ParametersManager.Valorizations.Parameters;
 using Ats48PlusParameterManager.OperationHandlers;
 

@@ -159,9 +159,15 @@ namespace RENLAVO.SysDev.Architecture
             return kernel.ServicesManager.Start(serviceId, this, launcher, arguments);
         }
 
-        public void StopAsynchronousDeviceService(string serviceId)
+        /// <summary>Stops the runs of an asynchronous service of the device; false when the device has no such service.</summary>
+        public bool StopAsynchronousDeviceService(string serviceId)
         {
+            if (!AsynchronousServiceExists(serviceId))
+            {
+                return false;
+            }
             kernel.ServicesManager.Stop(serviceId);
+            return true;
         }
 
         #endregion

@@ -49,6 +49,6 @@ namespace RENLAVO.SysDev.Architecture
 
         bool ExecuteAsynchronousDeviceService(string serviceId, IAsynchronousServiceLauncher launcher, params object[] arguments);
 
-        void StopAsynchronousDeviceService(string serviceId);
+        bool StopAsynchronousDeviceService(string serviceId);
     }
 }

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using ArchitectureLayer.Services;
+using CommonDtmShared.PanelBuilder;
 using RENLAVO.ProtMgr.Architecture;
 using RENLAVO.SysDev;
 using RENLAVO.SysDev.Architecture;

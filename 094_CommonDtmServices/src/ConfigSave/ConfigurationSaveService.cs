@@ -4,6 +4,7 @@ using ArchitectureLayer.Kernel;
 using ArchitectureLayer.Services;
 using CommonDtmServices.Properties;
 using CommonDtmShared;
+using CommonDtmShared.PleaseWaitDialogBox;
 using CommonParametersManager;
 using RENLAVO.SysDev.Architecture;
 using FM = RENLAVO.FM;

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using ArchitectureLayer.Services;
 using CommonDtmServices.Properties;
+using CommonDtmShared.DeviceConfigurationCountersImpl;
 using RENLAVO.FM.Architecture;
 using RENLAVO.ProtMgr.Architecture;
 using RENLAVO.SysDev.Architecture;

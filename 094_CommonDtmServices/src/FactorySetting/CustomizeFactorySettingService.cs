@@ -2,6 +2,7 @@ using System;
 using System.Threading;
 using ArchitectureLayer.Services;
 using CommonDtmShared;
+using CommonDtmShared.FactorySettings;
 using CommonParametersManager;
 using RENLAVO.SysDev.Architecture;
 using ParametersManager.Services;

@@ -1,15 +1,19 @@
+using DD = DeviceDtmServices;
 using DriveTransportServices.DriveTransportTypes;
+using Operate.MonitoringServices;
 using ParametersManager.Valorizations.Configurations;
 using ParametersManager.Valorizations.Parameters;
 using ParametersManager.Valorizations.Groups;
 using ParametersManager.Valorizations.Model;
 using ParametersManager.Valorizations.Attributes;
 using ParametersManager.Valorizations.Attributes.Enum;
+using ParametersManager.Valorizations.Attributes.Cfwd;
 using ParametersManager.Architecture;
 using System.Collections.Generic;
 using System;
 using System.Text;
 using System.Globalization;
+using CommonDtmShared.Utilities;
 namespace CommonDtmServices.Operate
 {
     public class DtmOperateMonitoringService : OperateMonitoringService

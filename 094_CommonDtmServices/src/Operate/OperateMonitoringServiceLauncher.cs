@@ -1,6 +1,7 @@
 using System;
 using System.Threading;
 
+using CommonDtmShared.Utilities;
 using RENLAVO.SysDev.Architecture;
 
 using ParametersManager.Architecture;

@@ -1,5 +1,7 @@
 using ArchitectureLayer.Architecture;
 using ArchitectureLayer.Services;
+using CommonDtmShared.CommonEnums;
+using CommonDtmServiceBase.Services;
 using RENLAVO.FM.Architecture;
 using RENLAVO.SysDev.Architecture;
 using System;

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using ArchitectureLayer.Services;
 using CommonDtmServiceBase;
+using CommonDtmShared.PortsAndServices.Models.InterfaceConfiguration;
 using CommonDtmShared.PortsAndServices.Models.ProductConfiguration;
 using RENLAVO.SysDev.Architecture;
 using Tools.CyberSecurity;

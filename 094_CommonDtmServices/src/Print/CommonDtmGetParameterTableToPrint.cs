@@ -2,6 +2,7 @@ namespace CommonDtmServices.Print
 {
   using System;
   using RENLAVO.SysDev.Architecture;
+  using RENLAVO.SysDev.Device;
 
   /// <summary>
   /// Get list of data source parameters to be sent to Coding machine.

@@ -2,6 +2,7 @@ using System;
 using ParametersManager.Valorizations.Attributes;
 using RENLAVO.SysDev.Architecture;
 using ArchitectureLayer.Services;
+using CommonDtmShared.Utilities;
 using ParametersManager.Architecture;
 using CommonDtmShared.Common;
 

@@ -9,6 +9,7 @@ using ParametersManager.Valorizations.Configurations;
 using System;
 using System.IO;
 using System.Collections.Generic;
+using CommonDtmShared.PleaseWaitDialogBox;
 using GUILibraryInterfaces.DialogBox;
 
 namespace CommonDtmServices.SecurityConfigurationService

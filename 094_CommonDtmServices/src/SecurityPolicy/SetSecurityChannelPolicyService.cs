@@ -10,6 +10,7 @@ using ParametersManager.Valorizations.Attributes;
 using System;
 using System.Collections.Generic;
 using System.Threading;
+using CommonDtmShared.PleaseWaitDialogBox;
 using Tools.CyberSecurity;
 
 namespace CommonDtmServices.SecurityPolicy

@@ -1,4 +1,6 @@
 using ArchitectureLayer.Services;
+using CommonDtmShared.AdminTab;
+using DD.ProM.Architecture;
 using RENLAVO.SysDev.Architecture;
 using System;
 using System.Security;

@@ -1,8 +1,6 @@
 using System.Collections.Generic;
 using ArchitectureLayer.Services;
-using ArchitectureLayer.Management;
 using ArchitectureLayer.SecureCommunication;
-using ArchitectureLayer.ErrorManagement;
 using CommonParameterTemplates;
 using RENLAVO.SysDev.Architecture;
 using ParametersManager.Architecture;

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using ArchitectureLayer.SecureCommunication;
-using ArchitectureLayer.SecureCommunication.LoginCredentialInfo;
 using ArchitectureLayer.Services;
 using CommonParameterTemplates;
 using RENLAVO.SysDev.Architecture;
@@ -124,9 +123,9 @@ namespace AtsBasicSecurityServices.Upload
                         }
                 }
             }
-            catch
+            catch (Exception e)
             {
-                // ignored
+                Console.WriteLine("DBG upload " + e);
             }
 
             return results;

@@ -11,6 +11,13 @@ namespace CommonDtmShared.MyDevice
 
         public string Material { get; set; }
 
+        /// <summary>The slot an option board is fitted in.</summary>
+        public string Slot { get; set; }
+
+        public string SerialNumber { get; set; }
+
+        public string Checksum { get; set; }
+
         public string Reference { get; set; }
 
         public string Version { get; set; }

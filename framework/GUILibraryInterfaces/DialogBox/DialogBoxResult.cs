@@ -12,6 +12,7 @@ namespace GUILibraryInterfaces.DialogBox
         Help,
         OkButton,
         CancelButton,
-        SetValueAndClose
+        SetValueAndClose,
+        Msgb1_Ok = OK
     }
 }

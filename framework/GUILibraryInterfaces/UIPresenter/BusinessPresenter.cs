@@ -17,6 +17,11 @@ namespace GUILibraryInterfaces.UIPresenter
 
         public string PanelId => panelId;
 
+        private DataLinker linker;
+
+        /// <summary>The links of this presenter to the kernel's data; all are removed when the presenter is released.</summary>
+        protected DataLinker Linker => linker ?? (linker = new DataLinker(this, kernel));
+
         /// <summary>Raised with the events this presenter sends to its panel.</summary>
         public event DtmEventOccuredEventHandler HMIEventOccured;
 
@@ -34,6 +39,7 @@ namespace GUILibraryInterfaces.UIPresenter
         /// <summary>Called when the panel is released; the presenter stops sending events.</summary>
         public virtual bool ReleasePresenter()
         {
+            linker?.UnRegisterAllLinks();
             HMIEventOccured = null;
             return true;
         }

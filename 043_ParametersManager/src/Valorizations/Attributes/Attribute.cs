@@ -357,6 +357,12 @@ namespace ParametersManager.Valorizations.Attributes
         {
             this.ValueChanged?.Invoke(sender, this);
         }
+
+        /// <summary>Tells the listeners of the value, whether or not it changed.</summary>
+        internal void ForceValueChanged(object sender)
+        {
+            this.OnValueChanged(sender);
+        }
         #endregion
     }
 }

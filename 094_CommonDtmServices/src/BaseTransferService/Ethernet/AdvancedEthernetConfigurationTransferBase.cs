@@ -5,6 +5,7 @@ using System.Windows.Forms;
 using CommonDtmServices.BaseTransferService.Dialogs;
 using CommonDtmServices.BaseTransferService.Utilities;
 using CommonDtmShared.Ethernet;
+using ParametersManager.DataFiles.XML;
 using ParametersManager.Valorizations.Attributes;
 using System.Net;
 

@@ -32,6 +32,9 @@ namespace CommonDtmPresenter.MyDevice.InformationTopology
 
         private IAttribute addressAttribute;
 
+        private const string FieldbusAddressLinkId = "FIELDBUS_ADDRESS_PATH";
+        private const string HMIAddressLinkId = "HMI_FIELDBUS_ADDRESS_PATH";
+
         protected virtual int IndexModbusFieldbus
         {
             get { return 0; }
@@ -46,8 +49,7 @@ namespace CommonDtmPresenter.MyDevice.InformationTopology
         {
             base.InitializePresenter(id);
             deviceCommunicationData.Clear();
-            deviceCommunicationData.Add(new DeviceInformationCommunicationModel { Fieldbus = "Modbus" });
-            deviceCommunicationData.Add(new DeviceInformationCommunicationModel { Fieldbus = "Modbus HMI" });
+            PopulateCommunicationData();
             IParameter driveIdentification = kernel?.ElementsProvider.GetElement<ParametersManagerBrick>(kernel.DomainId + SystemParameterModelPath)?.GetElement(DriveIdentificationPath) as IParameter;
             _fieldBusAddress = driveIdentification?.GetAttribute("Drive_FieldbusAddress");
             _fieldBusOpenStyleAddress = driveIdentification?.GetAttribute("Drive_Internal Card 7 Info.Address");
@@ -58,6 +60,7 @@ namespace CommonDtmPresenter.MyDevice.InformationTopology
             {
                 addressAttribute.ValueChanged += OnAddressAttributeChanged;
             }
+            LinkDeviceCommunicationInformation(true);
             return true;
         }
 
@@ -67,7 +70,71 @@ namespace CommonDtmPresenter.MyDevice.InformationTopology
             {
                 addressAttribute.ValueChanged -= OnAddressAttributeChanged;
             }
+            LinkDeviceCommunicationInformation(false);
             return base.ReleasePresenter();
+        }
+
+        /// <summary>The drive identification parameter's global path, "{0}" standing for the domain id; an attribute path follows it.</summary>
+        protected string CurrentDriveIdentificationPath
+        {
+            get { return "{0}" + SystemParameterModelPath + "|" + DriveIdentificationPath + "|"; }
+        }
+
+        protected string ModbusFieldbusAddressPath
+        {
+            get { return CurrentDriveIdentificationPath + "ATB#Drive_FieldbusAddress"; }
+        }
+
+        protected string ModbusHMIAddressPath
+        {
+            get { return CurrentDriveIdentificationPath + "ATB#Drive_Internal Card 7 Info.Address"; }
+        }
+
+        /// <summary>The rows the table starts with: the Modbus fieldbus and the Modbus HMI.</summary>
+        protected virtual void PopulateCommunicationData()
+        {
+            AddDeviceCommunicationInformation(new DeviceInformationCommunicationModel { Fieldbus = "Modbus" });
+            AddDeviceCommunicationInformation(new DeviceInformationCommunicationModel { Fieldbus = "Modbus HMI" });
+        }
+
+        protected void AddDeviceCommunicationInformation(DeviceInformationCommunicationModel information)
+        {
+            deviceCommunicationData.Add(information);
+        }
+
+        /// <summary>Links (or unlinks) the drive identification's addresses of the two Modbus rows.</summary>
+        protected virtual void LinkDeviceCommunicationInformation(bool linkState)
+        {
+            if (linkState)
+            {
+                Linker.RegisterLink(FieldbusAddressLinkId, string.Format(ModbusFieldbusAddressPath, kernel?.DomainId));
+                Linker.RegisterLink(HMIAddressLinkId, string.Format(ModbusHMIAddressPath, kernel?.DomainId));
+            }
+            else
+            {
+                Linker.UnRegisterLink(FieldbusAddressLinkId);
+                Linker.UnRegisterLink(HMIAddressLinkId);
+            }
+        }
+
+        /// <summary>A linked value changed: the row it belongs to takes it.</summary>
+        protected virtual void UpdateCommunicationData(string controlId, string value)
+        {
+            if (controlId == FieldbusAddressLinkId)
+            {
+                deviceCommunicationData[IndexModbusFieldbus].Address = value;
+            }
+            else if (controlId == HMIAddressLinkId)
+            {
+                deviceCommunicationData[IndexModbusHMI].Address = value;
+            }
+        }
+
+        /// <summary>Each linked change updates the rows and sends them to the panel.</summary>
+        public override void NotificationLinkedDataHasChanged(object objectId, object newValue)
+        {
+            UpdateCommunicationData(objectId as string, newValue?.ToString());
+            NotifyHMIEventOccured(new EventInfo(panelId) { InfoId = "DeviceCommunication", Value = deviceCommunicationData.ToList() });
         }
 
         /// <summary>The drive's Modbus address changed: the fieldbus row and the drive identification take it.</summary>
