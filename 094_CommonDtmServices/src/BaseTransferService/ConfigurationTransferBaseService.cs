@@ -217,7 +217,7 @@ namespace CommonDtmServices.BaseTransferService
             try
             {
                 var attribute = this.SystemDeviceBrick?.ExtraDataParametersManager?.GetAttribute(DevicePaths.OperateTimeStampAttribute);
-                (attribute as StringAttribute)?.ChangeFrom(this, DateTime.Now.ToString("d MMMM yyyy hh:mm:ss tt"), true);
+                (attribute as StringAttribute)?.ChangeFrom(this, System.DateTime.Now.ToString("d MMMM yyyy hh:mm:ss tt"), true);
             }
             catch (Exception ex)
             {

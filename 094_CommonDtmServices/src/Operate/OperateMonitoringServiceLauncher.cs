@@ -173,9 +173,9 @@ namespace CommonDtmServices.Operate
         /// </summary>
         private void ContinueMonitoringService()
         {
-            if (_deviceBrickInstance != null && _deviceBrickInstance.AsynchronousServiceExists(OperateMonitoringService) &&
-                _deviceBrickInstance.Kernel.ServicesManager.Continue(OperateMonitoringService))
+            if (_deviceBrickInstance != null && _deviceBrickInstance.AsynchronousServiceExists(OperateMonitoringService))
             {
+                _deviceBrickInstance.Kernel.ServicesManager.Continue(OperateMonitoringService);
                 _serviceState = ServiceState.Started;
             }
         }
@@ -185,9 +185,9 @@ namespace CommonDtmServices.Operate
         /// </summary>
         private void PauseMonitoringService()
         {
-            if (_deviceBrickInstance != null && _deviceBrickInstance.AsynchronousServiceExists(OperateMonitoringService) &&
-                _deviceBrickInstance.Kernel.ServicesManager.Pause(OperateMonitoringService))
+            if (_deviceBrickInstance != null && _deviceBrickInstance.AsynchronousServiceExists(OperateMonitoringService))
             {
+                _deviceBrickInstance.Kernel.ServicesManager.Pause(OperateMonitoringService);
                 _serviceState = ServiceState.Paused;
                 // A return to the Operate tab during the pause set this flag, so the service is
                 // resumed instead of staying paused while the user is on the tab.

@@ -155,9 +155,9 @@ namespace CommonDtmServices.Scheduler
         {
             // The state changes only when the service exists and the pause succeeds; otherwise it
             // keeps its previous value.
-            if (_deviceBrick != null && _deviceBrick.AsynchronousServiceExists(MonitoringServiceId)
-                && _deviceBrick.Kernel.ServicesManager.Pause(MonitoringServiceId))
+            if (_deviceBrick != null && _deviceBrick.AsynchronousServiceExists(MonitoringServiceId))
             {
+                _deviceBrick.Kernel.ServicesManager.Pause(MonitoringServiceId);
                 _serviceState = ServiceState.Paused;
 
                 if (isRestartRequested)
@@ -179,9 +179,9 @@ namespace CommonDtmServices.Scheduler
 
         private void ContinueMonitoringService()
         {
-            if (_deviceBrick != null && _deviceBrick.AsynchronousServiceExists(MonitoringServiceId)
-                && _deviceBrick.Kernel.ServicesManager.Continue(MonitoringServiceId))
+            if (_deviceBrick != null && _deviceBrick.AsynchronousServiceExists(MonitoringServiceId))
             {
+                _deviceBrick.Kernel.ServicesManager.Continue(MonitoringServiceId);
                 _serviceState = ServiceState.Executing;
             }
         }

@@ -123,9 +123,9 @@ namespace AtsBasicSecurityServices.Upload
                         }
                 }
             }
-            catch (Exception e)
+            catch
             {
-                Console.WriteLine("DBG upload " + e);
+                // ignored
             }
 
             return results;

@@ -6,6 +6,8 @@ namespace CommonDtmShared.PanelBuilder
     public class ApmDeviceInfo
     {
         public string SerialNo { get; set; }
+        public string ParentSerialNo { get; set; }
+        public string ParentReference { get; set; }
         public string Range { get; set; }
         public string Brand { get; set; }
         public string Reference { get; set; }

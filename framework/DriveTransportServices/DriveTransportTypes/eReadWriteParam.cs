@@ -3,6 +3,7 @@ namespace DriveTransportServices.DriveTransportTypes
     /// <summary>What the device answers for each parameter read or written; 0 is success, other values are its error codes.</summary>
     public enum eReadWriteParam : byte
     {
-        OK = 0
+        OK = 0,
+        rwpOk = OK // Another name of OK.
     }
 }

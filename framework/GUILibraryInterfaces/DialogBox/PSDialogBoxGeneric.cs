@@ -23,6 +23,14 @@ namespace GUILibraryInterfaces.DialogBox
         [DesignerSerializationVisibility(DesignerSerializationVisibility.Hidden)]
         public object[] Result { get; set; }
 
+        /// <summary>The title of the dialog box, which the form hosting it shows.</summary>
+        [Browsable(false)]
+        public string Title
+        {
+            get { return Text; }
+            set { Text = value; }
+        }
+
         /// <summary>Checks the dialog's data before it is accepted.</summary>
         protected virtual bool ValidateDialog()
         {
