@@ -179,7 +179,7 @@ namespace CommonDtmServices
                 Resources.Culture = culture;
             }
             MsgConf configuration = new MsgConf(icon, MsgStyle.OK, MsgBt.OK, headerText);
-            systemDevice.functionManager.DisplayMessageDialogBox(configuration, messageStatements);
+            systemDevice.functionManager.DisplayMessageDialogBox(configuration, new List<string>(messageStatements));
         }
 
         /// <summary>

@@ -1,6 +1,5 @@
 using Ats48PlusSystemServices;
 using ArchitectureLayer.Architecture;
-using ArchitectureLayer.Exceptions;
 using CommonDtmServiceBase;
 using CommonDtmShared;
 using RENLAVO.FM;

@@ -1,5 +1,4 @@
 using ArchitectureLayer.Architecture;
-using ArchitectureLayer.Services.InputOutputData;
 using System;
 using CommonDtmServiceBase;
 

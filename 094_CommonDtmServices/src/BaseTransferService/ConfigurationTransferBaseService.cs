@@ -189,7 +189,7 @@ namespace CommonDtmServices.BaseTransferService
         {
             try
             {
-                var attribute = this.SystemDeviceBrick?.ExtraDataParametersManager?.GetAttribute(DevicePaths.CurrentOperationAttributePath);
+                var attribute = this.SystemDeviceBrick?.ExtraDataParametersManager?.GetAttribute(Utilities.DtmServiceConstants.CurrentOperationLabel);
                 (attribute as StringAttribute)?.ChangeFrom(this, currentOperation, true);
             }
             catch (Exception ex)
@@ -216,7 +216,7 @@ namespace CommonDtmServices.BaseTransferService
         {
             try
             {
-                var attribute = this.SystemDeviceBrick?.ExtraDataParametersManager?.GetAttribute(DevicePaths.OperateTimeStampAttribute);
+                var attribute = this.SystemDeviceBrick?.ExtraDataParametersManager?.GetAttribute(Utilities.DtmServiceConstants.OperateTimeStamp);
                 (attribute as StringAttribute)?.ChangeFrom(this, System.DateTime.Now.ToString("d MMMM yyyy hh:mm:ss tt"), true);
             }
             catch (Exception ex)

@@ -73,7 +73,7 @@ try
 {
 var isFactoryModOn = false;
 // Saving proceeds only when the factory settings mode reads OFF, online or from the configuration.
-if ((IsOnline() ? m_UtilityClass.GetFactorySettingsModeOnline(m_DeviceBrick as DeviceBrick) : m_UtilityClass.GetFactorySettingsModeFromCgty(m_DeviceBrick as DeviceBrick)) == FactorySettings.FactorySettingsOptions.FactorySettingsMode.FACTORY_MODE_OFF)
+if ((IsOnline() ? m_UtilityClass.GetFactorySettingsModeOnline(m_DeviceBrick as DeviceBrick) : m_UtilityClass.GetFactorySettingsModeFromCgty(m_DeviceBrick as DeviceBrick)) == CommonDtmShared.FactorySettings.FactorySettingsOptions.FactorySettingsMode.FACTORY_MODE_OFF)
 {
 isFactoryModOn = true;
 }

@@ -25,7 +25,6 @@ protected KeyType KeyFileType { get; set; }
 protected BaseKeyDecryptionService([NotNull] string serviceId, [NotNull] IDeviceBrick serviceOwner) : base(
 serviceId, (IServiceOwner)serviceOwner)
 {
-Id = serviceId;
 }
 
 protected override object[] DoExecute(params object[] arguments)

@@ -5,7 +5,6 @@ using System.Linq;
 using ArchitectureLayer.Services;
 using RENLAVO.FM;
 using RENLAVO.SysDev.Architecture;
-using FunctionsManager.Messages;
 using CommonDtmServices.Properties;
 
 namespace CommonDtmServices.HelpValidation

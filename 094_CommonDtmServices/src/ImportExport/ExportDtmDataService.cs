@@ -7,7 +7,6 @@ using ArchitectureLayer.Architecture;
 using ArchitectureLayer.Services;
 using RENLAVO.FM;
 using RENLAVO.SysDev.Architecture;
-using EIO.IO.Common;
 using ParametersManager.Valorizations.Attributes;
 using ParametersManager.Valorizations.Attributes.Ranges;
 using ParametersManager.Valorizations.Configurations;
@@ -17,8 +16,6 @@ using CommonDtmServices.Properties;
 using CommonDtmShared;
 using CommonDtmShared.Common;
 using CommonDtmShared.FactorySettings;
-using RENLAVO.FM.ObjectMessaging;
-using ArchitectureLayer.Services.Devices;
 using CommonParametersManager;
 using Property = CommonDtmServices.Properties.Resources;
 

@@ -6,7 +6,6 @@ using CommonDtmServices.Properties;
 using CommonDtmShared.ImportExport;
 using CommonParametersManager;
 using RENLAVO.FM;
-using RENLAVO.FM.ObjectMessaging;
 using RENLAVO.SysDev.Architecture;
 using ParametersManager.Valorizations;
 using ParametersManager.Valorizations.Configurations;
@@ -240,7 +239,7 @@ namespace  CommonDtmServices.ImportExport
                     
                     importObj.ParameterValue = valueStr;
 
-                    if (extendedAttribute is ParametersManager.Valorizations.Attributes.Enum.IEnumerableAttribute)
+                    if (extendedAttribute is ParametersManager.Valorizations.Attributes.IEnumerableAttribute)
                     {
                         string valueDisplayed = extendedAttribute.AsDisplayedValue();
                         importObj.ParameterValue = valueStr + " [ " + valueDisplayed + " ]";

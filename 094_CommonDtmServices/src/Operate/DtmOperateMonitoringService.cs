@@ -1,4 +1,3 @@
-using DD = DeviceDtmServices;
 using DriveTransportServices.DriveTransportTypes;
 using Operate.MonitoringServices;
 using ParametersManager.Valorizations.Configurations;
@@ -7,7 +6,6 @@ using ParametersManager.Valorizations.Groups;
 using ParametersManager.Valorizations.Model;
 using ParametersManager.Valorizations.Attributes;
 using ParametersManager.Valorizations.Attributes.Enum;
-using ParametersManager.Valorizations.Attributes.Cfwd;
 using ParametersManager.Architecture;
 using System.Collections.Generic;
 using System;

@@ -1,7 +1,6 @@
 using ArchitectureLayer.Architecture;
 using ArchitectureLayer.Services;
-using CommonDtmShared.CommonEnums;
-using CommonDtmServiceBase.Services;
+using GUILibraryInterfaces.DialogBox;
 using RENLAVO.FM.Architecture;
 using RENLAVO.SysDev.Architecture;
 using System;

@@ -3,7 +3,6 @@ namespace CommonDtmServices.SecureConnectMngService
   using System;
   using System.Collections.Generic;
   using System.IO;
-  using ArchitectureLayer.Protocols;
   using ArchitectureLayer.SecureCommunication;
   using ArchitectureLayer.Services;
   using RENLAVO.FM;

@@ -1,6 +1,5 @@
 using ArchitectureLayer.Services;
 using CommonDtmShared.AdminTab;
-using DD.ProM.Architecture;
 using RENLAVO.SysDev.Architecture;
 using System;
 using Tools.CyberSecurity;

@@ -6,8 +6,6 @@ using CommonDtmShared.AdminTab;
 using CommonDtmServices.Properties;
 using CommonDtmShared.PortsAndServices.Models.ProductConfiguration;
 using CommonDtmShared.PortsAndServices.Models.InterfaceConfiguration;
-using CommonDtmServices.SerialEthernetManager;
-using DD.MsgBox;
 using CommonDtmServiceBase;
 using ArchitectureLayer.Services;
 using System.Windows.Forms;

@@ -16,6 +16,13 @@ namespace HMIDeviceLibrary.SketchView
         {
         }
 
+        /// <summary>The value the business presenter answers for the information; null when it answers none.</summary>
+        public object SendGetInfoRequest(string infoId)
+        {
+            UiResponseMessage[] responses = SendRequestsSync(new UiRequestMessage[] { new GetInfoRqst(panelId) { InfoId = infoId } });
+            return responses != null && responses.Length > 0 ? (responses[0] as GetInfoRsp)?.Value : null;
+        }
+
         protected override void NotifyAsyncRequestFinish(UiResponseMessage[] responseMessages)
         {
             if (responseMessages == null)

@@ -5,7 +5,6 @@ using System.Windows.Forms;
 using CommonDtmServices.BaseTransferService.Dialogs;
 using CommonDtmServices.BaseTransferService.Utilities;
 using CommonDtmShared.Ethernet;
-using ParametersManager.DataFiles.XML;
 using ParametersManager.Valorizations.Attributes;
 using System.Net;
 

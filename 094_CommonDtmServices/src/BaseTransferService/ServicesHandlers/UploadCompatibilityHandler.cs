@@ -7,7 +7,6 @@ using ParametersManager.Valorizations.Attributes;
 using System.Collections.Generic;
 using ArchitectureLayer.Architecture;
 using ArchitectureLayer.Services;
-using ArchitectureLayer.Services.ServicesImpl;
 using RENLAVO.FM;
 
 namespace CommonDtmServices.BaseTransferService.ServicesHandlers

@@ -6,5 +6,8 @@ namespace CommonDtmShared.PortsAndServices.Models.ProductConfiguration
     /// </summary>
     public class Configuration
     {
+        public Interfaces Interfaces { get; set; }
+
+        public Global Global { get; set; }
     }
 }

@@ -15,6 +15,7 @@ namespace GUILibrary.Controls.WindowsForms.CollapsablePanel
         private LinearGradientMode gradientMode = LinearGradientMode.Vertical;
         private int curvature;
         private CornerCurveMode curveMode = CornerCurveMode.ALL;
+        private int borderWidth = 1;
 
         public CustomPanel()
         {
@@ -46,6 +47,13 @@ namespace GUILibrary.Controls.WindowsForms.CollapsablePanel
             set { curvature = value; Invalidate(); }
         }
 
+        /// <summary>The width of the border's pen, in pixels.</summary>
+        public int BorderWidth
+        {
+            get { return borderWidth; }
+            set { borderWidth = value; Invalidate(); }
+        }
+
         public CornerCurveMode CurveMode
         {
             get { return curveMode; }
@@ -65,7 +73,7 @@ namespace GUILibrary.Controls.WindowsForms.CollapsablePanel
                 e.Graphics.FillPath(brush, path);
                 if (BorderStyle == BorderStyle.FixedSingle)
                 {
-                    using (var pen = new Pen(borderColor))
+                    using (var pen = new Pen(borderColor, borderWidth))
                         e.Graphics.DrawPath(pen, path);
                 }
             }
