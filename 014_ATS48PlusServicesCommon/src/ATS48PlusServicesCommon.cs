@@ -10,6 +10,7 @@ using DriveTransportServices.DriveTransportTypes;
 using Ats48PlusSystemServices;
 using ParametersManager.Valorizations.Parameters;
 using RENLAVO.ProtMgr.Architecture;
+using CommonDtmServices.BaseTransferService.ServicesHandlers;
 
 namespace ATS48PlusServicesCommon
 {

@@ -8,12 +8,10 @@ namespace ATS48PlusServicesCommon
     using ArchitectureLayer.Kernel;
     using CommonDtmShared.Common;
     using CommonDtmShared.Ethernet;
-    using CommonDtmShared.ParametersManagerHelper;
     using Ats48PlusSystemServices;
     using ParametersManager.Valorizations;
     using ParametersManager.Valorizations.Configurations;
     using ParametersManager.Architecture;
-    using Constants = CommonDtmShared.Constants;
     using ParametersManager.Valorizations.Parameters;
     using ParametersManager.Valorizations.Attributes;
     using System.Xml;

@@ -20,6 +20,7 @@ using Ats48PlusSystemServices;
 using FMP.FileTransfert;
 using ATS48PlusServicesCommon.Properties;
 using CommonDtmShared.Common;
+using CommonDtmServices.BaseTransferService.ServicesHandlers;
 using RENLAVO.FM;
 using Ionic.Zip;
 using KernelInterfaces.Techno;

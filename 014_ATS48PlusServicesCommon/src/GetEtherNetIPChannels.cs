@@ -1,8 +1,5 @@
-using ArchitectureLayer.MessageDispatchers;
 using ArchitectureLayer.Services;
 using RENLAVO.SysDev.Architecture;
-using DynamicDevice.SystemDevice.BaseComponents.Bricks;
-using Operate.MonitoringServicesInterfaces.GenericGroups;
 using ParametersManager.Descriptors.DataTypes;
 using ParametersManager.Descriptors.DataTypes.Enums;
 using ParametersManager.Descriptors.DataTypes.Mixed;
@@ -15,7 +12,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Tools.EIP;
-using Tools.EIP.Services;
 using System.Globalization;
 
 namespace ATS48PlusServicesCommon

@@ -7,6 +7,7 @@ namespace ATS48PlusServicesCommon
     {
         Success,
         TimeOut,
-        NeedReConnect
+        NeedReConnect,
+        Ok = Success, Regular = Success // Other names of Success.
     }
 }

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using RENLAVO.ProtMgr.Architecture;
-using DD.Tools;
 using DriveTransportServices.DriveTransportTypes;
 using ParametersManager.Descriptors.DataTypes;
 using ParametersManager.Descriptors.DataTypes.Enums;

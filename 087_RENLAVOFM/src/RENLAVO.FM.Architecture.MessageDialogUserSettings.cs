@@ -20,7 +20,7 @@ namespace RENLAVO.FM
         Error = Stop,  // Another name of Stop.
         MsgIcoError = Stop,  // Another name of Stop.
         Warning = Exclamation, msgIcoExcl = Exclamation, Msg0_None = Exclamation,  // Other names of Exclamation.
-        Info = Information, Msg1_Ok = Information,  // Other names of Information.
+        Info = Information, Msg1_Ok = Information, MsgIcoInfo = Information,  // Other names of Information.
         Msg3_Nok = Stop  // Another name of Stop.
     }
 
@@ -43,7 +43,7 @@ namespace RENLAVO.FM
         Yes = 5,   // Fires Yes button.
         No = 6,       // Fires No button.
         BtOK = Ok,     // Another name of Ok.
-        MsgBtOk = Ok,  // Another name of Ok.
+        MsgBtOk = Ok, MsgButtonOK = Ok,  // Other names of Ok.
         NoButton = -1,  // No button is answered by default.
         bt0 = Abort,  // Another name of Abort.
         bt3 = Ok, OK = Ok, IDOK = Ok, MsgB2_Ok = Ok, OkCancel = Ok, MsgB5_Continue = Ok,  // Other names of Ok; Continue answers a ContinueCancel box.

@@ -16,7 +16,6 @@ using System.Xml;
 using System.IO;
 using CommonDtmServices.EthernetDiagnostics;
 using Ats48PlusEthernetServices.Print;
-using ATS48PlusServicesCommon.Print;
 
 
 namespace Ats48PlusDtm.OB.Profinet.v2.Services

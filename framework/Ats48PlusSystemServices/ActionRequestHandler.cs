@@ -1,3 +1,4 @@
+using CommonDtmShared;
 using ParametersManager.Valorizations.Attributes;
 using RENLAVO.SysDev.Architecture;
 
@@ -23,6 +24,26 @@ namespace Ats48PlusSystemServices
         public bool IsDifferentFromFactoryValue(IAttribute factoryValueAttribute, string displayedValue)
         {
             return !string.Equals(factoryValueAttribute?.AsDisplayedValue(), displayedValue);
+        }
+
+        /// <summary>
+        /// True when the option board named in the topology starts with the given board type.
+        /// </summary>
+        public bool IsBoardUsed(string boardType)
+        {
+            string optionBoardName = _systemDeviceBrick?.ParametersManager?.GetAttribute(
+                "MDL#Topology|CFG#System_Current|CFG#Drive_Current|CFG#OB1_Current|PRM#OB1_Identification|ATB#OB1_Name")?.AsString();
+            return optionBoardName != null && optionBoardName.StartsWith(boardType);
+        }
+
+        /// <summary>
+        /// Writes the device name held in the PAN words (two ASCII characters a word) to the
+        /// project information of the environment model.
+        /// </summary>
+        public void UpdateDeviceNameToEnvModel(ushort[] nameArray)
+        {
+            IAttribute deviceName = _systemDeviceBrick?.ExtraDataParametersManager?.GetAttribute("MDL#Environment|CFG#ProjectInformation|ATB#DeviceName");
+            deviceName?.ChangeFrom(this, CommonHelperClass.GetUintToString(nameArray));
         }
     }
 }

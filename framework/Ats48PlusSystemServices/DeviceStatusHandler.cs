@@ -1,4 +1,5 @@
 using DriveTransportServices.DriveTransportTypes;
+using ParametersManager.Valorizations.Attributes;
 using RENLAVO.ProtMgr.Architecture;
 using RENLAVO.SysDev.Architecture;
 
@@ -13,6 +14,7 @@ namespace Ats48PlusSystemServices
     {
         private const ushort StatusAndVelocityObject = 257;
         private const string ReadObjectsServiceId = "ReadObjects";
+        private const string ReadParamsNonConsServiceId = "ReadParamsNonCons";
         private const int StatusWordLength = 4;
 
         private IDeviceBrick _deviceBrick;
@@ -52,6 +54,43 @@ namespace Ats48PlusSystemServices
         {
             _deviceBrick = null;
             _systemDeviceBrick = null;
+        }
+
+        /// <summary>
+        /// The drive state (HMIS) read from the drive; 0, which no state has, when it can't be read.
+        /// </summary>
+        public ushort ReadHmisParameter()
+        {
+            return ReadRamParameter("HMIS");
+        }
+
+        /// <summary>
+        /// The status word (ETA) read from the drive; 0 when it can't be read.
+        /// </summary>
+        public ushort ReadEtaParameter()
+        {
+            return ReadRamParameter("ETA");
+        }
+
+        /// <summary>
+        /// Reads one RAM parameter at the Modbus address its descriptor holds (mbAddress).
+        /// </summary>
+        private ushort ReadRamParameter(string parameterId)
+        {
+            IDeviceBrick deviceBrick = _deviceBrick ?? _systemDeviceBrick;
+            IProtocolsManagerPort protocolsManager = deviceBrick?.ProtocolsManager ?? _systemDeviceBrick?.ProtocolsManager;
+            UInt16Attribute address = deviceBrick?.ParametersManager?.GetAttribute("MDL#DeviceParameters|CFG#RAM|PRM#" + parameterId + "|ATB#mbAddress") as UInt16Attribute;
+            if (address == null || protocolsManager == null || protocolsManager.IsInTimeout())
+            {
+                return 0;
+            }
+            object[] response = protocolsManager.ExecuteCommunicationService(ReadParamsNonConsServiceId, (short)address.Value);
+            if (response != null && response.Length == 2 && response[0] is bool succeeded && succeeded &&
+                response[1] is ReadParamResult[] results && results.Length == 1 && results[0].result == eReadWriteParam.OK)
+            {
+                return (ushort)results[0].value;
+            }
+            return 0;
         }
     }
 }

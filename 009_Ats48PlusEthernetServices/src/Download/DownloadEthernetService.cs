@@ -4,7 +4,6 @@ using CommonDtmShared.Ethernet;
 using ArchitectureLayer.Services;
 using RENLAVO.SysDev.Architecture;
 using ParametersManager.Architecture;
-using ProtocolsManager;
 using System;
 using System.Collections.Generic;
 using System.Security.Cryptography;

@@ -397,7 +397,7 @@ namespace ATS48PlusServicesCommon.BaseTransferService
             // With a domain id such as "D1" the looked-up id is
             // "D1#DEV#Drive#DeviceModule.DD.Device".
             string suffixId = "#DEV#" + "Drive#DeviceModule.DD.Device";
-            IElementProvider elementProvider = systemDeviceBrick?.Kernel?.ElementsProvider;
+            ArchitectureLayer.Architecture.ElementsProvider.IElementsProvider elementProvider = systemDeviceBrick?.Kernel?.ElementsProvider;
             string prefixId = systemDeviceBrick?.Kernel?.DomainId;
             return elementProvider?.GetElement<DeviceBrick>(prefixId + suffixId);
         }

@@ -1,3 +1,4 @@
+using ArchitectureLayer.Services;
 using ArchitectureLayer.Architecture.Attributes;
 using CommonDtmShared.Common;
 using CommonDtmShared.Ethernet;

@@ -1,3 +1,4 @@
+using ArchitectureLayer.Services;
 using System.Collections.Generic;
 using RENLAVO.SysDev.Architecture;
 using RENLAVO.SysDev.System;

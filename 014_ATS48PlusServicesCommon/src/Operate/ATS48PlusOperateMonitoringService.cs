@@ -1,4 +1,3 @@
-using ArchitectureLayer.Enums;
 using ATS48PlusServicesCommon.Utilities;
 using Operate.MonitoringServices;
 using RENLAVO.ProtMgr.Architecture;

@@ -1,4 +1,3 @@
-using ArchitectureLayer.Enums;
 using ArchitectureLayer.Services;
 using ATS48PlusServicesCommon.Utilities;
 using RENLAVO.SysDev.Architecture;
@@ -188,11 +187,8 @@ namespace ATS48PlusServicesCommon.Operate
 			if (_deviceBrickInstance != null &&
 				_deviceBrickInstance.AsynchronousServiceExists(MonitoringServiceId))
 			{
-				if (_deviceBrickInstance.Kernel.ServicesManager.
-					Continue(MonitoringServiceId))
-				{
-					_serviceState = Ats48PlusEnums.ServiceState.Started;
-				}
+				_deviceBrickInstance.Kernel.ServicesManager.Continue(MonitoringServiceId);
+				_serviceState = Ats48PlusEnums.ServiceState.Started;
 			}
 		}
 
@@ -204,11 +200,8 @@ namespace ATS48PlusServicesCommon.Operate
 			if (_deviceBrickInstance != null &&
 				_deviceBrickInstance.AsynchronousServiceExists(MonitoringServiceId))
 			{
-				if (_deviceBrickInstance.Kernel.ServicesManager.
-					Pause(MonitoringServiceId))
-				{
-					_serviceState = Ats48PlusEnums.ServiceState.Paused;
-				}
+				_deviceBrickInstance.Kernel.ServicesManager.Pause(MonitoringServiceId);
+				_serviceState = Ats48PlusEnums.ServiceState.Paused;
 			}
 		}
 

@@ -1,17 +1,16 @@
-using RENLAVO.SysDev.System;
-
 namespace RENLAVO.SysDev.Architecture
 {
     /// <summary>
-    /// The values the connect services give the connection status (ConnexionStatus); the first
-    /// three are those the frame is told (FDT2XConnectedType), Connecting stands while the
-    /// connection is being set up.
+    /// The values the connect services give the connection status (ConnexionStatus): as the
+    /// ATS48Plus connect service writes it, 0 when the connection failed or is closed, 1 when it
+    /// succeeded, 2 while it is being set up; CommunicationError when the link to the drive was
+    /// lost.
     /// </summary>
     public enum EConnectionStatus : uint
     {
-        NotConnected = FDT2XConnectedType.OFFLINE,
-        Connected = FDT2XConnectedType.ONLINE,
-        CommunicationError = FDT2XConnectedType.COMMUNICATION,
-        Connecting = 3
+        NotConnected = 0,
+        Connected = 1,
+        Connecting = 2,
+        CommunicationError = 3
     }
 }

@@ -1,7 +1,7 @@
 using ArchitectureLayer.Services;
 using CommonParameterTemplates;
 using RENLAVO.SysDev.Architecture;
-using AtsOptimumParameterManager;
+using CommonParametersManager;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -15,7 +15,7 @@ namespace AtsOptimumSecurityServices.Monitoring
     public class AtsOptimumSecurityMonitoringService : AsynchronousServiceLoop
     {
         private readonly IDeviceBrick _deviceBrickInstance;
-        private readonly AtlasParametersManagerPort _atsOptimumParameterManagerPort;
+        private readonly IDtmParametersManagerPort _atsOptimumParameterManagerPort;
 
 
         /// <summary>
@@ -25,9 +25,9 @@ namespace AtsOptimumSecurityServices.Monitoring
         public AtsOptimumSecurityMonitoringService(IDeviceBrick serviceOwner) : base("AtsOptimumSecurityMonitoringService", serviceOwner)
         {
             _deviceBrickInstance = serviceOwner;
-            // Null when the parameters manager is not an AtlasParametersManagerPort; every step
+            // Null when the parameters manager is not an IDtmParametersManagerPort; every step
             // then yields a null list and the upload skips it.
-            _atsOptimumParameterManagerPort = _deviceBrickInstance.ParametersManager as AtlasParametersManagerPort;
+            _atsOptimumParameterManagerPort = _deviceBrickInstance.ParametersManager as IDtmParametersManagerPort;
             ChangeWaitTime(12500);
         }
 

@@ -13,7 +13,6 @@ using RENLAVO.SysDev.Architecture;
 using FMP.FileTransfert;
 using Ionic.Zip;
 using KernelInterfaces.Techno;
-using ParameterModelSupportedModular;
 using ParametersManager.Architecture;
 using CommonDtmServices.Properties;
 using CommonParametersManager;

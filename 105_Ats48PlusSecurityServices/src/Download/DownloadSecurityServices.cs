@@ -7,7 +7,6 @@ using Tools.CyberSecurity;
 using CommonParameterTemplates;
 using Ats48PlusParameterManager;
 using ParametersManager.Architecture;
-using ParametersManager.Valorizations.Attributes.Characteristics.ValueSource;
 using System;
 using System.Collections.Generic;
 

@@ -6,7 +6,6 @@ using ArchitectureLayer.SecureCommunication;
 using Tools.CyberSecurity;
 using CommonParameterTemplates;
 using ParametersManager.Architecture;
-using ParametersManager.Valorizations.Attributes.Types.CommonAttributes;
 using ParametersManager.Valorizations.Configurations;
 using ParametersManager.Valorizations.Parameters;
 using System;

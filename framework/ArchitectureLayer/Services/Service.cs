@@ -11,6 +11,9 @@ namespace ArchitectureLayer.Services
         /// <summary>The kernel of the owner; the services manager fills it if the owner had none yet.</summary>
         protected internal IKernel kernel;
 
+        /// <summary>The kernel the service runs in, as the services read it.</summary>
+        protected IKernel Kernel => kernel;
+
         /// <summary>Whether the service asks for an authorization before it runs; a service that needs none clears it.</summary>
         protected internal bool checkAuthorization = true;
 

@@ -4,6 +4,8 @@ namespace DriveTransportServices.DriveTransportTypes
     public enum eReadWriteParam : byte
     {
         OK = 0,
-        rwpOk = OK // Another name of OK.
+        rwpOk = OK, // Another name of OK.
+        RW_OK = OK, // Another name of OK.
+        eReadWriteParam_ok = OK // Another name of OK.
     }
 }

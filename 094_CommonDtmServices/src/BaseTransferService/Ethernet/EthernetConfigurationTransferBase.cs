@@ -9,15 +9,12 @@ using CommonDtmShared.Ethernet;
 using CommonDtmServices.BaseTransferService.ServicesHandlers;
 using RENLAVO.SysDev.Architecture;
 using DriveTransportServices.DriveTransportTypes;
-using FDTGeneralTypes.DeviceCommunication;
 using FMP.FileTransfert;
 using KernelInterfaces.Techno;
 using ParametersManager.Architecture;
 using ParametersManager.Descriptors.DataTypes;
 using ParametersManager.Valorizations.Attributes;
 using ParametersManager.Valorizations.Configurations;
-using ParametersManager.Valorizations.FileContents.FileContentGenericValueEditor;
-using Tools.Parameters;
 
 namespace CommonDtmServices.BaseTransferService.Ethernet
 {

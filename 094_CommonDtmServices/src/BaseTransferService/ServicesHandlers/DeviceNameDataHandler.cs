@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Text;
 using RENLAVO.SysDev.Architecture;
 using DriveTransportServices.DriveTransportTypes;
-using ParameterModel;
 using ParametersManager.Architecture;
 using ParametersManager.Valorizations.Attributes;
 using ParametersManager.Valorizations.Configurations;
