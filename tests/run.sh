@@ -3,6 +3,8 @@
 set -euo pipefail
 cd "$(dirname "$0")/.."
 export MONO_IOMAP=all
+# No X input method under Xvfb: libX11's input-method code has crashed a GUI test there.
+export MONO_WINFORMS_XIM_STYLE=disabled
 dotnet build tests/Dtm.Tests.csproj -nologo -v q -clp:ErrorsOnly
 runner="$(find "${NUGET_PACKAGES:-$HOME/.nuget/packages}/xunit.runner.console/2.9.3/tools/net48" -name xunit.console.exe | head -1)"
 result="$(mktemp)"
