@@ -24,7 +24,8 @@ namespace ATS48PlusServicesCommon
             IgnoreCancel,
             IgnoreCancelHelp,
             ContinueIgnoreCancel,
-            ContinueIgnoreCancelHelp
+            ContinueIgnoreCancelHelp,
+            Information
         }
     }
 }

@@ -1,20 +1,18 @@
 using System;
 using System.Collections.Generic;
 using RENLAVO.SysDev.Architecture;
-using RENLAVO.SysDev.Architecture.Common;
-using RENLAVO.SysDev.Services;
 using ArchitectureLayer.Services;
 using CommonDtmServices.BaseTransferService;
 using CommonParameterTemplates;
 using ParametersManager.Architecture;
-using AtsOptimumParameterManager;
+using CommonParametersManager;
 using CommonDtmServices.BaseTransferService.Ethernet;
 
 namespace AtsOptimumBaseProtocolService.Base
 {
     public class ConfigurationTransferAtlasService : EthernetConfigurationTransferBase
     {
-        protected AtlasParametersManagerPort AtsOptimumParameterManagerPort;
+        protected IDtmParametersManagerPort AtsOptimumParameterManagerPort;
 
         /// <summary>
         /// Constructor.
@@ -24,8 +22,8 @@ namespace AtsOptimumBaseProtocolService.Base
         public ConfigurationTransferAtlasService(string serviceId, IDeviceBrick serviceOwner) : base(serviceId, serviceOwner)
         {
             // Both fields stay null when the brick or its manager is not an
-            // AtlasParametersManagerPort; later methods check for that.
-            AtsOptimumParameterManagerPort = DeviceBrickInstance?.ParametersManager as AtlasParametersManagerPort;
+            // IDtmParametersManagerPort; later methods check for that.
+            AtsOptimumParameterManagerPort = DeviceBrickInstance?.ParametersManager as IDtmParametersManagerPort;
 
             DeviceParameterModel = AtsOptimumParameterManagerPort?.GetModel("DeviceParameters");
         }

@@ -104,5 +104,17 @@ namespace CommonDtmShared
                 ? (FactorySettingsOptions.FactorySettingsMode)System.Convert.ToUInt32(cgty, System.Globalization.CultureInfo.InvariantCulture)
                 : FactorySettingsOptions.FactorySettingsMode.FACTORY_SETTINGS_OFF;
         }
+
+        /// <summary>Swaps the two bytes of each 16-bit word in place, for words the drive sends high byte first; returns the same array.</summary>
+        public static byte[] SwapAlternateBytes(byte[] data)
+        {
+            for (int i = 0; i + 1 < data.Length; i += 2)
+            {
+                byte first = data[i];
+                data[i] = data[i + 1];
+                data[i + 1] = first;
+            }
+            return data;
+        }
     }
 }

@@ -30,7 +30,8 @@ namespace Dtm.Tests.Parts
         /// <summary>The frames the drive received, in order.</summary>
         public readonly List<byte[]> Frames = new List<byte[]>();
 
-        public DriveModuleKernel(string systemModel, string deviceModel, string systemServices, string deviceServices, Func<byte[], byte[]> drive = null)
+        public DriveModuleKernel(string systemModel, string deviceModel, string systemServices, string deviceServices, Func<byte[], byte[]> drive = null,
+                                 string environmentModel = null, string subDeviceModules = null)
         {
             string protocols = Path.Combine(folder, "Protocols");
             Directory.CreateDirectory(protocols);
@@ -39,7 +40,7 @@ namespace Dtm.Tests.Parts
                 File.Copy(type.Assembly.Location, Path.Combine(protocols, Path.GetFileName(type.Assembly.Location)));
             }
             File.WriteAllText(Path.Combine(folder, "system.xml"), systemModel);
-            File.WriteAllText(Path.Combine(folder, "environment.xml"), EnvironmentModel);
+            File.WriteAllText(Path.Combine(folder, "environment.xml"), environmentModel ?? EnvironmentModel);
             File.WriteAllText(Path.Combine(folder, "device.xml"), deviceModel);
             // The drive opens session 1 and answers the other services as given.
             DtsTestLinkProtocol.Drive = frame =>
@@ -61,7 +62,7 @@ namespace Dtm.Tests.Parts
                 "<Module id='DEV#Drive'>" + Model("DeviceModule.CD.ParameterModel", "device.xml") +
                 "<Brick id='Device' type='RENLAVO.SysDev.Architecture.DeviceBrick'>" +
                 "<ConsumedPort id='ParametersManager' provider='DEV#Drive#DeviceModule.CD.ParameterModel'/>" +
-                "<ConsumedPort id='ProtocolsManager' provider='SystemDeviceModule#ProtocolsManager'/>" + deviceServices + "</Brick></Module></Modules>");
+                "<ConsumedPort id='ProtocolsManager' provider='SystemDeviceModule#ProtocolsManager'/>" + deviceServices + "</Brick></Module>" + subDeviceModules + "</Modules>");
             XmlDocument savedData = new XmlDocument();
             savedData.LoadXml("<SavedData><Element id='DOM#SystemDeviceModule#ProtocolsManager'/></SavedData>");
             Kernel = new ArchitectureKernel("DOM", folder, new FilesManager("PartsTests", new object[] { false }));

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using ArchitectureLayer.Services;
 using RENLAVO.SysDev.Architecture;
+using ParametersManager.Valorizations.Attributes;
 using ParametersManager.Valorizations.Attributes.Enum;
 using ParametersManager.Valorizations.Configurations;
 using ParametersManager.Valorizations.Model;

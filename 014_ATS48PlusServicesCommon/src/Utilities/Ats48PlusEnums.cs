@@ -13,6 +13,7 @@ namespace ATS48PlusServicesCommon.Utilities
         public enum ServiceState
         {
             Stopped,
+            NotStarted = Stopped,
             Started,
             Paused
         }

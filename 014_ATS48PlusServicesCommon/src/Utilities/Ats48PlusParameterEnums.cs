@@ -4,6 +4,12 @@ namespace ATS48PlusServicesCommon.Utilities
     {
         public Ats48PlusParameterEnums() { }
 
+        /// <summary>Tab pages of the device view, as its active tab attribute names them.</summary>
+        public enum ActivePageEnumValues
+        {
+            MonitoringTabPage
+        }
+
         /// <summary>
         /// Numeric codes of the HMIS parameter values. The numbers are the device's raw values, so
         /// they must not be renumbered.

@@ -3,7 +3,7 @@ using System.Collections;
 using CommonDtmServices.Operate;
 using CommonDtmShared.Utilities;
 using RENLAVO.SysDev.Architecture;
-using ParameterEnums;
+using static AtsOptimumServicesCommon.ParameterEnums;
 using ParametersManager.Valorizations.Attributes;
 using ParametersManager.Valorizations.Configurations;
 using ParametersManager.Valorizations.Parameters;

@@ -7,6 +7,7 @@ namespace CommonDtmServices.Update
     {
         Success,
         TimeOut,
-        NeedReConnect
+        NeedReConnect,
+        UpToDate = Success, ConfigurationChangedExternally = NeedReConnect // Other names of Success and NeedReConnect.
     }
 }

@@ -54,10 +54,11 @@ namespace ArchitectureLayer.Services
         /// <summary>Ends the running services of this id at once, without waiting for their step.</summary>
         void Abort(string serviceId);
 
-        /// <summary>The running loops of this id wait before their next step until Continue.</summary>
-        void Pause(string serviceId);
+        /// <summary>The running loops of this id wait before their next step until Continue; false when none runs.</summary>
+        bool Pause(string serviceId);
 
-        void Continue(string serviceId);
+        /// <summary>The paused loops of this id go on; false when none runs.</summary>
+        bool Continue(string serviceId);
 
         /// <summary>Like Continue; stepDone is set once each loop of this id did its next step or ended.</summary>
         void Continue(string serviceId, EventWaitHandle stepDone);

@@ -239,17 +239,20 @@ namespace ArchitectureLayer.Services
             }
         }
 
-        public void Pause(string serviceId)
+        public bool Pause(string serviceId)
         {
-            foreach (ServiceRun run in RunsOf(serviceId))
+            List<ServiceRun> serviceRuns = RunsOf(serviceId);
+            foreach (ServiceRun run in serviceRuns)
             {
                 run.Pause();
             }
+            return serviceRuns.Count > 0;
         }
 
-        public void Continue(string serviceId)
+        public bool Continue(string serviceId)
         {
             Continue(serviceId, null);
+            return RunsOf(serviceId).Count > 0;
         }
 
         public void Continue(string serviceId, EventWaitHandle stepDone)

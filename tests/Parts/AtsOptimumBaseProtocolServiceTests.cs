@@ -1,0 +1,75 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Xml;
+using ArchitectureLayer.Kernel;
+using ArchitectureLayer.Services;
+using AtsOptimumBaseProtocolService.Base;
+using CommonParameterTemplates;
+using CommonTools.IO;
+using RENLAVO.SysDev.Architecture;
+using Xunit;
+
+namespace Dtm.Tests.Parts
+{
+    /// <summary>A drive's security policy writer that keeps what it was handed.</summary>
+    public class SecurityPolicyWriterProbe : SynchronousService
+    {
+        public static object[] Received;
+
+        public SecurityPolicyWriterProbe(IServiceOwner serviceOwner) : base("SecurityPolicyWriter", serviceOwner) { }
+
+        protected override object[] DoExecute(params object[] arguments)
+        {
+            Received = arguments;
+            return new object[] { true };
+        }
+    }
+
+    /// <summary>The AtsOptimum transfer base (041) on a drive whose port is a device parameters manager port (138's).</summary>
+    [Collection("ArchitectureKernel")]
+    public class AtsOptimumBaseProtocolServiceTests
+    {
+        private sealed class SecurityTransfer : ConfigurationTransferAtlasService
+        {
+            public SecurityTransfer(IDeviceBrick drive) : base("SecurityTransfer", drive) { }
+
+            public void Write(string serviceId) => ExecuteSecurityService(serviceId);
+        }
+
+        /// <summary>A transfer hands the drive's security service the model's security policy parameters.</summary>
+        [Fact]
+        public void ATransferHandsTheSecurityServiceTheModelsSecurityPolicies()
+        {
+            string modelFile = Path.Combine(Path.GetTempPath(), "atsoptimum-base-" + Guid.NewGuid().ToString("N") + ".xml");
+            File.WriteAllText(modelFile, "<Model id='DeviceParameters'><Configuration id='RAM'/><Configuration id='SecurityPolicyConfiguration'>" +
+                "<Parameter id='SecurityPolicyPrmMbSl' class='CommonParameterTemplates.CALSecurityPolicyParameters'/>" +
+                "<Parameter id='SecurityPolicyPrmEth' class='CommonParameterTemplates.CALSecurityPolicyParameters'/></Configuration></Model>");
+            var kernel = new ArchitectureKernel("DOM", ".", new FilesManager("AtsOptimumBaseProtocolServiceTests", null));
+            try
+            {
+                var modules = new XmlDocument();
+                modules.LoadXml(
+                    "<Modules><Module id='DEV#Drive'><Brick id='DeviceModule.CD.ParameterModel' type='AtsBasicParameterManager.AtlasParameterManagerBrick'>" +
+                    "<BrickDefinition><Model file='" + modelFile + "'/></BrickDefinition></Brick>" +
+                    "<Brick id='DeviceModule.DD.Device' type='RENLAVO.SysDev.Architecture.DeviceBrick'>" +
+                    "<ConsumedPort id='ParametersManager' provider='DEV#Drive#DeviceModule.CD.ParameterModel'/>" +
+                    "<Service type='" + typeof(SecurityPolicyWriterProbe).FullName + "'/></Brick></Module></Modules>");
+                kernel.LoadModules(modules, null);
+                var drive = kernel.ElementsProvider.GetElement<DeviceBrick>("DOM#DEV#Drive#DeviceModule.DD.Device");
+                SecurityPolicyWriterProbe.Received = null;
+
+                new SecurityTransfer(drive).Write("SecurityPolicyWriter");
+
+                var policies = Assert.IsType<List<CALSecurityPolicyParameters>>(SecurityPolicyWriterProbe.Received.Single());
+                Assert.Equal(new[] { "SecurityPolicyPrmEth", "SecurityPolicyPrmMbSl" }, policies.Select(p => p.Id).OrderBy(id => id));
+            }
+            finally
+            {
+                kernel.Release();
+                File.Delete(modelFile);
+            }
+        }
+    }
+}
