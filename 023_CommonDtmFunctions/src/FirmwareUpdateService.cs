@@ -6,12 +6,9 @@ using ArchitectureLayer.Architecture;
 using ParametersManager.Architecture;
 using ParametersManager.Services;
 using ParametersManager.Valorizations.Model;
-using ParametersManager.Valorizations.Range.Model;
-using ParametersManager.Valorizations.Range;
 using RENLAVO.SysDev.Architecture;
 using RENLAVO.FM;
 using RENLAVO.FM.Architecture;
-using RENLAVO.SysDev.Device;
 
 
 namespace CommonDtmFunctions

@@ -11,7 +11,9 @@ namespace ScopeCommon
     {
         Unassigned,
         Combobox,
-        NumericUpDown      
+        NumericUpDown,
+        ComboBox = Combobox,
+        TextBox
     }    
     
     public enum ScalingType
@@ -46,7 +48,8 @@ namespace ScopeCommon
         None = -1,
         Time = 0,
         dyDt = 1,
-        FFT = 2
+        FFT = 2,
+        Frequency = FFT
     }
 
     public enum StartStop
@@ -67,7 +70,9 @@ namespace ScopeCommon
     {
         Free,
         Imported,
-        Acquired
+        Acquired,
+        Live = Acquired,
+        None
     }
 
     public enum WindowType
@@ -107,7 +112,9 @@ namespace ScopeCommon
         /// </summary>
         None = -1,
         SlowScope = 0,
-        FastScope = 1
+        FastScope = 1,
+        Slow = SlowScope,
+        Fast = FastScope
     }
 
     public enum ScopeStates

@@ -13,6 +13,8 @@ using System.Collections.Generic;
 using System.IO;
 using System.Net;
 using System.Xml;
+using Address = CommonWebApiLibrary.Model.RequestInfo.Address;
+using Gps = CommonWebApiLibrary.Model.RequestInfo.Gps;
 
 namespace CommonWebApiLibrary.Helper
 {

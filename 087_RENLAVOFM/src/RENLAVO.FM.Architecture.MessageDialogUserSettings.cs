@@ -21,7 +21,12 @@ namespace RENLAVO.FM
         MsgIcoError = Stop,  // Another name of Stop.
         Warning = Exclamation, msgIcoExcl = Exclamation, Msg0_None = Exclamation,  // Other names of Exclamation.
         Info = Information, Msg1_Ok = Information, MsgIcoInfo = Information,  // Other names of Information.
-        Msg3_Nok = Stop  // Another name of Stop.
+        Msg3_Nok = Stop,  // Another name of Stop.
+        ICO_QUESTION = Question, question = Question,  // Other names of Question.
+        Ico_Error = Stop, error = Stop,  // Other names of Stop.
+        Ico_Information = Information, iconInformation = Information, informationIcon = Information,  // Other names of Information.
+        MsgIco_Error = Stop, MsgIco_Question = Question, MsgIco_Warning = Exclamation, MsgIco_Information = Information,  // Other names.
+        none = Msg0_None  // Another name of Msg0_None.
     }
 
 
@@ -47,7 +52,11 @@ namespace RENLAVO.FM
         NoButton = -1,  // No button is answered by default.
         bt0 = Abort,  // Another name of Abort.
         bt3 = Ok, OK = Ok, IDOK = Ok, MsgB2_Ok = Ok, OkCancel = Ok, MsgB5_Continue = Ok,  // Other names of Ok; Continue answers a ContinueCancel box.
-        MsgB3_YesNo = Yes, MsgB6_Yes = Yes  // Other names of Yes.
+        MsgB3_YesNo = Yes, MsgB6_Yes = Yes, Btn_Yes = Yes, yes = Yes,  // Other names of Yes.
+        BT_OK = Ok, Btn_OK = Ok, Button_OK = Ok, ok = Ok, resultOK = Ok,  // Other names of Ok.
+        cancel = Cancel, resultCancel = Cancel,  // Other names of Cancel.
+        MsgBt_OK = Ok, MsgBt_Ok = Ok, MsgBt_Yes = Yes, MsgBt_No = No,  // Other names.
+        Btn_None = NoButton, resultNONE = NoButton  // Other names of NoButton.
     }
 
 
@@ -74,6 +83,10 @@ namespace RENLAVO.FM
         Standard = Ok, buttonsDefault = Ok, None = Ok, InformationModal = Ok, Msg1_Information = Ok, // Other names of Ok.
         QuestionModal = OkCancel, // Another name of OkCancel.
         Msg4_Warning = YesNo, // Another name of YesNo.
-        Warning = YesNo // Another name of YesNo.
+        Warning = YesNo, // Another name of YesNo.
+        BT_OK = Ok, Btn_OK = Ok, Buttons_OK = Ok, MsgOk = Ok, ok = Ok, // Other names of Ok.
+        OKCancelWarning = OkCancel, // Another name of OkCancel.
+        MsgStyle_OK = Ok, MsgStyle_YesNo = YesNo, // Other names.
+        yesNoCancel = YesNoCancel // Another name of YesNoCancel.
     }
 }

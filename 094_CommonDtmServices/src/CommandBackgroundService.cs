@@ -1,4 +1,3 @@
-using Ats48PlusSystemServices;
 using ArchitectureLayer.Architecture;
 using CommonDtmServiceBase;
 using CommonDtmShared;

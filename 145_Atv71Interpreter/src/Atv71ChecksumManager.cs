@@ -8,7 +8,7 @@ namespace Atv71Interpreter
     /// Holds the lists of accepted hashes that the interpreter and wrapper libraries are checked
     /// against before any native code is loaded.
     /// </summary>
-    public class Atv71ChecksumManager
+    public partial class Atv71ChecksumManager
     {
         #region public attributes
 

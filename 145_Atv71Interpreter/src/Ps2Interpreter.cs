@@ -1119,8 +1119,9 @@ namespace Atv71Interpreter
 					dll.Close();
 				}
 				// The copy's path is only used after the stream is closed; a zero handle means
-				// loading failed and no entry is recorded.
-				pam = Atv71ImportedWrapperMethods.pam_create_instance(mFullPath);
+				// loading failed and no entry is recorded. Where the runtime hides the copy's path
+				// (Mono has no such field), the library is loaded from its own file.
+				pam = Atv71ImportedWrapperMethods.pam_create_instance(mFullPath ?? fullPath);
 				if (pam != IntPtr.Zero)
 				{
 					// The handle is mapped to the copy's file name so DestroyInstanceGp can delete

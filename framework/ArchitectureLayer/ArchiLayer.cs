@@ -13,19 +13,21 @@ namespace ArchitectureLayer
 {
     /// <summary>
     /// The architecture layer a DTM loads by reflection (TechnoLayer.config.xml, AKLayerToLoad):
-    /// one architecture kernel per DTM instance, loaded with the start's modules
-    /// (data\System\modules.config.xml), whose services answer the technological layer's
-    /// internal services by id. The kernel's errors and events go to the technological layer,
+    /// one architecture kernel per DTM instance, loaded with the start's modules of that DTM
+    /// (data\&lt;AppId&gt;\modules.config.xml, whose root names the kernel's domain), whose services
+    /// answer the technological layer's internal services by id. The kernel's errors and events go to the technological layer,
     /// and the services the frame provides are asked of it.
     /// </summary>
     public class ArchiLayer : IArchiLayer, IInternalServicesProvider, IInformationsProvider, IMessageExecutor
     {
-        private const string ModulesConfigurationPath = @"data\System\modules.config.xml";
+        private const string ModulesConfigurationPath = @"data\{0}\modules.config.xml";
+        private const string DomainAttribute = "domain";
         private const string ErrorEvent = "KI_ErrorOccured";
 
         private ITechnoLayer technoLayer;
         private IFilesManager filesManager;
         private ArchitectureKernel kernel;
+        private string modulesConfigurationPath;
 
         public event ArchitectureUpdatedEventHandler ArchitectureUpdated;
 
@@ -39,7 +41,9 @@ namespace ArchitectureLayer
         {
             this.technoLayer = technoLayer;
             filesManager = hmiEntryPoint.GetFilesManager();
-            kernel = new ArchitectureKernel(string.Empty, Path.GetDirectoryName(typeof(ArchiLayer).Assembly.Location), filesManager);
+            modulesConfigurationPath = string.Format(ModulesConfigurationPath, filesManager.AppId);
+            XmlDocument modules = ReadModulesConfiguration();
+            kernel = new ArchitectureKernel(modules?.DocumentElement?.GetAttribute(DomainAttribute), Path.GetDirectoryName(typeof(ArchiLayer).Assembly.Location), filesManager);
             kernel.InformationsManager.DtmId = systemTag;
             ServicesManager services = (ServicesManager)kernel.ServicesManager;
             services.ErrorNotified += OnErrorNotified;
@@ -58,21 +62,31 @@ namespace ArchitectureLayer
             }
         }
 
+        /// <summary>The DTM's modules configuration; null when it has none.</summary>
+        private XmlDocument ReadModulesConfiguration()
+        {
+            if (!filesManager.IsFileExistEx(modulesConfigurationPath))
+            {
+                return null;
+            }
+            XmlDocument modules = new XmlDocument();
+            using (StreamReader reader = filesManager.BuildStreamReader(modulesConfigurationPath))
+            {
+                modules.Load(reader);
+            }
+            return modules;
+        }
+
         /// <summary>Loads the start's modules, with the data of a saved DTM when there is one, and starts them.</summary>
         private void LoadModules(XmlDocument savedData)
         {
             if (filesManager.DataFolderZipped)
             {
-                XmlDocument modules = new XmlDocument();
-                using (StreamReader reader = filesManager.BuildStreamReader(ModulesConfigurationPath))
-                {
-                    modules.Load(reader);
-                }
-                kernel.LoadModules(modules, savedData);
+                kernel.LoadModules(ReadModulesConfiguration() ?? throw new FileNotFoundException("The DTM has no modules configuration.", modulesConfigurationPath), savedData);
             }
             else
             {
-                kernel.LoadModules(ModulesConfigurationPath, savedData);
+                kernel.LoadModules(modulesConfigurationPath, savedData);
             }
             kernel.Start();
         }

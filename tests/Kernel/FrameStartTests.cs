@@ -2,13 +2,20 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Text;
 using System.Xml;
+using ArchitectureLayer;
+using ArchitectureLayer.Kernel;
 using ATS48PlusDtm.Kernel;
 using AtsBasicDtm.Kernel;
 using Jigfdt.COMInterop;
 using Jigfdt.Fdt100;
 using KernelInterfaces.Techno;
+using ParametersManager.Architecture;
+using ParametersManager.Valorizations.Attributes;
+using RENLAVO.FM.Architecture;
+using RENLAVO.SysDev.Architecture;
 using TechnologicalKernel.DtmCore;
 using Xunit;
 
@@ -22,7 +29,7 @@ namespace Dtm.Tests.Kernel
         private static readonly string DeviceType = Path.Combine(Path.GetTempPath(), "ATS480.dtm");
 
         [Fact]
-        public void Ats48PlusKernel_ReachesRunningThroughTheFrameAndListsTheFunctionsOfItsModel()
+        public void Ats48PlusKernel_ReachesRunningThroughTheFrameAndListsTheFunctionsItsCodeNames()
         {
             ATS48PlusDtmKernel kernel = new ATS48PlusDtmKernel();
 
@@ -32,30 +39,107 @@ namespace Dtm.Tests.Kernel
             Assert.False(kernel.InitNew(DeviceType));
             XmlDocument document = new XmlDocument();
             document.LoadXml(functions);
-            List<XmlElement> listed = document.GetElementsByTagName("Function").Cast<XmlElement>().ToList();
-            Assert.Equal(new[] { "Configuration", "Diagnostics" }, listed.Select(f => f.GetAttribute("label")));
-            Assert.Equal(new[] { "1", "2" }, listed.Select(f => f.GetAttribute("functionId")));
+            List<string> listed = document.GetElementsByTagName("Function").Cast<XmlElement>().Select(f => f.GetAttribute("label")).ToList();
+            Assert.Equal(17, listed.Count);
+            Assert.Contains("Refresh configuration", listed);
+            Assert.Contains("Change password", listed);
             Assert.Equal(functions, kernel.GetFunctions("<FDT/>"));
             Assert.Contains("name=\"ATS480\"", kernel.GetInformation());
+            Assert.Equal("ATS48Plus", KernelOf(kernel).DomainId);
             // The UI messenger the system device handed on: a request no panel's presenter treats gets no response.
             Assert.Equal(new UiResponseMessage[] { null }, kernel.SendNoComMessages(new[] { new UiRequestMessage() }));
         }
 
         [Fact]
-        public void AtsBasicKernel_WithoutItsDataKeyFile_NeverRunsThroughTheFrame()
+        public void FunctionsStates_StayInStepWithTheirParametersModel()
         {
-            AtsBasicDtmKernel kernel = new AtsBasicDtmKernel();
+            ArchitectureKernel kernel = KernelOf(StartedKernel(new ATS48PlusDtmKernel()));
+            FunctionsManagerBrick functions = kernel.ElementsProvider.GetElement<FunctionsManagerBrick>("ATS48Plus#FunctionModule#FunctionModule.DD.UserFunctions");
+            IAttribute refresh = functions.parametersManager.GetAttribute("MDL#SystemFunctions|CFG#SystemDeviceFunctions|CFG#RefreshConfiguration|PRM#Status|ATB#enabled");
+            IAttribute panel = functions.parametersManager.GetAttribute("MDL#SystemFunctions|CFG#CommandPanelDisplay|PRM#Status|ATB#hidden");
 
-            Assert.Null(new global::Frame.Frame().StartDtm(kernel));
-            Assert.False(kernel.InitNew(DeviceType));
-            Assert.Equal("<FDT/>", kernel.GetFunctions("<FDT/>"));
+            Assert.False(refresh.AsBoolean());
+            functions.functionsProvider.EnableFunctions("RefreshConfiguration");
+            Assert.True(refresh.AsBoolean());
+            functions.functionsProvider.HideFunctions("CommandPanelDisplay");
+            Assert.True(panel.AsBoolean());
+            Assert.Equal(true, functions.functionsProvider.GetFunctionState("SystemFunctions", "CommandPanelDisplay", "Status.hidden"));
         }
 
         [Fact]
-        public void SavedDtm_LoadedAgain_KeepsTheDeviceTypeTheFrameGaveIt()
+        public void Ats48PlusKernel_AppliedTopologyLoadsItsDriveModuleAndItsServices()
+        {
+            ArchitectureKernel kernel = KernelOf(StartedKernel(new ATS48PlusDtmKernel()));
+            Assert.Null(kernel.ElementsProvider.GetElement<ParametersManagerBrick>("ATS48Plus#DEV#Drive#DeviceModule.CD.ParameterModel"));
+
+            kernel.ElementsProvider.GetElement<SystemDeviceBrick>("ATS48Plus#SystemDeviceModule#SystemDeviceModule.DD.SystemDevice").ApplyTopology(true);
+
+            Assert.IsType<Ats48PlusParameterManager.AtlasParameterManagerBrick>(kernel.ElementsProvider.GetElement<ParametersManagerBrick>("ATS48Plus#DEV#Drive#DeviceModule.CD.ParameterModel"));
+            Assert.NotNull(kernel.ElementsProvider.GetElement<DeviceBrick>("ATS48Plus#DEV#Drive#DeviceModule.DD.Device"));
+            // A service of each device part: 002's commands, 008's faults, 014's control parameters, 105's security upload.
+            foreach (string serviceId in new[] { "CommandBackgroundService", "FaultContextDataService", "GetCurrentControlParameters", "UploadSecurityServices" })
+            {
+                Assert.True(kernel.ServicesManager.SynchronousServiceRegistered(serviceId) || kernel.ServicesManager.AsynchronousServiceRegistered(serviceId), serviceId);
+            }
+            Assert.True(kernel.ElementsProvider.GetElement<SystemDeviceBrick>("ATS48Plus#SystemDeviceModule#SystemDeviceModule.DD.SystemDevice").TopologyCreated);
+        }
+
+        [Fact]
+        public void AtsBasicKernel_WithItsKeyFile_RunsAndLoadsItsDriveModuleWhenATopologyIsApplied()
+        {
+            AtsBasicDtmKernel dtm = new AtsBasicDtmKernel();
+            string functions = new global::Frame.Frame().StartDtm(dtm);
+
+            Assert.Contains("label=\"Factory settings\"", functions);
+            ArchitectureKernel kernel = KernelOf(dtm);
+            Assert.Equal("AtsBasic", kernel.DomainId);
+            kernel.ElementsProvider.GetElement<SystemDeviceBrick>("AtsBasic#SystemDeviceModule#SystemDeviceModule.DD.SystemDevice").ApplyTopology(true);
+            Assert.IsType<AtsBasicParameterManager.AtlasParameterManagerBrick>(kernel.ElementsProvider.GetElement<ParametersManagerBrick>("AtsBasic#DEV#Drive#DeviceModule.CD.ParameterModel"));
+            Assert.True(kernel.ServicesManager.SynchronousServiceRegistered("UploadSecurityServices"));
+        }
+
+        [Fact]
+        public void AtsBasicKernel_WhoseDataZipChangedAfterTheBuild_NeverRuns()
+        {
+            string archive = Path.Combine(BinFolder, "data.zip");
+            string backup = archive + ".testbackup";
+            File.Copy(archive, backup, true);
+            try
+            {
+                File.AppendAllText(archive, " ");
+                AtsBasicDtmKernel kernel = new AtsBasicDtmKernel();
+
+                Assert.Null(new global::Frame.Frame().StartDtm(kernel));
+                Assert.False(kernel.InitNew(DeviceType));
+                Assert.Equal("<FDT/>", kernel.GetFunctions("<FDT/>"));
+            }
+            finally
+            {
+                File.Copy(backup, archive, true);
+                File.Delete(backup);
+            }
+        }
+
+        private static DtmWrapper StartedKernel(DtmWrapper kernel)
+        {
+            Assert.NotNull(new global::Frame.Frame().StartDtm(kernel));
+            return kernel;
+        }
+
+        /// <summary>The architecture kernel the DTM's architecture layer runs.</summary>
+        private static ArchitectureKernel KernelOf(DtmWrapper kernel)
+        {
+            object layer = typeof(DtmWrapper).GetField("archiLayer", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(kernel);
+            return ((ArchiLayer)layer).Kernel;
+        }
+
+        [Fact]
+        public void SavedDtm_LoadedAgain_KeepsTheDeviceTypeAndTheDriveOfItsTopology()
         {
             ATS48PlusDtmKernel kernel = new ATS48PlusDtmKernel();
             new global::Frame.Frame().StartDtm(kernel);
+            KernelOf(kernel).ElementsProvider.GetElement<SystemDeviceBrick>("ATS48Plus#SystemDeviceModule#SystemDeviceModule.DD.SystemDevice").ApplyTopology(true);
+            Assert.True(DriveParameter(kernel, "HMIS").ChangeFrom(this, (ushort)3, true));
             kernel.Config("<FDT><FDTUserInformation userLevel=\"Engineer\" /></FDT>");
             PropertyBag bag = new PropertyBag();
             kernel.Save(bag, true, true);
@@ -66,6 +150,13 @@ namespace Dtm.Tests.Kernel
             Assert.True(loaded.SetLanguage(1033));
 
             Assert.Contains("name=\"ATS480\"", loaded.GetInformation());
+            Assert.Equal("3", DriveParameter(loaded, "HMIS").AsString());
+        }
+
+        private static IAttribute DriveParameter(DtmWrapper kernel, string mnemonic)
+        {
+            return KernelOf(kernel).ElementsProvider.GetElement<ParametersManagerBrick>("ATS48Plus#DEV#Drive#DeviceModule.CD.ParameterModel")
+                .parameterManagerPort.GetAttribute("MDL#DeviceParameters|CFG#RAM|PRM#" + mnemonic + "|ATB#Value");
         }
 
         [Fact]
@@ -90,9 +181,9 @@ namespace Dtm.Tests.Kernel
                 using (Ionic.Zip.ZipFile zip = Ionic.Zip.ZipFile.Read(archive))
                 {
                     MemoryStream content = new MemoryStream();
-                    zip["data/System/modules.config.xml"].Extract(content);
+                    zip["data/ATS480/modules.config.xml"].Extract(content);
                     string modules = Encoding.UTF8.GetString(content.ToArray());
-                    zip.UpdateEntry("data/System/modules.config.xml", modules.Replace("DevicesDomain.DeviceServicesBrick", "DevicesDomain.MissingBrick"));
+                    zip.UpdateEntry("data/ATS480/modules.config.xml", modules.Replace("DevicesDomain.DeviceServicesBrick", "DevicesDomain.MissingBrick"));
                     zip.Save();
                 }
                 RecordingFrame frame = new RecordingFrame();

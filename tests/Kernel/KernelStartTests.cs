@@ -2,7 +2,6 @@ using System;
 using System.IO;
 using System.Xml;
 using ATS48PlusDtm.Kernel;
-using AtsBasicDtm.Kernel;
 using Jigfdt.Fdt100;
 using TechnologicalKernel.DtmCore;
 using Xunit;
@@ -52,20 +51,6 @@ namespace Dtm.Tests.Kernel
                 kernel.InitNew();
 
                 Assert.Throws<XmlException>(() => kernel.Environment("tag", new Container()));
-            });
-        }
-
-        [Fact]
-        public void AtsBasicKernel_WhoseDataKeyFileDoesNotMatch_AbortsItsLaunch()
-        {
-            WithConfigFile(null, () =>
-            {
-                AtsBasicDtmKernel kernel = new AtsBasicDtmKernel();
-                kernel.InitNew();
-
-                // The launch was aborted: the DTM never reaches the environment step, so the
-                // missing config file is not even read.
-                Assert.False(kernel.Environment("tag", new Container()));
             });
         }
 

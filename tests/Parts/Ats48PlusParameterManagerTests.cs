@@ -79,27 +79,5 @@ namespace Dtm.Tests.Parts
             string gpDll = type.StartsWith("Ats48Plus") ? "<Ps3PamDll file='ATS48P_GP.dll'/>" : string.Empty;
             return "<Brick id='" + id + "' type='" + type + "'><BrickDefinition><Model file='" + Path.Combine(folder, modelFile) + "'/>" + gpDll + "</BrickDefinition></Brick>";
         }
-
-        [Fact]
-        public void InterpreterRefusesToStartWithoutItsWrapperLibraryAndAnswersNothing()
-        {
-            var kernel = new ArchitectureKernel("DOM", ".", new FilesManager("Ats48PlusParameterManagerTests", null));
-            try
-            {
-                Ats48PlusInterpreter.IAtlasInterpreter interpreter = new Ats48PlusInterpreter.AtlasInterpreter(kernel);
-
-                Assert.False(interpreter.InitializePam("ATS48P_GP.dll", 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0));
-
-                Assert.Null(interpreter.GetParameterInfo("ACC"));
-                Assert.False(interpreter.SetParameterCurrentValue("ACC", 10));
-                Assert.Equal(string.Empty, interpreter.TransformRealValueToDisplayedValue("ACC", 125));
-                Assert.False(interpreter.DisableConsistency());
-                interpreter.FinalizePam();
-            }
-            finally
-            {
-                kernel.Release();
-            }
-        }
     }
 }

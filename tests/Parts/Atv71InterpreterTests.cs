@@ -2,33 +2,51 @@ using System.Collections.Generic;
 using System.IO;
 using ArchitectureLayer.Kernel;
 using Atv71Interpreter;
+using CommonDtmShared.Common;
 using CommonTools.IO;
 using Xunit;
 
 namespace Dtm.Tests.Parts
 {
-    /// <summary>The ATV71 interpreter (145) over its native wrapper library, which is not beside the DTM.</summary>
+    /// <summary>The ATV71 interpreter (145) on the GP interpreter and wrapper the build ships beside Dtm.dll.</summary>
     [Collection("ArchitectureKernel")]
     public class Atv71InterpreterTests
     {
         [Fact]
-        public void WithoutItsWrapperTheInterpreterStaysUninitialisedAndKnowsNoParameter()
+        public void TheInterpreterReadsItsDictionaryAndKeepsOnlyValuesInRange()
         {
             var kernel = new ArchitectureKernel("DOM", ".", new FilesManager("Atv71InterpreterTests", null));
-            string gpDll = Path.GetTempFileName();
-            string gpFile = Path.GetTempFileName();
-            File.WriteAllBytes(gpDll, new byte[] { 0x4D, 0x5A, 0x90, 0x00 });
-            File.WriteAllText(gpFile, "<Gp/>");
             IPs2InterpreterAtv71 interpreter = new Ps2Interpreter(kernel);
 
-            Assert.False(interpreter.InitializePam(gpFile, gpDll, new Dictionary<string, ushort> { { "ACC", 30 } }));
+            Assert.True(interpreter.InitializePam(kernel.GetFullAbsoluteBinPath("RSXS_InterpretedGp_A6.5IE76#01.xml"),
+                kernel.GetFullAbsoluteBinPath("ATV71_1_GpInterpreter.dll"), new Dictionary<string, ushort> { { "HSP", 400 } }));
 
-            Assert.False(interpreter.IsParameterExists("ACC"));
-            Assert.False(interpreter.SetParameterCurrentValue("ACC", 50));
-            Assert.Null(interpreter.GetParameterPossibleValues("ACC"));
-            File.Delete(gpDll);
-            File.Delete(gpFile);
+            Assert.True(interpreter.IsParameterExists("AI1A"));
+            Assert.Equal(400, interpreter.GetParameterCurrentValue("HSP"));
+            Assert.Equal(30, interpreter.GetNumericalParameterDefaultValue("ACC"));
+            Assert.Equal(new Dictionary<int, string> { { 0, "STD" }, { 1, "HDG" }, { 2, "GEN" } }, interpreter.GetParameterPossibleValues("CFG"));
+            Assert.Equal("3", interpreter.TransformRealValueToDisplayedValue("ACC", 30));
+
+            Assert.True(interpreter.SetParameterCurrentValue("ACC", 50));
+            Assert.True(interpreter.SetParameterCurrentValue("ACC", 20000));
+            interpreter.UpdateParametersProperties();
+            Assert.Equal(50, interpreter.GetParameterCurrentValue("ACC"));
+            interpreter.FinalizePam();
             kernel.Release();
+        }
+
+        [Fact]
+        public void OnlyTheShippedEngineFilesPassTheChecksum()
+        {
+            string folder = Path.GetDirectoryName(typeof(Ps2Interpreter).Assembly.Location);
+            string gp = Path.Combine(folder, "ATV71_1_GpInterpreter.dll");
+            string changed = Path.GetTempFileName();
+            File.WriteAllText(changed, File.ReadAllText(gp) + "NSP 9603 num 1500 0..9999\n");
+
+            Assert.True(ChecksumValidator.ValidateChecksum(gp, Atv71ChecksumManager.PossibleGHashKeys));
+            Assert.True(ChecksumValidator.ValidateChecksum(Path.Combine(folder, "ATV71PS2Wrapper.dll"), Atv71ChecksumManager.PossibleWHashKeys));
+            Assert.False(ChecksumValidator.ValidateChecksum(changed, Atv71ChecksumManager.PossibleGHashKeys));
+            File.Delete(changed);
         }
     }
 }

@@ -1,4 +1,3 @@
-using CommonFmkHmiLib.CommandBar;
 using GUILibraryInterfaces.BaseClassContainer;
 using GUILibraryInterfaces.Common.PropertyModel;
 using GUILibraryInterfaces.DialogBox;

@@ -2,7 +2,6 @@ using ArchitectureLayer.Architecture;
 using ArchitectureLayer.Services;
 using RENLAVO.FM.Architecture;
 using RENLAVO.SysDev.Architecture;
-using RENLAVO.SysDev.Device;
 using ParametersManager.Architecture;
 using ParametersManager.Valorizations;
 using Attribute = ParametersManager.Valorizations.Attributes.Attribute;

@@ -5,7 +5,6 @@ using ArchitectureLayer.Services;
 using RENLAVO.FM;
 using RENLAVO.FM.Architecture;
 using RENLAVO.SysDev.Architecture;
-using RENLAVO.SysDev.Device;
 using ParametersManager.Architecture;
 using ParametersManager.Valorizations;
 using ParametersManager.Valorizations.Attributes;

@@ -6,6 +6,7 @@ using ArchitectureLayer.Architecture.Attributes;
 using ArchitectureLayer.Services;
 using CommonDtmFunctions.Properties;
 using CommonDtmShared.CommonEnums;
+using GUILibraryInterfaces.DialogBox;
 using CommonDtmShared.Common;
 using CommonDtmShared.PanelBuilder;
 using RENLAVO.FM;

@@ -2,11 +2,9 @@ using ArchitectureLayer.Architecture;
 using ArchitectureLayer.Services;
 using CommonParameterTemplates;
 using RENLAVO.SysDev.Architecture;
-using RENLAVO.SysDev.Device;
 using GUIManager.Architecture;
 using KernelInterfaces;
 using KernelInterfaces.Architecture;
-using KernelInterfaces.Gui;
 using Tools;
 namespace CommonDtmFunctions.Help
 {

@@ -1,13 +1,10 @@
 using ArchitectureLayer.Architecture;
 using ArchitectureLayer.Services;
-using CommonDtmShared.Architecture;
 using CommonDtmShared.Common;
 using CommonParametersManager;
 using RENLAVO.FM;
 using RENLAVO.FM.Architecture;
-using RENLAVO.FM.Services;
 using RENLAVO.SysDev.Architecture;
-using RENLAVO.SysDev.Device;
 using DriveTransportServices.DriveTransportTypes;
 using GUILibraryInterfaces.DialogBox;
 using ParametersManager.Architecture;
@@ -29,7 +26,7 @@ namespace CommonDtmFunctions.ImportExport
         protected readonly FunctionsManagerBrick FunctionManager;
         protected readonly DeviceBrick DeviceBrick;
         protected readonly DeviceBrick SystemDevice;
-        protected const string BackUpFileExtensionFormat = ".bki";
+        protected string BackUpFileExtensionFormat => ".bki";
         protected readonly IDtmParametersManagerPort ParametersManagerPort;
         private const string FunctionManagerBrickPath = "#FunctionModule#FunctionModule.DD.UserFunctions";
         private CommonDtmShared.PleaseWaitDialogBox.PleaseDialogBoxManager _pleaseWaitDialogBoxMgr = null;

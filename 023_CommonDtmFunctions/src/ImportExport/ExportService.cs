@@ -11,16 +11,16 @@ namespace CommonDtmFunctions.ImportExport
     using CommonDtmFunctions.Properties;
     using CommonDtmShared;
     using CommonDtmShared.Common;
-    using CommonDtmShared.FactorySettings.FactorySettingsOptions;
+    using CommonDtmShared.FactorySettings;
     using CommonParametersManager;
     using RENLAVO.FM;
     using RENLAVO.FM.Architecture;
     using RENLAVO.SysDev.Architecture;
-    using RENLAVO.SysDev.Device;
     using DllCheckSumManager;
     using GUILibraryInterfaces.DialogBox;
     using ParametersManager.Architecture;
     using ParametersManager.Valorizations.Model;
+    using ParametersManager.Valorizations.Attributes;
 
     /// <summary>
     /// Builds a configuration package from the device parameter files and writes it to a file the

@@ -11,7 +11,6 @@ namespace CommonDtmFunctions.ImportExport
     using RENLAVO.FM;
     using RENLAVO.FM.Architecture;
     using RENLAVO.SysDev.Architecture;
-    using RENLAVO.SysDev.Device;
     using FMP.FileTransfert;
     using GUILibraryInterfaces.DialogBox;
     using Ionic.Zip;
@@ -22,8 +21,6 @@ namespace CommonDtmFunctions.ImportExport
     using ParametersManager.Services;
     using ParametersManager.Valorizations.Attributes;
     using ParametersManager.Valorizations.Model;
-    using ParametersManager.Valorizations.Modifications;
-    using ProtocolsManager.Architecture;
     using System;
     using System.Collections.Generic;
     using System.Globalization;
@@ -557,7 +554,7 @@ namespace CommonDtmFunctions.ImportExport
         {
             if (device.SynchronousServiceExists("ProtectionRelock"))
             {
-                device.ExecuteSynchronousDeviceService("ProtectionRelock", new object[] { userPassword });
+                device.ExecuteSynchronousDeviceService("ProtectionRelock", new object[] { ProtectionUtilities.ToSecureString(userPassword) });
             }
         }
 

@@ -3,12 +3,11 @@ using CommonDtmFunctions.Properties;
 using CommonDtmShared;
 using CommonDtmShared.Common;
 using RENLAVO.FM;
-using RENLAVO.SysDev.Device;
+using RENLAVO.SysDev.Architecture;
 using GUILibraryInterfaces.DialogBox;
 using System;
 using System.Collections.Generic;
 using System.IO;
-using CommonDtmShared.Architecture;
 using ParametersManager.Valorizations.Configurations;
 using ParametersManager.Valorizations.Parameters;
 using ParametersManager.Architecture;
@@ -80,7 +79,7 @@ namespace CommonDtmFunctions.ImportExport
                                     var backupFilePath = transferablePaths.GetParameter("Backup_File_Path")?.GetAttribute("Value")?.AsString();
                                     if (!string.IsNullOrEmpty(backupFilePath))
                                     {
-                                        isSuccess = new PrepareFileUtility(DeviceBrick).DownloadFileToDevice(backupFilePath, selectedFile, ref errorMessage);
+                                        isSuccess = new PrepareFileUtility(DeviceBrick).DownloadFileToDevice(backupFilePath, selectedFile, out errorMessage);
 
                                         if (isSuccess)
                                         {

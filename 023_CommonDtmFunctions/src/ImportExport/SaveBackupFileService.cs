@@ -136,7 +136,7 @@ namespace CommonDtmFunctions.ImportExport
                                     this.ShowWaitDialog(true);
                                     // The device response is filled in by reference and is used as
                                     // the failure message when it is not empty.
-                                    isSuccessful = new PrepareFileUtility(this.DeviceBrick).UploadFileToDisk(drivePath, localFolderPath, ref response);
+                                    isSuccessful = new PrepareFileUtility(this.DeviceBrick).UploadFileToDisk(drivePath, localFolderPath, out response);
 
                                     string message;
 

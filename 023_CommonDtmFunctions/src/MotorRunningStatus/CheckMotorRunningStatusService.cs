@@ -1,13 +1,10 @@
 using DriveTransportServices.DriveTransportTypes;
 using RENLAVO.SysDev.Architecture;
-using RENLAVO.SysDev.Services;
 using ParametersManager.Valorizations.Attributes;
 using ParametersManager.Valorizations.Configurations;
 using ParametersManager.Valorizations.Model;
-using ArchitectureLayer.SystemMessages;
 using System;
 using ArchitectureLayer.Services;
-using CommonDtmShared.Communication;
 
 namespace CommonDtmFunctions.MotorRunningStatus
 {

@@ -1,12 +1,7 @@
 using ArchitectureLayer.Architecture;
 using ArchitectureLayer.Services;
-using ArchitectureLayer.SystemMessages;
-using CommonDtmShared.Architecture;
 using RENLAVO.FM.Architecture;
-using RENLAVO.FM.Services;
 using RENLAVO.SysDev.Architecture;
-using RENLAVO.SysDev.Device;
-using RENLAVO.SysDev.Services;
 using GUILibraryInterfaces.DialogBox;
 using ParametersManager.Architecture;
 using ParametersManager.Valorizations.Attributes;

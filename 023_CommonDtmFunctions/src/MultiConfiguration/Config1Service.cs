@@ -4,16 +4,11 @@ using ParametersManager.Valorizations.Attributes;
 using ParametersManager.Architecture;
 using ParametersManager.Valorizations;
 using GUILibraryInterfaces.DialogBox;
-using ArchitectureLayer.SystemMessages;
 using CommonDtmFunctions;
-using RENLAVO.SysDev.Services;
-using RENLAVO.FM.Services;
-using RENLAVO.SysDev.Device;
 using RENLAVO.FM.Architecture;
 using RENLAVO.SysDev.Architecture;
 using ParametersManager.Valorizations.Configurations;
 using ParametersManager.Valorizations.Model;
-using CommonDtmShared.Architecture;
 
 namespace CommonDtmFunctions.MultiConfiguration
 {

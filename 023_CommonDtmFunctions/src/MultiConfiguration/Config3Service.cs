@@ -1,9 +1,7 @@
 using System;
 using ArchitectureLayer.Architecture;
 using RENLAVO.FM.Architecture;
-using RENLAVO.FM.Services;
 using RENLAVO.SysDev.Architecture;
-using RENLAVO.SysDev.Device;
 using ParametersManager.Valorizations.Attributes;
 using ParametersManager.Valorizations.Configurations;
 using ParametersManager.Valorizations.Model;

@@ -1,8 +1,6 @@
 using ArchitectureLayer.Architecture;
 using RENLAVO.FM.Architecture;
-using RENLAVO.FM.Services;
 using RENLAVO.SysDev.Architecture;
-using RENLAVO.SysDev.Device;
 using ParametersManager.Architecture;
 using ParametersManager.Valorizations.Attributes;
 using ParametersManager.Valorizations.Model;

@@ -5,10 +5,9 @@ using System.Security;
 using ArchitectureLayer.Architecture;
 using CommonDtmFunctions.Properties;
 using CommonDtmShared.CommonEnums;
-using DD.P.Architecture;
+using RENLAVO.FM;
 using RENLAVO.FM.Architecture;
 using RENLAVO.SysDev.Architecture;
-using RENLAVO.SysDev.Device;
 using CommonDtmShared.Protection;
 
 

@@ -1,7 +1,6 @@
 using ArchitectureLayer.Architecture;
 using ArchitectureLayer.Services;
 
-using CommonDtmShared.CommonEnums;
 using CommonDtmShared.Protection;
 using System.Security;
 

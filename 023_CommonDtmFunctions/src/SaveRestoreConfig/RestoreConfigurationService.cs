@@ -1,14 +1,11 @@
 using System;
 using System.Globalization;
 using ArchitectureLayer.Architecture;
-using DD.P.Architecture;
 using RENLAVO.FM.Architecture;
 using RENLAVO.SysDev.Architecture;
 using ParametersManager.Architecture;
-using ParametersManager.Valorizations.Attributes.Model;
 using ParametersManager.Valorizations.Attributes;
 using CommonDtmFunctions.Properties;
-using RENLAVO.SysDev.Device;
 using CommonDtmShared;
 using CommonDtmShared.FactorySettings;
 using ArchitectureLayer;

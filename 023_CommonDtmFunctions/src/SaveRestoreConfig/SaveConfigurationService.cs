@@ -1,16 +1,13 @@
 using System;
 using System.Globalization;
 using ArchitectureLayer.Architecture;
-using DD.P.Architecture;
 using RENLAVO.FM.Architecture;
 using RENLAVO.SysDev.Architecture;
 using ParametersManager.Architecture;
 using ParametersManager.Valorizations.Model;
-using ParametersManager.Valorizations.Attributes.Model;
 using ParametersManager.Valorizations.Attributes;
 using CommonDtmShared;
 using CommonDtmFunctions.Properties;
-using RENLAVO.SysDev.Device;
 using CommonDtmShared.CommonEnums;
 using CommonDtmShared.FactorySettings;
 using ParametersManager.Services;

@@ -7,7 +7,7 @@ namespace CommonDtmFunctions.SecureCommunication
     /// <summary>
     /// class to change web server password
     /// </summary>
-    public class CALChangePasswordService : RENLAVO.SysDev.Device.FunctionService
+    public class CALChangePasswordService : FunctionService
     {
         private const string ServiceId = "CALChangePasswordService";
         private const string FunctionalModelId = "CALChangePasswordService";

@@ -1,25 +1,12 @@
 using ArchitectureLayer.Architecture;
 using CommonDtmShared.Common;
 using CommonDtmFunctions.Properties;
-using CommonParametersManager.ParameterTemplate;
-using DD.P.Architecture;
 using RENLAVO.SysDev.Architecture;
 using RENLAVO.FM.Architecture;
-using RENLAVO.SysDev.Device;
 using ParametersManager.Architecture;
 using ParametersManager.Services;
 using ParametersManager.Valorizations.Model;
-using ParametersManager.Valorizations.ValueOption.Model;
-using ParametersManager.Valorizations.ValueOption;
-using ParametersManager.Valorizations.ValueList.Model;
-using ParametersManager.Valorizations.ValueList;
-using ParametersManager.Valorizations.Attributes.Model;
 using ParametersManager.Valorizations.Attributes;
-using ParametersManager.Valorizations.Context;
-using ParametersManager.Valorizations.Data;
-using ParametersManager.Valorizations.EnumData.Model;
-using ParametersManager.Valorizations.EnumData;
-using ProtocolsManager.Architecture;
 using RENLAVO.FM;
 
 namespace CommonDtmFunctions.UnitCustomization

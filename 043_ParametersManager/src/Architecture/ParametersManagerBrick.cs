@@ -210,6 +210,15 @@ namespace ParametersManager.Architecture
         public virtual void LoadModelFromResource(string moduleId, string modelFilePath, string modelDataBuffer)
         {
             string path = this.DataPath(modelFilePath);
+            if (this.Kernel?.FilesManager != null && this.Kernel.FilesManager.DataFolderZipped && !Path.IsPathRooted(modelFilePath))
+            {
+                // A zipped DTM reads its models from its archive.
+                using (StreamReader reader = this.Kernel.FilesManager.BuildStreamReader(modelFilePath))
+                {
+                    this.AddModel(reader.ReadToEnd(), path, modelDataBuffer);
+                }
+                return;
+            }
             this.AddModel(File.ReadAllText(path), path, modelDataBuffer);
         }
 

@@ -12,7 +12,7 @@ namespace ParametersManager.Tools
     public static class ParametersHelper
     {
         /// <summary>The nearest parameter above the attribute (a property's attribute's parameter); null when none.</summary>
-        public static IParameter GetRelatedParameterByAttribute(IAttribute attribute)
+        public static IParameter GetRelatedParameterByAttribute(this IAttribute attribute)
         {
             IElement current = attribute?.Parent;
             while (current != null && !(current is IParameter))

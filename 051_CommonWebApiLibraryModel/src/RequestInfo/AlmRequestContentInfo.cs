@@ -22,12 +22,18 @@ namespace CommonWebApiLibrary.Model.RequestInfo
         /// Sent as a string, so its format is left entirely to the caller.
         /// </summary>
         public string manufacturingDate { get; set; }
+        public string installationDate { get; set; }
+        public string customerAssetDescription { get; set; }
+        public string notes { get; set; }
+        public string assetName { get; set; }
         public UserRoles userRoles { get; set; }
         public ProductDetails productDetails { get; set; }
+        public ParentAsset parentAsset { get; set; }
     }
 
     public class UserRoles
     {
+        public string onBehalfOfContact { get; set; }
         public string userAccountPublisher { get; set; }
         public string userRole { get; set; }
         public string roleStatus { get; set; }

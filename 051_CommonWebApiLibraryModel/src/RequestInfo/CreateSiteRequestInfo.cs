@@ -25,5 +25,6 @@ namespace CommonWebApiLibrary.Model.RequestInfo
         public string city { get; set; }
         public string countryCode { get; set; }
         public string zipCode { get; set; }
+        public Gps gps { get; set; }
     }
 }

@@ -198,6 +198,28 @@ namespace RENLAVO.SysDev.Architecture
             ((ArchitectureKernel)kernel).LoadModules(modules);
         }
 
+        /// <summary>A saved DTM gets back the devices of its topology, each module with its saved data.</summary>
+        protected override void LoadingData(XmlElement dataElement)
+        {
+            foreach (XmlElement device in dataElement?.SelectNodes("TopologyDevice").Cast<XmlElement>().ToList() ?? new List<XmlElement>())
+            {
+                LoadModule(device.GetAttribute("module"), device.GetAttribute("folder"));
+                topologyDevices[device.GetAttribute("module")] = device.GetAttribute("folder");
+                IsTopologyInitialized = true;
+            }
+        }
+
+        protected override void Saving(XmlElement savedDataElement)
+        {
+            foreach (KeyValuePair<string, string> device in topologyDevices.OrderBy(d => Depth(d.Key)))
+            {
+                XmlElement element = savedDataElement.OwnerDocument.CreateElement("TopologyDevice");
+                element.SetAttribute("module", device.Key);
+                element.SetAttribute("folder", device.Value);
+                savedDataElement.AppendChild(element);
+            }
+        }
+
         #endregion
 
         #region Device conversion

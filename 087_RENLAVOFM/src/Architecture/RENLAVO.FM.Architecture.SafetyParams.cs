@@ -24,7 +24,10 @@ namespace RENLAVO.FM.Architecture
             Continue_Cancel = 4,
             Ok_CB = 5,
             Confirm_Cancel = 6,
-            Accept_Cancel = 7
+            Accept_Cancel = 7,
+            // The names the safety popup (GUIDeviceLibrary) uses.
+            OK = Ok,
+            OKCancel = Ok_Cancel
         };
 
 
@@ -41,7 +44,13 @@ namespace RENLAVO.FM.Architecture
             Danger = 1,
             Warning = 2,
             Caution = 3,
-            CautionWithoutExclam = 4
+            CautionWithoutExclam = 4,
+            // The names the safety popup and its messages (GUIDeviceLibrary) use.
+            SafetyNotice = Notice,
+            SafetyDanger = Danger,
+            SafetyWarning = Warning,
+            SafetyCaution = Caution,
+            SafetyCautionWithoutExclamationMark = CautionWithoutExclam
         };
 
 

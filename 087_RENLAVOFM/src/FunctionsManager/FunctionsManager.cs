@@ -130,6 +130,14 @@ namespace RENLAVO.FM.FunctionsManager
                     function.SetAttribute(FunctionIdAttribute, (++lastFunctionDtmId).ToString(CultureInfo.InvariantCulture));
                 }
                 models.Add(modelId, model);
+                foreach (XmlElement function in Functions(model))
+                {
+                    XmlElement status = function.SelectSingleNode("Status") as XmlElement;
+                    foreach (XmlAttribute state in status?.Attributes.Cast<XmlAttribute>() ?? Enumerable.Empty<XmlAttribute>())
+                    {
+                        MirrorState(function, "Status." + state.Name, state.Value);
+                    }
+                }
             }
             if (!string.IsNullOrEmpty(dependenciesFilePath) && datas.dependenciesEngine != null)
             {
@@ -229,7 +237,7 @@ namespace RENLAVO.FM.FunctionsManager
         /// <summary>
         /// Sets the state; a boolean is kept as "true" or "false". True when the value changed.
         /// </summary>
-        private static bool WriteState(XmlElement function, string attributePath, string newState)
+        private bool WriteState(XmlElement function, string attributePath, string newState)
         {
             bool boolean;
             if (bool.TryParse(newState, out boolean))
@@ -243,7 +251,35 @@ namespace RENLAVO.FM.FunctionsManager
                 return false;
             }
             element.SetAttribute(attributeName, newState);
+            MirrorState(function, attributePath, newState);
             return true;
+        }
+
+        /// <summary>
+        /// Keeps the parameters model of the functions (the one the brick's parameters manager holds
+        /// under the functions model's id) in step with a state: the state "Status.enabled" of a
+        /// function F in the group G of the frame's menu M is the attribute
+        /// MDL#model|CFG#G|CFG#F|PRM#Status|ATB#enabled; the menu's own name is no part of the path.
+        /// </summary>
+        private void MirrorState(XmlElement function, string attributePath, string state)
+        {
+            IParametersManagerPort parameters = datas.parametersManager;
+            string modelId = models.FirstOrDefault(m => m.Value == function.OwnerDocument).Key;
+            string[] stateParts = attributePath.Split('.');
+            if (parameters == null || modelId == null || stateParts.Length != 2)
+            {
+                return;
+            }
+            List<string> configurations = new List<string>();
+            for (XmlElement element = function; element != null && element.ParentNode is XmlElement; element = (XmlElement)element.ParentNode)
+            {
+                if (element.ParentNode != function.OwnerDocument.DocumentElement)
+                {
+                    configurations.Insert(0, "CFG#" + element.GetAttribute(NameAttribute));
+                }
+            }
+            string path = "MDL#" + modelId + "|" + string.Join("|", configurations) + "|PRM#" + stateParts[0] + "|ATB#" + stateParts[1];
+            parameters.GetAttribute(path)?.ChangeFromString(this, state, true);
         }
 
         private static bool IsTrue(XmlElement function, string attributePath)

@@ -10,7 +10,6 @@ using ParametersManager.Valorizations.Attributes;
 using ParametersManager.Valorizations.Groups;
 using ParametersManager.Valorizations.Model;
 using ParametersManager.Valorizations.Parameters;
-using ParametersManager.Valorizations.Selection;
 using System;
 using System.Text;
 using UIMessagesLibrary.UISpecificMessages;

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using KernelInterfaces.Techno;
-using UIMessagesLibrary.UIGenericMessages;
 using GUIManager.Common;
 using GUIManager.Architecture;
 using CommonFmkBusinessLib.TreeViewScreen;

@@ -5,11 +5,8 @@ using System.Drawing;
 using System.Windows.Forms;
 using System.Security.Permissions;
 
-using GUILibrary.DialogBoxes;
 
 using RENLAVO.FM.Architecture;
-using RENLAVO.FM.Architecture.KernelContract;
-using RENLAVO.FM.Architecture.LinkerContract;
 
 using GUILibraryInterfaces.DialogBox;
 

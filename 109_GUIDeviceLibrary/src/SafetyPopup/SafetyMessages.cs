@@ -3,8 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using RENLAVO.FM.Architecture;
 using ParametersManager.Valorizations.Model;
-using ParametersManager.Valorizations.Errors;
-using ParametersManager.Valorizations.Errors.Registry;
 using ParametersManager.Valorizations.Parameters;
 using ParametersManager.Valorizations.Groups;
 using ParametersManager.Valorizations.Attributes;

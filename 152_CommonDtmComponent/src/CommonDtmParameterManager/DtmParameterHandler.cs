@@ -5,7 +5,6 @@ using CommonDtmInterfaces;
 using CommonParameterTemplates;
 using ParametersManager.Valorizations;
 using ParametersManager.Valorizations.Attributes;
-using ParametersManager.Valorizations.Attributes.Register;
 using ParametersManager.Valorizations.Configurations;
 using ParametersManager.Valorizations.Parameters;
 

@@ -2,8 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
-using CommonDtmComponent.CommonDtmConfigurationManager;
-using CommonDtmComponent.CommonDtmModuleManager;
 using CommonDtmInterfaces;
 using CommonParameterTemplates;
 using RENLAVO.SysDev.Architecture;
@@ -15,10 +13,7 @@ using ParametersManager.Valorizations.Attributes;
 using ParametersManager.Valorizations.Attributes.Enum;
 using ParametersManager.Valorizations.Attributes.Mixed;
 using ParametersManager.Valorizations.Configurations;
-using ParametersManager.Valorizations.Menu;
 using ParametersManager.Valorizations.Parameters;
-using ParametersManager.Valorizations.Parameters.Values;
-using RENLAVO.SysDev.ArchitectureLayer.Extensibility;
 
 namespace CommonDtmComponent.CommonDtmParameterManager
 {

@@ -96,13 +96,13 @@ namespace CommonDtmComponent.DeviceFunctionHandlers
                 {
                     if (string.Equals(_isMotorRunning?.AsString(), "False", StringComparison.InvariantCultureIgnoreCase))
                     {
-                        EnableFunctions(null);
+                        EnableFunctions();
                         return;
                     }
                 }
             }
 
-            DisableFunctions(null);
+            DisableFunctions();
         }
 
         private void SetAutotuneDeviceMenuVisibilityWhenDeviceIsInFault(object sender, IAttribute attribute)
@@ -113,7 +113,7 @@ namespace CommonDtmComponent.DeviceFunctionHandlers
                 {
                     if (string.Equals(isDeviceInFault?.AsString(), "FLT", StringComparison.InvariantCultureIgnoreCase))
                     {
-                        DisableFunctions(null);
+                        DisableFunctions();
                         return;
                     }
                 }

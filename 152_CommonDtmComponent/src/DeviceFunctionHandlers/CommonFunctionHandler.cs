@@ -33,11 +33,11 @@ namespace CommonDtmComponent.DeviceFunctionHandlers
         {
             if (isEnable)
             {
-                EnableFunctions(null);
+                EnableFunctions();
             }
             else
             {
-                DisableFunctions(null);
+                DisableFunctions();
             }
         }
     }

@@ -1,7 +1,6 @@
 using CommonDtmInterfaces;
 using ParametersManager.Valorizations.Attributes;
 using ParametersManager.Valorizations.Parameters;
-using ProtocolsManager.Architecture.Tools;
 
 namespace CommonDtmComponent.DeviceFunctionHandlers
 {

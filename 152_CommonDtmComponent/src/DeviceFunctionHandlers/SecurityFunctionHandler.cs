@@ -6,7 +6,6 @@ using RENLAVO.SysDev.Architecture;
 using ParametersManager.Valorizations.Attributes;
 using ParametersManager.Valorizations.Configurations;
 using ParametersManager.Valorizations.Parameters;
-using ProtocolsManager.Architecture.Tools;
 
 namespace CommonDtmComponent.DeviceFunctionHandlers
 {

@@ -4,8 +4,6 @@ using System;
 using System.Collections.Generic;
 using System.Text;
 using CommonDtmInterfaces.ErrorHandling;
-using ProtocolsManager.Protocol.Frame;
-using ProtocolsManager.Protocol.Enum;
 using ParametersManager.Valorizations.Model;
 using ParametersManager.Valorizations.Configurations;
 using ParametersManager.Valorizations.Parameters;

@@ -9,7 +9,6 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.Text;
 using PluginsKernel.Logger;
-using ProtocolsManager.Protocol.Enum;
 
 namespace CommonDtmComponent.DtmOperations
 {

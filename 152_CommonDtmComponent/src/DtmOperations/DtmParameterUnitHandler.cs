@@ -4,7 +4,6 @@ using CommonParameterTemplates;
 using ParametersManager.Valorizations.Attributes;
 using ParametersManager.Valorizations.Parameters;
 using PluginsKernel.Logger;
-using ProtocolsManager.Protocol.Enum;
 using System;
 using System.Collections.Generic;
 

@@ -498,7 +498,7 @@ namespace CommonDtmComponent.DtmOperations
                             IAttribute MonitoringGpVisibilityAtb = gp.GetAttribute("Visibility");
                             //Using Hidden property of the monitoring parameters to set the visibility property of Monitoring child group.(ALPHAP-186)
                             //Added disableEvents to force q re-evaluation of the group binding.
-                            MonitoringGpVisibilityAtb?.ChangeFrom(this, !hideParam, disableParametersChangedEvents: true);
+                            MonitoringGpVisibilityAtb?.ChangeFrom(this, !hideParam, true);
                         }
                     }
                 }
@@ -531,7 +531,7 @@ namespace CommonDtmComponent.DtmOperations
                     return; //No further operation
                 }
                 //Related to APP-23111 to use ChangeFrom or DisableParamChangedEvent for this we need to enable Codegen enableEarly flag for this attribute.
-                visibilityAtr.ChangeFrom(this, !attribute.AsBoolean(), disableParametersChangedEvents: true);
+                visibilityAtr.ChangeFrom(this, !attribute.AsBoolean(), true);
             }
         }
 

@@ -4,7 +4,6 @@ using CommonDtmInterfaces;
 using CommonDtmShared.ParameterList;
 using RENLAVO.FM;
 using RENLAVO.FM.Architecture;
-using RENLAVO.FM.IO;
 using ParametersManager.Valorizations.Attributes;
 
 namespace CommonDtmComponent.Handlers

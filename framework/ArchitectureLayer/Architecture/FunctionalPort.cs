@@ -19,6 +19,12 @@ namespace ArchitectureLayer.Architecture
 
         public IArchitectureElement PortOwner { get; private set; }
 
+        /// <summary>The id of the brick that provides the port.</summary>
+        public string BrickId
+        {
+            get { return PortOwner.Id; }
+        }
+
         public bool Released { get; private set; }
 
         /// <summary>Runs DoRelease once; later calls do nothing.</summary>

@@ -23,6 +23,9 @@ namespace ArchitectureLayer.Architecture
         /// <summary>What the kernel knows of the DTM instance it runs in.</summary>
         InformationsManager InformationsManager { get; }
 
+        /// <summary>Where the DTM's classes log their errors.</summary>
+        PluginsKernel.Logger.KernelLogger KernelLogger { get; }
+
         DtmMode DtmMode { get; set; }
 
         UserLevel UserLevel { get; set; }

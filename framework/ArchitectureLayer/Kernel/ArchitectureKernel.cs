@@ -44,6 +44,7 @@ namespace ArchitectureLayer.Kernel
         private readonly List<LoadedBrick> bricks = new List<LoadedBrick>();
         private readonly Dictionary<string, string> databaseValues = new Dictionary<string, string>();
         private bool started;
+        private XmlDocument loadingSavedData;
 
         public ArchitectureKernel(string domainId, string binFolderPath, IFilesManager filesManager)
         {
@@ -69,6 +70,8 @@ namespace ArchitectureLayer.Kernel
         public IFilesManager FilesManager { get; private set; }
 
         public InformationsManager InformationsManager { get; } = new InformationsManager();
+
+        public PluginsKernel.Logger.KernelLogger KernelLogger { get; } = new PluginsKernel.Logger.KernelLogger();
 
         public DtmMode DtmMode { get; set; }
 
@@ -160,6 +163,22 @@ namespace ArchitectureLayer.Kernel
         /// type, port or service that cannot be found throws and leaves the modules unloaded.
         /// </summary>
         public void LoadModules(XmlDocument modulesConfiguration, XmlDocument savedData = null)
+        {
+            // A module loaded while saved data loads (a device of the saved topology) gets its part of them.
+            XmlDocument outerSavedData = loadingSavedData;
+            savedData = savedData ?? outerSavedData;
+            loadingSavedData = savedData;
+            try
+            {
+                LoadModulesWithData(modulesConfiguration, savedData);
+            }
+            finally
+            {
+                loadingSavedData = outerSavedData;
+            }
+        }
+
+        private void LoadModulesWithData(XmlDocument modulesConfiguration, XmlDocument savedData)
         {
             XmlElement root = modulesConfiguration.DocumentElement;
             foreach (XmlElement value in root.SelectNodes("DatabaseValue"))

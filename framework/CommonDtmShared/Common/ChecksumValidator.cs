@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.IO;
 using DllCheckSumManager;
 
 namespace CommonDtmShared.Common
@@ -8,10 +9,13 @@ namespace CommonDtmShared.Common
     /// </summary>
     public static class ChecksumValidator
     {
-        /// <summary>True when the file exists and its SHA-256 is one of the possible keys.</summary>
+        /// <summary>
+        /// True when the file exists and its SHA-256 is one of the possible keys. The interpreters
+        /// build Windows paths ("folder\file"), read with the platform's separator.
+        /// </summary>
         public static bool ValidateChecksum(string filePath, List<byte[]> possibleHashKeys)
         {
-            return new ValidateDllCheckSum().ValidateChecksum(filePath, possibleHashKeys);
+            return new ValidateDllCheckSum().ValidateChecksum(filePath?.Replace('\\', Path.DirectorySeparatorChar), possibleHashKeys);
         }
     }
 }

@@ -5,6 +5,12 @@ namespace CommonDtmShared.PanelBuilder
     {
         Deactivated,
         Normal,
-        DanCommunication
+        DanCommunication,
+        StNoReference,
+        StConfigured,
+        StArchived,
+        StReference,
+        StToApply,
+        StNotApplied
     }
 }

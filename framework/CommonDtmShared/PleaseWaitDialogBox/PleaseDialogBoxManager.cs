@@ -50,6 +50,12 @@ namespace CommonDtmShared.PleaseWaitDialogBox
             shown.WaitOne(5000);
         }
 
+        /// <summary>The box has no progress bar; the same as LaunchWaitDialogBox.</summary>
+        public void ShowWaitDialogBoxWithoutProgressBar()
+        {
+            LaunchWaitDialogBox();
+        }
+
         public void CloseWaitDialogBox()
         {
             Form form = _waitForm;

@@ -25,6 +25,7 @@ namespace CommonTools.IO
 
         public FilesManager(string appId, object[] archiveList)
         {
+            this.AppId = appId;
             this.BinFolderAbsolutePath = Path.GetDirectoryName(typeof(FilesManager).Assembly.Location);
             this.DataFolderAbsolutePath = this.BinFolderAbsolutePath;
             this.DataFolderZipped = archiveList != null && archiveList.Length > 0 && archiveList[0] is bool && (bool)archiveList[0];
@@ -35,6 +36,8 @@ namespace CommonTools.IO
         }
 
         public string BinFolderAbsolutePath { get; private set; }
+
+        public string AppId { get; private set; }
 
         public string DataFolderAbsolutePath { get; private set; }
 

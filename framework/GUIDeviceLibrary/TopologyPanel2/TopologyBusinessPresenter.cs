@@ -22,9 +22,9 @@ namespace GUIDeviceLibrary.TopologyPanel2
             base.InitializePresenter(id);
             if (kernel != null)
             {
-                string module = kernel.DomainId + "#SystemDeviceModule#SystemDeviceModule.CD.";
-                systemDevice = kernel.ElementsProvider.GetElement<DeviceBrick>(module + "SystemDevice");
-                topologyPM = kernel.ElementsProvider.GetElement<ParametersManagerBrick>(module + "ParameterModel");
+                string module = kernel.DomainId + "#SystemDeviceModule#SystemDeviceModule.";
+                systemDevice = kernel.ElementsProvider.GetElement<DeviceBrick>(module + "DD.SystemDevice");
+                topologyPM = kernel.ElementsProvider.GetElement<ParametersManagerBrick>(module + "CD.ParameterModel");
             }
             return true;
         }

@@ -121,6 +121,11 @@ namespace GUILibraryInterfaces.BaseClassContainer
             AllowModification = allowModification;
         }
 
+        /// <summary>The user interface language changed: the panel shows its texts in the new culture.</summary>
+        public virtual void ChangeUICulture(System.Globalization.CultureInfo newCulture)
+        {
+        }
+
         public virtual void SetPropertyValue(string propertyName, object propertyValue)
         {
             properties[propertyName] = propertyValue;
@@ -158,13 +163,22 @@ namespace GUILibraryInterfaces.BaseClassContainer
             container.SetChild(panel);
         }
 
+        /// <summary>Takes out of the container, and unloads, the panel GetReferencedPanel put in it for the UI owner.</summary>
+        public void ReleaseReferencedPanel(string uiOwner, ReferencedPanelContainer container)
+        {
+            container.ReleaseChild();
+        }
+
         /// <summary>The property holding the owner a panel is shown for.</summary>
         public const string UiOwnerProperty = "UI_OWNER_ID_NAME_PROPERTY";
 
-        /// <summary>The sub-panel with that panel id (or control name) inside this panel, or null.</summary>
+        /// <summary>
+        /// The sub-panel with that panel id (or control name) inside this panel; else the panel of
+        /// that id created by the panel provider, or null.
+        /// </summary>
         public PanelContainer GetPanel(string id)
         {
-            return FindPanel(Controls, id);
+            return FindPanel(Controls, id) ?? PanelProvider?.CreatePanel(id);
         }
 
         private static PanelContainer FindPanel(Control.ControlCollection controls, string id)

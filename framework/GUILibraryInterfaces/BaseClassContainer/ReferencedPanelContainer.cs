@@ -30,6 +30,17 @@ namespace GUILibraryInterfaces.BaseClassContainer
             Controls.Add(panel);
         }
 
+        /// <summary>Unloads the panel shown and takes it out of the container.</summary>
+        public void ReleaseChild()
+        {
+            if (child == null)
+                return;
+            child.Unload();
+            Controls.Remove(child);
+            child.Dispose();
+            child = null;
+        }
+
         public override void BuildLayout(string context)
         {
             base.BuildLayout(context);

@@ -13,6 +13,8 @@ namespace GUILibraryInterfaces.DialogBox
         OkButton,
         CancelButton,
         SetValueAndClose,
-        Msgb1_Ok = OK
+        Msgb1_Ok = OK,
+        OkAction = OK,
+        CancelAction = Cancel
     }
 }

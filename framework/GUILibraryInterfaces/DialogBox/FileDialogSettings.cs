@@ -27,5 +27,11 @@ namespace GUILibraryInterfaces.DialogBox
 
         /// <summary>The file the user chose; null until the dialog closes with one.</summary>
         public string SelectedFile { get; set; }
+
+        /// <summary>The zero-based index of the filter the user chose.</summary>
+        public int FilterIndex { get; set; }
+
+        /// <summary>The folder of the file the user chose; null until then.</summary>
+        public string SelectedFolder => SelectedFile == null ? null : System.IO.Path.GetDirectoryName(SelectedFile);
     }
 }

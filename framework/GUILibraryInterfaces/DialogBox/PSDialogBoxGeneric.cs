@@ -31,6 +31,11 @@ namespace GUILibraryInterfaces.DialogBox
             set { Text = value; }
         }
 
+        /// <summary>Whether the form hosting the dialog box shows its title bar (when it has a border).</summary>
+        [Browsable(false)]
+        [DefaultValue(true)]
+        public bool ShowTitleBar { get; set; } = true;
+
         /// <summary>Checks the dialog's data before it is accepted.</summary>
         protected virtual bool ValidateDialog()
         {

@@ -20,6 +20,19 @@ namespace GUILibraryInterfaces.DialogBox
         [Browsable(false)]
         public DialogCommandBar CommandBar { get; }
 
+        /// <summary>The buttons of the command bar: OK and Cancel, or OK alone.</summary>
+        public DialogBoxStyle DialogBoxStyle
+        {
+            get { return dialogBoxStyle; }
+            set
+            {
+                dialogBoxStyle = value;
+                CommandBar.buttonCancel.Visible = value == DialogBoxStyle.OkCancel;
+            }
+        }
+
+        private DialogBoxStyle dialogBoxStyle;
+
         /// <summary>Accepts the dialog: OK when ValidateDialog agrees, then closes it.</summary>
         protected virtual void ClickingButtonOK()
         {

@@ -12,7 +12,7 @@ namespace GUILibraryInterfaces.HMIControlForm
             Panel = panel;
             Text = panel.Text;
             StartPosition = FormStartPosition.CenterParent;
-            FormBorderStyle = showBorder ? FormBorderStyle.FixedDialog : FormBorderStyle.None;
+            FormBorderStyle = showBorder && (panel as DialogBox.PSDialogBoxGeneric)?.ShowTitleBar != false ? FormBorderStyle.FixedDialog : FormBorderStyle.None;
             MinimizeBox = false;
             MaximizeBox = false;
             ShowInTaskbar = false;

@@ -110,6 +110,21 @@ namespace GUILibraryInterfaces.UIPresenter
             return SetInfo(ShowHelpInfo, helpKey);
         }
 
+        /// <summary>Asks the business side to show the help of the given context.</summary>
+        public void ShowHelp(string helpContext)
+        {
+            ShowHelp2(helpContext);
+        }
+
+        /// <summary>The kind of change the panel's pending modification makes to the dataset.</summary>
+        public TypeOfDatasetChange ModifiedDataType { get; protected set; }
+
+        /// <summary>Records that the pending modification changes parameter values (called before a dialog validates).</summary>
+        public virtual void UpdateModifiedDataType()
+        {
+            ModifiedDataType = TypeOfDatasetChange.ParameterValue;
+        }
+
         /// <summary>The information a panel's help request sets on its business side.</summary>
         public const string ShowHelpInfo = "ShowHelp";
 

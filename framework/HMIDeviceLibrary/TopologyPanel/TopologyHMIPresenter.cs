@@ -22,12 +22,6 @@ namespace HMIDeviceLibrary.TopologyPanel
             return GetInfo("IsPS3FDT") is bool isPS3FDT && isPS3FDT;
         }
 
-        /// <summary>Asks the business side to show the help of the given context.</summary>
-        public void ShowHelp(string helpContext)
-        {
-            ShowHelp2(helpContext);
-        }
-
         protected override void NotifyAsyncRequestFinish(UiResponseMessage[] responseMessages)
         {
             if (responseMessages == null)

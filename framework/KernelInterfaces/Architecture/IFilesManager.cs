@@ -8,6 +8,9 @@ namespace KernelInterfaces.Architecture
     /// </summary>
     public interface IFilesManager
     {
+        /// <summary>The application id of the DTM (its kernel's GetAppId), which names its own folder in the data.</summary>
+        string AppId { get; }
+
         /// <summary>True when the data folder is compressed; schema checks are then skipped.</summary>
         bool DataFolderZipped { get; }
 

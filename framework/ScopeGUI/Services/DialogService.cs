@@ -26,5 +26,12 @@ namespace ScopeGUI.Services
             FunctionsManagerBrick functionsManager = (kernel ?? resourceKernel)?.ElementsProvider.GetElements<FunctionsManagerBrick>().FirstOrDefault();
             return functionsManager != null ? functionsManager.DisplayMessageDialogBox(settings, textLinesList) : MsgBt.Cancel;
         }
+
+        /// <summary>The answer of the dialog panel of the id, null when the kernel has no functions manager to show it.</summary>
+        public static object[] ShowDialog(string panelId, IKernel kernel, object[] userData)
+        {
+            FunctionsManagerBrick functionsManager = (kernel ?? resourceKernel)?.ElementsProvider.GetElements<FunctionsManagerBrick>().FirstOrDefault();
+            return functionsManager?.DisplayComplexDialogBox(panelId, userData);
+        }
     }
 }

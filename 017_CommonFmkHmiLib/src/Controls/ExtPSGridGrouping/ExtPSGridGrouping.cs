@@ -349,7 +349,7 @@ namespace CommonFmkHmiLib.Controls.ExtPSGridGrouping
                 grid.Columns[columnId].HeaderText = header;
         }
 
-        /// <summary>Shows only the rows whose cell of each filtered column shows the filter's value; null clears the filters.</summary>
+        /// <summary>Shows only the rows whose cell of each filtered column shows the filter's value (in any case, so "True" matches a Boolean's "true"); null clears the filters.</summary>
         public void SetColumnFilters(Dictionary<string, string> filters)
         {
             columnFilters = filters ?? new Dictionary<string, string>();
@@ -448,7 +448,7 @@ namespace CommonFmkHmiLib.Controls.ExtPSGridGrouping
                 bool visible = !hiddenRows.Contains(rowInfo.ParameterPath) && (group == null || !collapsedGroups.Contains(group.Id));
                 foreach (KeyValuePair<string, string> filter in columnFilters)
                 {
-                    if (!string.IsNullOrEmpty(filter.Value) && rowInfo.CellElements.Find(cell => cell.ColumnId == filter.Key)?.DisplayedValue != filter.Value)
+                    if (!string.IsNullOrEmpty(filter.Value) && !string.Equals(rowInfo.CellElements.Find(cell => cell.ColumnId == filter.Key)?.DisplayedValue, filter.Value, StringComparison.OrdinalIgnoreCase))
                         visible = false;
                 }
                 if (!visible && grid.CurrentCell?.RowIndex == row.Index)

@@ -286,6 +286,15 @@ namespace ParametersManager.Valorizations.Attributes
             return stored != null && this.ChangeFrom(sender, stored, persist);
         }
 
+        /// <summary>Stores an already checked value and raises nothing.</summary>
+        protected void StoreSilently(object converted)
+        {
+            lock (this)
+            {
+                this.value = converted;
+            }
+        }
+
         /// <summary>Stores an already checked value and raises ValueChanged when anything moved.</summary>
         protected bool Store(object sender, object converted, bool persist)
         {

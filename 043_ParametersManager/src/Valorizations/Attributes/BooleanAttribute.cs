@@ -12,7 +12,12 @@ namespace ParametersManager.Valorizations.Attributes
         {
         }
 
-        public bool Value => this.AsBoolean();
+        /// <summary>Setting it stores the value as it is, with no notification.</summary>
+        public bool Value
+        {
+            get => this.AsBoolean();
+            set => this.StoreSilently(value);
+        }
 
         protected override object EmptyValue => false;
 

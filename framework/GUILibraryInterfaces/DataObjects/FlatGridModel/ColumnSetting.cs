@@ -1,0 +1,18 @@
+using System;
+
+namespace GUILibraryInterfaces.DataObjects.FlatGridModel
+{
+    /// <summary>One column of a flat grid: the data column of that Label, where and how it shows.</summary>
+    [Serializable]
+    public class ColumnSetting
+    {
+        public string Label { get; set; }
+
+        /// <summary>The position of the column on screen, from 0.</summary>
+        public int ColIndex { get; set; }
+
+        public bool ReadOnly { get; set; }
+
+        public bool Visible { get; set; } = true;
+    }
+}

@@ -1,0 +1,18 @@
+using System;
+using System.Collections.Generic;
+using System.Data;
+
+namespace GUILibraryInterfaces.DataObjects.FlatGridModel
+{
+    /// <summary>What a flat grid panel shows: its general look, its columns and its rows.</summary>
+    [Serializable]
+    public class FlatGridSetting
+    {
+        public GridGeneralSetting GeneralSetting { get; set; }
+
+        /// <summary>The columns; each names by its Label the column of GridData it shows.</summary>
+        public IList<ColumnSetting> ColumnsSettings { get; set; }
+
+        public DataTable GridData { get; set; }
+    }
+}

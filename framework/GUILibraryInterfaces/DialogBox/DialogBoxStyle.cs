@@ -1,0 +1,9 @@
+namespace GUILibraryInterfaces.DialogBox
+{
+    /// <summary>The buttons a standard dialog box's command bar shows.</summary>
+    public enum DialogBoxStyle
+    {
+        OkCancel,
+        Ok
+    }
+}
