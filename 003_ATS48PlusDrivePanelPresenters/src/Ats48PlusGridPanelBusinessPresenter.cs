@@ -5,7 +5,6 @@ using CommonFmkBusinessLib.ExtPSGridGrouping;
 using CommonFmkBusinessLib.ExtPSGridGrouping.Model;
 using CommonFmkBusinessLib.HierarchicalGrid;
 using RENLAVO.FM.Architecture;
-using GUIDeviceLibrary.Params;
 using GUIDeviceLibrary.SafetyPopup;
 using GUILibraryInterfaces.DataObjects.ExtPSGridGrouplingModel;
 using KernelInterfaces;

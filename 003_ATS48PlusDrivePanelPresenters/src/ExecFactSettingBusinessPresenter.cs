@@ -1,6 +1,5 @@
 using CommonDtmPresenter.FactorySettings;
 using Ats48PlusSystemServices;
-using GUILibraryInterfaces.Topology;
 using KernelInterfaces.Techno;
 using RENLAVO.SysDev.Architecture;
 using UIMessagesLibrary.UISpecificMessages;

@@ -1,7 +1,6 @@
 using CommonFmkBusinessLib.ExtPSGridGrouping.Model;
 using GUILibraryInterfaces.DataObjects.Common;
 using GUILibraryInterfaces.DataObjects.ExtPSGridGrouplingModel;
-using GUILibraryInterfaces.Services.FormattingService;
 using GUILibraryInterfaces.UIPresenter;
 using ParametersManager.Valorizations.Parameters;
 using System.Collections.Generic;

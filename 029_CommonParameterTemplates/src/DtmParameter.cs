@@ -7,7 +7,7 @@ namespace CommonParameterTemplates
     {
         /// <summary>
         /// The kind of a parameter. The handlers name the kinds in several ways; each other name
-        /// stands for one of the first six.
+        /// stands for one of the first eight.
         /// </summary>
         public enum EnumType
         {
@@ -23,6 +23,10 @@ namespace CommonParameterTemplates
             Register,
             /// <summary>A value with decimals.</summary>
             Decimal,
+            /// <summary>A numerical value chosen from a list of values.</summary>
+            NumericalList,
+            /// <summary>A parameter of no kind the interpreter knows, with no range.</summary>
+            None,
 
             Numeric = Simple,
             Integer = Simple,
@@ -38,7 +42,31 @@ namespace CommonParameterTemplates
             OEM = SpecializedEnumerate,
             String = Register,
             STANDARD_READ_ONLY = Register,
-            Float = Decimal
+            Float = Decimal,
+            NUM = Simple,
+            eNUMERICAL = Simple,
+            MIXED = Mixed,
+            eMIXED_LIST = Mixed,
+            eMNEMONICAL = Enumerate,
+            ENUM_BIT = SpecializedEnumerate,
+            eBOOLEAN = SpecializedEnumerate,
+            BooleanType = SpecializedEnumerate,
+            Special = SpecializedEnumerate,
+            MixedEnumType = Mixed,
+            EnumType = Enumerate,
+            REGISTER = Register,
+            eNUMERICAL_ASSOCIATED_TO_A_LIST = NumericalList,
+            MultipleEnumType = NumericalList,
+            Enumerations = NumericalList,
+            NONE = None,
+            eNONE = None
+        }
+
+        /// <summary>Whether a value is read as a signed or an unsigned number.</summary>
+        public enum EnumValueType
+        {
+            eSIGNED,
+            eUNSIGNED
         }
 
         public string Mnemo { get; set; }
@@ -54,5 +82,16 @@ namespace CommonParameterTemplates
         public long MaximumValue { get; set; }
 
         public string Unit { get; set; }
+
+        public uint NbDecimal { get; set; }
+
+        public bool IsSigned { get; set; }
+
+        public EnumValueType ValueType { get; set; }
+
+        /// <summary>The values of a list parameter, by name, and the dictionary the names come from.</summary>
+        public System.Collections.Generic.Dictionary<string, int> PossibleValues { get; set; }
+
+        public string PossibleValuesDicoName { get; set; }
     }
 }

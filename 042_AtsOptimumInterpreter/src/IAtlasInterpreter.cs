@@ -27,6 +27,7 @@ namespace AtsOptimumInterpreter
         List<string> GetParametersVisibilityThatHaveBeenModified();
         string GetParameterUnitId(string sMnemo);
         List<string> GetMonitoredParameters();
+        void SetMonitoredParameters(List<string> monitoredParams);
         void SetMonitoredSettingsParameters(List<string> parameterList);
         bool SetParameterCurrentValue(string sMnemo, long value);
         long TransformDisplayedValueToRealValue(string sMnemo, string sDispValue);

@@ -48,7 +48,19 @@ namespace AtsOptimumDtmModel
             Num = Numerical,
             Mix = Mixed,
             Both = Register,
-            ListField = MultipleList
+            ListField = MultipleList,
+            // The parameter manager's names (055): each switch there names every code once.
+            Undefined = Unknown,
+            Numeric = Numerical,
+            Simple = Numerical,
+            Integer = Numerical,
+            Dual = List,
+            Enum = List,
+            String = Mixed,
+            Enum32 = Register,
+            Double = MultipleList,
+            Bool = MultipleList,
+            Boolean = MultipleList
         }
 
         /// <summary>

@@ -1,7 +1,7 @@
 namespace AtsOptimumDtm.ServiceModule.Services
 {
     using System;
-    using AtsOptimumServicesCommon.ParameterEnums;
+    using static AtsOptimumServicesCommon.ParameterEnums;
     using CommonDtmPresenter.Services;
 
     /// <summary>

@@ -48,7 +48,7 @@ namespace AtsOptimumParameterManager
                     IsModifyTopologyInProgress = true;
                     if (IsReferenceChanged())
                     {
-                        _gpHandlerObj.IdentificationParamHandler.UpdateIdentificationParameters(updateReference: true);
+                        _gpHandlerObj.IdentificationParamHandler.UpdateIdentificationParameters(onlyReferenceChanged: true);
                     }
                     // Consistency is disabled during identification updates and re-enabled
                     // afterwards, so parameter updates triggered by them are dropped.
@@ -60,7 +60,7 @@ namespace AtsOptimumParameterManager
                     if (_gpHandlerObj.GetCurrentConfiguration() != null)
                     {
                         //Identification parameter update to Gp by reading GP identififcation parameters
-                        _gpHandlerObj.IdentificationParamHandler.UpdateIdentificationParameters(updateReference: false);
+                        _gpHandlerObj.IdentificationParamHandler.UpdateIdentificationParameters(onlyReferenceChanged: false);
                     }
                     if (!_gpHandlerObj.GpConsistencyHandler.IsGpConsistencyEnable)
                     {

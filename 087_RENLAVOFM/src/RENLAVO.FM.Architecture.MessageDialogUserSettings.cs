@@ -26,7 +26,12 @@ namespace RENLAVO.FM
         Ico_Error = Stop, error = Stop,  // Other names of Stop.
         Ico_Information = Information, iconInformation = Information, informationIcon = Information,  // Other names of Information.
         MsgIco_Error = Stop, MsgIco_Question = Question, MsgIco_Warning = Exclamation, MsgIco_Information = Information,  // Other names.
-        none = Msg0_None  // Another name of Msg0_None.
+        WARNING = Exclamation, icWarning = Exclamation, IconWarning = Exclamation,  // Other names of Exclamation.
+        icInformation = Information, MSG_ICO_INFO = Information, Inf_S_2 = Information,  // Other names of Information.
+        icError = Stop, ICOERROR = Stop, MsgSymbolError = Stop,  // Other names of Stop.
+        none = Msg0_None,  // Another name of Msg0_None.
+        MSG_IN = Information, MSG_OK = Information,  // Other names of Information.
+        MsgIcoWarning = Exclamation  // Another name of Exclamation.
     }
 
 
@@ -47,7 +52,7 @@ namespace RENLAVO.FM
         Cancel = 4,  // Fires cancel button.
         Yes = 5,   // Fires Yes button.
         No = 6,       // Fires No button.
-        BtOK = Ok,     // Another name of Ok.
+        BtOK = Ok, BTOK = Ok,     // Other names of Ok.
         MsgBtOk = Ok, MsgButtonOK = Ok,  // Other names of Ok.
         NoButton = -1,  // No button is answered by default.
         bt0 = Abort,  // Another name of Abort.
@@ -56,7 +61,12 @@ namespace RENLAVO.FM
         BT_OK = Ok, Btn_OK = Ok, Button_OK = Ok, ok = Ok, resultOK = Ok,  // Other names of Ok.
         cancel = Cancel, resultCancel = Cancel,  // Other names of Cancel.
         MsgBt_OK = Ok, MsgBt_Ok = Ok, MsgBt_Yes = Yes, MsgBt_No = No,  // Other names.
-        Btn_None = NoButton, resultNONE = NoButton  // Other names of NoButton.
+        BTYES = Yes, MSG_BT_YES = Yes, MSG_BT_NO = No,  // Other names of Yes and No.
+        OKCANCEL = Ok, btOKCancel = Ok, Btn1 = Ok, B1 = Ok,  // Other names of Ok (the default button of an OK or OK-Cancel box).
+        MsgOK = Ok,  // Another name of Ok.
+        Btn_None = NoButton, resultNONE = NoButton,  // Other names of NoButton.
+        MSGBT_OK = Ok,  // Another name of Ok.
+        MsgBtYes = Yes, MsgBtYesNo = Yes  // Other names of Yes (the default button of a Yes-No box).
     }
 
 
@@ -77,7 +87,7 @@ namespace RENLAVO.FM
         YesNoCancel = 5,
         ContinueCancel = 6,
         AcceptCancel = 7,
-        StyleAppModal = Ok, // An application-modal box with the OK button.
+        StyleAppModal = Ok, APPLMODAL = Ok, // An application-modal box with the OK button.
         ModalApplication = Ok, // Another name of StyleAppModal.
         OK = Ok, // Another name of Ok.
         Standard = Ok, buttonsDefault = Ok, None = Ok, InformationModal = Ok, Msg1_Information = Ok, // Other names of Ok.
@@ -87,6 +97,12 @@ namespace RENLAVO.FM
         BT_OK = Ok, Btn_OK = Ok, Buttons_OK = Ok, MsgOk = Ok, ok = Ok, // Other names of Ok.
         OKCancelWarning = OkCancel, // Another name of OkCancel.
         MsgStyle_OK = Ok, MsgStyle_YesNo = YesNo, // Other names.
-        yesNoCancel = YesNoCancel // Another name of YesNoCancel.
+        YES_NO_CANCEL = YesNoCancel, MSG_STYLE_YESNO = YesNo, // Other names of YesNoCancel and YesNo.
+        OKOnly = Ok, OkOnly = Ok, OK_ONLY = Ok, PLAIN = Ok, RightAligned = Ok, CancelIt = Ok, // Other names of Ok: a box with the OK button alone.
+        OKCancel = OkCancel, OkCancelStyle = OkCancel, DefaultStyle = OkCancel, // Other names of OkCancel.
+        MsgBtModal = Ok, // A modal box with the OK button.
+        yesNoCancel = YesNoCancel, // Another name of YesNoCancel.
+        MSGSTL_DIAG = Ok, ApplicationModal = Ok, OneLineWrap = Ok, // Other names of Ok.
+        MsgStyleWarning = YesNo, MsgStyleError = YesNo // Other names of YesNo: a warning or error box that asks Yes or No.
     }
 }

@@ -10,7 +10,6 @@ using CommonDtmShared.DeviceConfigurationCountersImpl;
 using CommonParameterTemplates;
 using RENLAVO.SysDev.Architecture;
 using ParametersManager.Architecture;
-using ProtocolsManager;
 
 namespace AtsOptimumEthernetServices
 {

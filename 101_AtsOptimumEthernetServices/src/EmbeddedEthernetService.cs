@@ -9,8 +9,6 @@ using CommonDtmServices.BaseTransferService.Ethernet;
 using CommonDtmShared.DeviceConfigurationCountersImpl;
 using CommonParameterTemplates;
 using RENLAVO.SysDev.Architecture;
-using ProtocolsManager;
-using ProtocolsManager.Interfaces;
 using ParametersManager.Architecture;
 
 namespace AtsOptimumEthernetServices

@@ -9,7 +9,6 @@ using ArchitectureLayer.Architecture;
 using CommonParameterTemplates;
 using CommonDtmInterfaces;
 using CommonDtmShared;
-using FilesManagerInterface;
 using FortisInterpreter.src;
 using System.Runtime.Remoting.Activation;
 using System.Linq;

@@ -5,7 +5,6 @@ using CommonDtmComponent;
 using FortisInterpreter;
 using CommonDtmInterfaces.ParameterManagerInterfaces;
 using static CommonDtmComponent.DeviceFunctionHandlers.BaseFunctionHandlerManager;
-using CommonDtmComponent.BarChart;
 using static CommonDtmInterfaces.IDtmTopologyHandler;
 using CommonDtmComponent.DtmOperations;
 

@@ -1,6 +1,5 @@
 using RENLAVO.SysDev.Architecture;
 using ParametersManager.Architecture;
-using ParametersManager.Model;
 using ParametersManager.Tools;
 using ParametersManager.Valorizations.Attributes;
 using System;

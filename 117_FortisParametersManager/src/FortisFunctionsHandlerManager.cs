@@ -1,21 +1,6 @@
 using CommonDtmComponent.CommonDtmParameterManager;
 using CommonDtmComponent.DeviceFunctionHandlers;
-using CommonDtmComponent.Talk;
-using CommonDtmComponent.TelecommandCommunication;
-using CommonDtmComponent.WriteCommunication;
-using CommonDtmComponent.WriteMonitoredParameters;
 using CommonDtmInterfaces;
-using CommonDtmInterfaces.KernelServicesCredentials;
-using Kernel.Interfaces.Services.P2PCommunication;
-using Kernel.Interfaces.Services.ProtocolSpecific.OperateAdvanced;
-using P2PSharedInterfaces.P2PInterfaces;
-using ProtocolsManagerBackOffice.Sessions.Splitters;
-using ProtocolsManagerBackOffice.WriteParametersTable;
-using ProtocolsManagers.UdtSharedStructures.P2pSharedStructures.BinaryProtocols;
-using ProtocolsManagers.UdtSharedStructures.UdtSharedStructures.P2pSharedStructures.AlarmLogStructures;
-using ProtocolsManagers.UdtSharedStructures.UdtSharedStructures.P2pSharedStructures.EvtLogStructures;
-using ProtocolsManagersInterfaces;
-using ProtocolsManagersInterfaces.WriteCommandStructure;
 
 namespace FortisParametersManager
 {

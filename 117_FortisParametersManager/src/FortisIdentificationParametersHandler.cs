@@ -1,7 +1,6 @@
 using CommonDtmComponent.DtmOperations;
 using CommonDtmInterfaces.ParameterManagerInterfaces;
 using RENLAVO.SysDev.Architecture;
-using ParametersManager.Model;
 using ParametersManager.Valorizations.Attributes;
 using ParametersManager.Valorizations.Model;
 using System;

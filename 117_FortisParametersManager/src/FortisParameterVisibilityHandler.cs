@@ -1,9 +1,6 @@
+using CommonDtmInterfaces;
 using CommonDtmComponent.DtmOperations;
 using CommonDtmInterfaces.CommonInterfaces;
-using CommonDtmShared.Diagnostics;
-using CommonDtmShared.Security;
-using DD.DC.DCCommonDev.Valorizations;
-using DD.DC.Diagnostic.DiagnosticErrorManagement;
 using ParametersManager.Valorizations;
 using ParametersManager.Valorizations.Attributes;
 using ParametersManager.Valorizations.Attributes.Enum;

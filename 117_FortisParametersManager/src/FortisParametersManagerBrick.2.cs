@@ -1,30 +1,20 @@
-using ArchitectureLayer.Brick;
 using ArchitectureLayer.Services;
 using CommonDtmComponent.CommonDtmParameterManager;
 using CommonDtmInterfaces;
 using CommonDtmShared;
 using CommonParameterTemplates;
-using DD.KerInt;
 using RENLAVO.SysDev.Architecture;
-using RENLAVO.SysDev.Architecture.DeviceStructure;
 using FortisInterpreter;
-using FortisParametersManager.CustomDatatype;
-using FortisParametersManager.servicepackage;
-using FunctionsManager;
-using FunctionsManager.Models;
 using KernelInterfaces;
-using LucyeFileManager;
-using LucyeFileManager.FileManagerEngine;
-using LucyeFileManager.UCModels;
 using Newtonsoft.Json;
 using ParametersManager;
 using ParametersManager.Architecture;
 using ParametersManager.Valorizations;
+using ParametersManager.Valorizations.Model;
 using ParametersManager.Valorizations.Attributes;
 using ParametersManager.Valorizations.Configurations;
 using ParametersManager.Valorizations.Files;
 using ParametersManager.Valorizations.Groups;
-using ParametersManager.Valorizations.Params;
 using ParametersManager.Valorizations.Parameters;
 using System;
 using System.Collections.Generic;
@@ -35,7 +25,6 @@ using Microsoft.CSharp;
 using System.Runtime.CompilerServices;
 using System.Runtime.Serialization.Json;
 using System.Diagnostics;
-using MDD;
 
 
 namespace FortisParametersManager

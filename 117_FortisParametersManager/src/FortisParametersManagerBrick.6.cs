@@ -4,43 +4,20 @@ using System.Linq;
 using System.Text;
 using System.Collections;
 using System.Reflection;
-using Zallanex.Kernel.KernelInterfaces;
-using Zallanex.Kernel.KernelInterfaces.ModelInterface;
-using Zallanex.Kernel.KernelInterfaces.Logger;
-using Zallanex.Kernel.KernelInterfaces.GeneratedFileCatalog;
 
-using ParametersManager.Datasources;
 using ParametersManager.Valorizations;
 using ParametersManager.Valorizations.Attributes;
-using ParametersManager.Valorizations.Datasources;
 using ParametersManager.Valorizations.Parameters;
 using ParametersManager.Valorizations.Configurations;
 using ParametersManager.Valorizations.Groups;
-using ParametersManager.Valorizations.Selectorscursors;
-using ParametersManager.Valorizations.Events;
-using ParametersManager.Valorizations.Labels;
-using ParametersManager.Valorizations.Services;
-using ParametersManager.Valorizations.Parameters.Buildings;
-using DtmInterfaces = Zallanex.Kernel.KernelInterfaces;
 using System.ComponentModel.Design;
 using CommonDtmComponent.CommonDtmParameterManager;
 using System.Globalization;
 using CommonDtmInterfaces;
-using ProtocolsManager.DtmProtocolIoScanningManager;
-using ParametersManager.Architecture.Bricks.Extend;
-using SystemDevicePmv.SystemDeviceData.Monitoring;
 using ArchitectureLayer.Services;
-using FunctionsManager;
 using CommonParameterTemplates;
 using System.Xml.Serialization;
-using CommonParameterTemplates.PMElements;
 using GUIManager;
-using ParametersManager.Datasources.File;
-using ParametersManager.Valorizations.Datasources.Variables;
-using SystemPmv.SystemData;
-using ParametersManager.Basics.Exceptions;
-using ParametersManager.Valorizations.Groups.ValidationRules;
-using FilesManager;
 using CommonDtmShared;
 
 namespace FortisParametersManager
@@ -1205,8 +1182,8 @@ namespace FortisParametersManager
         private void UpdateFdrStatus()
         {
             fdrStatusAttribute = systExtraPMPort.GetAttribute("MDL#Environment|CFG#ApplicativeStates|ATB#FdrStatus");
-            IParameter fds1Parameter = deviceModel.GetConfiguration(this._ramConfigurationId).GetParameter("FDS0");
-            IParameter fdr0Parameter = deviceModel.GetConfiguration(this._ramConfigurationId).GetParameter("FDR0");
+            IParameter fds1Parameter = deviceModel.GetConfiguration(_ramConfigurationId).GetParameter("FDS0");
+            IParameter fdr0Parameter = deviceModel.GetConfiguration(_ramConfigurationId).GetParameter("FDR0");
             if (fds1Parameter != null && fdrStatusAttribute != null && fdr0Parameter != null)
             {
                 fds1ValueAttribute = fds1Parameter.GetAttribute("Value");

@@ -1,24 +1,9 @@
 using System;
 using System.Xml;
 using System.Xml.Serialization;
-using RENLAVO.SysDev.MemoryMapServices;
-using RENLAVO.SysDev.Services;
-using RENLAVO.SysDev.CommonPortInterfaces;
 using RENLAVO.SysDev.Architecture;
-using RENLAVO.SysDev.SharedDataServices;
-using RENLAVO.SysDev.Controller;
-using RENLAVO.SysDev.CommonGUIInterfaces;
-using DD.DtmComponent;
-using DD.DtmInterfaces;
-using DD.CommonHMI.CommonGUIManager;
-using RENLAVO.SysDev.Configuration;
 using System.Xml.XPath;
-using DD.CommonHMI.CommonProject.Xml;
-using DD.CommonHMI.CommonProject;
-using DD.Parameter_V2.Architecture;
 using System.IO;
-using DD.Architecture.Services.Communications.Interfaces;
-using DD.Architecture.Services.Workflow;
 
 //L'espace de noms du DTM
 namespace FortisParametersManager

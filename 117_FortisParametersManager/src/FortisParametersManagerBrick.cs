@@ -5,29 +5,21 @@ using ParametersManager.Valorizations.Model;
 using ParametersManager.Valorizations.Attributes;
 using ParametersManager.Valorizations.Attributes.Enum;
 using CommonDtmComponent.CommonDtmParameterManager;
-using ParametersManager.Offline;
 using ParametersManager.Valorizations;
 using ParametersManager.Valorizations.Parameters;
 using ParametersManager.Valorizations.Groups;
 using ParametersManager.Valorizations.Configurations;
-using CommonDtmShared.Parameters;
 using CommonDtmShared.Protection;
 using RENLAVO.FM.Architecture;
-using CommonDtmShared.SelectionForDownload;
 using ParametersManager.Tools;
-using CommonDtmInterfaces.FR_UnitsAndConversions;
 using RENLAVO.SysDev.Architecture;
 using CommonDtmInterfaces;
 using CommonDtmInterfaces.CommonInterfaces;
 using System.Collections;
 using ParametersManager.Valorizations.Files;
-using CommonDtmShared.Diagnostic;
-using CommonDtmShared.Diagnostic.DiagnosticAssistantFile;
 using System.Diagnostics;
 using ArchitectureLayer.Services;
-using ArchitectureLayer.Values;
 using CommonDtmShared;
-using ParametersManager.Valorizations.InterpretedValue;
 
 namespace FortisParametersManager
 {

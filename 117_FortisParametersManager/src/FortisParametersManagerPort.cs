@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 
 using ParametersManager;
-using FunctionsManager;
 using CommonDtmInterfaces;
 using FortisInterpreter;
 using CommonParametersManager;

@@ -8,7 +8,6 @@ using CommonParameterTemplates;
 using CommonParametersManager;
 using RENLAVO.SysDev.Architecture;
 using KernelInterfaces;
-using KernelInterfaces.Services;
 using ParametersManager.Architecture;
 using ParametersManager.Valorizations;
 using ParametersManager.Valorizations.Attributes;
@@ -16,10 +15,6 @@ using ParametersManager.Valorizations.Configurations;
 using ParametersManager.Valorizations.Groups;
 using ParametersManager.Valorizations.Model;
 using ParametersManager.Valorizations.Parameters;
-using ParametersManager.Valorizations.Variables;
-using FortisParameterTemplates;
-using FortisParameterTemplates.Configurations;
-using FortisParameterTemplates.Parameters;
 
 namespace FortisParametersManager
 {

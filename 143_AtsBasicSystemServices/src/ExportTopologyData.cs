@@ -3,7 +3,6 @@ using System.Linq;
 using Tools;
 using CommonDtmServices;
 using CommonDtmServices.ExportTopology;
-using CommonDtmShared.UIGenerator;
 using RENLAVO.SysDev.Architecture;
 using GUIDeviceLibrary;
 using CommonParameterTemplates;
@@ -36,6 +35,11 @@ namespace AtsBasicSystemServices
         #endregion
 
         #region Overriden Methods
+
+        // No parameter holds these labels here: the base keeps its resource labels.
+        protected override string SupplyVoltageParameterPath() => string.Empty;
+
+        protected override string NominalCurrentParameterPath() => string.Empty;
 
         protected override string DisplayTerminalAddress
             => "Drive_Internal Card 3 Info.Address";

@@ -9,7 +9,7 @@ using ParametersManager.Valorizations.Attributes;
 
 using RENLAVO.SysDev.Architecture;
 
-using ATVK2EthernetServices.Print;
+using AtsOptimumEthernetServices.Print;
 using ATVK2Dtm.OB.BACNetIP.Services.Properties;
 
 namespace ATVK2Dtm.OB.BACNetIP.Services

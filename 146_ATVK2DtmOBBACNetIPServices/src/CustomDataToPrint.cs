@@ -6,7 +6,7 @@ using System.IO;
 using ArchitectureLayer.Services;
 using RENLAVO.SysDev.Architecture;
 
-using ATVK2EthernetServices.Print;
+using AtsOptimumEthernetServices.Print;
 using ATVK2Dtm.OB.BACNetIP.Services.Properties;
 
 namespace ATVK2Dtm.OB.BACNetIP.Services

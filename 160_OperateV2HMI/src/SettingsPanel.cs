@@ -178,7 +178,7 @@ namespace OperateV2.HMI
 
                     // Enum items are reassigned only when they differ, so an unchanged list is not
                     // pushed back into the control.
-                    if (settingParameterControl.ValueControlType == ValueControlType.Enum && !Utilities.AreEnumItemsEqual(settingParameterControl.EnumItems, settingParameterControlInfo.EnumItems))
+                    if (settingParameterControl.ValueControlType == ValueControlType.Combobox && !Utilities.AreEnumItemsEqual(settingParameterControl.EnumItems, settingParameterControlInfo.EnumItems))
                     {
                         settingParameterControl.EnumItems = settingParameterControlInfo.EnumItems;
                     }
@@ -368,7 +368,7 @@ namespace OperateV2.HMI
             settingParameterControl.Enter += this.OnEnter;
 
             // The stepping and validation-state events exist only for numeric values.
-            if (settingParameterControl.ValueControlType == ValueControlType.Numeric)
+            if (settingParameterControl.ValueControlType == ValueControlType.NumericUpDown)
             {
                 settingParameterControl.NumericNotValidatedChanged += this.OnNumericNotValidatedChanged;
                 settingParameterControl.NumericIncremented += this.OnNumericIncremented;
@@ -395,7 +395,7 @@ namespace OperateV2.HMI
 
                     // This mirrors registration, so ValueControlType must be unchanged since
                     // registration for the numeric handlers to be detached.
-                    if (settingParameterControl.ValueControlType == ValueControlType.Numeric)
+                    if (settingParameterControl.ValueControlType == ValueControlType.NumericUpDown)
                     {
                         settingParameterControl.NumericNotValidatedChanged -= this.OnNumericNotValidatedChanged;
                         settingParameterControl.NumericIncremented -= this.OnNumericIncremented;

@@ -415,7 +415,7 @@ namespace OperateV2.Model
                     // Such values get a combo box and everything else gets a numeric control.
                     if (valueAttributeDataType.GetType().BaseType?.Name.StartsWith("Enum") == true)
                     {
-                        settingParamControlInfoObj.ValueControlType = ValueControlType.ComboBox;
+                        settingParamControlInfoObj.ValueControlType = ValueControlType.Combobox;
 
                         var possibleValues = new Collection<string>(GetPossibleValues(valueAttribute));
                         // The enum item list is replaced only when its content differs, which
@@ -427,7 +427,7 @@ namespace OperateV2.Model
                     }
                     else
                     {
-                        settingParamControlInfoObj.ValueControlType = ValueControlType.Numeric;
+                        settingParamControlInfoObj.ValueControlType = ValueControlType.NumericUpDown;
                     }
                 }
                 SetMutableProperty(controlInfoObj, parameterObj);

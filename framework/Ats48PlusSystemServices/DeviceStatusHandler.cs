@@ -73,6 +73,14 @@ namespace Ats48PlusSystemServices
         }
 
         /// <summary>
+        /// The drive's current fault (LFT) read from the drive; 0 when it can't be read.
+        /// </summary>
+        public ushort ReadCurrentFault()
+        {
+            return ReadRamParameter("LFT");
+        }
+
+        /// <summary>
         /// Reads one RAM parameter at the Modbus address its descriptor holds (mbAddress).
         /// </summary>
         private ushort ReadRamParameter(string parameterId)

@@ -5,7 +5,7 @@ namespace CommonDtmInterfaces
     /// </summary>
     public interface IDtmGpConsistencyHandler : IHandler
     {
-        bool IsGpConsistencyEnable { get; }
+        bool IsGpConsistencyEnable { get; set; }
 
         bool DisableConsistency();
 

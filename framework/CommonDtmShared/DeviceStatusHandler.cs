@@ -12,10 +12,18 @@ namespace CommonDtmShared
     {
         private const int MotorRunningBit = 2;
         private const int CurrentInjectedBit = 3;
+        private const ushort ConfigurationFault = 3;
+        private const ushort SecondConfigurationFault = 219;
+        private const string GetSessionInfoServiceId = "GetSessionInfo";
+        private const string DriveInFaultDialogId = "DriveInFaultAskToContinueDialogBox";
+        private const string ContinueAnswer = "Continue";
+
+        private readonly IDeviceBrick _systemDevice;
 
         public DeviceStatusHandler(IDeviceBrick deviceBrick, IDeviceBrick systemDeviceBrick)
             : base(deviceBrick, systemDeviceBrick)
         {
+            _systemDevice = systemDeviceBrick ?? deviceBrick;
         }
 
         /// <summary>Bit 2 of the status word; false when it can't be read.</summary>
@@ -46,6 +54,43 @@ namespace CommonDtmShared
         public virtual bool IsJogActive()
         {
             return false;
+        }
+
+        /// <summary>Whether the drive answers the status word read.</summary>
+        public bool CanReadDriveStatus()
+        {
+            return ReadStatusAndVelocityObject() != null;
+        }
+
+        /// <summary>
+        /// Whether the drive refuses this session a download: GetSessionInfo answers
+        /// {succeeded, download allowed}, and another session holding the drive leaves the second false.
+        /// </summary>
+        public bool IsSecondSession()
+        {
+            object[] sessionInfo = (_systemDevice?.ProtocolsManager)?.ExecuteCommunicationService(GetSessionInfoServiceId, null);
+            return sessionInfo != null && sessionInfo.Length == 2 && sessionInfo[1] is bool downloadAllowed && !downloadAllowed;
+        }
+
+        /// <summary>
+        /// Whether the operation may go on with the drive's current fault: a drive in a configuration
+        /// fault (CFF) asks the user, in its DriveInFaultAskToContinueDialogBox, and goes on only when
+        /// the user continues; any other fault, or none, lets it go on.
+        /// </summary>
+        public bool IsDriveInConfigurationFault(string currentOperation)
+        {
+            if (ReadCurrentFault() != ConfigurationFault)
+            {
+                return true;
+            }
+            object[] answer = (_systemDevice as DeviceBrick)?.FunctionManager?.DisplayComplexDialogBox(DriveInFaultDialogId, currentOperation);
+            return answer != null && answer.Length > 0 && answer[0]?.ToString() == ContinueAnswer;
+        }
+
+        /// <summary>Whether the drive is free of the second configuration fault (CFF2), which no operation passes.</summary>
+        public bool IsDeviceInCff2Fault()
+        {
+            return ReadCurrentFault() != SecondConfigurationFault;
         }
 
         /// <summary>

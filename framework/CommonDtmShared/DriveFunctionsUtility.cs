@@ -15,6 +15,7 @@ namespace CommonDtmShared
     public class DriveFunctionsUtility
     {
         private const string DeviceStatePath = "MDL#Environment|CFG#States|CFG#DeviceStates|PRM#{0}|ATB#value";
+        private const string ApplicativeStatesPath = "MDL#Environment|CFG#States|CFG#ApplicativeStates|ATB#";
         private const string CgtyValuePath = "MDL#DeviceParameters|CFG#RAM|PRM#CGTY|ATB#Value";
         private const ushort CgtyAddress = 8003;
         private const string EthernetFilesConfiguration = "EtherNetFileRelatedParameters";
@@ -31,6 +32,19 @@ namespace CommonDtmShared
         {
             IAttribute attribute = deviceBrick?.ExtraDataParametersManager?.GetAttribute(string.Format(DeviceStatePath, deviceStateName));
             return attribute != null && attribute.ChangeFrom(this, true, true);
+        }
+
+        /// <summary>
+        /// Writes the configuration mode (ConfMode: "1" one configuration, "2" multi-configuration,
+        /// "3" multi-motor) and the active configuration (ActiveConf) that the Environment model
+        /// holds for the drive; false when the model has no such states.
+        /// </summary>
+        public bool UpdateMultiConfStatus(IDeviceBrick deviceBrick, string multiConf, string activeConf)
+        {
+            IAttribute confMode = deviceBrick?.ExtraDataParametersManager?.GetAttribute(ApplicativeStatesPath + "ConfMode");
+            IAttribute activeConfiguration = deviceBrick?.ExtraDataParametersManager?.GetAttribute(ApplicativeStatesPath + "ActiveConf");
+            return confMode != null && activeConfiguration != null &&
+                   confMode.ChangeFrom(this, multiConf, true) & activeConfiguration.ChangeFrom(this, activeConf, true);
         }
 
         /// <summary>

@@ -12,5 +12,10 @@ namespace DiagnosticCommon
         public string Date { get; set; }
 
         public string TimeStamp { get; set; }
+
+        public string ProbableCauseForAlarm { get; set; }
+
+        /// <summary>Where the remedy of the alarm is told.</summary>
+        public string TroubleshootSection { get; set; }
     }
 }

@@ -1,12 +1,17 @@
 // Stand-in for the FDT frame program (the host that loads DTMs): it does the host's part of a
 // DTM's start and no more. It creates the kernel named on its command line, calls InitNew,
-// Environment with itself as the container, SetLanguage and InitNew(deviceType), prints the
-// functions GetFunctions returns, and opens the kernel's main control in a window.
+// Environment with itself as the container, SetLanguage, InitNew(deviceType) and Config, prints the
+// functions GetFunctions returns, and opens the kernel's main control in a window. It keeps a DTM's
+// saved data in a property bag file, and hands Import and Export a stream over a file:
 //
-//   Frame.exe ATS48PlusDtmKernel|AtsBasicDtmKernel [--seconds N]
+//   Frame.exe ATS48PlusDtmKernel|AtsBasicDtmKernel [--seconds N] [--load FILE] [--import FILE] [--save FILE] [--export FILE] [--compare FILE]
 //
+// --load starts the DTM from a property bag file (instead of InitNew), --import imports a file into
+// the new DTM, --save writes the DTM's property bag to a file, --export exports its data set, and
+// --compare loads a second DTM of the same kind from a property bag file and compares the two.
 // The window closes after N seconds (3 by default; 0 keeps it open until it is closed).
 using System;
+using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
 using System.Linq;
@@ -21,18 +26,28 @@ using TechnologicalKernel.Functions;
 
 namespace Frame
 {
-    public class Frame : IFdtContainer, IDtmEvents
+    public class Frame : IFdtContainer, IDtmEvents, IFdtTopology
     {
-        private const string SystemTag = "Frame#1";
+        private const string SystemTagPrefix = "Frame#";
+
+        /// <summary>The DTMs of the frame's project, by the system tag the frame gave each.</summary>
+        private readonly Dictionary<string, IDtm> dtms = new Dictionary<string, IDtm>();
         private const string FunctionsNamespace = "x-schema:DTMFunctionsSchema.xml";
+        private const string UserInformation = "<FDT><FDTUserInformation userLevel=\"Engineer\" /></FDT>";
 
         [STAThread]
         public static int Main(string[] args)
         {
-            int seconds = 3;
-            if (args.Length < 1 || (args.Length == 3 && (args[1] != "--seconds" || !int.TryParse(args[2], out seconds))) || (args.Length != 1 && args.Length != 3))
+            Dictionary<string, string> options = new Dictionary<string, string>();
+            for (int index = 1; index + 1 < args.Length && args[index].StartsWith("--", StringComparison.Ordinal); index += 2)
             {
-                Console.Error.WriteLine("Usage: Frame.exe ATS48PlusDtmKernel|AtsBasicDtmKernel [--seconds N]");
+                options[args[index].Substring(2)] = args[index + 1];
+            }
+            int seconds = 3;
+            if (args.Length < 1 || args.Length != 1 + 2 * options.Count || options.Keys.Except(new[] { "seconds", "load", "import", "save", "export", "compare" }).Any()
+                || (options.ContainsKey("seconds") && !int.TryParse(options["seconds"], out seconds)))
+            {
+                Console.Error.WriteLine("Usage: Frame.exe ATS48PlusDtmKernel|AtsBasicDtmKernel [--seconds N] [--load FILE] [--import FILE] [--save FILE] [--export FILE] [--compare FILE]");
                 return 2;
             }
             DtmWrapper kernel = CreateKernel(args[0]);
@@ -41,7 +56,7 @@ namespace Frame
                 Console.Error.WriteLine("Unknown kernel '" + args[0] + "'.");
                 return 2;
             }
-            return new Frame().Start(kernel, seconds);
+            return new Frame().Start(kernel, seconds, options);
         }
 
         public static DtmWrapper CreateKernel(string name)
@@ -67,7 +82,7 @@ namespace Frame
         public string StartDtm(DtmWrapper kernel)
         {
             kernel.InitNew();
-            if (!kernel.Environment(SystemTag, this))
+            if (!kernel.Environment(NewSystemTag(kernel), this))
             {
                 Console.Error.WriteLine("The DTM refused Environment.");
                 return null;
@@ -82,13 +97,98 @@ namespace Frame
                 Console.Error.WriteLine("The DTM refused InitNew.");
                 return null;
             }
+            kernel.Config(UserInformation);
             return kernel.GetFunctions("<FDT/>");
         }
 
-        private int Start(DtmWrapper kernel, int seconds)
+        /// <summary>Starts a DTM from the property bag the frame kept for it (instead of InitNew).</summary>
+        public string LoadDtm(DtmWrapper kernel, FilePropertyBag bag)
         {
-            string functions = StartDtm(kernel);
+            kernel.Load(bag, null);
+            if (!kernel.Environment(NewSystemTag(kernel), this) || !kernel.SetLanguage(CultureInfo.CurrentUICulture.LCID))
+            {
+                Console.Error.WriteLine("The DTM refused its saved data.");
+                return null;
+            }
+            kernel.Config(UserInformation);
+            return kernel.GetFunctions("<FDT/>");
+        }
+
+        private string NewSystemTag(DtmWrapper kernel)
+        {
+            string systemTag = SystemTagPrefix + (dtms.Count + 1);
+            dtms[systemTag] = kernel;
+            return systemTag;
+        }
+
+        public string SystemTagOf(DtmWrapper kernel) => dtms.First(d => d.Value == kernel).Key;
+
+        /// <summary>Compares the DTM with another of the project (InitCompare, Compare, Verify, ReleaseCompare): whether their data are the same, and whether the other's fit this one.</summary>
+        public bool[] CompareDtms(DtmWrapper kernel, DtmWrapper other)
+        {
+            IDtmDiagnosis diagnosis = kernel;
+            if (!diagnosis.InitCompare(SystemTagOf(other)))
+            {
+                return null;
+            }
+            bool[] results = { diagnosis.Compare(), diagnosis.Verify() };
+            diagnosis.ReleaseCompare();
+            return results;
+        }
+
+        public IDtm GetDtmForSystemTag(string systemTag) => dtms.TryGetValue(systemTag, out IDtm dtm) ? dtm : null;
+
+        public void ReleaseDtmForSystemTag(string systemTag)
+        {
+        }
+
+        /// <summary>The DTM's property bag, as the frame keeps it in its project.</summary>
+        public static FilePropertyBag SaveDtm(DtmWrapper kernel)
+        {
+            FilePropertyBag bag = new FilePropertyBag();
+            kernel.Save(bag, true, true);
+            return bag;
+        }
+
+        public static bool ImportFile(DtmWrapper kernel, string file)
+        {
+            using (FileComStream stream = new FileComStream(file, false))
+            {
+                return kernel.Import(stream);
+            }
+        }
+
+        public static bool ExportFile(DtmWrapper kernel, string file)
+        {
+            using (FileComStream stream = new FileComStream(file, true))
+            {
+                return kernel.Export(stream);
+            }
+        }
+
+        private int Start(DtmWrapper kernel, int seconds, Dictionary<string, string> options)
+        {
+            string functions = options.ContainsKey("load") ? LoadDtm(kernel, FilePropertyBag.LoadFrom(options["load"])) : StartDtm(kernel);
             if (functions == null)
+            {
+                return 1;
+            }
+            if (options.ContainsKey("import") && !Report("Import of " + options["import"], ImportFile(kernel, options["import"])))
+            {
+                return 1;
+            }
+            if (options.ContainsKey("save"))
+            {
+                SaveDtm(kernel).SaveTo(options["save"]);
+                Console.WriteLine("Saved to " + options["save"]);
+            }
+            if (options.ContainsKey("compare"))
+            {
+                DtmWrapper other = CreateKernel(kernel.GetType().Name);
+                bool[] compared = LoadDtm(other, FilePropertyBag.LoadFrom(options["compare"])) != null ? CompareDtms(kernel, other) : null;
+                Console.WriteLine(compared == null ? "Compare refused." : "Compare with " + options["compare"] + ": " + (compared[0] ? "same data" : "the data differ") + (compared[1] ? "" : "; its data do not fit this DTM"));
+            }
+            if (options.ContainsKey("export") && !Report("Export to " + options["export"], ExportFile(kernel, options["export"])))
             {
                 return 1;
             }
@@ -109,6 +209,12 @@ namespace Frame
         }
 
         /// <summary>Creates the kernel's main control (the class of its ActiveX ProgId) for the function and shows it.</summary>
+        private static bool Report(string job, bool done)
+        {
+            (done ? Console.Out : Console.Error).WriteLine(job + (done ? " done." : " refused by the DTM."));
+            return done;
+        }
+
         private static void ShowMainControl(DtmWrapper kernel, string functionId, int seconds)
         {
             string progId = kernel.GetActiveXProgId();

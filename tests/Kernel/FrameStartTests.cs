@@ -120,14 +120,14 @@ namespace Dtm.Tests.Kernel
             }
         }
 
-        private static DtmWrapper StartedKernel(DtmWrapper kernel)
+        internal static DtmWrapper StartedKernel(DtmWrapper kernel)
         {
             Assert.NotNull(new global::Frame.Frame().StartDtm(kernel));
             return kernel;
         }
 
         /// <summary>The architecture kernel the DTM's architecture layer runs.</summary>
-        private static ArchitectureKernel KernelOf(DtmWrapper kernel)
+        internal static ArchitectureKernel KernelOf(DtmWrapper kernel)
         {
             object layer = typeof(DtmWrapper).GetField("archiLayer", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(kernel);
             return ((ArchiLayer)layer).Kernel;
@@ -140,22 +140,21 @@ namespace Dtm.Tests.Kernel
             new global::Frame.Frame().StartDtm(kernel);
             KernelOf(kernel).ElementsProvider.GetElement<SystemDeviceBrick>("ATS48Plus#SystemDeviceModule#SystemDeviceModule.DD.SystemDevice").ApplyTopology(true);
             Assert.True(DriveParameter(kernel, "HMIS").ChangeFrom(this, (ushort)3, true));
-            kernel.Config("<FDT><FDTUserInformation userLevel=\"Engineer\" /></FDT>");
-            PropertyBag bag = new PropertyBag();
-            kernel.Save(bag, true, true);
+            string file = Path.GetTempFileName();
+            global::Frame.Frame.SaveDtm(kernel).SaveTo(file);
 
             ATS48PlusDtmKernel loaded = new ATS48PlusDtmKernel();
-            loaded.Load(bag, null);
-            Assert.True(loaded.Environment("tag", new RecordingFrame()));
-            Assert.True(loaded.SetLanguage(1033));
+            Assert.NotNull(new global::Frame.Frame().LoadDtm(loaded, global::Frame.FilePropertyBag.LoadFrom(file)));
+            File.Delete(file);
 
             Assert.Contains("name=\"ATS480\"", loaded.GetInformation());
             Assert.Equal("3", DriveParameter(loaded, "HMIS").AsString());
         }
 
-        private static IAttribute DriveParameter(DtmWrapper kernel, string mnemonic)
+        internal static IAttribute DriveParameter(DtmWrapper kernel, string mnemonic)
         {
-            return KernelOf(kernel).ElementsProvider.GetElement<ParametersManagerBrick>("ATS48Plus#DEV#Drive#DeviceModule.CD.ParameterModel")
+            string domain = KernelOf(kernel).DomainId;
+            return KernelOf(kernel).ElementsProvider.GetElement<ParametersManagerBrick>(domain + "#DEV#Drive#DeviceModule.CD.ParameterModel")
                 .parameterManagerPort.GetAttribute("MDL#DeviceParameters|CFG#RAM|PRM#" + mnemonic + "|ATB#Value");
         }
 

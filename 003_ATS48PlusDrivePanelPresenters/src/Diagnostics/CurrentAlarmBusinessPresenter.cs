@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using System.Data;
 using ATS48PlusDriveCommon;
 using Ats48PlusDrivePanelPresenters.Properties;
-using ATS48PlusDriveCommon.Runtime;
 using DiagnosticCommon;
 using DiagnosticPresenter;
 using ParametersManager.Architecture;

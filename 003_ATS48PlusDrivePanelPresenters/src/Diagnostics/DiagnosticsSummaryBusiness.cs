@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.Threading;
 using Ats48PlusDrivePanelPresenters.Properties;
-using ATS48PlusDriveCommon.Helper;
 using CommonDtmShared.Common;
 using DriveTransportServices;
 using GUIDeviceLibrary.SketchView;
@@ -16,7 +15,6 @@ using ParametersManager.Valorizations.Attributes;
 using ParametersManager.Valorizations.Configurations;
 using UIMessagesLibrary.UISpecificMessages;
 using Ats48PlusParameterManager;
-using Ats48PlusParameterManager.Common.Common;
 using RENLAVO.SysDev.Architecture;
 
 

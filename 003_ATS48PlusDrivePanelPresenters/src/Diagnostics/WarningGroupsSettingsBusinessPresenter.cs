@@ -8,9 +8,6 @@ using ParametersManager.Architecture;
 using ParametersManager.Valorizations.Attributes;
 using Ats48PlusDrivePanelPresenters.Diagnostics;
 using CommonParameterTemplates;
-using Ats48PlusDrivePanelPresenters.Parameter.ModelClasses;
-using Ats48PlusDrivePanelPresenters.Parameter.Converters;
-using GUILibraryInterfaces.Services.FormattingService;
 
 namespace Ats48PlusDrivePanelPresenters.Diagnostics
 {

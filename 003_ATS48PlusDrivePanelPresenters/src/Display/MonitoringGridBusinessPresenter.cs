@@ -3,15 +3,10 @@ using System.Collections.Generic;
 using System.Data;
 using RENLAVO.ProtMgr.Architecture;
 using RENLAVO.SysDev.Architecture;
-using FMP.DeviceLibrary.Helper;
-using FMP.DeviceLibrary.Services;
-using FMP.Kernel.Provider;
-using FMP.Kernel.Services;
 using GUIDeviceLibrary.SketchView;
 using Ats48PlusParameterManager;
 using KernelInterfaces.Techno;
 using ParametersManager.Architecture;
-using ParametersManager.Helper;
 using ParametersManager.Services;
 using ParametersManager.Valorizations.Attributes;
 using ParametersManager.Valorizations.Configurations;
@@ -19,8 +14,6 @@ using ParametersManager.Valorizations.Parameters;
 using UIMessagesLibrary.UISpecificMessages;
 using GetInfoRsp = UIMessagesLibrary.UISpecificMessages.GetInfoRsp;
 using SetInfoRsp = UIMessagesLibrary.UISpecificMessages.SetInfoRsp;
-using ValorizationEngine;
-using FMP.Kernel.Attributes;
 using ParametersManager.Valorizations.Attributes.Enum;
 
 namespace ATS48PlusDrivePanelPresenters.Display

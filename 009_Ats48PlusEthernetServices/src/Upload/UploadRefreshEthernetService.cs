@@ -1,6 +1,7 @@
 using System;
 using ATS48PlusServicesCommon;
 using ATS48PlusServicesCommon.Utilities;
+using UploadFileUtility = ATS48PlusServicesCommon.Utilities.UploadFileUtility;
 using Ats48PlusSystemServices;
 using CommonDtmShared;
 using CommonDtmShared.Common;

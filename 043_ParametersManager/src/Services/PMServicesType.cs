@@ -1,7 +1,8 @@
 namespace ParametersManager.Services
 {
     /// <summary>
-    /// The request a call to a parameters manager service carries as its first argument.
+    /// The request a call to a parameters manager service carries as its first argument; the
+    /// operate presenters' names of a request (DisplayValue, SetEditModeValue ...) share its value.
     /// </summary>
     public enum PMServicesType
     {
@@ -43,9 +44,6 @@ namespace ParametersManager.Services
         ConvertRawValueToDisplayedValue,
         ConvertToDisplayedValueService,
         ConvertToRawValueService,
-        DisplayEditMode,
-        DisplayValue,
-        GetDecremetedEditModeValue,
         GetDisplayConvertValue,
         GetDisplayModeValue,
         GetDisplayedValue,
@@ -53,7 +51,6 @@ namespace ParametersManager.Services
         GetEditableValue,
         GetEnumDisplayStringForTerminalValue,
         GetEnumDisplayedValueString,
-        GetIncremetedEditModeValue,
         GetModifiedAttributes,
         GetModifiedData,
         GetPossibleValues,
@@ -61,20 +58,25 @@ namespace ParametersManager.Services
         GetUiDisplay,
         IsUpdateFromTableFinished,
         OnSynchronizeDevice,
-        PMSCUSTOM_GET_FORMATTEDVALUE,
         PMS_BRICK_SERVICE,
-        PMS_PERCENTAGE_VALUE_CALCULATION,
         PMServices,
         PMServicesType_SetDatasetChange,
         PROTECTPARAMETERS,
         RawValue_To_DisplayValue_Converter,
         RefreshSetWithTimestamp,
         SETTINGSIGNATURE,
-        SetEditModeValue,
         StartEditModeService,
         TRANSLATE_ATTRIBUTE,
         VALIDATE_MODIFICATIONS,
         ValidatedModification,
         WriteEditModeValue,
+        // Named after the others so that no implicit value follows them.
+        DisplayEditMode = GetEditModeValueOfAttribute,
+        DisplayValue = GetDisplayModeValueOfAttribute,
+        GetDecremetedEditModeValue = GetEditModeDecrementedValue,
+        GetIncremetedEditModeValue = GetEditModeIncrementedValue,
+        PMSCUSTOM_GET_FORMATTEDVALUE = GetDisplayModeValueOfAttribute,
+        PMS_PERCENTAGE_VALUE_CALCULATION = GetPercentageModeValueOfAttribute,
+        SetEditModeValue = WriteEditModeValueToAttribute,
     }
 }

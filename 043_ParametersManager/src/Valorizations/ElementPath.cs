@@ -1,5 +1,9 @@
 namespace ParametersManager.Valorizations
 {
+    using ArchitectureLayer.Architecture;
+    using ParametersManager.Architecture;
+    using ParametersManager.Valorizations.Attributes;
+
     /// <summary>Splits element paths ("KIND#id|KIND#id|...") at their first node.</summary>
     public static class ElementPath
     {
@@ -15,6 +19,20 @@ namespace ParametersManager.Valorizations
         {
             int separator = path.IndexOf(Element.PathSeparator);
             return separator < 0 ? string.Empty : path.Substring(separator + 1);
+        }
+
+        /// <summary>
+        /// The attribute at a global path, "domain#module#parameter model brick|MDL#..|ATB#..": the
+        /// brick named before the first '|' answers the rest; null when either is unknown.
+        /// </summary>
+        public static IAttribute GetAttribute(string globalPath, IKernel kernel)
+        {
+            int separator = globalPath?.IndexOf(Element.PathSeparator) ?? -1;
+            if (separator < 0 || kernel == null)
+            {
+                return null;
+            }
+            return kernel.ElementsProvider.GetElement<ParametersManagerBrick>(_GetFirstNode(globalPath))?.GetElement(_RemoveFirstNode(globalPath)) as IAttribute;
         }
     }
 }

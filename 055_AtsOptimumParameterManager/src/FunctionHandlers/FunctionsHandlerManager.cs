@@ -1,6 +1,11 @@
 using System;
 using AtsOptimumParameterManager.OperationHandlers;
 using ParametersManager.Architecture;
+using CommonFunctionHandler = AtsBasicParameterManager.FunctionHandlers.CommonFunctionHandler;
+using DeviceRebootFunctionHandler = AtsBasicParameterManager.FunctionHandlers.DeviceRebootFunctionHandler;
+using AdminTabFunctionsHandler = AtsBasicParameterManager.FunctionHandlers.AdminTabFunctionsHandler;
+using BackUpAndRestoreFunctionHandler = AtsBasicParameterManager.FunctionHandlers.BackUpAndRestoreFunctionHandler;
+using ControlPanelFunctionHandler = AtsBasicParameterManager.FunctionHandlers.ControlPanelFunctionHandler;
 
 namespace AtsOptimumParameterManager.FunctionHandlers
 {

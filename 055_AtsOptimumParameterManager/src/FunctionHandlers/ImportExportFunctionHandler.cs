@@ -1,6 +1,5 @@
 using System;
 using RENLAVO.SysDev.Architecture;
-using KernelInterface.Architecture;
 using ParametersManager.Architecture;
 using ParametersManager.Valorizations.Attributes;
 

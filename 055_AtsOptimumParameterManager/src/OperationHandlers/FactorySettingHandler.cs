@@ -1,4 +1,4 @@
-using AtsOptimumSystemServices.ServiceHelper;
+using Ats48PlusSystemServices;
 using RENLAVO.SysDev.Architecture;
 using ParametersManager.Architecture;
 using ParametersManager.Valorizations;

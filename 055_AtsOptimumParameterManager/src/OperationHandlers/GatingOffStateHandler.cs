@@ -1,6 +1,5 @@
 using System;
 using AtsOptimumParameterManager.Properties;
-using AtsOptimumDtmShared;
 using RENLAVO.SysDev.Architecture;
 using KernelInterfaces;
 using ParametersManager.Valorizations;

@@ -5,7 +5,6 @@ using AtsOptimumParameterManager.OptionBoardParametersHandlers;
 using AtsOptimumParameterManager.Properties;
 using AtsOptimumParameterManager.ParameterValueHandlers;
 using RENLAVO.FM;
-using KernelInterfaces.Services.PortInterfaces;
 using ParametersManager.Architecture;
 using ParametersManager.Valorizations.Attributes;
 using ParametersManager.Valorizations.Configurations;

@@ -1,5 +1,4 @@
 using ArchitectureLayer.Architecture.Attributes;
-using ArchitectureLayer.Architecture.Services;
 using ArchitectureLayer.Services;
 using RENLAVO.ProtMgr.Architecture;
 using RENLAVO.SysDev.Architecture;

@@ -6,7 +6,7 @@ using ParametersManager.Valorizations.Configurations;
 using System;
 using ArchitectureLayer.Services;
 using AtsOptimumProtocolServices.Properties;
-using AtsOptimumServicesCommon.ParameterEnums;
+using static AtsOptimumServicesCommon.ParameterEnums;
 using ParametersManager.Valorizations.Attributes;
 
 namespace AtsOptimumProtocolServices.Connect

@@ -1,4 +1,4 @@
-using AtsOptimumServicesCommon.ParameterEnums;
+using static AtsOptimumServicesCommon.ParameterEnums;
 using CommonDtmComponent.ServicesHandlers;
 using CommonDtmShared;
 using RENLAVO.SysDev.Architecture;

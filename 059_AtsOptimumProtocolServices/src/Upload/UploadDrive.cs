@@ -1,7 +1,6 @@
 using ArchitectureLayer.Architecture.Attributes;
 using AtsOptimumBaseProtocolService.Base;
 using AtsOptimumParameterManager;
-using AtsOptimumProtocolServices.Common;
 using AtsOptimumProtocolServices.ServicesHandlers;
 using CommonDtmShared;
 using CommonDtmShared.Common;

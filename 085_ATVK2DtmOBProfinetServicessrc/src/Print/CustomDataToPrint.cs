@@ -8,7 +8,7 @@ using RENLAVO.SysDev.Architecture;
 using ParametersManager.Valorizations;
 using ParametersManager.Valorizations.Attributes;
 using ParametersManager.Valorizations.Parameters;
-using ATVK2EthernetServices.Print;
+using AtsOptimumEthernetServices.Print;
 
 namespace ATVK2Dtm.OB.Profinet.Services.src.Print
 {

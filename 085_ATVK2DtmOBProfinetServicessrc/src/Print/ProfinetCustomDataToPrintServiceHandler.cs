@@ -8,7 +8,7 @@ using ParametersManager.Valorizations.Model;
 using ParametersManager.Valorizations.Groups;
 using ParametersManager.Valorizations.Parameters;
 using ParametersManager.Valorizations.Attributes;
-using ATVK2EthernetServices.Print;
+using AtsOptimumEthernetServices.Print;
 
 namespace ATVK2Dtm.OB.Profinet.Services.src.Print
 {

@@ -27,7 +27,14 @@ namespace RENLAVO.FM.Architecture
             Accept_Cancel = 7,
             // The names the safety popup (GUIDeviceLibrary) uses.
             OK = Ok,
-            OKCancel = Ok_Cancel
+            OKCancel = Ok_Cancel,
+            OkCancel = Ok_Cancel,
+            // An error's confirmation: the user confirms the change or cancels it.
+            ErrorConfirmation = Confirm_Cancel,
+            ePopupButtonType_OKCancel = Ok_Cancel, // Another name of Ok_Cancel.
+            ePopupButtonType_Close = Ok, // A box closed by its one button.
+            // Not a button set: the dialog's answer when the user cancels (UserChoice.CANCEL).
+            Cancel = (int)UserChoice.CANCEL
         };
 
 
@@ -50,7 +57,19 @@ namespace RENLAVO.FM.Architecture
             SafetyDanger = Danger,
             SafetyWarning = Warning,
             SafetyCaution = Caution,
-            SafetyCautionWithoutExclamationMark = CautionWithoutExclam
+            SafetyCautionWithoutExclamationMark = CautionWithoutExclam,
+            warning = Warning,
+            eSafetyType_Warning = Warning
+        };
+
+        /// <summary>
+        /// The button the user pressed, as the safety dialog box answers it (the values of the
+        /// dialog box results OK and Cancel).
+        /// </summary>
+        public enum UserChoice
+        {
+            OK = 1,
+            CANCEL = 3
         };
 
 

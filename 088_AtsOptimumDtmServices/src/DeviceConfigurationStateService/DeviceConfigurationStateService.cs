@@ -1,11 +1,9 @@
 using System;
 using ArchitectureLayer.Architecture;
 using ArchitectureLayer.Services;
-using CommonDtmServices.CommunicationManager.Architecture;
 using CommonDtmShared;
 using CommonParameterTemplates;
 using RENLAVO.SysDev.Architecture;
-using DriveTransportServices.CommunicationManager.Architecture;
 using DriveTransportServices.DriveTransportTypes;
 using ParametersManager.Architecture;
 using ParametersManager.Valorizations.Attributes;

@@ -1,4 +1,4 @@
-using AtsOptimumServicesCommon.ParameterEnums;
+using static AtsOptimumServicesCommon.ParameterEnums;
 using CommonDtmServices.Fault;
 using RENLAVO.SysDev.Architecture;
 

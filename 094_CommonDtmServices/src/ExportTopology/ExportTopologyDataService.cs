@@ -428,7 +428,7 @@ namespace CommonDtmServices.ExportTopology
             };
         }
 
-        private CommunicationTableDataModel GetModbusHMICommunicationData()
+        protected virtual CommunicationTableDataModel GetModbusHMICommunicationData()
         {
             return new CommunicationTableDataModel()
             {
@@ -454,7 +454,7 @@ namespace CommonDtmServices.ExportTopology
         /// When the fieldbus attribute is empty or missing, the generic Modbus serial heading is
         /// used instead.
         /// </summary>
-        private CommunicationTableDataModel GetModbusSerialCommunicationData()
+        protected virtual CommunicationTableDataModel GetModbusSerialCommunicationData()
         {
             var fieldbus = GetDriveAttributeValue(ModbusSerialFieldbus);
             return new CommunicationTableDataModel()

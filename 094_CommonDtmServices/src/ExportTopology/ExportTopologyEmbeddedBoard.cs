@@ -74,7 +74,7 @@ namespace CommonDtmServices.ExportTopology
         /// Gets the Embedded board communication data
         /// </summary>
         /// <returns>The embedded board communication data</returns>
-        private CommunicationTableDataModel GetEmbeddedBoardCommunicationData()
+        protected virtual CommunicationTableDataModel GetEmbeddedBoardCommunicationData()
         {
             var fieldbus = GetDriveAttributeValue(EmbFieldbus);
             var communicationData = new CommunicationTableDataModel()

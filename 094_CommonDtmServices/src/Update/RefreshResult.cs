@@ -8,6 +8,7 @@ namespace CommonDtmServices.Update
         Success,
         TimeOut,
         NeedReConnect,
-        UpToDate = Success, ConfigurationChangedExternally = NeedReConnect // Other names of Success and NeedReConnect.
+        UpToDate = Success, ConfigurationChangedExternally = NeedReConnect, // Other names of Success and NeedReConnect.
+        SUCCEEDED = Success, FAILED = NeedReConnect // The monitoring grid's names (088): a failed step reconnects.
     }
 }

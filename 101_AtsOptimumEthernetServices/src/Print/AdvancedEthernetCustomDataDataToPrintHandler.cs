@@ -12,8 +12,7 @@ using AtsOptimumEthernetServices.Properties;
 using RENLAVO.SysDev.Architecture;
 using ParametersManager.Architecture;
 using ParametersManager.Valorizations.Model;
-using ParametersManager.Valorizations.Types;
-using PrintCommonEnums;
+using static AtsOptimumEthernetServices.Print.PrintCommonEnums;
 
 namespace AtsOptimumEthernetServices.Print
 {

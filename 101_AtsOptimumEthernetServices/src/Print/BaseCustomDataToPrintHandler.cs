@@ -1,4 +1,3 @@
-using DD.PrDev.Architecture;
 using RENLAVO.SysDev.Architecture;
 using ParametersManager.Architecture;
 using ParametersManager.Valorizations.Attributes;
@@ -188,7 +187,7 @@ namespace AtsOptimumEthernetServices.Print
         /// non-breaking spaces before the "&gt;" marker, so level 2 gives 12 spaces. Non-breaking
         /// spaces are used so the printed indent is not collapsed.
         /// </summary>
-        protected void WriteGroupTable(XmlWriter xmlWriter, string label, int level)
+        protected void WriteGroupTable(XmlWriter xmlWriter, string label, int level = 0)
         {
             string prefix = new string('\xA0', level * 6) + ">" + new string('\xA0', 2);
             // ToArgb gives AARRGGBB. Dropping the first two hex digits removes the alpha and

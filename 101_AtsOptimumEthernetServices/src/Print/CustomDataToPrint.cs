@@ -3,14 +3,10 @@ using System.IO;
 using System.Text;
 using System.Xml;
 using ArchitectureLayer.Services;
-using DD.OdcDev.Architecture.DD.Functions;
 using RENLAVO.SysDev.Architecture;
-using DD.Tools.Helpers;
 using ParametersManager.Architecture;
 using ParametersManager.Valorizations.Configurations;
-using ParametersManager.Valorizations.KernelAdapters;
 using ParametersManager.Valorizations.Model;
-using ProtocolsManager.Architecture;
 
 namespace AtsOptimumEthernetServices.Print
 {

@@ -11,8 +11,6 @@ using ParametersManager.Valorizations.Attributes;
 using ParametersManager.Valorizations.Configurations;
 using ParametersManager.Valorizations.Groups;
 using ParametersManager.Valorizations.Parameters;
-using AtsOptimumServicesCommon.Common;
-using AtsOptimumServicesCommon.Print;
 using AtsOptimumServicesCommon;
 
 namespace AtsOptimumEthernetServices.Print

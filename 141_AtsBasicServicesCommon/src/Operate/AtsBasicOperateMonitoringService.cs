@@ -954,8 +954,8 @@ namespace AtsBasicServicesCommon.Operate
 
             if(groupA != null)
             {
-                IGroup[] subGroupA;
-                IParameter[] parameterA;
+                IList<IGroup> subGroupA;
+                IList<IParameter> parameterA;
 
                 parameterA = groupA.GetParameters();
 

@@ -154,8 +154,7 @@ namespace AtsBasicServicesCommon.Operate
         /// </summary>
         private void ManageOperateService()
         {
-            // A Stopped or Started service is left as is, so after a stop switching back to the
-            // tab does not restart it.
+            // A Started service is left as is; a stopped one (None) is started again.
             if (this._serviceState == AtsBasicEnums.ServiceState.Paused)
             {
                 ContinueMonitoringService();

@@ -11,6 +11,7 @@ namespace AtsBasicServicesCommon.Utilities
         public enum ServiceState
         {
             Stopped=0,
+            None = Stopped,
             Started,
             Paused
         }

@@ -11,7 +11,7 @@ namespace AtsBasicSystemServices.BackupImageFileValidator
     /// Rejects a backup image unless its topology words match the device, and asks the user to
     /// confirm when the firmware version word (VGP) differs.
     /// </summary>
-    public class AtsBasicBackupImageFileValidator : BackupImageFileValidator
+    public class AtsBasicBackupImageFileValidator : CommonDtmServices.BackupImageFileValidator.BackupImageFileValidator
     {
         private readonly CompatibilityDataHandler _compatibilityDataHandler;
         public AtsBasicBackupImageFileValidator(IArchitectureElement serviceOwner) : base(serviceOwner)
@@ -42,7 +42,7 @@ namespace AtsBasicSystemServices.BackupImageFileValidator
                     const ushort vgpIndex = 7;
                     if (!ValidateVGP(compatibilityDataFromModel[vgpIndex], parsedData[vgpIndex]))
                     {
-                        if (SetMessage(Properties.Resource.BkiFirmwareChangedMessage, Properties.Resource.BkiRestoreConfigurationTitle)
+                        if (SetMessage(Properties.Resource.BkiFirmwareChangedMessage, Properties.Resource.BkiRestoreConfigurationTitle, MsgStyle.YesNo, MsgIco.Question)
                             != MsgBt.Yes)
                         {
                             ret = false;

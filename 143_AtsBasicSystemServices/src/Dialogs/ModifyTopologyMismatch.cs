@@ -1,4 +1,3 @@
-using AtsBasicDtmModel.Topology;
 using GUIDeviceLibrary.SafetyPopup;
 using GUILibraryInterfaces.DialogBox;
 using System;

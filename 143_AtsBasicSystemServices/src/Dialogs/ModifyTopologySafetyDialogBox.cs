@@ -1,5 +1,5 @@
 using RENLAVO.FM;
-using RENLAVO.FM.Architecture.SafetyParams;
+using static RENLAVO.FM.Architecture.SafetyParams;
 using GUIDeviceLibrary.SafetyPopup;
 using System.Windows.Forms;
 

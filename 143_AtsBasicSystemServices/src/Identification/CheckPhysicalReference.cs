@@ -1,6 +1,5 @@
 using System;
 using ArchitectureLayer.Architecture.Attributes;
-using ArchitectureLayer.Architecture.Errors;
 using ArchitectureLayer.Services;
 using RENLAVO.SysDev.Architecture;
 

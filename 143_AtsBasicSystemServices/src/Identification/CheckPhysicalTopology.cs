@@ -10,11 +10,9 @@ using RENLAVO.FM.Architecture;
 using AtsBasicDtmModel.Architecture;
 using System.Globalization;
 using AtsBasicSystemServices.Properties;
-using AtsBasicDtmModel.ParameterModel.Nodes.Parameters.Attributes;
 using ParametersManager.Valorizations;
 using ParametersManager.Valorizations.Attributes;
 using ParametersManager.Architecture;
-using ArchitectureLayer.Architecture.Errors;
 
 namespace AtsBasicSystemServices.Identification
 {

@@ -1086,6 +1086,15 @@ namespace AtsBasicSystemServices.Properties {
         }
         
         /// <summary>
+        ///   Looks up a localized string similar to NA.
+        /// </summary>
+        internal static string GetDefaultMessage {
+            get {
+                return ResourceManager.GetString("GetDefaultMessage", resourceCulture);
+            }
+        }
+        
+        /// <summary>
         ///   Looks up a localized string similar to Version:.
         /// </summary>
         internal static string Version {

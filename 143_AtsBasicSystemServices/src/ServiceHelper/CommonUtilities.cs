@@ -18,7 +18,8 @@ namespace AtsBasicSystemServices.ServiceHelper
         public enum TopologyModelEnum
         {
             TEMP = 0,
-            CURRENT = 1
+            CURRENT = 1,
+            IMPORT = TEMP
         }
 
 

@@ -12,7 +12,7 @@ using ParametersManager.Valorizations.Attributes;
 
 namespace ATVK2SystemServices.BackupImageFileValidator
 {
-    public class K2BackupImageFileValidator : BackupImageFileValidator
+    public class K2BackupImageFileValidator : CommonDtmServices.BackupImageFileValidator.BackupImageFileValidator
     {
         private readonly CompatibilityDataHandler _compatibilityDataHandler;
 
@@ -77,7 +77,7 @@ namespace ATVK2SystemServices.BackupImageFileValidator
                 // With forward compatibility enabled, the file value is compared with the model or
                 // drive data; otherwise it is compared with the value read live from parameter
                 // 3050.
-                if ((((ArchitectureElement)DeviceBrickObject).Kernel.ElementsProvider.GetElement<ParametersManagerBrick>($"{((ArchitectureElement)DeviceBrickObject).Kernel.DomainId}#SystemDeviceModule#SystemDeviceModule.CD.ExtraData.ParameterModel")?.GetElement("MDL#Environment|CFG#DeviceStates|PRM#ForwardCompatibility|ATB#value") as IAttribute).AsBoolean())
+                if ((((IArchitectureElement)DeviceBrickObject).Kernel.ElementsProvider.GetElement<ParametersManagerBrick>($"{((IArchitectureElement)DeviceBrickObject).Kernel.DomainId}#SystemDeviceModule#SystemDeviceModule.CD.ExtraData.ParameterModel")?.GetElement("MDL#Environment|CFG#DeviceStates|PRM#ForwardCompatibility|ATB#value") as IAttribute).AsBoolean())
                 {
                     retVal = ValidateTopologyIdentifier(modelVgp, fileVgp);
                 }

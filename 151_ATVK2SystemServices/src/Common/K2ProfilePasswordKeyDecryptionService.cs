@@ -1,6 +1,5 @@
 using System.Reflection;
 using CommonDtmServices.CyberSecurity;
-using CommonDtmServices.DeviceBrickObject;
 using RENLAVO.SysDev.Architecture;
 using Newtonsoft.Json.Linq;
 

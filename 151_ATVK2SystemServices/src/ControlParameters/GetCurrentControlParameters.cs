@@ -1,3 +1,4 @@
+using ArchitectureLayer.Services;
 using ArchitectureLayer.Architecture.Attributes;
 using RENLAVO.SysDev.Architecture;
 using RENLAVO.SysDev.System;

@@ -97,7 +97,7 @@ namespace ATVK2SystemServices.DataToPrint
                 var driveImagePath = base.DriveImagePath;
                 try
                 {
-                    var parametersManagerBrick = _systemDeviceBrick.Kernel.ElementsProvider.GetElement<ParametersManagerBrick>(ExtradataPmFullId);
+                    var parametersManagerBrick = kernel.ElementsProvider.GetElement<ParametersManagerBrick>(ExtradataPmFullId);
                     if (parametersManagerBrick != null)
                     {
                         var attribute = parametersManagerBrick.parameterManagerPort.GetAttribute(DeviceLogoBitmapPathAttribute);
@@ -300,7 +300,7 @@ namespace ATVK2SystemServices.DataToPrint
         private string GetDeviceName()
         {
             var devicename = string.Empty;
-            var parametersManagerBrick = _systemDeviceBrick.Kernel.ElementsProvider.GetElement<ParametersManagerBrick>(ExtradataPmFullId);
+            var parametersManagerBrick = kernel.ElementsProvider.GetElement<ParametersManagerBrick>(ExtradataPmFullId);
             // If the extra data parameter model is missing, the attribute is null and the device
             // name is printed empty.
             var attribute = parametersManagerBrick?.parameterManagerPort.GetAttribute("MDL#Environment|CFG#ProjectInformation|ATB#DeviceName");

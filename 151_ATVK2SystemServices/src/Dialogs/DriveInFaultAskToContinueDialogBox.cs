@@ -1,7 +1,7 @@
+using static ATVK2SystemServices.ServiceHelper.CommonUtilities;
 using System;
 using System.Drawing;
 using System.Windows.Forms;
-using CommonDtmShared.HandlerUtilities;
 using GUILibraryInterfaces.DialogBox;
 
 namespace ATVK2SystemServices.Dialogs

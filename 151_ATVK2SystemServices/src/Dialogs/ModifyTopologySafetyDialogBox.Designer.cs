@@ -3,7 +3,7 @@ namespace ATVK2SystemServices.Dialogs
 	using ATVK2SystemServices.Properties;
 	using GUIDeviceLibrary.SafetyPopup;
 	using RENLAVO.FM;
-	using RENLAVO.FM.Architecture.SafetyParams;
+	using static RENLAVO.FM.Architecture.SafetyParams;
 
 	partial class ModifyTopologySafetyDialogBox 
 	{

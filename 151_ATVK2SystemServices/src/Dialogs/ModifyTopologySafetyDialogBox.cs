@@ -1,6 +1,6 @@
 namespace ATVK2SystemServices.Dialogs
 {
-	using RENLAVO.FM.Architecture.SafetyParams;
+	using static RENLAVO.FM.Architecture.SafetyParams;
 	using GUIDeviceLibrary.SafetyPopup;
 	
 

@@ -1,3 +1,4 @@
+using GUILibraryInterfaces.DialogBox;
 namespace ATVK2SystemServices.Dialogs
 {
     using System.ComponentModel;

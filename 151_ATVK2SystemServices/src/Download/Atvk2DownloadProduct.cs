@@ -3,14 +3,8 @@ using System.Collections.Generic;
 using ArchitectureLayer.Architecture;
 using ArchitectureLayer.Architecture.Attributes;
 using ArchitectureLayer.Services;
-using ArchitectureLayer.Services.Events;
-using CommonDtmServices.Download;
-using CommonDtmShared.Constants;
 using CommonDtmShared.Services;
-using CommonParametersManager.Architecture;
-using CommonParametersManager.Services;
 using CommonParameterTemplates;
-using CommonParameterTemplates.DataTypes;
 using RENLAVO.FM;
 using RENLAVO.SysDev.Architecture;
 

@@ -73,7 +73,7 @@ namespace ATVK2SystemServices.IdentificationParameterHandler
                 // when the RAM fallback could find one.
                 if (identificationParamter != null)
                 {
-                    var foundAttribute = identificationParamter.GetAttribute(attributeName) ;
+                    IAttribute foundAttribute = identificationParamter.GetAttribute(attributeName) ;
                     if(foundAttribute is null)
                     {
                         // Falls back to the Value attribute of the RAM parameter with the same

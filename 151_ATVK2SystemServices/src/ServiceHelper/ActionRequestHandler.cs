@@ -1,6 +1,5 @@
 using ArchitectureLayer.Architecture;
 using ArchitectureLayer.Services;
-using CommonDtmComponent.Services;
 using CommonParameterTemplates;
 using CommonParametersManager;
 using CommonDtmShared.DeviceConfigurationCountersImpl;

@@ -166,6 +166,7 @@ namespace ATVK2SystemServices.ServiceHelper
             Cancel,
             Continue,
             ResetToFactorySettings,
+            ResetToFactory = ResetToFactorySettings,
         }
 
         public enum TopologyModelEnum

@@ -1,8 +1,6 @@
+using static ATVK2SystemServices.ServiceHelper.CommonUtilities;
 using ATVK2SystemServices.src.ServiceHelper;
-using ATVK2SystemServices.src.UpdateSchedulerService;
-using CommonUtilities;
 using ATVK2SystemServices.IdentificationParameterHandler;
-using K2DtmConstants;
 using ParametersManager.Architecture;
 using System.Collections.Generic;
 using System;

@@ -131,7 +131,7 @@ namespace ATVK2SystemServices.ServiceHelper
 			bool result = false;
 			try
 			{
-				return _deviceName?.ChangeFrom(this, deviceName, forceMessages: true) ?? false;
+				return _deviceName?.ChangeFrom(this, deviceName, true) ?? false;
 			}
 			catch (Exception)
 			{
@@ -202,7 +202,7 @@ namespace ATVK2SystemServices.ServiceHelper
 			ParametersManager.Valorizations.Parameters.IParameter parameter = ramConfiguration?.GetParameter(paramId);
 			if (parameter?.GetAttribute("Value") != null)
 			{
-				result = parameter.GetAttribute("Value").ChangeFrom(this, paramValue, forceMessages: true);
+				result = parameter.GetAttribute("Value").ChangeFrom(this, paramValue, true);
 			}
 			return result;
 		}
@@ -226,12 +226,12 @@ namespace ATVK2SystemServices.ServiceHelper
 		{
 			IAttribute snmpAdvancedSystemName = ParametersManagerBrick?.GetElement("MDL#DeviceParameters|CFG#SNMPAdvanced|PRM#SystemName|ATB#Value") as IAttribute;
 			IAttribute snmpSystemName = ParametersManagerBrick?.GetElement("MDL#DeviceParameters|CFG#SNMP|PRM#SystemName|ATB#Value") as IAttribute;
-			snmpAdvancedSystemName?.ChangeFrom(this, deviceName, forceMessages: true);
+			snmpAdvancedSystemName?.ChangeFrom(this, deviceName, true);
 			if (snmpSystemName == null)
 			{
 				return false;
 			}
-			return snmpSystemName.ChangeFrom(this, deviceName, forceMessages: true);
+			return snmpSystemName.ChangeFrom(this, deviceName, true);
 		}
 
 		private void _deviceName_ValueChanged(object sender, IAttribute attribute)

@@ -9,7 +9,6 @@ using ATVK2SystemServices.Properties;
 using DriveTransportServices.DriveTransportTypes;
 using GUILibraryInterfaces.DialogBox;
 using ParametersManager.Valorizations.Attributes;
-using K2Dtm.Common.CommonUtils;
 using CommonDtmShared;
 
 namespace ATVK2SystemServices.ServiceHelper

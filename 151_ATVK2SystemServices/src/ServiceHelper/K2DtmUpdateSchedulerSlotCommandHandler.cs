@@ -1,5 +1,4 @@
 using ParametersManager.Architecture;
-using ParametersManager.Valorizations.Commands;
 using ArchitectureLayer.Services;
 using RENLAVO.SysDev.Architecture;
 using CommonDtmComponent.Handlers;

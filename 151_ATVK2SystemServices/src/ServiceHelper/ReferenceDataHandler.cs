@@ -4,11 +4,9 @@ using System.Text;
 using ATVK2SystemServices.IdentificationParameterHandler;
 using ATVK2SystemServices.Properties;
 using RENLAVO.FM;
-using DD.Services;
 using RENLAVO.SysDev.Architecture;
 using DriveTransportServices.DriveTransportTypes;
 using K2Dtm.Common.TopologyDataModel;
-using K2Dtm.Common.CommonUtils;
 
 namespace ATVK2SystemServices.ServiceHelper
 {

@@ -1,4 +1,3 @@
-using K2Dtm.Common.CommonUtils;
 using System;
 
 namespace ATVK2SystemServices.ServiceHelper

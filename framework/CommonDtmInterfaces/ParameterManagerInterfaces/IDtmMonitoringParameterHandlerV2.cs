@@ -1,3 +1,5 @@
+using System.Collections.Generic;
+
 namespace CommonDtmInterfaces.ParameterManagerInterfaces
 {
     /// <summary>
@@ -5,5 +7,10 @@ namespace CommonDtmInterfaces.ParameterManagerInterfaces
     /// </summary>
     public interface IDtmMonitoringParameterHandlerV2 : IDtmMonitoringParameterHandler
     {
+        /// <summary>The parameters of the IO groups that are monitored.</summary>
+        List<string> ListOfIOGroupParameters { get; }
+
+        /// <summary>The IO groups of the device.</summary>
+        List<string> ListOfIOGroups { get; }
     }
 }

@@ -1,4 +1,6 @@
 using System;
+using System.Linq;
+using System.Security.Cryptography;
 using CommonParameterTemplates;
 using DriveTransportServices.DriveTransportTypes;
 using ParametersManager.Valorizations.Attributes;
@@ -58,6 +60,94 @@ namespace CommonDtmShared.DeviceConfigurationCountersImpl
             var dataSetState = device.GetRootDevice()?.ExtraDataParametersManager?.GetElement(DataSetConfigStatePath) as IAttribute;
             dataSetState?.ChangeFrom(device, changed);
             return changed;
+        }
+
+        /// <summary>The transfer step after which a signature is stored.</summary>
+        public enum StateOperation
+        {
+            Download,
+            Add,
+            DeviceFlash,
+            ADD = Add,
+            AddWriteSuccess = DeviceFlash + 1,
+            BeforeExit,
+            CompleteWrite,
+            Device,
+            DeviceWrite,
+            Ethernet,
+            Increment,
+            INCREMENT = Increment,
+            IncrementStateCounter = Increment + 1,
+            MODIFY_XFR,
+            Modified,
+            PARAMETER_WRITE,
+            Refresh,
+            RefreshConfig,
+            Reset,
+            Save,
+            UpdateFromDriveAndDtm,
+            Upload
+        }
+
+        /// <summary>
+        /// After a transfer that changed the drive's configuration: reads the reset, loaded and saved
+        /// counters and the signature from the drive into the project's DeviceConfigStateParameters,
+        /// so that the project and the drive agree again. False when the drive or the parameter
+        /// can't be read.
+        /// </summary>
+        public static bool UpdateDeviceConfigCounters(IDeviceBrick device, StateOperation operation)
+        {
+            ReadObjectResult[] objects = ReadObjects(device, ConfigStatusObject, ConfigSignatureObject);
+            byte[] status = objects != null && objects.Length > 1 ? objects[0]?.value : null;
+            var stateParameter = device?.ParametersManager?.GetModel("DeviceParameters")?.GetConfiguration("DeviceConfigStateManagement")
+                ?.GetParameter("DeviceConfigStatePrm") as DeviceConfigStateParameters;
+            if (status == null || status.Length < 6 || stateParameter == null)
+            {
+                return false;
+            }
+            stateParameter.ConfigResetCounter = (ushort)((status[0] << 8) | status[1]);
+            stateParameter.ConfigLoadedCounter = (ushort)((status[2] << 8) | status[3]);
+            stateParameter.ConfigSavedCounter = (ushort)((status[4] << 8) | status[5]);
+            stateParameter.ConfigSignature = objects[1]?.value != null ? BitConverter.ToString(objects[1].value) : null;
+            return true;
+        }
+
+        /// <summary>
+        /// Whether an Ethernet file is the one its signature file describes: the signature file
+        /// holds the MD5 of the file's content. False when either is missing.
+        /// </summary>
+        public static bool CompareEthSignature(byte[] fileContent, byte[] signatureFileContent)
+        {
+            if (fileContent == null || signatureFileContent == null)
+            {
+                return false;
+            }
+            using (MD5 md5 = MD5.Create())
+            {
+                return md5.ComputeHash(fileContent).SequenceEqual(signatureFileContent);
+            }
+        }
+
+        /// <summary>Stores the embedded Ethernet port's signature ("1A-2B-..."); false without a state parameter.</summary>
+        public static bool UpdateEthernetSignature(DeviceConfigStateParameters configStateParameters, string signature, StateOperation operation)
+        {
+            if (configStateParameters == null)
+            {
+                return false;
+            }
+            configStateParameters.EmbeddedEthSignature = signature;
+            return true;
+        }
+
+        /// <summary>Stores the Ethernet option card's signature ("1A-2B-..."); false without a state parameter.</summary>
+        public static bool UpdateOptionEthernetSignature(DeviceConfigStateParameters configStateParameters, string signature, StateOperation operation)
+        {
+            if (configStateParameters == null)
+            {
+                return false;
+            }
+            configStateParameters.OptionEthSignature = signature;
+            return true;
         }
 
         private static ReadObjectResult[] ReadObjects(IDeviceBrick device, params ushort[] objectIds)

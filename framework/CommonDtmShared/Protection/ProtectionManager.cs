@@ -84,6 +84,15 @@ namespace CommonDtmShared.Protection
             }
         }
 
+        /// <summary>
+        /// Refreshes the protection status that the device's data sources show, as the drive
+        /// holds it (UpdateLockingStatus): called when the synchronization with the drive changes.
+        /// </summary>
+        public void UpdateDataSourceStatus()
+        {
+            UpdateLockingStatus();
+        }
+
         /// <summary>The drive's password code as the device holds it; empty when it holds none or 0.</summary>
         public SecureString ReadPassword()
         {

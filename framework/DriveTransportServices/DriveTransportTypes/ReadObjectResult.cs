@@ -4,5 +4,8 @@ namespace DriveTransportServices.DriveTransportTypes
     {
         public eReadWriteObj result;
         public byte[] value = new byte[0];
+
+        /// <summary>The number of bytes read.</summary>
+        public int length => value?.Length ?? 0;
     }
 }

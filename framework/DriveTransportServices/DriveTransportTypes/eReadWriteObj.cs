@@ -3,6 +3,9 @@ namespace DriveTransportServices.DriveTransportTypes
     /// <summary>What the device answers for each object read or written; 0 is success, other values are its error codes.</summary>
     public enum eReadWriteObj : byte
     {
-        OK = 0
+        OK = 0,
+
+        /// <summary>The object was read (the name the drive panels use for OK).</summary>
+        RWO_READ_OK = OK
     }
 }

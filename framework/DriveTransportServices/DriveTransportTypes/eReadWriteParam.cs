@@ -6,6 +6,8 @@ namespace DriveTransportServices.DriveTransportTypes
         OK = 0,
         rwpOk = OK, // Another name of OK.
         RW_OK = OK, // Another name of OK.
-        eReadWriteParam_ok = OK // Another name of OK.
+        eReadWriteParam_ok = OK, // Another name of OK.
+        RW_PARAM_OK = OK, // Another name of OK.
+        NoError = OK // Another name of OK.
     }
 }

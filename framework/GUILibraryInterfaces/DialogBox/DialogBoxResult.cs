@@ -13,8 +13,10 @@ namespace GUILibraryInterfaces.DialogBox
         OkButton,
         CancelButton,
         SetValueAndClose,
+        ValidateDialog,
         Msgb1_Ok = OK,
         OkAction = OK,
-        CancelAction = Cancel
+        CancelAction = Cancel,
+        yes = Yes
     }
 }

@@ -4,6 +4,8 @@ namespace GUILibraryInterfaces.DialogBox
     public enum DialogBoxStyle
     {
         OkCancel,
-        Ok
+        Ok,
+        OK = Ok,
+        YesNo // OK and Cancel, read Yes and No.
     }
 }

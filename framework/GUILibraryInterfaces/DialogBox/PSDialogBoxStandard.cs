@@ -20,14 +20,16 @@ namespace GUILibraryInterfaces.DialogBox
         [Browsable(false)]
         public DialogCommandBar CommandBar { get; }
 
-        /// <summary>The buttons of the command bar: OK and Cancel, or OK alone.</summary>
+        /// <summary>The buttons of the command bar: OK and Cancel (or Yes and No), or OK alone.</summary>
         public DialogBoxStyle DialogBoxStyle
         {
             get { return dialogBoxStyle; }
             set
             {
                 dialogBoxStyle = value;
-                CommandBar.buttonCancel.Visible = value == DialogBoxStyle.OkCancel;
+                CommandBar.buttonCancel.Visible = value != DialogBoxStyle.Ok;
+                CommandBar.buttonOK.Text = value == DialogBoxStyle.YesNo ? "Yes" : "OK";
+                CommandBar.buttonCancel.Text = value == DialogBoxStyle.YesNo ? "No" : "Cancel";
             }
         }
 

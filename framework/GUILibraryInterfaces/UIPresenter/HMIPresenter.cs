@@ -71,6 +71,12 @@ namespace GUILibraryInterfaces.UIPresenter
             }
         }
 
+        /// <summary>Sends the requests and waits for their responses.</summary>
+        protected UiResponseMessage[] SendRequestsSync(bool showWaitCursor, params UiRequestMessage[] requests)
+        {
+            return SendRequestsSync(requests, showWaitCursor);
+        }
+
         /// <summary>
         /// Sends the requests without waiting; their responses come to NotifyAsyncRequestFinish.
         /// </summary>

@@ -82,6 +82,7 @@ namespace GUIManager.Architecture
                     return null;
                 presenter.HMIEventOccured += OnHMIEventOccured;
                 presenters[panelId] = presenter;
+                panelData.Presenter = presenter;
                 return presenter;
             }
         }
@@ -123,6 +124,18 @@ namespace GUIManager.Architecture
                     functionalProperties[panelId] = properties = new Dictionary<string, object>();
                 properties[propertyName] = propertyValue;
                 targets = shownPanels.FindAll(p => p.PanelId == panelId);
+            }
+            foreach (PanelContainer panel in targets)
+                panel.SetPropertyValue(propertyName, propertyValue);
+        }
+
+        /// <summary>Sets a property of every panel shown.</summary>
+        public void SetFunctionalProperty(string propertyName, object propertyValue)
+        {
+            List<PanelContainer> targets;
+            lock (shownPanels)
+            {
+                targets = new List<PanelContainer>(shownPanels);
             }
             foreach (PanelContainer panel in targets)
                 panel.SetPropertyValue(propertyName, propertyValue);
@@ -243,6 +256,9 @@ namespace GUIManager.Architecture
                 {
                     presenter.HMIEventOccured -= OnHMIEventOccured;
                     presenter.ReleasePresenter();
+                    PanelData panelData = GetPanelData(presenter.PanelId);
+                    if (panelData != null)
+                        panelData.Presenter = null;
                 }
                 presenters.Clear();
             }

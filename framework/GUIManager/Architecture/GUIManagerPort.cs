@@ -40,6 +40,11 @@ namespace GUIManager.Architecture
             brick.SetFunctionalProperty(panelId, propertyName, propertyValue);
         }
 
+        public void SetFunctionalProperty(string propertyName, object propertyValue)
+        {
+            brick.SetFunctionalProperty(propertyName, propertyValue);
+        }
+
         public void DisablePanelsLoading()
         {
             brick.PanelsLoadingEnabled = false;

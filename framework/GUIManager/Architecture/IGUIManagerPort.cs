@@ -16,6 +16,9 @@ namespace GUIManager.Architecture
         /// <summary>Sets a property of the panels of that id, those shown and those created later.</summary>
         void SetFunctionalProperty(string panelId, string propertyName, object propertyValue);
 
+        /// <summary>Sets a property of every panel shown (e.g. "HideColumn" of the compare column).</summary>
+        void SetFunctionalProperty(string propertyName, object propertyValue);
+
         /// <summary>Stops creating panels (CreatePanel answers null) until EnablePanelsLoading.</summary>
         void DisablePanelsLoading();
 

@@ -23,5 +23,8 @@ namespace GUIManager.Common
         public Type PresenterType { get; }
 
         public string Configuration { get; }
+
+        /// <summary>The panel's business presenter once the GUI manager has created it; null before.</summary>
+        public GUILibraryInterfaces.UIPresenter.BusinessPresenter Presenter { get; set; }
     }
 }

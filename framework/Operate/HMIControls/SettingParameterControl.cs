@@ -39,12 +39,16 @@ namespace Operate.HMIControls
             table.Controls.Add(fsMark, 4, 0);
             table.Controls.Add(removeButton, 5, 0);
             Controls.Add(table);
+            removeButton.Click += (sender, e) => ControlRemoved?.Invoke(this, e);
             CreateEditor();
         }
 
         public new event EventHandler<EventArgs> Validated;
 
         public new event EventHandler<EventArgs> GotFocus;
+
+        /// <summary>Raised when the remove button is clicked.</summary>
+        public new event EventHandler<EventArgs> ControlRemoved;
 
         /// <summary>Raised when the editor is entered; a subscriber setting Cancel sends the focus back to the label.</summary>
         public new event EventHandler<CancelEventArgs> Enter;
@@ -120,7 +124,7 @@ namespace Operate.HMIControls
             {
                 if (valueControlType == value)
                     return;
-                string current = Value;
+                object current = Value;
                 valueControlType = value;
                 CreateEditor();
                 Value = current;
@@ -161,19 +165,23 @@ namespace Operate.HMIControls
         }
 
         /// <summary>The value as the editor shows it: the selected item, the number or the text.</summary>
-        public string Value
+        public object Value
         {
             get => editor is ComboBox comboBox ? comboBox.SelectedItem as string ?? string.Empty : editor.Text;
             set
             {
+                string text = value?.ToString();
                 if (editor is ComboBox comboBox)
-                    comboBox.SelectedItem = value;
+                    comboBox.SelectedItem = text;
                 else if (editor is NumericEditor numeric)
-                    numeric.SetValue(value);
+                    numeric.SetValue(text);
                 else
-                    editor.Text = value ?? string.Empty;
+                    editor.Text = text ?? string.Empty;
             }
         }
+
+        /// <summary>Whether the numeric editor's text is not a number.</summary>
+        public bool NumericNotValidated => numericNotValidated;
 
         private void SetColumnWidth(int column, float width)
         {
@@ -256,6 +264,13 @@ namespace Operate.HMIControls
             }
 
             public event EventHandler<bool> Stepped;
+
+            /// <summary>The text shows the new number before ValueChanged tells of it, so that its handlers read it.</summary>
+            protected override void OnValueChanged(EventArgs e)
+            {
+                UpdateEditText();
+                base.OnValueChanged(e);
+            }
 
             public void SetValue(string text)
             {

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Data;
 using System.Linq;
-using CommonDtmPresenter.AdminTab.WarningGroup;
 using CommonFmkBusinessLib.FlatGrid;
 using GUILibraryInterfaces.DataObjects.FlatGridModel;
 using KernelInterfaces.Techno;

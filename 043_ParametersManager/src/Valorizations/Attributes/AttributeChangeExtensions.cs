@@ -18,4 +18,19 @@ namespace ParametersManager.Valorizations.Attributes
             return changed;
         }
     }
+
+    /// <summary>The same forced change under the name other callers give its flag.</summary>
+    public static class AttributeNotificationExtensions
+    {
+        public static bool ChangeFrom(this IAttribute attribute, object sender, object newValue, bool forceNotification)
+        {
+            return AttributeChangeExtensions.ChangeFrom(attribute, sender, newValue, forceNotification);
+        }
+
+        /// <summary>Gives the attribute the value and tells its listeners, even when it stays the same.</summary>
+        public static bool NotifyFrom(this IAttribute attribute, object sender, object value)
+        {
+            return AttributeChangeExtensions.ChangeFrom(attribute, sender, value, true);
+        }
+    }
 }

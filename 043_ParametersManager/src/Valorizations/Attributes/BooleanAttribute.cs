@@ -19,6 +19,9 @@ namespace ParametersManager.Valorizations.Attributes
             set => this.StoreSilently(value);
         }
 
+        /// <summary>Path of the parameter this attribute reports on when it stands outside any parameter; null otherwise.</summary>
+        public string LinkedParameterPath { get; set; }
+
         protected override object EmptyValue => false;
 
         protected override string Format(object storedValue)

@@ -18,6 +18,9 @@ namespace ParametersManager.Valorizations.Model
 
         IList<IGroup> GetGroups();
 
+        /// <summary>Each parameter holding attributes of another parameter: attribute id to the parameter that owns it.</summary>
+        Dictionary<ParametersManager.Valorizations.Parameters.Parameter, Dictionary<string, ParametersManager.Valorizations.Parameters.Parameter>> GetLinkedParametersWithCustomAttribute();
+
         /// <summary>File name to version of the files of the model (see Model.Files).</summary>
         Dictionary<string, string> GetSupportedFileDetails();
 

@@ -6,6 +6,7 @@ namespace ParametersManager.Valorizations.Model
     using ParametersManager.Valorizations.Attributes;
     using ParametersManager.Valorizations.Configurations;
     using ParametersManager.Valorizations.Groups;
+    using ParametersManager.Valorizations.Parameters;
 
     /// <summary>
     /// Model read from a model file; it answers the paths below it ("CFG#A|PRM#B|ATB#value").
@@ -70,6 +71,35 @@ namespace ParametersManager.Valorizations.Model
         public IList<IGroup> GetGroups()
         {
             return this.ChildrenOf<IGroup>().ToList();
+        }
+
+        public Dictionary<Parameter, Dictionary<string, Parameter>> GetLinkedParametersWithCustomAttribute()
+        {
+            var linkedParameters = new Dictionary<Parameter, Dictionary<string, Parameter>>();
+            Queue<IConfiguration> toVisit = new Queue<IConfiguration>(this.GetConfigurations());
+            while (toVisit.Count > 0)
+            {
+                IConfiguration configuration = toVisit.Dequeue();
+                foreach (Parameter parameter in configuration.GetParameters().OfType<Parameter>())
+                {
+                    foreach (KeyValuePair<string, IExtendedAttribute> attribute in parameter.GetAttributes())
+                    {
+                        if (attribute.Value.Parent is Parameter owner && owner != parameter)
+                        {
+                            if (!linkedParameters.TryGetValue(parameter, out Dictionary<string, Parameter> links))
+                            {
+                                linkedParameters[parameter] = links = new Dictionary<string, Parameter>();
+                            }
+                            links[attribute.Key] = owner;
+                        }
+                    }
+                }
+                foreach (IConfiguration subConfiguration in (configuration as Configuration)?.GetSubConfigurations() ?? new List<IConfiguration>())
+                {
+                    toVisit.Enqueue(subConfiguration);
+                }
+            }
+            return linkedParameters;
         }
 
         /// <summary>Walks a path below the model, e.g. "CFG#A|PRM#B"; null when a step is unknown.</summary>

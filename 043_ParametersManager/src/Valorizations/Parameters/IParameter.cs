@@ -12,7 +12,7 @@ namespace ParametersManager.Valorizations.Parameters
         string TemplateId { get; }
 
         /// <summary>True when its values are kept with the model data.</summary>
-        bool Persisted { get; }
+        bool Persisted { get; set; }
 
         IExtendedAttribute GetAttribute(string attributeId);
 

@@ -21,7 +21,7 @@ namespace ParametersManager.Valorizations.Parameters
 
         public string TemplateId { get; }
 
-        public bool Persisted { get; }
+        public bool Persisted { get; set; }
 
         public void AddAttribute(Attribute attribute)
         {

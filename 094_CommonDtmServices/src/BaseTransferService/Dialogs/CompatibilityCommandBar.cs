@@ -152,6 +152,19 @@ namespace CommonDtmServices.BaseTransferService.Dialogs
                         this.buttonCancel.Enabled = true;
                         break;
 
+                    case DialogBoxUtility.DialogBoxStyle.OkCancelStyle:
+                        this.buttonContinue.Enabled = this.buttonIgnore.Enabled = this.buttonHelp.Enabled = false;
+                        this.buttonContinue.Visible = this.buttonIgnore.Visible = this.buttonHelp.Visible = false;
+
+                        // Buttons OK / Cancel
+                        this.buttonOk.Left = (this.Width - (this.buttonOk.Width + this.buttonCancel.Width)) / 2;
+                        this.buttonCancel.Left = this.buttonOk.Right + spaceInterButtons;
+                        this.buttonCancel.Top = this.buttonOk.Top;
+
+                        this.buttonOk.Visible = this.buttonCancel.Visible = true;
+                        this.buttonOk.Enabled = this.buttonCancel.Enabled = true;
+                        break;
+
                     case DialogBoxUtility.DialogBoxStyle.ContinueIgnoreCancelHelp:
 
                         this.buttonOk.Enabled = false;

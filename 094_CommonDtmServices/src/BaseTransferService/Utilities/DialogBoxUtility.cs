@@ -18,6 +18,8 @@ namespace CommonDtmServices.BaseTransferService.Utilities
             ContinueIgnoreCancel = 4,
 
             ContinueIgnoreCancelHelp = 5,
+
+            OkCancelStyle = 6,
         }
 
         /// <summary>

@@ -14,5 +14,17 @@ namespace GUILibraryInterfaces.DataObjects.FlatGridModel
         public bool ReadOnly { get; set; }
 
         public bool Visible { get; set; } = true;
+
+        public Resizable Resizeable { get; set; }
+
+        public bool IsSortable { get; set; }
+
+        /// <summary>How the cells of the column show their value (text, check box, image).</summary>
+        public ColumnDisplayType ColumnDisplayType { get; set; }
+
+        public AutoSizeMode AutoSizeMode { get; set; }
+
+        /// <summary>The share of the grid's width the column takes when it fills the grid.</summary>
+        public int FillWeight { get; set; }
     }
 }

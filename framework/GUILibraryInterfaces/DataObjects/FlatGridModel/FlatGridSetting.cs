@@ -14,5 +14,11 @@ namespace GUILibraryInterfaces.DataObjects.FlatGridModel
         public IList<ColumnSetting> ColumnsSettings { get; set; }
 
         public DataTable GridData { get; set; }
+
+        /// <summary>The items of the grid's context menu.</summary>
+        public IList<string> ContextMenuSettings { get; set; }
+
+        /// <summary>The rows the last change concerns.</summary>
+        public RowFilter Filter { get; set; }
     }
 }

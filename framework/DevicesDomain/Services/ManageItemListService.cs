@@ -1,0 +1,96 @@
+using System.Collections.Generic;
+using System.Linq;
+using System.Xml;
+using ArchitectureLayer.Architecture.Attributes;
+using ArchitectureLayer.Services;
+using ParametersManager.Valorizations.Attributes;
+using ParametersManager.Valorizations.Parameters;
+using RENLAVO.SysDev.Architecture;
+
+namespace DevicesDomain.Services
+{
+    /// <summary>
+    /// ManageItemListService: the frame's item list (IDtmParameter GetItemList, Read, Write) over the
+    /// RAM parameters of the devices the DTM holds, an item a parameter, named device.mnemonic.
+    /// "Get" answers the DtmItemInfoList, "Read" the DtmItemList of the values, and "Write" with an
+    /// item list (&lt;DtmItem idRef=".." value=".."/&gt; elements) changes each parameter it names, a
+    /// value the parameter refuses (out of its range, unreadable) leaving it as it was, and answers
+    /// the DtmItemList of those items as they stand after it.
+    /// </summary>
+    [DefaultService(true)]
+    public class ManageItemListService : SynchronousService
+    {
+        private const string ItemListNamespace = "x-schema:DTMItemListSchema.xml";
+        private const string DataTypesNamespace = "x-schema:FDTDataTypesSchema.xml";
+
+        private readonly DeviceServicesBrick device;
+
+        public ManageItemListService(DeviceServicesBrick serviceOwner)
+            : base("ManageItemListService", serviceOwner)
+        {
+            device = serviceOwner;
+        }
+
+        protected override object[] DoExecute(params object[] arguments)
+        {
+            string request = arguments != null && arguments.Length > 0 ? arguments[0] as string : null;
+            Dictionary<string, IParameter> items = Items();
+            switch (request)
+            {
+                case "Get":
+                    return new object[] { ItemList("DtmItemInfoList", items.Select(i => Item("DtmItemInfo", i.Key, "name", i.Value.Id))) };
+                case "Read":
+                    return new object[] { ItemList("DtmItemList", items.Select(i => Item("DtmItem", i.Key, "value", Value(i.Value)))) };
+                case "Write":
+                    XmlDocument written = new XmlDocument();
+                    written.LoadXml(arguments.Length > 1 ? arguments[1] as string ?? string.Empty : string.Empty);
+                    List<string> names = new List<string>();
+                    foreach (XmlElement item in written.GetElementsByTagName("DtmItem"))
+                    {
+                        IParameter parameter;
+                        if (items.TryGetValue(item.GetAttribute("idRef"), out parameter))
+                        {
+                            parameter.GetAttribute("Value")?.ChangeFromString(this, item.GetAttribute("value"), true);
+                            names.Add(item.GetAttribute("idRef"));
+                        }
+                    }
+                    return new object[] { ItemList("DtmItemList", names.Select(n => Item("DtmItem", n, "value", Value(items[n])))) };
+                default:
+                    return null;
+            }
+        }
+
+        /// <summary>The RAM parameters of every device but the system device, by device.mnemonic.</summary>
+        private Dictionary<string, IParameter> Items()
+        {
+            Dictionary<string, IParameter> items = new Dictionary<string, IParameter>();
+            foreach (DeviceBrick drive in device.Kernel.ElementsProvider.GetElements<DeviceBrick>().Where(d => !(d is SystemDeviceBrick)))
+            {
+                foreach (IParameter parameter in drive.ParametersManager?.GetModel("DeviceParameters")?.GetConfiguration("RAM")?.GetParameters() ?? Enumerable.Empty<IParameter>())
+                {
+                    items[drive.DeviceId + "." + parameter.Id] = parameter;
+                }
+            }
+            return items;
+        }
+
+        private static string Value(IParameter parameter)
+        {
+            return parameter.GetAttribute("Value")?.AsString() ?? string.Empty;
+        }
+
+        private static string Item(string element, string idRef, string attribute, string value)
+        {
+            XmlDocument document = new XmlDocument();
+            XmlElement item = document.CreateElement(element);
+            item.SetAttribute("idRef", idRef);
+            item.SetAttribute(attribute, value);
+            return item.OuterXml;
+        }
+
+        private static string ItemList(string listElement, IEnumerable<string> items)
+        {
+            return "<FDT xmlns=\"" + ItemListNamespace + "\" xmlns:fdt=\"" + DataTypesNamespace + "\"><" + listElement + ">" + string.Concat(items) + "</" + listElement + "></FDT>";
+        }
+    }
+}

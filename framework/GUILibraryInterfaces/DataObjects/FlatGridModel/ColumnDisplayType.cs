@@ -1,0 +1,11 @@
+namespace GUILibraryInterfaces.DataObjects.FlatGridModel
+{
+    /// <summary>How the cells of a flat grid column show their value.</summary>
+    public enum ColumnDisplayType
+    {
+        Text,
+        Classic,
+        CheckBox,
+        Image
+    }
+}

@@ -1,0 +1,76 @@
+using System.IO;
+using ATS48PlusDtm.Kernel;
+using AtsBasicDtm.Kernel;
+using Jigfdt.Fdt100;
+using RENLAVO.SysDev.Architecture;
+using TechnologicalKernel.DtmCore;
+using Xunit;
+using static Dtm.Tests.Kernel.FrameStartTests;
+using Attribute = ParametersManager.Valorizations.Attributes.Attribute;
+
+namespace Dtm.Tests.Kernel
+{
+    /// <summary>A DTM's data set as the frame reaches it: export and import, compare and verify with another DTM, the item list.</summary>
+    [Collection("TechnoLayer.config.xml")]
+    public class FrameDataTests
+    {
+        private static DtmWrapper DtmWithItsDrive(global::Frame.Frame frame, DtmWrapper kernel)
+        {
+            Assert.NotNull(frame.StartDtm(kernel));
+            ArchitectureLayer.Kernel.ArchitectureKernel architecture = KernelOf(kernel);
+            architecture.ElementsProvider.GetElement<SystemDeviceBrick>(architecture.DomainId + "#SystemDeviceModule#SystemDeviceModule.DD.SystemDevice").ApplyTopology(true);
+            return kernel;
+        }
+
+        [Theory]
+        [InlineData(typeof(ATS48PlusDtmKernel))]
+        [InlineData(typeof(AtsBasicDtmKernel))]
+        public void ExportedDataSet_ImportedIntoANewDtm_GivesTheSameValues(System.Type kernelType)
+        {
+            DtmWrapper kernel = DtmWithItsDrive(new global::Frame.Frame(), (DtmWrapper)System.Activator.CreateInstance(kernelType));
+            Assert.True(DriveParameter(kernel, "HMIS").ChangeFromString(this, "4", true));
+            string file = Path.GetTempFileName();
+            Assert.True(global::Frame.Frame.ExportFile(kernel, file));
+
+            DtmWrapper imported = (DtmWrapper)System.Activator.CreateInstance(kernelType);
+            Assert.NotNull(new global::Frame.Frame().StartDtm(imported));
+            Assert.True(global::Frame.Frame.ImportFile(imported, file));
+            File.Delete(file);
+
+            Assert.Equal("4", DriveParameter(imported, "HMIS").AsString());
+        }
+
+        [Fact]
+        public void Compare_ReportsAChangedValueAndNoneWhenNothingChanged_AndVerifyRefusesAValueOutOfRange()
+        {
+            global::Frame.Frame frame = new global::Frame.Frame();
+            DtmWrapper kernel = DtmWithItsDrive(frame, new ATS48PlusDtmKernel());
+            DtmWrapper other = DtmWithItsDrive(frame, new ATS48PlusDtmKernel());
+
+            Assert.Equal(new[] { true, true }, frame.CompareDtms(kernel, other));
+            Assert.True(DriveParameter(other, "NSM").ChangeFromString(this, "7", true));
+            Assert.Equal(new[] { false, true }, frame.CompareDtms(kernel, other));
+            Assert.Equal("7", KernelOf(kernel).ElementsProvider.GetElement<global::ParametersManager.Architecture.ParametersManagerBrick>("ATS48Plus#DEV#Drive#DeviceModule.CD.ParameterModel")
+                .parameterManagerPort.GetAttribute("MDL#DeviceParameters|CFG#RAM|PRM#NSM|ATB#CompareValue").AsString());
+
+            // This DTM's NSM takes 0 to 5 only: the other's 7 does not fit it.
+            ((Attribute)DriveParameter(kernel, "NSM")).UpdateRange("+[0;5]");
+            Assert.Equal(new[] { false, false }, frame.CompareDtms(kernel, other));
+        }
+
+        [Fact]
+        public void ItemListWrite_ChangesTheParameterItNames_AndKeepsOneOutOfRange()
+        {
+            DtmWrapper kernel = DtmWithItsDrive(new global::Frame.Frame(), new ATS48PlusDtmKernel());
+            Assert.Contains("idRef=\"Drive.HMIS\"", kernel.GetItemList());
+            ((Attribute)DriveParameter(kernel, "HMIS")).UpdateRange("+[0;5]");
+
+            string written = kernel.Write("<FDT><DtmItemList><DtmItem idRef=\"Drive.HMIS\" value=\"5\"/><DtmItem idRef=\"Drive.LFT\" value=\"-1\"/></DtmItemList></FDT>");
+
+            Assert.Equal("5", DriveParameter(kernel, "HMIS").AsString());
+            Assert.Contains("idRef=\"Drive.LFT\" value=\"0\"", written);
+            Assert.False(DriveParameter(kernel, "HMIS").ChangeFromString(this, "6", true));
+            Assert.Contains("idRef=\"Drive.HMIS\" value=\"5\"", kernel.Read(string.Empty));
+        }
+    }
+}
