@@ -8,7 +8,7 @@ namespace CommonParameterTemplates
     /// Template for an Ethernet setting (address, mask, gateway, mode): its attributes, "Value"
     /// among them, come from the model file's descriptor.
     /// </summary>
-    public class EthernetParameter : CustomParameter
+    public class EthernetParameter : CustomEthernetParameter
     {
         public EthernetParameter(IParameterDescriptor parameterDescriptor, IKernel kernel)
             : base(parameterDescriptor, kernel)

@@ -58,7 +58,7 @@ namespace AtsOptimumBaseProtocolService.Base
         /// Ends the execute security service.
         /// </summary>
         /// <param name="serviceId">The service id.</param>
-        protected void EndExecuteSecurityService(string serviceId, object[] args)
+        protected void EndExecuteSecurityService(string serviceId, params object[] args)
         {
             try
             {

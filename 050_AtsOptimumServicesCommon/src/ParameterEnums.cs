@@ -215,6 +215,7 @@ NO=0,
 public enum LftParameterEnumValues
 {
 NOF=0,
+bNoFault=NOF, // The name the protocol services (059) give it.
 EEF1=2,
 EEF2=30,
 CFF=3,
@@ -320,6 +321,11 @@ JOG=73,
 AJAM=74,
 BRL=65,
 TBS=66,
+// The names the protocol services (059) give the states of their run and STO checks, those the
+// other soft starter drive's run check reads (TC, DEC).
+StoOrGotoUnpowered=STO,
+Autotuning=TC,
+CurrentInjection=DEC,
 }
 
 public enum CsaParameterValues

@@ -29,7 +29,8 @@ namespace RENLAVO.FM
         WARNING = Exclamation, icWarning = Exclamation, IconWarning = Exclamation,  // Other names of Exclamation.
         icInformation = Information, MSG_ICO_INFO = Information, Inf_S_2 = Information,  // Other names of Information.
         icError = Stop, ICOERROR = Stop, MsgSymbolError = Stop,  // Other names of Stop.
-        none = Msg0_None,  // Another name of Msg0_None.
+        none = Msg0_None, eNONE = Msg0_None,  // Other names of Msg0_None.
+        eINFO = Information,  // Another name of Information.
         MSG_IN = Information, MSG_OK = Information,  // Other names of Information.
         MsgIcoWarning = Exclamation  // Another name of Exclamation.
     }
@@ -52,7 +53,7 @@ namespace RENLAVO.FM
         Cancel = 4,  // Fires cancel button.
         Yes = 5,   // Fires Yes button.
         No = 6,       // Fires No button.
-        BtOK = Ok, BTOK = Ok,     // Other names of Ok.
+        BtOK = Ok, BTOK = Ok, eOK = Ok,     // Other names of Ok.
         MsgBtOk = Ok, MsgButtonOK = Ok,  // Other names of Ok.
         NoButton = -1,  // No button is answered by default.
         bt0 = Abort,  // Another name of Abort.
@@ -87,7 +88,8 @@ namespace RENLAVO.FM
         YesNoCancel = 5,
         ContinueCancel = 6,
         AcceptCancel = 7,
-        StyleAppModal = Ok, APPLMODAL = Ok, // An application-modal box with the OK button.
+        StyleAppModal = Ok, APPLMODAL = Ok, eModal = Ok, // An application-modal box with the OK button.
+        DlgHorizontal = Ok, NoButton = Ok, // Other names of Ok.
         ModalApplication = Ok, // Another name of StyleAppModal.
         OK = Ok, // Another name of Ok.
         Standard = Ok, buttonsDefault = Ok, None = Ok, InformationModal = Ok, Msg1_Information = Ok, // Other names of Ok.

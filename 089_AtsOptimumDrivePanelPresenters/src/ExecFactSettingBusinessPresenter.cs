@@ -1,8 +1,7 @@
 using System;
 using CommonDtmPresenter.FactorySettings;
-using AtsOptimumSystemServices.ServiceHelper;
+using ATVK2SystemServices.ServiceHelper;
 using RENLAVO.SysDev.Architecture;
-using KernelInterfaces.Configuration;
 
 namespace AtsOptimumDrivePanelPresenters
 {

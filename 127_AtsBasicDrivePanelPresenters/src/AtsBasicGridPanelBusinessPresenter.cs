@@ -1,16 +1,14 @@
 using System;
 using System.Collections.Generic;
 using CommonFmkBusinessLib.ExtPSGridGrouping.Model;
-using CommonFmkBusinessLib.ConcurrentBinding;
 using CommonFmkBusinessLib.HierarchicalGrid;
 using RENLAVO.FM.Architecture;
 using GUIDeviceLibrary.SafetyPopup;
-using GUIDeviceLibrary.SafetyPopup.SafetyMessages;
+using static GUIDeviceLibrary.SafetyPopup.SafetyMessages;
 using GUILibraryInterfaces.DataObjects.ExtPSGridGrouplingModel;
 using KernelInterfaces.Techno;
 using ParametersManager.Architecture;
 using ParametersManager.Valorizations.Attributes;
-using ParametersManager.FunctionsCollector.Architecture;
 using UIMessagesLibrary.UISpecificMessages;
 using AtsBasicParameterManager;
 

@@ -163,6 +163,12 @@ namespace ArchitectureLayer
             return serviceId != null && kernel.ElementsProvider.GetElements<GUIManagerBrick>().Any(g => g.GetPanelData(serviceId) != null);
         }
 
+        /// <summary>The panel a GUI manager creates for the service; null when none registers it.</summary>
+        public object CreateGraphicalServiceScreen(string serviceId)
+        {
+            return serviceId == null ? null : kernel.ElementsProvider.GetElements<GUIManagerBrick>().Select(g => g.CreatePanel(serviceId)).FirstOrDefault(p => p != null);
+        }
+
         public bool GetGraphicalServiceScreen(string serviceId, out Size size)
         {
             size = Size.Empty;

@@ -6,6 +6,7 @@ using ArchitectureLayer.Architecture;
 using ArchitectureLayer.Architecture.Attributes;
 using ArchitectureLayer.Languages;
 using ArchitectureLayer.Services;
+using ParametersManager.Architecture;
 using RENLAVO.FM.Architecture;
 
 namespace DevicesDomain
@@ -23,6 +24,13 @@ namespace DevicesDomain
     {
         [ConsumedPort("FunctionsProvider", InitializationRequired.Required)]
         public IFunctionsProvider functionsProvider;
+
+        /// <summary>The environment model (the system device's extra data), which some services keep their values in.</summary>
+        [ConsumedPort("ExtraDataParametersManager", InitializationRequired.No)]
+        public IParametersManagerPort environment;
+
+        /// <summary>The label under which the frame shows the DTM, as SetSystemGuiLabel last gave it.</summary>
+        public string SystemGuiLabel { get; set; }
 
         private string functionsModelId;
         private string functionsModelPath;
@@ -67,7 +75,7 @@ namespace DevicesDomain
 
         protected override void PortReleasing(string consumedPortId, IFunctionalPort releasingFunctionalPort)
         {
-            if (!string.IsNullOrEmpty(functionsModelId) && !releasingFunctionalPort.Released)
+            if (consumedPortId == "FunctionsProvider" && !string.IsNullOrEmpty(functionsModelId) && !releasingFunctionalPort.Released)
             {
                 functionsProvider.UnloadFunctionsModel(functionsModelId);
             }

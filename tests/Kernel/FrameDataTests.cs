@@ -72,5 +72,19 @@ namespace Dtm.Tests.Kernel
             Assert.False(DriveParameter(kernel, "HMIS").ChangeFromString(this, "6", true));
             Assert.Contains("idRef=\"Drive.HMIS\" value=\"5\"", kernel.Read(string.Empty));
         }
+
+        [Fact]
+        public void TagAndGuiLabelTheFrameGives_AreKeptByTheDtm()
+        {
+            DtmWrapper kernel = new ATS48PlusDtmKernel();
+            Assert.NotNull(new global::Frame.Frame().StartDtm(kernel));
+
+            kernel.SetParameters(string.Empty, "<FDT xmlns:fdt=\"x-schema:FDTDataTypesSchema.xml\"><DtmDevice fdt:tag=\"Pump 1\"/></FDT>");
+            Assert.True(kernel.SetSystemGuiLabel("<FDT xmlns:fdt=\"x-schema:FDTDataTypesSchema.xml\"><SystemGuiLabel fdt:systemGuiLabel=\"Line 2\"/></FDT>"));
+
+            ArchitectureLayer.Kernel.ArchitectureKernel architecture = KernelOf(kernel);
+            Assert.Equal("Pump 1", architecture.ServicesManager.ExecuteInternalService("GetDtmTag", string.Empty)[0]);
+            Assert.Equal("Line 2", architecture.ElementsProvider.GetElement<DevicesDomain.DeviceServicesBrick>("ATS48Plus#SystemDeviceModule#SystemDeviceModule.CD.DeviceServices").SystemGuiLabel);
+        }
     }
 }

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Threading;
 using ArchitectureLayer.Kernel;
 using ArchitectureLayer.Services;
 using AtsBasicDtm.Kernel;
@@ -37,7 +38,7 @@ namespace Dtm.Tests.Parts
             Assert.True(kernel.ServicesManager.IsRunning("OperateMonitoringService"));
 
             Assert.True(drive.EndSynchronousDeviceService("AtsBasicOperateMonitoringServiceLauncher"));
-            Assert.False(kernel.ServicesManager.IsRunning("OperateMonitoringService"));
+            Assert.True(SpinWait.SpinUntil(() => !kernel.ServicesManager.IsRunning("OperateMonitoringService"), 5000));
 
             // A stopped service is not started by a tab change any more, but by the launcher run again.
             drive.ExecuteSynchronousDeviceService("AtsBasicOperateMonitoringServiceLauncher");

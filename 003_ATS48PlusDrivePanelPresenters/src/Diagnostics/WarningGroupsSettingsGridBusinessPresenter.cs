@@ -66,6 +66,9 @@ namespace Ats48PlusDrivePanelPresenters.Diagnostics
         "AG59"
 
         };
+
+        /// <summary>The warning-group parameters written to the drive at once; a device gives its own list.</summary>
+        protected virtual IList<string> AlarmSettingParams => _alarmSettingParamList;
         /// <summary>
         /// The attribute for the online mode.
         /// </summary>
@@ -232,7 +235,7 @@ namespace Ats48PlusDrivePanelPresenters.Diagnostics
                                 var alarmSetting = new List<IParameter>();
                                 if (IsOnline && ramModel != null)
                                 {
-                                    foreach (var para in _alarmSettingParamList)
+                                    foreach (var para in AlarmSettingParams)
                                     {
                                         var settingPara = ramModel.GetParameter(para);
                                         if (settingPara != null)

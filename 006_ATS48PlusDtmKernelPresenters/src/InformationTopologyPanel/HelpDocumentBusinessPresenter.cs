@@ -222,7 +222,7 @@ namespace ATS48PlusDtmKernelPresenters.InformationTopologyPanel
         /// the base document URL unchanged. A known card whose mapped reference is empty gets the
         /// generic download page instead.
         /// </summary>
-        private string GetFieldbusManualUrl(string helpContext)
+        protected virtual string GetFieldbusManualUrl(string helpContext)
         {
             string result = "https://www.vendor.example/ww/en/download/document/";
 

@@ -2,20 +2,9 @@ using System;
 using System.Globalization;
 using System.Threading;
 using CommonDtmPresenter.Ethernet.Settings;
-using DD.CommonDtm.Helpers;
-using DD.CommonDtm.Views;
-using DD.CommonDtmPresenter.Settings;
-using DD.DeviceDtm.HMI.View.IPFilter;
-using DD.Operate.HMI.Operation.DTMEntities;
 using GUILibraryInterfaces.UIPresenter;
-using KernelDevice;
-using KernelDevice.Niv2Interface;
-using DD.ML;
-using DD.PM;
 using RENLAVO.SysDev.Architecture;
-using DD.OperateV2.Model;
 using UIMessagesLibrary.UISpecificMessages;
-using UITools;
 using KernelInterfaces.Techno;
 using DriveTransportServices.DriveTransportTypes;
 using DriveTransportServices;
@@ -25,12 +14,7 @@ using ParametersManager.Valorizations.Parameters;
 using ArchitectureLayer;
 using CommonDtmShared;
 using CommonDtmShared.Ethernet;
-using DD.CommonDtmPresenter.Ethernet.HTTP;
-using DD.Operate.Common.View;
-using DD.Operate.Common;
-using DD.CommonDtmPresenter.OperatingStatus;
 using ParametersManager.Valorizations.Attributes;
-using KernelInterfaces.Device;
 
 namespace ATS48PlusSketchViewBusiness.FDR
 {

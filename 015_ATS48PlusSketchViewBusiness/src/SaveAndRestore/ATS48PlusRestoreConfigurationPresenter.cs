@@ -6,28 +6,13 @@ using ParametersManager.Valorizations.Model;
 using ParametersManager.Valorizations.Groups;
 using UIMessagesLibrary.UISpecificMessages;
 using KernelInterfaces.Techno;
-using KernelDevice;
-using DD.CommonDtmPresenter.Terminal;
-using KernelInterfaces.UIPresenter.View;
 using GUILibraryInterfaces.UIPresenter;
-using DD.Operate.View.StandardView;
 using GUILibraryInterfaces;
-using CommonDtm.MainSvc;
-using DD.DTM.Helpers;
-using DD.CommonDtmPresenter.Settings;
-using DD.Operate.Common.View;
 using ParametersManager.Valorizations;
 using ParametersManager.Valorizations.Parameters;
-using ParametersManager.Valorizations.Samples;
-using ParametersManager.Valorizations.Services;
 using ParametersManager.Valorizations.Attributes;
-using StandardAccessControlWrapper.UserAccessRights.PMInformation;
-using StandardAccessControlWrapper.Configuration;
-using StandardAccessControlWrapper.UserAccessRights;
-using CommonDtm;
 using KernelInterfaces.Architecture;
 using KernelInterfaces;
-using KernelInterfaces.File;
 
 namespace ATS48PlusSketchViewBusiness.SaveAndRestore
 {

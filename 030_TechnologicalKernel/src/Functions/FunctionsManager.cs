@@ -548,6 +548,15 @@ namespace TechnologicalKernel.Functions
         /// <param name="functionId">IN the function's id</param>
         /// <param name="panelId">Out Panel identifier</param>
         /// <returns>Returns true if the request was take in account.</returns>
+		/// <summary>
+		/// Creates the screen of a panel id through the architecture layer (the GUI manager's
+		/// registered panel); null when no panel of that id can be created.
+		/// </summary>
+		public object CreateScreen(string panelId)
+		{
+			return this.servicesProvider.CreateGraphicalServiceScreen(panelId);
+		}
+
 		public bool LoadUseOfScreen(string functionId, out string panelId)
 		{
 			panelId = string.Empty;

@@ -2,6 +2,7 @@ using System;
 using System.Runtime.InteropServices;
 using System.Windows.Forms;
 using KernelInterfaces.Architecture;
+using GUILibraryInterfaces.BaseClassContainer;
 using KernelInterfaces.Techno;
 using TechnologicalKernel.DtmCore;
 
@@ -47,7 +48,42 @@ namespace TechnologicalKernel.Functions
             bool screenFound = this.screenProvider.LoadUseOfScreen(this.FunctionId, out panelId);
             this.PanelId = panelId;
             this.messenger = new COMConvertor(dtm);
-            return screenFound;
+            return screenFound && this.ShowScreen(dtm);
+        }
+
+        /// <summary>The panel the control shows; null before Init or when no panel could be created.</summary>
+        public PanelContainer Screen { get; private set; }
+
+        /// <summary>
+        /// Creates the registered panel of the function's screen, docks it, gives it the function
+        /// as its user data and builds its layout. A panel that cannot be created is reported
+        /// through the DTM's error path and the control stays empty.
+        /// </summary>
+        private bool ShowScreen(DtmWrapper dtm)
+        {
+            try
+            {
+                this.Screen = this.screenProvider.CreateScreen(this.PanelId) as PanelContainer;
+            }
+            catch (Exception exception)
+            {
+                // The kernel's error path: the error event the architecture layer raises too.
+                System.Xml.XmlDocument error = new System.Xml.XmlDocument();
+                System.Xml.XmlElement arguments = error.CreateElement("ErrorOccuredArgs");
+                arguments.SetAttribute("level", "2");
+                arguments.SetAttribute("message", "The screen '" + this.PanelId + "' cannot be created: " + exception.Message);
+                error.AppendChild(arguments);
+                dtm.OnEvent("KI_ErrorOccured", error.OuterXml);
+            }
+            if (this.Screen == null)
+            {
+                return false;
+            }
+            this.Screen.Dock = DockStyle.Fill;
+            this.Controls.Add(this.Screen);
+            this.Screen.SetUserData(this.FunctionId);
+            this.Screen.BuildLayout(this.PanelId);
+            return true;
         }
 
         /// <summary>Asks the DTM whether the screen may close now.</summary>
@@ -63,6 +99,12 @@ namespace TechnologicalKernel.Functions
             {
                 this.messenger.Dispose();
                 this.messenger = null;
+            }
+            if (this.Screen != null)
+            {
+                this.Screen.DestroyLayout();
+                this.Screen.Dispose();
+                this.Screen = null;
             }
             if (this.screenProvider != null)
             {

@@ -1,6 +1,6 @@
 using ArchitectureLayer.Architecture.Attributes;
 using ArchitectureLayer.Services;
-using AtsOptimumSystemServices;
+using Ats48PlusSystemServices;
 using RENLAVO.SysDev.Architecture;
 using System;
 

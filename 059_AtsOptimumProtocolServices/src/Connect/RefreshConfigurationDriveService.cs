@@ -11,7 +11,7 @@ using RENLAVO.SysDev.Architecture;
 using ParametersManager.Architecture;
 using ParametersManager.Valorizations.Attributes;
 
-using DeviceNameDataHandler = AtsOptimumSystemServices.DeviceNameDataHandler;
+using DeviceNameDataHandler = AtsBasicSystemServices.DeviceNameDataHandler;
 
 namespace AtsOptimumProtocolServices.Connect
 {

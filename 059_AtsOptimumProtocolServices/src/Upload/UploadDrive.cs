@@ -259,7 +259,7 @@ namespace AtsOptimumProtocolServices.Upload
                 catch (Exception exception)
                 {
                     var commentNew = GetMoreInformationMessage(exception.StackTrace, fileAreaFailed);
-                    DeviceBrickInstance?.functionManager?.DisplayComplexDialogBoxNoBorder("ErrorMessageDialog",
+                    (DeviceBrickInstance as DeviceBrick)?.functionManager?.DisplayComplexDialogBoxNoBorder("ErrorMessageDialog",
                         "Error2001", " ",
                         commentNew);
                 }

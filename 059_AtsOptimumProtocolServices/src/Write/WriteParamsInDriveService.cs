@@ -3,6 +3,7 @@ using ArchitectureLayer.Services;
 using AtsOptimumBaseProtocolService;
 using AtsOptimumServicesCommon;
 using CommonDtmShared.Common;
+using CommonDtmShared.DeviceConfigurationCountersImpl;
 using RENLAVO.SysDev.Architecture;
 using DriveTransportServices.DriveTransportTypes;
 using ParametersManager.Valorizations.Attributes;
@@ -12,6 +13,7 @@ using ParametersManager.Valorizations.Parameters;
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using WriteParamHelpers = AtsBasicProtocolServices.Write.WriteParamHelpers;
 using DeviceConfigStateCounterUtility =
     CommonDtmShared.DeviceConfigurationCountersImpl.DeviceConfigStateCounterUtility;
 

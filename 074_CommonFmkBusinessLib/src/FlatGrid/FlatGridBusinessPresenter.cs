@@ -1,9 +1,13 @@
+using System.Collections.Generic;
 using System.Linq;
 using System.Xml;
+using GUILibraryInterfaces.DataObjects.FlatGridModel;
 using GUILibraryInterfaces.UIPresenter;
 using GUIManager.Architecture;
 using GUIManager.Common;
 using ParametersManager.Architecture;
+using ParametersManager.Valorizations.Attributes;
+using ParametersManager.Valorizations.Attributes.Enum;
 using ParametersManager.Valorizations.Model;
 
 namespace CommonFmkBusinessLib.FlatGrid
@@ -34,6 +38,40 @@ namespace CommonFmkBusinessLib.FlatGrid
         /// <summary>Reads the grid's settings from its configuration model.</summary>
         public virtual void LoadConfiguration(IModel model)
         {
+        }
+
+        /// <summary>
+        /// Sets a column from the attributes of its parameter in the grid's configuration model
+        /// (Label, ColIndex, ReadOnly, Visible, Resizable, IsSortable, AutoSizeMode, FillWeight and
+        /// ColumnDisplayType, an enumeration code); numbers that do not parse give 0.
+        /// </summary>
+        protected void SetColumnAttribute(ColumnSetting columnSetting, Dictionary<string, IExtendedAttribute> columnAttributes)
+        {
+            if (columnAttributes == null)
+                return;
+            foreach (KeyValuePair<string, IExtendedAttribute> columnAttribute in columnAttributes.Where(entry => entry.Value != null))
+            {
+                string value = columnAttribute.Value.AsString();
+                int number;
+                int.TryParse(value, out number);
+                switch (columnAttribute.Key)
+                {
+                    case "Label": columnSetting.Label = value; break;
+                    case "ColIndex": columnSetting.ColIndex = number; break;
+                    case "ReadOnly": columnSetting.ReadOnly = columnAttribute.Value.AsBoolean(); break;
+                    case "Visible": columnSetting.Visible = columnAttribute.Value.AsBoolean(); break;
+                    case "Resizable": columnSetting.Resizeable = (Resizable)number; break;
+                    case "IsSortable": columnSetting.IsSortable = columnAttribute.Value.AsBoolean(); break;
+                    case "AutoSizeMode": columnSetting.AutoSizeMode = (AutoSizeMode)number; break;
+                    case "FillWeight": columnSetting.FillWeight = number; break;
+                    case "ColumnDisplayType":
+                        var code = ((columnAttribute.Value as UInt16EnumAttribute)?.DataType as ParametersManager.Descriptors.DataTypes.Enums.EnumType<ushort>)?.GetValueByCode(value);
+                        int displayType;
+                        int.TryParse(code?.AsString() ?? value, out displayType);
+                        columnSetting.ColumnDisplayType = (ColumnDisplayType)displayType;
+                        break;
+                }
+            }
         }
 
         private IModel LoadConfigurationModel(PanelData panelData)

@@ -25,14 +25,18 @@ namespace RENLAVO.FM.Architecture
             Ok_CB = 5,
             Confirm_Cancel = 6,
             Accept_Cancel = 7,
+            YES_NO = 8, // The Fortis drives' confirmation: yes or no.
             // The names the safety popup (GUIDeviceLibrary) uses.
             OK = Ok,
             OKCancel = Ok_Cancel,
             OkCancel = Ok_Cancel,
+            OKCANCEL = Ok_Cancel,
             // An error's confirmation: the user confirms the change or cancels it.
             ErrorConfirmation = Confirm_Cancel,
             ePopupButtonType_OKCancel = Ok_Cancel, // Another name of Ok_Cancel.
             ePopupButtonType_Close = Ok, // A box closed by its one button.
+            eValidationCancel = Ok_Cancel, // A validation and a cancel button.
+            CancelValidate = Ok_Cancel, // The same two buttons, as the AtsOptimum grid names them.
             // Not a button set: the dialog's answer when the user cancels (UserChoice.CANCEL).
             Cancel = (int)UserChoice.CANCEL
         };

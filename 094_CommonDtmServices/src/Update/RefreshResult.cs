@@ -9,6 +9,7 @@ namespace CommonDtmServices.Update
         TimeOut,
         NeedReConnect,
         UpToDate = Success, ConfigurationChangedExternally = NeedReConnect, // Other names of Success and NeedReConnect.
-        SUCCEEDED = Success, FAILED = NeedReConnect // The monitoring grid's names (088): a failed step reconnects.
+        SUCCEEDED = Success, FAILED = NeedReConnect, // The monitoring grid's names (088): a failed step reconnects.
+        ResultOk = Success, Disconnect = NeedReConnect // The drive monitoring's names (059).
     }
 }

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using RENLAVO.ProtMgr.Architecture;
 using RENLAVO.SysDev.Architecture;
 using ParametersManager.Valorizations.Parameters;
+using CommonDtmServices.Update;
 
 namespace ValriZo.Common
 {
@@ -69,7 +70,7 @@ namespace ValriZo.Common
 		{
 			// By default we assume everything goes well
 			RefreshResult toreturn = RefreshResult.Success;
-			if (addresses.Length != 0)
+			if (Addresses.Length != 0)
 			{
 				// Reads are serialized on lockObject, so two update steps never run ReadParameters
 				// at the same time.
@@ -114,7 +115,7 @@ namespace ValriZo.Common
 			// Each address is boxed into its own object so the array can go to the communication
 			// service as an argument list; the order must stay the same as the parameters list,
 			// because results are matched by position.
-			object[] readingAddresses = Array.ConvertAll(addresses, obj => (object)obj);
+			object[] readingAddresses = Array.ConvertAll(Addresses, obj => (object)obj);
 
 			object[] readingResult = (object[])protocolsManager.ExecuteCommunicationService("ReadParamsNonCons", readingAddresses);
 			if (readingResult != null)
@@ -138,7 +139,7 @@ namespace ValriZo.Common
 
 							// Result i is taken to belong to parameters[i]. This only holds while
 							// the parameters list and the addresses array keep the same order.
-							IParameter readedParameter = parameters[pos];
+							IParameter readedParameter = Parameters[pos];
 
 							// If read is ok, store the raw value
 							if (results[pos].result == DriveTransportServices.DriveTransportTypes.eReadWriteParam.READWRITE_SUCCESSFULL

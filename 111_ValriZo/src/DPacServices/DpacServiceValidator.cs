@@ -1,10 +1,8 @@
 using System.Collections.Generic;
 using ArchitectureLayer.Services;
-using DD.DataServices;
 using RENLAVO.ProtMgr.Architecture;
 using RENLAVO.SysDev.Architecture;
 using ParametersManager.Architecture;
-using ProtocolsManager.ProtocolParameters.HardwareProperties;
 using CommonDtmServices.DPACServices;
 
 

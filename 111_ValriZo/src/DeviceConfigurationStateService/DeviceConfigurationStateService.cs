@@ -10,7 +10,6 @@ using ParametersManager.Valorizations;
 using ParametersManager.Valorizations.Attributes;
 using ParametersManager.Valorizations.Configurations;
 using ParametersManager.Valorizations.Model;
-using ProtocolsManager.ProtocolServices;
 
 
 namespace ValriZo.DeviceConfigurationStateService

@@ -9,7 +9,6 @@ using ParametersManager.Valorizations.Attributes;
 using ParametersManager.Valorizations.Groups;
 using ParametersManager.Valorizations.Parameters;
 using ArchitectureLayer.Architecture;
-using ParametersManager.Valorizations.Commands;
 using RENLAVO.ProtMgr.Architecture;
 using System.IO.Ports;
 using ValriZo.Common;

@@ -2,11 +2,9 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using ArchitectureLayer.Services;
-using DD.ApplicationDomain4.CommonDtmServices.Services;
 using RENLAVO.ProtMgr.Architecture;
 using RENLAVO.SysDev.Architecture;
 using DiagnosticsFileDecoder;
-using DD.DataDictionary.PrimitiveTypes;
 using ParametersManager.Valorizations;
 using ParametersManager.Valorizations.Attributes;
 using ParametersManager.Valorizations.Groups;
@@ -15,6 +13,7 @@ using ValriZo.Common;
 using ParametersManager.Architecture;
 using FMP.FileTransfert;
 using ParametersManager.Valorizations.Configurations;
+using CommonDtmServices.Update;
 
 namespace ValriZo.EtherDiagnostic
 {

@@ -6,6 +6,7 @@ using ParametersManager.Architecture;
 using ParametersManager.Valorizations.Groups;
 using ParametersManager.Valorizations.Parameters;
 using System.Collections.Generic;
+using CommonDtmServices.Update;
 
 namespace ValriZo.MasterSlave
 {

@@ -7,6 +7,7 @@ using ParametersManager.Valorizations.Attributes;
 using ParametersManager.Valorizations.Groups;
 using ParametersManager.Valorizations.Parameters;
 using System.Collections.Generic;
+using CommonDtmServices.Update;
 
 namespace ValriZo.MonitoringParameterGridService
 {

@@ -23,6 +23,7 @@ using CSL_PARAMETER_VALUES = ValriZo.Common.FortisParameterEnums.CSL_PARAMETER_V
 using PSL_PARAMETER_VALUES = ValriZo.Common.FortisParameterEnums.PSL_PARAMETER_VALUES;
 using CSA_PARAMETER_VALUES = ValriZo.Common.FortisParameterEnums.CSA_PARAMETER_VALUES;
 using PSA_PARAMETER_VALUES = ValriZo.Common.FortisParameterEnums.PSA_PARAMETER_VALUES;
+using CommonDtmServices.Update;
 
 namespace ValriZo.Operate
 {    

@@ -10,10 +10,9 @@ namespace ValriZo.Print
 
     using ArchitectureLayer.Services;
 
-    using CommonParametersManager.Components;
-    using CommonParametersManager.Components.Atv61;
 
     using ValriZo.Properties;
+    using DeviceParam = AtsOptimumEthernetServices.Print.PrintCommonEnums.DeviceParam;
 
     using RENLAVO.SysDev.Architecture;
 
@@ -21,7 +20,6 @@ namespace ValriZo.Print
     using ParametersManager.Valorizations;
     using ParametersManager.Valorizations.Attributes;
     using ParametersManager.Valorizations.Configurations;
-    using ParametersManager.Valorizations.Exceptions;
     using ParametersManager.Valorizations.Groups;
     using ParametersManager.Valorizations.Model;
     using ParametersManager.Valorizations.Parameters;

@@ -1,13 +1,10 @@
 using System;
 
 using ArchitectureLayer.Services;
-using ArchitectureLayer.Cores;
-using ArchitectureLayer.DeviceBricks;
 using ParametersManager.Valorizations.Attributes;
 using RENLAVO.SysDev.Architecture;
 using ParametersManager.Valorizations;
 using RENLAVO.SysDev.Scope.ScopeInterface;
-using FunctionsManager.Valorizations;
 
 namespace ValriZo.Scope
 {

@@ -1,9 +1,6 @@
 using System;
 
-using ArchitectureLayer.DeviceBricks;
-using ArchitectureLayer.HardwareBricks;
 using RENLAVO.SysDev.Architecture;
-using RENLAVO.SysDev.Scope;
 using ParametersManager.Descriptors.DataTypes;
 using ParametersManager.Descriptors.DataTypes.Enums;
 using ParametersManager.Valorizations;

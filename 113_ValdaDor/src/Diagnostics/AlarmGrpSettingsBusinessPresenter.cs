@@ -1,12 +1,10 @@
 using System;
 using Techno = KernelInterfaces.Techno;
-using Mmi = KernelInterfaces.HMI;
-using Frm = KernelInterfaces.Interfaces.FMK;
 using Common = GUIManager.Common;
 using UiPres = GUILibraryInterfaces.UIPresenter;
 using UIMegLib = UIMessagesLibrary.UISpecificMessages;
 using ParaUtils = ParametersManager.Valorizations.Attributes;
-using FortCom = LanratraDriveCommon;
+using FortCom = ATS48PlusDriveCommon;
 using GuiManBrk = GUIManager.Architecture;
 using ParaBrk = ParametersManager.Architecture;
 

@@ -8,7 +8,6 @@ using KernelInterfaces.Techno;
 using System;
 using System.Collections.Generic;
 using System.Data;
-using Linker;
 using ParametersManager.Architecture;
 using ParametersManager.Valorizations;
 using ParametersManager.Valorizations.Attributes;

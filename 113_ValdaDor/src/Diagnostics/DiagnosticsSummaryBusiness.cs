@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Globalization;
-using ArchitectureLayer.Common;
 using CommonDtmShared.Common;
 using DiagnosticPresenter;
 using RENLAVO.SysDev.Architecture;

@@ -7,7 +7,7 @@ namespace ValdaDor.OperateV2
     /// Settings view counterpart of the display presenter: same O1CT rule, but it notifies the
     /// settings control.
     /// </summary>
-    public class LanratraOperateDriveSettingsBusinessPresenter : CommonDtmPresenter.OperateV2.Settings.SketchViewSettingBusinessPresenterV2
+    public class LanratraOperateDriveSettingsBusinessPresenter : global::OperateV2.Model.SettingBusinessPresenter
     {
         private const string DpacOptionCard = "ADV";
         private IAttribute _o1ctAttribute;

@@ -1,7 +1,5 @@
 using System;
 using System.Data;
-using CommonFmkBusinessLib.Services.Kernel;
-using CommonFmkBusinessLib.Services.Metier;
 using RENLAVO.SysDev.Architecture;
 using GUIDeviceLibrary.SketchView;
 using KernelInterfaces.Techno;

@@ -5,12 +5,7 @@ using ParametersManager.Valorizations.Attributes;
 using ParametersManager.Valorizations.Parameters;
 using RENLAVO.SysDev.Architecture;
 using RENLAVO.FM.Architecture;
-using K2Dtm.Common.HardwareConfigurationLibraryInterfaces;
-using DD.Sys;
 using ParametersManager.Architecture;
-using ParametersManager.Service.Parameters;
-using CommonDtmPresenter.MyDevice.Diagram;
-using K2Dtm.Common.HardwareConfigurationLibraryInterfaces.Parameters;
 
 namespace ATVK2DtmKernelPresenters.TopologyCharacteristics
 {

@@ -8,6 +8,7 @@ using ParametersManager.Valorizations.Model;
 using RENLAVO.SysDev.Architecture;
 using ParametersManager.Valorizations.Groups;
 using DriveTransportServices.DriveTransportTypes;
+using ReadCommunicationResult = DriveTransportServices.DriveTransportTypes.eReadWriteParam;
 
 #endregion
 

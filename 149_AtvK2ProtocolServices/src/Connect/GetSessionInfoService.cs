@@ -1,7 +1,6 @@
 using System;
 using RENLAVO.ProtMgr.Architecture;
 using ArchitectureLayer.Architecture.Attributes;
-using ArchitectureLayer.Architecture.Models;
 using ArchitectureLayer.Services;
 using RENLAVO.SysDev.Architecture;
 using ParametersManager.Valorizations.Attributes;

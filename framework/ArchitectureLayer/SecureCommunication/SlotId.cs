@@ -2,7 +2,7 @@ namespace ArchitectureLayer.SecureCommunication
 {
     /// <summary>
     /// The slot (board, port or channel) a secure communication setting or security policy belongs
-    /// to. The model stores it by name (ToString), so every name has its own value.
+    /// to. The model stores it by name (ToString); the names of one slot parse to its value.
     /// </summary>
     public enum SlotId
     {
@@ -26,8 +26,10 @@ namespace ArchitectureLayer.SecureCommunication
         OptionBoard,
         Slot_Drive,
         Modbus,
-        MBSL,
-        MBTCP,
+        // The ATS48Plus channels' slots: the embedded serial Modbus one and the option board's
+        // (Modbus TCP and EtherNet/IP).
+        MBSL = Modbus,
+        MBTCP = OptionBoard,
         MBAPPORT,
         MBPORT0,
         MBPORT3,

@@ -29,6 +29,12 @@ namespace ArchitectureLayer.Services
             CurrentRun?.Wake();
         }
 
+        /// <summary>True once the loop is to end: Stop was called or the services manager stopped the run.</summary>
+        protected bool StopRequired()
+        {
+            return stopRequested || CurrentRun?.Interrupted == true;
+        }
+
         protected abstract void DoOneStep();
 
         protected sealed override void OnRun(params object[] arguments)

@@ -24,7 +24,8 @@ namespace ArchitectureLayer.Services
             kernel = serviceOwner?.Kernel;
         }
 
-        public string Id { get; private set; }
+        /// <summary>A derived service may take another id in its constructor, before it is registered.</summary>
+        public string Id { get; protected set; }
 
         public IServiceOwner ServiceOwner { get; private set; }
     }

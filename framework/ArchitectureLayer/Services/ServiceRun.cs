@@ -136,6 +136,18 @@ namespace ArchitectureLayer.Services
             }
         }
 
+        /// <summary>True once the run is to end (the services manager stopped it).</summary>
+        internal bool Interrupted
+        {
+            get
+            {
+                lock (sync)
+                {
+                    return interrupted;
+                }
+            }
+        }
+
         /// <summary>Blocks while paused; false once the run is interrupted.</summary>
         internal bool WaitWhilePaused()
         {

@@ -35,6 +35,12 @@ namespace CommonDtmShared.DeviceConfigurationCountersImpl
         /// </summary>
         public static bool CheckForDeviceConfigurationState(IDeviceBrick device, ushort resetCounter, ushort loadedCounter, ushort savedCounter)
         {
+            return CheckForDeviceConfigurationState(device, ref resetCounter, ref loadedCounter, ref savedCounter);
+        }
+
+        /// <summary>The same check, giving the drive's counters back to the caller.</summary>
+        public static bool CheckForDeviceConfigurationState(IDeviceBrick device, ref ushort resetCounter, ref ushort loadedCounter, ref ushort savedCounter)
+        {
             ReadObjectResult[] objects = ReadObjects(device, ConfigStatusObject, ConfigSignatureObject);
             byte[] status = objects != null && objects.Length > 1 ? objects[0]?.value : null;
             if (status == null || status.Length < 6)
@@ -95,7 +101,7 @@ namespace CommonDtmShared.DeviceConfigurationCountersImpl
         /// so that the project and the drive agree again. False when the drive or the parameter
         /// can't be read.
         /// </summary>
-        public static bool UpdateDeviceConfigCounters(IDeviceBrick device, StateOperation operation)
+        public static bool UpdateDeviceConfigCounters(this IDeviceBrick device, StateOperation operation)
         {
             ReadObjectResult[] objects = ReadObjects(device, ConfigStatusObject, ConfigSignatureObject);
             byte[] status = objects != null && objects.Length > 1 ? objects[0]?.value : null;

@@ -26,5 +26,11 @@ namespace CommonDtmShared.MyDevice
 
         /// <summary>Whether the user may hide the row.</summary>
         public bool CanBeHidden { get; set; }
+
+        /// <summary>The icon of the row's link that opens its help manual.</summary>
+        public System.Drawing.Image HelpLinkOpen { get; set; }
+
+        /// <summary>The icon of the row's link that locates (uploads) its help manual.</summary>
+        public System.Drawing.Image HelpLinkUpload { get; set; }
     }
 }

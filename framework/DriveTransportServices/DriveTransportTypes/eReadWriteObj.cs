@@ -6,6 +6,9 @@ namespace DriveTransportServices.DriveTransportTypes
         OK = 0,
 
         /// <summary>The object was read (the name the drive panels use for OK).</summary>
-        RWO_READ_OK = OK
+        RWO_READ_OK = OK,
+
+        /// <summary>The object was read (the name the Fortis diagnostics use for OK).</summary>
+        CMP_OK = OK
     }
 }

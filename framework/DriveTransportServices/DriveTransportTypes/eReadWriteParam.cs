@@ -8,6 +8,9 @@ namespace DriveTransportServices.DriveTransportTypes
         RW_OK = OK, // Another name of OK.
         eReadWriteParam_ok = OK, // Another name of OK.
         RW_PARAM_OK = OK, // Another name of OK.
-        NoError = OK // Another name of OK.
+        NoError = OK, // Another name of OK.
+        Success = OK, // Another name of OK (the ATVK2 protocol services read it as ReadCommunicationResult.Success).
+        READWRITE_SUCCESSFULL = OK, // Another name of OK (the Fortis services).
+        RW_NO_ERROR = OK // Another name of OK (the Fortis services).
     }
 }

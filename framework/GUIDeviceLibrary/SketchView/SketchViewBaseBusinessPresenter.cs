@@ -50,11 +50,5 @@ namespace GUIDeviceLibrary.SketchView
             }
             return response;
         }
-
-        /// <summary>Gives a property of the panel a new value.</summary>
-        protected void SetPropertyValue(string targetPanelId, string propertyName, object value)
-        {
-            NotifyHMIEventOccured(new NotificationLinkedPropertyChanged(targetPanelId) { PropertyName = propertyName, PropertyValue = value });
-        }
     }
 }

@@ -37,6 +37,8 @@ namespace GUIDeviceLibrary.TopologyPanel2
                     return GetInfoIdValue(getInfo.InfoId);
                 case SetInfoRqst setInfo:
                     return SetInfoIdValue(setInfo.InfoId, setInfo.Value);
+                case PerformActionRqst action:
+                    return PerformAction(action.ActionId, action.Arguments);
                 default:
                     return base.TreatCurrentRequest(request);
             }
@@ -56,6 +58,12 @@ namespace GUIDeviceLibrary.TopologyPanel2
                     break;
             }
             return response;
+        }
+
+        /// <summary>No action is known at this level: the response carries the action's id alone.</summary>
+        protected virtual UiResponseMessage PerformAction(string actionId, object arguments)
+        {
+            return new PerformActionRspExt(panelId) { ActionId = actionId };
         }
 
         /// <summary>No information can be set at this level: the response reports failure.</summary>

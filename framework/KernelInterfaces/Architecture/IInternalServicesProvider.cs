@@ -16,5 +16,8 @@ namespace KernelInterfaces.Architecture
 
         /// <summary>True when the service is a graphical screen; size is the size it asks for.</summary>
         bool GetGraphicalServiceScreen(string serviceId, out Size size);
+
+        /// <summary>The screen of a graphical service, created with its presenter and configuration; null when no screen serves it.</summary>
+        object CreateGraphicalServiceScreen(string serviceId);
     }
 }

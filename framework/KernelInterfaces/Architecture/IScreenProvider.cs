@@ -6,6 +6,9 @@ namespace KernelInterfaces.Architecture
         /// <summary>True when a graphical screen serves the function; panelId names it.</summary>
         bool LoadUseOfScreen(string functionId, out string panelId);
 
+        /// <summary>Creates the screen of that id (the panel the DTM registered for it); null when none can be.</summary>
+        object CreateScreen(string panelId);
+
         /// <summary>Asks whether the control showing a screen may close.</summary>
         bool BeforeCloseHMI();
 

@@ -3,7 +3,6 @@ using CommonDtmPresenter.Diag;
 using CommonDtmShared;
 using CommonDtmShared.Ethernet;
 using CommonDtmPresenter.Ethernet.Settings;
-using DD.CommonDtmPresenter.Settings;
 
 namespace ATS48PlusSketchViewBusiness.ParameterList.EthernetDiagnostics
 {

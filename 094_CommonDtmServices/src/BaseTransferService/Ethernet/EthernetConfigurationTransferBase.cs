@@ -57,7 +57,7 @@ namespace CommonDtmServices.BaseTransferService.Ethernet
         /// every sub-device that has it. With several matching sub-devices only the last result is
         /// kept, and any exception turns the result into false.
         /// </summary>
-        public bool BeforeExecuteEthernetService(string serviceId, object[] args)
+        public bool BeforeExecuteEthernetService(string serviceId, params object[] args)
         {
             var retVal = true;
             try
@@ -93,7 +93,7 @@ namespace CommonDtmServices.BaseTransferService.Ethernet
         /// Same dispatch as the init step. Returns null when no device has the service or when a
         /// call throws.
         /// </summary>
-        public object[] ExecuteEtherNetService(string serviceId, object[] args)
+        public object[] ExecuteEtherNetService(string serviceId, params object[] args)
         {
             object[] retVal = null;
             try

@@ -20,6 +20,8 @@ namespace CommonDtmServices.BaseTransferService.Utilities
             ContinueIgnoreCancelHelp = 5,
 
             OkCancelStyle = 6,
+
+            MessageOk = OK, // The name the protocol services (059) give it.
         }
 
         /// <summary>

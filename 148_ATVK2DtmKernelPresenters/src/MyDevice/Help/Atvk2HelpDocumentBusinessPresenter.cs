@@ -1,5 +1,5 @@
 using System;
-using CommonDtmPresenter.MyDevice.InformationTopology;
+using ATS48PlusDtmKernelPresenters.InformationTopologyPanel;
 using System.Collections.Generic;
 
 namespace ATVK2DtmKernelPresenters.MyDevice.Help

@@ -1,6 +1,5 @@
 using ATVK2DtmKernelPresenters.Properties;
 using K2Dtm.Common.TopologyDataModel;
-using RuleEngine.KernelPresenter;
 using System;
 using System.Collections.Generic;
 using System.Globalization;

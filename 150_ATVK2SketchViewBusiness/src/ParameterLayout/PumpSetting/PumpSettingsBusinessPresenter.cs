@@ -1,5 +1,4 @@
 using System;
-using CommonAtvK2Services;
 using GUIManager.Architecture;
 using GUIManager.Common;
 using KernelInterfaces.Techno;

@@ -75,7 +75,7 @@ namespace CommonDtmPresenter.MyDevice.InformationTopology
         }
 
         /// <summary>The drive identification parameter's global path, "{0}" standing for the domain id; an attribute path follows it.</summary>
-        protected string CurrentDriveIdentificationPath
+        protected virtual string CurrentDriveIdentificationPath
         {
             get { return "{0}" + SystemParameterModelPath + "|" + DriveIdentificationPath + "|"; }
         }

@@ -21,6 +21,9 @@ namespace CommonDtmPresenter.MyDevice.InformationTopology
         private const string DriveIdentificationPath = "MDL#Topology|CFG#System_Current|CFG#Drive_Current|PRM#Drive_Identification";
         private const string ReferencePathName = "REFERENCE_PATH";
         private const string DisplayTerminalVersionPathName = "DISPLAY_TERMINAL_VERSION_PATH";
+        private const string EmbeddedBoardVersionPathName = "EMBEDDED_BOARD_VERSION_PATH";
+        private const string Ob1VersionPathName = "OB1_VERSION_PATH";
+        private const string Ob1IdentificationPath = "MDL#Topology|CFG#System_Current|CFG#Drive_Current|CFG#OB1_Current|PRM#OB1_Identification";
 
         private readonly List<DeviceInformationStructureModel> deviceInformation = new List<DeviceInformationStructureModel>();
         private readonly Dictionary<IAttribute, string> linkedAttributes = new Dictionary<IAttribute, string>();
@@ -28,6 +31,24 @@ namespace CommonDtmPresenter.MyDevice.InformationTopology
         protected IList<DeviceInformationStructureModel> DeviceInformationStructureList
         {
             get { return deviceInformation; }
+        }
+
+        /// <summary>The material named in the device row (row 0).</summary>
+        protected virtual string MaterialType
+        {
+            get { return null; }
+        }
+
+        /// <summary>The row of the embedded communication board, whose version follows its identification attribute; none below 0.</summary>
+        protected virtual int RowEmbeddedBoard
+        {
+            get { return -1; }
+        }
+
+        /// <summary>The row of the option board in slot A, whose version follows its identification; none below 0.</summary>
+        protected virtual int RowOb1
+        {
+            get { return -1; }
         }
 
         /// <summary>The row of the display terminal, whose version follows its identification attribute.</summary>
@@ -40,9 +61,14 @@ namespace CommonDtmPresenter.MyDevice.InformationTopology
         {
             base.InitializePresenter(id);
             InitializeDeviceInformation();
-            IParameter driveIdentification = kernel?.ElementsProvider.GetElement<ParametersManagerBrick>(kernel.DomainId + ParameterModelPath)?.GetElement(DriveIdentificationPath) as IParameter;
+            ParametersManagerBrick topology = kernel?.ElementsProvider.GetElement<ParametersManagerBrick>(kernel.DomainId + ParameterModelPath);
+            IParameter driveIdentification = topology?.GetElement(DriveIdentificationPath) as IParameter;
             LinkAttribute(ReferencePathName, driveIdentification?.GetAttribute("Drive_Reference"));
             LinkAttribute(DisplayTerminalVersionPathName, driveIdentification?.GetAttribute("Drive_Internal Card 7 Info.Version"));
+            if (RowEmbeddedBoard >= 0)
+                LinkAttribute(EmbeddedBoardVersionPathName, driveIdentification?.GetAttribute("Drive_Internal Card 6 Info.Version"));
+            if (RowOb1 >= 0)
+                LinkAttribute(Ob1VersionPathName, (topology?.GetElement(Ob1IdentificationPath) as IParameter)?.GetAttribute("OB1_Version"));
             return true;
         }
 
@@ -60,7 +86,7 @@ namespace CommonDtmPresenter.MyDevice.InformationTopology
         protected virtual void InitializeDeviceInformation()
         {
             deviceInformation.Clear();
-            AddDeviceInformation(new DeviceInformationStructureModel());
+            AddDeviceInformation(new DeviceInformationStructureModel { Material = MaterialType });
         }
 
         protected void AddDeviceInformation(DeviceInformationStructureModel information)
@@ -70,9 +96,12 @@ namespace CommonDtmPresenter.MyDevice.InformationTopology
 
         protected virtual void UpdateGridData(string controlId, string value)
         {
-            if (controlId == DisplayTerminalVersionPathName && RowDisplayTerminal < deviceInformation.Count)
+            int row = controlId == DisplayTerminalVersionPathName ? RowDisplayTerminal
+                : controlId == EmbeddedBoardVersionPathName ? RowEmbeddedBoard
+                : controlId == Ob1VersionPathName ? RowOb1 : -1;
+            if (row >= 0 && row < deviceInformation.Count)
             {
-                deviceInformation[RowDisplayTerminal].Version = value;
+                deviceInformation[row].Version = value;
             }
         }
 

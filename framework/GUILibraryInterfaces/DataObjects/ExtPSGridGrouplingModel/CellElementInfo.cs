@@ -13,5 +13,8 @@ namespace GUILibraryInterfaces.DataObjects.ExtPSGridGrouplingModel
         public string EditModeValue { get; set; }
 
         public bool ReadOnly { get; set; }
+
+        /// <summary>Whether the row of the cell is hidden (its parameter is hidden).</summary>
+        public bool HideRow { get; set; }
     }
 }

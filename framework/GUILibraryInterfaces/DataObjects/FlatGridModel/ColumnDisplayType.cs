@@ -6,6 +6,8 @@ namespace GUILibraryInterfaces.DataObjects.FlatGridModel
         Text,
         Classic,
         CheckBox,
-        Image
+        Image,
+        /// <summary>The check box display under its other name.</summary>
+        Check = CheckBox
     }
 }

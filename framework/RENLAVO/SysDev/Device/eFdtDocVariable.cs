@@ -17,6 +17,14 @@ namespace RENLAVO.SysDev.Device
         ParamValue,
         ParamStorageCat,
         ParamProtect,
-        APrtDateAndTime
+        APrtDateAndTime,
+
+        // The variables under the names the Fortis drive's parameter tables map.
+        CODE,
+        DESCRIPTION,
+        FRIENDLY_SET,
+        MIN,
+        MAX,
+        DEFAULT
     }
 }

@@ -1,8 +1,6 @@
 using System;
 using CommonDtmPresenter;
 using CommonDtmPresenter.Common;
-using CommonDtmPresenter.Profile;
-using CommonDtmPresenter.UIPresenter;
 using CommonDtmShared.Common;
 using CommonParametersManager;
 using RENLAVO.FM.Architecture;

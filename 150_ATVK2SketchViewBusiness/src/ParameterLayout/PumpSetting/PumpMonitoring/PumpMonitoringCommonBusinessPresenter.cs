@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using CommonDtmPresenter;
 using CommonDtmPresenter.Common;
-using CommonDtmPresenter.Profile;
 using CommonDtmShared.Common;
 using CommonParameterTemplates;
 using CommonParametersManager;

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using CommonDtmPresenter;
 using CommonDtmPresenter.Common;
-using CommonDtmPresenter.Profile;
 using CommonDtmShared.Common;
 using CommonParameterTemplates;
 using CommonParametersManager;

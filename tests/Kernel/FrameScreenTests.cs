@@ -1,0 +1,75 @@
+using System;
+using System.Linq;
+using System.Xml;
+using AtsBasicDtm.Kernel;
+using AtsBasicDtmKernelPanels.TopologyPanel;
+using GUIManager.Architecture;
+using GUIManager.Common;
+using GUILibraryInterfaces.BaseClassContainer;
+using TechnologicalKernel.DtmCore;
+using TechnologicalKernel.Functions;
+using Xunit;
+using static Dtm.Tests.Kernel.FrameStartTests;
+
+namespace Dtm.Tests.Kernel
+{
+    /// <summary>A function's screen as the frame opens it: the kernel's main control shows the panel its GUI manager registers for the function.</summary>
+    [Collection("TechnoLayer.config.xml")]
+    public class FrameScreenTests
+    {
+        private static string FunctionCall(DtmWrapper kernel, string label)
+        {
+            XmlDocument functions = new XmlDocument();
+            functions.LoadXml(kernel.GetFunctions("<FDT/>"));
+            string functionId = functions.GetElementsByTagName("Function").Cast<XmlElement>().First(f => f.GetAttribute("label") == label).GetAttribute("functionId");
+            return "<FDT><FDTFunctionCall xmlns:func=\"x-schema:DTMFunctionsSchema.xml\" func:functionId=\"" + functionId + "\" /></FDT>";
+        }
+
+        [Fact]
+        public void FunctionWithAScreen_OpensItsRegisteredPanelLaidOut()
+        {
+            AtsBasicDtmKernel kernel = (AtsBasicDtmKernel)StartedKernel(new AtsBasicDtmKernel());
+            using (Ats430HMIActiveX control = new Ats430HMIActiveX())
+            {
+                Assert.True(control.Init("invoke-1", FunctionCall(kernel, "Edit topology"), kernel));
+
+                Assert.Equal("EditTopologyDialog", control.PanelId);
+                AtsBasicTopologyPanel panel = Assert.IsType<AtsBasicTopologyPanel>(control.Screen);
+                Assert.Same(control, panel.Parent);
+                Assert.Equal(new object[] { control.FunctionId }, panel.UserData);
+            }
+        }
+
+        private class BrokenPanel : PanelContainer
+        {
+            public BrokenPanel()
+            {
+                throw new InvalidOperationException("no layout");
+            }
+        }
+
+        [Fact]
+        public void ScreenThatCannotBeCreated_IsReportedAndLeavesTheDtmRunning()
+        {
+            RecordingErrors frame = new RecordingErrors();
+            AtsBasicDtmKernel kernel = new AtsBasicDtmKernel();
+            Assert.NotNull(frame.StartDtm(kernel));
+            KernelOf(kernel).ElementsProvider.GetElements<GUIManagerBrick>().Single().RegisterPanel(new PanelData("EditTopologyDialog", typeof(BrokenPanel), null, null));
+
+            using (Ats430HMIActiveX control = new Ats430HMIActiveX())
+            {
+                Assert.False(control.Init("invoke-1", FunctionCall(kernel, "Edit topology"), kernel));
+                Assert.Null(control.Screen);
+            }
+            Assert.Contains(frame.Errors, e => e.Contains("EditTopologyDialog"));
+            Assert.Contains("Edit topology", kernel.GetFunctions("<FDT/>"));
+        }
+
+        private class RecordingErrors : global::Frame.Frame, Jigfdt.Fdt100.IDtmEvents
+        {
+            public System.Collections.Generic.List<string> Errors { get; } = new System.Collections.Generic.List<string>();
+
+            public new void OnErrorMessage(string systemTag, string errorMessage) => Errors.Add(errorMessage);
+        }
+    }
+}

@@ -1,0 +1,66 @@
+using System;
+using System.IO;
+using System.Xml;
+using ArchitectureLayer.Kernel;
+using CommonTools.IO;
+using FortisParametersManager;
+using ParametersManager.Architecture;
+using ParametersManager.Valorizations.Attributes;
+using Xunit;
+
+namespace Dtm.Tests.Parts
+{
+    /// <summary>The Fortis device parameters manager (117) as a drive module's brick, in a kernel of the Fortis domain.</summary>
+    [Collection("ArchitectureKernel")]
+    public class FortisParametersManagerTests
+    {
+        private const string Model =
+            "<Model id='DeviceParameters'><Configuration id='RAM'>" +
+            "<Parameter id='ACC'><Attribute id='Value' type='Int16' value='30'/><Attribute id='MutableValue' value='GatingOff'/></Parameter>" +
+            "<Parameter id='DEC'><Attribute id='Value' type='Int16' value='30'/><Attribute id='MutableValue' value='Always'/></Parameter>" +
+            "</Configuration></Model>";
+
+        [Fact]
+        public void TheDriveBrickServesItsModelAndOnlyGatingOffParametersAreMutable()
+        {
+            string folder = Path.Combine(Path.GetTempPath(), "fortis-pm-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(folder);
+            File.WriteAllText(Path.Combine(folder, "device.xml"), Model);
+            File.WriteAllText(Path.Combine(folder, "system.xml"), "<Model id='Topology'/>");
+            File.WriteAllText(Path.Combine(folder, "environment.xml"), "<Model id='Environment'/>");
+            var kernel = new ArchitectureKernel("FORTIS", folder, new FilesManager("FortisParametersManagerTests", null));
+            try
+            {
+                var modules = new XmlDocument();
+                modules.LoadXml(
+                    "<Modules><Module id='SystemDeviceModule'>" + Brick("SystemDeviceModule.CD.ParameterModel", "ParametersManager.Architecture.ParametersManagerBrick", "system.xml", folder) +
+                    Brick("SystemDeviceModule.CD.ExtraData.ParameterModel", "ParametersManager.Architecture.ParametersManagerBrick", "environment.xml", folder) +
+                    "<Brick id='SystemDeviceModule.DD.SystemDevice' type='RENLAVO.SysDev.Architecture.SystemDeviceBrick'>" +
+                    "<ConsumedPort id='ParametersManager' provider='SystemDeviceModule#SystemDeviceModule.CD.ParameterModel'/>" +
+                    "<ConsumedPort id='ExtraDataParametersManager' provider='SystemDeviceModule#SystemDeviceModule.CD.ExtraData.ParameterModel' port='ParametersManager'/></Brick></Module>" +
+                    "<Module id='DEV#Drive'>" + Brick("DeviceModule.CD.ParameterModel", "FortisParametersManager.FortisParametersManagerBrick", "device.xml", folder) +
+                    "<Brick id='DeviceModule.DD.Device' type='RENLAVO.SysDev.Architecture.DeviceBrick'>" +
+                    "<ConsumedPort id='ParametersManager' provider='DEV#Drive#DeviceModule.CD.ParameterModel'/></Brick></Module></Modules>");
+                kernel.LoadModules(modules, null);
+                var brick = Assert.IsType<FortisParametersManagerBrick>(kernel.ElementsProvider.GetElement<ParametersManagerBrick>("FORTIS#DEV#Drive#DeviceModule.CD.ParameterModel"));
+                var port = Assert.IsType<FortisParametersManagerPort>(brick.parameterManagerPort);
+
+                Assert.Equal("30", port.GetAttribute("MDL#DeviceParameters|CFG#RAM|PRM#ACC|ATB#Value").AsString());
+                Assert.True(brick.IsMutableParameter(port.GetAttribute("MDL#DeviceParameters|CFG#RAM|PRM#ACC|ATB#Value")));
+                Assert.False(brick.IsMutableParameter(port.GetAttribute("MDL#DeviceParameters|CFG#RAM|PRM#DEC|ATB#Value")));
+                Assert.False(brick.IsMutableParameter(null));
+            }
+            finally
+            {
+                kernel.Release();
+                Directory.Delete(folder, true);
+            }
+        }
+
+        private static string Brick(string id, string type, string modelFile, string folder)
+        {
+            string gpDll = type.StartsWith("Fortis") ? "<Ps3PamDll file='ATS48P_GP.dll'/><WrapperDll file='AtlasWrapper.dll'/>" : string.Empty;
+            return "<Brick id='" + id + "' type='" + type + "'><BrickDefinition><Model file='" + Path.Combine(folder, modelFile) + "'/>" + gpDll + "</BrickDefinition></Brick>";
+        }
+    }
+}
