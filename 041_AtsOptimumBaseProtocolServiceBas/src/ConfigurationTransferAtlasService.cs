@@ -14,6 +14,9 @@ namespace AtsOptimumBaseProtocolService.Base
     {
         protected IDtmParametersManagerPort AtsOptimumParameterManagerPort;
 
+        /// <summary>The drive's security monitoring service, paused while a security service runs.</summary>
+        protected virtual string SecurityMonitoringServiceId => "AtsOptimumSecurityMonitoringService";
+
         /// <summary>
         /// Constructor.
         /// </summary>
@@ -43,7 +46,7 @@ namespace AtsOptimumBaseProtocolService.Base
                     // The monitoring service is paused here but resumed only in
                     // EndExecuteSecurityService, so every call to this method must be paired with
                     // a call to that one, or monitoring stays paused.
-                    PauseSecurityWatchDogService("AtsOptimumSecurityMonitoringService");
+                    PauseSecurityWatchDogService(SecurityMonitoringServiceId);
                     List<CALSecurityPolicyParameters> arg1 = GetSecurityPolicyCustomParameters();
                     
                     DeviceBrickInstance.ExecuteSynchronousDeviceService(serviceId, new object[] { arg1 });
@@ -68,7 +71,7 @@ namespace AtsOptimumBaseProtocolService.Base
                     // Resume runs only after the device service has ended, and only if the service
                     // exists on the device; if EndSynchronousDeviceService throws, the catch skips
                     // it and monitoring stays paused.
-                    ResumeSecurityWatchDogService("AtsOptimumSecurityMonitoringService");
+                    ResumeSecurityWatchDogService(SecurityMonitoringServiceId);
                 }
             }
             catch (Exception)

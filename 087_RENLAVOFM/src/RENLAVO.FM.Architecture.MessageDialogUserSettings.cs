@@ -26,13 +26,14 @@ namespace RENLAVO.FM
         Ico_Error = Stop, error = Stop,  // Other names of Stop.
         Ico_Information = Information, iconInformation = Information, informationIcon = Information,  // Other names of Information.
         MsgIco_Error = Stop, MsgIco_Question = Question, MsgIco_Warning = Exclamation, MsgIco_Information = Information,  // Other names.
-        WARNING = Exclamation, icWarning = Exclamation, IconWarning = Exclamation,  // Other names of Exclamation.
+        WARNING = Exclamation, icWarning = Exclamation, IconWarning = Exclamation, Warn = Exclamation,  // Other names of Exclamation.
         icInformation = Information, MSG_ICO_INFO = Information, Inf_S_2 = Information,  // Other names of Information.
         icError = Stop, ICOERROR = Stop, MsgSymbolError = Stop,  // Other names of Stop.
         none = Msg0_None, eNONE = Msg0_None,  // Other names of Msg0_None.
         eINFO = Information,  // Another name of Information.
         MSG_IN = Information, MSG_OK = Information,  // Other names of Information.
-        MsgIcoWarning = Exclamation  // Another name of Exclamation.
+        MsgIcoWarning = Exclamation,  // Another name of Exclamation.
+        MIC_INFORMATION = Information, eInformation = Information, Err = Stop, eError = Stop, ICO_WARNING = Exclamation, eWarning = Exclamation, MsgWarning = Exclamation  // The Fortis services' names (159).
     }
 
 
@@ -67,7 +68,8 @@ namespace RENLAVO.FM
         MsgOK = Ok,  // Another name of Ok.
         Btn_None = NoButton, resultNONE = NoButton,  // Other names of NoButton.
         MSGBT_OK = Ok,  // Another name of Ok.
-        MsgBtYes = Yes, MsgBtYesNo = Yes  // Other names of Yes (the default button of a Yes-No box).
+        MsgBtYes = Yes, MsgBtYesNo = Yes,  // Other names of Yes (the default button of a Yes-No box).
+        MBT_OK = Ok, BT_YES = Yes, MsgYes = Yes, MsgNo = No  // The Fortis services' names (159).
     }
 
 
@@ -103,8 +105,13 @@ namespace RENLAVO.FM
         OKOnly = Ok, OkOnly = Ok, OK_ONLY = Ok, PLAIN = Ok, RightAligned = Ok, CancelIt = Ok, // Other names of Ok: a box with the OK button alone.
         OKCancel = OkCancel, OkCancelStyle = OkCancel, DefaultStyle = OkCancel, // Other names of OkCancel.
         MsgBtModal = Ok, // A modal box with the OK button.
+        Modal = Ok, FromFdtMain = Ok, // Other names of Ok: a modal box, or one over the frame's main window, with the OK button.
         yesNoCancel = YesNoCancel, // Another name of YesNoCancel.
         MSGSTL_DIAG = Ok, ApplicationModal = Ok, OneLineWrap = Ok, // Other names of Ok.
-        MsgStyleWarning = YesNo, MsgStyleError = YesNo // Other names of YesNo: a warning or error box that asks Yes or No.
+        OK_No = OkCancel, // A box that asks OK or no.
+        Information = Ok, // An information box with the OK button.
+        MsgStyleWarning = YesNo, MsgStyleError = YesNo, // Other names of YesNo: a warning or error box that asks Yes or No.
+        MST_MODAL = Ok, Titled = Ok, eOKCancel = OkCancel, STYLE_BT_YESNO = YesNo, MsgYesNo = YesNo, // The Fortis services' names (159).
+        STYLE_BT_DEFAULT2 = 0 // The Fortis services' flag for the second button as default: it adds no button, the default button is the MsgBt given.
     }
 }

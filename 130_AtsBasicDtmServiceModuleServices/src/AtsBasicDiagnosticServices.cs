@@ -1,15 +1,10 @@
 using System;
-using ArchitectureLayer.Data;
 using ArchitectureLayer.Services;
 using ArchitectureLayer.Configuration;
 using ArchitectureLayer.Architecture;
-using ArchitectureLayer.WindowsManager;
 using ParametersManager.Valorizations;
 using ParametersManager.Valorizations.Attributes;
 using ParametersManager.Architecture;
-using CommonDtmFunctions.PropertiesProvider;
-using ArchitectureLayer.Logging;
-using CommonDtmFunctions.DtmHost.Architecture;
 using CommonDtmFunctions.DiagnosticServices;
 using AtsBasicServicesCommon.Utilities;
 using AtsBasicServicesCommon;

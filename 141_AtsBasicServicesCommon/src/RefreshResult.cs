@@ -16,6 +16,7 @@ namespace AtsBasicServicesCommon
         /// <summary>
         /// Need reconnect to refresh;
         /// </summary>
-        NeedReConnect
+        NeedReConnect,
+        None = Success, CommunicationLost = NeedReConnect // The monitoring grid's names (135): a lost link reconnects.
     }
 }

@@ -44,6 +44,43 @@ namespace Ats48PlusSystemServices
             }
         }
 
+        /// <summary>
+        /// Compares the drive's IP address in the model (IC11 to IC14) with the frame's connection
+        /// address when the link is Modbus TCP or EtherNet/IP; on a mismatch the user picks one,
+        /// and picking the DTM's sets it as the connection address. True when the check was made.
+        /// </summary>
+        public bool CheckForCommunicationSettings()
+        {
+            try
+            {
+                if (!_systemDeviceBrick.IsPS3FDT() || !_systemDeviceBrick.TopologyCreated || _systemDeviceBrick.protocolsManager == null)
+                    return false;
+                string protocolId = _systemDeviceBrick.protocolsManager.GetWorkingPhysicalProtocol().ToUpperInvariant();
+                object[] comSettings = _systemDeviceBrick.protocolsManager.GetUserConnectionInfoAsObjects();
+                var ram = _deviceBrick?.ParametersManager?.GetModel("DeviceParameters")?.GetConfiguration("RAM");
+                if (ram == null || comSettings == null || comSettings.Length == 0 || !(comSettings[0] is string comAddress)
+                    || (protocolId != "59629A41-285F-11DB-A98B-0800200C9A66" && protocolId != "6CD80F51-019D-4E60-AEAC-B10144943B4B"))
+                    return false;
+                string dtmAddress = string.Join(".", new[] { "IC11", "IC12", "IC13", "IC14" }.Select(id => ram.GetParameter(id).GetAttribute("Value").AsObject()));
+                if (!string.Equals(dtmAddress, comAddress, StringComparison.InvariantCultureIgnoreCase))
+                {
+                    object[] choice = _systemDeviceBrick.functionManager.DisplayComplexDialogBox("AddressMismatchWarningDialog",
+                        new object[] { new CommonDtmShared.Common.AddressMismatchInfo { ComAddress = comAddress, DtmAddress = dtmAddress } });
+                    if (choice != null && choice.Length > 0 && "DTM".Equals(choice[0] as string)
+                        && _systemDeviceBrick.protocolsManager.SetUserConnectionInfo(
+                            $"<MBAddress protocolId=\"{protocolId}\" ipaddress=\"{dtmAddress}\" tcpport=\"502\" />"))
+                    {
+                        _systemDeviceBrick.Kernel.ServicesManager.NotifyEvent("OnParameterChanged", "<OnParameterChanged/>");
+                    }
+                }
+                return true;
+            }
+            catch (Exception)
+            {
+                return false;
+            }
+        }
+
         /// <summary>0 or 1 from the drive (stored in the topology), else from the topology; 3 when neither tells.</summary>
         private ushort ReadMlfValue(IAttribute mlfaAttribute)
         {

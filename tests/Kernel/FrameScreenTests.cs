@@ -40,6 +40,27 @@ namespace Dtm.Tests.Kernel
             }
         }
 
+        [Theory]
+        [InlineData(typeof(ATS48PlusDtm.Kernel.ATS48PlusDtmKernel), new[] { "DiagnosticsSummary", "CurrentStatusAlarmPanel", "AlarmHistory", "MonitoringParameterGridUC" })]
+        [InlineData(typeof(AtsBasicDtmKernel), new[] { "EditTopologyDialog", "MonitoringParamGrid", "DevicePortsSketchView", "ExecuteFactorySettingService" })]
+        public void EveryRegisteredScreen_OpensWithItsPresenterOnTheDrive(Type kernelType, string[] panelIds)
+        {
+            DtmWrapper kernel = StartedKernel((DtmWrapper)Activator.CreateInstance(kernelType));
+            ArchitectureLayer.Kernel.ArchitectureKernel architecture = KernelOf(kernel);
+            architecture.ElementsProvider.GetElement<RENLAVO.SysDev.Architecture.SystemDeviceBrick>(architecture.DomainId + "#SystemDeviceModule#SystemDeviceModule.DD.SystemDevice").ApplyTopology(true);
+            GUIManagerBrick guiManager = architecture.ElementsProvider.GetElements<GUIManagerBrick>().Single();
+            foreach (string panelId in panelIds)
+            {
+                using (PanelContainer panel = guiManager.CreatePanel(panelId))
+                {
+                    Assert.NotNull(panel);
+                    panel.BuildLayout(panelId);
+                    Assert.NotNull(guiManager.GetBusinessPresenter(panelId));
+                    panel.DestroyLayout();
+                }
+            }
+        }
+
         private class BrokenPanel : PanelContainer
         {
             public BrokenPanel()

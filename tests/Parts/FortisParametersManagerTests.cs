@@ -27,7 +27,8 @@ namespace Dtm.Tests.Parts
             Directory.CreateDirectory(folder);
             File.WriteAllText(Path.Combine(folder, "device.xml"), Model);
             File.WriteAllText(Path.Combine(folder, "system.xml"), "<Model id='Topology'/>");
-            File.WriteAllText(Path.Combine(folder, "environment.xml"), "<Model id='Environment'/>");
+            File.WriteAllText(Path.Combine(folder, "environment.xml"), "<Model id='Environment'><Configuration id='DeviceStates'>" +
+                "<Parameter id='MotorRunning'><Attribute id='value' value='false'/></Parameter><Parameter id='CurrentInjection'><Attribute id='value' value='false'/></Parameter></Configuration></Model>");
             var kernel = new ArchitectureKernel("FORTIS", folder, new FilesManager("FortisParametersManagerTests", null));
             try
             {

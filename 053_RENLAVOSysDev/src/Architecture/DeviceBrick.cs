@@ -78,6 +78,11 @@ namespace RENLAVO.SysDev.Architecture
             get { return functionManager; }
         }
 
+        IFunctionsProvider IDeviceBrick.functionManager
+        {
+            get { return functionManager; }
+        }
+
         public IDeviceBrick ParentDevice { get; private set; }
 
         public Dictionary<string, IDeviceBrick> SubDevices

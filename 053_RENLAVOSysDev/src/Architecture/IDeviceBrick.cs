@@ -25,6 +25,9 @@ namespace RENLAVO.SysDev.Architecture
 
         IFunctionsProvider FunctionManager { get; }
 
+        /// <summary>Another name of FunctionManager.</summary>
+        IFunctionsProvider functionManager { get; }
+
         IDeviceBrick ParentDevice { get; }
 
         /// <summary>The devices under this one, by device id.</summary>

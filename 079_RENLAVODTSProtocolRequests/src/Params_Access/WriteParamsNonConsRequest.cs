@@ -7,7 +7,8 @@ namespace RENLAVO.DTSProtocol.Requests.Params_Access
 {
     /// <summary>
     /// Writes parameters at any addresses, given as a dictionary of address and value: count, then
-    /// each address, its word count (2 for 32-bit types) and its value, high byte first. Answers
+    /// each address, its word count (2 for 32-bit types) and its value, high byte first (a swapped
+    /// double word low word first). Answers
     /// { true, eReadWriteParam[] } with the device's status of each write, or { false, null }.
     /// </summary>
     [WriteOperation]
@@ -28,13 +29,15 @@ namespace RENLAVO.DTSProtocol.Requests.Params_Access
             var data = new List<byte> { (byte)parameters.Count };
             foreach (var parameter in parameters)
             {
-                int words = parameter.Value.type == eType.INT32 || parameter.Value.type == eType.UINT32 ? 2 : 1;
+                bool swapped = parameter.Value.type == eType.writeDwordSwapped;
+                int words = parameter.Value.type == eType.INT32 || parameter.Value.type == eType.UINT32 || swapped ? 2 : 1;
+                uint value = swapped ? (parameter.Value.value << 16) | (parameter.Value.value >> 16) : parameter.Value.value;
                 data.Add((byte)(parameter.Key >> 8));
                 data.Add((byte)parameter.Key);
                 data.Add((byte)words);
                 for (int shift = 16 * words - 8; shift >= 0; shift -= 8)
                 {
-                    data.Add((byte)(parameter.Value.value >> shift));
+                    data.Add((byte)(value >> shift));
                 }
             }
             return data.ToArray();

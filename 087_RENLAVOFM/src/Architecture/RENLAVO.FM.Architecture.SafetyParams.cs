@@ -26,6 +26,7 @@ namespace RENLAVO.FM.Architecture
             Confirm_Cancel = 6,
             Accept_Cancel = 7,
             YES_NO = 8, // The Fortis drives' confirmation: yes or no.
+            Yes_No = YES_NO, Yes_Cancel = Ok_Cancel, // The names the Fortis topology's safety dialog uses.
             // The names the safety popup (GUIDeviceLibrary) uses.
             OK = Ok,
             OKCancel = Ok_Cancel,
@@ -63,7 +64,8 @@ namespace RENLAVO.FM.Architecture
             SafetyCaution = Caution,
             SafetyCautionWithoutExclamationMark = CautionWithoutExclam,
             warning = Warning,
-            eSafetyType_Warning = Warning
+            eSafetyType_Warning = Warning,
+            InformationPopUp = Notice // An information popup, as the Fortis topology's safety dialog names it.
         };
 
         /// <summary>

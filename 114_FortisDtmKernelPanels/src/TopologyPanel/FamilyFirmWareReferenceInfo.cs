@@ -1,3 +1,4 @@
+using K2Dtm.Common.TopologyDataModel;
 using System.Collections.Generic;
 
 namespace FortisDtmKernelPanels.TopologyPanel

@@ -1,5 +1,6 @@
 namespace FortisDtmKernelPanels.TopologyPanel
 {
+    using K2Dtm.Common.TopologyDataModel;
     using System;
     using System.Collections.Generic;
     using System.IO;

@@ -1,36 +1,24 @@
 using CommonDtmPanels;
-using FortisDTMKernelPanels.Localization.Properties;
-using FortisDtmKernelPresenters;
-using FortisDtmKernelPresenters.Tabs.Topology;
-using FortisDTMShared;
 using GUILibrary.Controls.WindowsForms;
 using GUILibrary.Controls.WindowsForms.CollapsablePanel;
-using GUILibraryInterfaces.Commands;
-using GUILibraryInterfaces.FilesSupportLibrary;
-using GUILibraryInterfaces.Services.Device;
 using HMIDeviceLibrary.TopologyPanel;
 using KernelInterfaces;
-using Syncfusion.Windows.Forms.Tools;
+using K2Dtm.Common.TopologyDataModel;
 using System;
 using System.Collections.Generic;
 using System.Data;
 using System.Drawing;
+using System.Drawing.Drawing2D;
 using System.Drawing.Design;
 using System.Linq;
 using System.Windows.Forms;
-using FortisDTMModel.Services;
-using FortisDTMUtility;
-using DataMember = FortisDTMModel.Services.DataMember;
 using DataTable = System.Data.DataTable;
 using DialogResult = System.Windows.Forms.DialogResult;
 using DataRow = System.Data.DataRow;
 using Label = System.Windows.Forms.Label;
-using FortisDTMKernelPanels.CommonPanels;
 using Microsoft.VisualBasic.PowerPacks;
 using UIMessagesLibrary;
-using FortisDTMKernelPanels.UController;
 using GUIDeviceLibrary;
-using static FortisDtmKernelPanels.TopologyPanel.FortisTopologyConstants.FortisTopologyConstants;
 using FortisDtmKernelPanels.TopologyPanel;
 
 namespace FortisDtmKernelPanels.TopologyPanel

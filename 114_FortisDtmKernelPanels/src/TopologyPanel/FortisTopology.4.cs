@@ -1,18 +1,14 @@
 #region namespace
 
 using HMIDeviceLibrary.TopologyPanel;
+using K2Dtm.Common.TopologyDataModel;
 using System;
 using System.Collections.Generic;
 using System.Diagnostics.CodeAnalysis;
 using System.Drawing;
 using System.Linq;
 using System.Windows.Forms;
-using GuiLibrary.Shared;
-using GUILibrariesHelper;
-using FortisDTMUIMessages.Messages;
-using FortisTopologyKernelHelper;
 using System.Resources;
-using CommonRibbonShared.Helpers;
 using FortisDtmKernelPresenters.Helpers;
 using Microsoft.VisualBasic.PowerPacks;
 using System.Globalization;
@@ -565,7 +561,7 @@ namespace FortisDtmKernelPanels.TopologyPanel
 
                 // Removes the boards in the V38 list when the firmware text does not allow the
                 // Depac module. This runs whether or not the reference is a shadow.
-                if (!IsDepacModuletobeDisplayed(cmbBoxVersion.Text))
+                if (!IsBrivoliaModuletobeDisplayed(cmbBoxVersion.Text))
                 {
                     foreach (var opt in optionBoard1ListNotAllowedInLowerVersionsV38)
                     {

@@ -1,11 +1,6 @@
-using Brivolia.Applications.Devices.Common;
-using HMIBaseDataLibrary;
 using HMIDeviceLibrary;
 using HMIDeviceLibrary.TopologyPanel;
-using KernelHMIInterfaces;
-using KernelInterfaces.Devices;
-using KernelPresenters.Common;
-using PanelUIManager;
+using K2Dtm.Common.TopologyDataModel;
 using System;
 using System.Collections.Generic;
 using System.Drawing;
@@ -13,9 +8,6 @@ using System.Globalization;
 using System.Linq;
 using System.Text.RegularExpressions;
 using System.Windows.Forms;
-using UIMessageManager;
-using Utility;
-using CompanyUtilities;
 
 namespace FortisDtmKernelPanels.TopologyPanel
 {

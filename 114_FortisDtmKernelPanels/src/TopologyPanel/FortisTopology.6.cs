@@ -1,9 +1,7 @@
 using FortisDtmKernelPanels.Properties;
-using HMIDeviceLibrary.DiagnosticsPanel;
 using HMIDeviceLibrary.TopologyPanel;
 using System.Text.RegularExpressions;
 using GUILibraryInterfaces.Common.PropertyModel;
-using KernelHMIInterfaces;
 using System.Collections;
 using System.Collections.Generic;
 using System.Globalization;

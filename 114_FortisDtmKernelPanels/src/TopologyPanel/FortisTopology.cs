@@ -2,13 +2,10 @@
 using FortisDtmKernelPresenters.Helpers;
 using GUILibrary.Controls.WindowsForms.CollapsablePanel;
 using GUILibraryInterfaces;
-using GUILibraryInterfaces.Data;
 using GUILibraryInterfaces.UIPresenter;
 using HMIDeviceLibrary;
-using HMIDeviceLibrary.Data;
-using HMIDeviceLibrary.ProductPanel.ParameterControl;
 using HMIDeviceLibrary.TopologyPanel;
-using Native.Csv;
+using K2Dtm.Common.TopologyDataModel;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
@@ -18,7 +15,6 @@ using System.Globalization;
 using System.Linq;
 using System.Threading;
 using System.Windows.Forms;
-using FortisDtmKernelPresenters.DialogManager;
 #endregion
 
 namespace FortisDtmKernelPanels.TopologyPanel

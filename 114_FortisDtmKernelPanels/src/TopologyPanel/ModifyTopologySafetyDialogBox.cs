@@ -1,18 +1,9 @@
 using System.Windows.Forms;
 using System.Drawing;
 using GUILibraryInterfaces.Common.PropertyModel;
-using RENLAVO.FM.Architecture.SafetyParams;
-using ControlArchitecture.StateMachine;
-using ControlArchitecture.PresenterScope;
-using Services.TracingManager;
-using RENLAVO.FM.Architecture.PresenterModel;
-using KernelHMIInterfaces.PanelContainer;
+using static RENLAVO.FM.Architecture.SafetyParams;
 using GUILibraryInterfaces.BaseClassContainer;
 using GUILibraryInterfaces;
-using KernelHMIInterfaces.KernelHMIMsg;
-using KernelInterfaces.SafetyResult;
-using HMIDeviceLibrary.Common;
-using SafetyPresenters;
 using GUIDeviceLibrary.SafetyPopup;
 
 using FortisDtmKernelPanels.Properties;

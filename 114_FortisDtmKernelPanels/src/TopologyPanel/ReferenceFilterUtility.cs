@@ -1,4 +1,5 @@
 using FortisDtmKernelPanels.Properties;
+using K2Dtm.Common.TopologyDataModel;
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;

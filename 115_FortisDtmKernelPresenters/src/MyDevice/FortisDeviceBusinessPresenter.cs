@@ -1,9 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Drawing;
-using KernelInterfaces.Services;
 using UIMessagesLibrary.UISpecificMessages;
-using ParametersManager.Visibilities;
 using GUIDeviceLibrary.MyDevice;
 using ParametersManager.Valorizations;
 using ParametersManager.Valorizations.Attributes;

@@ -6,8 +6,7 @@ using ArchitectureLayer.Services;
 using ParametersManager.Valorizations.Attributes;
 using ParametersManager.Valorizations.Configurations;
 using AtsBasicProtocolServices.Properties;
-using AtsBasicServicesCommon.Utilities.AtsBasicParameterEnums;
-using FDT.DTM.Core.Fault;
+using static AtsBasicServicesCommon.Utilities.AtsBasicParameterEnums;
 
 namespace AtsBasicProtocolServices.Connect
 {

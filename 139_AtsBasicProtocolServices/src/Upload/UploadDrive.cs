@@ -9,11 +9,11 @@ namespace AtsBasicProtocolServices.Upload
     using AtsBasicParameterManager;
     using AtsBasicServicesCommon.ServicesHandlers;
     using AtsBasicSystemServices;
-    using CommonDtmFunctions.CommonParameterManagerFunctions;
     using CommonDtmShared;
     using RENLAVO.SysDev.Architecture;
-    using DriveConfigCompatET;
     using FMP;
+    using FileTransfert = FMP.FileTransfert;
+    using DeviceConfigurationCountersImpl = CommonDtmShared.DeviceConfigurationCountersImpl;
     using ParametersManager.Architecture;
     using ParametersManager.Valorizations.Attributes;
 

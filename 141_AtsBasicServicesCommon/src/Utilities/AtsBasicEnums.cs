@@ -11,7 +11,7 @@ namespace AtsBasicServicesCommon.Utilities
         public enum ServiceState
         {
             Stopped=0,
-            None = Stopped,
+            None = Stopped, Idle = Stopped, // Other names of Stopped (Idle: 135's monitoring grid launcher).
             Started,
             Paused
         }

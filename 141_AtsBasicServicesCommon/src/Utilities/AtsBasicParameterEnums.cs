@@ -186,6 +186,7 @@ namespace AtsBasicServicesCommon.Utilities
         public enum LftParameterEnumValues : int
         {
             NOF = 0,
+            NoFault = NOF, // The name the protocol services (139) give it.
             EEF1 = 2,
             CFF = 3,
             CFI = 4,

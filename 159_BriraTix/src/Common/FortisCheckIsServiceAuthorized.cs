@@ -3,11 +3,9 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Globalization;
 using ArchitectureLayer.Architecture;
-using ArchitectureLayer.ModelsManager;
 using ArchitectureLayer.Services;
 using RENLAVO.FM;
 using RENLAVO.FM.Architecture;
-using RENLAVO.FM.Forms;
 using RENLAVO.SysDev.Architecture;
 using RENLAVO.SysDev.System;
 using DriveTransportServices.DriveTransportTypes;
@@ -19,7 +17,6 @@ using ParametersManager.Architecture;
 using ParametersManager.Valorizations.Attributes;
 using ParametersManager.Valorizations.Configurations;
 using ParametersManager.Valorizations.Parameters;
-using ProtocolsManager.Services;
 
 namespace BriraTix.Common
 {

@@ -1,6 +1,5 @@
 using RENLAVO.FM;
 using RENLAVO.SysDev.Architecture;
-using FortisChecksumManager;
 using BriraTix.Properties;
 using System;
 using System.Collections.Generic;

@@ -12,22 +12,15 @@ using ParametersManager.Valorizations.Attributes;
 using RENLAVO.SysDev.Architecture;
 
 using ArchitectureLayer.Architecture;
-using ArchitectureLayer.Extensions;
 using ArchitectureLayer.Services;
-using ArchitectureLayer.Services.ServiceTypes;
-using ArchitectureLayer.Architecture.Interface;
 using ArchitectureLayer.Architecture.Attributes;
 
-using DriveRecords;
-using DriveRecords.TypeClass;
 using DriveTransportServices;
 using DriveTransportServices.DriveTransportTypes;
 
 using FortisDtmKernelPanels.TopologyPanel;
 
-using CommonDtmShared.Helper;
 using ParametersManager.Architecture;
-using DriveEdit;
 using GUILibraryInterfaces.DialogBox;
 
 namespace BriraTix.Identification

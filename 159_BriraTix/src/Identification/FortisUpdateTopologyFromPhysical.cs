@@ -9,7 +9,6 @@ using ParametersManager.Architecture;
 using ParametersManager.Valorizations;
 using ParametersManager.Valorizations.Attributes;
 using ParametersManager.Valorizations.Configurations;
-using ParametersManager.Valorizations.MenuItems;
 using ParametersManager.Valorizations.Parameters;
 using System;
 using System.Collections.Generic;
@@ -20,7 +19,6 @@ using System.Text;
 using System.Runtime.Serialization;
 using System.Runtime.Serialization.Formatters.Binary;
 using System.Text.RegularExpressions;
-using RENLAVO.SysDev.Services;
 using ArchitectureLayer.Services;
 using ArchitectureLayer.Architecture;
 using ArchitectureLayer.Architecture.Attributes;
@@ -33,6 +31,7 @@ namespace BriraTix.Identification
     public class FortisUpdateTopologyFromPhysical : UpdateTopologyFromPhysical
     {
         #region <<< DATA ATTRIBUTES >>>
+        private const int ZERO = 0, ONE = 1, TWO = 2, THREE = 3, FOUR = 4, FIVE = 5, SIX = 6, SEVEN = 7, EIGHT = 8, SIXTEEN = 16;
         
         /// <summary>
         /// Indicates the path to the current system identification.

@@ -5,7 +5,7 @@ using System.Text;
 using RENLAVO.SysDev.Architecture;
 using DriveTransportServices.DriveTransportTypes;
 using System.Runtime.Serialization.Formatters.Binary;
-using LanratraDtmKernelPanels.TopologyPanel;
+using FortisDtmKernelPanels.TopologyPanel;
 using System.IO;
 using CommonDtmComponent.CommonDtmParameterManager;
 

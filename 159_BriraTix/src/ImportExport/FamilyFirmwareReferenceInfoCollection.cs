@@ -1,6 +1,6 @@
 using System;
 using System.Collections.Generic;
-using LanratraDtmKernelPanels.TopologyPanel;
+using FortisDtmKernelPanels.TopologyPanel;
 
 namespace BriraTix.ImportExport
 {

@@ -5,8 +5,6 @@ using System.Collections.Generic;
 using System.Linq;
 using Tools;
 using KernelInterfaces;
-using ProtocolsManager.MessagingLayer.Services;
-using ParametersManager.StringValues.ValueTypes;
 using BriraTix.Identification;
 using RENLAVO.SysDev.Architecture;
 using FortisDtmKernelPanels.TopologyPanel;

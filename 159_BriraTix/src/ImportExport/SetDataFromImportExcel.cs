@@ -7,7 +7,6 @@ using CommonDtmShared;
 using RENLAVO.SysDev.Architecture;
 using FortisDtmKernelPanels.TopologyPanel;
 using BriraTix.Identification;
-using BriraTix.src.ImportExport;
 using ParametersManager.Architecture;
 using ParametersManager.Valorizations.Attributes;
 

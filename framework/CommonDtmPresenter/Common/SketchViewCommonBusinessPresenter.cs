@@ -4,7 +4,6 @@ using KernelInterfaces.Techno;
 using ParametersManager.Architecture;
 using ParametersManager.Valorizations.Model;
 using ParametersManager.Valorizations.Parameters;
-using RENLAVO.SysDev.Architecture;
 using UIMessagesLibrary.UISpecificMessages;
 
 namespace CommonDtmPresenter.Common
@@ -18,15 +17,12 @@ namespace CommonDtmPresenter.Common
     public class SketchViewCommonBusinessPresenter : SketchViewBaseBusinessPresenter
     {
         private const string DeviceParameterModelPath = "#DEV#Drive#DeviceModule.CD.ParameterModel";
-        private const string SystemDevicePath = "#SystemDeviceModule#SystemDeviceModule.DD.SystemDevice";
 
         /// <summary>The drive's parameter model.</summary>
         protected ParametersManagerBrick _devicePm;
 
         /// <summary>The controls the panel shows, by id.</summary>
         protected Dictionary<string, SketchviewControlInfo> SketchviewControlsInfo { get; set; } = new Dictionary<string, SketchviewControlInfo>();
-
-        protected SystemDeviceBrick SystemDevice { get; private set; }
 
         /// <summary>The drive's model "DeviceParameters"; null without a drive parameter model.</summary>
         protected IModel DeviceModel
@@ -38,7 +34,6 @@ namespace CommonDtmPresenter.Common
         {
             base.InitializePresenter(id);
             _devicePm = kernel?.ElementsProvider.GetElement<ParametersManagerBrick>(kernel.DomainId + DeviceParameterModelPath);
-            SystemDevice = kernel?.ElementsProvider.GetElement<DeviceBrick>(kernel.DomainId + SystemDevicePath) as SystemDeviceBrick;
             return true;
         }
 

@@ -9,6 +9,10 @@ namespace DriveTransportServices.DriveTransportTypes
         RWO_READ_OK = OK,
 
         /// <summary>The object was read (the name the Fortis diagnostics use for OK).</summary>
-        CMP_OK = OK
+        CMP_OK = OK,
+
+        /// <summary>The object was read (the names the Fortis system services use for OK).</summary>
+        just_Ok = OK,
+        ACCEPTED = OK
     }
 }

@@ -11,6 +11,7 @@ namespace DriveTransportServices.DriveTransportTypes
         NoError = OK, // Another name of OK.
         Success = OK, // Another name of OK (the ATVK2 protocol services read it as ReadCommunicationResult.Success).
         READWRITE_SUCCESSFULL = OK, // Another name of OK (the Fortis services).
-        RW_NO_ERROR = OK // Another name of OK (the Fortis services).
+        RW_NO_ERROR = OK, // Another name of OK (the Fortis services).
+        ALL_OK = OK // Another name of OK (the Fortis services).
     }
 }

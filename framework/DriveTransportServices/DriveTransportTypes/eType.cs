@@ -14,6 +14,18 @@ namespace DriveTransportServices.DriveTransportTypes
         bits_8 = UINT16,
         bits_16 = UINT16,
         bits_32 = UINT32,
-        bits_IN_32 = INT32
+        bits_IN_32 = INT32,
+        // The AtsBasic write services' names (139): a word, a double word, and a double word whose
+        // low word goes first.
+        writeWord = UINT16,
+        writeDword = UINT32,
+        writeDwordSwapped = 5,
+        // The Fortis services' names (159): a boolean, a byte, a read-write word or a 16-bit format
+        // takes one word, a 32-bit real two.
+        ETYPE_BOOL = UINT16,
+        BYTE = UINT16,
+        READ_WRITE = UINT16,
+        eFormat16 = UINT16,
+        REAL32 = UINT32
     }
 }

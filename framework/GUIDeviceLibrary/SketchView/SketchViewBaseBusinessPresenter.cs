@@ -21,6 +21,12 @@ namespace GUIDeviceLibrary.SketchView
 
         private IAttribute synchronizedAttribute;
 
+        /// <summary>The system device, whose parameters model holds the topology.</summary>
+        protected SystemDeviceBrick SystemDevice
+        {
+            get { return kernel?.ElementsProvider?.GetElement<DeviceBrick>(kernel.DomainId + SystemDeviceId) as SystemDeviceBrick; }
+        }
+
         /// <summary>True while the DTM is synchronized with the drive.</summary>
         protected bool IsOnline
         {
@@ -45,7 +51,7 @@ namespace GUIDeviceLibrary.SketchView
             GetInfoRsp response = new GetInfoRsp(panelId) { InfoId = infoId };
             if (infoId == "IsPS3FDT")
             {
-                var system = kernel?.ElementsProvider?.GetElement<DeviceBrick>(kernel.DomainId + SystemDeviceId) as SystemDeviceBrick;
+                var system = SystemDevice;
                 response.Value = system != null && system.IsPS3FDT();
             }
             return response;

@@ -6,6 +6,7 @@ namespace GUILibraryInterfaces.DialogBox
         OkCancel,
         Ok,
         OK = Ok,
+        DBS_BUTTON_OK = Ok, // The Fortis services' name (159).
         YesNo // OK and Cancel, read Yes and No.
     }
 }

@@ -162,6 +162,11 @@ namespace ParametersManager.Valorizations.Attributes
             return this.Display(this.StoredValue);
         }
 
+        public object PersistedValueAsObject()
+        {
+            return this.StoredPersistedValue;
+        }
+
         public string PersistedValueAsString()
         {
             return this.Format(this.StoredPersistedValue);

@@ -37,6 +37,8 @@ namespace ParametersManager.Valorizations.Attributes
 
         string PersistedValueAsString();
 
+        object PersistedValueAsObject();
+
         string PersistedValueAsDisplayedValue();
 
         /// <summary>Hexadecimal text of the persisted value, without leading zeros ("0" for zero).</summary>

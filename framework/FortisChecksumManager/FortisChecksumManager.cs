@@ -1,0 +1,21 @@
+using System.Collections.Generic;
+
+namespace FortisChecksumManager
+{
+    /// <summary>
+    /// The SHA-256 hashes accepted for the files the Fortis services open or run: its help files
+    /// (CHM, and the programming manual and online help footprints by language key) and the zip
+    /// tool (Exe). No Fortis help file or zip tool is shipped, so no hash is listed and each check
+    /// refuses the file.
+    /// </summary>
+    public static class FortisChecksumManager
+    {
+        public static List<byte[]> PossibleCHMHashKeys = new List<byte[]>();
+
+        public static Dictionary<string, string> ProgrammingManualHashKeys = new Dictionary<string, string>();
+
+        public static Dictionary<string, string> OnlineHelpHashKeys = new Dictionary<string, string>();
+
+        public static List<byte[]> PossibleExeHashKeys = new List<byte[]>();
+    }
+}
