@@ -6,13 +6,14 @@ using ArchitectureLayer.Architecture.Attributes;
 using ArchitectureLayer.Services;
 using ATS48PlusServicesCommon;
 using Ats48PlusSystemServices;
+using DeviceStatusHandler = CommonDtmShared.DeviceStatusHandler;
+using DeviceNameDataHandler = AtsBasicSystemServices.DeviceNameDataHandler;
 using CommonDtmShared.DeviceConfigurationCountersImpl;
 using RENLAVO.FM;
 using RENLAVO.SysDev.Architecture;
 using FMP.FileTransfert;
 using KernelInterfaces.Architecture;
 using ParametersManager.Valorizations.Attributes;
-using JaldeMex.GEM.Services.CommonDtmFunctions;
 
 namespace Ats48PlusProtocolServices
 {

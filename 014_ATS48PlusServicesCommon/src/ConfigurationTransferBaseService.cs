@@ -911,7 +911,7 @@ namespace ATS48PlusServicesCommon
             }
         }
 
-        protected void EndExecuteSecurityService(string serviceId, object[] args)
+        protected void EndExecuteSecurityService(string serviceId, params object[] args)
         {
             try
             {

@@ -8,6 +8,7 @@ namespace ATS48PlusServicesCommon
         Success,
         TimeOut,
         NeedReConnect,
-        Ok = Success, Regular = Success // Other names of Success.
+        Ok = Success, Regular = Success, // Other names of Success.
+        Failed = NeedReConnect, Interrupted = TimeOut // The drive monitoring's names (013): a failed step reconnects.
     }
 }

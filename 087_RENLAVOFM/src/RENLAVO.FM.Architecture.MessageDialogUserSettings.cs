@@ -26,7 +26,7 @@ namespace RENLAVO.FM
         Ico_Error = Stop, error = Stop,  // Other names of Stop.
         Ico_Information = Information, iconInformation = Information, informationIcon = Information,  // Other names of Information.
         MsgIco_Error = Stop, MsgIco_Question = Question, MsgIco_Warning = Exclamation, MsgIco_Information = Information,  // Other names.
-        WARNING = Exclamation, icWarning = Exclamation, IconWarning = Exclamation, Warn = Exclamation,  // Other names of Exclamation.
+        WARNING = Exclamation, icWarning = Exclamation, IconWarning = Exclamation, Warn = Exclamation, ico_warning = Exclamation,  // Other names of Exclamation.
         icInformation = Information, MSG_ICO_INFO = Information, Inf_S_2 = Information,  // Other names of Information.
         icError = Stop, ICOERROR = Stop, MsgSymbolError = Stop,  // Other names of Stop.
         none = Msg0_None, eNONE = Msg0_None,  // Other names of Msg0_None.
@@ -69,7 +69,8 @@ namespace RENLAVO.FM
         Btn_None = NoButton, resultNONE = NoButton,  // Other names of NoButton.
         MSGBT_OK = Ok,  // Another name of Ok.
         MsgBtYes = Yes, MsgBtYesNo = Yes,  // Other names of Yes (the default button of a Yes-No box).
-        MBT_OK = Ok, BT_YES = Yes, MsgYes = Yes, MsgNo = No  // The Fortis services' names (159).
+        MBT_OK = Ok, BT_YES = Yes, MsgYes = Yes, MsgNo = No,  // The Fortis services' names (159).
+        btn01 = Yes, btn02 = No  // The first and second buttons of a Yes-No box (013).
     }
 
 
@@ -105,6 +106,7 @@ namespace RENLAVO.FM
         OKOnly = Ok, OkOnly = Ok, OK_ONLY = Ok, PLAIN = Ok, RightAligned = Ok, CancelIt = Ok, // Other names of Ok: a box with the OK button alone.
         OKCancel = OkCancel, OkCancelStyle = OkCancel, DefaultStyle = OkCancel, // Other names of OkCancel.
         MsgBtModal = Ok, // A modal box with the OK button.
+        yesno = YesNo, // Another name of YesNo.
         Modal = Ok, FromFdtMain = Ok, // Other names of Ok: a modal box, or one over the frame's main window, with the OK button.
         yesNoCancel = YesNoCancel, // Another name of YesNoCancel.
         MSGSTL_DIAG = Ok, ApplicationModal = Ok, OneLineWrap = Ok, // Other names of Ok.

@@ -3,7 +3,6 @@ using ArchitectureLayer.Services;
 using ATS48PlusServicesCommon;
 using CommonDtmShared;
 using CommonParametersManager;
-using DD.ObjMgr;
 using RENLAVO.ProtMgr.Architecture;
 using RENLAVO.SysDev.Architecture;
 using KernelInterfaces.Architecture;

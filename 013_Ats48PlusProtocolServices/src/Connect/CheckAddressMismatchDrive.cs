@@ -2,12 +2,8 @@ using ArchitectureLayer.Architecture.Attributes;
 using ArchitectureLayer.Services;
 using KernelInterfaces.Architecture;
 using RENLAVO.SysDev.Architecture;
-using KernelDomains.Kernel.Value;
 using ParametersManager.Architecture;
 using ParametersManager.Valorizations.Attributes;
-using ParametersManager.Valorizations.ValueFactory;
-using ParametersManager.Valorizations.Values;
-using ProtocolsManager.Architecture;
 using Ats48PlusSystemServices;
 
 namespace Ats48PlusProtocolServices.Connect

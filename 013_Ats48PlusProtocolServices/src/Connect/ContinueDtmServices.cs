@@ -4,9 +4,7 @@ using ArchitectureLayer.Architecture.Attributes;
 using ArchitectureLayer.Services;
 using KernelInterfaces.Architecture;
 using RENLAVO.SysDev.Architecture;
-using KernelDomains.Kernel.Value;
 using ParametersManager.Valorizations.Parameters;
-using ParametersManager.Valorizations.Values;
 using ATS48PlusServicesCommon;
 using RENLAVO.SysDev.System;
 

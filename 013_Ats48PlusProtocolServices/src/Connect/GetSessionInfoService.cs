@@ -1,7 +1,6 @@
 using System;
 using ArchitectureLayer.Architecture.Attributes;
 using ArchitectureLayer.Services;
-using ArchitectureLayer.Time;
 using RENLAVO.ProtMgr.Architecture;
 using RENLAVO.SysDev.Architecture;
 using KernelInterfaces.Architecture;
@@ -10,7 +9,6 @@ using ParametersManager.Valorizations.Attributes;
 using Ats48PlusProtocolServices.Properties;
 using ParametersManager.Valorizations;
 using ParametersManager.Valorizations.Configurations;
-using KernelInterfaces.Event.Value;
 using RENLAVO.SysDev.System;
 
 namespace Ats48PlusProtocolServices.Connect

@@ -5,8 +5,6 @@ using RENLAVO.SysDev.Architecture;
 using RENLAVO.SysDev.System;
 using KernelInterfaces.Architecture;
 using ParametersManager.Architecture;
-using KernelDomains.Kernel.Value;
-using KernelInterfaces.Event.Value;
 
 namespace Ats48PlusProtocolServices.Connect
 {

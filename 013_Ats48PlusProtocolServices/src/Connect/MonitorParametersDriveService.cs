@@ -13,8 +13,6 @@ using ParametersManager.Valorizations.Model;
 using ParametersManager.Valorizations.Parameters;
 using Ats48PlusParameterManager;
 using Ats48PlusProtocolServices.Properties;
-using KernelInterfaces.Event.Value;
-using KernelDomains.Kernel.Value;
 
 namespace Ats48PlusProtocolServices.Connect
 {

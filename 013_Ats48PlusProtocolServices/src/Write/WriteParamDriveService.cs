@@ -3,7 +3,6 @@ namespace Ats48PlusProtocolServices.Write
     using ArchitectureLayer.Architecture.Attributes;
     using ArchitectureLayer.Services;
     using CommonDtmShared.Common;
-    using CommonDtmShared.Common.Attributes;
     using CommonDtmShared.DeviceConfigurationCountersImpl;
     using DriveTransportServices.DriveTransportTypes;
     using RENLAVO.SysDev.Architecture;

@@ -27,6 +27,7 @@ namespace ATS48PlusServicesCommon.Utilities
             EP = 22,
             FA = 20,
             FLT = 23,
+            FaultSource = FLT, // The name the protocol services (013) give it.
             FWUP = 36,
             HEA = 63,
             NLP = 11,
@@ -86,6 +87,7 @@ namespace ATS48PlusServicesCommon.Utilities
             LCF = 64,
             LRF = 12,
             NOF = 0,
+            NstEnd = NOF, // The name the protocol services (013) give it.
             OCF = 9,
             OHF = 16,
             OLC = 101,

@@ -25,6 +25,7 @@ namespace K2Dtm.Common.TopologyDataModel
         public string Size { get; set; }
         public string NCV { get; set; }
         public string VCAL { get; set; }
+        public string CountryStandard { get; set; }
 
         public string SinglePhase
         {

@@ -6,13 +6,11 @@ using CommonParameterTemplates;
 using RENLAVO.FM.Architecture;
 using RENLAVO.SysDev.Architecture;
 using RENLAVO.SysDev.Device;
-using ParametersManager.ParametersManagement;
 using ParametersManager.Valorizations.Attributes;
 using ParametersManager.Valorizations.Groups;
 using ParametersManager.Valorizations.Model;
 using ParametersManager.Valorizations.Parameters;
 using UIMessagesLibrary;
-using Architecture;
 using ParametersManager.Valorizations.Configurations;
 using FunctionService = RENLAVO.SysDev.Device.FunctionService;
 

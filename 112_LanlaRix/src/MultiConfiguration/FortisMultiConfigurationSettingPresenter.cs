@@ -1,10 +1,8 @@
 using System.Collections.Generic;
-using CommonDtmPresenter.MultiConfiguration;
 using CommonParameterTemplates;
 using ParametersManager.Architecture;
 using ParametersManager.Valorizations.Groups;
 using ParametersManager.Valorizations.Model;
-using Architecture;
 using ParametersManager.Valorizations.Configurations;
 
 namespace LanlaRix.src.MultiConfiguration

@@ -7,25 +7,21 @@ using System.Text;
 using System.Windows.Forms;
 using ArchitectureLayer.Architecture;
 using CommonDtmShared.Common;
-using CommonDtmShared.FactorySettings.FactorySettingsOptions;
 using CommonDtmFunctions.OfflineFdrTransfer;
 using CommonDtmShared;
 using CommonParameterTemplates;
 using CommonParametersManager;
-using CommonParametersManager.TVMenuGenerator;
 using RENLAVO.SysDev.Architecture;
 using DllCheckSumManager;
 using FortisChecksumManager;
 using LanlaRix;
 using BriraTix.Identification;
 using ParametersManager.Architecture;
-using ParametersManager.ParametersManagement;
 using ParametersManager.Valorizations.Attributes;
 using ParametersManager.Valorizations.Configurations;
 using ParametersManager.Valorizations.Groups;
 using ParametersManager.Valorizations.Model;
 using ParametersManager.Valorizations.Parameters;
-using Architecture;
 
 
 namespace LanlaRix.OfflineFDR

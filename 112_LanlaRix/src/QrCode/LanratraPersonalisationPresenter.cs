@@ -2,7 +2,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
-using CommonDtmPresenter.Personalisation;
 using ParametersManager.Valorizations.Parameters;
 
 namespace LanlaRix.QrCode

@@ -4,7 +4,7 @@ using ArchitectureLayer.Services;
 using CommonDtmFunctions.DiagnosticServices;
 using CommonDtmShared.Services;
 using RENLAVO.SysDev.Architecture;
-using LanratraParametersManager;
+using FortisParametersManager;
 using ParametersManager.Valorizations.Attributes;
 using ParametersManager.Valorizations.Configurations;
 using ParametersManager.Valorizations.Model;

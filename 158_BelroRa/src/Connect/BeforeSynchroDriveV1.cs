@@ -11,7 +11,6 @@ using ParametersManager.Valorizations.Parameters;
 using CommonDtmShared.DeviceConfigurationCountersImpl;
 using RENLAVO.SysDev.Architecture;
 using RENLAVO.ProtMgr.Architecture;
-using RENLAVO.SysDev.Services;
 
 namespace BelroRa.Connect
 {

@@ -9,8 +9,6 @@ using RENLAVO.SysDev.Architecture;
 using KernelInterfaces.Architecture;
 using ParametersManager.Architecture;
 using ParametersManager.Valorizations.Attributes;
-using ParametersManager.Valorizations.ValueSpaces;
-using ValueTypeManager.Valorizations.ValueSpaces;
 using System.Text;
 using FMP.FileTransfert;
 using CommonDtmShared.PanelBuilder;

@@ -1,11 +1,7 @@
 using ArchitectureLayer;
-using LanratraParametersManager;
+using FortisParametersManager;
 using CommonParametersManager;
 using CommonParameterTemplates;
-using ProtocolsManager;
-using Parameters;
-using BriraTix.DBEvents;
-using BriraTix.DBServices;
 using BriraTix;
 
 namespace BelroRa.Connect

@@ -12,7 +12,7 @@ using ArchitectureLayer.Services;
 using BelroRa.Common;
 using BelroRa.Common.CompatibilityDialogBoxes;
 using CommonParameterTemplates;
-using LanratraParametersManager;
+using FortisParametersManager;
 using ParametersManager.Services;
 using ParametersManager.Valorizations.Attributes;
 using ParametersManager.Valorizations.Configurations;

@@ -9,19 +9,13 @@ using ParametersManager.Valorizations;
 using ParametersManager.Valorizations.Attributes;
 using ParametersManager.Valorizations.Parameters;
 using ArchitectureLayer.Services;
-using ParametersManager.Valorizations.Attributes.Tool;
 using ArchitectureLayer.Architecture.Attributes;
 using RENLAVO.SysDev.Architecture;
-using ArchitectureLayer.MarshalByRefObjects;
-using FortisParametersLogic;
 using ParametersManager.Valorizations.Attributes.Enum;
 using ParametersManager.Valorizations.Attributes.Mixed;
-using ParametersManager.DataHolders;
 using CommonDtmShared.DeviceConfigurationCountersImpl;
-using ProtocolsManager.Abstraction;
 using KernelInterfaces.Architecture;
 
-using DD.Scalings;
 
 namespace BelroRa.Write
 {

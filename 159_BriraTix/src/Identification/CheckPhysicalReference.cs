@@ -19,6 +19,7 @@ using DriveTransportServices;
 using DriveTransportServices.DriveTransportTypes;
 
 using FortisDtmKernelPanels.TopologyPanel;
+using ReferenceInfo = K2Dtm.Common.TopologyDataModel.ReferenceInfo;
 
 using ParametersManager.Architecture;
 using GUILibraryInterfaces.DialogBox;

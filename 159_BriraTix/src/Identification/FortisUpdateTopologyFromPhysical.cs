@@ -4,6 +4,7 @@ using RENLAVO.SysDev.Architecture;
 using RENLAVO.SysDev.System;
 using DriveTransportServices.DriveTransportTypes;
 using FortisDtmKernelPanels.TopologyPanel;
+using ReferenceInfo = K2Dtm.Common.TopologyDataModel.ReferenceInfo;
 using BriraTix.Properties;
 using ParametersManager.Architecture;
 using ParametersManager.Valorizations;
@@ -20,6 +21,7 @@ using System.Runtime.Serialization;
 using System.Runtime.Serialization.Formatters.Binary;
 using System.Text.RegularExpressions;
 using ArchitectureLayer.Services;
+using static BriraTix.Identification.ConstValues;
 using ArchitectureLayer.Architecture;
 using ArchitectureLayer.Architecture.Attributes;
 namespace BriraTix.Identification
@@ -31,7 +33,6 @@ namespace BriraTix.Identification
     public class FortisUpdateTopologyFromPhysical : UpdateTopologyFromPhysical
     {
         #region <<< DATA ATTRIBUTES >>>
-        private const int ZERO = 0, ONE = 1, TWO = 2, THREE = 3, FOUR = 4, FIVE = 5, SIX = 6, SEVEN = 7, EIGHT = 8, SIXTEEN = 16;
         
         /// <summary>
         /// Indicates the path to the current system identification.

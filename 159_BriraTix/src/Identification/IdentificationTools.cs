@@ -6,6 +6,7 @@ using RENLAVO.SysDev.Architecture;
 using DriveTransportServices.DriveTransportTypes;
 using System.Runtime.Serialization.Formatters.Binary;
 using FortisDtmKernelPanels.TopologyPanel;
+using ReferenceInfo = K2Dtm.Common.TopologyDataModel.ReferenceInfo;
 using System.IO;
 using CommonDtmComponent.CommonDtmParameterManager;
 

@@ -8,6 +8,7 @@ using KernelInterfaces;
 using BriraTix.Identification;
 using RENLAVO.SysDev.Architecture;
 using FortisDtmKernelPanels.TopologyPanel;
+using ReferenceInfo = K2Dtm.Common.TopologyDataModel.ReferenceInfo;
 
 namespace BriraTix.ImportExport
 {

@@ -12,6 +12,7 @@ namespace DriveTransportServices.DriveTransportTypes
         Success = OK, // Another name of OK (the ATVK2 protocol services read it as ReadCommunicationResult.Success).
         READWRITE_SUCCESSFULL = OK, // Another name of OK (the Fortis services).
         RW_NO_ERROR = OK, // Another name of OK (the Fortis services).
-        ALL_OK = OK // Another name of OK (the Fortis services).
+        ALL_OK = OK, // Another name of OK (the Fortis services).
+        SUCCESS = OK // Another name of OK (the ATS48Plus protocol services).
     }
 }

@@ -3,6 +3,8 @@ namespace DriveTransportServices.DriveTransportTypes
     /// <summary>The type of a parameter value: 32-bit types take two words, the others one.</summary>
     public enum eType : byte
     {
+        // A value of another kind (013 sends it as one word).
+        BOOLEAN = 0,
         INT16 = 1,
         UINT16 = 2,
         INT32 = 3,

@@ -1,4 +1,5 @@
 using System;
+using CommonAtvK2Services;
 using GUIManager.Architecture;
 using GUIManager.Common;
 using KernelInterfaces.Techno;

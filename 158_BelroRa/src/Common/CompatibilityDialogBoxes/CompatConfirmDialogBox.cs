@@ -4,8 +4,6 @@ using System.Windows.Forms;
 
 using GUILibraryInterfaces.DialogBox;
 using GUILibraryInterfaces.Common.PropertyModel;
-using Zallanex.Altivar.PresentationServices.DialogBox;
-using GUILibraryInterfaces.Common.CommonTypes;
 
 namespace BelroRa.Common.CompatibilityDialogBoxes
 {

@@ -5,11 +5,9 @@ using System.Diagnostics;
 using System.IO;
 using System.Reflection;
 using System.Windows.Forms;
-using GUILibraryInterfaces.Common.CommonTypes;
 using GUILibraryInterfaces.Common.PropertyModel;
 using GUILibraryInterfaces.DialogBox;
 using Microsoft.Win32;
-using Zallanex.Altivar.PresentationServices.DialogBox;
 
 namespace BelroRa.Common.CompatibilityDialogBoxes
 {

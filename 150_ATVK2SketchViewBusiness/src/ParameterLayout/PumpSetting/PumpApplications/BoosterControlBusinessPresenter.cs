@@ -1,6 +1,8 @@
 using System;
 using CommonDtmPresenter;
 using CommonDtmPresenter.Common;
+using CommonDtmPresenter.Profile;
+using CommonDtmPresenter.UIPresenter;
 using CommonDtmShared.Common;
 using CommonParametersManager;
 using RENLAVO.FM.Architecture;

@@ -1,6 +1,8 @@
 using System;
 using System.Runtime.CompilerServices;
 using CommonDtmPresenter;
+using CommonDtmPresenter.Common;
+using CommonDtmPresenter.Profile;
 using CommonDtmShared.Common;
 using RENLAVO.FM.Architecture;
 using RENLAVO.SysDev.Architecture;
