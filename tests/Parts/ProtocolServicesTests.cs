@@ -1,5 +1,13 @@
+using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Xml.Linq;
+using ArchitectureLayer.Architecture;
+using ArchitectureLayer.Kernel;
+using ArchitectureLayer.Services;
+using Dtm.Tests.Kernel;
+using TechnologicalKernel.DtmCore;
+using CommonDtmFunctions.OfflineFdrTransfer;
 using ParametersManager.Valorizations.Configurations;
 using ParametersManager.Valorizations.Parameters;
 using Xunit;
@@ -7,14 +15,32 @@ using Xunit;
 namespace Dtm.Tests.Parts
 {
     /// <summary>The drives' protocol services: the online parameter writes of the AtsBasic (139) and ATS48Plus (013) drives.</summary>
+    [Collection("TechnoLayer.config.xml")]
     public class ProtocolServicesTests
     {
+        /// <summary>Each kernel's drive module, loaded by the applied topology, holds its part's transfer and write services.</summary>
+        [Theory]
+        [InlineData("ATS48Plus")]
+        [InlineData("AtsBasic")]
+        public void TheAppliedTopologyLoadsTheDrivesProtocolServices(string domain)
+        {
+            DtmWrapper dtm = domain == "AtsBasic" ? (DtmWrapper)new AtsBasicDtm.Kernel.AtsBasicDtmKernel() : new ATS48PlusDtm.Kernel.ATS48PlusDtmKernel();
+            ArchitectureKernel kernel = FrameStartTests.KernelOf(FrameStartTests.StartedKernel(dtm));
+            kernel.ElementsProvider.GetElement<RENLAVO.SysDev.Architecture.SystemDeviceBrick>(domain + "#SystemDeviceModule#SystemDeviceModule.DD.SystemDevice").ApplyTopology(true);
+
+            var drive = kernel.ElementsProvider.GetElement<RENLAVO.SysDev.Architecture.DeviceBrick>(domain + "#DEV#Drive#DeviceModule.DD.Device");
+            foreach (string serviceId in new[] { "UploadDevice", "DownloadDevice", "RefreshConfigurationDevice", "WriteSynchronizedParameter", "AfterConnectedMode" })
+            {
+                Assert.True(drive.SynchronousServiceExists(serviceId), serviceId);
+            }
+        }
+
         private const string Acc = "<Model id='DeviceParameters'><Configuration id='RAM'>" +
             "<Parameter id='ACC'><Attribute id='Value' type='UInt16' value='50'/><Attribute id='mbAddress' type='UInt16' value='9001'/></Parameter>" +
             "</Configuration></Model>";
 
-        /// <summary>The ATS48Plus writer reads the synchronisation state as an enumeration.</summary>
-        private const string EnumEnvironment =
+        /// <summary>The DTM synchronised with the drive (the ATS48Plus writer reads the state as an enumeration).</summary>
+        private const string Environment =
             "<Model id='Environment'><DataType id='YesNo' type='Enum' base='UInt32' defaultValue='YES'>" +
             "<Item id='NO' value='0' label='NO'/><Item id='YES' value='1' label='YES'/></DataType>" +
             "<Configuration id='ApplicativeStates'><Parameter id='Synchronized'><Attribute id='value' type='YesNo' value='YES'/></Parameter></Configuration></Model>";
@@ -26,7 +52,7 @@ namespace Dtm.Tests.Parts
 
         private static byte[] WriteData(DriveModuleKernel kernel, int length)
         {
-            byte[] request = kernel.Frames.Last(f => f[0] == 0x02);
+            byte[] request = kernel.Frames.First(f => f[0] == 0x02);
             return request.Skip(request.Length - length).ToArray();
         }
 
@@ -36,7 +62,7 @@ namespace Dtm.Tests.Parts
         {
             using (var kernel = new DriveModuleKernel(DriveModuleKernel.DeviceParameters(), Acc, string.Empty,
                        DriveModuleKernel.Services(typeof(AtsBasicProtocolServices.Write.WriteParamDriveService)),
-                       frame => frame[0] == 0x02 ? new byte[] { 0x02, 0, 2, 0, 0 } : null))
+                       frame => frame[0] == 0x02 ? new byte[] { 0x02, 0, 2, 0, 0 } : null, Environment))
             {
                 object[] result = kernel.Drive.ExecuteSynchronousDeviceService("WriteSynchronizedParameter", AccOf(kernel));
 
@@ -52,7 +78,7 @@ namespace Dtm.Tests.Parts
         {
             using (var kernel = new DriveModuleKernel(DriveModuleKernel.DeviceParameters(), Acc, string.Empty,
                        DriveModuleKernel.Services(typeof(AtsBasicProtocolServices.Write.WriteParamDriveService)),
-                       frame => frame[0] == 0x02 ? new byte[] { 0x02, 0, 2, 3, 0 } : null))
+                       frame => frame[0] == 0x02 ? new byte[] { 0x02, 0, 2, 3, 0 } : null, Environment))
             {
                 IParameter acc = AccOf(kernel);
                 acc.GetAttribute("Value").ChangeFrom(this, (ushort)80);
@@ -61,7 +87,7 @@ namespace Dtm.Tests.Parts
 
                 Assert.Equal(false, result[0]);
                 Assert.Equal(new[] { acc }, (List<IParameter>)result[1]);
-                Assert.Equal(new byte[] { 0, 80 }, WriteData(kernel, 9).Skip(4).Take(2));
+                Assert.Equal(new byte[] { 0, 80 }, WriteData(kernel, 13).Skip(4).Take(2));
                 Assert.Equal("50", acc.GetAttribute("Value").AsString());
             }
         }
@@ -72,7 +98,7 @@ namespace Dtm.Tests.Parts
         {
             using (var kernel = new DriveModuleKernel(DriveModuleKernel.DeviceParameters(), Acc, string.Empty,
                        DriveModuleKernel.Services(typeof(Ats48PlusProtocolServices.Write.WriteParamDriveService)),
-                       frame => frame[0] == 0x02 ? new byte[] { 0x02, 0, 2, 0, 0 } : null, EnumEnvironment))
+                       frame => frame[0] == 0x02 ? new byte[] { 0x02, 0, 2, 0, 0 } : null, Environment))
             {
                 object[] result = kernel.Drive.ExecuteSynchronousDeviceService("WriteSynchronizedParameter", AccOf(kernel));
 
@@ -83,6 +109,50 @@ namespace Dtm.Tests.Parts
                     .ChangeFromString(this, "NO", true);
                 kernel.Drive.ExecuteSynchronousDeviceService("WriteSynchronizedParameter", AccOf(kernel));
                 Assert.Single(kernel.Frames.Where(f => f[0] == 0x02));
+            }
+        }
+    
+        /// <summary>A drive part's parameter file body, as the test gives it.</summary>
+        private sealed class PrmTransfer : PrmFileTransferService
+        {
+            public PrmTransfer(IArchitectureElement owner, byte[] body) : base(owner)
+            {
+                Body = body;
+            }
+
+            private byte[] Body { get; }
+
+            protected override byte[] PreparePrmFileBody() => Body;
+        }
+
+        /// <summary>
+        /// The offline FDR transfer hands the frame the parameter file (the standard header, its size
+        /// field holding the body's length, then the body) as base64 download data; with no body
+        /// it fails and sends nothing.
+        /// </summary>
+        [Fact]
+        public void PrmFileTransfer_HandsTheFrameTheHeaderAndBody_AndSendsNothingWithoutABody()
+        {
+            using (var kernel = new DriveModuleKernel(DriveModuleKernel.DeviceParameters(), Acc, string.Empty, string.Empty))
+            {
+                var sent = new List<Tuple<string, string>>();
+                ((ServicesManager)kernel.Kernel.ServicesManager).ExternalServicesHandler = (id, arguments) =>
+                {
+                    sent.Add(Tuple.Create(id, (string)arguments[0]));
+                    return new object[] { true, string.Empty };
+                };
+
+                Assert.Equal(new object[] { true }, new PrmTransfer(kernel.Drive, new byte[] { 7, 8, 9 }).Execute());
+
+                Assert.Equal("OnDownloadData ", sent.Single().Item1);
+                XElement stream = XDocument.Parse(sent.Single().Item2).Descendants("Stream").Single();
+                byte[] file = Convert.FromBase64String(stream.Attribute("dataStream").Value);
+                Assert.Equal("83", stream.Attribute("dataSize").Value);
+                Assert.Equal(new byte[] { 1, 0, 0, 0, 0, 3 }, file.Skip(58).Take(6));
+                Assert.Equal(new byte[] { 7, 8, 9 }, file.Skip(80));
+
+                Assert.Equal(new object[] { false }, new PrmTransfer(kernel.Drive, null).Execute());
+                Assert.Single(sent);
             }
         }
     }
