@@ -33,7 +33,9 @@ namespace RENLAVO.FM
         eINFO = Information,  // Another name of Information.
         MSG_IN = Information, MSG_OK = Information,  // Other names of Information.
         MsgIcoWarning = Exclamation,  // Another name of Exclamation.
-        MIC_INFORMATION = Information, eInformation = Information, Err = Stop, eError = Stop, ICO_WARNING = Exclamation, eWarning = Exclamation, MsgWarning = Exclamation  // The Fortis services' names (159).
+        MIC_INFORMATION = Information, eInformation = Information, Err = Stop, eError = Stop, ICO_WARNING = Exclamation, eWarning = Exclamation, MsgWarning = Exclamation,  // The Fortis services' names (159).
+        InformationIcon = Information,  // Another name of Information (083).
+        msgIco_MsgBoxIco_Information = Information  // Another name of Information (158).
     }
 
 
@@ -70,7 +72,8 @@ namespace RENLAVO.FM
         MSGBT_OK = Ok,  // Another name of Ok.
         MsgBtYes = Yes, MsgBtYesNo = Yes,  // Other names of Yes (the default button of a Yes-No box).
         MBT_OK = Ok, BT_YES = Yes, MsgYes = Yes, MsgNo = No,  // The Fortis services' names (159).
-        btn01 = Yes, btn02 = No  // The first and second buttons of a Yes-No box (013).
+        btn01 = Yes, btn02 = No,  // The first and second buttons of a Yes-No box (013).
+        msgBt_MsgBoxBt_Ok = Ok  // Another name of Ok (158).
     }
 
 
@@ -113,7 +116,9 @@ namespace RENLAVO.FM
         OK_No = OkCancel, // A box that asks OK or no.
         Information = Ok, // An information box with the OK button.
         MsgStyleWarning = YesNo, MsgStyleError = YesNo, // Other names of YesNo: a warning or error box that asks Yes or No.
+        OkCancelButtons = OkCancel, // Another name of OkCancel (083).
         MST_MODAL = Ok, Titled = Ok, eOKCancel = OkCancel, STYLE_BT_YESNO = YesNo, MsgYesNo = YesNo, // The Fortis services' names (159).
-        STYLE_BT_DEFAULT2 = 0 // The Fortis services' flag for the second button as default: it adds no button, the default button is the MsgBt given.
+        STYLE_BT_DEFAULT2 = 0, // The Fortis services' flag for the second button as default: it adds no button, the default button is the MsgBt given.
+        msgStyle_MsgBoxStyle_System = Ok // A system-modal box with the OK button (158).
     }
 }

@@ -23,6 +23,7 @@ namespace ArchitectureLayer
         private const string ModulesConfigurationPath = @"data\{0}\modules.config.xml";
         private const string DomainAttribute = "domain";
         private const string ErrorEvent = "KI_ErrorOccured";
+        private const string ComRequestService = "ComRequest";
 
         private ITechnoLayer technoLayer;
         private IFilesManager filesManager;
@@ -48,7 +49,7 @@ namespace ArchitectureLayer
             ServicesManager services = (ServicesManager)kernel.ServicesManager;
             services.ErrorNotified += OnErrorNotified;
             services.EventNotified += technoLayer.OnEvent;
-            services.ExternalServicesHandler = technoLayer.ExecuteExternalService;
+            services.ExternalServicesHandler = ExecuteExternalService;
             try
             {
                 LoadModules(null);
@@ -89,6 +90,20 @@ namespace ArchitectureLayer
                 kernel.LoadModules(modulesConfigurationPath, savedData);
             }
             kernel.Start();
+        }
+
+        /// <summary>
+        /// The services the frame provides: a communication request (one XML text) runs through the
+        /// technological layer's text overload, which hands it to the active protocol; the others
+        /// through its object overload.
+        /// </summary>
+        private object[] ExecuteExternalService(string serviceId, object[] arguments)
+        {
+            if (serviceId == ComRequestService && arguments != null && arguments.Length == 1 && arguments[0] is string)
+            {
+                return new object[] { technoLayer.ExecuteExternalService(serviceId, (string)arguments[0]) };
+            }
+            return technoLayer.ExecuteExternalService(serviceId, arguments);
         }
 
         private void OnErrorNotified(ErrorLevel errorLevel, string message)

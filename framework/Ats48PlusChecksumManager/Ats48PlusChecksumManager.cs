@@ -1,14 +1,15 @@
 using System.Collections.Generic;
+using CommonDtmShared.Common;
 
 namespace Ats48PlusChecksumManager
 {
     /// <summary>
     /// The SHA-256 hashes accepted for the zip tool (minizip.exe) the ATS48Plus DTM runs to pack
-    /// and unpack configuration packages. No build of that tool comes with this code, so no hash
-    /// is listed and every check refuses the file.
+    /// and unpack configuration packages: that of the file this build ships (EngineFileHashes), so
+    /// a changed file fails the check.
     /// </summary>
     public static class Ats48PlusChecksumManager
     {
-        public static List<byte[]> PossibleExeHashKeys = new List<byte[]>();
+        public static List<byte[]> PossibleExeHashKeys = EngineFileHashes.Of("minizip.exe");
     }
 }

@@ -5,9 +5,8 @@ namespace AtsBasicChecksumManager
 {
     /// <summary>
     /// The SHA-256 hashes accepted for the native files the AtsBasic DTM loads or runs: the
-    /// parameter library (G), its wrapper (W) and the zip tool (Exe). G and W are those of the
-    /// parameter engine files this build ships (EngineFileHashes); no zip tool is shipped, so no
-    /// Exe hash is listed and that check refuses the file.
+    /// parameter library (G), its wrapper (W) and the zip tool (Exe): those of the parameter
+    /// engine files and of the zip tool this build ships (EngineFileHashes).
     /// </summary>
     public static class AtsBasicChecksumManager
     {
@@ -15,6 +14,6 @@ namespace AtsBasicChecksumManager
 
         public static List<byte[]> PossibleWHashKeys = EngineFileHashes.Of("AtlasWrapper.dll");
 
-        public static List<byte[]> PossibleExeHashKeys = new List<byte[]>();
+        public static List<byte[]> PossibleExeHashKeys = EngineFileHashes.Of("minizip.exe");
     }
 }

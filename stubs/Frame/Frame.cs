@@ -5,10 +5,14 @@
 // saved data in a property bag file, and hands Import and Export a stream over a file:
 //
 //   Frame.exe ATS48PlusDtmKernel|AtsBasicDtmKernel [--seconds N] [--load FILE] [--import FILE] [--save FILE] [--export FILE] [--compare FILE]
+//             [--device HOST:PORT [--online connect|upload|download|compare] [--write ITEM=VALUE]]
 //
 // --load starts the DTM from a property bag file (instead of InitNew), --import imports a file into
 // the new DTM, --save writes the DTM's property bag to a file, --export exports its data set, and
 // --compare loads a second DTM of the same kind from a property bag file and compares the two.
+// --device sets the DTM's communication (a Modbus TCP channel to the device at HOST:PORT), which
+// takes it online; --online then runs the Connect function, an upload, a download or an online
+// compare, --write writes an item of the DTM's item list, and the communication is released.
 // The window closes after N seconds (3 by default; 0 keeps it open until it is closed).
 using System;
 using System.Collections.Generic;
@@ -16,6 +20,7 @@ using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Runtime.InteropServices;
+using System.Security;
 using System.Windows.Forms;
 using System.Xml;
 using ATS48PlusDtm.Kernel;
@@ -44,10 +49,10 @@ namespace Frame
                 options[args[index].Substring(2)] = args[index + 1];
             }
             int seconds = 3;
-            if (args.Length < 1 || args.Length != 1 + 2 * options.Count || options.Keys.Except(new[] { "seconds", "load", "import", "save", "export", "compare" }).Any()
+            if (args.Length < 1 || args.Length != 1 + 2 * options.Count || options.Keys.Except(new[] { "seconds", "load", "import", "save", "export", "compare", "device", "online", "write" }).Any()
                 || (options.ContainsKey("seconds") && !int.TryParse(options["seconds"], out seconds)))
             {
-                Console.Error.WriteLine("Usage: Frame.exe ATS48PlusDtmKernel|AtsBasicDtmKernel [--seconds N] [--load FILE] [--import FILE] [--save FILE] [--export FILE] [--compare FILE]");
+                Console.Error.WriteLine("Usage: Frame.exe ATS48PlusDtmKernel|AtsBasicDtmKernel [--seconds N] [--load FILE] [--import FILE] [--save FILE] [--export FILE] [--compare FILE] [--device HOST:PORT [--online connect|upload|download|compare] [--write ITEM=VALUE]]");
                 return 2;
             }
             DtmWrapper kernel = CreateKernel(args[0]);
@@ -177,6 +182,10 @@ namespace Frame
             {
                 return 1;
             }
+            if (options.ContainsKey("device") && !RunOnline(kernel, options))
+            {
+                return 1;
+            }
             if (options.ContainsKey("save"))
             {
                 SaveDtm(kernel).SaveTo(options["save"]);
@@ -206,6 +215,66 @@ namespace Frame
                 ShowMainControl(kernel, main.GetAttribute("functionId"), seconds);
             }
             return 0;
+        }
+
+        /// <summary>
+        /// Sets the DTM's communication to the device (it goes online), runs the online job and the
+        /// item write asked for, and releases the communication; false when one of them fails.
+        /// </summary>
+        public bool RunOnline(DtmWrapper kernel, Dictionary<string, string> options)
+        {
+            string[] address = options["device"].Split(':');
+            if (!Report("Connect to " + options["device"], kernel.SetCommunication(new FrameCommunication(address[0], int.Parse(address[1], CultureInfo.InvariantCulture)))))
+            {
+                return false;
+            }
+            bool done = true;
+            switch (options.ContainsKey("online") ? options["online"] : null)
+            {
+                case "connect":
+                    done = Report("Connect function", kernel.InvokeFunctionRequest("connect", "<FDT><FDTFunctionCall xmlns:func=\"" + FunctionsNamespace + "\" func:functionId=\"Connect\" /></FDT>") && Finished("connect"));
+                    break;
+                case "upload":
+                    done = Report("Upload", kernel.UploadRequest("upload", string.Empty) && Finished("upload"));
+                    break;
+                case "download":
+                    done = Report("Download", kernel.DownloadRequest("download", string.Empty) && Finished("download"));
+                    break;
+                case "compare":
+                    Console.WriteLine("Online compare: " + kernel.Compare());
+                    break;
+            }
+            if (done && options.ContainsKey("write"))
+            {
+                string[] item = options["write"].Split(new[] { '=' }, 2);
+                Console.WriteLine("Written: " + kernel.Write("<DtmItemList><DtmItem idRef=\"" + SecurityElement.Escape(item[0]) + "\" value=\"" + SecurityElement.Escape(item[1]) + "\" /></DtmItemList>"));
+            }
+            kernel.PrepareToReleaseCommunication();
+            return Report("Release of the communication", kernel.ReleaseCommunication()) && done;
+        }
+
+        /// <summary>The outcomes the DTM reported of the frame's invoked jobs, by invoke id.</summary>
+        private readonly Dictionary<string, bool> finished = new Dictionary<string, bool>();
+
+        /// <summary>Waits for the DTM to report the end of the job (a minute at most); true when it succeeded.</summary>
+        private bool Finished(string invokeId)
+        {
+            lock (finished)
+            {
+                while (!finished.ContainsKey(invokeId) && System.Threading.Monitor.Wait(finished, 60000))
+                {
+                }
+                return finished.TryGetValue(invokeId, out bool success) && finished.Remove(invokeId) && success;
+            }
+        }
+
+        private void OnFinished(string invokeId, bool success)
+        {
+            lock (finished)
+            {
+                finished[invokeId] = success;
+                System.Threading.Monitor.PulseAll(finished);
+            }
         }
 
         /// <summary>Creates the kernel's main control (the class of its ActiveX ProgId) for the function and shows it.</summary>
@@ -269,21 +338,15 @@ namespace Frame
         {
         }
 
-        public void OnInvokedFunctionFinished(string invokeId, bool success)
-        {
-        }
+        public void OnInvokedFunctionFinished(string invokeId, bool success) => OnFinished(invokeId, success);
 
         public void OnApplicationClosed(string invokeId)
         {
         }
 
-        public void OnUploadFinished(string invokeId, bool success)
-        {
-        }
+        public void OnUploadFinished(string invokeId, bool success) => OnFinished(invokeId, success);
 
-        public void OnDownloadFinished(string invokeId, bool success)
-        {
-        }
+        public void OnDownloadFinished(string invokeId, bool success) => OnFinished(invokeId, success);
 
         #endregion
     }

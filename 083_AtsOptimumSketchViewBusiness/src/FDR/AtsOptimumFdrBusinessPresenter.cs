@@ -101,7 +101,7 @@ namespace AtsOptimumSketchViewBusiness.FDR
                {
                   fdrActionResult = CheckFdrActionCompletion();
 
-                  if (!IsDtmOnline() || fdrActionResult)
+                  if (!IsOnline || fdrActionResult)
                   {
                      break;
                   }
@@ -142,7 +142,7 @@ namespace AtsOptimumSketchViewBusiness.FDR
                // GetParamAddress order.
                if (op_res != null && op_res.Length >= 2 && (op_res[0] is Boolean res) && res)
                {
-                  var read_result = op_res[1] as DriveTransportTypes.eReadWriteParam[];
+                  var read_result = op_res[1] as DriveTransportTypes.ReadParamResult[];
                   if (read_result != null && read_result.Length >= 1)
                   {
                      var status = read_result[0].value;

@@ -12,7 +12,7 @@ using ParametersManager.Valorizations.Model;
 using ParametersManager.Valorizations.Parameters;
 using UIMessagesLibrary;
 using ParametersManager.Valorizations.Configurations;
-using FunctionService = RENLAVO.SysDev.Device.FunctionService;
+using FunctionService = ArchitectureLayer.Architecture.FunctionService;
 
 namespace LanlaRix.Diagnostics
 {

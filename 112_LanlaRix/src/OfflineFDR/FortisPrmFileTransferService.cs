@@ -7,6 +7,7 @@ using System.Text;
 using System.Windows.Forms;
 using ArchitectureLayer.Architecture;
 using CommonDtmShared.Common;
+using CommonDtmShared.FactorySettings;
 using CommonDtmFunctions.OfflineFdrTransfer;
 using CommonDtmShared;
 using CommonParameterTemplates;
@@ -424,7 +425,7 @@ namespace LanlaRix.OfflineFDR
                 }
                 // The manifest is added last, so it comes after every other entry when Conf.pck is
                 // serialised in dictionary order.
-                byte[] manifestTag = Properties.Resource.MANIFEST;
+                byte[] manifestTag = CommonDtmFunctions.Properties.Resource.MANIFEST;
                 //Add Manifest at last
                 this._dictionaryOfFileNameAndData.Add("MANIFEST.MF", manifestTag);
             }
@@ -453,9 +454,9 @@ namespace LanlaRix.OfflineFDR
             string temporaryPath = null;
             // Without a kernel, no temp folder or minizip path is set and no error is flagged. The
             // code below then runs with a null temporaryPath.
-            if (((ArchitectureElement)_deviceBrick).Kernel != null)
+            if (((Brick)_deviceBrick).Kernel != null)
             {
-                string platformBinPath = ((ArchitectureElement)_deviceBrick).Kernel.GetFullAbsoluteBinPath(string.Empty);
+                string platformBinPath = ((Brick)_deviceBrick).Kernel.GetFullAbsoluteBinPath(string.Empty);
                 #region "Create temporary folder"
                 try
                 {

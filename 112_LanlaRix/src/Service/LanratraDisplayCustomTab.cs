@@ -22,7 +22,7 @@ namespace LanlaRix.Service
         private IAttribute family;
         private SystemDeviceBrick sysDevice;
         private IDeviceBrick deviceBrick;
-        private LanratraParametersManagerPort pmPort;
+        private FortisParametersManagerPort pmPort;
         private const string APMLSTD = "APMLStandard";
         public LanratraDisplayCustomTab(IArchitectureElement serviceOwner) : base(serviceOwner)
         {
@@ -30,7 +30,7 @@ namespace LanlaRix.Service
             // access, so a non-device owner leaves the service inert.
             deviceBrick = serviceOwner as DeviceBrick;
             sysDevice = deviceBrick?.ParentDevice as SystemDeviceBrick;
-            pmPort = deviceBrick?.ParametersManager as LanratraParametersManagerPort;
+            pmPort = deviceBrick?.ParametersManager as FortisParametersManagerPort;
         }
 
         protected override object[] DoExecute(params object[] arguments)

@@ -10,6 +10,7 @@ using ParametersManager.Valorizations.Attributes;
 using ParametersManager.Valorizations.Model;
 using ParametersManager.Valorizations.Parameters;
 using BelroRa.Common.CompatibilityDialogBoxes;
+using CommonDtmServices.BaseTransferService.Utilities;
 using ArchitectureLayer.Architecture;
 using ParametersManager.Architecture;
 using ParametersManager.Valorizations.Configurations;
@@ -299,7 +300,7 @@ namespace BelroRa.Common
        
         public bool ShowQuestionBox()
         {
-            BelroRa.Common.CompatibilityDialogBoxes.DialogBoxUtility.DialogBoxStyle style = BelroRa.Common.CompatibilityDialogBoxes.DialogBoxUtility.DialogBoxStyle.OK;
+            DialogBoxUtility.DialogBoxStyle style = DialogBoxUtility.DialogBoxStyle.OK;
             IList<string> data = new List<string>();
 
             // Both results are discarded. The calls only look up and cache provider, ramConf and

@@ -13,6 +13,7 @@ using System.Globalization;
 using ParametersManager.Descriptors.DataTypes;
 using ParametersManager.Valorizations;
 using ParametersManager.Services;
+using Attribute = ParametersManager.Valorizations.Attributes.Attribute;
 
 namespace BelroRa.Common
 {

@@ -4,6 +4,7 @@ using ArchitectureLayer.Architecture;
 using ArchitectureLayer.Architecture.Attributes;
 using ArchitectureLayer.Services;
 using CommonDtmShared;
+using CommonDtmShared.CommonEnums;
 using RENLAVO.ProtMgr.Architecture;
 using RENLAVO.SysDev.Architecture;
 using KernelInterfaces.Architecture;

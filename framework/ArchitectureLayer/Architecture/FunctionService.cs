@@ -18,12 +18,15 @@ namespace ArchitectureLayer.Architecture
         protected FunctionService(string functionModelId, string serviceId, IArchitectureElement serviceOwner)
             : base(serviceId, serviceOwner as IServiceOwner)
         {
-            FunctionModelId = functionModelId;
+            this.functionModelId = functionModelId;
             deviceBrick = serviceOwner as IServiceOwner;
         }
 
+        /// <summary>Id of the function in its functions model; a derived service may set it (112).</summary>
+        protected string functionModelId;
+
         /// <summary>Id of the function in its functions model.</summary>
-        public string FunctionModelId { get; private set; }
+        public string FunctionModelId => functionModelId;
 
         /// <summary>The base accepts the run when the owner is attached to a kernel.</summary>
         public override bool BeforeRun(params object[] arguments)

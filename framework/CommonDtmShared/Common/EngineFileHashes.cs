@@ -6,7 +6,8 @@ namespace CommonDtmShared.Common
 {
     /// <summary>
     /// The SHA-256 of the parameter engine files this build ships beside the binaries (the wrapper
-    /// libraries and device descriptions of stubs/ParameterEngine), by file name. The build
+    /// libraries and device descriptions of stubs/ParameterEngine) and of its zip tool
+    /// (minizip.exe), by file name. The build
     /// computes them into EngineFileHashes.g.cs, so a changed or unknown file matches none.
     /// </summary>
     public static partial class EngineFileHashes

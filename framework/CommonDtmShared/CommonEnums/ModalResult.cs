@@ -4,6 +4,7 @@ namespace CommonDtmShared.CommonEnums
     public enum ModalResult
     {
         Success,
-        Cancel
+        Cancel,
+        OK = Success // Another name of Success (158).
     }
 }

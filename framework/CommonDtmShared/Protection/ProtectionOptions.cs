@@ -15,7 +15,9 @@ namespace CommonDtmShared.Protection
             OPEN = 0,
             USER = 1,
             EXPERT = 2,
-            LOCKED = EXPERT
+            LOCKED = EXPERT,
+            DRIVE_IN_CLEAR_MODE = USER, // The Fortis services' names (158): protected and open, or locked.
+            DRIVE_IN_LOCKED_MODE = LOCKED
         }
 
         public short Psst { get; set; }

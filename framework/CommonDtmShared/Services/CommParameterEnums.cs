@@ -7,7 +7,8 @@ namespace CommonDtmShared.Services
         public enum PasswordLevel
         {
             LvStandard,
-            LvExpertority
+            LvExpertority,
+            Export // The level that opens the APM module tab of a Fortis drive (112).
         }
     }
 }

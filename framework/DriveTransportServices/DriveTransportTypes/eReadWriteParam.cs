@@ -13,6 +13,7 @@ namespace DriveTransportServices.DriveTransportTypes
         READWRITE_SUCCESSFULL = OK, // Another name of OK (the Fortis services).
         RW_NO_ERROR = OK, // Another name of OK (the Fortis services).
         ALL_OK = OK, // Another name of OK (the Fortis services).
-        SUCCESS = OK // Another name of OK (the ATS48Plus protocol services).
+        SUCCESS = OK, // Another name of OK (the ATS48Plus protocol services).
+        ok = OK // Another name of OK (the Fortis write service, 158).
     }
 }

@@ -28,6 +28,12 @@ namespace DriveTransportServices.DriveTransportTypes
         BYTE = UINT16,
         READ_WRITE = UINT16,
         eFormat16 = UINT16,
-        REAL32 = UINT32
+        REAL32 = UINT32,
+        // The Fortis write service's names (158): a byte or a 16-bit value takes one word, a 32-bit
+        // one two, and the widest (its CMI command) two, as 149 writes CMI.
+        SingleByte = UINT16,
+        DoubleByte = UINT16,
+        FourByte = UINT32,
+        EightByte = INT32
     }
 }

@@ -32,7 +32,7 @@ namespace BelroRa.Common.CompatibilityDialogBoxes
             this.question = new System.Windows.Forms.Label();
             this.confirmationLabel = new System.Windows.Forms.Label();
             this.resultPictureBox = new System.Windows.Forms.PictureBox();
-            this.commandBar = new BelroRa.Common.CompatibilityDialogBoxes.CompatibilityCommandBar();
+            this.commandBar = new CommonDtmServices.BaseTransferService.Dialogs.CompatibilityCommandBar();
             ((System.ComponentModel.ISupportInitialize)(this.resultPictureBox)).BeginInit();
             this.SuspendLayout();
             // 
@@ -59,7 +59,7 @@ namespace BelroRa.Common.CompatibilityDialogBoxes
             // commandBar
             // 
             this.commandBar.BackColor = System.Drawing.SystemColors.Control;
-            this.commandBar.DialogBoxStyle = GUILibraryInterfaces.DialogBox.DialogBoxUtility.DialogBoxStyle.OK;
+            this.commandBar.DialogBoxStyle = CommonDtmServices.BaseTransferService.Utilities.DialogBoxUtility.DialogBoxStyle.OK;
             resources.ApplyResources(this.commandBar, "commandBar");
             this.commandBar.Name = "commandBar";
             // 
@@ -91,7 +91,7 @@ namespace BelroRa.Common.CompatibilityDialogBoxes
         #endregion
 
 
-        protected CompatibilityCommandBar commandBar;
+        protected CommonDtmServices.BaseTransferService.Dialogs.CompatibilityCommandBar commandBar;
         private System.Windows.Forms.Label question;
         private System.Windows.Forms.Label confirmationLabel;
         private System.Windows.Forms.PictureBox resultPictureBox;

@@ -3,6 +3,8 @@ using System.ComponentModel;
 using System.Windows.Forms;
 
 using GUILibraryInterfaces.DialogBox;
+using CommonDtmServices.BaseTransferService.Dialogs;
+using CommonDtmServices.BaseTransferService.Utilities;
 using GUILibraryInterfaces.Common.PropertyModel;
 
 namespace BelroRa.Common.CompatibilityDialogBoxes

@@ -35,7 +35,7 @@ namespace BelroRa.Common.CompatibilityDialogBoxes
             this.lnkLabelLimitation = new System.Windows.Forms.LinkLabel();
             this.lblHeading = new System.Windows.Forms.Label();
             this.lblMessage = new System.Windows.Forms.Label();
-            this.commandBar = new BelroRa.Common.CompatibilityDialogBoxes.CompatibilityCommandBar();
+            this.commandBar = new CommonDtmServices.BaseTransferService.Dialogs.CompatibilityCommandBar();
             ((System.ComponentModel.ISupportInitialize)(this.resultPictureBox)).BeginInit();
             this.SuspendLayout();
             // 
@@ -67,7 +67,7 @@ namespace BelroRa.Common.CompatibilityDialogBoxes
             // commandBar
             // 
             this.commandBar.BackColor = System.Drawing.SystemColors.Control;
-            this.commandBar.DialogBoxStyle = GUILibraryInterfaces.DialogBox.DialogBoxUtility.DialogBoxStyle.OK;
+            this.commandBar.DialogBoxStyle = CommonDtmServices.BaseTransferService.Utilities.DialogBoxUtility.DialogBoxStyle.OK;
             resources.ApplyResources(this.commandBar, "commandBar");
             this.commandBar.Name = "commandBar";
             // 
@@ -102,6 +102,6 @@ namespace BelroRa.Common.CompatibilityDialogBoxes
         private System.Windows.Forms.LinkLabel lnkLabelLimitation;
         private System.Windows.Forms.Label lblHeading;
         private System.Windows.Forms.Label lblMessage;
-        protected CompatibilityCommandBar commandBar;
+        protected CommonDtmServices.BaseTransferService.Dialogs.CompatibilityCommandBar commandBar;
     }
 }

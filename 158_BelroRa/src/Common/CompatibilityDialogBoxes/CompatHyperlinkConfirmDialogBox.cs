@@ -7,6 +7,8 @@ using System.Reflection;
 using System.Windows.Forms;
 using GUILibraryInterfaces.Common.PropertyModel;
 using GUILibraryInterfaces.DialogBox;
+using CommonDtmServices.BaseTransferService.Dialogs;
+using CommonDtmServices.BaseTransferService.Utilities;
 using Microsoft.Win32;
 
 namespace BelroRa.Common.CompatibilityDialogBoxes

@@ -11,7 +11,9 @@ namespace CommonDtmPresenter.Ethernet.Settings
     /// configuration to the FDR server or restores it from there (PerformAction
     /// "PushConfiguration" or "RestoreConfiguration"; result: whether the drive did it), the
     /// panel asks whether these buttons are enabled (GetInfo "PushRestoreAlwaysEnabled") and the
-    /// status or error text of the last action (GetInfo "FdrStatusOrError").
+    /// status or error text of the last action (GetInfo "FdrStatusOrError"), the configuration
+    /// holding the FDR settings (GetInfo "FdrConfiguration") and how the port gets its IP address
+    /// (GetInfo "IpMode", displayed).
     /// </summary>
     public class FDRBusinessPresenter : SketchViewBaseBusinessPresenter
     {
@@ -45,6 +47,18 @@ namespace CommonDtmPresenter.Ethernet.Settings
         public virtual bool GetPushRestoreButtonState()
         {
             return IsOnline;
+        }
+
+        /// <summary>The configuration of the drive's model holding the FDR settings.</summary>
+        protected virtual string GetConfigurationName()
+        {
+            return "BasicFDRConfiguration";
+        }
+
+        /// <summary>The drive's parameter telling how the port gets its IP address (FDR needs it served).</summary>
+        protected virtual string GetDhcpParameterId()
+        {
+            return "IM00";
         }
 
         /// <summary>The device file holding the FDR diagnostics.</summary>
@@ -88,6 +102,10 @@ namespace CommonDtmPresenter.Ethernet.Settings
                     return new GetInfoRsp(panelId) { InfoId = infoId, Value = GetPushRestoreButtonState() };
                 case "FdrStatusOrError":
                     return new GetInfoRsp(panelId) { InfoId = infoId, Value = _fdrStatusOrError };
+                case "FdrConfiguration":
+                    return new GetInfoRsp(panelId) { InfoId = infoId, Value = GetConfigurationName() };
+                case "IpMode":
+                    return new GetInfoRsp(panelId) { InfoId = infoId, Value = _devicePm?.parameterManagerPort?.GetAttribute("MDL#DeviceParameters|CFG#RAM|PRM#" + GetDhcpParameterId() + "|ATB#Value")?.AsDisplayedValue() };
                 default:
                     return base.GetInfoIdValue(infoId);
             }

@@ -16,7 +16,9 @@ namespace CommonDtmPresenter.Ethernet.Settings
     /// "FallbackMode", "EthernetProfile": displayed values; "EthernetProfiles": the profiles the
     /// drive offers) and sets them (SetInfo with the same ids: a displayed value); a profile the
     /// user picks (PerformAction, the profile as action id) is refused unless the drive's
-    /// presenter takes it.
+    /// presenter takes it. Where the drive names them, the Modbus TCP I/O profile and the profile
+    /// and EtherNet/IP profile information are read and set the same way ("ModbusTcpIoProfile",
+    /// "ProfileInfo", "EIPInfo"); a "{0}" in their paths stands for the I/O scanning configuration.
     /// </summary>
     public class ProtocolsDriveProfilesBasePresenter : SketchViewBaseBusinessPresenter
     {
@@ -27,12 +29,31 @@ namespace CommonDtmPresenter.Ethernet.Settings
         private IAttribute holdupTime;
         private IAttribute fallbackMode;
         private IAttribute ethernetProfile;
+        private IAttribute modbusTcpioProfile;
+        private IAttribute profileInfo;
+        private IAttribute eipInfo;
+
+        /// <summary>The drive's page asks the least and greatest hold-up time with these ids.</summary>
+        protected const string TOutMinValue = "TOutMinValue";
+        protected const string TOutMaxValue = "TOutMaxValue";
 
         protected virtual string HoldupTimePath => null;
 
         protected virtual string EthernetProfilePath => null;
 
         protected virtual string FallbackModeParameterValuePath => null;
+
+        protected virtual string ModbusTcpioProfilePath => null;
+
+        protected virtual string ProfileInfoPath => null;
+
+        protected virtual string EIPInfoPath => null;
+
+        /// <summary>The configuration of the drive's model holding the I/O scanning.</summary>
+        public virtual string GetIOScanningConfiguration()
+        {
+            return "IOScanningConfiguration";
+        }
 
         /// <summary>The drive's parameter model.</summary>
         protected ParametersManagerBrick DevicePm { get; private set; }
@@ -59,6 +80,9 @@ namespace CommonDtmPresenter.Ethernet.Settings
             holdupTime = HoldupTimePath == null ? null : port?.GetAttribute(HoldupTimePath);
             fallbackMode = FallbackModeParameterValuePath == null ? null : port?.GetAttribute(FallbackModeParameterValuePath);
             ethernetProfile = EthernetProfilePath == null ? null : port?.GetAttribute(EthernetProfilePath);
+            modbusTcpioProfile = ModbusTcpioProfilePath == null ? null : port?.GetAttribute(string.Format(ModbusTcpioProfilePath, GetIOScanningConfiguration()));
+            profileInfo = ProfileInfoPath == null ? null : port?.GetAttribute(string.Format(ProfileInfoPath, GetIOScanningConfiguration()));
+            eipInfo = EIPInfoPath == null ? null : port?.GetAttribute(string.Format(EIPInfoPath, GetIOScanningConfiguration()));
         }
 
         /// <summary>Gives the drive's I/O parameters the values of the chosen profile; the drive's presenter knows them.</summary>
@@ -101,6 +125,12 @@ namespace CommonDtmPresenter.Ethernet.Settings
                     return fallbackMode;
                 case "EthernetProfile":
                     return ethernetProfile;
+                case "ModbusTcpIoProfile":
+                    return modbusTcpioProfile;
+                case "ProfileInfo":
+                    return profileInfo;
+                case "EIPInfo":
+                    return eipInfo;
                 default:
                     return null;
             }
