@@ -74,7 +74,7 @@ namespace Dtm.Tests.Kernel
         }
 
         [Fact]
-        public void TagAndGuiLabelTheFrameGives_AreKeptByTheDtm()
+        public void TagGuiLabelAndControlParameters_AreAnsweredByTheDtm()
         {
             DtmWrapper kernel = new ATS48PlusDtmKernel();
             Assert.NotNull(new global::Frame.Frame().StartDtm(kernel));
@@ -85,6 +85,9 @@ namespace Dtm.Tests.Kernel
             ArchitectureLayer.Kernel.ArchitectureKernel architecture = KernelOf(kernel);
             Assert.Equal("Pump 1", architecture.ServicesManager.ExecuteInternalService("GetDtmTag", string.Empty)[0]);
             Assert.Equal("Line 2", architecture.ElementsProvider.GetElement<DevicesDomain.DeviceServicesBrick>("ATS48Plus#SystemDeviceModule#SystemDeviceModule.CD.DeviceServices").SystemGuiLabel);
+            kernel.GetControlParameters(string.Empty, out string controlParameters, out bool answered);
+            Assert.True(answered);
+            Assert.Contains("CetControlParameters", controlParameters);
         }
     }
 }

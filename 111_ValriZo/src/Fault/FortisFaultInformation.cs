@@ -2,6 +2,7 @@ using System;
 using ArchitectureLayer.Services;
 using RENLAVO.SysDev.Architecture;
 using ValriZo.Common;
+using FortisParameterEnums = BelroRa.Connect.LanratraParameterEnums;
 using ParametersManager.Architecture;
 using ParametersManager.Valorizations.Attributes;
 using Convert = System.Convert;

@@ -19,10 +19,10 @@ using Operate.MonitoringServices;
 using ReadObjectResult = DriveTransportServices.DriveTransportTypes.ReadObjectResult;
 using ReadParamResult = DriveTransportServices.DriveTransportTypes.ReadParamResult;
 using eReadWriteParam = DriveTransportServices.DriveTransportTypes.eReadWriteParam;
-using CSL_PARAMETER_VALUES = ValriZo.Common.FortisParameterEnums.CSL_PARAMETER_VALUES;
-using PSL_PARAMETER_VALUES = ValriZo.Common.FortisParameterEnums.PSL_PARAMETER_VALUES;
-using CSA_PARAMETER_VALUES = ValriZo.Common.FortisParameterEnums.CSA_PARAMETER_VALUES;
-using PSA_PARAMETER_VALUES = ValriZo.Common.FortisParameterEnums.PSA_PARAMETER_VALUES;
+using CSL_PARAMETER_VALUES = BelroRa.Connect.LanratraParameterEnums.CSL_PARAMETER_VALUES;
+using PSL_PARAMETER_VALUES = BelroRa.Connect.LanratraParameterEnums.PSL_PARAMETER_VALUES;
+using CSA_PARAMETER_VALUES = BelroRa.Connect.LanratraParameterEnums.CSA_PARAMETER_VALUES;
+using PSA_PARAMETER_VALUES = BelroRa.Connect.LanratraParameterEnums.PSA_PARAMETER_VALUES;
 using CommonDtmServices.Update;
 
 namespace ValriZo.Operate

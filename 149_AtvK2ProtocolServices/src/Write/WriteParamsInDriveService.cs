@@ -10,6 +10,7 @@ using ParametersManager.Valorizations.Attributes;
 using ParametersManager.Valorizations.Attributes.Enum;
 using ParametersManager.Valorizations.Attributes.Mixed;
 using ParametersManager.Valorizations.Parameters;
+using WriteParamHelpers = AtsBasicProtocolServices.Write.WriteParamHelpers;
 
 namespace AtvK2ProtocolServices.Write
 {
