@@ -119,6 +119,7 @@ namespace RENLAVO.FM
         OkCancelButtons = OkCancel, // Another name of OkCancel (083).
         MST_MODAL = Ok, Titled = Ok, eOKCancel = OkCancel, STYLE_BT_YESNO = YesNo, MsgYesNo = YesNo, // The Fortis services' names (159).
         STYLE_BT_DEFAULT2 = 0, // The Fortis services' flag for the second button as default: it adds no button, the default button is the MsgBt given.
-        msgStyle_MsgBoxStyle_System = Ok // A system-modal box with the OK button (158).
+        msgStyle_MsgBoxStyle_System = Ok, // A system-modal box with the OK button (158).
+        vbYesNo = YesNo, vbQuestion = 0 // The Fortis topology presenter's names (115): vbQuestion asks for the question icon and adds no button.
     }
 }

@@ -40,22 +40,25 @@ namespace Dtm.Tests.Kernel
             Assert.Equal("4", DriveParameter(imported, "HMIS").AsString());
         }
 
-        [Fact]
-        public void Compare_ReportsAChangedValueAndNoneWhenNothingChanged_AndVerifyRefusesAValueOutOfRange()
+        [Theory]
+        [InlineData(typeof(ATS48PlusDtmKernel), "NSM")]
+        [InlineData(typeof(AtsBasicDtmKernel), "R1")]
+        public void Compare_ReportsAChangedValueAndNoneWhenNothingChanged_AndVerifyRefusesAValueOutOfRange(System.Type kernelType, string mnemonic)
         {
             global::Frame.Frame frame = new global::Frame.Frame();
-            DtmWrapper kernel = DtmWithItsDrive(frame, new ATS48PlusDtmKernel());
-            DtmWrapper other = DtmWithItsDrive(frame, new ATS48PlusDtmKernel());
+            DtmWrapper kernel = DtmWithItsDrive(frame, (DtmWrapper)System.Activator.CreateInstance(kernelType));
+            DtmWrapper other = DtmWithItsDrive(frame, (DtmWrapper)System.Activator.CreateInstance(kernelType));
 
             Assert.Equal(new[] { true, true }, frame.CompareDtms(kernel, other));
-            Assert.True(DriveParameter(other, "NSM").ChangeFromString(this, "7", true));
+            Assert.True(DriveParameter(other, mnemonic).ChangeFromString(this, "7", true));
             Assert.Equal(new[] { false, true }, frame.CompareDtms(kernel, other));
-            Assert.Equal("7", KernelOf(kernel).ElementsProvider.GetElement<global::ParametersManager.Architecture.ParametersManagerBrick>("ATS48Plus#DEV#Drive#DeviceModule.CD.ParameterModel")
-                .parameterManagerPort.GetAttribute("MDL#DeviceParameters|CFG#RAM|PRM#NSM|ATB#CompareValue").AsString());
+            Assert.Equal("7", KernelOf(kernel).ElementsProvider.GetElement<global::ParametersManager.Architecture.ParametersManagerBrick>(KernelOf(kernel).DomainId + "#DEV#Drive#DeviceModule.CD.ParameterModel")
+                .parameterManagerPort.GetAttribute("MDL#DeviceParameters|CFG#RAM|PRM#" + mnemonic + "|ATB#CompareValue").AsString());
 
-            // This DTM's NSM takes 0 to 5 only: the other's 7 does not fit it.
-            ((Attribute)DriveParameter(kernel, "NSM")).UpdateRange("+[0;5]");
-            Assert.Equal(new[] { false, false }, frame.CompareDtms(kernel, other));
+            // This DTM's parameter takes 0 to 5 only (where its manager checks ranges): the other's 7 does not fit it.
+            Attribute value = (Attribute)DriveParameter(kernel, mnemonic);
+            value.UpdateRange("+[0;5]");
+            Assert.Equal(new[] { false, !value.Range.CheckRangeEnabled }, frame.CompareDtms(kernel, other));
         }
 
         [Fact]

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Xml;
 using KernelInterfaces;
+using KernelInterfaces.Techno;
 using UIMessagesLibrary;
 using UIMessagesLibrary.UISpecificMessages;
 using ParametersManager.Valorizations.Attributes;

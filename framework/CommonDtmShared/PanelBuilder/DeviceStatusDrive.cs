@@ -11,6 +11,7 @@ namespace CommonDtmShared.PanelBuilder
         StArchived,
         StReference,
         StToApply,
-        StNotApplied
+        StNotApplied,
+        ST_NONCONNECTED // No drive connected: the status the information screen shows while not synchronized (115).
     }
 }
