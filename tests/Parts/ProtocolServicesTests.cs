@@ -14,7 +14,7 @@ using Xunit;
 
 namespace Dtm.Tests.Parts
 {
-    /// <summary>The drives' protocol services: the online parameter writes of the AtsBasic (139) and ATS48Plus (013) drives.</summary>
+    /// <summary>The drives' protocol services: the online parameter writes of the AtsBasic (139), ATS48Plus (013) and AtsOptimum (059) drives.</summary>
     [Collection("TechnoLayer.config.xml")]
     public class ProtocolServicesTests
     {
@@ -54,6 +54,32 @@ namespace Dtm.Tests.Parts
         {
             byte[] request = kernel.Frames.First(f => f[0] == 0x02);
             return request.Skip(request.Length - length).ToArray();
+        }
+
+        /// <summary>
+        /// The AtsOptimum writer (059) writes only while the DTM is synchronised, reports a
+        /// parameter the drive refuses, and writes nothing otherwise.
+        /// </summary>
+        [Fact]
+        public void AtsOptimumWrite_WritesWhileSynchronised_AndReportsARefusedParameter()
+        {
+            using (var kernel = new DriveModuleKernel(DriveModuleKernel.DeviceParameters(), Acc, string.Empty,
+                       DriveModuleKernel.Services(typeof(AtsOptimumProtocolServices.Write.WriteParamsInDriveService)),
+                       frame => frame[0] == 0x02 ? new byte[] { 0x02, 0, 2, 3, 0 } : null, Environment))
+            {
+                object[] result = kernel.Drive.ExecuteSynchronousDeviceService("WriteSynchronizedParameters", new List<IParameter> { AccOf(kernel) });
+
+                Assert.Equal(false, result[0]);
+                Assert.Equal(new[] { AccOf(kernel) }, (List<IParameter>)result[1]);
+                Assert.Contains(kernel.Frames, f => f[0] == 0x02);
+            }
+            using (var kernel = new DriveModuleKernel(DriveModuleKernel.DeviceParameters(), Acc, string.Empty,
+                       DriveModuleKernel.Services(typeof(AtsOptimumProtocolServices.Write.WriteParamsInDriveService)),
+                       frame => new byte[] { frame[0], 0 }, Environment.Replace("value='YES'", "value='NO'")))
+            {
+                Assert.Equal(new object[] { null, null }, kernel.Drive.ExecuteSynchronousDeviceService("WriteSynchronizedParameters", new List<IParameter> { AccOf(kernel) }));
+                Assert.DoesNotContain(kernel.Frames, f => f[0] == 0x02);
+            }
         }
 
         /// <summary>A write goes to the drive at the parameter's address, followed by the commit word 8504 = 2, its low word first.</summary>
