@@ -1,10 +1,12 @@
 // Stand-in for the FDT frame program (the host that loads DTMs): it does the host's part of a
 // DTM's start and no more. It creates the kernel named on its command line, calls InitNew,
 // Environment with itself as the container, SetLanguage, InitNew(deviceType) and Config, prints the
-// functions GetFunctions returns, and opens the kernel's main control in a window. It keeps a DTM's
+// functions GetFunctions returns, and opens the kernel's main control in a window (or, with
+// --function, the screen of the function of that label or name). It opens the controls the DTM asks
+// for (OpenActiveXControlRequest, OpenDialogActiveXControlRequest) in windows too. It keeps a DTM's
 // saved data in a property bag file, and hands Import and Export a stream over a file:
 //
-//   Frame.exe ATS48PlusDtmKernel|AtsBasicDtmKernel [--seconds N] [--load FILE] [--import FILE] [--save FILE] [--export FILE] [--compare FILE]
+//   Frame.exe ATS48PlusDtmKernel|AtsBasicDtmKernel [--seconds N] [--function NAME] [--load FILE] [--import FILE] [--save FILE] [--export FILE] [--compare FILE]
 //             [--device HOST:PORT [--online connect|upload|download|compare] [--write ITEM=VALUE]]
 //
 // --load starts the DTM from a property bag file (instead of InitNew), --import imports a file into
@@ -31,7 +33,7 @@ using TechnologicalKernel.Functions;
 
 namespace Frame
 {
-    public class Frame : IFdtContainer, IDtmEvents, IFdtTopology
+    public class Frame : IFdtContainer, IDtmEvents, IFdtTopology, IFdtActiveX, IFdtActiveX2
     {
         private const string SystemTagPrefix = "Frame#";
 
@@ -49,10 +51,10 @@ namespace Frame
                 options[args[index].Substring(2)] = args[index + 1];
             }
             int seconds = 3;
-            if (args.Length < 1 || args.Length != 1 + 2 * options.Count || options.Keys.Except(new[] { "seconds", "load", "import", "save", "export", "compare", "device", "online", "write" }).Any()
+            if (args.Length < 1 || args.Length != 1 + 2 * options.Count || options.Keys.Except(new[] { "seconds", "function", "load", "import", "save", "export", "compare", "device", "online", "write" }).Any()
                 || (options.ContainsKey("seconds") && !int.TryParse(options["seconds"], out seconds)))
             {
-                Console.Error.WriteLine("Usage: Frame.exe ATS48PlusDtmKernel|AtsBasicDtmKernel [--seconds N] [--load FILE] [--import FILE] [--save FILE] [--export FILE] [--compare FILE] [--device HOST:PORT [--online connect|upload|download|compare] [--write ITEM=VALUE]]");
+                Console.Error.WriteLine("Usage: Frame.exe ATS48PlusDtmKernel|AtsBasicDtmKernel [--seconds N] [--function NAME] [--load FILE] [--import FILE] [--save FILE] [--export FILE] [--compare FILE] [--device HOST:PORT [--online connect|upload|download|compare] [--write ITEM=VALUE]]");
                 return 2;
             }
             DtmWrapper kernel = CreateKernel(args[0]);
@@ -173,6 +175,7 @@ namespace Frame
 
         private int Start(DtmWrapper kernel, int seconds, Dictionary<string, string> options)
         {
+            this.seconds = seconds;
             string functions = options.ContainsKey("load") ? LoadDtm(kernel, FilePropertyBag.LoadFrom(options["load"])) : StartDtm(kernel);
             if (functions == null)
             {
@@ -209,10 +212,14 @@ namespace Frame
             {
                 Console.WriteLine("  " + function.GetAttribute("functionId") + "  " + function.GetAttribute("label") + (function.GetAttribute("hasGUI") == "true" ? "  (screen)" : string.Empty));
             }
+            if (options.ContainsKey("function"))
+            {
+                return ShowControl(OpenFunction(kernel, options["function"]), true) ? 0 : 1;
+            }
             XmlElement main = functionElements.FirstOrDefault(f => f.GetAttribute("hasGUI") == "true");
             if (main != null)
             {
-                ShowMainControl(kernel, main.GetAttribute("functionId"), seconds);
+                ShowControl(CreateControl(kernel, kernel.GetActiveXProgId(), FunctionCall(main.GetAttribute("functionId"))), true);
             }
             return 0;
         }
@@ -277,34 +284,117 @@ namespace Frame
             }
         }
 
-        /// <summary>Creates the kernel's main control (the class of its ActiveX ProgId) for the function and shows it.</summary>
         private static bool Report(string job, bool done)
         {
             (done ? Console.Out : Console.Error).WriteLine(job + (done ? " done." : " refused by the DTM."));
             return done;
         }
 
-        private static void ShowMainControl(DtmWrapper kernel, string functionId, int seconds)
+        private static string FunctionCall(string functionId)
         {
-            string progId = kernel.GetActiveXProgId();
-            Type controlType = kernel.GetType().Assembly.GetTypes().First(t => typeof(HMIActiveX).IsAssignableFrom(t) && Marshal.GenerateProgIdForType(t) == progId);
-            string functionCall = "<FDT><FDTFunctionCall xmlns:func=\"" + FunctionsNamespace + "\" func:functionId=\"" + functionId + "\" /></FDT>";
-            using (HMIActiveX control = (HMIActiveX)Activator.CreateInstance(controlType))
-            using (Form window = new Form { Text = progId + " - function " + functionId, Width = 800, Height = 600 })
+            return "<FDT><FDTFunctionCall xmlns:func=\"" + FunctionsNamespace + "\" func:functionId=\"" + SecurityElement.Escape(functionId) + "\" /></FDT>";
+        }
+
+        /// <summary>The seconds after which a window the frame opens closes (0 keeps it open until it is closed).</summary>
+        private int seconds = 3;
+
+        /// <summary>The windows of the controls the frame opened, by invoke id.</summary>
+        private readonly Dictionary<string, Form> windows = new Dictionary<string, Form>();
+
+        /// <summary>Creates the control of the ProgId (its class in the kernel's assembly) and initialises it for the function call; null when no class has that ProgId.</summary>
+        public HMIActiveX CreateControl(DtmWrapper kernel, string progId, string functionCall)
+        {
+            Type controlType = kernel.GetType().Assembly.GetTypes().FirstOrDefault(t => typeof(HMIActiveX).IsAssignableFrom(t) && Marshal.GenerateProgIdForType(t) == progId);
+            if (controlType == null)
             {
-                bool screenFound = control.Init("invoke-" + functionId, functionCall, kernel);
-                Console.WriteLine("Main control " + controlType.Name + " opened for function " + functionId + (screenFound ? ", panel " + control.PanelId : ", no panel serves it"));
-                control.Dock = DockStyle.Fill;
-                window.Controls.Add(control);
-                if (seconds > 0)
+                Console.Error.WriteLine("No control has the ProgId '" + progId + "'.");
+                return null;
+            }
+            HMIActiveX control = (HMIActiveX)Activator.CreateInstance(controlType);
+            string functionId = kernel.DecodeFunctionCall(functionCall).functionId;
+            bool screenFound = control.Init("invoke-" + functionId, functionCall, kernel);
+            Console.WriteLine("Control " + controlType.Name + " opened for " + functionId + (screenFound ? ", panel " + control.PanelId : ", no panel serves it"));
+            return control;
+        }
+
+        /// <summary>The control of the function of that label or name, opened for the function's call as the frame invokes it; null when the DTM has no such function or no control for it.</summary>
+        public HMIActiveX OpenFunction(DtmWrapper kernel, string name)
+        {
+            XmlDocument document = new XmlDocument();
+            document.LoadXml(kernel.GetFunctions("<FDT/>"));
+            XmlElement function = document.GetElementsByTagName("Function").Cast<XmlElement>()
+                .FirstOrDefault(f => f.GetAttribute("label") == name || f.Attributes.Cast<XmlAttribute>().Any(a => a.LocalName == "name" && a.Value == name));
+            if (function == null)
+            {
+                Console.Error.WriteLine("The DTM has no function '" + name + "'.");
+                return null;
+            }
+            string functionCall = FunctionCall(function.GetAttribute("functionId"));
+            return CreateControl(kernel, kernel.GetActiveXProgId(functionCall), functionCall);
+        }
+
+        /// <summary>The control of the dialog the function call names (its panel id, a key of the DTM's panel map).</summary>
+        public HMIActiveX OpenDialogControl(DtmWrapper kernel, string functionCall)
+        {
+            return CreateControl(kernel, kernel.GetActiveXProgIdForPanel(kernel.DecodeFunctionCall(functionCall).functionId), functionCall);
+        }
+
+        /// <summary>Shows the control in a window of its own, modal or not, that closes after the frame's seconds; true when the control shows a screen.</summary>
+        private bool ShowControl(HMIActiveX control, bool modal)
+        {
+            if (control == null)
+            {
+                return false;
+            }
+            bool shown = control.Screen != null;
+            Form window = new Form { Text = control.GetType().Name + " - " + control.FunctionId, Width = 800, Height = 600 };
+            control.Dock = DockStyle.Fill;
+            window.Controls.Add(control);
+            windows[control.InvokeId] = window;
+            window.FormClosed += (sender, e) => windows.Remove(control.InvokeId);
+            if (seconds > 0)
+            {
+                Timer timer = new Timer { Interval = seconds * 1000 };
+                timer.Tick += (sender, e) => { timer.Stop(); window.Close(); };
+                timer.Start();
+            }
+            if (modal)
+            {
+                using (window)
                 {
-                    Timer timer = new Timer { Interval = seconds * 1000 };
-                    timer.Tick += (sender, e) => { timer.Stop(); window.Close(); };
-                    timer.Start();
+                    window.ShowDialog();
                 }
-                Application.Run(window);
+            }
+            else
+            {
+                window.FormClosed += (sender, e) => window.Dispose();
+                window.Show();
+            }
+            return shown;
+        }
+
+        #region IFdtActiveX, IFdtActiveX2
+
+        public bool OpenActiveXControlRequest(string systemTag, string functionCall)
+        {
+            DtmWrapper kernel = (DtmWrapper)dtms[systemTag];
+            return ShowControl(CreateControl(kernel, kernel.GetActiveXProgId(functionCall), functionCall), false);
+        }
+
+        public void CloseActiveXControlRequest(string invokeId)
+        {
+            if (windows.TryGetValue(invokeId, out Form window))
+            {
+                window.Close();
             }
         }
+
+        public bool OpenDialogActiveXControlRequest(string systemTag, string functionCall)
+        {
+            return ShowControl(OpenDialogControl((DtmWrapper)dtms[systemTag], functionCall), true);
+        }
+
+        #endregion
 
         #region IFdtContainer, IDtmEvents
 

@@ -41,8 +41,8 @@ namespace Dtm.Tests.Kernel
         }
 
         [Theory]
-        [InlineData(typeof(ATS48PlusDtm.Kernel.ATS48PlusDtmKernel), new[] { "DiagnosticsSummary", "CurrentStatusAlarmPanel", "AlarmHistory", "MonitoringParameterGridUC" })]
-        [InlineData(typeof(AtsBasicDtmKernel), new[] { "EditTopologyDialog", "MonitoringParamGrid", "DevicePortsSketchView", "ExecuteFactorySettingService" })]
+        [InlineData(typeof(ATS48PlusDtm.Kernel.ATS48PlusDtmKernel), new[] { "DiagnosticsSummary", "CurrentStatusAlarmPanel", "AlarmHistory", "MonitoringParameterGridUC", "ExecuteFactorySettingsId", "OperateSettings", "ProtocolsDriveProfiles", "DriveIOProfile", "ScannerInPutGridPanel", "DiagnosticAlarmsGroupPanel", "AlarmPanel", "AlarmSettingsPanel", "AlarmGroupSettingsDialogBox" })]
+        [InlineData(typeof(AtsBasicDtmKernel), new[] { "EditTopologyDialog", "MonitoringParamGrid", "DevicePortsSketchView", "ExecuteFactorySettingService", "OperateSettings", "AlarmSettingsPanel", "AlarmGroupSettingsDialogBox" })]
         public void EveryRegisteredScreen_OpensWithItsPresenterOnTheDrive(Type kernelType, string[] panelIds)
         {
             DtmWrapper kernel = StartedKernel((DtmWrapper)Activator.CreateInstance(kernelType));
@@ -59,6 +59,42 @@ namespace Dtm.Tests.Kernel
                     panel.DestroyLayout();
                 }
             }
+        }
+
+        [Theory]
+        [InlineData(typeof(ATS48PlusDtm.Kernel.ATS48PlusDtmKernel), "ExecuteFactorySettingsId", typeof(ATS48PlusDtm.Kernel.ATS48PlusExecuteFactorySettingsHMIActiveX), typeof(CommonDtmPanels.FactorySettings.Execute.FactorySettingsMainPanel))]
+        [InlineData(typeof(AtsBasicDtmKernel), "EditTopologyDialog", typeof(Ats430EditTopologyDialogHMIActiveX), typeof(AtsBasicTopologyPanel))]
+        public void DialogOfThePanelMap_OpensItsDialogControlHoldingItsPanel(Type kernelType, string dialogId, Type controlType, Type panelType)
+        {
+            global::Frame.Frame frame = new global::Frame.Frame();
+            DtmWrapper kernel = (DtmWrapper)Activator.CreateInstance(kernelType);
+            Assert.NotNull(frame.StartDtm(kernel));
+
+            using (HMIActiveX control = frame.OpenDialogControl(kernel, "<FDT><FDTFunctionCall xmlns:func=\"x-schema:DTMFunctionsSchema.xml\" func:functionId=\"" + dialogId + "\" /></FDT>"))
+            {
+                Assert.IsType(controlType, control);
+                Assert.Equal(dialogId, control.PanelId);
+                Assert.IsType(panelType, control.Screen);
+            }
+            // The main control shows no dialog: a panel id is no function of the DTM.
+            using (HMIActiveX control = frame.CreateControl(kernel, kernel.GetActiveXProgId(), "<FDT><FDTFunctionCall xmlns:func=\"x-schema:DTMFunctionsSchema.xml\" func:functionId=\"" + dialogId + "\" /></FDT>"))
+            {
+                Assert.Null(control.Screen);
+            }
+        }
+
+        [Fact]
+        public void FunctionOption_OpensTheScreenOfTheFunctionOfThatLabel()
+        {
+            global::Frame.Frame frame = new global::Frame.Frame();
+            AtsBasicDtmKernel kernel = new AtsBasicDtmKernel();
+            Assert.NotNull(frame.StartDtm(kernel));
+
+            using (HMIActiveX control = frame.OpenFunction(kernel, "Edit topology"))
+            {
+                Assert.IsType<AtsBasicTopologyPanel>(control.Screen);
+            }
+            Assert.Null(frame.OpenFunction(kernel, "No such function"));
         }
 
         private class BrokenPanel : PanelContainer

@@ -36,8 +36,8 @@ namespace TechnologicalKernel.Functions
         }
 
         /// <summary>
-        /// Binds the control to the DTM for this function call; true when a screen serves the
-        /// function. Throws when the function call is not valid.
+        /// Binds the control to the DTM for this function call (or, for a dialog control, the call
+        /// of its panel id); true when a screen serves it. Throws when the function call is not valid.
         /// </summary>
         public bool Init(string invokeId, string functionCall, DtmWrapper dtm)
         {
@@ -46,6 +46,13 @@ namespace TechnologicalKernel.Functions
             this.screenProvider = dtm.GetScreenProvider();
             string panelId;
             bool screenFound = this.screenProvider.LoadUseOfScreen(this.FunctionId, out panelId);
+            // A dialog's function call names its panel: the key of the DTM's panel map whose control this is.
+            string dialogProgId = screenFound || this.FunctionId == null ? null : dtm.GetActiveXProgIdForPanel(this.FunctionId);
+            if (dialogProgId != null && dialogProgId != dtm.GetActiveXProgId() && dialogProgId == Marshal.GenerateProgIdForType(this.GetType()))
+            {
+                panelId = this.FunctionId;
+                screenFound = true;
+            }
             this.PanelId = panelId;
             this.messenger = new COMConvertor(dtm);
             return screenFound && this.ShowScreen(dtm);
