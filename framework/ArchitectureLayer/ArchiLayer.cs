@@ -29,6 +29,7 @@ namespace ArchitectureLayer
         private IFilesManager filesManager;
         private ArchitectureKernel kernel;
         private string modulesConfigurationPath;
+        private XmlDocument modulesConfiguration;
 
         public event ArchitectureUpdatedEventHandler ArchitectureUpdated;
 
@@ -43,8 +44,8 @@ namespace ArchitectureLayer
             this.technoLayer = technoLayer;
             filesManager = hmiEntryPoint.GetFilesManager();
             modulesConfigurationPath = string.Format(ModulesConfigurationPath, filesManager.AppId);
-            XmlDocument modules = ReadModulesConfiguration();
-            kernel = new ArchitectureKernel(modules?.DocumentElement?.GetAttribute(DomainAttribute), Path.GetDirectoryName(typeof(ArchiLayer).Assembly.Location), filesManager);
+            modulesConfiguration = ReadModulesConfiguration();
+            kernel = new ArchitectureKernel(modulesConfiguration?.DocumentElement?.GetAttribute(DomainAttribute), Path.GetDirectoryName(typeof(ArchiLayer).Assembly.Location), filesManager);
             kernel.InformationsManager.DtmId = systemTag;
             ServicesManager services = (ServicesManager)kernel.ServicesManager;
             services.ErrorNotified += OnErrorNotified;
@@ -83,7 +84,7 @@ namespace ArchitectureLayer
         {
             if (filesManager.DataFolderZipped)
             {
-                kernel.LoadModules(ReadModulesConfiguration() ?? throw new FileNotFoundException("The DTM has no modules configuration.", modulesConfigurationPath), savedData);
+                kernel.LoadModules(modulesConfiguration ?? throw new FileNotFoundException("The DTM has no modules configuration.", modulesConfigurationPath), savedData);
             }
             else
             {

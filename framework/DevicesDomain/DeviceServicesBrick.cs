@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Linq;
 using System.Globalization;
 using System.IO;
 using System.Xml;
@@ -7,7 +8,9 @@ using ArchitectureLayer.Architecture.Attributes;
 using ArchitectureLayer.Languages;
 using ArchitectureLayer.Services;
 using ParametersManager.Architecture;
+using ParametersManager.Valorizations.Configurations;
 using RENLAVO.FM.Architecture;
+using RENLAVO.SysDev.Architecture;
 
 namespace DevicesDomain
 {
@@ -45,6 +48,19 @@ namespace DevicesDomain
         public string GetCurrentLanguageId()
         {
             return Language.LCID.ToString(CultureInfo.InvariantCulture);
+        }
+
+        /// <summary>The RAM configuration of each device the DTM holds under its system device, with its device.</summary>
+        public IEnumerable<KeyValuePair<DeviceBrick, IConfiguration>> DriveRamConfigurations()
+        {
+            foreach (DeviceBrick drive in kernel.ElementsProvider.GetElements<DeviceBrick>().Where(d => !(d is SystemDeviceBrick)))
+            {
+                IConfiguration ram = drive.ParametersManager?.GetModel("DeviceParameters")?.GetConfiguration("RAM");
+                if (ram != null)
+                {
+                    yield return new KeyValuePair<DeviceBrick, IConfiguration>(drive, ram);
+                }
+            }
         }
 
         /// <summary>Whether the DTM's private dialogs are enabled, as the frame last set it.</summary>

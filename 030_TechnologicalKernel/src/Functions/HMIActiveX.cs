@@ -74,13 +74,7 @@ namespace TechnologicalKernel.Functions
             }
             catch (Exception exception)
             {
-                // The kernel's error path: the error event the architecture layer raises too.
-                System.Xml.XmlDocument error = new System.Xml.XmlDocument();
-                System.Xml.XmlElement arguments = error.CreateElement("ErrorOccuredArgs");
-                arguments.SetAttribute("level", "2");
-                arguments.SetAttribute("message", "The screen '" + this.PanelId + "' cannot be created: " + exception.Message);
-                error.AppendChild(arguments);
-                dtm.OnEvent("KI_ErrorOccured", error.OuterXml);
+                dtm.NotifyError(ErrorLevel.Mild, "The screen '" + this.PanelId + "' cannot be created: " + exception.Message);
             }
             if (this.Screen == null)
             {

@@ -4,6 +4,7 @@ using System.Xml;
 using ArchitectureLayer.Architecture.Attributes;
 using ArchitectureLayer.Services;
 using ParametersManager.Valorizations.Attributes;
+using ParametersManager.Valorizations.Configurations;
 using ParametersManager.Valorizations.Parameters;
 using RENLAVO.SysDev.Architecture;
 
@@ -64,11 +65,11 @@ namespace DevicesDomain.Services
         private Dictionary<string, IParameter> Items()
         {
             Dictionary<string, IParameter> items = new Dictionary<string, IParameter>();
-            foreach (DeviceBrick drive in device.Kernel.ElementsProvider.GetElements<DeviceBrick>().Where(d => !(d is SystemDeviceBrick)))
+            foreach (KeyValuePair<DeviceBrick, IConfiguration> ram in device.DriveRamConfigurations())
             {
-                foreach (IParameter parameter in drive.ParametersManager?.GetModel("DeviceParameters")?.GetConfiguration("RAM")?.GetParameters() ?? Enumerable.Empty<IParameter>())
+                foreach (IParameter parameter in ram.Value.GetParameters())
                 {
-                    items[drive.DeviceId + "." + parameter.Id] = parameter;
+                    items[ram.Key.DeviceId + "." + parameter.Id] = parameter;
                 }
             }
             return items;

@@ -1,8 +1,10 @@
+using System.Collections.Generic;
 using System.Linq;
 using System.Xml;
 using ArchitectureLayer.Architecture.Attributes;
 using ArchitectureLayer.Services;
 using ParametersManager.Valorizations.Attributes;
+using ParametersManager.Valorizations.Configurations;
 using ParametersManager.Valorizations.Parameters;
 using RENLAVO.SysDev.Architecture;
 using Attribute = ParametersManager.Valorizations.Attributes.Attribute;
@@ -30,12 +32,11 @@ namespace DevicesDomain.Services
         {
             XmlDocument data = new XmlDocument { XmlResolver = null };
             data.LoadXml(arguments != null && arguments.Length > 0 ? arguments[0] as string ?? string.Empty : string.Empty);
-            foreach (DeviceBrick drive in device.Kernel.ElementsProvider.GetElements<DeviceBrick>().Where(d => !(d is SystemDeviceBrick)))
+            foreach (KeyValuePair<DeviceBrick, IConfiguration> ram in device.DriveRamConfigurations())
             {
-                var ram = drive.ParametersManager?.GetModel("DeviceParameters")?.GetConfiguration("RAM");
-                foreach (XmlElement value in data.SelectNodes("//device[@id='" + drive.DeviceId + "']/group/parameter"))
+                foreach (XmlElement value in data.SelectNodes("//device[@id='" + ram.Key.DeviceId + "']/group/parameter"))
                 {
-                    IParameter parameter = ram?.GetParameters().FirstOrDefault(p => p.Id == value.GetAttribute("id"));
+                    IParameter parameter = ram.Value.GetParameters().FirstOrDefault(p => p.Id == value.GetAttribute("id"));
                     if (parameter != null && !Fits(parameter.GetAttribute("Value") as Attribute, value.GetAttribute("value")))
                     {
                         return new object[] { false };
