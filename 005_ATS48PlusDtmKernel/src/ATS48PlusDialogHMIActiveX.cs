@@ -22,4 +22,156 @@ namespace ATS48PlusDtm.Kernel
   public class ATS48PlusAlarmGroupSettingsHMIActiveX : HMIActiveX
   {
   }
+
+  [Guid("9149872D-01FF-40C2-A2E2-2F744B1D8B28")]
+  [ProgId("ATS480.EditTopologyDialog.ActiveX")]
+  [ComVisible(true)]
+  [ClassInterface(ClassInterfaceType.AutoDispatch)]
+  public class ATS48PlusEditTopologyDialogHMIActiveX : HMIActiveX
+  {
+  }
+
+  [Guid("F4FACB6B-5EE4-440B-85A7-FE018DC55AEE")]
+  [ProgId("ATS480.CALLoginDialog.ActiveX")]
+  [ComVisible(true)]
+  [ClassInterface(ClassInterfaceType.AutoDispatch)]
+  public class ATS48PlusCALLoginDialogHMIActiveX : HMIActiveX
+  {
+  }
+
+  [Guid("BB116B8F-FEAD-4E48-858E-F51C6797C9B4")]
+  [ProgId("ATS480.CALLoginCancelDialog.ActiveX")]
+  [ComVisible(true)]
+  [ClassInterface(ClassInterfaceType.AutoDispatch)]
+  public class ATS48PlusCALLoginCancelDialogHMIActiveX : HMIActiveX
+  {
+  }
+
+  [Guid("72993B95-F0BF-4F69-ACB9-478312B6C0E7")]
+  [ProgId("ATS480.CALModifyPasswordDialog.ActiveX")]
+  [ComVisible(true)]
+  [ClassInterface(ClassInterfaceType.AutoDispatch)]
+  public class ATS48PlusCALModifyPasswordDialogHMIActiveX : HMIActiveX
+  {
+  }
+
+  [Guid("034937D3-C75D-4480-B6F8-CD8E8F5BCEED")]
+  [ProgId("ATS480.CALPasswordChangeConfirmationDialog.ActiveX")]
+  [ComVisible(true)]
+  [ClassInterface(ClassInterfaceType.AutoDispatch)]
+  public class ATS48PlusCALPasswordChangeConfirmationDialogHMIActiveX : HMIActiveX
+  {
+  }
+
+  [Guid("EC2E8551-6333-462B-892D-7E9A174D4379")]
+  [ProgId("ATS480.CALPasswordResetConfirmDialog.ActiveX")]
+  [ComVisible(true)]
+  [ClassInterface(ClassInterfaceType.AutoDispatch)]
+  public class ATS48PlusCALPasswordResetConfirmDialogHMIActiveX : HMIActiveX
+  {
+  }
+
+  [Guid("D782A9CF-D517-438D-97BB-B4F911D76B76")]
+  [ProgId("ATS480.CALPolicyUpdatePwdResetConfirmDialog.ActiveX")]
+  [ComVisible(true)]
+  [ClassInterface(ClassInterfaceType.AutoDispatch)]
+  public class ATS48PlusCALPolicyUpdatePwdResetConfirmDialogHMIActiveX : HMIActiveX
+  {
+  }
+
+  [Guid("34ABD55A-6688-45AE-81F0-5070678E439C")]
+  [ProgId("ATS480.CALPasswordDoItLaterSafetyDialog.ActiveX")]
+  [ComVisible(true)]
+  [ClassInterface(ClassInterfaceType.AutoDispatch)]
+  public class ATS48PlusCALPasswordDoItLaterSafetyDialogHMIActiveX : HMIActiveX
+  {
+  }
+
+  [Guid("5DF48179-9315-4351-A2E5-8395FC91C0AC")]
+  [ProgId("ATS480.CALPasswordAccessMgmtSafetyScreenDialog.ActiveX")]
+  [ComVisible(true)]
+  [ClassInterface(ClassInterfaceType.AutoDispatch)]
+  public class ATS48PlusCALPasswordAccessMgmtSafetyScreenDialogHMIActiveX : HMIActiveX
+  {
+  }
+
+  [Guid("E7BB8680-FD8A-407C-8FF1-E131376E8834")]
+  [ProgId("ATS480.CALProfinetChannelPolicyChangeDialog.ActiveX")]
+  [ComVisible(true)]
+  [ClassInterface(ClassInterfaceType.AutoDispatch)]
+  public class ATS48PlusCALProfinetChannelPolicyChangeDialogHMIActiveX : HMIActiveX
+  {
+  }
+
+  [Guid("E700B0FB-B40A-493F-9CBD-3D9030253E8D")]
+  [ProgId("ATS480.CALConnectionNotAllowedDialog.ActiveX")]
+  [ComVisible(true)]
+  [ClassInterface(ClassInterfaceType.AutoDispatch)]
+  public class ATS48PlusCALConnectionNotAllowedDialogHMIActiveX : HMIActiveX
+  {
+  }
+
+  [Guid("DA4D0D06-23A0-4EBD-9F58-942352A5EE2B")]
+  [ProgId("ATS480.Ats48PlusCompareResult.ActiveX")]
+  [ComVisible(true)]
+  [ClassInterface(ClassInterfaceType.AutoDispatch)]
+  public class ATS48PlusCompareResultHMIActiveX : HMIActiveX
+  {
+  }
+
+  [Guid("FC0E9FA2-FF95-41D1-A62F-F5DBBD821428")]
+  [ProgId("ATS480.ModifyTopologyMismatch.ActiveX")]
+  [ComVisible(true)]
+  [ClassInterface(ClassInterfaceType.AutoDispatch)]
+  public class ATS48PlusModifyTopologyMismatchHMIActiveX : HMIActiveX
+  {
+  }
+
+  [Guid("31898732-4024-4D01-8B65-E6627AA63B3A")]
+  [ProgId("ATS480.ModifyTopologySafetyDialogBox.ActiveX")]
+  [ComVisible(true)]
+  [ClassInterface(ClassInterfaceType.AutoDispatch)]
+  public class ATS48PlusModifyTopologySafetyDialogBoxHMIActiveX : HMIActiveX
+  {
+  }
+
+  [Guid("4D6A4113-92BA-41A2-A197-94EC1AB2A543")]
+  [ProgId("ATS480.DriveInFaultAskToContinueDialogBox.ActiveX")]
+  [ComVisible(true)]
+  [ClassInterface(ClassInterfaceType.AutoDispatch)]
+  public class ATS48PlusDriveInFaultAskToContinueDialogBoxHMIActiveX : HMIActiveX
+  {
+  }
+
+  [Guid("0E5784CB-8C62-4FCD-93E1-3D14273F794E")]
+  [ProgId("ATS480.IdentifyInformation.ActiveX")]
+  [ComVisible(true)]
+  [ClassInterface(ClassInterfaceType.AutoDispatch)]
+  public class ATS48PlusIdentifyInformationHMIActiveX : HMIActiveX
+  {
+  }
+
+  [Guid("BFE34398-3CF8-4DD0-93D5-10A8DF71424C")]
+  [ProgId("ATS480.IOScanParamSelectionDialog.ActiveX")]
+  [ComVisible(true)]
+  [ClassInterface(ClassInterfaceType.AutoDispatch)]
+  public class ATS48PlusIOScanParamSelectionDialogHMIActiveX : HMIActiveX
+  {
+  }
+
+  [Guid("1F8A516C-FCCE-4731-B348-1D707C887042")]
+  [ProgId("ATS480.IOScanParamSelectionModifyDialog.ActiveX")]
+  [ComVisible(true)]
+  [ClassInterface(ClassInterfaceType.AutoDispatch)]
+  public class ATS48PlusIOScanParamSelectionModifyDialogHMIActiveX : HMIActiveX
+  {
+  }
+
+  [Guid("196DA368-4E13-47C3-ABA9-72D6A777167B")]
+  [ProgId("ATS480.PSParameterSelectionDialogExtendedId.ActiveX")]
+  [ComVisible(true)]
+  [ClassInterface(ClassInterfaceType.AutoDispatch)]
+  public class ATS48PlusPSParameterSelectionDialogExtendedHMIActiveX : HMIActiveX
+  {
+  }
 }

@@ -497,7 +497,7 @@ namespace FortisParametersManager
             {
                 Boolean isOperationalFullProductCheck = false;
                 String assembrlyLocation = System.Reflection.Assembly.GetExecutingAssembly().Location;
-                int index = assembrlyLocation.LastIndexOf('\\');
+                int index = assembrlyLocation.LastIndexOf(System.IO.Path.DirectorySeparatorChar);
                 // The flag file sits next to this assembly. Only a file with exactly one line of
                 // the form "key:value" is read, and the text after the colon is parsed as a bool.
                 String flagFilePath = System.IO.Path.Combine(assembrlyLocation.Substring(0, index), "FullProdctCheck.txt");

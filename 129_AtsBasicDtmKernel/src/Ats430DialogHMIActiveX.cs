@@ -4,14 +4,126 @@ using TechnologicalKernel.Functions;
 namespace AtsBasicDtm.Kernel
 {
     /// <summary>
-    /// The COM control of the EditTopologyDialog dialog: its GUID and ProgId are those that
-    /// AtsBasicDtmKernel gives for that panel id, and the control shows that panel.
+    /// The COM controls of the dialogs of AtsBasicDtmKernel's panel map that show a registered panel:
+    /// each has the GUID and ProgId the kernel gives for its panel id, and shows that panel.
     /// </summary>
     [Guid("69FCAD16-DC0C-4997-83C7-2468A22A483E")]
     [ClassInterface(ClassInterfaceType.AutoDispatch)]
     [ComVisible(true)]
     [ProgId("ATS430.EditTopologyDialog.ActiveX")]
     public class Ats430EditTopologyDialogHMIActiveX : HMIActiveX
+    {
+    }
+
+    [Guid("51431DF3-5423-4325-BF5B-A7ECE7F1E824")]
+    [ClassInterface(ClassInterfaceType.AutoDispatch)]
+    [ComVisible(true)]
+    [ProgId("ATS430.CALLoginDialog.ActiveX")]
+    public class Ats430CALLoginDialogHMIActiveX : HMIActiveX
+    {
+    }
+
+    [Guid("AFB4CA9E-A6A8-4994-8F3B-EA1F9DC96FFF")]
+    [ClassInterface(ClassInterfaceType.AutoDispatch)]
+    [ComVisible(true)]
+    [ProgId("ATS430.CALLoginCancelDialog.ActiveX")]
+    public class Ats430CALLoginCancelDialogHMIActiveX : HMIActiveX
+    {
+    }
+
+    [Guid("63ECE01F-84C8-40F8-B058-8DAF4C6A6A88")]
+    [ClassInterface(ClassInterfaceType.AutoDispatch)]
+    [ComVisible(true)]
+    [ProgId("ATS430.CALModifyPasswordDialog.ActiveX")]
+    public class Ats430CALModifyPasswordDialogHMIActiveX : HMIActiveX
+    {
+    }
+
+    [Guid("FC7D2846-BC02-4AAA-996E-4BFAC9E800CB")]
+    [ClassInterface(ClassInterfaceType.AutoDispatch)]
+    [ComVisible(true)]
+    [ProgId("ATS430.CALPasswordChangeConfirmationDialog.ActiveX")]
+    public class Ats430CALPasswordChangeConfirmationDialogHMIActiveX : HMIActiveX
+    {
+    }
+
+    [Guid("486314C7-C5D2-46BA-AA4F-740ED2D47270")]
+    [ClassInterface(ClassInterfaceType.AutoDispatch)]
+    [ComVisible(true)]
+    [ProgId("ATS430.CALPasswordResetConfirmDialog.ActiveX")]
+    public class Ats430CALPasswordResetConfirmDialogHMIActiveX : HMIActiveX
+    {
+    }
+
+    [Guid("5CF4BD1D-3A46-49DE-A4E6-3FB04F68B713")]
+    [ClassInterface(ClassInterfaceType.AutoDispatch)]
+    [ComVisible(true)]
+    [ProgId("ATS430.CALPolicyUpdatePwdResetConfirmDialog.ActiveX")]
+    public class Ats430CALPolicyUpdatePwdResetConfirmDialogHMIActiveX : HMIActiveX
+    {
+    }
+
+    [Guid("9D06A5E6-166C-4AC3-ABA3-11736570F9D6")]
+    [ClassInterface(ClassInterfaceType.AutoDispatch)]
+    [ComVisible(true)]
+    [ProgId("ATS430.CALPasswordDoItLaterSafetyDialog.ActiveX")]
+    public class Ats430CALPasswordDoItLaterSafetyDialogHMIActiveX : HMIActiveX
+    {
+    }
+
+    [Guid("65CFB1D4-A579-4040-B630-98E8E8253503")]
+    [ClassInterface(ClassInterfaceType.AutoDispatch)]
+    [ComVisible(true)]
+    [ProgId("ATS430.CALPasswordAccessMgmtSafetyScreenDialog.ActiveX")]
+    public class Ats430CALPasswordAccessMgmtSafetyScreenDialogHMIActiveX : HMIActiveX
+    {
+    }
+
+    [Guid("0EA13278-6D63-4330-85AE-B7897D7E8F74")]
+    [ClassInterface(ClassInterfaceType.AutoDispatch)]
+    [ComVisible(true)]
+    [ProgId("ATS430.CompatibilityConfirmationDialogue.ActiveX")]
+    public class Ats430CompatibilityConfirmationDialogueHMIActiveX : HMIActiveX
+    {
+    }
+
+    [Guid("DC6BF53B-E096-477C-BBDE-69E4E73C4FCA")]
+    [ClassInterface(ClassInterfaceType.AutoDispatch)]
+    [ComVisible(true)]
+    [ProgId("ATS430.AtsBasicCompareResult.ActiveX")]
+    public class Ats430CompareResultHMIActiveX : HMIActiveX
+    {
+    }
+
+    [Guid("26AC820A-5398-4D09-ADD9-A8A63916CF53")]
+    [ClassInterface(ClassInterfaceType.AutoDispatch)]
+    [ComVisible(true)]
+    [ProgId("ATS430.ModifyTopologyMismatch.ActiveX")]
+    public class Ats430ModifyTopologyMismatchHMIActiveX : HMIActiveX
+    {
+    }
+
+    [Guid("A8204FBC-5DCF-49DE-B9DE-1CCE832ABEE4")]
+    [ClassInterface(ClassInterfaceType.AutoDispatch)]
+    [ComVisible(true)]
+    [ProgId("ATS430.ModifyTopologySafetyDialogBox.ActiveX")]
+    public class Ats430ModifyTopologySafetyDialogBoxHMIActiveX : HMIActiveX
+    {
+    }
+
+    [Guid("661514BF-AD2C-4D26-9F5E-5D94CAEBF17C")]
+    [ClassInterface(ClassInterfaceType.AutoDispatch)]
+    [ComVisible(true)]
+    [ProgId("ATS430.DriveInFaultAskToContinueDialogBox.ActiveX")]
+    public class Ats430DriveInFaultAskToContinueDialogBoxHMIActiveX : HMIActiveX
+    {
+    }
+
+    [Guid("B2BE6303-B8BB-46A2-BF89-5B1F5BA530D4")]
+    [ClassInterface(ClassInterfaceType.AutoDispatch)]
+    [ComVisible(true)]
+    [ProgId("ATS430.IdentifyInformation.ActiveX")]
+    public class Ats430IdentifyInformationHMIActiveX : HMIActiveX
     {
     }
 }

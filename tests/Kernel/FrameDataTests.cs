@@ -50,14 +50,14 @@ namespace Dtm.Tests.Kernel
             DtmWrapper other = DtmWithItsDrive(frame, (DtmWrapper)System.Activator.CreateInstance(kernelType));
 
             Assert.Equal(new[] { true, true }, frame.CompareDtms(kernel, other));
-            Assert.True(DriveParameter(other, mnemonic).ChangeFromString(this, "7", true));
+            Assert.True(DriveParameter(other, mnemonic).ChangeFromString(this, "2", true));
             Assert.Equal(new[] { false, true }, frame.CompareDtms(kernel, other));
-            Assert.Equal("7", KernelOf(kernel).ElementsProvider.GetElement<global::ParametersManager.Architecture.ParametersManagerBrick>(KernelOf(kernel).DomainId + "#DEV#Drive#DeviceModule.CD.ParameterModel")
+            Assert.Equal("2", KernelOf(kernel).ElementsProvider.GetElement<global::ParametersManager.Architecture.ParametersManagerBrick>(KernelOf(kernel).DomainId + "#DEV#Drive#DeviceModule.CD.ParameterModel")
                 .parameterManagerPort.GetAttribute("MDL#DeviceParameters|CFG#RAM|PRM#" + mnemonic + "|ATB#CompareValue").AsString());
 
-            // This DTM's parameter takes 0 to 5 only (where its manager checks ranges): the other's 7 does not fit it.
+            // This DTM's parameter takes 0 to 1 only (where its manager checks ranges): the other's 2 does not fit it.
             Attribute value = (Attribute)DriveParameter(kernel, mnemonic);
-            value.UpdateRange("+[0;5]");
+            value.UpdateRange("+[0;1]");
             Assert.Equal(new[] { false, !value.Range.CheckRangeEnabled }, frame.CompareDtms(kernel, other));
         }
 

@@ -41,8 +41,8 @@ namespace Dtm.Tests.Kernel
         }
 
         [Theory]
-        [InlineData(typeof(ATS48PlusDtm.Kernel.ATS48PlusDtmKernel), new[] { "DiagnosticsSummary", "CurrentStatusAlarmPanel", "AlarmHistory", "MonitoringParameterGridUC", "ExecuteFactorySettingsId", "OperateSettings", "ProtocolsDriveProfiles", "DriveIOProfile", "ScannerInPutGridPanel", "DiagnosticAlarmsGroupPanel", "AlarmPanel", "AlarmSettingsPanel", "AlarmGroupSettingsDialogBox" })]
-        [InlineData(typeof(AtsBasicDtmKernel), new[] { "EditTopologyDialog", "MonitoringParamGrid", "DevicePortsSketchView", "ExecuteFactorySettingService", "OperateSettings", "AlarmSettingsPanel", "AlarmGroupSettingsDialogBox" })]
+        [InlineData(typeof(ATS48PlusDtm.Kernel.ATS48PlusDtmKernel), new[] { "DiagnosticsSummary", "CurrentStatusAlarmPanel", "AlarmHistory", "MonitoringParameterGridUC", "ExecuteFactorySettingsId", "OperateSettings", "ProtocolsDriveProfiles", "DriveIOProfile", "ScannerInPutGridPanel", "DiagnosticAlarmsGroupPanel", "AlarmPanel", "AlarmSettingsPanel", "AlarmGroupSettingsDialogBox", "EditTopologyDialog", "CALLoginDialog", "CALLoginCancelDialog", "CALModifyPasswordDialog", "CALPasswordChangeConfirmationDialog", "CALPasswordResetConfirmDialog", "CALPolicyUpdatePwdResetConfirmDialog", "CALPasswordDoItLaterSafetyDialog", "CALPasswordAccessMgmtSafetyScreenDialog", "CALProfinetChannelPolicyChangeDialog", "CALConnectionNotAllowedDialog", "Ats48PlusCompareResult", "ModifyTopologyMismatch", "ModifyTopologySafetyDialogBox", "DriveInFaultAskToContinueDialogBox", "IdentifyInformation", "IOScanParamSelectionDialog", "IOScanParamSelectionModifyDialog", "PSParameterSelectionDialogExtendedId" })]
+        [InlineData(typeof(AtsBasicDtmKernel), new[] { "EditTopologyDialog", "MonitoringParamGrid", "DevicePortsSketchView", "ExecuteFactorySettingService", "OperateSettings", "AlarmSettingsPanel", "AlarmGroupSettingsDialogBox", "CALLoginDialog", "CALLoginCancelDialog", "CALModifyPasswordDialog", "CALPasswordChangeConfirmationDialog", "CALPasswordResetConfirmDialog", "CALPolicyUpdatePwdResetConfirmDialog", "CALPasswordDoItLaterSafetyDialog", "CALPasswordAccessMgmtSafetyScreenDialog", "CALConnectionNotAllowedDialog", "CompatibilityConfirmationDialogue", "AtsBasicCompareResult", "ModifyTopologyMismatch", "ModifyTopologySafetyDialogBox", "DriveInFaultAskToContinueDialogBox", "IdentifyInformation" })]
         public void EveryRegisteredScreen_OpensWithItsPresenterOnTheDrive(Type kernelType, string[] panelIds)
         {
             DtmWrapper kernel = StartedKernel((DtmWrapper)Activator.CreateInstance(kernelType));
@@ -55,7 +55,7 @@ namespace Dtm.Tests.Kernel
                 {
                     Assert.NotNull(panel);
                     panel.BuildLayout(panelId);
-                    Assert.NotNull(guiManager.GetBusinessPresenter(panelId));
+                    Assert.Equal(guiManager.GetPanelData(panelId).PresenterType != null, guiManager.GetBusinessPresenter(panelId) != null);
                     panel.DestroyLayout();
                 }
             }
@@ -64,6 +64,8 @@ namespace Dtm.Tests.Kernel
         [Theory]
         [InlineData(typeof(ATS48PlusDtm.Kernel.ATS48PlusDtmKernel), "ExecuteFactorySettingsId", typeof(ATS48PlusDtm.Kernel.ATS48PlusExecuteFactorySettingsHMIActiveX), typeof(CommonDtmPanels.FactorySettings.Execute.FactorySettingsMainPanel))]
         [InlineData(typeof(AtsBasicDtmKernel), "EditTopologyDialog", typeof(Ats430EditTopologyDialogHMIActiveX), typeof(AtsBasicTopologyPanel))]
+        [InlineData(typeof(ATS48PlusDtm.Kernel.ATS48PlusDtmKernel), "EditTopologyDialog", typeof(ATS48PlusDtm.Kernel.ATS48PlusEditTopologyDialogHMIActiveX), typeof(AtsOptimumDtmKernelPanels.TopologyPanel.AtsOptimumTopology))]
+        [InlineData(typeof(AtsBasicDtmKernel), "CALLoginDialog", typeof(Ats430CALLoginDialogHMIActiveX), typeof(SecureCommunicationPanel.Dialogs.CALLoginDialog))]
         public void DialogOfThePanelMap_OpensItsDialogControlHoldingItsPanel(Type kernelType, string dialogId, Type controlType, Type panelType)
         {
             global::Frame.Frame frame = new global::Frame.Frame();

@@ -80,7 +80,7 @@ namespace Dtm.Tests.Parts
             Assert.True(interpreter.InitializePam("ATS_GP.dll", 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0));
 
             Assert.Empty(errors);
-            Assert.Equal(new Dictionary<string, int> { { "NO", 0 }, { "YES", 1 } }, interpreter.GetParameterPossibleValues("AGS"));
+            Assert.Equal(new Dictionary<string, int> { { "NO", 0 }, { "YES", 1 } }, interpreter.GetParameterPossibleValues("FRY"));
             Assert.Equal(-200, interpreter.GetParameterInfo("TH1V").MinimumValue);
             interpreter.FinalizePam();
             kernel.Release();

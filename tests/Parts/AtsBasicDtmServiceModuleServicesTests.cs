@@ -30,7 +30,7 @@ namespace Dtm.Tests.Parts
         private class TabsPanelService : SynchronousService
         {
             private readonly List<string> calls;
-            public TabsPanelService(string id, List<string> calls) : base(id, null) { this.calls = calls; }
+            public TabsPanelService(string id, List<string> calls, IServiceOwner owner) : base(id, owner) { this.calls = calls; }
             protected override object[] DoExecute(params object[] arguments)
             {
                 calls.Add(Id + ":" + string.Join(",", arguments));
@@ -49,8 +49,9 @@ namespace Dtm.Tests.Parts
             DeviceBrick services = kernel.ElementsProvider.GetElement<DeviceBrick>("AtsBasic#DEV#Drive$DEV#Services#ServiceModule.DD.Device");
             Assert.True(services.SynchronousServiceExists("DisplayCustomTabService"));
             var calls = new List<string>();
-            kernel.ServicesManager.RegisterService(new TabsPanelService("DeviceView.TabsPanel.ChangeVisibilityOfTab", calls));
-            kernel.ServicesManager.RegisterService(new TabsPanelService("DeviceView.TabsPanel.ActivateTab", calls));
+            // In the place of the system device's tab services.
+            kernel.ServicesManager.RegisterService(new TabsPanelService("DeviceView.TabsPanel.ChangeVisibilityOfTab", calls, system));
+            kernel.ServicesManager.RegisterService(new TabsPanelService("DeviceView.TabsPanel.ActivateTab", calls, system));
             IAttribute authenticated = services.ExtraDataParametersManager.GetAttribute("MDL#Environment|CFG#ApplicativeStates|PRM#IsServiceAuthenticate_State|ATB#value");
             IAttribute lastRemovedTab = services.ExtraDataParametersManager.GetAttribute("MDL#Environment|CFG#States|CFG#ApplicativeStates|ATB#LastRemovedTab");
 

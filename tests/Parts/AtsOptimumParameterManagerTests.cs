@@ -56,7 +56,7 @@ namespace Dtm.Tests.Parts
                     "<Brick id='SystemDeviceModule.DD.SystemDevice' type='RENLAVO.SysDev.Architecture.SystemDeviceBrick'>" +
                     "<ConsumedPort id='ParametersManager' provider='SystemDeviceModule#SystemDeviceModule.CD.ParameterModel'/>" +
                     "<ConsumedPort id='ExtraDataParametersManager' provider='SystemDeviceModule#SystemDeviceModule.CD.ExtraData.ParameterModel' port='ParametersManager'/></Brick></Module>" +
-                    "<Module id='DEV#Drive'>" + Brick("DeviceModule.CD.ParameterModel", "AtsOptimumParameterManager.AtlasParameterManagerBrick", "device.xml", folder) + "</Module></Modules>");
+                    "<Module id='DEV#Drive'>" + Brick("DeviceModule.CD.ParameterModel", "AtsOptimumParameterManager.AtlasParameterManagerBrick", "device.xml", folder).Replace("</BrickDefinition>", "<Ps3PamDll file='ATS_GP.dll'/></BrickDefinition>") + "</Module></Modules>");
                 kernel.LoadModules(modules, null);
                 var functions = kernel.ElementsProvider.GetElement<FunctionsManagerBrick>("DOM#FunctionModule#FunctionModule.DD.UserFunctions").functionsProvider;
                 Assert.Equal("SystemFunctions", functions.LoadFunctionsModelFile("SystemFunctions", Path.Combine(folder, "functions.xml"), null));

@@ -71,6 +71,22 @@ namespace Dtm.Tests.Parts
         }
 
         [Fact]
+        public void GoingOnlineToALiveDriveStopsAtTheSignatureCheckOfTheSecurityLibrary()
+        {
+            using (var drive = new DriveProcess("<Drive><Register address='3100' value='150'/></Drive>"))
+            {
+                DtmWrapper kernel = StartedKernel(new ATS48PlusDtmKernel());
+                var services = KernelOf(kernel).ServicesManager;
+
+                // DTS counts a connection only when 053's secure connection service agrees, and that service checks the
+                // code signature of the security library (not shipped) before any subcommand.
+                Assert.True(services.SynchronousServiceRegistered("SecureConnectManagerService"));
+                Assert.Null(services.ExecuteInternalService("SecureConnectManagerService", "CheckSecureConnectionRequired"));
+                Assert.False(kernel.SetCommunication(new global::Frame.FrameCommunication("127.0.0.1", drive.Port)));
+            }
+        }
+
+        [Fact]
         public void ConnectToAPortWhereNothingListensFails()
         {
             var listener = new TcpListener(IPAddress.Loopback, 0);

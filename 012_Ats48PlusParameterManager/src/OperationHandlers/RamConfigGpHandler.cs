@@ -94,7 +94,7 @@ namespace Ats48PlusParameterManager.OperationHandlers
         {
             ushort PWVU_MASK = 0;
             string executingDir = Assembly.GetExecutingAssembly().Location;
-            int currentDirLastIndex = executingDir.LastIndexOf('\\');
+            int currentDirLastIndex = executingDir.LastIndexOf(Path.DirectorySeparatorChar);
             string testFilePath = Path.Combine(executingDir.Substring(0, currentDirLastIndex), "FullProdctCheck.txt");
 
             if (File.Exists(testFilePath))

@@ -116,7 +116,7 @@ namespace AtsOptimumParameterManager.OperationHandlers
 
             // The settings file is looked up in the folder of the executing assembly.
             string dtmAssemblyFilePath = Assembly.GetExecutingAssembly().Location;
-            int lastIndexOfSlash = dtmAssemblyFilePath.LastIndexOf('\\');
+            int lastIndexOfSlash = dtmAssemblyFilePath.LastIndexOf(Path.DirectorySeparatorChar);
             string settingsFileUrl = Path.Combine(dtmAssemblyFilePath.Substring(0, lastIndexOfSlash),
                 "FullProdctCheck.txt");
             if (File.Exists(settingsFileUrl))

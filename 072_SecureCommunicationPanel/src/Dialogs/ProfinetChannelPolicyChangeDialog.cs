@@ -11,6 +11,11 @@ namespace SecureCommunicationPanel.Dialogs
             InitializeComponent();
         }
 
+        public override GUILibraryInterfaces.UIPresenter.HMIPresenter CreateHMIPresenter(string id)
+        {
+            return hmiPresenter ?? (hmiPresenter = new CALPasswordChangeConfirmationHMIPresenter(id, this));
+        }
+
         /// <summary>
         /// Result starts as Cancel so that closing without a button press reads as a cancel. The
         /// close button shows only in the IsPS3FDT context; the cast throws unless GetInfo returns

@@ -26,10 +26,10 @@ namespace GUIDeviceLibrary.DeviceView
         private const string _CLOSE_APPLICATION_ATTR_PATH = "MDL#ExtraDataPM|CFG#ActionArea|ATB#CloseApplication";
 
         private const string _COMMANDPANEL_STATE_HIDDEN =
-            "MDL#SystemFunctions|CFG#SystemFunctions|CFG#SystemDeviceFunctions|CFG#CommandPanelDisplay|PRM#Status|ATB#hidden";
+            "MDL#SystemFunctions|CFG#CommandPanelDisplay|PRM#Status|ATB#hidden";
 
         private const string _COMMANDPANEL_STATE_CHECKED =
-            "MDL#SystemFunctions|CFG#SystemFunctions|CFG#SystemDeviceFunctions|CFG#CommandPanelDisplay|PRM#Status|ATB#checked";
+            "MDL#SystemFunctions|CFG#CommandPanelDisplay|PRM#Status|ATB#checked";
 
         private const string _SYSTEM_DEVICE_MODULE = "#SystemDeviceModule#SystemDeviceModule.DD.SystemDevice";
 

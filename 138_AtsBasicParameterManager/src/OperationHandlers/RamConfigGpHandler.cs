@@ -96,9 +96,7 @@ namespace AtsBasicParameterManager.OperationHandlers
         {
             ushort pwvu = 0;
             string myPath = Assembly.GetExecutingAssembly().Location;
-            // This assumes the assembly path contains a backslash; without one, Substring would
-            // throw.
-            int lastBackSlashIdx = myPath.LastIndexOf('\\');
+            int lastBackSlashIdx = myPath.LastIndexOf(System.IO.Path.DirectorySeparatorChar);
             string keyFilePath =
             System.IO.Path.Combine(myPath.Substring(0, lastBackSlashIdx), "FullProdctCheck.txt");
             if (System.IO.File.Exists(keyFilePath))

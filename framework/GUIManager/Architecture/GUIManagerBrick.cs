@@ -78,10 +78,16 @@ namespace GUIManager.Architecture
                     return null;
                 presenter = (BusinessPresenter)Activator.CreateInstance(panelData.PresenterType);
                 presenter.SetKernel(kernel);
-                if (!presenter.InitializePresenter(panelId))
-                    return null;
-                presenter.HMIEventOccured += OnHMIEventOccured;
+                // Known and subscribed before it initializes: the states it sends meanwhile reach
+                // the panel, and the requests the panel sends back reach it.
                 presenters[panelId] = presenter;
+                presenter.HMIEventOccured += OnHMIEventOccured;
+                if (!presenter.InitializePresenter(panelId))
+                {
+                    presenter.HMIEventOccured -= OnHMIEventOccured;
+                    presenters.Remove(panelId);
+                    return null;
+                }
                 panelData.Presenter = presenter;
                 return presenter;
             }

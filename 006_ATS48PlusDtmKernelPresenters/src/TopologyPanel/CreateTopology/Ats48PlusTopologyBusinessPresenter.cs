@@ -225,6 +225,9 @@ namespace ATS48PlusDtmKernelPresenters.TopologyPanel.CreateTopology
                         case "GetSingleEntryPointStatus":
                             getInfoResponse.Value = GetSepStatus();
                             break;
+                        case "GetControlParameterStatus":
+                            getInfoResponse.Value = kernel.IsControlInterfacePlus;
+                            break;
                         default:
                             getInfoResponse = base.GetInfoIdValue(infoId) as GetInfoRsp;
                             break;
