@@ -119,6 +119,14 @@ namespace ATS48PlusDtm.Kernel
   {
   }
 
+  [Guid("2A433936-AA9F-4D1D-96D2-72C959C12C44")]
+  [ProgId("ATS480.DeviceConversionSummaryDialog.ActiveX")]
+  [ComVisible(true)]
+  [ClassInterface(ClassInterfaceType.AutoDispatch)]
+  public class ATS48PlusDeviceConversionSummaryDialogHMIActiveX : HMIActiveX
+  {
+  }
+
   [Guid("FC0E9FA2-FF95-41D1-A62F-F5DBBD821428")]
   [ProgId("ATS480.ModifyTopologyMismatch.ActiveX")]
   [ComVisible(true)]
@@ -172,6 +180,22 @@ namespace ATS48PlusDtm.Kernel
   [ComVisible(true)]
   [ClassInterface(ClassInterfaceType.AutoDispatch)]
   public class ATS48PlusPSParameterSelectionDialogExtendedHMIActiveX : HMIActiveX
+  {
+  }
+
+  [Guid("EC7141E1-4668-401B-B629-E322702D1C24")]
+  [ProgId("ATS480.SafetyWarningDialogId.ActiveX")]
+  [ComVisible(true)]
+  [ClassInterface(ClassInterfaceType.AutoDispatch)]
+  public class ATS48PlusSafetyWarningDialogHMIActiveX : HMIActiveX
+  {
+  }
+
+  [Guid("207C76F1-B38F-4104-B80A-5B8B6BC456E8")]
+  [ProgId("ATS480.CommandFirstActivationDangerScreen.ActiveX")]
+  [ComVisible(true)]
+  [ClassInterface(ClassInterfaceType.AutoDispatch)]
+  public class ATS48PlusCommandFirstActivationDangerScreenHMIActiveX : HMIActiveX
   {
   }
 }

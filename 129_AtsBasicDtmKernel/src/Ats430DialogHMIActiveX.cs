@@ -126,4 +126,20 @@ namespace AtsBasicDtm.Kernel
     public class Ats430IdentifyInformationHMIActiveX : HMIActiveX
     {
     }
+
+    [Guid("665F9489-8D33-41FB-8388-D95123CBA778")]
+    [ClassInterface(ClassInterfaceType.AutoDispatch)]
+    [ComVisible(true)]
+    [ProgId("ATS430.SafetyWarningDialogId.ActiveX")]
+    public class Ats430SafetyWarningDialogHMIActiveX : HMIActiveX
+    {
+    }
+
+    [Guid("1ACAE683-F041-413F-AD33-0FA20E72535E")]
+    [ClassInterface(ClassInterfaceType.AutoDispatch)]
+    [ComVisible(true)]
+    [ProgId("ATS430.ExecuteFactorySettingsId.ActiveX")]
+    public class Ats430ExecuteFactorySettingsHMIActiveX : HMIActiveX
+    {
+    }
 }

@@ -59,10 +59,7 @@ namespace ATS48PlusServicesCommon.Dialogs
             // Stops the grid from adding its own columns for FailedConversionData, so only the
             // three designer columns appear.
             this.dgViewSummary.AutoGenerateColumns = false;
-            using (Font font = new Font("Segoe UI Semibold", 8.75f, FontStyle.Bold))
-            {                
-                this.dgViewSummary.ColumnHeadersDefaultCellStyle.Font = font;
-            }
+            this.dgViewSummary.ColumnHeadersDefaultCellStyle.Font = new Font("Segoe UI Semibold", 8.75f, FontStyle.Bold);
         }
 
         #endregion

@@ -16,6 +16,9 @@ namespace ArchitectureLayer.Services
         /// <summary>Removes every service of the owner, stopping those that run.</summary>
         void UnregisterServices(IServiceOwner serviceOwner);
 
+        /// <summary>The first service of that kind and id, for a caller that hands it what it needs before it runs; null when none.</summary>
+        T GetService<T>(string serviceId) where T : Service;
+
         bool SynchronousServiceRegistered(string serviceId);
 
         bool SynchronousServiceRegistered(string serviceId, IServiceOwner serviceOwner);

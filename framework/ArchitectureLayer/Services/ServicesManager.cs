@@ -86,6 +86,11 @@ namespace ArchitectureLayer.Services
             return service;
         }
 
+        public T GetService<T>(string serviceId) where T : Service
+        {
+            return Find<T>(serviceId, null, true);
+        }
+
         public bool SynchronousServiceRegistered(string serviceId)
         {
             return Find<SynchronousService>(serviceId, null, true) != null;

@@ -1,0 +1,48 @@
+using System;
+using System.Linq;
+using System.Windows.Forms;
+using System.Xml;
+using DeviceView;
+using GUILibraryInterfaces.BaseClassContainer;
+using TechnologicalKernel.DtmCore;
+using TechnologicalKernel.Functions;
+using Xunit;
+
+namespace Dtm.Tests.Kernel
+{
+    /// <summary>The "Command panel" function, invoked by the frame, shows and hides the device view's command panel.</summary>
+    [Collection("TechnoLayer.config.xml")]
+    public class CommandPanelTests
+    {
+        [Theory]
+        [InlineData(typeof(ATS48PlusDtm.Kernel.ATS48PlusDtmKernel))]
+        [InlineData(typeof(AtsBasicDtm.Kernel.AtsBasicDtmKernel))]
+        public void CommandPanelFunction_TogglesTheCommandPanelOfTheShownDeviceView(Type kernelType)
+        {
+            global::Frame.Frame frame = new global::Frame.Frame();
+            DtmWrapper kernel = (DtmWrapper)Activator.CreateInstance(kernelType);
+            XmlDocument functions = new XmlDocument();
+            functions.LoadXml(frame.StartDtm(kernel));
+            string id = functions.GetElementsByTagName("Function").Cast<XmlElement>().Single(f => f.GetAttribute("label") == "Command panel").GetAttribute("functionId");
+            string call = "<FDT><FDTFunctionCall xmlns:func=\"x-schema:DTMFunctionsSchema.xml\" func:functionId=\"" + id + "\" /></FDT>";
+            using (Form form = new Form())
+            using (HMIActiveX control = frame.OpenFunction(kernel, "Device view"))
+            {
+                form.Controls.Add(control);
+                form.Show();
+                ReferencedPanelContainer commandPanel = control.Screen.Controls.OfType<ReferencedPanelContainer>().Single(c => c.PSReferencedPanelId.identifierPanel == DeviceViewPanel.CommandPanelId);
+                Assert.IsType<CommandPanel>(commandPanel.Controls.Cast<Control>().Single());
+                foreach (bool shown in new[] { true, false })
+                {
+                    Assert.True(kernel.InvokeFunctionRequest("invoke-" + shown, call));
+                    for (int wait = 0; wait < 100 && commandPanel.Visible != shown; wait++)
+                    {
+                        Application.DoEvents();
+                        System.Threading.Thread.Sleep(50);
+                    }
+                    Assert.Equal(shown, commandPanel.Visible);
+                }
+            }
+        }
+    }
+}
