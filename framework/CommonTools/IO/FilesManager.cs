@@ -162,7 +162,16 @@ namespace CommonTools.IO
             return relative.StartsWith(DATA_FOLDER + "/", StringComparison.OrdinalIgnoreCase) ? relative : DATA_FOLDER + "/" + relative;
         }
 
-        private static ZipArchiveEntry FindEntry(ZipArchive archive, string entryName)
+        /// <summary>
+        /// The entry of a path, a kernel's own copy "data/&lt;app id&gt;/X" standing before "data/X":
+        /// the kernels share one archive, and each keeps there the files it reads under one name.
+        /// </summary>
+        private ZipArchiveEntry FindEntry(ZipArchive archive, string entryName)
+        {
+            return FindNamedEntry(archive, DATA_FOLDER + "/" + this.AppId + entryName.Substring(DATA_FOLDER.Length)) ?? FindNamedEntry(archive, entryName);
+        }
+
+        private static ZipArchiveEntry FindNamedEntry(ZipArchive archive, string entryName)
         {
             foreach (ZipArchiveEntry entry in archive.Entries)
             {

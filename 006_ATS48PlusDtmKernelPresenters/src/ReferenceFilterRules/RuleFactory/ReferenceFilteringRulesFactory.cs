@@ -3,6 +3,7 @@ using ATS48PlusDtmModel;
 using ATS48PlusDtmModel.TopologyDataModel;
 using RuleEngine;
 using System.Collections.Generic;
+using TopologyModel = AtsOptimumDtmModel.AtsOptimumDtmTopologyModel;
 
 namespace ATS48PlusDtmKernelPresenters.ReferenceFilterRules.RuleFactory
 {

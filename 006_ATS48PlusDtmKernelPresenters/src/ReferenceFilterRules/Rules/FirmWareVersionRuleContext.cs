@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using System.Linq;
 using ATS48PlusDtmModel;
 using ATS48PlusDtmModel.TopologyDataModel;
+using TopologyModel = AtsOptimumDtmModel.AtsOptimumDtmTopologyModel;
 
 namespace ATS48PlusDtmKernelPresenters.ReferenceFilterRules.Rules
 {

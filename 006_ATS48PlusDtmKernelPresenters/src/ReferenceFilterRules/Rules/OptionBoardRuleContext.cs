@@ -4,6 +4,7 @@ using System.Linq;
 using ATS48PlusDtmModel;
 using ATS48PlusDtmModel.TopologyDataModel;
 using RuleEngine;
+using TopologyModel = AtsOptimumDtmModel.AtsOptimumDtmTopologyModel;
 
 namespace ATS48PlusDtmKernelPresenters.ReferenceFilterRules.Rules
 {

@@ -1,6 +1,7 @@
 using System.Linq;
 using ATS48PlusDtmModel;
 using ATS48PlusDtmModel.TopologyDataModel;
+using TopologyModel = AtsOptimumDtmModel.AtsOptimumDtmTopologyModel;
 
 namespace ATS48PlusDtmKernelPresenters.ReferenceFilterRules.Rules
 {

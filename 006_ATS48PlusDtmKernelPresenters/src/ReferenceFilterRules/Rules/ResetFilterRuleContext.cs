@@ -1,5 +1,6 @@
 using ATS48PlusDtmModel;
 using ATS48PlusDtmModel.TopologyDataModel;
+using TopologyModel = AtsOptimumDtmModel.AtsOptimumDtmTopologyModel;
 
 namespace ATS48PlusDtmKernelPresenters.ReferenceFilterRules.Rules
 {

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Globalization;
 using ATS48PlusDtmModel;
 using ATS48PlusDtmModel.TopologyDataModel;
+using TopologyModel = AtsOptimumDtmModel.AtsOptimumDtmTopologyModel;
 
 namespace ATS48PlusDtmKernelPresenters.ReferenceFilterRules.Rules
 {

@@ -14,6 +14,7 @@ using ParametersManager.Valorizations.Attributes;
 using ParametersManager.Valorizations.Parameters;
 using RuleEngine;
 using UIMessagesLibrary.UISpecificMessages;
+using TopologyModel = AtsOptimumDtmModel.AtsOptimumDtmTopologyModel;
 
 namespace ATS48PlusDtmKernelPresenters.TopologyPanel.CreateTopology
 {
