@@ -19,7 +19,8 @@ namespace Dtm.Tests.Kernel
         [InlineData(typeof(AtsBasicDtmKernel), new[] { "ATS430D17S6", "ATS430D32S6", "ATS430D47S6" }, "47")]
         public void EditTopologyPresenter_ListsTheFirmwareVersionsAndReferencesOfTheKernelsCatalogue(Type kernelType, string[] references, string lastMaxCurrent)
         {
-            GUIManagerBrick guiManager = KernelOf(StartedKernel((DtmWrapper)Activator.CreateInstance(kernelType))).ElementsProvider.GetElements<GUIManagerBrick>().Single();
+            ArchitectureLayer.Kernel.ArchitectureKernel kernel = KernelOf(StartedKernel((DtmWrapper)Activator.CreateInstance(kernelType)));
+            GUIManagerBrick guiManager = kernel.ElementsProvider.GetElements<GUIManagerBrick>().Single();
             object model = null;
             guiManager.GetBusinessPresenter("EditTopologyDialog").HMIEventOccured += events => model = ((EventInfo)events[0]).Value;
             Func<string, object> property = name => model.GetType().GetProperty(name).GetValue(model);
@@ -31,6 +32,11 @@ namespace Dtm.Tests.Kernel
 
             guiManager.SendMessages(new[] { new SetInfoRqst("EditTopologyDialog") { InfoId = "ReferenceRuleContext", Value = references.Last() } });
             Assert.Equal(lastMaxCurrent, property("CurrentMaxCurrent"));
+
+            // OK writes the choice into the topology the system device applies.
+            guiManager.SendMessages(new[] { new SetInfoRqst("EditTopologyDialog") { InfoId = "UpdateValueToModel" } });
+            Assert.Equal(references.Last(), kernel.ElementsProvider.GetElement<global::ParametersManager.Architecture.ParametersManagerBrick>(kernel.DomainId + "#SystemDeviceModule#SystemDeviceModule.CD.ParameterModel")
+                .parameterManagerPort.GetAttribute("MDL#Topology|CFG#System_Temp|CFG#Drive_Temp|PRM#Drive_Identification|ATB#Drive_Reference").AsString());
         }
     }
 }
