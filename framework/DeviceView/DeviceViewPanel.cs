@@ -73,12 +73,17 @@ namespace DeviceView
         internal void CommandPanelChecked(bool isChecked)
         {
             commandPanelChecked = isChecked;
-            commandPanel.Visible = commandPanelChecked && !commandPanelHidden;
+            ShowCommandPanel();
         }
 
         internal void CommandPanelHidden(bool hidden)
         {
             commandPanelHidden = hidden;
+            ShowCommandPanel();
+        }
+
+        private void ShowCommandPanel()
+        {
             commandPanel.Visible = commandPanelChecked && !commandPanelHidden;
         }
 

@@ -12,7 +12,7 @@ namespace DeviceView
     /// </summary>
     public abstract class TabStateService : SynchronousService
     {
-        public const string TabsPanelId = "DeviceView.TabsPanel";
+        public const string TabsPanelId = DeviceViewPanel.TabsPanelId;
 
         protected TabStateService(string serviceId, SystemDeviceBrick serviceOwner)
             : base(serviceId, serviceOwner)

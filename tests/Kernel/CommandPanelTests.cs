@@ -1,7 +1,6 @@
 using System;
 using System.Linq;
 using System.Windows.Forms;
-using System.Xml;
 using DeviceView;
 using GUILibraryInterfaces.BaseClassContainer;
 using TechnologicalKernel.DtmCore;
@@ -21,16 +20,14 @@ namespace Dtm.Tests.Kernel
         {
             global::Frame.Frame frame = new global::Frame.Frame();
             DtmWrapper kernel = (DtmWrapper)Activator.CreateInstance(kernelType);
-            XmlDocument functions = new XmlDocument();
-            functions.LoadXml(frame.StartDtm(kernel));
-            string id = functions.GetElementsByTagName("Function").Cast<XmlElement>().Single(f => f.GetAttribute("label") == "Command panel").GetAttribute("functionId");
-            string call = "<FDT><FDTFunctionCall xmlns:func=\"x-schema:DTMFunctionsSchema.xml\" func:functionId=\"" + id + "\" /></FDT>";
+            Assert.NotNull(frame.StartDtm(kernel));
+            string call = FrameScreenTests.FunctionCall(kernel, "Command panel");
             using (Form form = new Form())
             using (HMIActiveX control = frame.OpenFunction(kernel, "Device view"))
             {
                 form.Controls.Add(control);
                 form.Show();
-                ReferencedPanelContainer commandPanel = control.Screen.Controls.OfType<ReferencedPanelContainer>().Single(c => c.PSReferencedPanelId.identifierPanel == DeviceViewPanel.CommandPanelId);
+                ReferencedPanelContainer commandPanel = DeviceViewTests.Area(control.Screen, DeviceViewPanel.CommandPanelId);
                 Assert.IsType<CommandPanel>(commandPanel.Controls.Cast<Control>().Single());
                 foreach (bool shown in new[] { true, false })
                 {

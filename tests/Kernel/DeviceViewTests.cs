@@ -19,7 +19,7 @@ namespace Dtm.Tests.Kernel
     [Collection("TechnoLayer.config.xml")]
     public class DeviceViewTests
     {
-        private static ReferencedPanelContainer Area(PanelContainer view, string panelId) =>
+        internal static ReferencedPanelContainer Area(PanelContainer view, string panelId) =>
             view.Controls.OfType<ReferencedPanelContainer>().Single(c => c.PSReferencedPanelId.identifierPanel == panelId);
 
         private static TabControl Tabs(PanelContainer view) =>

@@ -17,7 +17,7 @@ namespace Dtm.Tests.Kernel
     [Collection("TechnoLayer.config.xml")]
     public class FrameScreenTests
     {
-        private static string FunctionCall(DtmWrapper kernel, string label)
+        internal static string FunctionCall(DtmWrapper kernel, string label)
         {
             XmlDocument functions = new XmlDocument();
             functions.LoadXml(kernel.GetFunctions("<FDT/>"));
