@@ -214,6 +214,11 @@ namespace Frame
             }
             if (options.ContainsKey("function"))
             {
+                XmlElement function = FindFunction(kernel, options["function"]);
+                if (function != null && function.GetAttribute("hasGUI") != "true")
+                {
+                    return InvokeFunction(kernel, function) ? 0 : 1;
+                }
                 return ShowControl(OpenFunction(kernel, options["function"]), true) ? 0 : 1;
             }
             XmlElement main = functionElements.FirstOrDefault(f => f.GetAttribute("hasGUI") == "true");
@@ -239,7 +244,7 @@ namespace Frame
             switch (options.ContainsKey("online") ? options["online"] : null)
             {
                 case "connect":
-                    done = Report("Connect function", kernel.InvokeFunctionRequest("connect", "<FDT><FDTFunctionCall xmlns:func=\"" + FunctionsNamespace + "\" func:functionId=\"Connect\" /></FDT>") && Finished("connect"));
+                    done = InvokeFunction(kernel, FindFunction(kernel, "Connect"));
                     break;
                 case "upload":
                     done = Report("Upload", kernel.UploadRequest("upload", string.Empty) && Finished("upload"));
@@ -317,8 +322,8 @@ namespace Frame
             return control;
         }
 
-        /// <summary>The control of the function of that label or name, opened for the function's call as the frame invokes it; null when the DTM has no such function or no control for it.</summary>
-        public HMIActiveX OpenFunction(DtmWrapper kernel, string name)
+        /// <summary>The function of that label or name in the list GetFunctions gives; null when the DTM has no such function.</summary>
+        public static XmlElement FindFunction(DtmWrapper kernel, string name)
         {
             XmlDocument document = new XmlDocument();
             document.LoadXml(kernel.GetFunctions("<FDT/>"));
@@ -327,6 +332,31 @@ namespace Frame
             if (function == null)
             {
                 Console.Error.WriteLine("The DTM has no function '" + name + "'.");
+            }
+            return function;
+        }
+
+        /// <summary>
+        /// Invokes a function that has no screen (InvokeFunctionRequest with its id) and waits for the
+        /// DTM to report it finished; true when it ran and succeeded. A disabled function is refused.
+        /// </summary>
+        public bool InvokeFunction(DtmWrapper kernel, XmlElement function)
+        {
+            if (function == null)
+            {
+                return false;
+            }
+            string functionId = function.GetAttribute("functionId");
+            string invokeId = "invoke-" + functionId;
+            return Report("Function " + function.GetAttribute("label"), kernel.InvokeFunctionRequest(invokeId, FunctionCall(functionId)) && Finished(invokeId));
+        }
+
+        /// <summary>The control of the function of that label or name, opened for the function's call as the frame invokes it; null when the DTM has no such function or no control for it.</summary>
+        public HMIActiveX OpenFunction(DtmWrapper kernel, string name)
+        {
+            XmlElement function = FindFunction(kernel, name);
+            if (function == null)
+            {
                 return null;
             }
             string functionCall = FunctionCall(function.GetAttribute("functionId"));
