@@ -7,11 +7,12 @@
 // saved data in a property bag file, and hands Import and Export a stream over a file:
 //
 //   Frame.exe ATS48PlusDtmKernel|AtsBasicDtmKernel [--seconds N] [--function NAME] [--load FILE] [--import FILE] [--save FILE] [--export FILE] [--compare FILE]
-//             [--device HOST:PORT [--online connect|upload|download|compare] [--write ITEM=VALUE]]
+//             [--documentation FILE] [--device HOST:PORT [--online connect|upload|download|compare] [--write ITEM=VALUE]]
 //
 // --load starts the DTM from a property bag file (instead of InitNew), --import imports a file into
 // the new DTM, --save writes the DTM's property bag to a file, --export exports its data set, and
-// --compare loads a second DTM of the same kind from a property bag file and compares the two.
+// --compare loads a second DTM of the same kind from a property bag file and compares the two;
+// --documentation writes the DTM's documentation (GetDocumentation) to a file.
 // --device sets the DTM's communication (a Modbus TCP channel to the device at HOST:PORT), which
 // takes it online; --online then runs the Connect function, an upload, a download or an online
 // compare, --write writes an item of the DTM's item list, and the communication is released.
@@ -51,10 +52,10 @@ namespace Frame
                 options[args[index].Substring(2)] = args[index + 1];
             }
             int seconds = 3;
-            if (args.Length < 1 || args.Length != 1 + 2 * options.Count || options.Keys.Except(new[] { "seconds", "function", "load", "import", "save", "export", "compare", "device", "online", "write" }).Any()
+            if (args.Length < 1 || args.Length != 1 + 2 * options.Count || options.Keys.Except(new[] { "seconds", "function", "load", "import", "save", "export", "compare", "documentation", "device", "online", "write" }).Any()
                 || (options.ContainsKey("seconds") && !int.TryParse(options["seconds"], out seconds)))
             {
-                Console.Error.WriteLine("Usage: Frame.exe ATS48PlusDtmKernel|AtsBasicDtmKernel [--seconds N] [--function NAME] [--load FILE] [--import FILE] [--save FILE] [--export FILE] [--compare FILE] [--device HOST:PORT [--online connect|upload|download|compare] [--write ITEM=VALUE]]");
+                Console.Error.WriteLine("Usage: Frame.exe ATS48PlusDtmKernel|AtsBasicDtmKernel [--seconds N] [--function NAME] [--load FILE] [--import FILE] [--save FILE] [--export FILE] [--compare FILE] [--documentation FILE] [--device HOST:PORT [--online connect|upload|download|compare] [--write ITEM=VALUE]]");
                 return 2;
             }
             DtmWrapper kernel = CreateKernel(args[0]);
@@ -173,6 +174,14 @@ namespace Frame
             }
         }
 
+        /// <summary>Writes the DTM's documentation, as the frame prints it, to a file; false when the DTM gives none.</summary>
+        public static bool WriteDocumentation(DtmWrapper kernel, string file)
+        {
+            string documentation = kernel.GetDocumentation(string.Empty);
+            File.WriteAllText(file, documentation ?? string.Empty);
+            return !string.IsNullOrEmpty(documentation);
+        }
+
         private int Start(DtmWrapper kernel, int seconds, Dictionary<string, string> options)
         {
             this.seconds = seconds;
@@ -201,6 +210,10 @@ namespace Frame
                 Console.WriteLine(compared == null ? "Compare refused." : "Compare with " + options["compare"] + ": " + (compared[0] ? "same data" : "the data differ") + (compared[1] ? "" : "; its data do not fit this DTM"));
             }
             if (options.ContainsKey("export") && !Report("Export to " + options["export"], ExportFile(kernel, options["export"])))
+            {
+                return 1;
+            }
+            if (options.ContainsKey("documentation") && !Report("Documentation to " + options["documentation"], WriteDocumentation(kernel, options["documentation"])))
             {
                 return 1;
             }

@@ -17,8 +17,8 @@ namespace RENLAVO.SysDev.Device
     /// model as a table to print. Arguments: the group's path (e.g.
     /// "MDL#DeviceParameters|GRP#ParametersListDataSources...") and the table's title. Result: the
     /// ParameterTable XML; its columns are those the device maps the document variables to
-    /// (GetFdtDocumentVariableMapping), each filled with the parameter's attribute of that id; the
-    /// subgroups are nested tables. An unknown group gives an empty table.
+    /// (GetFdtDocumentVariableMapping), each filled with the parameter's attribute of that id (or
+    /// the one the models hold for it); the subgroups are nested tables. An unknown group gives an empty table.
     /// </summary>
     public abstract class GetParameterTableToPrint : SynchronousService
     {
@@ -37,6 +37,17 @@ namespace RENLAVO.SysDev.Device
         private const string XmlAttributeFdtId = "fdtId";
         private const string XmlAttributeColId = "colId";
         private const string XmlAttributeValue = "value";
+
+        /// <summary>
+        /// The attribute of the drive models that fills a column when the parameter holds none of
+        /// the column's id, as the parameter grid fills these columns (074): the code is the
+        /// mnemonic, the current value the Value; the column the drives map their factory (default)
+        /// value to shows the FactoryValue.
+        /// </summary>
+        private static readonly Dictionary<string, string> ModelAttributes = new Dictionary<string, string>
+        {
+            { "Code", "Mnemo" }, { "CurrentValue", "Value" }, { "Modified", "FactoryValue" }
+        };
 
         private readonly DeviceBrick deviceBrick;
 
@@ -116,7 +127,7 @@ namespace RENLAVO.SysDev.Device
                 {
                     xmlWriter.WriteStartElement(XmlElementAttribute);
                     xmlWriter.WriteAttributeString(XmlAttributeColId, column);
-                    xmlWriter.WriteAttributeString(XmlAttributeValue, parameter.GetAttribute(column)?.AsDisplayedValue() ?? string.Empty);
+                    xmlWriter.WriteAttributeString(XmlAttributeValue, (parameter.GetAttribute(column) ?? (ModelAttributes.TryGetValue(column, out string attribute) ? parameter.GetAttribute(attribute) : null))?.AsDisplayedValue() ?? string.Empty);
                     xmlWriter.WriteEndElement();
                 }
                 xmlWriter.WriteEndElement();
