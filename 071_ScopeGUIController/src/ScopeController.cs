@@ -76,7 +76,7 @@ namespace ScopeGUI.Controller
             }
             
             this.scopeGUIBrick = scopeGUIBrick;
-            funcModelId = scopeGUIBrick.devicesTreeParametersManagerPort.BrickId + "Functions";
+            funcModelId = scopeGUIBrick.FunctionsModelId;
             SetKernel(scopeGUIBrick.Kernel);
             this.iDeviceParameterService = servicesManager.GetService<IDeviceParameterService>();
             this.iDeviceParameterService.OnChanged += DeviceParameterService_OnChanged;

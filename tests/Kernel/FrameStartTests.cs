@@ -40,7 +40,7 @@ namespace Dtm.Tests.Kernel
             XmlDocument document = new XmlDocument();
             document.LoadXml(functions);
             List<string> listed = document.GetElementsByTagName("Function").Cast<XmlElement>().Select(f => f.GetAttribute("label")).ToList();
-            Assert.Equal(18, listed.Count);
+            Assert.Equal(32, listed.Count);
             Assert.Contains("Refresh configuration", listed);
             Assert.Contains("Change password", listed);
             Assert.Equal(functions, kernel.GetFunctions("<FDT/>"));

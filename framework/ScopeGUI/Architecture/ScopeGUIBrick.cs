@@ -1,7 +1,9 @@
 using System.Collections.Generic;
+using System.Linq;
 using System.Xml;
 using ArchitectureLayer.Architecture;
 using ArchitectureLayer.Architecture.Attributes;
+using ArchitectureLayer.Services;
 using ParametersManager.Architecture;
 using RENLAVO.FM.Architecture;
 using ScopeGUI.Architecture.ScopeModel;
@@ -11,11 +13,15 @@ namespace ScopeGUI.Architecture
 {
     /// <summary>
     /// The scope of a device: from its definition (BrickDefinition with the attributes DtmId,
-    /// UsedDevices, Channels, TracesPerChannel, EditAttribute and CaptionAttributes, and SlowScope
-    /// and FastScope elements whose attributes name the capabilities they support) it builds the
-    /// scope configuration and the services the scope controllers take from Services.
+    /// UsedDevices, Channels, TracesPerChannel, EditAttribute, CaptionAttributes and FunctionsModel,
+    /// the functions model of the scope's menu; SlowScope and FastScope elements whose attributes
+    /// name the capabilities they support and, as ChannelAttribute, the attribute that marks the
+    /// parameters their channels may record; a Triggers element whose attributes list the
+    /// StandardConditions, ExpertConditions, Modes, ConditionTypes and ConditionLinks) it builds the
+    /// scope configuration and the services the scope controllers take from Services. It owns the
+    /// services of the scope's functions, which run the calls of the controller its faceplate made.
     /// </summary>
-    public class ScopeGUIBrick : Brick
+    public class ScopeGUIBrick : Brick, IServiceOwner
     {
         [ConsumedPort("FunctionsProvider", InitializationRequired.No)]
         public IFunctionsProvider functionManager;
@@ -32,6 +38,15 @@ namespace ScopeGUI.Architecture
 
         public ServiceManager Services { get; } = new ServiceManager();
 
+        /// <summary>The functions model that holds the states of the scope's menu.</summary>
+        public string FunctionsModelId
+        {
+            get { return Attribute("FunctionsModel", devicesTreeParametersManagerPort?.BrickId + "Functions"); }
+        }
+
+        /// <summary>The controller of the scope's faceplate while one is open, which the scope's functions run on.</summary>
+        public ScopeGUI.Controller.ScopeController Controller { get; set; }
+
         protected override void Loading(XmlDocument architectureElementConfiguration)
         {
             definition = architectureElementConfiguration?.DocumentElement;
@@ -40,14 +55,36 @@ namespace ScopeGUI.Architecture
         protected override void Initializing()
         {
             string[] captions = Attribute("CaptionAttributes", string.Empty).Split(',');
-            DeviceScopeAttributeMapping mapping = new DeviceScopeAttributeMapping { EditParamAttribName = Attribute("EditAttribute", "Value"), CaptionAttribNames = captions };
+            DeviceScopeAttributeMapping mapping = new DeviceScopeAttributeMapping { EditParamAttribName = Attribute("EditAttribute", "Value"), CaptionAttribNames = captions,
+                SlowScopeAttribName = ElementAttribute("SlowScope", "ChannelAttribute"), FastScopeAttribName = ElementAttribute("FastScope", "ChannelAttribute") };
             Utility.AttributeMapping = mapping;
             Services.AddService(mapping);
-            Services.AddService<IScopeConfiguration>(new ScopeConfiguration(Attribute("DtmId", string.Empty), Attribute("UsedDevices", string.Empty),
-                int.Parse(Attribute("Channels", "4")), int.Parse(Attribute("TracesPerChannel", "4")), new string[0], new string[0]));
+            ScopeConfiguration configuration = new ScopeConfiguration(Attribute("DtmId", string.Empty), Attribute("UsedDevices", string.Empty),
+                int.Parse(Attribute("Channels", "4")), int.Parse(Attribute("TracesPerChannel", "4")), TriggerList("StandardConditions"), TriggerList("ExpertConditions"));
+            configuration.FmkTriggerModeList.AddRange(TriggerList("Modes").Select(id => new ScopeCommon.EnumDataObject(id, id)));
+            configuration.FmkTriggerConditionTypeList.AddRange(TriggerList("ConditionTypes").Select(id => new ScopeCommon.EnumDataObject(id, id)));
+            configuration.FmkTriggerMultiConditionLinksList.AddRange(TriggerList("ConditionLinks").Select(id => new ScopeCommon.EnumDataObject(id, id)));
+            Services.AddService<IScopeConfiguration>(configuration);
             Services.AddService<IDeviceParameterService>(new DeviceParameterService(devicesTreeParametersManagerPort?.GetModel("DeviceParameters"),
                 Capabilities("SlowScope"), Capabilities("FastScope")));
             Services.AddService(new ScopeParameterManagerService());
+            foreach (string functionId in ScopeFunctionService.Calls.Keys)
+            {
+                kernel.ServicesManager.RegisterService(new ScopeFunctionService(functionId, this));
+            }
+        }
+
+        /// <summary>The comma separated ids the attribute of the definition's Triggers element lists.</summary>
+        private string[] TriggerList(string name)
+        {
+            return ElementAttribute("Triggers", name)?.Split(',') ?? new string[0];
+        }
+
+        /// <summary>The attribute of the definition's element, null when it has none.</summary>
+        private string ElementAttribute(string element, string name)
+        {
+            string value = definition?[element]?.GetAttribute(name);
+            return string.IsNullOrEmpty(value) ? null : value;
         }
 
         private string Attribute(string name, string defaultValue)

@@ -94,7 +94,10 @@ namespace ScopeGUI.Services
             }
         }
 
-        /// <summary>Writes the configuration in the form ScopeController.OpenScopeConfiguration reads.</summary>
+        /// <summary>
+        /// Writes the configuration in the form ScopeController.OpenScopeConfiguration reads; false
+        /// when the file cannot be written (a file refused to this user throws, for the caller to report).
+        /// </summary>
         public static bool SaveScopeConfiguration(IScopeConfiguration configuration, string fileName, UserPreference userPreference)
         {
             XmlDocument document = new XmlDocument();
@@ -116,7 +119,14 @@ namespace ScopeGUI.Services
             Visible(preference, "Trigger", userPreference.TriggerVisible);
             Visible(preference, "ParametersSetting", userPreference.SettingsVisible);
             Visible(preference, "Capture", userPreference.CaptureVisible);
-            document.Save(fileName);
+            try
+            {
+                document.Save(fileName);
+            }
+            catch (IOException)
+            {
+                return false;
+            }
             return true;
         }
 

@@ -1,0 +1,157 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Windows.Forms;
+using ATS48PlusDtm.Kernel;
+using RENLAVO.FM.Architecture;
+using ScopeCommon;
+using ScopeGUI.Architecture;
+using ScopeGUI.Architecture.ScopeModel;
+using ScopeGUI.Controller;
+using ScopeGUI.View;
+using TechnologicalKernel.DtmCore;
+using TechnologicalKernel.Functions;
+using Xunit;
+using static Dtm.Tests.Kernel.FrameStartTests;
+
+namespace Dtm.Tests.Kernel
+{
+    /// <summary>
+    /// The oscilloscope of ATS48Plus as the frame reaches it with a drive chosen: its faceplate, its
+    /// functions and its offline jobs, with the file the file dialog would hand given to the controller.
+    /// </summary>
+    [Collection("TechnoLayer.config.xml")]
+    public sealed class ScopeTests : IDisposable
+    {
+        private readonly string folder = Path.Combine(Path.GetTempPath(), "Scope" + Guid.NewGuid().ToString("N"));
+        private readonly global::Frame.Frame frame = new global::Frame.Frame();
+        private readonly List<HMIActiveX> controls = new List<HMIActiveX>();
+
+        public ScopeTests()
+        {
+            Directory.CreateDirectory(folder);
+        }
+
+        /// <summary>A new ATS48Plus DTM with its drive, its scope's faceplate opened by the Oscilloscope function.</summary>
+        private ScopePanel OpenScope(out DtmWrapper kernel)
+        {
+            kernel = FrameDataTests.DtmWithItsDrive(frame, new ATS48PlusDtmKernel());
+            HMIActiveX control = frame.OpenFunction(kernel, "Oscilloscope");
+            controls.Add(control);
+            return Assert.IsType<ScopePanel>(control.Screen);
+        }
+
+        private static ScopeGUIBrick Brick(DtmWrapper kernel) => KernelOf(kernel).ElementsProvider.GetElements<ScopeGUIBrick>().Single();
+
+        private static IScopeConfiguration Configuration(DtmWrapper kernel) => Brick(kernel).Services.GetService<IScopeConfiguration>();
+
+        private static object MenuState(DtmWrapper kernel, string function) =>
+            KernelOf(kernel).ElementsProvider.GetElements<FunctionsManagerBrick>().Single().functionsProvider.GetFunctionState("SystemFunctions", function, "Status.checked");
+
+        /// <summary>Runs the call, closing each message box it shows as the user's OK does.</summary>
+        private static T ClosingMessageBoxes<T>(Func<T> call)
+        {
+            using (Timer timer = new Timer { Interval = 50 })
+            {
+                timer.Tick += (sender, e) =>
+                {
+                    foreach (Form box in Application.OpenForms.Cast<Form>().Where(f => f.GetType().Name == "MessageBoxForm").ToList())
+                        box.Close();
+                };
+                timer.Start();
+                return call();
+            }
+        }
+
+        [Fact]
+        public void OscilloscopeFunction_OpensTheFaceplateOnlyWithADrive_AndItsButtonsAndFunctionsSwitchTheScope()
+        {
+            DtmWrapper alone = new ATS48PlusDtmKernel();
+            Assert.NotNull(frame.StartDtm(alone));
+            using (HMIActiveX control = frame.OpenFunction(alone, "Oscilloscope"))
+            {
+                Assert.False(Assert.IsType<ScopePanel>(control.Screen).Controls.Find("buttons", true).Single().Enabled);
+            }
+
+            ScopePanel panel = OpenScope(out DtmWrapper kernel);
+            Assert.True(panel.Controls.Find("buttons", true).Single().Enabled);
+            Assert.Equal("SlowScope", panel.Controls.Find("scopeType", true).Single().Text);
+
+            ((Button)panel.Controls.Find(ScopeFunctionServiceConstants.ScopeFastService, true).Single()).PerformClick();
+            Assert.Equal(ScopeType.Fast, Configuration(kernel).ActiveScopeType);
+            Assert.Equal(true, MenuState(kernel, "ScopeFastService"));
+
+            Assert.True(frame.InvokeFunction(kernel, global::Frame.Frame.FindFunction(kernel, "Slow scope")));
+            Assert.Equal(ScopeType.Slow, Configuration(kernel).ActiveScopeType);
+            Assert.Equal(true, MenuState(kernel, "ScopeSlowService"));
+            Assert.Equal(false, MenuState(kernel, "ScopeFastService"));
+        }
+
+        [Fact]
+        public void ConfigurationSavedWithTwoChannels_OpenedInANewDtm_GivesTheSameChannels_AndAnUnreadableFileIsRefused()
+        {
+            OpenScope(out DtmWrapper kernel);
+            ScopeController controller = Brick(kernel).Controller;
+            List<ChannelInfo> channels = Configuration(kernel).SlowScope.Channels;
+            channels[0].ChannelParamInfo = controller.GetChannelParamInfo("MDL#DeviceParameters|CFG#RAM|PRM#HMIS", "Drive");
+            channels[2].ChannelParamInfo = controller.GetChannelParamInfo("MDL#DeviceParameters|CFG#RAM|PRM#LFT", "Drive");
+            channels[0].ChannelParamInfo.ChannelColor = System.Drawing.Color.Red;
+            channels[2].ChannelParamInfo.ChannelColor = System.Drawing.Color.Blue;
+            string file = Path.Combine(folder, "scope.xml");
+            Assert.True(ClosingMessageBoxes(() => controller.SaveScopeConfiguration(file)));
+            Assert.False(controller.SaveScopeConfiguration(Path.Combine(folder, "missing", "scope.xml")));
+
+            ScopePanel other = OpenScope(out DtmWrapper otherKernel);
+            ScopeController otherController = Brick(otherKernel).Controller;
+            Assert.True(otherController.OpenScopeConfiguration(file));
+
+            string[] paths = Configuration(otherKernel).SlowScope.Channels.Where(c => c.ChannelParamInfo != null).Select(c => c.ChannelParamInfo.Path).ToArray();
+            Assert.Equal(new[] { channels[0].ChannelParamInfo.Path, channels[2].ChannelParamInfo.Path }, paths);
+            Assert.Equal(new[] { "HMIS", "LFT" }, ((ListBox)other.Controls.Find("channels", true).Single()).Items.Cast<string>());
+
+            string unreadable = Path.Combine(folder, "unreadable.xml");
+            File.WriteAllText(unreadable, "not a scope configuration");
+            Assert.Throws<InvalidScopeConfigFileException>(() => otherController.OpenScopeConfiguration(unreadable));
+            Assert.Equal(2, Configuration(otherKernel).SlowScope.Channels.Count(c => c.ChannelParamInfo != null));
+        }
+
+        [Fact]
+        public void TracesExported_ImportedIntoANewDtm_ShowTheSamePoints()
+        {
+            OpenScope(out DtmWrapper kernel);
+            TraceData trace = Configuration(kernel).TraceDataList[0];
+            trace.Type = TraceType.Acquired;
+            trace.TimeData = new Dictionary<double, double> { { 0, 1.5 }, { 0.01, 2.5 }, { 0.02, -1 } };
+            trace.Data = new Dictionary<double, double>(trace.TimeData);
+            string file = Path.Combine(folder, "traces.xlsx");
+            ClosingMessageBoxes(() => { Brick(kernel).Controller.ExportTrace(KernelOf(kernel).DomainId, file); return true; });
+
+            ScopePanel other = OpenScope(out DtmWrapper otherKernel);
+            ScopeController otherController = Brick(otherKernel).Controller;
+            Assert.True(otherController.ImportTrace(file));
+            otherController.ReloadScopeHmi();
+
+            Assert.Equal(new[] { trace.Id }, other.Traces.Keys);
+            Assert.Equal(trace.TimeData, other.Traces[trace.Id]);
+        }
+
+        [Fact]
+        public void FftButton_OpensTheFftDialog_WhoseOkGivesTheScopeItsSettings()
+        {
+            ScopePanel panel = OpenScope(out DtmWrapper kernel);
+            Button fft = (Button)panel.Controls.Find(ScopeFunctionServiceConstants.ScopeFFTConfigurationService, true).Single();
+
+            ConversionDialogsTests.Answer(() => { fft.PerformClick(); return null; }, "buttonOk",
+                dialog => ((NumericUpDown)dialog.Controls.Find("numberOfPoints", true).Single()).Value = 64);
+
+            Assert.Equal(64, Configuration(kernel).FftSetting.NumberOfPoints);
+        }
+
+        public void Dispose()
+        {
+            controls.ForEach(c => c?.Dispose());
+            Directory.Delete(folder, true);
+        }
+    }
+}
