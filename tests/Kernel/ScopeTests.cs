@@ -155,3 +155,69 @@ namespace Dtm.Tests.Kernel
         }
     }
 }
+
+namespace Dtm.Tests.Kernel
+{
+    using System.Xml;
+    using ArchitectureLayer.Kernel;
+    using CommonTools.IO;
+    using global::ParametersManager.Architecture;
+
+    /// <summary>The rule of a scope brick's definition: the trigger conditions it lists and the attribute that marks its slow scope's parameters.</summary>
+    [Collection("ArchitectureKernel")]
+    public sealed class ScopeDefinitionTests : IDisposable
+    {
+        private readonly string folder = Path.Combine(Path.GetTempPath(), "Scope" + Guid.NewGuid().ToString("N"));
+        private readonly ArchitectureKernel kernel;
+
+        public ScopeDefinitionTests()
+        {
+            Directory.CreateDirectory(folder);
+            File.WriteAllText(Path.Combine(folder, "device.xml"), "<Model id='DeviceParameters'><Configuration id='RAM'>" +
+                "<Parameter id='Speed'><Attribute id='Value' type='Int32' value='5'/><Attribute id='Slow' type='Boolean' value='true'/></Parameter>" +
+                "<Parameter id='Torque'><Attribute id='Value' type='Int32' value='1'/></Parameter></Configuration></Model>");
+            XmlDocument modules = new XmlDocument();
+            modules.LoadXml("<Modules><Module id='DEV#Drive'><Brick id='PM' type='ParametersManager.Architecture.ParametersManagerBrick'><BrickDefinition><Model file='" +
+                            Path.Combine(folder, "device.xml") + "'/></BrickDefinition></Brick>" +
+                            "<Brick id='Scope' type='ScopeGUI.Architecture.ScopeGUIBrick'><BrickDefinition DtmId='ATS' UsedDevices='ATS' Channels='1' TracesPerChannel='1'>" +
+                            "<SlowScope ChannelAttribute='Slow'/><FastScope/><Triggers StandardConditions='Level' Modes='Auto' ConditionTypes='RisingEdge'/></BrickDefinition>" +
+                            "<ConsumedPort id='ParametersManager' provider='DEV#Drive#PM'/></Brick></Module></Modules>");
+            XmlDocument savedData = new XmlDocument();
+            savedData.LoadXml("<SavedData/>");
+            kernel = new ArchitectureKernel("DOM", folder, new FilesManager("ScopeTests", new object[] { false }));
+            kernel.LoadModules(modules, savedData);
+        }
+
+        [Fact]
+        public void TriggerOfASavedConfiguration_IsReadOnAConditionAndAMarkedParameterTheDefinitionGives()
+        {
+            ScopeGUIBrick brick = kernel.ElementsProvider.GetElement<ScopeGUIBrick>("DOM#DEV#Drive#Scope");
+            ScopeController controller = new ScopeController(brick, brick.Services);
+            IScopeConfiguration configuration = brick.Services.GetService<IScopeConfiguration>();
+            TriggerCondition condition = configuration.SlowScope.Triggers.Standard.TriggerList[0].Conditions.Single();
+            Assert.Equal("Level", condition.Id);
+            condition.Type = configuration.FmkTriggerConditionTypeList.Single();
+            condition.ParameterDeviceName = "Drive";
+            string file = Path.Combine(folder, "scope.xml");
+            Func<string, bool> openWithTriggerOn = parameter =>
+            {
+                condition.ParameterPath = kernel.ElementsProvider.GetElement<ParametersManagerBrick>("DOM#DEV#Drive#PM").GetModel("DeviceParameters").GetConfiguration("RAM").GetParameter(parameter).Path;
+                Assert.True(ScopeGUI.Services.Utility.SaveScopeConfiguration(configuration, file, new UserPreference()));
+                return controller.OpenScopeConfiguration(file);
+            };
+
+            Assert.True(openWithTriggerOn("Speed"));
+            Assert.Equal("Speed", condition.TriggerParameter.Id);
+            Assert.Equal("RisingEdge", condition.Type.Id);
+            Assert.Throws<InvalidScopeConfigFileException>(() => openWithTriggerOn("Torque"));
+            File.WriteAllText(file, File.ReadAllText(file).Replace("<Level>", "<Other>").Replace("</Level>", "</Other>"));
+            Assert.Throws<InvalidScopeConfigFileException>(() => controller.OpenScopeConfiguration(file));
+        }
+
+        public void Dispose()
+        {
+            kernel.Release();
+            Directory.Delete(folder, true);
+        }
+    }
+}

@@ -64,9 +64,15 @@ namespace ScopeGUI.View
             return hmiPresenter;
         }
 
+        /// <summary>
+        /// With its window made, the information the controllers send from other threads comes to
+        /// the panel on its own thread.
+        /// </summary>
         public override void BuildLayout(string context)
         {
             base.BuildLayout(context);
+            if (!IsHandleCreated)
+                CreateHandle();
             buttons.Enabled = hmiPresenter?.GetInfo("ScopeType") != null;
             ReceiveInfo("ReloadData", true);
         }
