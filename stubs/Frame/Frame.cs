@@ -215,7 +215,11 @@ namespace Frame
             if (options.ContainsKey("function"))
             {
                 XmlElement function = FindFunction(kernel, options["function"]);
-                if (function != null && function.GetAttribute("hasGUI") != "true")
+                if (function == null)
+                {
+                    return 1;
+                }
+                if (function.GetAttribute("hasGUI") != "true")
                 {
                     return InvokeFunction(kernel, function) ? 0 : 1;
                 }
@@ -338,12 +342,17 @@ namespace Frame
 
         /// <summary>
         /// Invokes a function that has no screen (InvokeFunctionRequest with its id) and waits for the
-        /// DTM to report it finished; true when it ran and succeeded. A disabled function is refused.
+        /// DTM to report it finished; true when it ran and succeeded. A disabled function is not invoked: the frame says so.
         /// </summary>
         public bool InvokeFunction(DtmWrapper kernel, XmlElement function)
         {
             if (function == null)
             {
+                return false;
+            }
+            if (function["Status"]?.GetAttribute("enabled") == "false")
+            {
+                Console.Error.WriteLine("Function " + function.GetAttribute("label") + " is disabled" + (online ? "." : "; the DTM is offline."));
                 return false;
             }
             string functionId = function.GetAttribute("functionId");
@@ -436,7 +445,10 @@ namespace Frame
         {
         }
 
-        public void OnOnlineStateChanged(string systemTag, bool online) => Console.WriteLine("Online: " + online);
+        /// <summary>Whether the DTM reported itself online last.</summary>
+        private bool online;
+
+        public void OnOnlineStateChanged(string systemTag, bool online) => Console.WriteLine("Online: " + (this.online = online));
 
         public void OnFunctionChanged(string systemTag) => Console.WriteLine("Functions changed.");
 

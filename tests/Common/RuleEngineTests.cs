@@ -45,11 +45,15 @@ namespace Dtm.Tests.Common
         [Fact]
         public void UnknownOrNullContextRunsNothing()
         {
+            var ran = new List<string>();
             var manager = new RulesManager();
-            manager.AddRule(null, new Rule(() => throw new Exception("must not run")));
+            manager.AddRule(null, new Rule(() => ran.Add("null")));
+            manager.AddRule("Ctx", new Rule(() => ran.Add("a")));
 
             manager.ExecuteRuleContext("Unknown");
             manager.ExecuteRuleContext(null);
+
+            Assert.Empty(ran);
         }
     }
 }
