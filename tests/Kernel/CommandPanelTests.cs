@@ -21,7 +21,6 @@ namespace Dtm.Tests.Kernel
             global::Frame.Frame frame = new global::Frame.Frame();
             DtmWrapper kernel = (DtmWrapper)Activator.CreateInstance(kernelType);
             Assert.NotNull(frame.StartDtm(kernel));
-            string call = FrameScreenTests.FunctionCall(kernel, "Command panel");
             using (Form form = new Form())
             using (HMIActiveX control = frame.OpenFunction(kernel, "Device view"))
             {
@@ -31,7 +30,7 @@ namespace Dtm.Tests.Kernel
                 Assert.IsType<CommandPanel>(commandPanel.Controls.Cast<Control>().Single());
                 foreach (bool shown in new[] { true, false })
                 {
-                    Assert.True(kernel.InvokeFunctionRequest("invoke-" + shown, call));
+                    Assert.True(frame.InvokeFunction(kernel, global::Frame.Frame.FindFunction(kernel, "Command panel")));
                     for (int wait = 0; wait < 100 && commandPanel.Visible != shown; wait++)
                     {
                         Application.DoEvents();

@@ -12,7 +12,7 @@ namespace DevicesDomain.Services
     /// function id) when the function is listed and enabled in the operation phase, and answers
     /// InvokeFunctionRequestRet started. A FunctionFinished event (FunctionFinishedArgs functionId,
     /// success) follows once the service ended: at once for a synchronous one, at the end of its
-    /// run for an asynchronous one.
+    /// run for an asynchronous one, which failed when its run gave no result or a first result false.
     /// </summary>
     [DefaultService(true)]
     public class InvokeFunctionRequestService : SynchronousService, IAsynchronousServiceLauncher
@@ -61,7 +61,7 @@ namespace DevicesDomain.Services
 
         public void NotifyAsynchronousServiceExecutionFinished(string serviceId, IServiceOwner serviceOwner, object[] result)
         {
-            NotifyFunctionFinished(serviceId, result != null && result.Length > 0 && true.Equals(result[0]));
+            NotifyFunctionFinished(serviceId, result != null && (result.Length == 0 || !false.Equals(result[0])));
         }
 
         private void NotifyFunctionFinished(string serviceId, bool success)
