@@ -22,6 +22,23 @@ namespace Dtm.Tests.Kernel
         }
 
         [Fact]
+        public void ParameterVisibility_TurnsTheParameterVisibilityModeOnAndOff()
+        {
+            global::Frame.Frame frame = new global::Frame.Frame();
+            DtmWrapper kernel = FrameDataTests.DtmWithItsDrive(frame, new ATS48PlusDtmKernel());
+            global::ParametersManager.Valorizations.Attributes.IAttribute modeOn = KernelOf(kernel).ElementsProvider
+                .GetElement<global::ParametersManager.Architecture.ParametersManagerBrick>("ATS48Plus#SystemDeviceModule#SystemDeviceModule.CD.ExtraData.ParameterModel").parameterManagerPort
+                .GetAttribute("MDL#Environment|CFG#States|CFG#AdditionnalStates|CFG#ParameterVisibilityState|ATB#ParameterVisibilityModeOn");
+
+            foreach (bool on in new[] { true, false })
+            {
+                Assert.True(frame.InvokeFunction(kernel, global::Frame.Frame.FindFunction(kernel, "Parameter visibility")));
+                Assert.Equal(on, modeOn.AsBoolean());
+                Assert.Contains("checked=\"" + on.ToString().ToLowerInvariant() + "\"", global::Frame.Frame.FindFunction(kernel, "Parameter visibility").OuterXml);
+            }
+        }
+
+        [Fact]
         public void AFunctionDisabledOffline_IsNotInvoked_AndTheFrameSaysSo()
         {
             global::Frame.Frame frame = new global::Frame.Frame();
