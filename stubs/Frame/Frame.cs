@@ -2,7 +2,8 @@
 // DTM's start and no more. It creates the kernel named on its command line, calls InitNew,
 // Environment with itself as the container, SetLanguage, InitNew(deviceType) and Config, prints the
 // functions GetFunctions returns, and opens the kernel's main control in a window (or, with
-// --function, the screen of the function of that label or name). It opens the controls the DTM asks
+// --function, the screen of the function of that label or name, or the function itself invoked when
+// it has no screen; a disabled function it neither opens nor invokes). It opens the controls the DTM asks
 // for (OpenActiveXControlRequest, OpenDialogActiveXControlRequest) in windows too. It keeps a DTM's
 // saved data in a property bag file, and hands Import and Export a stream over a file:
 //
@@ -215,7 +216,7 @@ namespace Frame
             if (options.ContainsKey("function"))
             {
                 XmlElement function = FindFunction(kernel, options["function"]);
-                if (function == null)
+                if (function == null || IsDisabled(function))
                 {
                     return 1;
                 }
@@ -346,18 +347,24 @@ namespace Frame
         /// </summary>
         public bool InvokeFunction(DtmWrapper kernel, XmlElement function)
         {
-            if (function == null)
+            if (function == null || IsDisabled(function))
             {
-                return false;
-            }
-            if (function["Status"]?.GetAttribute("enabled") == "false")
-            {
-                Console.Error.WriteLine("Function " + function.GetAttribute("label") + " is disabled" + (online ? "." : "; the DTM is offline."));
                 return false;
             }
             string functionId = function.GetAttribute("functionId");
             string invokeId = "invoke-" + functionId;
             return Report("Function " + function.GetAttribute("label"), kernel.InvokeFunctionRequest(invokeId, FunctionCall(functionId)) && Finished(invokeId));
+        }
+
+        /// <summary>Whether the function is disabled in the list GetFunctions gave; the frame then says so.</summary>
+        private bool IsDisabled(XmlElement function)
+        {
+            bool disabled = function["Status"]?.GetAttribute("enabled") == "false";
+            if (disabled)
+            {
+                Console.Error.WriteLine("Function " + function.GetAttribute("label") + " is disabled" + (online ? "." : "; the DTM is offline."));
+            }
+            return disabled;
         }
 
         /// <summary>The control of the function of that label or name, opened for the function's call as the frame invokes it; null when the DTM has no such function or no control for it.</summary>
