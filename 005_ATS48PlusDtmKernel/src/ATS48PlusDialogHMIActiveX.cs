@@ -31,6 +31,30 @@ namespace ATS48PlusDtm.Kernel
   {
   }
 
+  [Guid("942C660D-04F7-48F1-B35D-C2BD0CF2241E")]
+  [ProgId("ATS480.LocalStopWarningScreen.ActiveX")]
+  [ComVisible(true)]
+  [ClassInterface(ClassInterfaceType.AutoDispatch)]
+  public class ATS48PlusLocalStopWarningScreenHMIActiveX : HMIActiveX
+  {
+  }
+
+  [Guid("1258A3DE-3D70-4CDC-815D-8106CDB218AE")]
+  [ProgId("ATS480.ControlPanelDisableDangerScreen.ActiveX")]
+  [ComVisible(true)]
+  [ClassInterface(ClassInterfaceType.AutoDispatch)]
+  public class ATS48PlusControlPanelDisableDangerScreenHMIActiveX : HMIActiveX
+  {
+  }
+
+  [Guid("CB9063CB-6098-4F47-A3D2-0ABAAA0E97EE")]
+  [ProgId("ATS480.LocalForcingWarningScreen.ActiveX")]
+  [ComVisible(true)]
+  [ClassInterface(ClassInterfaceType.AutoDispatch)]
+  public class ATS48PlusLocalForcingWarningScreenHMIActiveX : HMIActiveX
+  {
+  }
+
   [Guid("F4FACB6B-5EE4-440B-85A7-FE018DC55AEE")]
   [ProgId("ATS480.CALLoginDialog.ActiveX")]
   [ComVisible(true)]

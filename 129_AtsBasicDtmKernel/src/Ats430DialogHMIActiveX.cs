@@ -15,6 +15,30 @@ namespace AtsBasicDtm.Kernel
     {
     }
 
+    [Guid("B93F4971-86AE-4BF5-AB9A-B0AFAEA4B504")]
+    [ClassInterface(ClassInterfaceType.AutoDispatch)]
+    [ComVisible(true)]
+    [ProgId("ATS430.LocalStopWarningScreen.ActiveX")]
+    public class Ats430LocalStopWarningScreenHMIActiveX : HMIActiveX
+    {
+    }
+
+    [Guid("0E4549F2-62D2-4E88-8E0D-1F648BA450C4")]
+    [ClassInterface(ClassInterfaceType.AutoDispatch)]
+    [ComVisible(true)]
+    [ProgId("ATS430.ControlPanelDisableDangerScreen.ActiveX")]
+    public class Ats430ControlPanelDisableDangerScreenHMIActiveX : HMIActiveX
+    {
+    }
+
+    [Guid("46422C33-2B35-402B-ABC9-FAACADAB4841")]
+    [ClassInterface(ClassInterfaceType.AutoDispatch)]
+    [ComVisible(true)]
+    [ProgId("ATS430.LocalForcingWarningScreen.ActiveX")]
+    public class Ats430LocalForcingWarningScreenHMIActiveX : HMIActiveX
+    {
+    }
+
     [Guid("51431DF3-5423-4325-BF5B-A7ECE7F1E824")]
     [ClassInterface(ClassInterfaceType.AutoDispatch)]
     [ComVisible(true)]

@@ -3,6 +3,7 @@ using System.Linq;
 using System.Windows.Forms;
 using System.Xml;
 using ArchitectureLayer.Architecture;
+using DeviceView.ControlPanel.BaseZone;
 using GUILibraryInterfaces.BaseClassContainer;
 using RENLAVO.SysDev.Architecture;
 using RENLAVO.SysDev.System;
@@ -11,7 +12,8 @@ namespace DeviceView
 {
     /// <summary>
     /// The command panel of the device view ("DeviceView.CommandPanel"): the control panel zones its
-    /// configuration lists, &lt;Zone panel="registered panel id"/&gt;, one under the other. Given the
+    /// configuration lists, &lt;Zone panel="registered panel id"/&gt;, one under the other, each
+    /// zone initialized once its layout is built. Given the
     /// kernel, it hands itself and the system device's functions to the CommandPanelDisplay
     /// service, which checks and unchecks the "Command panel" function that shows it.
     /// </summary>
@@ -49,6 +51,8 @@ namespace DeviceView
             {
                 GetReferencedPanel(panelId, zone);
                 zone.BuildLayout(zone.PSReferencedPanelId.identifierPanel);
+                foreach (ZoneBase zonePanel in zone.Controls.OfType<ZoneBase>())
+                    zonePanel.Initialize();
             }
         }
 

@@ -102,5 +102,23 @@ namespace DeviceView.ControlPanel.Properties {
                 return ResourceManager.GetString("Label_Enable", resourceCulture);
             }
         }
+
+        /// <summary>
+        ///   Looks up a localized string similar to Run.
+        /// </summary>
+        internal static string Label_Run {
+            get {
+                return ResourceManager.GetString("Label_Run", resourceCulture);
+            }
+        }
+
+        /// <summary>
+        ///   Looks up a localized string similar to Stop.
+        /// </summary>
+        internal static string Label_Stop {
+            get {
+                return ResourceManager.GetString("Label_Stop", resourceCulture);
+            }
+        }
     }
 }

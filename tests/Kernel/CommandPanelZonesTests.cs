@@ -1,0 +1,75 @@
+using System;
+using System.Linq;
+using System.Windows.Forms;
+using DeviceView;
+using DeviceView.ControlPanel.ATVZones;
+using GUIDeviceLibrary.SafetyPopup;
+using GUILibraryInterfaces.BaseClassContainer;
+using ParametersManager.Architecture;
+using TechnologicalKernel.DtmCore;
+using TechnologicalKernel.Functions;
+using Xunit;
+
+namespace Dtm.Tests.Kernel
+{
+    /// <summary>The zones of the device view's command panel, as the frame shows them with the kernel's drive.</summary>
+    [Collection("TechnoLayer.config.xml")]
+    public class CommandPanelZonesTests
+    {
+        /// <summary>Opens the device view with the command panel shown and hands its zones to the check.</summary>
+        internal static void WithZones(DtmWrapper kernel, Action<Control[]> check)
+        {
+            global::Frame.Frame frame = new global::Frame.Frame();
+            FrameDataTests.DtmWithItsDrive(frame, kernel);
+            using (Form form = new Form())
+            using (HMIActiveX control = frame.OpenFunction(kernel, "Device view"))
+            {
+                form.Controls.Add(control);
+                form.Show();
+                Assert.True(kernel.InvokeFunctionRequest("invoke-show", FrameScreenTests.FunctionCall(kernel, "Command panel")));
+                ReferencedPanelContainer commandPanel = DeviceViewTests.Area(control.Screen, DeviceViewPanel.CommandPanelId);
+                for (int wait = 0; wait < 100 && !commandPanel.Visible; wait++)
+                {
+                    Application.DoEvents();
+                    System.Threading.Thread.Sleep(50);
+                }
+                Assert.True(commandPanel.Visible);
+                CommandPanel panel = Assert.IsType<CommandPanel>(commandPanel.Controls.Cast<Control>().Single());
+                check(panel.Controls.OfType<ReferencedPanelContainer>().Reverse().Select(zone => zone.Controls.Cast<Control>().Single()).ToArray());
+            }
+        }
+
+        [Theory]
+        [InlineData(typeof(ATS48PlusDtm.Kernel.ATS48PlusDtmKernel), new[] { typeof(ATVStateZone), typeof(ATVRunZone) })]
+        [InlineData(typeof(AtsBasicDtm.Kernel.AtsBasicDtmKernel), new[] { typeof(ATVStateZone) })]
+        public void Offline_TheCommandPanelShowsItsZonesAndTheRunZonesCommandsAreDisabled(Type kernelType, Type[] zoneTypes)
+        {
+            WithZones((DtmWrapper)Activator.CreateInstance(kernelType), zones =>
+            {
+                Assert.Equal(zoneTypes, zones.Select(zone => zone.GetType()));
+                foreach (Control runZone in zones.OfType<ATVRunZone>())
+                {
+                    Assert.True(runZone.Visible);
+                    Assert.False(runZone.Controls.Find("btnRun", true).Single().Enabled);
+                    Assert.False(runZone.Controls.Find("btnStop", true).Single().Enabled);
+                }
+            });
+        }
+
+        [Fact]
+        public void LocalStop_TheRunZoneShowsTheLocalStopWarningScreen()
+        {
+            DtmWrapper kernel = new ATS48PlusDtm.Kernel.ATS48PlusDtmKernel();
+            WithZones(kernel, zones =>
+            {
+                // The drive's control panel status handler writes this state when the drive is stopped locally.
+                var localStop = FrameStartTests.KernelOf(kernel).ElementsProvider.GetElement<ParametersManagerBrick>("ATS48Plus#SystemDeviceModule#SystemDeviceModule.CD.ExtraData.ParameterModel")
+                    .parameterManagerPort.GetAttribute("MDL#Environment|CFG#ATVCommandState|PRM#State_LocalStopActive|ATB#command.state");
+                Control screen = null;
+                ConversionDialogsTests.Answer(() => new object[] { localStop.ChangeFrom(this, true, true) }, "buttonOk", panel => screen = panel);
+
+                Assert.Equal("The motor was stopped by a stop command on the drive itself.", Assert.IsType<LocalStopWarningScreen>(screen).StatementOfHazard);
+            });
+        }
+    }
+}
