@@ -191,6 +191,14 @@ namespace ATS48PlusDtm.Kernel
   {
   }
 
+  [Guid("6E39A251-5FDC-49D1-A8C0-626D4A0C98AD")]
+  [ProgId("ATS480.FirstActivationDangerScreen.ActiveX")]
+  [ComVisible(true)]
+  [ClassInterface(ClassInterfaceType.AutoDispatch)]
+  public class ATS48PlusFirstActivationDangerScreenHMIActiveX : HMIActiveX
+  {
+  }
+
   [Guid("207C76F1-B38F-4104-B80A-5B8B6BC456E8")]
   [ProgId("ATS480.CommandFirstActivationDangerScreen.ActiveX")]
   [ComVisible(true)]

@@ -135,6 +135,14 @@ namespace AtsBasicDtm.Kernel
     {
     }
 
+    [Guid("2E6EEB62-6611-43A4-BB85-8E3A7752567F")]
+    [ClassInterface(ClassInterfaceType.AutoDispatch)]
+    [ComVisible(true)]
+    [ProgId("ATS430.FirstActivationDangerScreen.ActiveX")]
+    public class Ats430FirstActivationDangerScreenHMIActiveX : HMIActiveX
+    {
+    }
+
     [Guid("1ACAE683-F041-413F-AD33-0FA20E72535E")]
     [ClassInterface(ClassInterfaceType.AutoDispatch)]
     [ComVisible(true)]

@@ -5,7 +5,7 @@
 //   DisconnectRequest closes it; a TransactionRequest requestType="X" data="HEX" [unitId="N"]
 //   sends the Modbus PDU in data, behind an MBAP header, and answers the reply's PDU as
 //   TransactionResponse/XRsp data="HEX" (PrivateModbusRsp for requestType Private).
-//   A failed connection or a lost answer is a CommunicationError.
+//   A failed connection or a lost answer is a CommunicationError (noConnection, timeout).
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -53,7 +53,7 @@ namespace Frame
             catch (SocketException exception)
             {
                 client.Close();
-                callback.OnConnectResponse(invokeId, Error("connectionFailed", exception.Message));
+                callback.OnConnectResponse(invokeId, Error("noConnection", exception.Message));
                 return true;
             }
             lock (connections)
@@ -91,7 +91,7 @@ namespace Frame
             }
             if (client == null)
             {
-                callback.OnTransactionResponse(invokeId, Error("notConnected", "No connection '" + reference + "'."));
+                callback.OnTransactionResponse(invokeId, Error("noConnection", "No connection '" + reference + "'."));
                 return true;
             }
             byte unitId = transaction.HasAttribute("unitId") ? byte.Parse(transaction.GetAttribute("unitId"), CultureInfo.InvariantCulture) : (byte)255;

@@ -53,6 +53,30 @@ namespace GUIDeviceLibrary.Properties {
             }
         }
 
+        internal static string Message_FirstActivationDialogTitle {
+            get {
+                return ResourceManager.GetString("Message_FirstActivationDialogTitle", resourceCulture);
+            }
+        }
+
+        internal static string Message_FirstActivationDialogHeader {
+            get {
+                return ResourceManager.GetString("Message_FirstActivationDialogHeader", resourceCulture);
+            }
+        }
+
+        internal static string Message_FirstActivationDialogBody {
+            get {
+                return ResourceManager.GetString("Message_FirstActivationDialogBody", resourceCulture);
+            }
+        }
+
+        internal static string Message_FirstActivationDialogFooter {
+            get {
+                return ResourceManager.GetString("Message_FirstActivationDialogFooter", resourceCulture);
+            }
+        }
+
         internal static string Message_CommandActiveDialogTitle {
             get {
                 return ResourceManager.GetString("Message_CommandActiveDialogTitle", resourceCulture);

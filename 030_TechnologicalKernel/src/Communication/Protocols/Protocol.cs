@@ -221,7 +221,7 @@ namespace TechnologicalKernel.Communication.Protocols
             }
             using (XmlReader reader = Tools.Xml.Reading.CreateXmlReader(fdtError, true, true, true))
             {
-                return MoveToCommunicationError(reader) && ReadErrorType(reader) == "timeout";
+                return MoveToCommunicationError(reader) && string.Equals(ReadErrorType(reader), "timeout", StringComparison.OrdinalIgnoreCase);
             }
         }
 
@@ -308,8 +308,7 @@ namespace TechnologicalKernel.Communication.Protocols
 
         private static string ReadErrorType(XmlReader reader)
         {
-            string errorType = reader.GetAttribute("communicationError") ?? reader.GetAttribute("communicationError", FdtDtmDataConvertor._NS_FDT_DATATYPES_SCHEMA);
-            return errorType != null ? errorType.ToLowerInvariant() : null;
+            return reader.GetAttribute("communicationError") ?? reader.GetAttribute("communicationError", FdtDtmDataConvertor._NS_FDT_DATATYPES_SCHEMA);
         }
 
         #endregion

@@ -23,9 +23,6 @@ namespace RENLAVO.ModbusTCPProtocol.Requests
             protocol = (ModbusTCPProtocol)protocolOwner;
         }
 
-        public override byte[] EncodeInNativeFormat(params object[] arguments) { throw new System.NotImplementedException(); }
-        public override object[] DecodeFromNativeFormat(byte[] response) { throw new System.NotImplementedException(); }
-
         public override string EncodeInPS3Format(object[] arguments)
         {
             StringBuilder writerBuffer = new StringBuilder();

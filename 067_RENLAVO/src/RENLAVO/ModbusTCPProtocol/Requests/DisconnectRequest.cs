@@ -24,9 +24,6 @@ namespace RENLAVO.ModbusTCPProtocol.Requests
             rootName = abort ? "MBAbortRequest" : "MBDisconnectRequest";
         }
 
-        public override byte[] EncodeInNativeFormat(params object[] arguments) { throw new System.NotImplementedException(); }
-        public override object[] DecodeFromNativeFormat(byte[] response) { throw new System.NotImplementedException(); }
-
         public override string EncodeInPS3Format(object[] arguments)
         {
             string communicationReference = System.Convert.ToString(arguments[0], CultureInfo.InvariantCulture);
