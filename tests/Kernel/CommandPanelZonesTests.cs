@@ -2,7 +2,9 @@ using System;
 using System.Linq;
 using System.Windows.Forms;
 using DeviceView;
+using CyberSecurityCodeSignVerifier;
 using DeviceView.ControlPanel.ATVZones;
+using Dtm.Tests.Parts;
 using GUIDeviceLibrary.SafetyPopup;
 using GUILibraryInterfaces.BaseClassContainer;
 using ParametersManager.Architecture;
@@ -17,9 +19,9 @@ namespace Dtm.Tests.Kernel
     public class CommandPanelZonesTests
     {
         /// <summary>Opens the device view with the command panel shown and hands its zones to the check.</summary>
-        internal static void WithZones(DtmWrapper kernel, Action<Control[]> check)
+        internal static void WithZones(DtmWrapper kernel, Action<Control[]> check, global::Frame.Frame frame = null)
         {
-            global::Frame.Frame frame = new global::Frame.Frame();
+            frame = frame ?? new global::Frame.Frame();
             FrameDataTests.DtmWithItsDrive(frame, kernel);
             using (Form form = new Form())
             using (HMIActiveX control = frame.OpenFunction(kernel, "Device view"))
@@ -70,6 +72,47 @@ namespace Dtm.Tests.Kernel
 
                 Assert.Equal("The motor was stopped by a stop command on the drive itself.", Assert.IsType<LocalStopWarningScreen>(screen).StatementOfHazard);
             });
+        }
+    
+        /// <summary>Whether the condition holds within ten seconds, the screen's events handled meanwhile.</summary>
+        private static bool Eventually(Func<bool> condition)
+        {
+            for (int wait = 0; wait < 200 && !condition(); wait++)
+            {
+                Application.DoEvents();
+                System.Threading.Thread.Sleep(50);
+            }
+            return condition();
+        }
+
+        [Theory]
+        [InlineData(typeof(ATS48PlusDtm.Kernel.ATS48PlusDtmKernel), "ACC")]
+        [InlineData(typeof(AtsBasicDtm.Kernel.AtsBasicDtmKernel), "ACC")]
+        public void Online_TheStateZoneShowsTheDrivesStateReadFromItsRegister(Type kernelType, string state)
+        {
+            CyberSecuritySignVerifier.AcceptedByTest = true;
+            try
+            {
+                using (var drive = new DriveProcess("<Drive><Register address='3400' value='5'/></Drive>"))
+                {
+                    var frame = new global::Frame.Frame();
+                    var kernel = (DtmWrapper)Activator.CreateInstance(kernelType);
+                    WithZones(kernel, zones =>
+                    {
+                        Assert.True(OnlineJobsTests.SetDevice(kernel, drive.Port));
+                        Assert.True(frame.InvokeFunction(kernel, global::Frame.Frame.FindFunction(kernel, "Connect")));
+
+                        Control label = zones.OfType<ATVStateZone>().Single().Controls.Find("lblStatus", true).Single();
+                        Assert.True(Eventually(() => label.Text == state), label.Text);
+                        kernel.PrepareToReleaseCommunication();
+                        kernel.ReleaseCommunication();
+                    }, frame);
+                }
+            }
+            finally
+            {
+                CyberSecuritySignVerifier.AcceptedByTest = false;
+            }
         }
     }
 }

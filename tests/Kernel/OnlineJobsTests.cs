@@ -41,7 +41,7 @@ namespace Dtm.Tests.Kernel
         }
 
         /// <summary>Runs the call while the user acknowledges each dialog it opens (OK).</summary>
-        private static T Answering<T>(Func<T> call)
+        internal static T Answering<T>(Func<T> call)
         {
             var timer = new Timer { Interval = 50 };
             timer.Tick += (sender, e) =>
@@ -57,7 +57,7 @@ namespace Dtm.Tests.Kernel
         }
 
         /// <summary>The DTM's communication set to the device at the port (the frame's --device), as the frame sets it.</summary>
-        private static bool SetDevice(DtmWrapper kernel, int port)
+        internal static bool SetDevice(DtmWrapper kernel, int port)
         {
             return Answering(() => kernel.SetCommunication(new global::Frame.FrameCommunication("127.0.0.1", port)));
         }
