@@ -2,7 +2,8 @@
 // DTM's start and no more. It creates the kernel named on its command line, calls InitNew,
 // Environment with itself as the container, SetLanguage, InitNew(deviceType) and Config, prints the
 // functions GetFunctions returns, and opens the kernel's main control in a window (or, with
-// --function, the screen of the function of that label or name). It opens the controls the DTM asks
+// --function, the screen of the function of that label or name; a function without a screen is
+// invoked while the main control shows). It opens the controls the DTM asks
 // for (OpenActiveXControlRequest, OpenDialogActiveXControlRequest) in windows too. It keeps a DTM's
 // saved data in a property bag file, and hands Import and Export a stream over a file:
 //
@@ -230,16 +231,33 @@ namespace Frame
                 XmlElement function = FindFunction(kernel, options["function"]);
                 if (function != null && function.GetAttribute("hasGUI") != "true")
                 {
-                    return InvokeFunction(kernel, function) ? 0 : 1;
+                    // As from a host's menu: the function is invoked while the main control shows, where the DTM has one.
+                    bool invoked = false;
+                    var invoke = new Timer { Interval = 1 };
+                    invoke.Tick += (sender, e) => { invoke.Stop(); invoked = InvokeFunction(kernel, function); };
+                    invoke.Start();
+                    if (!ShowMainControl(kernel, functionElements))
+                    {
+                        invoke.Stop();
+                        invoked = InvokeFunction(kernel, function);
+                    }
+                    return invoked ? 0 : 1;
                 }
                 return ShowControl(OpenFunction(kernel, options["function"]), true) ? 0 : 1;
             }
+            ShowMainControl(kernel, functionElements);
+            return 0;
+        }
+
+        /// <summary>Shows the kernel's main control (its first function with a screen) until the frame's seconds elapse; false when it has none.</summary>
+        private bool ShowMainControl(DtmWrapper kernel, XmlElement[] functionElements)
+        {
             XmlElement main = functionElements.FirstOrDefault(f => f.GetAttribute("hasGUI") == "true");
             if (main != null)
             {
                 ShowControl(CreateControl(kernel, kernel.GetActiveXProgId(), FunctionCall(main.GetAttribute("functionId"))), true);
             }
-            return 0;
+            return main != null;
         }
 
         /// <summary>
