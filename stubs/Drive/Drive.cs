@@ -10,6 +10,7 @@
 //   <Object id="1234" hex="0A0B" />                           (DTS objects)
 //   <Identification id="0" value="vendor" />                  (Modbus device identification objects)
 //   <File path="User:/Drive/Conf/ConfPackage.cfg" source="file beside CONFIG.xml" /> or hex="..."
+//   <Security ...>                                            (the security requests, 0x53: DriveSecurity.cs)
 // </Drive>
 using System;
 using System.Collections.Generic;
@@ -85,7 +86,7 @@ namespace Drive
     }
 
     /// <summary>The drive's tables and what it does with each request.</summary>
-    public class DriveDevice
+    public partial class DriveDevice
     {
         public const byte DtsFunctionCode = 0x64;
         private const byte ParameterUnknown = 3;
@@ -135,6 +136,7 @@ namespace Drive
                 string source = (string)file.Attribute("source");
                 files[(string)file.Attribute("path")] = source != null ? File.ReadAllBytes(System.IO.Path.Combine(folder, source)) : Hex((string)file.Attribute("hex"));
             }
+            LoadSecurity(drive);
         }
 
         private static ushort Number(XElement element, string name)
@@ -163,8 +165,13 @@ namespace Drive
             {
                 try
                 {
+                    if (pdu[0] != SecurityFunctionCode && pdu[0] != 0x2B && !SessionOpen)
+                    {
+                        return Exception(pdu[0], 1);
+                    }
                     switch (pdu[0])
                     {
+                        case SecurityFunctionCode: return Security(pdu);
                         case 0x03: return ReadRegisters(Word(pdu, 1), Word(pdu, 3));
                         case 0x06: return WriteRegisters(pdu, Word(pdu, 1), 1, 3);
                         case 0x10: return WriteRegisters(pdu, Word(pdu, 1), Word(pdu, 3), 6);

@@ -47,7 +47,7 @@ namespace CALSecureCommunication.Handshake_Access
 
                 if (result == ModbusSecurityManager.E_SECURITY_CODE.SECURITY_CODE_OK)
                 {
-                    channelModeState = (isSecured == true) ? LoginCredentialInfo.SecurityState.SECURED_CHANNEL : LoginCredentialInfo.SecurityState.UNSECURED_CHANNEL;
+                    channelModeState = (isSecured == true) ? LoginCredentialInfo.SecurityState.Enabled : LoginCredentialInfo.SecurityState.Disabled;
                 }
             }
             return new object[] { channelModeState };

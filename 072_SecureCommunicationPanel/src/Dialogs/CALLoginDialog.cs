@@ -153,8 +153,8 @@ namespace SecureCommunicationPanel.Dialogs
                     Password = enteredPasswordValue
                 }); //Update User/Pwd in Manager
 
-            // Yes is set whatever SendSetInfoRequest returns.
-            Result[0] = DialogBoxResult.Yes;
+            // OK is set whatever SendSetInfoRequest returns.
+            Result[0] = DialogBoxResult.OK;
             CloseDialogBox();
         }
 

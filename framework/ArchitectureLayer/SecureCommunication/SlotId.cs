@@ -6,8 +6,9 @@ namespace ArchitectureLayer.SecureCommunication
     /// </summary>
     public enum SlotId
     {
-        Invalid,
+        /// <summary>The default slot (default(SlotId)): the one the login's credentials are kept under.</summary>
         None,
+        Invalid,
         NotDefined,
         MMISlotID,
         ServiceSlotID,

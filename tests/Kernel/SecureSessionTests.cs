@@ -1,0 +1,219 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Security;
+using System.Windows.Forms;
+using GUILibraryInterfaces.HMIControlForm;
+using ArchitectureLayer.Kernel;
+using ArchitectureLayer.SecureCommunication;
+using ATS48PlusDtm.Kernel;
+using CyberSecurityCodeSignVerifier;
+using DD.CertificateManager.PersistenceManagement;
+using DriveTransportServices.DriveTransportTypes;
+using Dtm.Tests.Parts;
+using RENLAVO.ProtMgr.Architecture;
+using TechnologicalKernel.DtmCore;
+using Xunit;
+using static Dtm.Tests.Kernel.FrameStartTests;
+using static QuaveFen.ModbusSecurityManager;
+
+namespace Dtm.Tests.Kernel
+{
+    /// <summary>
+    /// The secure session of 053's secure connection service, 058's requests and 120's security
+    /// manager with the drive stand-in, behind the signature check (the verifier member set by
+    /// the test): the kernel is online on the frame's channel to the drive, which requires a
+    /// secured session for its parameters when its channel policy is enabled.
+    /// </summary>
+    public class SecureSessionTests
+    {
+        private const string Password = "Adm1n!pass";
+        private const string SecuredDrive = "<Drive><Register address='3100' value='150'/>"
+            + "<Security enabled='1' withPassword='0x3E' passwordRules='000000000008'><Channel uid='1' slot='1' model='ATS48P' protocol='ModbusTCP'/>"
+            + "<User login='ADMIN' password='" + Password + "' role='255'/></Security></Drive>";
+
+        /// <summary>The ATS48Plus kernel started by the frame, on the frame's channel to a drive stand-in.</summary>
+        private sealed class OnlineKernel : IDisposable
+        {
+            private readonly DriveProcess drive;
+
+            public OnlineKernel(string configuration)
+            {
+                drive = new DriveProcess(configuration);
+                DtmWrapper dtm = StartedKernel(new ATS48PlusDtmKernel());
+                dtm.SetCommunication(new global::Frame.FrameCommunication("127.0.0.1", drive.Port));
+                Kernel = KernelOf(dtm);
+                Protocols = Kernel.ElementsProvider.GetElement<ProtocolsManagerBrick>("ATS48Plus#SystemDeviceModule#SystemDeviceModule.CD.ProtocolsManager").protocolsManagerPort;
+            }
+
+            public ArchitectureKernel Kernel { get; }
+
+            public IProtocolsManagerPort Protocols { get; }
+
+            /// <summary>The drive's parameter 3100 read with DTS; null when the drive refuses it.</summary>
+            public uint? ReadParameter()
+            {
+                object[] read = Protocols.ExecuteCommunicationService("ReadParamsNonCons", (ushort)3100);
+                return read != null && (bool)read[0] ? ((ReadParamResult[])read[1])[0].value : (uint?)null;
+            }
+
+            /// <summary>A subcommand of 053's secure connection service, behind the signature check that the test lets pass for this call.</summary>
+            public object Secure(string subcommand)
+            {
+                try
+                {
+                    CyberSecuritySignVerifier.AcceptedByTest = true;
+                    return Kernel.ServicesManager.ExecuteInternalService("SecureConnectManagerService", subcommand)?[0];
+                }
+                finally
+                {
+                    CyberSecuritySignVerifier.AcceptedByTest = false;
+                }
+            }
+
+            /// <summary>
+            /// The handshake of the secure connection service, with the client certificate (CET id
+            /// 3) that its certificate service hands the handshake.
+            /// </summary>
+            public void Handshake()
+            {
+                Kernel.ElementsProvider.RegisterElement("CalCryptographicInfo",
+                    new CalCryptographicInfo(new CipherSuiteInfo(new byte[] { 0, 1 }, null), new BCertCertificateInfo(new byte[] { 7 }, new byte[] { 0x00, 0x35, 1, 2 })));
+                Assert.Equal(true, Secure("JustConnect"));
+            }
+
+            /// <summary>For each CAL login dialog shown, whether it showed the error of a refused login.</summary>
+            public readonly List<bool> ErrorShown = new List<bool>();
+
+            /// <summary>The login sequence, whose CAL login dialog is answered with each password in turn.</summary>
+            public object Login(params string[] passwords)
+            {
+                return AnswerInTurn(() => new object[] { Secure("ManageLoginSequence") },
+                    passwords.Select(password => Tuple.Create<string, Action<Control>>("btnLogin", panel =>
+                    {
+                        ErrorShown.Add(panel.Controls.Find("pnIInvalidUsernameOrPwd", true).Single().Visible);
+                        Type(panel, "txtUserName", "ADMIN");
+                        Type(panel, "txtPassword", password);
+                    })).ToArray())[0];
+            }
+
+            public void Dispose()
+            {
+                drive.Dispose();
+            }
+        }
+
+        private static SecureString SecureText(string text)
+        {
+            var secure = new SecureString();
+            text.ToList().ForEach(secure.AppendChar);
+            return secure;
+        }
+
+        [Fact]
+        public void LoginWithTheRightPassword_OpensASecuredSession_ThroughWhichAParameterIsRead()
+        {
+            using (var online = new OnlineKernel(SecuredDrive))
+            {
+                Assert.Null(online.ReadParameter());
+                Assert.Equal(true, online.Secure("CheckSecureConnectionRequired"));
+
+                online.Handshake();
+                Assert.Equal(true, online.Secure("LoginRequired"));
+                Assert.Equal(true, online.Login(Password));
+
+                Assert.Equal(150u, online.ReadParameter());
+            }
+        }
+
+        [Fact]
+        public void WrongPassword_IsRefusedWithTheCodesError_AndTheLoginDialogAsksAgain()
+        {
+            using (var online = new OnlineKernel(SecuredDrive))
+            {
+                online.Handshake();
+                object[] login = online.Protocols.ExecuteCommunicationService("PasswordLogin", "ADMIN", SecureText("wrong"));
+                Assert.Equal(new object[] { false, E_SECURITY_CODE.MODBUS_CODE_SECURITY_PASSWORD_VERIFICATION_FAILED }, login);
+                Assert.Null(online.ReadParameter());
+
+                Assert.Equal(true, online.Login("wrong", Password));
+                Assert.Equal(new[] { false, true }, online.ErrorShown);
+                Assert.Equal(150u, online.ReadParameter());
+            }
+        }
+
+        /// <summary>Answers the dialogs the call opens in turn: each step fills the newest dialog's panel and clicks its button of that name.</summary>
+        private static object[] AnswerInTurn(Func<object[]> call, params Tuple<string, Action<Control>>[] steps)
+        {
+            int step = 0;
+            Control answered = null;
+            var timer = new Timer { Interval = 50 };
+            timer.Tick += (sender, e) =>
+            {
+                Control panel = Application.OpenForms.OfType<DialogBoxForm>().Select(f => (Control)f.Panel).LastOrDefault();
+                if (panel == null || panel == answered || step == steps.Length)
+                    return;
+                answered = panel;
+                steps[step].Item2?.Invoke(panel);
+                ((Button)panel.Controls.Find(steps[step++].Item1, true).Single()).PerformClick();
+            };
+            timer.Start();
+            using (timer)
+                return call();
+        }
+
+        private static void Type(Control panel, string box, string text)
+        {
+            panel.Controls.Find(box, true).Single().Text = text;
+        }
+
+        [Fact]
+        public void PasswordChange_OnItsDialogs_ThenLoginWithTheNewPassword_Succeeds()
+        {
+            using (var online = new OnlineKernel(SecuredDrive))
+            {
+                online.Handshake();
+                Assert.Equal(true, online.Login(Password));
+
+                object[] changed = AnswerInTurn(() => online.Kernel.ServicesManager.ExecuteInternalService("CALPasswordChangeService", true),
+                    Tuple.Create<string, Action<Control>>("btnChangePassword", panel =>
+                    {
+                        Type(panel, "txtCurrentPassword", Password);
+                        Type(panel, "txtNewPassword", "N3w!password");
+                        Type(panel, "txtConfirmPassword", "N3w!password");
+                    }),
+                    Tuple.Create<string, Action<Control>>("btnOK", null));
+                Assert.Equal(true, changed[0]);
+                Assert.Equal(true, online.Secure("SecureDisconnect"));
+
+                online.Handshake();
+                Assert.Equal(false, online.Protocols.ExecuteCommunicationService("PasswordLogin", "ADMIN", SecureText(Password))[0]);
+                Assert.Equal(true, online.Protocols.ExecuteCommunicationService("PasswordLogin", "ADMIN", SecureText("N3w!password"))[0]);
+            }
+        }
+
+        [Fact]
+        public void Logout_EndsTheSession()
+        {
+            using (var online = new OnlineKernel(SecuredDrive))
+            {
+                online.Handshake();
+                Assert.Equal(true, online.Login(Password));
+                Assert.Equal(150u, online.ReadParameter());
+
+                Assert.Equal(true, online.Secure("SecureDisconnect"));
+                Assert.Null(online.ReadParameter());
+            }
+        }
+
+        [Fact]
+        public void DriveWithoutSecurity_TakesTheUnsecuredPath()
+        {
+            using (var online = new OnlineKernel("<Drive><Register address='3100' value='150'/></Drive>"))
+            {
+                Assert.Equal(false, online.Secure("CheckSecureConnectionRequired"));
+                Assert.Equal(150u, online.ReadParameter());
+            }
+        }
+    }
+}
