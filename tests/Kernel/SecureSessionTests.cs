@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Security;
+using System.Threading;
 using System.Windows.Forms;
 using GUILibraryInterfaces.HMIControlForm;
 using ArchitectureLayer.Kernel;
@@ -12,6 +13,7 @@ using DD.CertificateManager.PersistenceManagement;
 using DriveTransportServices.DriveTransportTypes;
 using Dtm.Tests.Parts;
 using RENLAVO.ProtMgr.Architecture;
+using RENLAVO.SysDev.Architecture;
 using TechnologicalKernel.DtmCore;
 using Xunit;
 using static Dtm.Tests.Kernel.FrameStartTests;
@@ -40,11 +42,16 @@ namespace Dtm.Tests.Kernel
             public OnlineKernel(string configuration)
             {
                 drive = new DriveProcess(configuration);
-                DtmWrapper dtm = StartedKernel(new ATS48PlusDtmKernel());
-                dtm.SetCommunication(new global::Frame.FrameCommunication("127.0.0.1", drive.Port));
-                Kernel = KernelOf(dtm);
+                Dtm = new ATS48PlusDtmKernel();
+                Assert.NotNull(Frame.StartDtm(Dtm));
+                Dtm.SetCommunication(new global::Frame.FrameCommunication("127.0.0.1", drive.Port));
+                Kernel = KernelOf(Dtm);
                 Protocols = Kernel.ElementsProvider.GetElement<ProtocolsManagerBrick>("ATS48Plus#SystemDeviceModule#SystemDeviceModule.CD.ProtocolsManager").protocolsManagerPort;
             }
+
+            public global::Frame.Frame Frame { get; } = new global::Frame.Frame();
+
+            public DtmWrapper Dtm { get; }
 
             public ArchitectureKernel Kernel { get; }
 
@@ -57,13 +64,19 @@ namespace Dtm.Tests.Kernel
                 return read != null && (bool)read[0] ? ((ReadParamResult[])read[1])[0].value : (uint?)null;
             }
 
-            /// <summary>A subcommand of 053's secure connection service, behind the signature check that the test lets pass for this call.</summary>
+            /// <summary>A subcommand of 053's secure connection service, behind the signature check.</summary>
             public object Secure(string subcommand)
+            {
+                return Behind(() => Kernel.ServicesManager.ExecuteInternalService("SecureConnectManagerService", subcommand)?[0]);
+            }
+
+            /// <summary>Runs the call behind the signature check, which the test lets pass for this call alone.</summary>
+            public static T Behind<T>(Func<T> call)
             {
                 try
                 {
                     CyberSecuritySignVerifier.AcceptedByTest = true;
-                    return Kernel.ServicesManager.ExecuteInternalService("SecureConnectManagerService", subcommand)?[0];
+                    return call();
                 }
                 finally
                 {
@@ -142,24 +155,42 @@ namespace Dtm.Tests.Kernel
             }
         }
 
-        /// <summary>Answers the dialogs the call opens in turn: each step fills the newest dialog's panel and clicks its button of that name.</summary>
+        /// <summary>
+        /// Answers the dialogs the call opens in turn, on whichever thread shows them: each step
+        /// fills the newest dialog's panel and clicks its button of that name.
+        /// </summary>
         private static object[] AnswerInTurn(Func<object[]> call, params Tuple<string, Action<Control>>[] steps)
         {
-            int step = 0;
-            Control answered = null;
-            var timer = new Timer { Interval = 50 };
-            timer.Tick += (sender, e) =>
+            using (var done = new ManualResetEventSlim())
             {
-                Control panel = Application.OpenForms.OfType<DialogBoxForm>().Select(f => (Control)f.Panel).LastOrDefault();
-                if (panel == null || panel == answered || step == steps.Length)
-                    return;
-                answered = panel;
-                steps[step].Item2?.Invoke(panel);
-                ((Button)panel.Controls.Find(steps[step++].Item1, true).Single()).PerformClick();
-            };
-            timer.Start();
-            using (timer)
-                return call();
+                var answering = new Thread(() =>
+                {
+                    Form answered = null;
+                    for (int step = 0; step < steps.Length && !done.Wait(50);)
+                    {
+                        DialogBoxForm form = Application.OpenForms.OfType<DialogBoxForm>().LastOrDefault();
+                        if (form == null || form == answered || !form.IsHandleCreated)
+                            continue;
+                        answered = form;
+                        Tuple<string, Action<Control>> answer = steps[step++];
+                        form.Invoke((Action)(() =>
+                        {
+                            answer.Item2?.Invoke((Control)form.Panel);
+                            ((Button)((Control)form.Panel).Controls.Find(answer.Item1, true).Single()).PerformClick();
+                        }));
+                    }
+                }) { IsBackground = true };
+                answering.Start();
+                try
+                {
+                    return call();
+                }
+                finally
+                {
+                    done.Set();
+                    answering.Join();
+                }
+            }
         }
 
         private static void Type(Control panel, string box, string text)
@@ -168,14 +199,16 @@ namespace Dtm.Tests.Kernel
         }
 
         [Fact]
-        public void PasswordChange_OnItsDialogs_ThenLoginWithTheNewPassword_Succeeds()
+        public void ChangePassword_InvokedAndAnsweredOnItsDialogs_ThenLoginWithTheNewPassword_Succeeds()
         {
             using (var online = new OnlineKernel(SecuredDrive))
             {
                 online.Handshake();
                 Assert.Equal(true, online.Login(Password));
 
-                object[] changed = AnswerInTurn(() => online.Kernel.ServicesManager.ExecuteInternalService("CALPasswordChangeService", true),
+                // Online with the handshake done, the function is enabled (094's EnableDisableChangePasswordForCAL does it where it is registered).
+                online.Kernel.ElementsProvider.GetElement<SystemDeviceBrick>("ATS48Plus#SystemDeviceModule#SystemDeviceModule.DD.SystemDevice").FunctionManager.EnableFunctions("CALChangePasswordService");
+                object[] changed = AnswerInTurn(() => new object[] { OnlineKernel.Behind(() => online.Frame.InvokeFunction(online.Dtm, global::Frame.Frame.FindFunction(online.Dtm, "Change password"))) },
                     Tuple.Create<string, Action<Control>>("btnChangePassword", panel =>
                     {
                         Type(panel, "txtCurrentPassword", Password);
