@@ -8,6 +8,7 @@ using GUILibraryInterfaces.HMIControlForm;
 using ArchitectureLayer.Kernel;
 using ArchitectureLayer.SecureCommunication;
 using ATS48PlusDtm.Kernel;
+using AtsBasicDtm.Kernel;
 using CyberSecurityCodeSignVerifier;
 using DD.CertificateManager.PersistenceManagement;
 using DriveTransportServices.DriveTransportTypes;
@@ -34,19 +35,19 @@ namespace Dtm.Tests.Kernel
             + "<Security enabled='1' withPassword='0x3E' passwordRules='000000000008'><Channel uid='1' slot='1' model='ATS48P' protocol='ModbusTCP'/>"
             + "<User login='ADMIN' password='" + Password + "' role='255'/></Security></Drive>";
 
-        /// <summary>The ATS48Plus kernel started by the frame, on the frame's channel to a drive stand-in.</summary>
+        /// <summary>A kernel (ATS48Plus unless given) started by the frame, on the frame's channel to a drive stand-in.</summary>
         private sealed class OnlineKernel : IDisposable
         {
             private readonly DriveProcess drive;
 
-            public OnlineKernel(string configuration)
+            public OnlineKernel(string configuration, Type kernelType = null)
             {
                 drive = new DriveProcess(configuration);
-                Dtm = new ATS48PlusDtmKernel();
+                Dtm = (DtmWrapper)Activator.CreateInstance(kernelType ?? typeof(ATS48PlusDtmKernel));
                 Assert.NotNull(Frame.StartDtm(Dtm));
                 Dtm.SetCommunication(new global::Frame.FrameCommunication("127.0.0.1", drive.Port));
                 Kernel = KernelOf(Dtm);
-                Protocols = Kernel.ElementsProvider.GetElement<ProtocolsManagerBrick>("ATS48Plus#SystemDeviceModule#SystemDeviceModule.CD.ProtocolsManager").protocolsManagerPort;
+                Protocols = Kernel.ElementsProvider.GetElement<ProtocolsManagerBrick>(Kernel.DomainId + "#SystemDeviceModule#SystemDeviceModule.CD.ProtocolsManager").protocolsManagerPort;
             }
 
             public global::Frame.Frame Frame { get; } = new global::Frame.Frame();
@@ -198,16 +199,18 @@ namespace Dtm.Tests.Kernel
             panel.Controls.Find(box, true).Single().Text = text;
         }
 
-        [Fact]
-        public void ChangePassword_InvokedAndAnsweredOnItsDialogs_ThenLoginWithTheNewPassword_Succeeds()
+        [Theory]
+        [InlineData(typeof(ATS48PlusDtmKernel))]
+        [InlineData(typeof(AtsBasicDtmKernel))]
+        public void ChangePassword_InvokedAndAnsweredOnItsDialogs_ThenLoginWithTheNewPassword_Succeeds(Type kernelType)
         {
-            using (var online = new OnlineKernel(SecuredDrive))
+            using (var online = new OnlineKernel(SecuredDrive, kernelType))
             {
                 online.Handshake();
                 Assert.Equal(true, online.Login(Password));
 
                 // Online with the handshake done, the function is enabled (094's EnableDisableChangePasswordForCAL does it where it is registered).
-                online.Kernel.ElementsProvider.GetElement<SystemDeviceBrick>("ATS48Plus#SystemDeviceModule#SystemDeviceModule.DD.SystemDevice").FunctionManager.EnableFunctions("CALChangePasswordService");
+                online.Kernel.ElementsProvider.GetElement<SystemDeviceBrick>(online.Kernel.DomainId + "#SystemDeviceModule#SystemDeviceModule.DD.SystemDevice").FunctionManager.EnableFunctions("CALChangePasswordService");
                 object[] changed = AnswerInTurn(() => new object[] { OnlineKernel.Behind(() => online.Frame.InvokeFunction(online.Dtm, global::Frame.Frame.FindFunction(online.Dtm, "Change password"))) },
                     Tuple.Create<string, Action<Control>>("btnChangePassword", panel =>
                     {
