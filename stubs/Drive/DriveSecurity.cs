@@ -59,7 +59,6 @@ namespace Drive
             public byte[] PasswordRules;
             public List<XElement> Channels;
             public List<SecurityUser> Users;
-            public readonly Dictionary<byte, byte[]> Policies = new Dictionary<byte, byte[]>();
             // The session.
             public bool Started, Finished;
             public byte[] Key, ClientRandom, ServerRandom;
@@ -213,7 +212,8 @@ namespace Drive
 
         /// <summary>
         /// Application data: the operation and the channel TLV (7 bytes, echoed), then its TLVs.
-        /// Get policy (1), set policy (2), the channel list (3) and the user's logout (29).
+        /// Get policy (1: the channel, client and user policies), set policy (2: the channel policy
+        /// and the password rules), the channel list (3) and the user's logout (29).
         /// </summary>
         private byte[] Operation(byte[] data)
         {
@@ -240,17 +240,22 @@ namespace Drive
                     value = policy == 1 ? new[] { (byte)(s.Enabled ? 1 : 0) }
                         : policy == 2 ? Tlv(4, s.WithoutPassword).Concat(Tlv(5, s.WithPassword)).ToArray()
                         : policy == 3 && s.LoggedIn != null ? UserPolicy(s.LoggedIn)
-                        : s.Policies.TryGetValue(policy, out value) ? value : null;
+                        : null;
                     return value == null ? AlertRecord(UnsupportedService) : Record(ApplicationData, 0, Key, header.Concat(Tlv(policy, value)).ToArray());
                 case 2:
+                    // The channel policy's value, or the user policy's password rules (its first TLV, 12).
                     value = data.Skip(9).Take(data[8]).ToArray();
                     if (policy == 1)
                     {
                         s.Enabled = value[0] == 1;
                     }
+                    else if (policy == 3 && value[0] == 12 && value[1] == 6)
+                    {
+                        s.PasswordRules = value.Skip(2).Take(6).ToArray();
+                    }
                     else
                     {
-                        s.Policies[policy] = value;
+                        return AlertRecord(UnsupportedService);
                     }
                     return Record(ApplicationData, 0, Key, header);
                 case 29:
