@@ -198,4 +198,12 @@ namespace ATS48PlusDtm.Kernel
   public class ATS48PlusCommandFirstActivationDangerScreenHMIActiveX : HMIActiveX
   {
   }
+
+  [Guid("6B0F2C1E-5A7D-4E83-9C41-2D8E7F3A1B95")]
+  [ProgId("ATS480.UnitCustomizationDialogBox.ActiveX")]
+  [ComVisible(true)]
+  [ClassInterface(ClassInterfaceType.AutoDispatch)]
+  public class ATS48PlusUnitCustomizationDialogBoxHMIActiveX : HMIActiveX
+  {
+  }
 }

@@ -81,6 +81,7 @@ namespace ATS48PlusDtm.Kernel
       panelProgIdGuid["ConfigurationConfirmationBox"] = new PanelProgGuid { ProgId = "ATS480.ConfigurationConfirmationBox.ActiveX", Guid = "A1763EBB-35BF-4BCE-AE52-EE39D0754305" };
       panelProgIdGuid["IdentifyInformation"] = new PanelProgGuid { ProgId = "ATS480.IdentifyInformation.ActiveX", Guid = "0E5784CB-8C62-4FCD-93E1-3D14273F794E" };
       panelProgIdGuid["SetParameterVisibilityModeDialog"] = new PanelProgGuid { ProgId = "ATS480.SetParameterVisibilityModeDialog.ActiveX", Guid = "093ABE13-53D7-41B3-97E2-16A11536C843" };
+      panelProgIdGuid["UnitCustomizationDialogBox"] = new PanelProgGuid { ProgId = "ATS480.UnitCustomizationDialogBox.ActiveX", Guid = "6B0F2C1E-5A7D-4E83-9C41-2D8E7F3A1B95" };
     }
 
     /// <summary>
