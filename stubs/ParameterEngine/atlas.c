@@ -57,8 +57,12 @@ EXPORT const char *get_visibility_modified_during_the_last_writing_of_parameter(
     return pam ? ((pam_t *)pam)->visibility_modified : NULL;
 }
 
-/* A parameter of the description is visible; the stand-in hides none. */
-EXPORT int get_parameter_visibility(void *pam, const char *hmi_id) { return find(pam, hmi_id) != NULL; }
+/* A parameter of the description is visible unless the description hides it (hidden=1). */
+EXPORT int get_parameter_visibility(void *pam, const char *hmi_id)
+{
+    param_t *p = find(pam, hmi_id);
+    return p && !p->hidden;
+}
 
 EXPORT int write_value(void *pam, unsigned int value, const char *mnemo)
 {

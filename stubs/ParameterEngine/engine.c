@@ -1,7 +1,7 @@
 /* Stand-in for the drives' native parameter engine: the core shared by both wrapper libraries.
  *
  * The device description is the stand-in's own plain text format, one parameter a line:
- *   MNEMONIC ADDRESS TYPE DEFAULT RANGE [unit=U] [dec=N] [signed=1] [safety=N] [storage=N] [zone=N]
+ *   MNEMONIC ADDRESS TYPE DEFAULT RANGE [unit=U] [dec=N] [signed=1] [safety=N] [storage=N] [zone=N] [hidden=1]
  *                                       [values=CODE:LABEL,CODE:LABEL...]
  * TYPE is num, list, mixed, reg or multlist; RANGE is MIN..MAX, or '-' for a list, whose range is
  * that of its codes. A mixed parameter takes a value in its range or one of its specific values.
@@ -66,6 +66,7 @@ static int parse_line(char *line, param_t *p)
         else if (strcmp(option, "safety") == 0) p->safety = atoi(value);
         else if (strcmp(option, "storage") == 0) p->storage = atoi(value);
         else if (strcmp(option, "zone") == 0) p->zone = atoi(value);
+        else if (strcmp(option, "hidden") == 0) p->hidden = atoi(value);
         else if (strcmp(option, "values") == 0) parse_values(p, value);
     }
     if (!strstr(field[4], "..") && p->nvalues > 0) {

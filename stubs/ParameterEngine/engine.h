@@ -10,7 +10,7 @@ enum { T_UNDEFINED = 0, T_NUM = 1, T_LIST = 2, T_MIXED = 3, T_REG = 4, T_MULTLIS
 typedef struct {
     char mnemo[16];
     unsigned short address;
-    int type, decimals, is_signed, safety, storage, zone;
+    int type, decimals, is_signed, safety, storage, zone, hidden;
     long def, min, max, value;
     char unit[16];
     int nvalues;

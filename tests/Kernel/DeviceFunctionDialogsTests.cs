@@ -4,7 +4,11 @@ using System.Linq;
 using System.Threading.Tasks;
 using System.Windows.Forms;
 using ATS48PlusDtm.Kernel;
+using GUILibraryInterfaces.BaseClassContainer;
 using GUILibraryInterfaces.HMIControlForm;
+using GUIManager.Architecture;
+using ParametersManager.Architecture;
+using ParametersManager.Valorizations.Attributes;
 using TechnologicalKernel.DtmCore;
 using Xunit;
 using static Dtm.Tests.Kernel.FrameStartTests;
@@ -58,6 +62,36 @@ namespace Dtm.Tests.Kernel
             Assert.Equal(new[] { "SUTP=°C", "SUCU=EUR" }, shown);
             Assert.Equal("DEGF", DriveParameter(kernel, "SUTP").AsString());
             Assert.Equal("EUR", DriveParameter(kernel, "SUCU").AsString());
+        }
+
+        [Fact]
+        public void ParameterVisibilityMode_SwitchesTheModeAndTheParametersTabFollowsIt()
+        {
+            global::Frame.Frame frame = new global::Frame.Frame();
+            DtmWrapper kernel = FrameDataTests.DtmWithItsDrive(frame, new AtsBasicDtm.Kernel.AtsBasicDtmKernel());
+            IAttribute mode = KernelOf(kernel).ElementsProvider.GetElement<ParametersManagerBrick>(KernelOf(kernel).DomainId + "#SystemDeviceModule#SystemDeviceModule.CD.ExtraData.ParameterModel")
+                .parameterManagerPort.GetAttribute("MDL#Environment|CFG#States|CFG#AdditionnalStates|CFG#ParameterVisibilityState|ATB#ParameterVisibilityModeOn");
+            using (Form form = new Form())
+            using (PanelContainer parameters = KernelOf(kernel).ElementsProvider.GetElements<GUIManagerBrick>().Single().CreatePanel("OperateSettings"))
+            {
+                parameters.BuildLayout("OperateSettings");
+                form.Controls.Add(parameters);
+                form.Show();
+                // The engine hides VGP: it shows only while the mode is on.
+                foreach (bool on in new[] { false, true, false })
+                {
+                    if (on != mode.AsBoolean())
+                        Assert.True(frame.InvokeFunction(kernel, global::Frame.Frame.FindFunction(kernel, "Parameter visibility mode")));
+                    Control vgp = parameters.Controls.Find("Setting_VGP", true).Single();
+                    for (int wait = 0; wait < 100 && vgp.Visible != on; wait++)
+                    {
+                        Application.DoEvents();
+                        System.Threading.Thread.Sleep(50);
+                    }
+                    Assert.Equal(on, mode.AsBoolean());
+                    Assert.Equal(on, vgp.Visible);
+                }
+            }
         }
     }
 }
