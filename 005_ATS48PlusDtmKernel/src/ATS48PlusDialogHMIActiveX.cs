@@ -206,4 +206,28 @@ namespace ATS48PlusDtm.Kernel
   public class ATS48PlusUnitCustomizationDialogBoxHMIActiveX : HMIActiveX
   {
   }
+
+  [Guid("03C72950-C3B1-407E-9274-5628A0F81218")]
+  [ProgId("ATS480.SaveConfigurationScreen.ActiveX")]
+  [ComVisible(true)]
+  [ClassInterface(ClassInterfaceType.AutoDispatch)]
+  public class ATS48PlusSaveConfigurationScreenHMIActiveX : HMIActiveX
+  {
+  }
+
+  [Guid("F8D4BC82-3952-4948-912D-9DE8486AB71F")]
+  [ProgId("ATS480.RestoreConfigurationScreen.ActiveX")]
+  [ComVisible(true)]
+  [ClassInterface(ClassInterfaceType.AutoDispatch)]
+  public class ATS48PlusRestoreConfigurationScreenHMIActiveX : HMIActiveX
+  {
+  }
+
+  [Guid("A1763EBB-35BF-4BCE-AE52-EE39D0754305")]
+  [ProgId("ATS480.ConfigurationConfirmationBox.ActiveX")]
+  [ComVisible(true)]
+  [ClassInterface(ClassInterfaceType.AutoDispatch)]
+  public class ATS48PlusConfigurationConfirmationBoxHMIActiveX : HMIActiveX
+  {
+  }
 }

@@ -142,4 +142,28 @@ namespace AtsBasicDtm.Kernel
     public class Ats430ExecuteFactorySettingsHMIActiveX : HMIActiveX
     {
     }
+
+    [Guid("DDE0F637-C3B5-4C63-8285-F6F38C152277")]
+    [ClassInterface(ClassInterfaceType.AutoDispatch)]
+    [ComVisible(true)]
+    [ProgId("ATS430.SaveConfigurationScreen.ActiveX")]
+    public class Ats430SaveConfigurationScreenHMIActiveX : HMIActiveX
+    {
+    }
+
+    [Guid("33DFBC63-858F-4977-92CF-D0FF74520CE0")]
+    [ClassInterface(ClassInterfaceType.AutoDispatch)]
+    [ComVisible(true)]
+    [ProgId("ATS430.RestoreConfigurationScreen.ActiveX")]
+    public class Ats430RestoreConfigurationScreenHMIActiveX : HMIActiveX
+    {
+    }
+
+    [Guid("89E813B0-F235-4E3A-BFEA-DFDF0F1DBFDF")]
+    [ClassInterface(ClassInterfaceType.AutoDispatch)]
+    [ComVisible(true)]
+    [ProgId("ATS430.ConfigurationConfirmationBox.ActiveX")]
+    public class Ats430ConfigurationConfirmationBoxHMIActiveX : HMIActiveX
+    {
+    }
 }

@@ -8,6 +8,7 @@ using GUILibraryInterfaces.BaseClassContainer;
 using GUILibraryInterfaces.HMIControlForm;
 using GUIManager.Architecture;
 using ParametersManager.Architecture;
+using RENLAVO.FM.Architecture;
 using ParametersManager.Valorizations.Attributes;
 using TechnologicalKernel.DtmCore;
 using Xunit;
@@ -92,6 +93,34 @@ namespace Dtm.Tests.Kernel
                     Assert.Equal(on, vgp.Visible);
                 }
             }
+        }
+
+        [Fact]
+        public void SaveAndRestoreConfiguration_OfflineAreRefused_AndOpenTheirScreensWhereAllowed_ACancelledOneChangingNothing()
+        {
+            global::Frame.Frame frame = new global::Frame.Frame();
+            DtmWrapper kernel = FrameDataTests.DtmWithItsDrive(frame, new AtsBasicDtm.Kernel.AtsBasicDtmKernel());
+            IAttribute saved = KernelOf(kernel).ElementsProvider.GetElement<ParametersManagerBrick>(KernelOf(kernel).DomainId + "#SystemDeviceModule#SystemDeviceModule.CD.ExtraData.ParameterModel")
+                .parameterManagerPort.GetAttribute("MDL#Environment|CFG#States|CFG#DeviceStates|PRM#CusConf2Value|ATB#value");
+            Assert.False(frame.InvokeFunction(kernel, global::Frame.Frame.FindFunction(kernel, "Save configuration")));
+            Assert.False(frame.InvokeFunction(kernel, global::Frame.Frame.FindFunction(kernel, "Restore configuration")));
+
+            // Online, with the right to modify, 138's handler enables them.
+            IFunctionsProvider functions = KernelOf(kernel).ElementsProvider.GetElements<FunctionsManagerBrick>().Single().functionsProvider;
+            functions.ChangeFunctionState("SystemFunctions", "SaveConfigurationService", "Status.enabled", "True");
+            functions.ChangeFunctionState("SystemFunctions", "RestoreConfigurationService", "Status.enabled", "True");
+            Assert.True(DriveParameter(kernel, "HMIS").ChangeFromString(this, "4", true));
+            Action<Control> second = panel => ((ListBox)panel.Controls.Find("configurations", true).Single()).SelectedIndex = 1;
+            Assert.False(Invoked(frame, kernel, "Save configuration", panel => { second(panel); Click(panel, "buttonCancel"); }));
+            Assert.False(saved.AsBoolean());
+            Assert.True(Invoked(frame, kernel, "Save configuration", panel => { second(panel); Click(panel, "buttonOK"); }));
+            Assert.True(saved.AsBoolean());
+
+            Assert.True(DriveParameter(kernel, "HMIS").ChangeFromString(this, "7", true));
+            Assert.False(Invoked(frame, kernel, "Restore configuration", panel => { second(panel); Click(panel, "buttonCancel"); }));
+            Assert.Equal("7", DriveParameter(kernel, "HMIS").AsString());
+            Assert.True(Invoked(frame, kernel, "Restore configuration", panel => { second(panel); Click(panel, "buttonOK"); }));
+            Assert.Equal("4", DriveParameter(kernel, "HMIS").AsString());
         }
     }
 }
