@@ -1,0 +1,126 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Threading.Tasks;
+using System.Windows.Forms;
+using ATS48PlusDtm.Kernel;
+using GUILibraryInterfaces.BaseClassContainer;
+using GUILibraryInterfaces.HMIControlForm;
+using GUIManager.Architecture;
+using ParametersManager.Architecture;
+using RENLAVO.FM.Architecture;
+using ParametersManager.Valorizations.Attributes;
+using TechnologicalKernel.DtmCore;
+using Xunit;
+using static Dtm.Tests.Kernel.FrameStartTests;
+
+namespace Dtm.Tests.Kernel
+{
+    /// <summary>The device functions the frame invokes that open a dialog of their own: Units, Save and Restore configuration, Parameter visibility mode.</summary>
+    [Collection("TechnoLayer.config.xml")]
+    public class DeviceFunctionDialogsTests
+    {
+        /// <summary>
+        /// Invokes the function of that label through the frame and answers the dialogs it opens, in
+        /// turn, on their own thread (each answer gets the dialog's panel); the frame's outcome.
+        /// </summary>
+        internal static bool Invoked(global::Frame.Frame frame, DtmWrapper kernel, string label, params Action<Control>[] answers)
+        {
+            Task<bool> invoked = Task.Run(() => frame.InvokeFunction(kernel, global::Frame.Frame.FindFunction(kernel, label)));
+            var answered = new HashSet<Form>();
+            int next = 0;
+            while (!invoked.Wait(50))
+            {
+                DialogBoxForm form = Application.OpenForms.OfType<DialogBoxForm>().LastOrDefault(f => f.IsHandleCreated && f.Visible && !answered.Contains(f));
+                if (form != null && next < answers.Length)
+                {
+                    answered.Add(form);
+                    Action<Control> answer = answers[next++];
+                    form.Invoke(new Action(() => answer(form.Panel)));
+                }
+            }
+            Assert.Equal(answers.Length, next);
+            return invoked.Result;
+        }
+
+        internal static void Click(Control panel, string button) => ((Button)panel.Controls.Find(button, true).Single()).PerformClick();
+
+        [Fact]
+        public void Units_ShowsTheTwoUnitParameters_AndOkWritesTheChosenUnitToTheModel()
+        {
+            global::Frame.Frame frame = new global::Frame.Frame();
+            DtmWrapper kernel = FrameDataTests.DtmWithItsDrive(frame, new ATS48PlusDtmKernel());
+            string[] shown = null;
+
+            Assert.True(Invoked(frame, kernel, "Units", panel =>
+            {
+                ComboBox[] units = panel.Controls.Find("SUTP", true).Concat(panel.Controls.Find("SUCU", true)).Cast<ComboBox>().ToArray();
+                shown = units.Select(unit => unit.Name + "=" + unit.SelectedItem).ToArray();
+                units[0].SelectedItem = "°F";
+                Click(panel, "buttonOK");
+            }));
+
+            Assert.Equal(new[] { "SUTP=°C", "SUCU=EUR" }, shown);
+            Assert.Equal("DEGF", DriveParameter(kernel, "SUTP").AsString());
+            Assert.Equal("EUR", DriveParameter(kernel, "SUCU").AsString());
+        }
+
+        [Fact]
+        public void ParameterVisibilityMode_SwitchesTheModeAndTheParametersTabFollowsIt()
+        {
+            global::Frame.Frame frame = new global::Frame.Frame();
+            DtmWrapper kernel = FrameDataTests.DtmWithItsDrive(frame, new AtsBasicDtm.Kernel.AtsBasicDtmKernel());
+            IAttribute mode = KernelOf(kernel).ElementsProvider.GetElement<ParametersManagerBrick>(KernelOf(kernel).DomainId + "#SystemDeviceModule#SystemDeviceModule.CD.ExtraData.ParameterModel")
+                .parameterManagerPort.GetAttribute("MDL#Environment|CFG#States|CFG#AdditionnalStates|CFG#ParameterVisibilityState|ATB#ParameterVisibilityModeOn");
+            using (Form form = new Form())
+            using (PanelContainer parameters = KernelOf(kernel).ElementsProvider.GetElements<GUIManagerBrick>().Single().CreatePanel("OperateSettings"))
+            {
+                parameters.BuildLayout("OperateSettings");
+                form.Controls.Add(parameters);
+                form.Show();
+                // The engine hides VGP: it shows only while the mode is on.
+                foreach (bool on in new[] { false, true, false })
+                {
+                    if (on != mode.AsBoolean())
+                        Assert.True(frame.InvokeFunction(kernel, global::Frame.Frame.FindFunction(kernel, "Parameter visibility mode")));
+                    Control vgp = parameters.Controls.Find("Setting_VGP", true).Single();
+                    for (int wait = 0; wait < 100 && vgp.Visible != on; wait++)
+                    {
+                        Application.DoEvents();
+                        System.Threading.Thread.Sleep(50);
+                    }
+                    Assert.Equal(on, mode.AsBoolean());
+                    Assert.Equal(on, vgp.Visible);
+                }
+            }
+        }
+
+        [Fact]
+        public void SaveAndRestoreConfiguration_OfflineAreRefused_AndOpenTheirScreensWhereAllowed_ACancelledOneChangingNothing()
+        {
+            global::Frame.Frame frame = new global::Frame.Frame();
+            DtmWrapper kernel = FrameDataTests.DtmWithItsDrive(frame, new AtsBasicDtm.Kernel.AtsBasicDtmKernel());
+            IAttribute saved = KernelOf(kernel).ElementsProvider.GetElement<ParametersManagerBrick>(KernelOf(kernel).DomainId + "#SystemDeviceModule#SystemDeviceModule.CD.ExtraData.ParameterModel")
+                .parameterManagerPort.GetAttribute("MDL#Environment|CFG#States|CFG#DeviceStates|PRM#CusConf2Value|ATB#value");
+            Assert.False(frame.InvokeFunction(kernel, global::Frame.Frame.FindFunction(kernel, "Save configuration")));
+            Assert.False(frame.InvokeFunction(kernel, global::Frame.Frame.FindFunction(kernel, "Restore configuration")));
+
+            // Online, with the right to modify, 138's handler enables them.
+            IFunctionsProvider functions = KernelOf(kernel).ElementsProvider.GetElements<FunctionsManagerBrick>().Single().functionsProvider;
+            functions.ChangeFunctionState("SystemFunctions", "SaveConfigurationService", "Status.enabled", "True");
+            functions.ChangeFunctionState("SystemFunctions", "RestoreConfigurationService", "Status.enabled", "True");
+            Assert.True(DriveParameter(kernel, "HMIS").ChangeFromString(this, "4", true));
+            Action<Control> second = panel => ((ListBox)panel.Controls.Find("configurations", true).Single()).SelectedIndex = 1;
+            Assert.False(Invoked(frame, kernel, "Save configuration", panel => { second(panel); Click(panel, "buttonCancel"); }));
+            Assert.False(saved.AsBoolean());
+            Assert.True(Invoked(frame, kernel, "Save configuration", panel => { second(panel); Click(panel, "buttonOK"); }));
+            Assert.True(saved.AsBoolean());
+
+            Assert.True(DriveParameter(kernel, "HMIS").ChangeFromString(this, "7", true));
+            Assert.False(Invoked(frame, kernel, "Restore configuration", panel => { second(panel); Click(panel, "buttonCancel"); }));
+            Assert.Equal("7", DriveParameter(kernel, "HMIS").AsString());
+            Assert.True(Invoked(frame, kernel, "Restore configuration", panel => { second(panel); Click(panel, "buttonOK"); }));
+            Assert.Equal("4", DriveParameter(kernel, "HMIS").AsString());
+        }
+    }
+}
