@@ -198,4 +198,12 @@ namespace ATS48PlusDtm.Kernel
   public class ATS48PlusCommandFirstActivationDangerScreenHMIActiveX : HMIActiveX
   {
   }
+
+  [Guid("EB527697-2CF7-4C6F-B97A-C001D41EB5DC")]
+  [ProgId("ATS480.FileDialog.ActiveX")]
+  [ComVisible(true)]
+  [ClassInterface(ClassInterfaceType.AutoDispatch)]
+  public class ATS48PlusFileDialogHMIActiveX : HMIActiveX
+  {
+  }
 }

@@ -142,4 +142,12 @@ namespace AtsBasicDtm.Kernel
     public class Ats430ExecuteFactorySettingsHMIActiveX : HMIActiveX
     {
     }
+
+    [Guid("29F4F847-14E7-403A-BDAE-E8D59D409485")]
+    [ClassInterface(ClassInterfaceType.AutoDispatch)]
+    [ComVisible(true)]
+    [ProgId("ATS430.FileDialog.ActiveX")]
+    public class Ats430FileDialogHMIActiveX : HMIActiveX
+    {
+    }
 }
