@@ -116,26 +116,81 @@ namespace Dtm.Tests.Kernel
             }
         }
 
-        [Theory]
-        [InlineData("SaveFileDialog", "package.cfg")]
-        [InlineData("OpenFileDialog", null)]
-        public void FileDialog_HandsBackTheFileTheUserChose_OrCancel(string dialogId, string name)
-        {
-            string folder = Path.GetTempPath();
-            string file = name == null ? null : Path.Combine(folder, Guid.NewGuid().ToString("N") + name);
-            object[] result;
-            using (new User(file))
-            {
-                result = ConversionDialogsTests.Functions().DisplayFileDialogBox(new GUILibraryInterfaces.DialogBox.FileDialogSettings(dialogId, folder, string.Empty, ".cfg", false));
-            }
+        private static global::ParametersManager.Valorizations.Model.IModel DriveModel(DtmWrapper kernel) =>
+            KernelOf(kernel).ElementsProvider.GetElement<global::ParametersManager.Architecture.ParametersManagerBrick>(KernelOf(kernel).DomainId + "#DEV#Drive#DeviceModule.CD.ParameterModel").GetModel("DeviceParameters");
 
-            if (file == null)
+        /// <summary>The files of a package's Conf.pck, by path: each a length byte, the path ending in NUL, its size (4 bytes, most significant first) and its data.</summary>
+        private static Dictionary<string, byte[]> Package(string file)
+        {
+            byte[] pck;
+            using (Ionic.Zip.ZipFile zip = Ionic.Zip.ZipFile.Read(file))
+            using (MemoryStream stream = new MemoryStream())
             {
-                Assert.Equal(new object[] { GUILibraryInterfaces.DialogBox.DialogBoxResult.Cancel }, result);
-                return;
+                Assert.Equal(new[] { "Conf.pck", "MANIFEST.MF", "PrdConfigPackCompat.cfg" }, zip.EntryFileNames.OrderBy(n => n, StringComparer.Ordinal));
+                zip["Conf.pck"].Extract(stream);
+                pck = stream.ToArray();
             }
-            Assert.Equal(GUILibraryInterfaces.DialogBox.DialogBoxResult.OK, result[0]);
-            Assert.Equal(file, ((GUILibraryInterfaces.DialogBox.FileDialogSettings)result[1]).SelectedFile);
+            Dictionary<string, byte[]> files = new Dictionary<string, byte[]>();
+            for (int index = 0; index < pck.Length;)
+            {
+                string path = System.Text.Encoding.ASCII.GetString(pck, index + 1, pck[index] - 1);
+                index += 1 + pck[index];
+                int size = (pck[index] << 24) | (pck[index + 1] << 16) | (pck[index + 2] << 8) | pck[index + 3];
+                files[path] = pck.Skip(index + 4).Take(size).ToArray();
+                index += 4 + size;
+            }
+            return files;
+        }
+
+        /// <summary>Exports, through the frame's Export, a package of a new DTM of that kind whose drive's AGS is 9 and LALR 2; the package's file.</summary>
+        private string ExportedPackage(global::Frame.Frame frame, Type kernelType, List<string> messages, out DtmWrapper kernel)
+        {
+            kernel = DtmWithItsDrive(frame, (DtmWrapper)Activator.CreateInstance(kernelType));
+            Assert.True(DriveParameter(kernel, "AGS").ChangeFromString(this, "9", true));
+            Assert.True(DriveParameter(kernel, "LALR").ChangeFromString(this, "2", true));
+            string file = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".cfg");
+            Assert.True(Invoke(frame, kernel, "Export", file, messages));
+            return file;
+        }
+
+        [Theory]
+        [InlineData(typeof(ATS48PlusDtmKernel))]
+        [InlineData(typeof(AtsBasicDtmKernel))]
+        public void ExportedPackage_ImportedByANewDtmWithTheSameDrive_GivesItTheChangedValues(Type kernelType)
+        {
+            global::Frame.Frame frame = new global::Frame.Frame();
+            List<string> messages = new List<string>();
+            string file = ExportedPackage(frame, kernelType, messages, out DtmWrapper kernel);
+            Dictionary<string, byte[]> package = Package(file);
+            Assert.Equal(new[] { "/Common/CfgBaseNotFactVar.cfg", "/Custom/Conf0/Consistent.log", "/Custom/ConfCmn/CfgCommonPrm.cfg", "/MANIFEST.MF", "/PrdConfigPackCompat.cfg" }, package.Keys.OrderBy(k => k, StringComparer.Ordinal));
+            Assert.Equal(DriveModel(kernel).GetFileContent("CfgCommonPrm", "V1"), package["/Custom/ConfCmn/CfgCommonPrm.cfg"]);
+
+            DtmWrapper imported = DtmWithItsDrive(frame, (DtmWrapper)Activator.CreateInstance(kernelType));
+            Assert.True(Invoke(frame, imported, "Import", file, messages));
+            File.Delete(file);
+
+            Assert.Equal(new[] { "9", "2" }, new[] { DriveParameter(imported, "AGS").AsString(), DriveParameter(imported, "LALR").AsString() });
+            Assert.Equal(2, messages.Count);
+        }
+
+        [Theory]
+        [InlineData(typeof(ATS48PlusDtmKernel))]
+        [InlineData(typeof(AtsBasicDtmKernel))]
+        public void ImportOfAFileThatIsNoPackage_OrACancelledDialog_ChangesNothing(Type kernelType)
+        {
+            global::Frame.Frame frame = new global::Frame.Frame();
+            string file = ExportedPackage(frame, kernelType, null, out DtmWrapper _);
+            string renamed = Path.ChangeExtension(file, ".txt");
+            File.Move(file, renamed);
+
+            DtmWrapper other = DtmWithItsDrive(frame, (DtmWrapper)Activator.CreateInstance(kernelType));
+            List<string> messages = new List<string>();
+            Assert.True(Invoke(frame, other, "Import", renamed, messages));
+            Assert.True(Invoke(frame, other, "Import", null, messages));
+            File.Delete(renamed);
+
+            Assert.Equal("0", DriveParameter(other, "AGS").AsString());
+            Assert.Empty(messages);
         }
     }
 }
