@@ -142,13 +142,16 @@ namespace Dtm.Tests.Kernel
             return files;
         }
 
-        /// <summary>Exports, through the frame's Export, a package of a new DTM of that kind whose drive's AGS is 9 and LALR 2; the package's file.</summary>
+        private static string NewFile(string extension) => Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + extension);
+
+        /// <summary>Exports, through the frame's Export, a package of a new DTM of that kind whose drive's AGS is 9, LALR 2 and AUBD 5; the package's file.</summary>
         private string ExportedPackage(global::Frame.Frame frame, Type kernelType, List<string> messages, out DtmWrapper kernel)
         {
             kernel = DtmWithItsDrive(frame, (DtmWrapper)Activator.CreateInstance(kernelType));
             Assert.True(DriveParameter(kernel, "AGS").ChangeFromString(this, "9", true));
             Assert.True(DriveParameter(kernel, "LALR").ChangeFromString(this, "2", true));
-            string file = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".cfg");
+            Assert.True(DriveParameter(kernel, "AUBD").ChangeFromString(this, "5", true));
+            string file = NewFile(".cfg");
             Assert.True(Invoke(frame, kernel, "Export", file, messages));
             return file;
         }
@@ -162,14 +165,14 @@ namespace Dtm.Tests.Kernel
             List<string> messages = new List<string>();
             string file = ExportedPackage(frame, kernelType, messages, out DtmWrapper kernel);
             Dictionary<string, byte[]> package = Package(file);
-            Assert.Equal(new[] { "/Common/CfgBaseNotFactVar.cfg", "/Custom/Conf0/Consistent.log", "/Custom/ConfCmn/CfgCommonPrm.cfg", "/MANIFEST.MF", "/PrdConfigPackCompat.cfg" }, package.Keys.OrderBy(k => k, StringComparer.Ordinal));
+            Assert.Equal(new[] { "/Common/CfgBaseNotFactVar.cfg", "/Custom/Conf0/Consistent.log", "/Custom/ConfCmn/CfgCommonNotFactVar.cfg", "/Custom/ConfCmn/CfgCommonPrm.cfg", "/Custom/ConfCmn/CfgParametersProtectionVar.cfg", "/MANIFEST.MF", "/PrdConfigPackCompat.cfg" }, package.Keys.OrderBy(k => k, StringComparer.Ordinal));
             Assert.Equal(DriveModel(kernel).GetFileContent("CfgCommonPrm", "V1"), package["/Custom/ConfCmn/CfgCommonPrm.cfg"]);
 
             DtmWrapper imported = DtmWithItsDrive(frame, (DtmWrapper)Activator.CreateInstance(kernelType));
             Assert.True(Invoke(frame, imported, "Import", file, messages));
             File.Delete(file);
 
-            Assert.Equal(new[] { "9", "2" }, new[] { DriveParameter(imported, "AGS").AsString(), DriveParameter(imported, "LALR").AsString() });
+            Assert.Equal(new[] { "9", "2", "5" }, new[] { "AGS", "LALR", "AUBD" }.Select(mnemonic => DriveParameter(imported, mnemonic).AsString()));
             Assert.Equal(2, messages.Count);
         }
 
@@ -191,6 +194,28 @@ namespace Dtm.Tests.Kernel
 
             Assert.Equal("0", DriveParameter(other, "AGS").AsString());
             Assert.Empty(messages);
+        }
+
+        [Fact]
+        public void ImportStatusDialog_ShowsTheStatusAndClosesOnceTheImportIsCompleted()
+        {
+            CommonDtmShared.ImportStatusData status = new CommonDtmShared.ImportStatusData { Status = "Transferring" };
+            string shown = null;
+            var timer = new System.Windows.Forms.Timer { Interval = 50 };
+            timer.Tick += (sender, e) =>
+            {
+                Control label = Application.OpenForms.OfType<DialogBoxForm>().SelectMany(f => f.Controls.Find("status", true)).FirstOrDefault();
+                if (label != null && label.Text.Length > 0)
+                {
+                    shown = label.Text;
+                    status.ImportCompleted = true;
+                }
+            };
+            timer.Start();
+            using (timer)
+                ConversionDialogsTests.Functions().DisplayComplexDialogBox("ImportStatusDialog", new object[] { "ImportStatusDialog", status });
+
+            Assert.Equal("Transferring", shown);
         }
     }
 }
