@@ -7,9 +7,9 @@ using System.Windows.Forms;
 using ATS48PlusDtm.Kernel;
 using AtsBasicDtm.Kernel;
 using GUILibraryInterfaces.HMIControlForm;
-using RENLAVO.SysDev.Architecture;
 using TechnologicalKernel.DtmCore;
 using Xunit;
+using static Dtm.Tests.Kernel.FrameDataTests;
 using static Dtm.Tests.Kernel.FrameStartTests;
 
 namespace Dtm.Tests.Kernel
@@ -96,14 +96,6 @@ namespace Dtm.Tests.Kernel
                 stopped = true;
                 thread.Join();
             }
-        }
-
-        internal static DtmWrapper DtmWithItsDrive(global::Frame.Frame frame, DtmWrapper kernel)
-        {
-            Assert.NotNull(frame.StartDtm(kernel));
-            ArchitectureLayer.Kernel.ArchitectureKernel architecture = KernelOf(kernel);
-            architecture.ElementsProvider.GetElement<SystemDeviceBrick>(architecture.DomainId + "#SystemDeviceModule#SystemDeviceModule.DD.SystemDevice").ApplyTopology(true);
-            return kernel;
         }
 
         internal static bool Invoke(global::Frame.Frame frame, DtmWrapper kernel, string function, string file, List<string> messages = null)

@@ -14,7 +14,7 @@ namespace Dtm.Tests.Kernel
     [Collection("TechnoLayer.config.xml")]
     public class FrameDataTests
     {
-        private static DtmWrapper DtmWithItsDrive(global::Frame.Frame frame, DtmWrapper kernel)
+        internal static DtmWrapper DtmWithItsDrive(global::Frame.Frame frame, DtmWrapper kernel)
         {
             Assert.NotNull(frame.StartDtm(kernel));
             ArchitectureLayer.Kernel.ArchitectureKernel architecture = KernelOf(kernel);
