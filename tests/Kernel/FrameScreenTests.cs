@@ -68,6 +68,7 @@ namespace Dtm.Tests.Kernel
         [InlineData(typeof(AtsBasicDtmKernel), "CALLoginDialog", typeof(Ats430CALLoginDialogHMIActiveX), typeof(SecureCommunicationPanel.Dialogs.CALLoginDialog))]
         [InlineData(typeof(AtsBasicDtmKernel), "ExecuteFactorySettingsId", typeof(Ats430ExecuteFactorySettingsHMIActiveX), typeof(AtsBasicDrivePanels.FactorySetting.FactorySettingsBasicMainPanel))]
         [InlineData(typeof(AtsBasicDtmKernel), "SafetyWarningDialogId", typeof(Ats430SafetyWarningDialogHMIActiveX), typeof(GUIDeviceLibrary.SafetyPopup.GenericSafetyDialogBox))]
+        [InlineData(typeof(ATS48PlusDtm.Kernel.ATS48PlusDtmKernel), "SaveFileDialog", typeof(ATS48PlusDtm.Kernel.ATS48PlusFileDialogHMIActiveX), typeof(GUILibraryInterfaces.DialogBox.FileDialogPanel))]
         [InlineData(typeof(ATS48PlusDtm.Kernel.ATS48PlusDtmKernel), "DeviceView.CommandPanel.FirstActivationDangerScreen", typeof(ATS48PlusDtm.Kernel.ATS48PlusCommandFirstActivationDangerScreenHMIActiveX), typeof(GUIDeviceLibrary.SafetyPopup.SafetyCommandActiveDanger))]
         public void DialogOfThePanelMap_OpensItsDialogControlHoldingItsPanel(Type kernelType, string dialogId, Type controlType, Type panelType)
         {
