@@ -563,8 +563,9 @@ namespace RENLAVO.FM.FunctionsManager
 
         /// <summary>
         /// Runs the service of the function (asynchronously for the launcher when it is an
-        /// asynchronous one). A function of a loaded model must be enabled; a function no model
-        /// holds runs the service of its id. False when nothing ran.
+        /// asynchronous one), or, when no service has that id and a panel is registered under it,
+        /// shows that panel as the function's screen. A function of a loaded model must be enabled;
+        /// a function no model holds runs the service of its id. False when nothing ran.
         /// </summary>
         public bool ExecuteFunctionId(string functionId, IAsynchronousServiceLauncher asynchronousServiceLauncher, out ServiceResult serviceResult)
         {
@@ -583,6 +584,11 @@ namespace RENLAVO.FM.FunctionsManager
                 }
             }
             RunService(serviceId, asynchronousServiceLauncher, out serviceResult);
+            if (serviceResult != ServiceResult.ServiceAccepted && IsDisplayComplexDialogBoxAvailable(serviceId))
+            {
+                DisplayComplexDialogBox(serviceId);
+                serviceResult = ServiceResult.ServiceAccepted;
+            }
             return serviceResult == ServiceResult.ServiceAccepted;
         }
 

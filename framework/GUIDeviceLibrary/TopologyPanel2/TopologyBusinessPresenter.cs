@@ -10,7 +10,8 @@ namespace GUIDeviceLibrary.TopologyPanel2
     /// The business side of a topology creation panel: it finds the system device and its parameters
     /// model (which holds MDL#Topology), answers whether a new topology is being created (none is yet)
     /// and whether the DTM runs in the product's own frame, and hands the panel's get and set info
-    /// requests to GetInfoIdValue and SetInfoIdValue.
+    /// requests to GetInfoIdValue and SetInfoIdValue. Once the panel's OK has written the edited
+    /// topology (UpdateValueToModel), the system device applies it.
     /// </summary>
     public class TopologyBusinessPresenter : FunctionalBusinessPresenter
     {
@@ -36,12 +37,41 @@ namespace GUIDeviceLibrary.TopologyPanel2
                 case GetInfoRqst getInfo:
                     return GetInfoIdValue(getInfo.InfoId);
                 case SetInfoRqst setInfo:
-                    return SetInfoIdValue(setInfo.InfoId, setInfo.Value);
+                    UiResponseMessage response = SetInfoIdValue(setInfo.InfoId, setInfo.Value);
+                    if (setInfo.InfoId == UpdateValueToModelInfoId)
+                    {
+                        ApplyEditedTopology();
+                    }
+                    return response;
                 case PerformActionRqst action:
                     return PerformAction(action.ActionId, action.Arguments);
                 default:
                     return base.TreatCurrentRequest(request);
             }
+        }
+
+        /// <summary>The request of the panel's OK that writes the edited topology.</summary>
+        private const string UpdateValueToModelInfoId = "UpdateValueToModel";
+
+        private const string GetDevicesModulesToLoadServiceId = "GetDevicesModulesToLoad";
+
+        /// <summary>
+        /// Applies the edited topology: a new one when none was created yet, the devices' modules
+        /// named by the system's GetDevicesModulesToLoad where it has one, then ApplyTopology.
+        /// </summary>
+        private void ApplyEditedTopology()
+        {
+            SystemDeviceBrick system = systemDevice as SystemDeviceBrick;
+            if (system == null)
+            {
+                return;
+            }
+            system.PrepareForEditTopology(!system.TopologyCreated);
+            if (system.SynchronousServiceExists(GetDevicesModulesToLoadServiceId))
+            {
+                system.ExecuteSynchronousDeviceService(GetDevicesModulesToLoadServiceId);
+            }
+            system.ApplyTopology(true);
         }
 
         protected virtual UiResponseMessage GetInfoIdValue(string infoId)

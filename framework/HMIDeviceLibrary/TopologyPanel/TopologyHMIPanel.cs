@@ -7,8 +7,8 @@ namespace HMIDeviceLibrary.TopologyPanel
 {
     /// <summary>
     /// The dialog in which the user creates or modifies the device's topology, with its OK,
-    /// Cancel and Help buttons at the bottom: OK closes it with OK once ValidateDialog accepts,
-    /// Cancel closes it with Cancel.
+    /// Cancel and Help buttons at the bottom: OK, once ValidateDialog accepts, runs
+    /// ClickingButtonOK and closes it with OK; Cancel closes it with Cancel.
     /// </summary>
     public class TopologyHMIPanel : PSDialogBoxGeneric
     {
@@ -30,18 +30,18 @@ namespace HMIDeviceLibrary.TopologyPanel
             psButtonCancel.Click += OnButtonCancelClick;
         }
 
-        /// <summary>Accepts the topology: OK when ValidateDialog agrees, then closes.</summary>
+        /// <summary>Accepts the topology the dialog shows; OK runs it once ValidateDialog agrees.</summary>
         protected virtual void ClickingButtonOK()
         {
-            if (!ValidateDialog())
-                return;
-            Result[0] = DialogBoxResult.OK;
-            CloseDialogBox();
         }
 
         private void OnButtonOKClick(object sender, EventArgs e)
         {
+            if (!ValidateDialog())
+                return;
             ClickingButtonOK();
+            Result[0] = DialogBoxResult.OK;
+            CloseDialogBox();
         }
 
         private void OnButtonCancelClick(object sender, EventArgs e)
