@@ -7,20 +7,23 @@ using System.Xml;
 using CommonFmkMessages;
 using GUILibraryInterfaces.BaseClassContainer;
 using ParametersManager.Architecture;
+using RENLAVO.SysDev.Architecture;
 
 namespace DeviceView
 {
     /// <summary>
     /// The tabs of the device view ("DeviceView.TabsPanel"). Its configuration lists the tabs,
     /// &lt;Tab id="..." device="..." panel="registered panel id" text="..."/&gt;; each page shows the
-    /// panel registered under its panel id, created when the page is first selected. The selected
-    /// tab is the environment's ATB#ActiveTab. The tab services (TabStateService) set on it the
+    /// panel registered under its panel id, created when the page is first selected, and again
+    /// after the system device applies a topology. The selected tab is the environment's
+    /// ATB#ActiveTab. The tab services (TabStateService) set on it the
     /// shown, enabled and active state of a tab, by device and tab id.
     /// </summary>
     public class TabsPanel : PanelContainer
     {
         private const string ExtraDataModel = "#SystemDeviceModule#SystemDeviceModule.CD.ExtraData.ParameterModel";
         private const string ActiveTabPath = "MDL#Environment|CFG#States|CFG#ApplicativeStates|ATB#ActiveTab";
+        private const string SystemDevicePath = "#SystemDeviceModule#SystemDeviceModule.DD.SystemDevice";
 
         private readonly TabControl tabs = new TabControl { Dock = DockStyle.Fill };
         private readonly List<TabPage> pages = new List<TabPage>();
@@ -52,6 +55,24 @@ namespace DeviceView
         {
             base.BuildLayout(context);
             layoutBuilt = true;
+            SystemDeviceBrick system = SystemDevice;
+            if (system != null)
+                system.TopologyApplied += OnTopologyApplied;
+            ShowPage(tabs.SelectedTab);
+        }
+
+        private SystemDeviceBrick SystemDevice => kernel?.ElementsProvider.GetElement<SystemDeviceBrick>(kernel.DomainId + SystemDevicePath);
+
+        /// <summary>The pages' panels show the devices of the topology applied: each is created again.</summary>
+        private void OnTopologyApplied()
+        {
+            if (IsHandleCreated && InvokeRequired)
+            {
+                BeginInvoke(new Action(OnTopologyApplied));
+                return;
+            }
+            foreach (TabPage page in pages)
+                ((ReferencedPanelContainer)page.Controls[0]).ReleaseChild();
             ShowPage(tabs.SelectedTab);
         }
 
@@ -59,6 +80,9 @@ namespace DeviceView
         {
             foreach (TabPage page in pages)
                 ((ReferencedPanelContainer)page.Controls[0]).DestroyLayout();
+            SystemDeviceBrick system = SystemDevice;
+            if (system != null)
+                system.TopologyApplied -= OnTopologyApplied;
             layoutBuilt = false;
             base.DestroyLayout();
         }

@@ -49,27 +49,40 @@ namespace Dtm.Tests.Kernel
         {
             int next = 0;
             Exception failure = null;
-            var timer = new Timer { Interval = 50 };
-            timer.Tick += (sender, e) =>
+            var timers = new System.Collections.Generic.List<Timer>();
+            // A timer does not tick while its handler runs: a step that opens a dialog is answered by the next timer.
+            Action arm = null;
+            arm = () =>
             {
-                Control panel = Application.OpenForms.OfType<DialogBoxForm>().Select(f => (Control)f.Panel).LastOrDefault();
-                if (panel == null || next == steps.Length || !steps[next].Item1.IsInstanceOfType(panel))
-                    return;
-                try
+                var timer = new Timer { Interval = 50 };
+                timers.Add(timer);
+                timer.Tick += (sender, e) =>
                 {
-                    steps[next++].Item2(panel);
-                }
-                catch (Exception exception)
-                {
-                    failure = failure ?? exception;
-                    panel.FindForm().Close();
-                }
-            };
-            using (timer)
-            {
+                    Control panel = Application.OpenForms.OfType<DialogBoxForm>().Select(f => (Control)f.Panel).LastOrDefault();
+                    if (panel == null || next == steps.Length || !steps[next].Item1.IsInstanceOfType(panel))
+                        return;
+                    timer.Stop();
+                    arm();
+                    try
+                    {
+                        steps[next++].Item2(panel);
+                    }
+                    catch (Exception exception)
+                    {
+                        failure = failure ?? exception;
+                        panel.FindForm().Close();
+                    }
+                };
                 timer.Start();
-                Button edit = (Button)TopologyTab(deviceView).Controls.Find("editTopologyButton", true).Single();
-                edit.PerformClick();
+            };
+            arm();
+            try
+            {
+                ((Button)TopologyTab(deviceView).Controls.Find("editTopologyButton", true).Single()).PerformClick();
+            }
+            finally
+            {
+                timers.ForEach(timer => timer.Dispose());
             }
             if (failure != null)
                 throw failure;
@@ -92,24 +105,100 @@ namespace Dtm.Tests.Kernel
             return reference;
         }
 
+        private static DtmWrapper Started(global::Frame.Frame frame, Type kernelType)
+        {
+            DtmWrapper kernel = (DtmWrapper)Activator.CreateInstance(kernelType);
+            Assert.NotNull(frame.StartDtm(kernel));
+            return kernel;
+        }
+
         private static ParametersManagerBrick DriveParameters(DtmWrapper kernel) =>
             KernelOf(kernel).ElementsProvider.GetElement<ParametersManagerBrick>(KernelOf(kernel).DomainId + "#DEV#Drive#DeviceModule.CD.ParameterModel");
+
+        private static string EditedReference(DtmWrapper kernel) =>
+            KernelOf(kernel).ElementsProvider.GetElement<ParametersManagerBrick>(KernelOf(kernel).DomainId + "#SystemDeviceModule#SystemDeviceModule.CD.ParameterModel")
+                .parameterManagerPort.GetAttribute("MDL#Topology|CFG#System_Temp|CFG#Drive_Temp|PRM#Drive_Identification|ATB#Drive_Reference").AsString();
+
+        private static HMIActiveX ShownDeviceView(global::Frame.Frame frame, DtmWrapper kernel, Form form)
+        {
+            HMIActiveX deviceView = frame.OpenFunction(kernel, "Device view");
+            form.Controls.Add(deviceView);
+            form.Show();
+            return deviceView;
+        }
 
         [Theory]
         [InlineData(typeof(ATS48PlusDtm.Kernel.ATS48PlusDtmKernel))]
         [InlineData(typeof(AtsBasicDtm.Kernel.AtsBasicDtmKernel))]
-        public void EditTopology_ChoosingAReferenceAndOk_ClosesTheDialogAndLoadsTheDrive(Type kernelType)
+        public void EditTopology_Cancel_ClosesTheDialogAndChangesNothing(Type kernelType)
         {
             global::Frame.Frame frame = new global::Frame.Frame();
-            DtmWrapper kernel = (DtmWrapper)Activator.CreateInstance(kernelType);
-            Assert.NotNull(frame.StartDtm(kernel));
+            DtmWrapper kernel = Started(frame, kernelType);
+
+            using (Form form = new Form())
+            using (HMIActiveX deviceView = ShownDeviceView(frame, kernel, form))
+                EditTopology(deviceView, Step(panel => Choose(panel, null), "psButtonCancel"));
+
             Assert.Null(DriveParameters(kernel));
+            Assert.Equal(string.Empty, EditedReference(kernel));
+            Assert.False(KernelOf(kernel).ElementsProvider.GetElement<SystemDeviceBrick>(KernelOf(kernel).DomainId + "#SystemDeviceModule#SystemDeviceModule.DD.SystemDevice").TopologyCreated);
+        }
 
-            string reference = ChooseDrive(frame, kernel);
+        [Theory]
+        [InlineData(typeof(ATS48PlusDtm.Kernel.ATS48PlusDtmKernel))]
+        [InlineData(typeof(AtsBasicDtm.Kernel.AtsBasicDtmKernel))]
+        public void EditTopology_ReferenceAndOk_LoadTheDriveThatTheParametersTabOpenedBeforeListsAndAnExportHolds(Type kernelType)
+        {
+            global::Frame.Frame frame = new global::Frame.Frame();
+            DtmWrapper kernel = Started(frame, kernelType);
+            string export = System.IO.Path.GetTempFileName();
+            try
+            {
+                using (Form form = new Form())
+                using (HMIActiveX deviceView = ShownDeviceView(frame, kernel, form))
+                {
+                    TabControl tabs = (TabControl)TopologyTab(deviceView).Parent.Parent.Parent;
+                    tabs.SelectedTab = tabs.TabPages["ParametersListTabPage"];
+                    Assert.Empty(tabs.SelectedTab.Controls.Find("flowLayoutPanel1", true).Single().Controls);
 
+                    Assert.Null(DriveParameters(kernel));
+                    string reference = null;
+                    EditTopology(deviceView, Step(panel => reference = Choose(panel, null), "psButtonOK"));
+                    Assert.NotNull(DriveParameters(kernel));
+                    Assert.Equal(reference, EditedReference(kernel));
+
+                    tabs.SelectedTab = tabs.TabPages["ParametersListTabPage"];
+                    Control[] parameters = tabs.SelectedTab.Controls.Find("flowLayoutPanel1", true).Single().Controls.Cast<Control>().ToArray();
+                    Assert.NotEmpty(parameters);
+                    Assert.True(global::Frame.Frame.ExportFile(kernel, export));
+                    string exported = System.IO.File.ReadAllText(export);
+                    Assert.All(parameters, parameter => Assert.Contains(parameter.Name.Substring("Setting_".Length), exported));
+                }
+            }
+            finally
+            {
+                System.IO.File.Delete(export);
+            }
+        }
+
+        [Fact]
+        public void EditTopology_AnotherReferenceWhoseFactorySettingTheUserDeclines_KeepsTheDialogOpenAndTheDrive()
+        {
+            global::Frame.Frame frame = new global::Frame.Frame();
+            DtmWrapper kernel = Started(frame, typeof(AtsBasicDtm.Kernel.AtsBasicDtmKernel));
+            string first = ChooseDrive(frame, kernel, "ATS430D17S6");
+            bool stillOpen = false;
+
+            // ValidateDialog asks whether the new reference may reset the drive's settings; declined, OK does nothing.
+            using (Form form = new Form())
+            using (HMIActiveX deviceView = ShownDeviceView(frame, kernel, form))
+                EditTopology(deviceView, Step(panel => Choose(panel, "ATS430D32S6"), "psButtonOK"),
+                    Step<GUIDeviceLibrary.SafetyPopup.GenericSafetyDialogBox>(dialog => { }, "buttonCancel"),
+                    Step(panel => stillOpen = panel.Visible, "psButtonCancel"));
+
+            Assert.True(stillOpen);
+            Assert.Equal(first, EditedReference(kernel));
             Assert.NotNull(DriveParameters(kernel));
-            Assert.Equal(reference, KernelOf(kernel).ElementsProvider.GetElement<ParametersManagerBrick>(KernelOf(kernel).DomainId + "#SystemDeviceModule#SystemDeviceModule.CD.ParameterModel")
-                .parameterManagerPort.GetAttribute("MDL#Topology|CFG#System_Temp|CFG#Drive_Temp|PRM#Drive_Identification|ATB#Drive_Reference").AsString());
         }
     }
 }

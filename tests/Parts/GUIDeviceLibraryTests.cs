@@ -150,7 +150,7 @@ namespace Dtm.Tests.Parts
                 Assert.Equal("Injury", dialog.StatementOfConsequence);
                 Assert.Equal("Fast start", dialog.StatementOfHazard);
                 dialog.Click(false);
-                Assert.Equal((int)DialogBoxResult.Cancel, dialog.Result[0]);
+                Assert.Equal(0, dialog.Result[0]);
                 dialog.Click(true);
                 Assert.Equal(1, dialog.Result[0]);
             }

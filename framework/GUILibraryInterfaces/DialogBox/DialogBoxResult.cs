@@ -15,8 +15,9 @@ namespace GUILibraryInterfaces.DialogBox
         SetValueAndClose,
         ValidateDialog,
         Msgb1_Ok = OK,
+        // A safety popup answers 1 for OK and 0 for Cancel, as its callers read it.
         OkAction = OK,
-        CancelAction = Cancel,
+        CancelAction = None,
         yes = Yes
     }
 }

@@ -64,7 +64,8 @@ namespace GUIManager.Architecture
 
         /// <summary>
         /// The business presenter of the panel, created, given the kernel and initialized on
-        /// first use; null when the panel is unknown, has no presenter or refuses to initialize.
+        /// first use; null when the panel is unknown, has no presenter or refuses to initialize
+        /// (it is created again on the next use).
         /// </summary>
         public BusinessPresenter GetBusinessPresenter(string panelId)
         {
@@ -82,12 +83,22 @@ namespace GUIManager.Architecture
                 // the panel, and the requests the panel sends back reach it.
                 presenters[panelId] = presenter;
                 presenter.HMIEventOccured += OnHMIEventOccured;
-                if (!presenter.InitializePresenter(panelId))
+                bool initialized = false;
+                try
                 {
-                    presenter.HMIEventOccured -= OnHMIEventOccured;
-                    presenters.Remove(panelId);
-                    return null;
+                    initialized = presenter.InitializePresenter(panelId);
                 }
+                finally
+                {
+                    // One that refuses (or fails) is created again on the next use.
+                    if (!initialized)
+                    {
+                        presenter.HMIEventOccured -= OnHMIEventOccured;
+                        presenters.Remove(panelId);
+                    }
+                }
+                if (!initialized)
+                    return null;
                 panelData.Presenter = presenter;
                 return presenter;
             }
@@ -153,7 +164,10 @@ namespace GUIManager.Architecture
             OnHMIEventOccured(new UiEventMessage[] { new HMIEventMessage(HmiManagerId, eventName, value) });
         }
 
-        /// <summary>Shows a dialog box panel modally; returns its result, null for an unknown id.</summary>
+        /// <summary>
+        /// Shows a dialog box panel modally; returns its result, null for an unknown id. The
+        /// dialog's business presenter lives while it shows: the next showing starts a new one.
+        /// </summary>
         public object[] DisplayComplexDialogBox(string panelId, bool showBorder, params object[] userData)
         {
             PanelData panelData = GetPanelData(panelId);
@@ -164,8 +178,32 @@ namespace GUIManager.Architecture
             dialogBox.PanelProvider = this;
             if (!string.IsNullOrEmpty(panelData.Configuration))
                 dialogBox.SetConfiguration(panelData.Configuration);
-            using (dialogBox)
-                return DialogBoxDisplayer.Display(dialogBox, panelId, this, showBorder, null, userData);
+            try
+            {
+                using (dialogBox)
+                    return DialogBoxDisplayer.Display(dialogBox, panelId, this, showBorder, null, userData);
+            }
+            finally
+            {
+                BusinessPresenter presenter;
+                lock (presenters)
+                {
+                    if (presenters.TryGetValue(panelId, out presenter))
+                    {
+                        presenters.Remove(panelId);
+                        ReleaseBusinessPresenter(presenter);
+                    }
+                }
+            }
+        }
+
+        private void ReleaseBusinessPresenter(BusinessPresenter presenter)
+        {
+            presenter.HMIEventOccured -= OnHMIEventOccured;
+            presenter.ReleasePresenter();
+            PanelData panelData = GetPanelData(presenter.PanelId);
+            if (panelData != null)
+                panelData.Presenter = null;
         }
 
         #region IAKUIMessaging
@@ -259,13 +297,7 @@ namespace GUIManager.Architecture
             lock (presenters)
             {
                 foreach (BusinessPresenter presenter in presenters.Values)
-                {
-                    presenter.HMIEventOccured -= OnHMIEventOccured;
-                    presenter.ReleasePresenter();
-                    PanelData panelData = GetPanelData(presenter.PanelId);
-                    if (panelData != null)
-                        panelData.Presenter = null;
-                }
+                    ReleaseBusinessPresenter(presenter);
                 presenters.Clear();
             }
         }
