@@ -182,6 +182,40 @@ namespace Dtm.Tests.Kernel
         }
 
         [Fact]
+        public void EditTopology_DriveWhoseEngineFileChanged_IsRefusedByTheInterpretersChecksum()
+        {
+            string engine = System.IO.Path.Combine(System.IO.Path.GetDirectoryName(typeof(DtmWrapper).Assembly.Location), "ATS_GP.dll");
+            System.IO.File.Copy(engine, engine + ".testbackup", true);
+            var shown = new System.Collections.Generic.List<string>();
+            var closer = new Timer { Interval = 50 };
+            closer.Tick += (sender, e) =>
+            {
+                foreach (Form box in Application.OpenForms.Cast<Form>().Where(f => f.GetType().Name == "MessageBoxForm").ToList())
+                {
+                    shown.Add(box.Text);
+                    box.Close();
+                }
+            };
+            try
+            {
+                System.IO.File.AppendAllText(engine, " ");
+                global::Frame.Frame frame = new global::Frame.Frame();
+                DtmWrapper kernel = Started(frame, typeof(AtsBasicDtm.Kernel.AtsBasicDtmKernel));
+                closer.Start();
+
+                ChooseDrive(frame, kernel);
+
+                Assert.Equal(new[] { "Invalid File" }, shown);
+            }
+            finally
+            {
+                closer.Dispose();
+                System.IO.File.Copy(engine + ".testbackup", engine, true);
+                System.IO.File.Delete(engine + ".testbackup");
+            }
+        }
+
+        [Fact]
         public void EditTopology_AnotherReferenceWhoseFactorySettingTheUserDeclines_KeepsTheDialogOpenAndTheDrive()
         {
             global::Frame.Frame frame = new global::Frame.Frame();

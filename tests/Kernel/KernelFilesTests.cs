@@ -37,7 +37,7 @@ namespace Dtm.Tests.Kernel
                 Assert.Equal("<a/>", File.ReadAllText(extracted[0]));
                 files.DeleteIsolatedStorageFile(extracted[1]);
                 Assert.False(File.Exists(extracted[0]));
-                Assert.Throws<FileNotFoundException>(() => files.ExtractFileToIsoLatedStorage("./data/Config/b.xml"));
+                Assert.Null(files.ExtractFileToIsoLatedStorage("./data/Config/b.xml"));
             }
             finally
             {

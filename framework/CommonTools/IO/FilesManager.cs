@@ -68,7 +68,7 @@ namespace CommonTools.IO
                 ZipArchiveEntry entry = FindEntry(archive, entryName);
                 if (entry == null)
                 {
-                    throw new FileNotFoundException("'" + entryName + "' is not in '" + this.archivePath + "'.", path);
+                    return null;
                 }
                 entry.ExtractToFile(target, true);
             }

@@ -19,7 +19,8 @@ namespace KernelInterfaces.Architecture
 
         /// <summary>
         /// Copies a data file (absolute, or relative to the data folder) to a private temporary
-        /// place. Element 0 is the path to read, element 1 what DeleteIsolatedStorageFile takes.
+        /// place. Element 0 is the path to read, element 1 what DeleteIsolatedStorageFile takes;
+        /// null when the zipped data folder holds no such file.
         /// </summary>
         string[] ExtractFileToIsoLatedStorage(string path);
 
