@@ -181,6 +181,29 @@ namespace Dtm.Tests.Kernel
             }
         }
 
+        [Theory]
+        [InlineData(typeof(ATS48PlusDtm.Kernel.ATS48PlusDtmKernel), "MON_Drive", "STT")]
+        [InlineData(typeof(AtsBasicDtm.Kernel.AtsBasicDtmKernel), "DISP_Monitoring", "STT")]
+        public void ChosenDrive_MonitoringTabOpenedBefore_ListsTheMonitoredParametersOfTheGroupSelected(Type kernelType, string group, string code)
+        {
+            global::Frame.Frame frame = new global::Frame.Frame();
+            DtmWrapper kernel = Started(frame, kernelType);
+            using (Form form = new Form())
+            using (HMIActiveX deviceView = ShownDeviceView(frame, kernel, form))
+            {
+                TabControl tabs = (TabControl)TopologyTab(deviceView).Parent.Parent.Parent;
+                tabs.SelectedTab = tabs.TabPages["MonitoringTabPage"];
+
+                EditTopology(deviceView, Step(panel => Choose(panel, null), "psButtonOK"));
+
+                tabs.SelectedTab = tabs.TabPages["MonitoringTabPage"];
+                PanelContainer grid = (PanelContainer)tabs.SelectedTab.Controls[0].Controls.Cast<Control>().Single();
+                grid.SetPropertyValue("DATA_SOURCE_DATASET", group);
+                DataGridView rows = (DataGridView)grid.Controls.Find("dataGridView1", true).Single();
+                Assert.Contains(code, rows.Rows.Cast<DataGridViewRow>().Select(row => (string)row.Cells[0].Value));
+            }
+        }
+
         [Fact]
         public void EditTopology_DriveWhoseEngineFileChanged_IsRefusedByTheInterpretersChecksum()
         {
