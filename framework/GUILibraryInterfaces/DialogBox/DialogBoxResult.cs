@@ -16,8 +16,9 @@ namespace GUILibraryInterfaces.DialogBox
         OkButton = OK,
         CancelButton = Cancel,
         Msgb1_Ok = OK,
+        // A safety popup answers 1 for OK and 0 for Cancel, as its callers read it.
         OkAction = OK,
-        CancelAction = Cancel,
+        CancelAction = None,
         yes = Yes
     }
 }

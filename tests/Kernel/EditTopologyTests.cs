@@ -1,0 +1,261 @@
+using System;
+using System.Linq;
+using System.Windows.Forms;
+using GUILibraryInterfaces.BaseClassContainer;
+using GUILibraryInterfaces.HMIControlForm;
+using HMIDeviceLibrary.TopologyPanel;
+using ParametersManager.Architecture;
+using RENLAVO.SysDev.Architecture;
+using TechnologicalKernel.DtmCore;
+using TechnologicalKernel.Functions;
+using Xunit;
+using static Dtm.Tests.Kernel.FrameStartTests;
+
+namespace Dtm.Tests.Kernel
+{
+    /// <summary>The drive chosen as a user chooses it: the device view's Edit topology, a reference of the dialog's list and OK.</summary>
+    [Collection("TechnoLayer.config.xml")]
+    public class EditTopologyTests
+    {
+        /// <summary>
+        /// Opens the device view of the started kernel through the frame, clicks Edit topology on
+        /// its topology tab, chooses the reference (the first of the list when null) and clicks OK;
+        /// returns the reference chosen. Other tests use it to have a drive chosen.
+        /// </summary>
+        public static string ChooseDrive(global::Frame.Frame frame, DtmWrapper kernel, string reference = null)
+        {
+            using (Form form = new Form())
+            using (HMIActiveX deviceView = frame.OpenFunction(kernel, "Device view"))
+            {
+                form.Controls.Add(deviceView);
+                form.Show();
+                EditTopology(deviceView, Step(panel => reference = Choose(panel, reference), "psButtonOK"));
+            }
+            return reference;
+        }
+
+        /// <summary>A step of a dialog's answer: when the topmost dialog shows a panel of that type, the action, then a click on the panel's button of that name.</summary>
+        internal static Tuple<Type, Action<Control>> Step(Action<TopologyHMIPanel> action, string button) => Step<TopologyHMIPanel>(action, button);
+
+        internal static Tuple<Type, Action<Control>> Step<TPanel>(Action<TPanel> action, string button) where TPanel : Control =>
+            Tuple.Create<Type, Action<Control>>(typeof(TPanel), panel =>
+            {
+                action((TPanel)panel);
+                ((Button)panel.Controls.Find(button, true).Single()).PerformClick();
+            });
+
+        /// <summary>Clicks the device view's Edit topology and answers the dialogs it opens, step by step; fails when a step found no dialog.</summary>
+        internal static void EditTopology(HMIActiveX deviceView, params Tuple<Type, Action<Control>>[] steps)
+        {
+            int next = 0;
+            Exception failure = null;
+            var timers = new System.Collections.Generic.List<Timer>();
+            // A timer does not tick while its handler runs: a step that opens a dialog is answered by the next timer.
+            Action arm = null;
+            arm = () =>
+            {
+                var timer = new Timer { Interval = 50 };
+                timers.Add(timer);
+                timer.Tick += (sender, e) =>
+                {
+                    Control panel = Application.OpenForms.OfType<DialogBoxForm>().Select(f => (Control)f.Panel).LastOrDefault();
+                    if (panel == null || next == steps.Length || !steps[next].Item1.IsInstanceOfType(panel))
+                        return;
+                    timer.Stop();
+                    arm();
+                    try
+                    {
+                        steps[next++].Item2(panel);
+                    }
+                    catch (Exception exception)
+                    {
+                        failure = failure ?? exception;
+                        panel.FindForm().Close();
+                    }
+                };
+                timer.Start();
+            };
+            arm();
+            try
+            {
+                ((Button)TopologyTab(deviceView).Controls.Find("editTopologyButton", true).Single()).PerformClick();
+            }
+            finally
+            {
+                timers.ForEach(timer => timer.Dispose());
+            }
+            if (failure != null)
+                throw failure;
+            Assert.Equal(steps.Length, next);
+        }
+
+        private static PanelContainer TopologyTab(HMIActiveX deviceView)
+        {
+            TabControl tabs = deviceView.Screen.Controls.Find("TopologyTabPage", true).OfType<TabPage>().Single().Parent as TabControl;
+            tabs.SelectedTab = tabs.TabPages["TopologyTabPage"];
+            return (PanelContainer)tabs.SelectedTab.Controls[0].Controls.Cast<Control>().Single();
+        }
+
+        /// <summary>Selects the reference (the first when null) in the dialog's list, as a user clicks it.</summary>
+        private static string Choose(TopologyHMIPanel panel, string reference)
+        {
+            ListBox references = (ListBox)panel.Controls.Find("referenceListBox", true).Single();
+            reference = reference ?? references.Items.Cast<object>().First().ToString();
+            references.SelectedItem = reference;
+            return reference;
+        }
+
+        private static DtmWrapper Started(global::Frame.Frame frame, Type kernelType)
+        {
+            DtmWrapper kernel = (DtmWrapper)Activator.CreateInstance(kernelType);
+            Assert.NotNull(frame.StartDtm(kernel));
+            return kernel;
+        }
+
+        private static ParametersManagerBrick DriveParameters(DtmWrapper kernel) =>
+            KernelOf(kernel).ElementsProvider.GetElement<ParametersManagerBrick>(KernelOf(kernel).DomainId + "#DEV#Drive#DeviceModule.CD.ParameterModel");
+
+        private static string EditedReference(DtmWrapper kernel) =>
+            KernelOf(kernel).ElementsProvider.GetElement<ParametersManagerBrick>(KernelOf(kernel).DomainId + "#SystemDeviceModule#SystemDeviceModule.CD.ParameterModel")
+                .parameterManagerPort.GetAttribute("MDL#Topology|CFG#System_Temp|CFG#Drive_Temp|PRM#Drive_Identification|ATB#Drive_Reference").AsString();
+
+        private static HMIActiveX ShownDeviceView(global::Frame.Frame frame, DtmWrapper kernel, Form form)
+        {
+            HMIActiveX deviceView = frame.OpenFunction(kernel, "Device view");
+            form.Controls.Add(deviceView);
+            form.Show();
+            return deviceView;
+        }
+
+        [Theory]
+        [InlineData(typeof(ATS48PlusDtm.Kernel.ATS48PlusDtmKernel))]
+        [InlineData(typeof(AtsBasicDtm.Kernel.AtsBasicDtmKernel))]
+        public void EditTopology_Cancel_ClosesTheDialogAndChangesNothing(Type kernelType)
+        {
+            global::Frame.Frame frame = new global::Frame.Frame();
+            DtmWrapper kernel = Started(frame, kernelType);
+
+            using (Form form = new Form())
+            using (HMIActiveX deviceView = ShownDeviceView(frame, kernel, form))
+                EditTopology(deviceView, Step(panel => Choose(panel, null), "psButtonCancel"));
+
+            Assert.Null(DriveParameters(kernel));
+            Assert.Equal(string.Empty, EditedReference(kernel));
+            Assert.False(KernelOf(kernel).ElementsProvider.GetElement<SystemDeviceBrick>(KernelOf(kernel).DomainId + "#SystemDeviceModule#SystemDeviceModule.DD.SystemDevice").TopologyCreated);
+        }
+
+        [Theory]
+        [InlineData(typeof(ATS48PlusDtm.Kernel.ATS48PlusDtmKernel))]
+        [InlineData(typeof(AtsBasicDtm.Kernel.AtsBasicDtmKernel))]
+        public void EditTopology_ReferenceAndOk_LoadTheDriveThatTheParametersTabOpenedBeforeListsAndAnExportHolds(Type kernelType)
+        {
+            global::Frame.Frame frame = new global::Frame.Frame();
+            DtmWrapper kernel = Started(frame, kernelType);
+            string export = System.IO.Path.GetTempFileName();
+            try
+            {
+                using (Form form = new Form())
+                using (HMIActiveX deviceView = ShownDeviceView(frame, kernel, form))
+                {
+                    TabControl tabs = (TabControl)TopologyTab(deviceView).Parent.Parent.Parent;
+                    tabs.SelectedTab = tabs.TabPages["ParametersListTabPage"];
+                    Assert.Empty(tabs.SelectedTab.Controls.Find("flowLayoutPanel1", true).Single().Controls);
+
+                    Assert.Null(DriveParameters(kernel));
+                    string reference = null;
+                    EditTopology(deviceView, Step(panel => reference = Choose(panel, null), "psButtonOK"));
+                    Assert.NotNull(DriveParameters(kernel));
+                    Assert.Equal(reference, EditedReference(kernel));
+
+                    tabs.SelectedTab = tabs.TabPages["ParametersListTabPage"];
+                    Control[] parameters = tabs.SelectedTab.Controls.Find("flowLayoutPanel1", true).Single().Controls.Cast<Control>().ToArray();
+                    Assert.NotEmpty(parameters);
+                    Assert.True(global::Frame.Frame.ExportFile(kernel, export));
+                    string exported = System.IO.File.ReadAllText(export);
+                    Assert.All(parameters, parameter => Assert.Contains(parameter.Name.Substring("Setting_".Length), exported));
+                }
+            }
+            finally
+            {
+                System.IO.File.Delete(export);
+            }
+        }
+
+        [Theory]
+        [InlineData(typeof(ATS48PlusDtm.Kernel.ATS48PlusDtmKernel), "MON_Drive", "STT")]
+        [InlineData(typeof(AtsBasicDtm.Kernel.AtsBasicDtmKernel), "DISP_Monitoring", "STT")]
+        public void ChosenDrive_MonitoringTabOpenedBefore_ListsTheMonitoredParametersOfTheGroupSelected(Type kernelType, string group, string code)
+        {
+            global::Frame.Frame frame = new global::Frame.Frame();
+            DtmWrapper kernel = Started(frame, kernelType);
+            using (Form form = new Form())
+            using (HMIActiveX deviceView = ShownDeviceView(frame, kernel, form))
+            {
+                TabControl tabs = (TabControl)TopologyTab(deviceView).Parent.Parent.Parent;
+                tabs.SelectedTab = tabs.TabPages["MonitoringTabPage"];
+
+                EditTopology(deviceView, Step(panel => Choose(panel, null), "psButtonOK"));
+
+                tabs.SelectedTab = tabs.TabPages["MonitoringTabPage"];
+                PanelContainer grid = (PanelContainer)tabs.SelectedTab.Controls[0].Controls.Cast<Control>().Single();
+                grid.SetPropertyValue("DATA_SOURCE_DATASET", group);
+                DataGridView rows = (DataGridView)grid.Controls.Find("dataGridView1", true).Single();
+                Assert.Contains(code, rows.Rows.Cast<DataGridViewRow>().Select(row => (string)row.Cells[0].Value));
+            }
+        }
+
+        [Fact]
+        public void EditTopology_DriveWhoseEngineFileChanged_IsRefusedByTheInterpretersChecksum()
+        {
+            string engine = System.IO.Path.Combine(System.IO.Path.GetDirectoryName(typeof(DtmWrapper).Assembly.Location), "ATS_GP.dll");
+            System.IO.File.Copy(engine, engine + ".testbackup", true);
+            var shown = new System.Collections.Generic.List<string>();
+            var closer = new Timer { Interval = 50 };
+            closer.Tick += (sender, e) =>
+            {
+                foreach (Form box in Application.OpenForms.Cast<Form>().Where(f => f.GetType().Name == "MessageBoxForm").ToList())
+                {
+                    shown.Add(box.Text);
+                    box.Close();
+                }
+            };
+            try
+            {
+                System.IO.File.AppendAllText(engine, " ");
+                global::Frame.Frame frame = new global::Frame.Frame();
+                DtmWrapper kernel = Started(frame, typeof(AtsBasicDtm.Kernel.AtsBasicDtmKernel));
+                closer.Start();
+
+                ChooseDrive(frame, kernel);
+
+                Assert.Equal(new[] { "Invalid File" }, shown);
+            }
+            finally
+            {
+                closer.Dispose();
+                System.IO.File.Copy(engine + ".testbackup", engine, true);
+                System.IO.File.Delete(engine + ".testbackup");
+            }
+        }
+
+        [Fact]
+        public void EditTopology_AnotherReferenceWhoseFactorySettingTheUserDeclines_KeepsTheDialogOpenAndTheDrive()
+        {
+            global::Frame.Frame frame = new global::Frame.Frame();
+            DtmWrapper kernel = Started(frame, typeof(AtsBasicDtm.Kernel.AtsBasicDtmKernel));
+            string first = ChooseDrive(frame, kernel, "ATS430D17S6");
+            bool stillOpen = false;
+
+            // ValidateDialog asks whether the new reference may reset the drive's settings; declined, OK does nothing.
+            using (Form form = new Form())
+            using (HMIActiveX deviceView = ShownDeviceView(frame, kernel, form))
+                EditTopology(deviceView, Step(panel => Choose(panel, "ATS430D32S6"), "psButtonOK"),
+                    Step<GUIDeviceLibrary.SafetyPopup.GenericSafetyDialogBox>(dialog => { }, "buttonCancel"),
+                    Step(panel => stillOpen = panel.Visible, "psButtonCancel"));
+
+            Assert.True(stillOpen);
+            Assert.Equal(first, EditedReference(kernel));
+            Assert.NotNull(DriveParameters(kernel));
+        }
+    }
+}
