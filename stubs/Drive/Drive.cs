@@ -11,6 +11,7 @@
 //   <Identification id="0" value="vendor" />                  (Modbus device identification objects)
 //   <File path="User:/Drive/Conf/ConfPackage.cfg" source="file beside CONFIG.xml" /> or hex="..."
 //   <Security ...>                                            (the security requests, 0x53: DriveSecurity.cs)
+//   <Command register="9001" />                               (the command's DTS requests: DriveCommand.cs)
 // </Drive>
 using System;
 using System.Collections.Generic;
@@ -137,6 +138,7 @@ namespace Drive
                 files[(string)file.Attribute("path")] = source != null ? File.ReadAllBytes(System.IO.Path.Combine(folder, source)) : Hex((string)file.Attribute("hex"));
             }
             LoadSecurity(drive);
+            LoadCommand(drive);
         }
 
         private static ushort Number(XElement element, string name)
@@ -335,10 +337,13 @@ namespace Drive
                     reply.Add(session);
                     reply.Add(0);
                     break;
-                case 0x09:
-                case 0x0A:
                 case 0x0D:
                     break;
+                case 0x09:
+                case 0x0A:
+                case 0x0B:
+                case 0x0E:
+                    return Command(service, data);
                 case 0x13:
                     return FileManager(service, data);
                 default:

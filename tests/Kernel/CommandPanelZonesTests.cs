@@ -42,13 +42,14 @@ namespace Dtm.Tests.Kernel
         }
 
         [Theory]
-        [InlineData(typeof(ATS48PlusDtm.Kernel.ATS48PlusDtmKernel), new[] { typeof(ATVStateZone), typeof(ATVRunZone) })]
+        [InlineData(typeof(ATS48PlusDtm.Kernel.ATS48PlusDtmKernel), new[] { typeof(ATVStateZone), typeof(ATVActivateZone), typeof(ATVRunZone) })]
         [InlineData(typeof(AtsBasicDtm.Kernel.AtsBasicDtmKernel), new[] { typeof(ATVStateZone) })]
         public void Offline_TheCommandPanelShowsItsZonesAndTheRunZonesCommandsAreDisabled(Type kernelType, Type[] zoneTypes)
         {
             WithZones((DtmWrapper)Activator.CreateInstance(kernelType), zones =>
             {
                 Assert.Equal(zoneTypes, zones.Select(zone => zone.GetType()));
+                Assert.All(zones.OfType<ATVActivateZone>(), activateZone => Assert.False(activateZone.Enabled));
                 foreach (Control runZone in zones.OfType<ATVRunZone>())
                 {
                     Assert.True(runZone.Visible);
@@ -75,7 +76,7 @@ namespace Dtm.Tests.Kernel
         }
     
         /// <summary>Whether the condition holds within ten seconds, the screen's events handled meanwhile.</summary>
-        private static bool Eventually(Func<bool> condition)
+        internal static bool Eventually(Func<bool> condition)
         {
             for (int wait = 0; wait < 200 && !condition(); wait++)
             {

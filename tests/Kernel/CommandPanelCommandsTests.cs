@@ -1,0 +1,93 @@
+using System;
+using System.Linq;
+using System.Net.Sockets;
+using System.Windows.Forms;
+using ATS48PlusDtm.Kernel;
+using CyberSecurityCodeSignVerifier;
+using DeviceView.ControlPanel.ATVZones;
+using Dtm.Tests.Parts;
+using Xunit;
+using static Dtm.Tests.Kernel.CommandPanelZonesTests;
+
+namespace Dtm.Tests.Kernel
+{
+    /// <summary>
+    /// The command panel's commands, as a user gives them with the panel shown, online to the drive
+    /// stand-in behind the signature check that the test sets: the activate zone takes the control
+    /// of the drive, then Run and Stop reach the drive's command register.
+    /// </summary>
+    [Collection("TechnoLayer.config.xml")]
+    public sealed class CommandPanelCommandsTests : IDisposable
+    {
+        private const ushort CommandRegister = 9001;
+        private const ushort StateRegister = 3400;
+
+        public CommandPanelCommandsTests()
+        {
+            CyberSecuritySignVerifier.AcceptedByTest = true;
+        }
+
+        public void Dispose()
+        {
+            CyberSecuritySignVerifier.AcceptedByTest = false;
+        }
+
+        /// <summary>The reply PDU of the drive to a Modbus request PDU of a client of its own.</summary>
+        private static byte[] Modbus(DriveProcess drive, params byte[] pdu)
+        {
+            using (var client = new TcpClient("127.0.0.1", drive.Port))
+            using (NetworkStream stream = client.GetStream())
+            {
+                byte[] request = new byte[] { 0, 1, 0, 0, 0, (byte)(pdu.Length + 1), 1 }.Concat(pdu).ToArray();
+                stream.Write(request, 0, request.Length);
+                var reply = new byte[260];
+                int length = stream.Read(reply, 0, reply.Length);
+                return reply.Skip(7).Take(length - 7).ToArray();
+            }
+        }
+
+        private static int Register(DriveProcess drive, ushort address)
+        {
+            byte[] reply = Modbus(drive, 0x03, (byte)(address >> 8), (byte)address, 0, 1);
+            return (reply[2] << 8) | reply[3];
+        }
+
+        private static Button Button(Control[] zones, string name)
+        {
+            return (Button)zones.SelectMany(zone => zone.Controls.Find(name, true)).Single();
+        }
+
+        [Fact]
+        public void Online_WithControlTaken_RunAndStopWriteTheirCommandsToTheDrivesCommandRegister()
+        {
+            using (var drive = new DriveProcess("<Drive><Register address='3400' value='2'/><Command register='9001'/></Drive>"))
+            {
+                var frame = new global::Frame.Frame();
+                var kernel = new ATS48PlusDtmKernel();
+                WithZones(kernel, zones =>
+                {
+                    Assert.True(OnlineJobsTests.SetDevice(kernel, drive.Port));
+                    Assert.True(frame.InvokeFunction(kernel, global::Frame.Frame.FindFunction(kernel, "Connect")));
+                    Control state = zones.OfType<ATVStateZone>().Single().Controls.Find("lblStatus", true).Single();
+                    Control activateZone = zones.OfType<ATVActivateZone>().Single();
+                    Assert.True(Eventually(() => state.Text == "RDY" && activateZone.Enabled), state.Text);
+
+                    Button(zones, "btnActive").PerformClick();
+                    Button run = Button(zones, "btnRun");
+                    Assert.True(Eventually(() => run.Enabled && run.Parent.Enabled));
+                    run.PerformClick();
+                    Assert.True(Eventually(() => Register(drive, CommandRegister) == 1));
+
+                    // The motor accelerates: the drive's state shows it, and Stop is offered.
+                    Modbus(drive, 0x06, StateRegister >> 8, StateRegister & 0xFF, 0, 5);
+                    Button stop = Button(zones, "btnStop");
+                    Assert.True(Eventually(() => stop.Enabled));
+                    stop.PerformClick();
+                    Assert.True(Eventually(() => Register(drive, CommandRegister) == 0));
+                    kernel.PrepareToReleaseCommunication();
+                    kernel.ReleaseCommunication();
+                }, frame);
+            }
+        }
+    }
+}
