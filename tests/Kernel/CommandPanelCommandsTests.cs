@@ -6,6 +6,7 @@ using ATS48PlusDtm.Kernel;
 using CyberSecurityCodeSignVerifier;
 using DeviceView.ControlPanel.ATVZones;
 using Dtm.Tests.Parts;
+using GUIDeviceLibrary.SafetyPopup;
 using Xunit;
 using static Dtm.Tests.Kernel.CommandPanelZonesTests;
 
@@ -57,8 +58,11 @@ namespace Dtm.Tests.Kernel
             return (Button)zones.SelectMany(zone => zone.Controls.Find(name, true)).Single();
         }
 
-        [Fact]
-        public void Online_WithControlTaken_RunAndStopWriteTheirCommandsToTheDrivesCommandRegister()
+        /// <summary>
+        /// With the command panel shown, online to a drive in the state RDY, takes the control in the
+        /// activate zone and hands the zones and the drive to the check once Run is offered.
+        /// </summary>
+        private static void WithControlTaken(Action<Control[], DriveProcess> check)
         {
             using (var drive = new DriveProcess("<Drive><Register address='3400' value='2'/><Command register='9001'/></Drive>"))
             {
@@ -75,19 +79,40 @@ namespace Dtm.Tests.Kernel
                     Button(zones, "btnActive").PerformClick();
                     Button run = Button(zones, "btnRun");
                     Assert.True(Eventually(() => run.Enabled && run.Parent.Enabled));
-                    run.PerformClick();
-                    Assert.True(Eventually(() => Register(drive, CommandRegister) == 1));
-
-                    // The motor accelerates: the drive's state shows it, and Stop is offered.
-                    Modbus(drive, 0x06, StateRegister >> 8, StateRegister & 0xFF, 0, 5);
-                    Button stop = Button(zones, "btnStop");
-                    Assert.True(Eventually(() => stop.Enabled));
-                    stop.PerformClick();
-                    Assert.True(Eventually(() => Register(drive, CommandRegister) == 0));
+                    check(zones, drive);
                     kernel.PrepareToReleaseCommunication();
                     kernel.ReleaseCommunication();
                 }, frame);
             }
+        }
+
+        [Fact]
+        public void Online_WithControlTaken_RunAndStopWriteTheirCommandsToTheDrivesCommandRegister()
+        {
+            WithControlTaken((zones, drive) =>
+            {
+                Button(zones, "btnRun").PerformClick();
+                Assert.True(Eventually(() => Register(drive, CommandRegister) == 1));
+
+                // The motor accelerates: the drive's state shows it, and Stop is offered.
+                Modbus(drive, 0x06, StateRegister >> 8, StateRegister & 0xFF, 0, 5);
+                Button stop = Button(zones, "btnStop");
+                Assert.True(Eventually(() => stop.Enabled));
+                stop.PerformClick();
+                Assert.True(Eventually(() => Register(drive, CommandRegister) == 0));
+            });
+        }
+
+        [Fact]
+        public void Online_ReleasingTheControl_ConfirmedOnTheDisableScreen_DisablesTheRunZone()
+        {
+            WithControlTaken((zones, drive) =>
+            {
+                Control screen = null;
+                ConversionDialogsTests.Answer(() => { Button(zones, "btnInactive").PerformClick(); return null; }, "buttonOk", panel => screen = panel);
+                Assert.IsType<ControlPanelDisableDangerScreen>(screen);
+                Assert.True(Eventually(() => !zones.OfType<ATVRunZone>().Single().Enabled));
+            });
         }
     }
 }
