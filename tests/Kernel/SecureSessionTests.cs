@@ -40,14 +40,38 @@ namespace Dtm.Tests.Kernel
         {
             private readonly DriveProcess drive;
 
-            public OnlineKernel(string configuration, Type kernelType = null)
+            /// <summary>
+            /// With passwords, the frame takes the kernel online behind the signature check: the user
+            /// acknowledges the first activation popup and answers each CAL login dialog with the
+            /// next password.
+            /// </summary>
+            public OnlineKernel(string configuration, Type kernelType = null, params string[] passwords)
             {
                 drive = new DriveProcess(configuration);
                 Dtm = (DtmWrapper)Activator.CreateInstance(kernelType ?? typeof(ATS48PlusDtmKernel));
                 Assert.NotNull(Frame.StartDtm(Dtm));
-                Dtm.SetCommunication(new global::Frame.FrameCommunication("127.0.0.1", drive.Port));
                 Kernel = KernelOf(Dtm);
                 Protocols = Kernel.ElementsProvider.GetElement<ProtocolsManagerBrick>(Kernel.DomainId + "#SystemDeviceModule#SystemDeviceModule.CD.ProtocolsManager").protocolsManagerPort;
+                if (passwords.Length == 0)
+                    Dtm.SetCommunication(new global::Frame.FrameCommunication("127.0.0.1", drive.Port));
+                else
+                    Assert.True(Connect(new[] { Tuple.Create<string, Action<Control>>("buttonOk", null) }.Concat(LoginAnswers(passwords)).ToArray()));
+            }
+
+            /// <summary>The frame's channel set to the drive (which connects), behind the signature check, while the user answers the dialogs.</summary>
+            public bool Connect(params Tuple<string, Action<Control>>[] answers)
+            {
+                return Behind(() => (bool)AnswerInTurn(() => new object[] { Dtm.SetCommunication(new global::Frame.FrameCommunication("127.0.0.1", drive.Port)) }, answers)[0]);
+            }
+
+            /// <summary>The frame releases its channel (the DTS disconnect), behind the signature check.</summary>
+            public void Release()
+            {
+                Behind(() =>
+                {
+                    Dtm.PrepareToReleaseCommunication();
+                    return Dtm.ReleaseCommunication();
+                });
             }
 
             public global::Frame.Frame Frame { get; } = new global::Frame.Frame();
@@ -96,19 +120,24 @@ namespace Dtm.Tests.Kernel
                 Assert.Equal(true, Secure("JustConnect"));
             }
 
-            /// <summary>For each CAL login dialog shown, whether it showed the error of a refused login.</summary>
-            public readonly List<bool> ErrorShown = new List<bool>();
+            /// <summary>For each CAL login dialog shown, the error of a refused login that it showed (null for none).</summary>
+            public readonly List<string> ErrorShown = new List<string>();
 
             /// <summary>The login sequence, whose CAL login dialog is answered with each password in turn.</summary>
             public object Login(params string[] passwords)
             {
-                return AnswerInTurn(() => new object[] { Secure("ManageLoginSequence") },
-                    passwords.Select(password => Tuple.Create<string, Action<Control>>("btnLogin", panel =>
-                    {
-                        ErrorShown.Add(panel.Controls.Find("pnIInvalidUsernameOrPwd", true).Single().Visible);
-                        Type(panel, "txtUserName", "ADMIN");
-                        Type(panel, "txtPassword", password);
-                    })).ToArray())[0];
+                return AnswerInTurn(() => new object[] { Secure("ManageLoginSequence") }, LoginAnswers(passwords))[0];
+            }
+
+            public Tuple<string, Action<Control>>[] LoginAnswers(params string[] passwords)
+            {
+                return passwords.Select(password => Tuple.Create<string, Action<Control>>("btnLogin", panel =>
+                {
+                    ErrorShown.Add(panel.Controls.Find("pnIInvalidUsernameOrPwd", true).Single().Visible
+                        ? Kernel.ElementsProvider.GetElement<LoginCredentialInfoCollection>("CALLoginCredentials").GetLoginCredentialInfo().ErrorDescription : null);
+                    Type(panel, "txtUserName", "ADMIN");
+                    Type(panel, "txtPassword", password);
+                })).ToArray();
             }
 
             public void Dispose()
@@ -125,17 +154,11 @@ namespace Dtm.Tests.Kernel
         }
 
         [Fact]
-        public void LoginWithTheRightPassword_OpensASecuredSession_ThroughWhichAParameterIsRead()
+        public void GoingOnlineToADriveThatRequiresSecurity_AsksForTheLogin_AndAParameterReadGoesThroughTheSecuredSession()
         {
-            using (var online = new OnlineKernel(SecuredDrive))
+            using (var online = new OnlineKernel(SecuredDrive, typeof(AtsBasicDtmKernel), Password))
             {
-                Assert.Null(online.ReadParameter());
-                Assert.Equal(true, online.Secure("CheckSecureConnectionRequired"));
-
-                online.Handshake();
-                Assert.Equal(true, online.Secure("LoginRequired"));
-                Assert.Equal(true, online.Login(Password));
-
+                Assert.Equal(new string[] { null }, online.ErrorShown);
                 Assert.Equal(150u, online.ReadParameter());
             }
         }
@@ -143,15 +166,9 @@ namespace Dtm.Tests.Kernel
         [Fact]
         public void WrongPassword_IsRefusedWithTheCodesError_AndTheLoginDialogAsksAgain()
         {
-            using (var online = new OnlineKernel(SecuredDrive))
+            using (var online = new OnlineKernel(SecuredDrive, typeof(AtsBasicDtmKernel), "wrong", Password))
             {
-                online.Handshake();
-                object[] login = online.Protocols.ExecuteCommunicationService("PasswordLogin", "ADMIN", SecureText("wrong"));
-                Assert.Equal(new object[] { false, E_SECURITY_CODE.MODBUS_CODE_SECURITY_PASSWORD_VERIFICATION_FAILED }, login);
-                Assert.Null(online.ReadParameter());
-
-                Assert.Equal(true, online.Login("wrong", Password));
-                Assert.Equal(new[] { false, true }, online.ErrorShown);
+                Assert.Equal(new[] { null, "MODBUS_CODE_SECURITY_PASSWORD_VERIFICATION_FAILED" }, online.ErrorShown);
                 Assert.Equal(150u, online.ReadParameter());
             }
         }
@@ -229,16 +246,16 @@ namespace Dtm.Tests.Kernel
         }
 
         [Fact]
-        public void Logout_EndsTheSession()
+        public void Disconnect_LogsOut_SoTheNextConnectAsksForTheLoginAgain()
         {
-            using (var online = new OnlineKernel(SecuredDrive))
+            using (var online = new OnlineKernel(SecuredDrive, typeof(AtsBasicDtmKernel), Password))
             {
-                online.Handshake();
-                Assert.Equal(true, online.Login(Password));
-                Assert.Equal(150u, online.ReadParameter());
-
-                Assert.Equal(true, online.Secure("SecureDisconnect"));
+                online.Release();
                 Assert.Null(online.ReadParameter());
+
+                Assert.True(online.Connect(online.LoginAnswers(Password)));
+                Assert.Equal(new string[] { null, null }, online.ErrorShown);
+                Assert.Equal(150u, online.ReadParameter());
             }
         }
 

@@ -118,6 +118,9 @@ namespace ArchitectureLayer.Kernel
 
         public string GetFullAbsoluteBinPath(string relativePath = "")
         {
+            // The folder itself ends with its separator, as callers append file names to it.
+            if (string.IsNullOrEmpty(relativePath) && !string.IsNullOrEmpty(binFolderPath))
+                return binFolderPath.TrimEnd(Path.DirectorySeparatorChar) + Path.DirectorySeparatorChar;
             return Combine(binFolderPath, relativePath);
         }
 

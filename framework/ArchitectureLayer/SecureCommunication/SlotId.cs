@@ -16,7 +16,6 @@ namespace ArchitectureLayer.SecureCommunication
         Advanced,
         SecurityPolicy,
         SlotId3,
-        Background,
         SLOT_NONE,
         SLOT_0,
         SLOT_1,
@@ -41,6 +40,8 @@ namespace ArchitectureLayer.SecureCommunication
         Scilogic,
         PM,
         Prm,
-        WOB
+        WOB,
+        // The slot of the background session: the login's, the default slot.
+        Background = None
     }
 }

@@ -65,8 +65,7 @@ namespace RENLAVO.SysDev.System.SecureCommunication
             // otherwise the result is false and the certificate info may be null.
             if (success && _certificateManager != null && !string.IsNullOrEmpty(_baseFilePath) && _certificateInfo != null)
             {
-                // File names are appended straight to the base path, so the separator must be part
-                // of the path or of the derived file names.
+                // File names are appended straight to the base path, which ends with its separator.
                 var decrytedPvtKey = _certificateManager.DecryptCertificateFile(_baseFilePath + _privateCertFileName, true);
                 _certificateInfo.PrivateCertificateBytes = decrytedPvtKey;
 
@@ -127,8 +126,8 @@ namespace RENLAVO.SysDev.System.SecureCommunication
                 // A backslash is appended and then cut off again, so a null kernel yields an empty
                 // path rather than a lone backslash.
                 string path = kernel?.GetFullAbsoluteBinPath("") + @"\";
-                // For example "C:\bin" becomes "C:\bin\" and then "C:\bin" again; any failure here
-                // is swallowed and leaves the path empty.
+                // For example "C:\bin\" becomes "C:\bin\\" and then "C:\bin\" again; any failure
+                // here is swallowed and leaves the path empty.
                 binPath = path.Substring(0, path.Length - 1);
             }
             catch (Exception)
