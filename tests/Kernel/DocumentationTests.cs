@@ -4,7 +4,6 @@ using ATS48PlusDtm.Kernel;
 using AtsBasicDtm.Kernel;
 using TechnologicalKernel.DtmCore;
 using Xunit;
-using static Dtm.Tests.Kernel.FrameDataTests;
 using static Dtm.Tests.Kernel.FrameStartTests;
 
 namespace Dtm.Tests.Kernel
@@ -41,13 +40,16 @@ namespace Dtm.Tests.Kernel
         [InlineData(typeof(AtsBasicDtmKernel))]
         public void WithADrive_TheDocumentationHoldsTheTopologyAndTheDriveParametersWithTheirValues(System.Type kernelType)
         {
-            DtmWrapper kernel = DtmWithItsDrive(new global::Frame.Frame(), (DtmWrapper)System.Activator.CreateInstance(kernelType));
+            global::Frame.Frame frame = new global::Frame.Frame();
+            DtmWrapper kernel = (DtmWrapper)System.Activator.CreateInstance(kernelType);
+            Assert.NotNull(frame.StartDtm(kernel));
+            string reference = EditTopologyTests.ChooseDrive(frame, kernel);
             Assert.True(DriveParameter(kernel, "HMIS").ChangeFromString(this, "4", true));
 
             XmlElement content = Content(kernel);
 
             Assert.Single(content.SelectNodes("d:TopologyTable", Namespaces));
-            Assert.NotEmpty(content.SelectNodes("d:TopologyTable/d:TopologyInfo", Namespaces));
+            Assert.NotEmpty(content.SelectNodes("d:TopologyTable/d:TopologyInfo[@value='" + reference + "']", Namespaces));
             Assert.Single(content.SelectNodes("d:ParameterTable", Namespaces));
             Assert.Equal("4", Cell(content, "HMIS", "CurrentValue"));
             Assert.Equal("HMIS", Cell(content, "HMIS", "Code"));

@@ -29,6 +29,7 @@ namespace RENLAVO.SysDev.Architecture
         private const string EditedTopologyPath = "MDL#Topology|CFG#System_Temp";
         private const string DeviceModuleToLoadAttribute = "|ATB#DeviceModuleToLoad";
         private const string EditedConfigurationSuffix = "_Temp";
+        private const string AppliedConfigurationSuffix = "_Current";
         private const string DeviceModulePrefix = "DEV#";
         private const string ModulesConfigurationFile = "modules.config.xml";
         private const string TopologyServiceId = "TopologyService";
@@ -120,6 +121,7 @@ namespace RENLAVO.SysDev.Architecture
                 .ToDictionary(d => d.Key, d => d.Value);
 
             NotifyTopologyService(TopologyServiceType.BeforeTopologyUpdate, devicesToBeUnloaded, devicesToBeLoaded);
+            ApplyEditedValues(parametersManager?.GetElement(EditedTopologyPath) as Configuration);
             foreach (string moduleId in devicesToBeUnloaded.Keys.OrderByDescending(Depth))
             {
                 ((ArchitectureKernel)kernel).UnloadModule(moduleId);
@@ -159,6 +161,29 @@ namespace RENLAVO.SysDev.Architecture
                     devices[moduleId] = module;
                 }
                 ReadTopologyDevices(device as Configuration, module != null ? moduleId : parentModuleId, devices);
+            }
+        }
+
+        /// <summary>
+        /// The edited topology becomes the applied one: each attribute under a configuration of the
+        /// edited topology gives its value to the attribute of the same path under
+        /// MDL#Topology|CFG#System_Current (CFG#Id_Current for CFG#Id_Temp) that the model holds.
+        /// </summary>
+        private void ApplyEditedValues(Configuration configuration)
+        {
+            if (configuration == null)
+            {
+                return;
+            }
+            foreach (IAttribute edited in configuration.GetAttributes().Concat(configuration.GetParameters().SelectMany(p => p.GetAttributes().Values)))
+            {
+                string applied = string.Join("|", edited.Path.Split('|').Select(step => step.StartsWith("CFG#") && step.EndsWith(EditedConfigurationSuffix)
+                    ? step.Substring(0, step.Length - EditedConfigurationSuffix.Length) + AppliedConfigurationSuffix : step));
+                parametersManager.GetAttribute(applied)?.ChangeFrom(this, edited.AsObject(), true);
+            }
+            foreach (IConfiguration subConfiguration in configuration.GetSubConfigurations())
+            {
+                ApplyEditedValues(subConfiguration as Configuration);
             }
         }
 
