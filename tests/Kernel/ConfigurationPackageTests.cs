@@ -136,13 +136,40 @@ namespace Dtm.Tests.Kernel
 
         private static string NewFile(string extension) => Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + extension);
 
-        /// <summary>Exports, through the frame's Export, a package of a new DTM of that kind whose drive's AGS is 9, LALR 2 and AUBD 5; the package's file.</summary>
+        private static global::ParametersManager.Valorizations.Attributes.IAttribute ComOption(DtmWrapper kernel) =>
+            (global::ParametersManager.Valorizations.Attributes.IAttribute)DriveModel(kernel).GetConfiguration("Files").GetParameter("ComOption").GetAttribute("Image");
+
+        /// <summary>The option card's Ethernet configuration an ATS48Plus drive with its card (O1CT ADV) holds: 3046 bytes, the first 0x5A.</summary>
+        private static readonly string OptionCardConfiguration = Convert.ToBase64String(new byte[3046].Select((b, i) => i == 0 ? (byte)0x5A : b).ToArray());
+
+        /// <summary>A new DTM of that kind with its drive, on ATS48Plus a drive with its Ethernet option card (the topology's Drive_O1CT 1, O1CT ADV).</summary>
+        private DtmWrapper DtmWithItsDrive(global::Frame.Frame frame, Type kernelType)
+        {
+            DtmWrapper kernel = FrameDataTests.DtmWithItsDrive(frame, (DtmWrapper)Activator.CreateInstance(kernelType));
+            if (kernelType == typeof(ATS48PlusDtmKernel))
+            {
+                Assert.True(KernelOf(kernel).ElementsProvider.GetElement<global::ParametersManager.Architecture.ParametersManagerBrick>(KernelOf(kernel).DomainId + "#SystemDeviceModule#SystemDeviceModule.CD.ParameterModel")
+                    .parameterManagerPort.GetAttribute("MDL#Topology|CFG#System_Temp|CFG#Drive_Temp|PRM#Drive_Identification|ATB#Drive_O1CT").ChangeFromString(this, "1", true));
+                KernelOf(kernel).ElementsProvider.GetElement<RENLAVO.SysDev.Architecture.SystemDeviceBrick>(KernelOf(kernel).DomainId + "#SystemDeviceModule#SystemDeviceModule.DD.SystemDevice").ApplyTopology(true);
+                Assert.Equal("ADV", DriveParameter(kernel, "O1CT").AsString());
+            }
+            return kernel;
+        }
+
+        /// <summary>
+        /// Exports, through the frame's Export, a package of a new DTM of that kind whose drive's AGS is 9, LALR 2 and AUBD 5,
+        /// and on ATS48Plus whose option card has its Ethernet configuration, on AtsBasic whose SCAL is 7; the package's file.
+        /// </summary>
         private string ExportedPackage(global::Frame.Frame frame, Type kernelType, List<string> messages, out DtmWrapper kernel)
         {
-            kernel = DtmWithItsDrive(frame, (DtmWrapper)Activator.CreateInstance(kernelType));
+            kernel = DtmWithItsDrive(frame, kernelType);
             Assert.True(DriveParameter(kernel, "AGS").ChangeFromString(this, "9", true));
             Assert.True(DriveParameter(kernel, "LALR").ChangeFromString(this, "2", true));
             Assert.True(DriveParameter(kernel, "AUBD").ChangeFromString(this, "5", true));
+            if (kernelType == typeof(ATS48PlusDtmKernel))
+                Assert.True(ComOption(kernel).ChangeFrom(this, OptionCardConfiguration, true));
+            else
+                Assert.True(DriveParameter(kernel, "SCAL").ChangeFromString(this, "7", true));
             string file = NewFile(".cfg");
             Assert.True(Invoke(frame, kernel, "Export", file, messages));
             return file;
@@ -157,14 +184,17 @@ namespace Dtm.Tests.Kernel
             List<string> messages = new List<string>();
             string file = ExportedPackage(frame, kernelType, messages, out DtmWrapper kernel);
             Dictionary<string, byte[]> package = Package(file);
-            Assert.Equal(new[] { "/Common/CfgBaseNotFactVar.cfg", "/Custom/Conf0/Consistent.log", "/Custom/ConfCmn/CfgCommonNotFactVar.cfg", "/Custom/ConfCmn/CfgCommonPrm.cfg", "/Custom/ConfCmn/CfgParametersProtectionVar.cfg", "/MANIFEST.MF", "/PrdConfigPackCompat.cfg" }, package.Keys.OrderBy(k => k, StringComparer.Ordinal));
+            bool ats48Plus = kernelType == typeof(ATS48PlusDtmKernel);
+            string driveFile = ats48Plus ? "/Modules/Conf/A/ADV/IPCL/Config.eth" : "/Custom/Conf0/CfgCheckCompatNotFactVar.cfg";
+            Assert.Equal(new[] { "/Common/CfgBaseNotFactVar.cfg", "/Custom/Conf0/Consistent.log", "/Custom/ConfCmn/CfgCommonNotFactVar.cfg", "/Custom/ConfCmn/CfgCommonPrm.cfg", "/Custom/ConfCmn/CfgParametersProtectionVar.cfg", "/MANIFEST.MF", "/PrdConfigPackCompat.cfg", driveFile }.OrderBy(k => k, StringComparer.Ordinal), package.Keys.OrderBy(k => k, StringComparer.Ordinal));
             Assert.Equal(DriveModel(kernel).GetFileContent("CfgCommonPrm", "V1"), package["/Custom/ConfCmn/CfgCommonPrm.cfg"]);
 
-            DtmWrapper imported = DtmWithItsDrive(frame, (DtmWrapper)Activator.CreateInstance(kernelType));
+            DtmWrapper imported = DtmWithItsDrive(frame, kernelType);
             Assert.True(Invoke(frame, imported, "Import", file, messages));
             File.Delete(file);
 
             Assert.Equal(new[] { "9", "2", "5" }, new[] { "AGS", "LALR", "AUBD" }.Select(mnemonic => DriveParameter(imported, mnemonic).AsString()));
+            Assert.Equal(ats48Plus ? OptionCardConfiguration : "7", ats48Plus ? ComOption(imported).AsString() : DriveParameter(imported, "SCAL").AsString());
             Assert.Equal(2, messages.Count);
         }
 
@@ -178,7 +208,7 @@ namespace Dtm.Tests.Kernel
             string renamed = Path.ChangeExtension(file, ".txt");
             File.Move(file, renamed);
 
-            DtmWrapper other = DtmWithItsDrive(frame, (DtmWrapper)Activator.CreateInstance(kernelType));
+            DtmWrapper other = DtmWithItsDrive(frame, kernelType);
             List<string> messages = new List<string>();
             Assert.True(Invoke(frame, other, "Import", renamed, messages));
             Assert.True(Invoke(frame, other, "Import", null, messages));

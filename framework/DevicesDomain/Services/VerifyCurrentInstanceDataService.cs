@@ -52,6 +52,11 @@ namespace DevicesDomain.Services
             {
                 return true;
             }
+            // The instance data give an enumerated value by its number (AsObject), the data type reads its code.
+            if (attribute is IEnumerableAttribute enumerated && enumerated.GetCodeFromValue(value) is string code)
+            {
+                value = code;
+            }
             if (!attribute.DataType.CanParse(value))
             {
                 return false;
