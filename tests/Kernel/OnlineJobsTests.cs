@@ -40,20 +40,33 @@ namespace Dtm.Tests.Kernel
             return FrameDataTests.DtmWithItsDrive(frame, (DtmWrapper)Activator.CreateInstance(kernelType));
         }
 
-        /// <summary>Runs the call while the user acknowledges each dialog it opens (OK).</summary>
+        /// <summary>
+        /// Runs the call while the user acknowledges each dialog and message box it opens (OK, Yes),
+        /// on the thread that shows it (the transfers show theirs from their own thread).
+        /// </summary>
         private static T Answering<T>(Func<T> call)
         {
-            var timer = new Timer { Interval = 50 };
-            timer.Tick += (sender, e) =>
+            using (new System.Threading.Timer(state =>
             {
-                foreach (DialogBoxForm form in Application.OpenForms.OfType<DialogBoxForm>().ToArray())
+                foreach (Form form in Application.OpenForms.Cast<Form>().ToArray())
                 {
-                    ((Button)form.Panel.Controls.Find("buttonOk", true).Single()).PerformClick();
+                    Control answers = form is DialogBoxForm dialog ? (Control)dialog.Panel : form;
+                    Button ok = answers?.Controls.Find("buttonOk", true).OfType<Button>().FirstOrDefault()
+                        ?? Buttons(form).FirstOrDefault(b => b.Text.Replace("&", string.Empty) == "OK" || b.Text.Replace("&", string.Empty) == "Yes");
+                    if (ok != null && form.IsHandleCreated && form.Visible)
+                    {
+                        form.BeginInvoke(new Action(ok.PerformClick));
+                    }
                 }
-            };
-            timer.Start();
-            using (timer)
+            }, null, 100, 100))
+            {
                 return call();
+            }
+        }
+
+        private static IEnumerable<Button> Buttons(Control control)
+        {
+            return control.Controls.Cast<Control>().SelectMany(c => (c is Button button ? new[] { button } : Enumerable.Empty<Button>()).Concat(Buttons(c)));
         }
 
         /// <summary>The DTM's communication set to the device at the port (the frame's --device), as the frame sets it.</summary>
@@ -72,6 +85,12 @@ namespace Dtm.Tests.Kernel
         {
             return KernelOf(kernel).ElementsProvider.GetElement<ParametersManagerBrick>(KernelOf(kernel).DomainId + "#SystemDeviceModule#SystemDeviceModule.CD.ExtraData.ParameterModel")
                 .parameterManagerPort.GetAttribute("MDL#Environment|CFG#ApplicativeStates|PRM#ConnexionStatus|ATB#value").AsString();
+        }
+
+        /// <summary>The drive stand-in with these registers, in a state (its status word, object 257) that lets the transfers go.</summary>
+        private static DriveProcess Drive(string registers)
+        {
+            return new DriveProcess("<Drive><Object id='257' hex='0000000000000000'/>" + registers + "</Drive>");
         }
 
         /// <summary>Whether the condition holds within ten seconds (the connected mode's services end on their own thread).</summary>
@@ -94,7 +113,7 @@ namespace Dtm.Tests.Kernel
         [InlineData(typeof(AtsBasicDtmKernel))]
         public void Connect_GoesOnlineInConnectedMode(Type kernelType)
         {
-            using (var drive = new DriveProcess("<Drive><Register address='3100' value='150'/></Drive>"))
+            using (var drive = Drive(string.Empty))
             {
                 DtmWrapper kernel = DtmWithItsDrive(kernelType);
                 Assert.True(SetDevice(kernel, drive.Port));
@@ -103,6 +122,7 @@ namespace Dtm.Tests.Kernel
 
                 Assert.Equal("1", ConnexionStatus(kernel));
                 Assert.Equal("SYNCING", Environment(kernel, "PRM#DtmSynchronized|ATB#value").AsString());
+                Assert.Equal("YES", Environment(kernel, "PRM#Synchronized|ATB#value").AsString());
                 Assert.True(KernelOf(kernel).ServicesManager.IsRunning("StatesSynchro"));
                 kernel.PrepareToReleaseCommunication();
                 kernel.ReleaseCommunication();
@@ -114,7 +134,7 @@ namespace Dtm.Tests.Kernel
         [InlineData(typeof(AtsBasicDtmKernel))]
         public void ReleaseOfTheCommunication_AfterConnect_GoesOffline(Type kernelType)
         {
-            using (var drive = new DriveProcess("<Drive><Register address='3100' value='150'/></Drive>"))
+            using (var drive = Drive(string.Empty))
             {
                 DtmWrapper kernel = DtmWithItsDrive(kernelType);
 
@@ -135,6 +155,53 @@ namespace Dtm.Tests.Kernel
             DtmWrapper kernel = DtmWithItsDrive(typeof(ATS48PlusDtmKernel));
 
             Assert.False(SetDevice(kernel, port));
+        }
+
+        [Theory]
+        [InlineData(typeof(ATS48PlusDtmKernel))]
+        [InlineData(typeof(AtsBasicDtmKernel))]
+        public void Download_WritesTheModelsValuesToTheDrive(Type kernelType)
+        {
+            using (var drive = Drive(string.Empty))
+            {
+                DtmWrapper kernel = DtmWithItsDrive(kernelType);
+
+                Assert.True(Answering(() => frame.RunOnline(kernel, Device(drive, "download"))));
+            }
+        }
+
+        /// <summary>The holding register of the drive stand-in, read as another Modbus TCP client reads it.</summary>
+        private static int ReadRegister(DriveProcess drive, int address)
+        {
+            using (var client = new System.Net.Sockets.TcpClient("127.0.0.1", drive.Port))
+            {
+                var stream = client.GetStream();
+                byte[] request = { 0, 1, 0, 0, 0, 6, 255, 3, (byte)(address >> 8), (byte)address, 0, 1 };
+                stream.Write(request, 0, request.Length);
+                var answer = new byte[11];
+                for (int read = 0; read < answer.Length;)
+                {
+                    read += stream.Read(answer, read, answer.Length - read);
+                }
+                return (answer[9] << 8) | answer[10];
+            }
+        }
+
+        [Theory]
+        [InlineData(typeof(ATS48PlusDtmKernel), "NSM", 3410)]
+        [InlineData(typeof(AtsBasicDtmKernel), "R1", 3201)]
+        public void ItemWrittenOnline_ChangesTheDrivesRegister(Type kernelType, string mnemonic, int address)
+        {
+            using (var drive = Drive("<Register address='" + address + "' value='1'/>"))
+            {
+                DtmWrapper kernel = DtmWithItsDrive(kernelType);
+                var options = Device(drive, "connect");
+                options["write"] = "Drive." + mnemonic + "=2";
+
+                Assert.True(Answering(() => frame.RunOnline(kernel, options)));
+
+                Assert.Equal(2, ReadRegister(drive, address));
+            }
         }
     }
 }

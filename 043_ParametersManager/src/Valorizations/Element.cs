@@ -50,7 +50,7 @@ namespace ParametersManager.Valorizations
             return all;
         }
 
-        public IElement GetChild(string childKey)
+        public virtual IElement GetChild(string childKey)
         {
             IElement child;
             lock (this.children)

@@ -16,13 +16,16 @@ namespace DevicesDomain.Services
     /// "Get" answers the DtmItemInfoList, "Read" the DtmItemList of the values, and "Write" with an
     /// item list (&lt;DtmItem idRef=".." value=".."/&gt; elements) changes each parameter it names, a
     /// value the parameter refuses (out of its range, unreadable) leaving it as it was, and answers
-    /// the DtmItemList of those items as they stand after it.
+    /// the DtmItemList of those items as they stand after it. In connected mode (the system device
+    /// synchronized) each parameter changed is sent to its device too (its WriteSynchronizedParameter
+    /// service), as the screens send a value edited online.
     /// </summary>
     [DefaultService(true)]
     public class ManageItemListService : SynchronousService
     {
         private const string ItemListNamespace = "x-schema:DTMItemListSchema.xml";
         private const string DataTypesNamespace = "x-schema:FDTDataTypesSchema.xml";
+        private const string WriteParameterServiceId = "WriteSynchronizedParameter";
 
         private readonly DeviceServicesBrick device;
 
@@ -35,7 +38,8 @@ namespace DevicesDomain.Services
         protected override object[] DoExecute(params object[] arguments)
         {
             string request = arguments != null && arguments.Length > 0 ? arguments[0] as string : null;
-            Dictionary<string, IParameter> items = Items();
+            Dictionary<string, DeviceBrick> owners = new Dictionary<string, DeviceBrick>();
+            Dictionary<string, IParameter> items = Items(owners);
             switch (request)
             {
                 case "Get":
@@ -46,12 +50,18 @@ namespace DevicesDomain.Services
                     XmlDocument written = new XmlDocument();
                     written.LoadXml(arguments.Length > 1 ? arguments[1] as string ?? string.Empty : string.Empty);
                     List<string> names = new List<string>();
+                    SystemDeviceBrick systemDevice = kernel.ElementsProvider.GetElements<SystemDeviceBrick>().FirstOrDefault();
+                    bool online = systemDevice != null && systemDevice.IsInSynchroMode;
                     foreach (XmlElement item in written.GetElementsByTagName("DtmItem"))
                     {
                         IParameter parameter;
                         if (items.TryGetValue(item.GetAttribute("idRef"), out parameter))
                         {
-                            parameter.GetAttribute("Value")?.ChangeFromString(this, item.GetAttribute("value"), true);
+                            IAttribute value = parameter.GetAttribute("Value");
+                            if (value != null && value.ChangeFromString(this, item.GetAttribute("value"), true) && online)
+                            {
+                                owners[item.GetAttribute("idRef")].ExecuteSynchronousDeviceService(WriteParameterServiceId, parameter);
+                            }
                             names.Add(item.GetAttribute("idRef"));
                         }
                     }
@@ -61,8 +71,8 @@ namespace DevicesDomain.Services
             }
         }
 
-        /// <summary>The RAM parameters of every device but the system device, by device.mnemonic.</summary>
-        private Dictionary<string, IParameter> Items()
+        /// <summary>The RAM parameters of every device but the system device, by device.mnemonic; their devices go into owners.</summary>
+        private Dictionary<string, IParameter> Items(Dictionary<string, DeviceBrick> owners)
         {
             Dictionary<string, IParameter> items = new Dictionary<string, IParameter>();
             foreach (KeyValuePair<DeviceBrick, IConfiguration> ram in device.DriveRamConfigurations())
@@ -70,6 +80,7 @@ namespace DevicesDomain.Services
                 foreach (IParameter parameter in ram.Value.GetParameters())
                 {
                     items[ram.Key.DeviceId + "." + parameter.Id] = parameter;
+                    owners[ram.Key.DeviceId + "." + parameter.Id] = ram.Key;
                 }
             }
             return items;

@@ -49,15 +49,23 @@ namespace ParametersManager.Valorizations.Parameters
         /// <summary>Its own attribute of that id, else the attribute linked under that id; null if none.</summary>
         public IExtendedAttribute GetAttribute(string attributeId)
         {
-            IExtendedAttribute attribute = this.GetChild(AttributsConstants.AttributeKind + KindSeparator + attributeId) as IExtendedAttribute;
-            if (attribute == null && attributeId != null)
+            return this.GetChild(AttributsConstants.AttributeKind + KindSeparator + attributeId) as IExtendedAttribute;
+        }
+
+        /// <summary>A child of its own, else the linked attribute of that key (a path reaches it too).</summary>
+        public override IElement GetChild(string childKey)
+        {
+            IElement child = base.GetChild(childKey);
+            string prefix = AttributsConstants.AttributeKind + KindSeparator;
+            if (child == null && childKey != null && childKey.StartsWith(prefix, System.StringComparison.Ordinal))
             {
                 lock (this.linkedAttributes)
                 {
-                    this.linkedAttributes.TryGetValue(attributeId, out attribute);
+                    this.linkedAttributes.TryGetValue(childKey.Substring(prefix.Length), out IExtendedAttribute attribute);
+                    child = attribute;
                 }
             }
-            return attribute;
+            return child;
         }
 
         public Dictionary<string, IExtendedAttribute> GetAttributes()
