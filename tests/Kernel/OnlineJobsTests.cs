@@ -140,7 +140,8 @@ namespace Dtm.Tests.Kernel
 
                 Assert.True(Answering(() => frame.RunOnline(kernel, Device(drive, "connect"))));
 
-                Assert.True(Eventually(() => !KernelOf(kernel).ServicesManager.IsRunning("StatesSynchro") && ConnexionStatus(kernel) == "0"));
+                Assert.True(Eventually(() => !KernelOf(kernel).ServicesManager.IsRunning("StatesSynchro") && ConnexionStatus(kernel) == "0"),
+                    "StatesSynchro running " + KernelOf(kernel).ServicesManager.IsRunning("StatesSynchro") + ", connexion status " + ConnexionStatus(kernel) + ", monitoring running " + KernelOf(kernel).ServicesManager.IsRunning("Monitoring") + ", presence " + KernelOf(kernel).ServicesManager.IsRunning("CheckForDrivePresence"));
                 Assert.Equal("NOCON", Environment(kernel, "PRM#DtmSynchronized|ATB#value").AsString());
             }
         }
@@ -160,13 +161,20 @@ namespace Dtm.Tests.Kernel
         [Theory]
         [InlineData(typeof(ATS48PlusDtmKernel))]
         [InlineData(typeof(AtsBasicDtmKernel))]
-        public void Download_WritesTheModelsValuesToTheDrive(Type kernelType)
+        public void Download_WritesTheModelsConfigurationPackageToTheDrive(Type kernelType)
         {
             using (var drive = Drive(string.Empty))
             {
                 DtmWrapper kernel = DtmWithItsDrive(kernelType);
 
                 Assert.True(Answering(() => frame.RunOnline(kernel, Device(drive, "download"))));
+
+                Assert.True(SetDevice(kernel, drive.Port));
+                var protocols = KernelOf(kernel).ElementsProvider.GetElement<RENLAVO.ProtMgr.Architecture.ProtocolsManagerBrick>(KernelOf(kernel).DomainId + "#SystemDeviceModule#SystemDeviceModule.CD.ProtocolsManager").protocolsManagerPort;
+                byte[] package = new CommonDtmShared.UploadFileUtility(protocols).UploadConfPackageFile("User:/Drive/Conf/ConfPackage.cfg");
+                Assert.Equal("PK", System.Text.Encoding.ASCII.GetString(package, 0, 2));
+                kernel.PrepareToReleaseCommunication();
+                kernel.ReleaseCommunication();
             }
         }
 
@@ -201,6 +209,25 @@ namespace Dtm.Tests.Kernel
                 Assert.True(Answering(() => frame.RunOnline(kernel, options)));
 
                 Assert.Equal(2, ReadRegister(drive, address));
+            }
+        }
+
+        [Theory]
+        [InlineData(typeof(ATS48PlusDtmKernel))]
+        [InlineData(typeof(AtsBasicDtmKernel))]
+        public void Monitoring_InConnectedMode_ReadsAChangingRegister(Type kernelType)
+        {
+            using (var drive = Drive("<Register address='3400' value='1' increment='1'/>"))
+            {
+                DtmWrapper kernel = DtmWithItsDrive(kernelType);
+                Assert.True(SetDevice(kernel, drive.Port));
+                Assert.True(frame.InvokeFunction(kernel, global::Frame.Frame.FindFunction(kernel, "Connect")));
+
+                Assert.True(Eventually(() => DriveParameter(kernel, "HMIS").AsString() != "0"));
+                string first = DriveParameter(kernel, "HMIS").AsString();
+                Assert.True(Eventually(() => DriveParameter(kernel, "HMIS").AsString() != first));
+                kernel.PrepareToReleaseCommunication();
+                kernel.ReleaseCommunication();
             }
         }
     }
