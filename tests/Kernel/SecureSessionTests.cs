@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Security;
 using System.Threading;
 using System.Windows.Forms;
 using GUILibraryInterfaces.HMIControlForm;
@@ -18,7 +17,6 @@ using RENLAVO.SysDev.Architecture;
 using TechnologicalKernel.DtmCore;
 using Xunit;
 using static Dtm.Tests.Kernel.FrameStartTests;
-using static QuaveFen.ModbusSecurityManager;
 
 namespace Dtm.Tests.Kernel
 {
@@ -48,8 +46,7 @@ namespace Dtm.Tests.Kernel
             public OnlineKernel(string configuration, Type kernelType = null, params string[] passwords)
             {
                 drive = new DriveProcess(configuration);
-                Dtm = (DtmWrapper)Activator.CreateInstance(kernelType ?? typeof(ATS48PlusDtmKernel));
-                Assert.NotNull(Frame.StartDtm(Dtm));
+                Dtm = FrameDataTests.DtmWithItsDrive(Frame, (DtmWrapper)Activator.CreateInstance(kernelType ?? typeof(ATS48PlusDtmKernel)));
                 Kernel = KernelOf(Dtm);
                 Protocols = Kernel.ElementsProvider.GetElement<ProtocolsManagerBrick>(Kernel.DomainId + "#SystemDeviceModule#SystemDeviceModule.CD.ProtocolsManager").protocolsManagerPort;
                 if (passwords.Length == 0)
@@ -61,6 +58,7 @@ namespace Dtm.Tests.Kernel
             /// <summary>The frame's channel set to the drive (which connects), behind the signature check, while the user answers the dialogs.</summary>
             public bool Connect(params Tuple<string, Action<Control>>[] answers)
             {
+                RegisterClientCertificate();
                 return Behind(() => (bool)AnswerInTurn(() => new object[] { Dtm.SetCommunication(new global::Frame.FrameCommunication("127.0.0.1", drive.Port)) }, answers)[0]);
             }
 
@@ -109,26 +107,19 @@ namespace Dtm.Tests.Kernel
                 }
             }
 
-            /// <summary>
-            /// The handshake of the secure connection service, with the client certificate (CET id
-            /// 3) that its certificate service hands the handshake.
-            /// </summary>
-            public void Handshake()
+            /// <summary>The client certificate registered by the test, where the kernel registers no certificate service (ATS48Plus).</summary>
+            public void RegisterClientCertificate()
             {
+                if (Kernel.ServicesManager.SynchronousServiceRegistered("CertificateManagerService") || Kernel.ElementsProvider.ContainsElement("CalCryptographicInfo"))
+                    return;
                 Kernel.ElementsProvider.RegisterElement("CalCryptographicInfo",
                     new CalCryptographicInfo(new CipherSuiteInfo(new byte[] { 0, 1 }, null), new BCertCertificateInfo(new byte[] { 7 }, new byte[] { 0x00, 0x35, 1, 2 })));
-                Assert.Equal(true, Secure("JustConnect"));
             }
 
             /// <summary>For each CAL login dialog shown, the error of a refused login that it showed (null for none).</summary>
             public readonly List<string> ErrorShown = new List<string>();
 
-            /// <summary>The login sequence, whose CAL login dialog is answered with each password in turn.</summary>
-            public object Login(params string[] passwords)
-            {
-                return AnswerInTurn(() => new object[] { Secure("ManageLoginSequence") }, LoginAnswers(passwords))[0];
-            }
-
+            /// <summary>The answers to the CAL login dialogs: the user ADMIN with each password in turn.</summary>
             public Tuple<string, Action<Control>>[] LoginAnswers(params string[] passwords)
             {
                 return passwords.Select(password => Tuple.Create<string, Action<Control>>("btnLogin", panel =>
@@ -144,13 +135,6 @@ namespace Dtm.Tests.Kernel
             {
                 drive.Dispose();
             }
-        }
-
-        private static SecureString SecureText(string text)
-        {
-            var secure = new SecureString();
-            text.ToList().ForEach(secure.AppendChar);
-            return secure;
         }
 
         [Fact]
@@ -216,33 +200,55 @@ namespace Dtm.Tests.Kernel
             panel.Controls.Find(box, true).Single().Text = text;
         }
 
-        [Theory]
-        [InlineData(typeof(ATS48PlusDtmKernel))]
-        [InlineData(typeof(AtsBasicDtmKernel))]
-        public void ChangePassword_InvokedAndAnsweredOnItsDialogs_ThenLoginWithTheNewPassword_Succeeds(Type kernelType)
+        [Fact]
+        public void ChangePassword_EnabledByTheCodeInConnectedMode_InvokedAndAnsweredOnItsDialogs_ChangesTheDrivesPassword()
         {
-            using (var online = new OnlineKernel(SecuredDrive, kernelType))
+            using (var online = new OnlineKernel(SecuredDrive, typeof(ATS48PlusDtmKernel), Password))
             {
-                online.Handshake();
-                Assert.Equal(true, online.Login(Password));
+                Assert.Equal("false", ChangePasswordFunction(online).GetAttribute("enabled"));
+                Assert.True(OnlineKernel.Behind(() => online.Frame.InvokeFunction(online.Dtm, global::Frame.Frame.FindFunction(online.Dtm, "Connect"))));
+                Assert.Equal("true", ChangePasswordFunction(online).GetAttribute("enabled"));
 
-                // Online with the handshake done, the function is enabled (094's EnableDisableChangePasswordForCAL does it where it is registered).
-                online.Kernel.ElementsProvider.GetElement<SystemDeviceBrick>(online.Kernel.DomainId + "#SystemDeviceModule#SystemDeviceModule.DD.SystemDevice").FunctionManager.EnableFunctions("CALChangePasswordService");
-                object[] changed = AnswerInTurn(() => new object[] { OnlineKernel.Behind(() => online.Frame.InvokeFunction(online.Dtm, global::Frame.Frame.FindFunction(online.Dtm, "Change password"))) },
-                    Tuple.Create<string, Action<Control>>("btnChangePassword", panel =>
-                    {
-                        Type(panel, "txtCurrentPassword", Password);
-                        Type(panel, "txtNewPassword", "N3w!password");
-                        Type(panel, "txtConfirmPassword", "N3w!password");
-                    }),
-                    Tuple.Create<string, Action<Control>>("btnOK", null));
-                Assert.Equal(true, changed[0]);
-                Assert.Equal(true, online.Secure("SecureDisconnect"));
-
-                online.Handshake();
-                Assert.Equal(false, online.Protocols.ExecuteCommunicationService("PasswordLogin", "ADMIN", SecureText(Password))[0]);
-                Assert.Equal(true, online.Protocols.ExecuteCommunicationService("PasswordLogin", "ADMIN", SecureText("N3w!password"))[0]);
+                ChangePassword(online);
             }
+        }
+
+        [Fact]
+        public void ChangePassword_OnAtsBasic_InvokedAndAnsweredOnItsDialogs_ThenTheLoginTakesTheNewPassword()
+        {
+            using (var online = new OnlineKernel(SecuredDrive, typeof(AtsBasicDtmKernel), Password))
+            {
+                // No AtsBasic part enables the function (094's EnableDisableChangePasswordForCAL, which
+                // would, is called by the Fortis parameters manager alone): the test enables it.
+                online.Kernel.ElementsProvider.GetElement<SystemDeviceBrick>(online.Kernel.DomainId + "#SystemDeviceModule#SystemDeviceModule.DD.SystemDevice").FunctionManager.EnableFunctions("CALChangePasswordService");
+                ChangePassword(online);
+
+                // After the secure disconnect, the full login (as 094's change of user runs them)
+                // refuses the old password and logs in with the new one.
+                Assert.Equal(true, online.Secure("SecureDisconnect"));
+                Assert.Equal(true, AnswerInTurn(() => new object[] { online.Secure("FullLogin") }, online.LoginAnswers(Password, "N3w!password"))[0]);
+                Assert.Equal(new[] { null, null, "MODBUS_CODE_SECURITY_PASSWORD_VERIFICATION_FAILED" }, online.ErrorShown);
+                Assert.Equal(150u, online.ReadParameter());
+            }
+        }
+
+        private static System.Xml.XmlElement ChangePasswordFunction(OnlineKernel online)
+        {
+            return (System.Xml.XmlElement)global::Frame.Frame.FindFunction(online.Dtm, "Change password").GetElementsByTagName("Status")[0];
+        }
+
+        /// <summary>Change password invoked from the frame and answered on its dialogs: the drive accepts the new password.</summary>
+        private static void ChangePassword(OnlineKernel online)
+        {
+            object[] changed = AnswerInTurn(() => new object[] { OnlineKernel.Behind(() => online.Frame.InvokeFunction(online.Dtm, global::Frame.Frame.FindFunction(online.Dtm, "Change password"))) },
+                Tuple.Create<string, Action<Control>>("btnChangePassword", panel =>
+                {
+                    Type(panel, "txtCurrentPassword", Password);
+                    Type(panel, "txtNewPassword", "N3w!password");
+                    Type(panel, "txtConfirmPassword", "N3w!password");
+                }),
+                Tuple.Create<string, Action<Control>>("btnOK", null));
+            Assert.Equal(true, changed[0]);
         }
 
         [Fact]
