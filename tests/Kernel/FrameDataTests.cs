@@ -2,7 +2,6 @@ using System.IO;
 using ATS48PlusDtm.Kernel;
 using AtsBasicDtm.Kernel;
 using Jigfdt.Fdt100;
-using RENLAVO.SysDev.Architecture;
 using TechnologicalKernel.DtmCore;
 using Xunit;
 using static Dtm.Tests.Kernel.FrameStartTests;
@@ -14,11 +13,11 @@ namespace Dtm.Tests.Kernel
     [Collection("TechnoLayer.config.xml")]
     public class FrameDataTests
     {
+        /// <summary>The kernel started by the frame, its drive chosen as a user chooses it (the device view's Edit topology).</summary>
         internal static DtmWrapper DtmWithItsDrive(global::Frame.Frame frame, DtmWrapper kernel)
         {
             Assert.NotNull(frame.StartDtm(kernel));
-            ArchitectureLayer.Kernel.ArchitectureKernel architecture = KernelOf(kernel);
-            architecture.ElementsProvider.GetElement<SystemDeviceBrick>(architecture.DomainId + "#SystemDeviceModule#SystemDeviceModule.DD.SystemDevice").ApplyTopology(true);
+            EditTopologyTests.ChooseDrive(frame, kernel);
             return kernel;
         }
 

@@ -45,9 +45,8 @@ namespace Dtm.Tests.Kernel
         [InlineData(typeof(AtsBasicDtmKernel), new[] { "EditTopologyDialog", "MonitoringParamGrid", "DevicePortsSketchView", "ExecuteFactorySettingService", "OperateSettings", "AlarmSettingsPanel", "AlarmGroupSettingsDialogBox", "CALLoginDialog", "CALLoginCancelDialog", "CALModifyPasswordDialog", "CALPasswordChangeConfirmationDialog", "CALPasswordResetConfirmDialog", "CALPolicyUpdatePwdResetConfirmDialog", "CALPasswordDoItLaterSafetyDialog", "CALPasswordAccessMgmtSafetyScreenDialog", "CALConnectionNotAllowedDialog", "CompatibilityConfirmationDialogue", "AtsBasicCompareResult", "ModifyTopologyMismatch", "ModifyTopologySafetyDialogBox", "DriveInFaultAskToContinueDialogBox", "IdentifyInformation", "SafetyWarningDialogId", "ExecuteFactorySettingsId" })]
         public void EveryRegisteredScreen_OpensWithItsPresenterOnTheDrive(Type kernelType, string[] panelIds)
         {
-            DtmWrapper kernel = StartedKernel((DtmWrapper)Activator.CreateInstance(kernelType));
+            DtmWrapper kernel = FrameDataTests.DtmWithItsDrive(new global::Frame.Frame(), (DtmWrapper)Activator.CreateInstance(kernelType));
             ArchitectureLayer.Kernel.ArchitectureKernel architecture = KernelOf(kernel);
-            architecture.ElementsProvider.GetElement<RENLAVO.SysDev.Architecture.SystemDeviceBrick>(architecture.DomainId + "#SystemDeviceModule#SystemDeviceModule.DD.SystemDevice").ApplyTopology(true);
             GUIManagerBrick guiManager = architecture.ElementsProvider.GetElements<GUIManagerBrick>().Single();
             foreach (string panelId in panelIds)
             {

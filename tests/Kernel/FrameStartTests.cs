@@ -136,9 +136,7 @@ namespace Dtm.Tests.Kernel
         [Fact]
         public void SavedDtm_LoadedAgain_KeepsTheDeviceTypeAndTheDriveOfItsTopology()
         {
-            ATS48PlusDtmKernel kernel = new ATS48PlusDtmKernel();
-            new global::Frame.Frame().StartDtm(kernel);
-            KernelOf(kernel).ElementsProvider.GetElement<SystemDeviceBrick>("ATS48Plus#SystemDeviceModule#SystemDeviceModule.DD.SystemDevice").ApplyTopology(true);
+            DtmWrapper kernel = FrameDataTests.DtmWithItsDrive(new global::Frame.Frame(), new ATS48PlusDtmKernel());
             Assert.True(DriveParameter(kernel, "HMIS").ChangeFrom(this, (ushort)3, true));
             string file = Path.GetTempFileName();
             global::Frame.Frame.SaveDtm(kernel).SaveTo(file);

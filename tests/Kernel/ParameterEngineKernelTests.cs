@@ -4,7 +4,6 @@ using ATS48PlusDtm.Kernel;
 using AtsBasicDtm.Kernel;
 using ParametersManager.Architecture;
 using ParametersManager.Valorizations.Attributes;
-using RENLAVO.SysDev.Architecture;
 using TechnologicalKernel.DtmCore;
 using Xunit;
 using static Dtm.Tests.Kernel.FrameStartTests;
@@ -13,7 +12,7 @@ namespace Dtm.Tests.Kernel
 {
     /// <summary>
     /// The parameter engine behind each kernel's drive (010 for ATS48Plus, 136 for AtsBasic), reached
-    /// through the drive's parameters manager once the topology loaded the drive.
+    /// through the drive's parameters manager once the drive is chosen in Edit topology.
     /// </summary>
     [Collection("TechnoLayer.config.xml")]
     public class ParameterEngineKernelTests
@@ -23,9 +22,8 @@ namespace Dtm.Tests.Kernel
         [InlineData(typeof(AtsBasicDtmKernel))]
         public void DriveParameters_TakeTheEnginesRange_AndFactorySettingsGiveItsDefaults(Type kernelType)
         {
-            DtmWrapper kernel = StartedKernel((DtmWrapper)Activator.CreateInstance(kernelType));
+            DtmWrapper kernel = FrameDataTests.DtmWithItsDrive(new global::Frame.Frame(), (DtmWrapper)Activator.CreateInstance(kernelType));
             string domain = KernelOf(kernel).DomainId;
-            KernelOf(kernel).ElementsProvider.GetElement<SystemDeviceBrick>(domain + "#SystemDeviceModule#SystemDeviceModule.DD.SystemDevice").ApplyTopology(true);
             IAttribute state = DriveParameter(kernel, "HMIS");
 
             // The model gives HMIS no range: 0 to 11 is the engine's.
