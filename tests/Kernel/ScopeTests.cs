@@ -19,7 +19,7 @@ namespace Dtm.Tests.Kernel
 {
     /// <summary>
     /// The oscilloscope of ATS48Plus as the frame reaches it with a drive chosen: its faceplate, its
-    /// functions and its offline jobs, with the file the file dialog would hand given to the controller.
+    /// functions and its offline jobs, its file dialogs answered as a user answers them.
     /// </summary>
     [Collection("TechnoLayer.config.xml")]
     public sealed class ScopeTests : IDisposable
@@ -49,21 +49,6 @@ namespace Dtm.Tests.Kernel
         private static object MenuState(DtmWrapper kernel, string function) =>
             KernelOf(kernel).ElementsProvider.GetElements<FunctionsManagerBrick>().Single().functionsProvider.GetFunctionState("SystemFunctions", function, "Status.checked");
 
-        /// <summary>Runs the call, closing each message box it shows as the user's OK does.</summary>
-        private static T ClosingMessageBoxes<T>(Func<T> call)
-        {
-            using (Timer timer = new Timer { Interval = 50 })
-            {
-                timer.Tick += (sender, e) =>
-                {
-                    foreach (Form box in Application.OpenForms.Cast<Form>().Where(f => f.GetType().Name == "MessageBoxForm").ToList())
-                        box.Close();
-                };
-                timer.Start();
-                return call();
-            }
-        }
-
         [Fact]
         public void OscilloscopeFunction_OpensTheFaceplateOnlyWithADrive_AndItsButtonsAndFunctionsSwitchTheScope()
         {
@@ -88,10 +73,20 @@ namespace Dtm.Tests.Kernel
             Assert.Equal(false, MenuState(kernel, "ScopeFastService"));
         }
 
+        /// <summary>Clicks the faceplate's button while a user answers the file dialog with the file and each message box with its first button; the message boxes' captions.</summary>
+        private static List<string> ClickAnswering(ScopePanel panel, string button, string file)
+        {
+            using (ConfigurationPackageTests.User user = new ConfigurationPackageTests.User(file))
+            {
+                ((Button)panel.Controls.Find(button, true).Single()).PerformClick();
+                return user.Messages;
+            }
+        }
+
         [Fact]
         public void ConfigurationSavedWithTwoChannels_OpenedInANewDtm_GivesTheSameChannels_AndAnUnreadableFileIsRefused()
         {
-            OpenScope(out DtmWrapper kernel);
+            ScopePanel panel = OpenScope(out DtmWrapper kernel);
             ScopeController controller = Brick(kernel).Controller;
             List<ChannelInfo> channels = Configuration(kernel).SlowScope.Channels;
             channels[0].ChannelParamInfo = controller.GetChannelParamInfo("MDL#DeviceParameters|CFG#RAM|PRM#HMIS", "Drive");
@@ -99,12 +94,13 @@ namespace Dtm.Tests.Kernel
             channels[0].ChannelParamInfo.ChannelColor = System.Drawing.Color.Red;
             channels[2].ChannelParamInfo.ChannelColor = System.Drawing.Color.Blue;
             string file = Path.Combine(folder, "scope.xml");
-            Assert.True(ClosingMessageBoxes(() => controller.SaveScopeConfiguration(file)));
+            Assert.Equal(new[] { "Save scope configuration" }, ClickAnswering(panel, ScopeFunctionServiceConstants.ScopeSaveConfigurationService, file));
+            Assert.True(File.Exists(file));
+            // A write that fails is reported, not taken for saved.
             Assert.False(controller.SaveScopeConfiguration(Path.Combine(folder, "missing", "scope.xml")));
 
             ScopePanel other = OpenScope(out DtmWrapper otherKernel);
-            ScopeController otherController = Brick(otherKernel).Controller;
-            Assert.True(otherController.OpenScopeConfiguration(file));
+            Assert.Equal(new[] { "Warning" }, ClickAnswering(other, ScopeFunctionServiceConstants.ScopeOpenConfigurationService, file));
 
             string[] paths = Configuration(otherKernel).SlowScope.Channels.Where(c => c.ChannelParamInfo != null).Select(c => c.ChannelParamInfo.Path).ToArray();
             Assert.Equal(new[] { channels[0].ChannelParamInfo.Path, channels[2].ChannelParamInfo.Path }, paths);
@@ -112,25 +108,23 @@ namespace Dtm.Tests.Kernel
 
             string unreadable = Path.Combine(folder, "unreadable.xml");
             File.WriteAllText(unreadable, "not a scope configuration");
-            Assert.Throws<InvalidScopeConfigFileException>(() => otherController.OpenScopeConfiguration(unreadable));
+            Assert.Equal(new[] { "Warning", "Error" }, ClickAnswering(other, ScopeFunctionServiceConstants.ScopeOpenConfigurationService, unreadable));
             Assert.Equal(2, Configuration(otherKernel).SlowScope.Channels.Count(c => c.ChannelParamInfo != null));
         }
 
         [Fact]
         public void TracesExported_ImportedIntoANewDtm_ShowTheSamePoints()
         {
-            OpenScope(out DtmWrapper kernel);
+            ScopePanel panel = OpenScope(out DtmWrapper kernel);
             TraceData trace = Configuration(kernel).TraceDataList[0];
             trace.Type = TraceType.Acquired;
             trace.TimeData = new Dictionary<double, double> { { 0, 1.5 }, { 0.01, 2.5 }, { 0.02, -1 } };
             trace.Data = new Dictionary<double, double>(trace.TimeData);
             string file = Path.Combine(folder, "traces.xlsx");
-            ClosingMessageBoxes(() => { Brick(kernel).Controller.ExportTrace(KernelOf(kernel).DomainId, file); return true; });
+            Assert.Equal(new[] { "Export traces" }, ClickAnswering(panel, ScopeFunctionServiceConstants.ScopeExportService, file));
 
             ScopePanel other = OpenScope(out DtmWrapper otherKernel);
-            ScopeController otherController = Brick(otherKernel).Controller;
-            Assert.True(otherController.ImportTrace(file));
-            otherController.ReloadScopeHmi();
+            Assert.Empty(ClickAnswering(other, ScopeFunctionServiceConstants.ScopeImportService, file));
 
             Assert.Equal(new[] { trace.Id }, other.Traces.Keys);
             Assert.Equal(trace.TimeData, other.Traces[trace.Id]);
