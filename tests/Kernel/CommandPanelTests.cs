@@ -19,13 +19,10 @@ namespace Dtm.Tests.Kernel
         public void CommandPanelFunction_TogglesTheCommandPanelOfTheShownDeviceView(Type kernelType)
         {
             global::Frame.Frame frame = new global::Frame.Frame();
-            DtmWrapper kernel = (DtmWrapper)Activator.CreateInstance(kernelType);
-            Assert.NotNull(frame.StartDtm(kernel));
+            DtmWrapper kernel = FrameStartTests.Started(frame, kernelType);
             using (Form form = new Form())
-            using (HMIActiveX control = frame.OpenFunction(kernel, "Device view"))
+            using (HMIActiveX control = EditTopologyTests.ShownDeviceView(frame, kernel, form))
             {
-                form.Controls.Add(control);
-                form.Show();
                 ReferencedPanelContainer commandPanel = DeviceViewTests.Area(control.Screen, DeviceViewPanel.CommandPanelId);
                 Assert.IsType<CommandPanel>(commandPanel.Controls.Cast<Control>().Single());
                 foreach (bool shown in new[] { true, false })

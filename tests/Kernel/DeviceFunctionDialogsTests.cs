@@ -7,7 +7,6 @@ using ATS48PlusDtm.Kernel;
 using GUILibraryInterfaces.BaseClassContainer;
 using GUILibraryInterfaces.HMIControlForm;
 using GUIManager.Architecture;
-using ParametersManager.Architecture;
 using RENLAVO.FM.Architecture;
 using ParametersManager.Valorizations.Attributes;
 using TechnologicalKernel.DtmCore;
@@ -70,8 +69,7 @@ namespace Dtm.Tests.Kernel
         {
             global::Frame.Frame frame = new global::Frame.Frame();
             DtmWrapper kernel = FrameDataTests.DtmWithItsDrive(frame, new AtsBasicDtm.Kernel.AtsBasicDtmKernel());
-            IAttribute mode = KernelOf(kernel).ElementsProvider.GetElement<ParametersManagerBrick>(KernelOf(kernel).DomainId + "#SystemDeviceModule#SystemDeviceModule.CD.ExtraData.ParameterModel")
-                .parameterManagerPort.GetAttribute("MDL#Environment|CFG#States|CFG#AdditionnalStates|CFG#ParameterVisibilityState|ATB#ParameterVisibilityModeOn");
+            IAttribute mode = EnvironmentAttribute(kernel, "CFG#States|CFG#AdditionnalStates|CFG#ParameterVisibilityState|ATB#ParameterVisibilityModeOn");
             using (Form form = new Form())
             using (PanelContainer parameters = KernelOf(kernel).ElementsProvider.GetElements<GUIManagerBrick>().Single().CreatePanel("OperateSettings"))
             {
@@ -100,8 +98,7 @@ namespace Dtm.Tests.Kernel
         {
             global::Frame.Frame frame = new global::Frame.Frame();
             DtmWrapper kernel = FrameDataTests.DtmWithItsDrive(frame, new AtsBasicDtm.Kernel.AtsBasicDtmKernel());
-            IAttribute saved = KernelOf(kernel).ElementsProvider.GetElement<ParametersManagerBrick>(KernelOf(kernel).DomainId + "#SystemDeviceModule#SystemDeviceModule.CD.ExtraData.ParameterModel")
-                .parameterManagerPort.GetAttribute("MDL#Environment|CFG#States|CFG#DeviceStates|PRM#CusConf2Value|ATB#value");
+            IAttribute saved = EnvironmentAttribute(kernel, "CFG#States|CFG#DeviceStates|PRM#CusConf2Value|ATB#value");
             Assert.False(frame.InvokeFunction(kernel, global::Frame.Frame.FindFunction(kernel, "Save configuration")));
             Assert.False(frame.InvokeFunction(kernel, global::Frame.Frame.FindFunction(kernel, "Restore configuration")));
 

@@ -5,7 +5,6 @@ using ArchitectureLayer.Kernel;
 using DeviceView;
 using GUILibraryInterfaces.BaseClassContainer;
 using GUIManager.Architecture;
-using ParametersManager.Architecture;
 using ParametersManager.Valorizations.Attributes;
 using RENLAVO.FM.Architecture;
 using TechnologicalKernel.DtmCore;
@@ -33,13 +32,10 @@ namespace Dtm.Tests.Kernel
         public void DeviceViewFunction_ShowsTheTabsWithTheTopologyFirstAndFollowsTheCommandPanelFunction(Type kernelType, string[] tabIds)
         {
             global::Frame.Frame frame = new global::Frame.Frame();
-            DtmWrapper kernel = (DtmWrapper)Activator.CreateInstance(kernelType);
-            Assert.NotNull(frame.StartDtm(kernel));
+            DtmWrapper kernel = Started(frame, kernelType);
             using (Form form = new Form())
-            using (HMIActiveX control = frame.OpenFunction(kernel, "Device view"))
+            using (HMIActiveX control = EditTopologyTests.ShownDeviceView(frame, kernel, form))
             {
-                form.Controls.Add(control);
-                form.Show();
                 DeviceViewPanel view = Assert.IsType<DeviceViewPanel>(control.Screen);
                 TabControl tabs = Tabs(view);
                 Assert.Equal(tabIds, TabIds(tabs));
@@ -59,9 +55,7 @@ namespace Dtm.Tests.Kernel
             }
         }
 
-        private static IAttribute Environment(DtmWrapper kernel, string attribute) =>
-            KernelOf(kernel).ElementsProvider.GetElement<ParametersManagerBrick>(KernelOf(kernel).DomainId + "#SystemDeviceModule#SystemDeviceModule.CD.ExtraData.ParameterModel")
-                .parameterManagerPort.GetAttribute("MDL#Environment|CFG#States|CFG#ApplicativeStates|" + attribute);
+        private static IAttribute Environment(DtmWrapper kernel, string attribute) => EnvironmentAttribute(kernel, "CFG#States|CFG#ApplicativeStates|" + attribute);
 
         [Fact]
         public void TabServices_HideShowEnableAndActivateTheTabsOfTheShownViewAndOfViewsOpenedLater()

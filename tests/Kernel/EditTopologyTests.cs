@@ -25,12 +25,8 @@ namespace Dtm.Tests.Kernel
         public static string ChooseDrive(global::Frame.Frame frame, DtmWrapper kernel, string reference = null)
         {
             using (Form form = new Form())
-            using (HMIActiveX deviceView = frame.OpenFunction(kernel, "Device view"))
-            {
-                form.Controls.Add(deviceView);
-                form.Show();
+            using (HMIActiveX deviceView = ShownDeviceView(frame, kernel, form))
                 EditTopology(deviceView, Step(panel => reference = Choose(panel, reference), "psButtonOK"));
-            }
             return reference;
         }
 
@@ -105,13 +101,6 @@ namespace Dtm.Tests.Kernel
             return reference;
         }
 
-        private static DtmWrapper Started(global::Frame.Frame frame, Type kernelType)
-        {
-            DtmWrapper kernel = (DtmWrapper)Activator.CreateInstance(kernelType);
-            Assert.NotNull(frame.StartDtm(kernel));
-            return kernel;
-        }
-
         private static ParametersManagerBrick DriveParameters(DtmWrapper kernel) =>
             KernelOf(kernel).ElementsProvider.GetElement<ParametersManagerBrick>(KernelOf(kernel).DomainId + "#DEV#Drive#DeviceModule.CD.ParameterModel");
 
@@ -119,7 +108,8 @@ namespace Dtm.Tests.Kernel
             KernelOf(kernel).ElementsProvider.GetElement<ParametersManagerBrick>(KernelOf(kernel).DomainId + "#SystemDeviceModule#SystemDeviceModule.CD.ParameterModel")
                 .parameterManagerPort.GetAttribute("MDL#Topology|CFG#System_Temp|CFG#Drive_Temp|PRM#Drive_Identification|ATB#Drive_Reference").AsString();
 
-        private static HMIActiveX ShownDeviceView(global::Frame.Frame frame, DtmWrapper kernel, Form form)
+        /// <summary>The device view the frame opens, shown in the form.</summary>
+        internal static HMIActiveX ShownDeviceView(global::Frame.Frame frame, DtmWrapper kernel, Form form)
         {
             HMIActiveX deviceView = frame.OpenFunction(kernel, "Device view");
             form.Controls.Add(deviceView);

@@ -31,8 +31,7 @@ namespace Dtm.Tests.Kernel
             string file = Path.GetTempFileName();
             Assert.True(global::Frame.Frame.ExportFile(kernel, file));
 
-            DtmWrapper imported = (DtmWrapper)System.Activator.CreateInstance(kernelType);
-            Assert.NotNull(new global::Frame.Frame().StartDtm(imported));
+            DtmWrapper imported = Started(new global::Frame.Frame(), kernelType);
             Assert.True(global::Frame.Frame.ImportFile(imported, file));
             File.Delete(file);
 

@@ -26,9 +26,7 @@ namespace Dtm.Tests.Kernel
         {
             global::Frame.Frame frame = new global::Frame.Frame();
             DtmWrapper kernel = FrameDataTests.DtmWithItsDrive(frame, new ATS48PlusDtmKernel());
-            global::ParametersManager.Valorizations.Attributes.IAttribute modeOn = KernelOf(kernel).ElementsProvider
-                .GetElement<global::ParametersManager.Architecture.ParametersManagerBrick>("ATS48Plus#SystemDeviceModule#SystemDeviceModule.CD.ExtraData.ParameterModel").parameterManagerPort
-                .GetAttribute("MDL#Environment|CFG#States|CFG#AdditionnalStates|CFG#ParameterVisibilityState|ATB#ParameterVisibilityModeOn");
+            global::ParametersManager.Valorizations.Attributes.IAttribute modeOn = EnvironmentAttribute(kernel, "CFG#States|CFG#AdditionnalStates|CFG#ParameterVisibilityState|ATB#ParameterVisibilityModeOn");
 
             foreach (bool on in new[] { true, false })
             {

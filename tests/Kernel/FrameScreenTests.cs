@@ -72,8 +72,7 @@ namespace Dtm.Tests.Kernel
         public void DialogOfThePanelMap_OpensItsDialogControlHoldingItsPanel(Type kernelType, string dialogId, Type controlType, Type panelType)
         {
             global::Frame.Frame frame = new global::Frame.Frame();
-            DtmWrapper kernel = (DtmWrapper)Activator.CreateInstance(kernelType);
-            Assert.NotNull(frame.StartDtm(kernel));
+            DtmWrapper kernel = Started(frame, kernelType);
 
             using (HMIActiveX control = frame.OpenDialogControl(kernel, "<FDT><FDTFunctionCall xmlns:func=\"x-schema:DTMFunctionsSchema.xml\" func:functionId=\"" + dialogId + "\" /></FDT>"))
             {

@@ -120,6 +120,14 @@ namespace Dtm.Tests.Kernel
             }
         }
 
+        /// <summary>A new DTM of that kernel type, started by the frame.</summary>
+        internal static DtmWrapper Started(global::Frame.Frame frame, Type kernelType)
+        {
+            DtmWrapper kernel = (DtmWrapper)Activator.CreateInstance(kernelType);
+            Assert.NotNull(frame.StartDtm(kernel));
+            return kernel;
+        }
+
         internal static DtmWrapper StartedKernel(DtmWrapper kernel)
         {
             Assert.NotNull(new global::Frame.Frame().StartDtm(kernel));
@@ -148,6 +156,11 @@ namespace Dtm.Tests.Kernel
             Assert.Contains("name=\"ATS480\"", loaded.GetInformation());
             Assert.Equal("3", DriveParameter(loaded, "HMIS").AsString());
         }
+
+        /// <summary>An attribute of the system device's environment, by its path below MDL#Environment.</summary>
+        internal static IAttribute EnvironmentAttribute(DtmWrapper kernel, string path) =>
+            KernelOf(kernel).ElementsProvider.GetElement<ParametersManagerBrick>(KernelOf(kernel).DomainId + "#SystemDeviceModule#SystemDeviceModule.CD.ExtraData.ParameterModel")
+                .parameterManagerPort.GetAttribute("MDL#Environment|" + path);
 
         internal static IAttribute DriveParameter(DtmWrapper kernel, string mnemonic)
         {

@@ -152,9 +152,7 @@ namespace Dtm.Tests.Kernel
 
 namespace Dtm.Tests.Kernel
 {
-    using System.Xml;
     using ArchitectureLayer.Kernel;
-    using CommonTools.IO;
     using global::ParametersManager.Architecture;
 
     /// <summary>The rule of a scope brick's definition: the trigger conditions it lists and the attribute that marks its slow scope's parameters.</summary>
@@ -167,19 +165,10 @@ namespace Dtm.Tests.Kernel
         public ScopeDefinitionTests()
         {
             Directory.CreateDirectory(folder);
-            File.WriteAllText(Path.Combine(folder, "device.xml"), "<Model id='DeviceParameters'><Configuration id='RAM'>" +
+            kernel = Parts.ScopeGUIControllerTests.ScopeKernel(folder, "<Model id='DeviceParameters'><Configuration id='RAM'>" +
                 "<Parameter id='Speed'><Attribute id='Value' type='Int32' value='5'/><Attribute id='Slow' type='Boolean' value='true'/></Parameter>" +
-                "<Parameter id='Torque'><Attribute id='Value' type='Int32' value='1'/></Parameter></Configuration></Model>");
-            XmlDocument modules = new XmlDocument();
-            modules.LoadXml("<Modules><Module id='DEV#Drive'><Brick id='PM' type='ParametersManager.Architecture.ParametersManagerBrick'><BrickDefinition><Model file='" +
-                            Path.Combine(folder, "device.xml") + "'/></BrickDefinition></Brick>" +
-                            "<Brick id='Scope' type='ScopeGUI.Architecture.ScopeGUIBrick'><BrickDefinition DtmId='ATS' UsedDevices='ATS' Channels='1' TracesPerChannel='1'>" +
-                            "<SlowScope ChannelAttribute='Slow'/><FastScope/><Triggers StandardConditions='Level' Modes='Auto' ConditionTypes='RisingEdge'/></BrickDefinition>" +
-                            "<ConsumedPort id='ParametersManager' provider='DEV#Drive#PM'/></Brick></Module></Modules>");
-            XmlDocument savedData = new XmlDocument();
-            savedData.LoadXml("<SavedData/>");
-            kernel = new ArchitectureKernel("DOM", folder, new FilesManager("ScopeTests", new object[] { false }));
-            kernel.LoadModules(modules, savedData);
+                "<Parameter id='Torque'><Attribute id='Value' type='Int32' value='1'/></Parameter></Configuration></Model>",
+                "Channels='1' TracesPerChannel='1'><SlowScope ChannelAttribute='Slow'/><FastScope/><Triggers StandardConditions='Level' Modes='Auto' ConditionTypes='RisingEdge'/>");
         }
 
         [Fact]

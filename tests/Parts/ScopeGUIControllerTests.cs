@@ -25,19 +25,29 @@ namespace Dtm.Tests.Parts
         public ScopeGUIControllerTests()
         {
             Directory.CreateDirectory(folder);
-            File.WriteAllText(Path.Combine(folder, "device.xml"), DriveModuleKernel.DeviceParameters("Speed=type='Int32' value='5'"));
-            XmlDocument modules = new XmlDocument();
-            modules.LoadXml("<Modules><Module id='DEV#Drive'><Brick id='PM' type='ParametersManager.Architecture.ParametersManagerBrick'><BrickDefinition><Model file='" +
-                            Path.Combine(folder, "device.xml") + "'/></BrickDefinition></Brick>" +
-                            "<Brick id='Scope' type='ScopeGUI.Architecture.ScopeGUIBrick'><BrickDefinition DtmId='ATS' UsedDevices='ATS' Channels='2' TracesPerChannel='2'>" +
-                            "<SlowScope CaptureData='true'/><FastScope/></BrickDefinition><ConsumedPort id='ParametersManager' provider='DEV#Drive#PM'/></Brick></Module></Modules>");
-            XmlDocument savedData = new XmlDocument();
-            savedData.LoadXml("<SavedData/>");
-            kernel = new ArchitectureKernel("DOM", folder, new FilesManager("PartsTests", new object[] { false }));
-            kernel.LoadModules(modules, savedData);
+            kernel = ScopeKernel(folder, DriveModuleKernel.DeviceParameters("Speed=type='Int32' value='5'"), "Channels='2' TracesPerChannel='2'><SlowScope CaptureData='true'/><FastScope/>");
             ScopeGUIBrick brick = kernel.ElementsProvider.GetElement<ScopeGUIBrick>("DOM#DEV#Drive#Scope");
             controller = new ScopeController(brick, brick.Services);
             configuration = brick.Services.GetService<IScopeConfiguration>();
+        }
+
+        /// <summary>
+        /// A kernel "DOM" whose device DEV#Drive holds the parameter model given (brick PM) and a scope
+        /// brick (Scope) of DtmId and UsedDevices "ATS" with the rest of its definition given.
+        /// </summary>
+        internal static ArchitectureKernel ScopeKernel(string folder, string deviceModel, string definition)
+        {
+            File.WriteAllText(Path.Combine(folder, "device.xml"), deviceModel);
+            XmlDocument modules = new XmlDocument();
+            modules.LoadXml("<Modules><Module id='DEV#Drive'><Brick id='PM' type='ParametersManager.Architecture.ParametersManagerBrick'><BrickDefinition><Model file='" +
+                            Path.Combine(folder, "device.xml") + "'/></BrickDefinition></Brick>" +
+                            "<Brick id='Scope' type='ScopeGUI.Architecture.ScopeGUIBrick'><BrickDefinition DtmId='ATS' UsedDevices='ATS' " + definition +
+                            "</BrickDefinition><ConsumedPort id='ParametersManager' provider='DEV#Drive#PM'/></Brick></Module></Modules>");
+            XmlDocument savedData = new XmlDocument();
+            savedData.LoadXml("<SavedData/>");
+            ArchitectureKernel kernel = new ArchitectureKernel("DOM", folder, new FilesManager("PartsTests", new object[] { false }));
+            kernel.LoadModules(modules, savedData);
+            return kernel;
         }
 
         [Fact]
