@@ -120,6 +120,14 @@ namespace Dtm.Tests.Kernel
             }
         }
 
+        /// <summary>A new DTM of that kernel type, started by the frame.</summary>
+        internal static DtmWrapper Started(global::Frame.Frame frame, Type kernelType)
+        {
+            DtmWrapper kernel = (DtmWrapper)Activator.CreateInstance(kernelType);
+            Assert.NotNull(frame.StartDtm(kernel));
+            return kernel;
+        }
+
         internal static DtmWrapper StartedKernel(DtmWrapper kernel)
         {
             Assert.NotNull(new global::Frame.Frame().StartDtm(kernel));
@@ -136,9 +144,7 @@ namespace Dtm.Tests.Kernel
         [Fact]
         public void SavedDtm_LoadedAgain_KeepsTheDeviceTypeAndTheDriveOfItsTopology()
         {
-            ATS48PlusDtmKernel kernel = new ATS48PlusDtmKernel();
-            new global::Frame.Frame().StartDtm(kernel);
-            KernelOf(kernel).ElementsProvider.GetElement<SystemDeviceBrick>("ATS48Plus#SystemDeviceModule#SystemDeviceModule.DD.SystemDevice").ApplyTopology(true);
+            DtmWrapper kernel = FrameDataTests.DtmWithItsDrive(new global::Frame.Frame(), new ATS48PlusDtmKernel());
             Assert.True(DriveParameter(kernel, "HMIS").ChangeFrom(this, (ushort)3, true));
             string file = Path.GetTempFileName();
             global::Frame.Frame.SaveDtm(kernel).SaveTo(file);
@@ -150,6 +156,11 @@ namespace Dtm.Tests.Kernel
             Assert.Contains("name=\"ATS480\"", loaded.GetInformation());
             Assert.Equal("3", DriveParameter(loaded, "HMIS").AsString());
         }
+
+        /// <summary>An attribute of the system device's environment, by its path below MDL#Environment.</summary>
+        internal static IAttribute EnvironmentAttribute(DtmWrapper kernel, string path) =>
+            KernelOf(kernel).ElementsProvider.GetElement<ParametersManagerBrick>(KernelOf(kernel).DomainId + "#SystemDeviceModule#SystemDeviceModule.CD.ExtraData.ParameterModel")
+                .parameterManagerPort.GetAttribute("MDL#Environment|" + path);
 
         internal static IAttribute DriveParameter(DtmWrapper kernel, string mnemonic)
         {
