@@ -29,6 +29,9 @@ namespace Dtm.Tests.Kernel
             private readonly Thread thread;
             private volatile bool stopped;
 
+            /// <summary>When each file dialog was first seen: Mono's dialog reads its folder on a worker thread that fails on a dialog closed before it is done, so a user answers it once it has shown its files.</summary>
+            private readonly Dictionary<Form, DateTime> shown = new Dictionary<Form, DateTime>();
+
             public User(string file)
             {
                 this.file = file;
@@ -75,6 +78,10 @@ namespace Dtm.Tests.Kernel
                 Button openOrSave = buttons.FirstOrDefault(b => b.Text.Replace("&", string.Empty) == "Open" || b.Text.Replace("&", string.Empty) == "Save");
                 if (openOrSave != null)
                 {
+                    if (!shown.ContainsKey(form))
+                        shown[form] = DateTime.Now;
+                    if (DateTime.Now - shown[form] < TimeSpan.FromSeconds(0.5))
+                        return;
                     if (file == null)
                     {
                         buttons.First(b => b.Text == "Cancel").PerformClick();
