@@ -4,6 +4,8 @@ using System.Linq;
 using System.Threading.Tasks;
 using System.Windows.Forms;
 using ATS48PlusDtm.Kernel;
+using CyberSecurityCodeSignVerifier;
+using Dtm.Tests.Parts;
 using GUILibraryInterfaces.BaseClassContainer;
 using GUILibraryInterfaces.HMIControlForm;
 using GUIManager.Architecture;
@@ -95,32 +97,82 @@ namespace Dtm.Tests.Kernel
             }
         }
 
-        [Fact]
-        public void SaveAndRestoreConfiguration_OfflineAreRefused_AndOpenTheirScreensWhereAllowed_ACancelledOneChangingNothing()
+        /// <summary>The AtsBasic DTM started by the frame with its drive, online in connected mode with the drive stand-in of these registers.</summary>
+        private static DtmWrapper OnlineAtsBasic(global::Frame.Frame frame, DriveProcess drive)
         {
-            global::Frame.Frame frame = new global::Frame.Frame();
             DtmWrapper kernel = FrameDataTests.DtmWithItsDrive(frame, new AtsBasicDtm.Kernel.AtsBasicDtmKernel());
-            IAttribute saved = KernelOf(kernel).ElementsProvider.GetElement<ParametersManagerBrick>(KernelOf(kernel).DomainId + "#SystemDeviceModule#SystemDeviceModule.CD.ExtraData.ParameterModel")
-                .parameterManagerPort.GetAttribute("MDL#Environment|CFG#States|CFG#DeviceStates|PRM#CusConf2Value|ATB#value");
             Assert.False(frame.InvokeFunction(kernel, global::Frame.Frame.FindFunction(kernel, "Save configuration")));
             Assert.False(frame.InvokeFunction(kernel, global::Frame.Frame.FindFunction(kernel, "Restore configuration")));
+            Assert.True(OnlineJobsTests.SetDevice(kernel, drive.Port));
+            Assert.True(frame.InvokeFunction(kernel, global::Frame.Frame.FindFunction(kernel, "Connect")));
+            return kernel;
+        }
 
-            // Online, with the right to modify, 138's handler enables them.
-            IFunctionsProvider functions = KernelOf(kernel).ElementsProvider.GetElements<FunctionsManagerBrick>().Single().functionsProvider;
-            functions.ChangeFunctionState("SystemFunctions", "SaveConfigurationService", "Status.enabled", "True");
-            functions.ChangeFunctionState("SystemFunctions", "RestoreConfigurationService", "Status.enabled", "True");
-            Assert.True(DriveParameter(kernel, "HMIS").ChangeFromString(this, "4", true));
-            Action<Control> second = panel => ((ListBox)panel.Controls.Find("configurations", true).Single()).SelectedIndex = 1;
-            Assert.False(Invoked(frame, kernel, "Save configuration", panel => { second(panel); Click(panel, "buttonCancel"); }));
-            Assert.False(saved.AsBoolean());
-            Assert.True(Invoked(frame, kernel, "Save configuration", panel => { second(panel); Click(panel, "buttonOK"); }));
-            Assert.True(saved.AsBoolean());
+        /// <summary>The drive stand-in in a state that lets the DTM go online, with R1 (3201) and its factory settings mode (CGTY, 8003).</summary>
+        private static DriveProcess Drive(int factorySettingsMode) =>
+            new DriveProcess("<Drive><Object id='257' hex='0000000000000000'/><Register address='3201' value='0'/><Register address='8003' value='" + factorySettingsMode + "'/></Drive>");
 
-            Assert.True(DriveParameter(kernel, "HMIS").ChangeFromString(this, "7", true));
-            Assert.False(Invoked(frame, kernel, "Restore configuration", panel => { second(panel); Click(panel, "buttonCancel"); }));
-            Assert.Equal("7", DriveParameter(kernel, "HMIS").AsString());
-            Assert.True(Invoked(frame, kernel, "Restore configuration", panel => { second(panel); Click(panel, "buttonOK"); }));
-            Assert.Equal("4", DriveParameter(kernel, "HMIS").AsString());
+        [Fact]
+        public void SaveAndRestoreConfiguration_OfflineAreRefused_OnlineOpenTheirScreens_ACancelledOneChangingNothing_AndRestoreWritesTheSavedValueToTheDrive()
+        {
+            CyberSecuritySignVerifier.AcceptedByTest = true;
+            try
+            {
+                using (DriveProcess drive = Drive(0))
+                {
+                    global::Frame.Frame frame = new global::Frame.Frame();
+                    DtmWrapper kernel = OnlineAtsBasic(frame, drive);
+                    IAttribute saved = KernelOf(kernel).ElementsProvider.GetElement<ParametersManagerBrick>(KernelOf(kernel).DomainId + "#SystemDeviceModule#SystemDeviceModule.CD.ExtraData.ParameterModel")
+                        .parameterManagerPort.GetAttribute("MDL#Environment|CFG#States|CFG#DeviceStates|PRM#CusConf2Value|ATB#value");
+                    Assert.True(DriveParameter(kernel, "R1").ChangeFromString(this, "2", true));
+                    Action<Control> second = panel => ((ListBox)panel.Controls.Find("configurations", true).Single()).SelectedIndex = 1;
+                    Assert.False(Invoked(frame, kernel, "Save configuration", panel => { second(panel); Click(panel, "buttonCancel"); }));
+                    Assert.False(saved.AsBoolean());
+                    Assert.True(Invoked(frame, kernel, "Save configuration", panel => { second(panel); Click(panel, "buttonOK"); }));
+                    Assert.True(saved.AsBoolean());
+
+                    Assert.True(DriveParameter(kernel, "R1").ChangeFromString(this, "1", true));
+                    Assert.False(Invoked(frame, kernel, "Restore configuration", panel => { second(panel); Click(panel, "buttonCancel"); }));
+                    Assert.Equal("1", DriveParameter(kernel, "R1").AsString());
+                    Assert.NotEqual(2, OnlineJobsTests.ReadRegister(drive, 3201));
+                    Assert.True(Invoked(frame, kernel, "Restore configuration", panel => { second(panel); Click(panel, "buttonOK"); }));
+                    Assert.Equal("2", DriveParameter(kernel, "R1").AsString());
+                    Assert.Equal(2, OnlineJobsTests.ReadRegister(drive, 3201));
+                    kernel.PrepareToReleaseCommunication();
+                    kernel.ReleaseCommunication();
+                }
+            }
+            finally
+            {
+                CyberSecuritySignVerifier.AcceptedByTest = false;
+            }
+        }
+
+        [Fact]
+        public void SaveAndRestoreConfiguration_WhileTheDriveIsInAFactorySettingsMode_OnlyTellSoInTheConfirmationBox()
+        {
+            CyberSecuritySignVerifier.AcceptedByTest = true;
+            try
+            {
+                using (DriveProcess drive = Drive(10))
+                {
+                    global::Frame.Frame frame = new global::Frame.Frame();
+                    DtmWrapper kernel = OnlineAtsBasic(frame, drive);
+                    foreach (string function in new[] { "Save configuration", "Restore configuration" })
+                    {
+                        string shown = null;
+                        Assert.False(Invoked(frame, kernel, function, panel => { shown = panel.Controls.Find("message", true).Single().Text; Click(panel, "buttonOk"); }));
+                        Assert.Equal(new System.Resources.ResourceManager("CommonDtmFunctions.Properties.Resource", typeof(CommonDtmFunctions.SaveRestoreConfig.SaveConfigurationService).Assembly)
+                            .GetString(function == "Save configuration" ? "LBL_SAVE_CONFIG_FAIL_CURRENT_ST" : "LBL_RESTORE_CONFIG_FAIL"), shown);
+                    }
+                    kernel.PrepareToReleaseCommunication();
+                    kernel.ReleaseCommunication();
+                }
+            }
+            finally
+            {
+                CyberSecuritySignVerifier.AcceptedByTest = false;
+            }
         }
     }
 }

@@ -179,7 +179,7 @@ namespace Dtm.Tests.Kernel
         }
 
         /// <summary>The holding register of the drive stand-in, read as another Modbus TCP client reads it.</summary>
-        private static int ReadRegister(DriveProcess drive, int address)
+        internal static int ReadRegister(DriveProcess drive, int address)
         {
             using (var client = new System.Net.Sockets.TcpClient("127.0.0.1", drive.Port))
             {

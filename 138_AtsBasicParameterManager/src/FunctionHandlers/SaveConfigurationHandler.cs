@@ -30,6 +30,11 @@ namespace AtsBasicParameterManager.FunctionHandlers
             }
         }
         
+        protected override void UpdateFunctionsOnSynchronization(bool isOnline)
+        {
+            EnableDisableSaveConfigurationFunction(isOnline && (AllowModificationAttribute?.AsBoolean() ?? false));
+        }
+
         private void EnableDisableSaveConfigurationFunction(bool isEnable)
         {
             if (isEnable)
