@@ -60,8 +60,8 @@ namespace RENLAVO.FM
         MsgBtOk = Ok, MsgButtonOK = Ok,  // Other names of Ok.
         NoButton = -1,  // No button is answered by default.
         bt0 = Abort,  // Another name of Abort.
-        bt3 = Ok, OK = Ok, IDOK = Ok, MsgB2_Ok = Ok, OkCancel = Ok, MsgB5_Continue = Ok,  // Other names of Ok; Continue answers a ContinueCancel box.
-        MsgB3_YesNo = Yes, MsgB6_Yes = Yes, Btn_Yes = Yes, yes = Yes,  // Other names of Yes.
+        bt3 = Ok, OK = Ok, IDOK = Ok, MsgB2_Ok = Ok, OkCancel = Ok,  // Other names of Ok.
+        MsgB3_YesNo = Yes, MsgB6_Yes = Yes, Btn_Yes = Yes, yes = Yes, MsgB5_Continue = Yes,  // Other names of Yes; Continue is the Yes of the restore warning (CommonDtmShared.Common.DisplayConfigurationNotification).
         BT_OK = Ok, Btn_OK = Ok, Button_OK = Ok, ok = Ok, resultOK = Ok,  // Other names of Ok.
         cancel = Cancel, resultCancel = Cancel,  // Other names of Cancel.
         MsgBt_OK = Ok, MsgBt_Ok = Ok, MsgBt_Yes = Yes, MsgBt_No = No,  // Other names.

@@ -20,8 +20,9 @@ namespace CommonDtmShared.Common
         }
 
         /// <summary>
-        /// Shows a Continue/Cancel warning naming the file; gives Cancel when no functions manager
-        /// can show it.
+        /// Shows a Yes/No warning naming the file, whose Yes is the Continue its callers read (023's
+        /// restore backup, 094's restore security configuration); gives Cancel when no functions
+        /// manager can show it.
         /// </summary>
         public MsgBt ShowRestoreWarningMessage(string filePath)
         {
@@ -30,7 +31,7 @@ namespace CommonDtmShared.Common
             {
                 return MsgBt.Cancel;
             }
-            var settings = new MsgConf(MsgIco.Warning, MsgStyle.ContinueCancel, MsgBt.Cancel, "Restore");
+            var settings = new MsgConf(MsgIco.Warning, MsgStyle.YesNo, MsgBt.No, "Restore");
             return functionsManager.DisplayMessageDialogBox(settings, new List<string>
             {
                 "The configuration in " + filePath + " will replace the device's current configuration.",
