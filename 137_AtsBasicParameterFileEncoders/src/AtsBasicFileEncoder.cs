@@ -508,6 +508,7 @@ namespace AtsBasicParameterFileEncoders
                 for (int i = staringIndex; i < fileContentElements.Count; i++)
                 {
                     IAttribute attribute = fileContentElements[i].GetAttribute();
+                    dataByteIndex = GetDataIndex(attribute, dataByteIndex);
                     object attributeValue = GetAttributeValue(attribute, data, ref dataByteIndex);
 
                     UpdateAttribute(attribute, attributeValue, confName, currentUsecase);                    
@@ -516,6 +517,15 @@ namespace AtsBasicParameterFileEncoders
             catch (Exception e)
             {
             }
+        }
+
+        /// <summary>
+        /// Where the value of the attribute starts in the file's data: by default right after the
+        /// previous one; a file whose values stand at fixed positions tells its own.
+        /// </summary>
+        protected virtual int GetDataIndex(IAttribute attribute, int byteIndex)
+        {
+            return byteIndex;
         }
 
         /// <summary>

@@ -288,7 +288,8 @@ namespace Frame
                     done = Report("Download", kernel.DownloadRequest("download", string.Empty) && Finished("download"));
                     break;
                 case "compare":
-                    Console.WriteLine("Online compare: " + kernel.Compare());
+                    done = InvokeFunction(kernel, FindFunction(kernel, "Connect"));
+                    Console.WriteLine("Online compare: " + (done ? kernel.Compare() : "not connected"));
                     break;
             }
             if (done && options.ContainsKey("write"))

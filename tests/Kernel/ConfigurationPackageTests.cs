@@ -108,11 +108,11 @@ namespace Dtm.Tests.Kernel
             }
         }
 
-        private static global::ParametersManager.Valorizations.Model.IModel DriveModel(DtmWrapper kernel) =>
+        internal static global::ParametersManager.Valorizations.Model.IModel DriveModel(DtmWrapper kernel) =>
             KernelOf(kernel).ElementsProvider.GetElement<global::ParametersManager.Architecture.ParametersManagerBrick>(KernelOf(kernel).DomainId + "#DEV#Drive#DeviceModule.CD.ParameterModel").GetModel("DeviceParameters");
 
         /// <summary>The files of a package's Conf.pck, by path: each a length byte, the path ending in NUL, its size (4 bytes, most significant first) and its data.</summary>
-        private static Dictionary<string, byte[]> Package(string file)
+        internal static Dictionary<string, byte[]> Package(string file)
         {
             byte[] pck;
             using (Ionic.Zip.ZipFile zip = Ionic.Zip.ZipFile.Read(file))

@@ -103,6 +103,22 @@ namespace Dtm.Tests.Kernel
             return condition();
         }
 
+        /// <summary>A new DTM whose drive's AGS has the value, downloaded to the drive.</summary>
+        private DtmWrapper Downloaded(Type kernelType, DriveProcess drive, string ags)
+        {
+            DtmWrapper kernel = DtmWithItsDrive(kernelType);
+            Assert.True(DriveParameter(kernel, "AGS").ChangeFromString(this, ags, true));
+            Assert.True(Answering(() => frame.RunOnline(kernel, Device(drive, "download"))));
+            return kernel;
+        }
+
+        /// <summary>The DTM taken online to the drive and into connected mode by the Connect function.</summary>
+        private void Connected(DtmWrapper kernel, DriveProcess drive)
+        {
+            Assert.True(SetDevice(kernel, drive.Port));
+            Assert.True(frame.InvokeFunction(kernel, global::Frame.Frame.FindFunction(kernel, "Connect")));
+        }
+
         private static Dictionary<string, string> Device(DriveProcess drive, string job)
         {
             return new Dictionary<string, string> { { "device", "127.0.0.1:" + drive.Port }, { "online", job } };
@@ -158,6 +174,7 @@ namespace Dtm.Tests.Kernel
             Assert.False(SetDevice(kernel, port));
         }
 
+        /// <summary>The package the drive holds after the download carries the model's parameter file, with its AGS of 9.</summary>
         [Theory]
         [InlineData(typeof(ATS48PlusDtmKernel))]
         [InlineData(typeof(AtsBasicDtmKernel))]
@@ -166,13 +183,71 @@ namespace Dtm.Tests.Kernel
             using (var drive = Drive(string.Empty))
             {
                 DtmWrapper kernel = DtmWithItsDrive(kernelType);
+                Assert.True(DriveParameter(kernel, "AGS").ChangeFromString(this, "9", true));
 
                 Assert.True(Answering(() => frame.RunOnline(kernel, Device(drive, "download"))));
 
                 Assert.True(SetDevice(kernel, drive.Port));
                 var protocols = KernelOf(kernel).ElementsProvider.GetElement<RENLAVO.ProtMgr.Architecture.ProtocolsManagerBrick>(KernelOf(kernel).DomainId + "#SystemDeviceModule#SystemDeviceModule.CD.ProtocolsManager").protocolsManagerPort;
-                byte[] package = new CommonDtmShared.UploadFileUtility(protocols).UploadConfPackageFile("User:/Drive/Conf/ConfPackage.cfg");
-                Assert.Equal("PK", System.Text.Encoding.ASCII.GetString(package, 0, 2));
+                string file = System.IO.Path.GetTempFileName();
+                System.IO.File.WriteAllBytes(file, new CommonDtmShared.UploadFileUtility(protocols).UploadConfPackageFile("User:/Drive/Conf/ConfPackage.cfg"));
+                Dictionary<string, byte[]> package = ConfigurationPackageTests.Package(file);
+                System.IO.File.Delete(file);
+                Assert.Equal(ConfigurationPackageTests.DriveModel(kernel).GetFileContent("CfgCommonPrm", "V1"), package.Single(entry => entry.Key.EndsWith("/Custom/ConfCmn/CfgCommonPrm.cfg", StringComparison.Ordinal)).Value);
+                kernel.PrepareToReleaseCommunication();
+                kernel.ReleaseCommunication();
+            }
+        }
+
+        /// <summary>
+        /// What each drive holds that the connection checks read: its compatibility object (0x0090: type,
+        /// version of the parameters, card type), reference (object 1) and firmware (object 2).
+        /// </summary>
+        private static readonly Dictionary<Type, string> Identification = new Dictionary<Type, string>
+        {
+            { typeof(AtsBasicDtmKernel), "<Object id='0x0090' hex='415453340000000000000000000000010000004200000000000000000000'/><Object id='1' hex='4154533433304431375336'/><Object id='2' hex='30313031'/>" },
+            { typeof(ATS48PlusDtmKernel), "<Object id='0x0090' hex='415448360000000000000000000000000000004d0000000000000000000000000000'/><Object id='1' hex='415453343843313151'/><Object id='2' hex='30313031'/>" },
+        };
+
+        /// <summary>A drive that holds the configuration package of a DTM whose AGS is 9 (downloaded to it), uploaded by a new DTM.</summary>
+        [Theory]
+        [InlineData(typeof(ATS48PlusDtmKernel))]
+        [InlineData(typeof(AtsBasicDtmKernel))]
+        public void Upload_BringsTheDrivesValuesIntoTheModel(Type kernelType)
+        {
+            using (var drive = Drive(Identification[kernelType]))
+            {
+                Downloaded(kernelType, drive, "9");
+                DtmWrapper kernel = DtmWithItsDrive(kernelType);
+
+                Assert.True(Answering(() => frame.RunOnline(kernel, Device(drive, "upload"))));
+
+                Assert.Equal("9", DriveParameter(kernel, "AGS").AsString());
+            }
+        }
+
+        /// <summary>
+        /// The DTM whose AGS is 9, downloaded to the drive and connected: its online compare finds no difference, then,
+        /// once another DTM has downloaded its configuration with AGS 5 to that drive (while the first was offline), it reports a difference.
+        /// </summary>
+        [Theory]
+        [InlineData(typeof(ATS48PlusDtmKernel))]
+        [InlineData(typeof(AtsBasicDtmKernel))]
+        public void OnlineCompare_ReportsAValueChangedOnTheDriveAndNoneWhenNothingChanged(Type kernelType)
+        {
+            using (var drive = Drive(Identification[kernelType]))
+            {
+                DtmWrapper kernel = Downloaded(kernelType, drive, "9");
+                Connected(kernel, drive);
+
+                Assert.Contains("statusFlag=\"identical\"", Answering(kernel.Compare));
+
+                kernel.PrepareToReleaseCommunication();
+                kernel.ReleaseCommunication();
+                Downloaded(kernelType, drive, "5");
+                Connected(kernel, drive);
+
+                Assert.Contains("statusFlag=\"different\"", Answering(kernel.Compare));
                 kernel.PrepareToReleaseCommunication();
                 kernel.ReleaseCommunication();
             }
@@ -220,8 +295,7 @@ namespace Dtm.Tests.Kernel
             using (var drive = Drive("<Register address='3400' value='1' increment='1'/>"))
             {
                 DtmWrapper kernel = DtmWithItsDrive(kernelType);
-                Assert.True(SetDevice(kernel, drive.Port));
-                Assert.True(frame.InvokeFunction(kernel, global::Frame.Frame.FindFunction(kernel, "Connect")));
+                Connected(kernel, drive);
 
                 Assert.True(Eventually(() => DriveParameter(kernel, "HMIS").AsString() != "0"));
                 string first = DriveParameter(kernel, "HMIS").AsString();

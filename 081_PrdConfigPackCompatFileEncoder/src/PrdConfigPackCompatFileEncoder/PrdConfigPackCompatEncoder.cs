@@ -87,6 +87,11 @@ namespace PrdConfigPackCompatFileEncoder {
         }
 
 
+        /// <summary>Each value is read where GetEncodedData writes it, at the position of its parameter.</summary>
+        protected override int GetDataIndex(IAttribute attribute, int byteIndex) {
+            return (int)Enum.Parse(typeof(PrdConfigPackCompatVar.CfgCommonNotFactVarBytePosition), attribute.Parent.Id);
+        }
+
         public byte[] GetBytes(string data) {
             // On .NET Framework Encoding.Default is the system ANSI code page, so the resulting
             // bytes depend on machine settings.
