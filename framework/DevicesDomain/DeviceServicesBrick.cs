@@ -20,8 +20,9 @@ namespace DevicesDomain
     /// frame set (the device type, the language, the private dialogs' state) and loads the device's
     /// functions model, named by its context, into the functions provider it consumes:
     /// <code>
-    /// &lt;Context&gt;&lt;FunctionsModel modelId="SystemFunctions" path="data\System\Functions.xml"/&gt;&lt;/Context&gt;
+    /// &lt;Context&gt;&lt;FunctionsModel modelId="SystemFunctions" path="data\System\Functions.xml" [dependencies="data\System\Dependencies.xml"]/&gt;&lt;/Context&gt;
     /// </code>
+    /// and hands the dependencies file, over the environment's values, to the dependencies engine.
     /// </summary>
     public class DeviceServicesBrick : Brick, IServiceOwner, ILanguagesManager
     {
@@ -32,11 +33,16 @@ namespace DevicesDomain
         [ConsumedPort("ExtraDataParametersManager", InitializationRequired.No)]
         public IParametersManagerPort environment;
 
+        /// <summary>The dependencies engine that keeps the functions' states in step with the environment's values.</summary>
+        [ConsumedPort("DependenciesEngine", InitializationRequired.No)]
+        public DependenciesEngine.IDependenciesEngine dependenciesEngine;
+
         /// <summary>The label under which the frame shows the DTM, as SetSystemGuiLabel last gave it.</summary>
         public string SystemGuiLabel { get; set; }
 
         private string functionsModelId;
         private string functionsModelPath;
+        private string dependenciesPath;
 
         /// <summary>The symbolic device type (.dtm file) the frame gave with SetDeviceInfo; null before.</summary>
         public string DeviceType { get; set; }
@@ -73,6 +79,7 @@ namespace DevicesDomain
             {
                 functionsModelId = model.GetAttribute("modelId");
                 functionsModelPath = model.GetAttribute("path");
+                dependenciesPath = model.GetAttribute("dependencies");
             }
         }
 
@@ -86,6 +93,11 @@ namespace DevicesDomain
             using (StreamReader reader = kernel.FilesManager.BuildStreamReader(functionsModelPath))
             {
                 functionsProvider.LoadFunctionsModelBuffer(functionsModelId, reader.ReadToEnd(), null);
+            }
+            if (!string.IsNullOrEmpty(dependenciesPath) && dependenciesEngine != null)
+            {
+                dependenciesEngine.RegisterAttributeProvider(environment);
+                dependenciesEngine.LoadDependenciesFile(kernel.FilesManager.DataFolderZipped ? kernel.FilesManager.ExtractFileToIsoLatedStorage(dependenciesPath)[0] : kernel.GetFullAbsoluteDataPath(this, dependenciesPath), true);
             }
         }
 

@@ -162,6 +162,34 @@ namespace Dtm.Tests.Kernel
             }
         }
 
+        private static bool DisconnectEnabled(DtmWrapper kernel)
+        {
+            return global::Frame.Frame.FindFunction(kernel, "Disconnect")["Status"].GetAttribute("enabled") == "true";
+        }
+
+        /// <summary>The Disconnect function, disabled offline and enabled in connected mode, ends that mode and closes the connection.</summary>
+        [Theory]
+        [InlineData(typeof(ATS48PlusDtmKernel))]
+        [InlineData(typeof(AtsBasicDtmKernel))]
+        public void Disconnect_EnabledInConnectedMode_GoesOffline(Type kernelType)
+        {
+            using (var drive = Drive(string.Empty))
+            {
+                DtmWrapper kernel = DtmWithItsDrive(kernelType);
+                Assert.False(DisconnectEnabled(kernel));
+                Connected(kernel, drive);
+                Assert.True(Eventually(() => DisconnectEnabled(kernel)));
+
+                Assert.True(frame.InvokeFunction(kernel, global::Frame.Frame.FindFunction(kernel, "Disconnect")));
+
+                Assert.True(Eventually(() => !KernelOf(kernel).ServicesManager.IsRunning("StatesSynchro") && ConnexionStatus(kernel) == "0"));
+                Assert.Equal("NOCON", Environment(kernel, "PRM#DtmSynchronized|ATB#value").AsString());
+                Assert.False(DisconnectEnabled(kernel));
+                kernel.PrepareToReleaseCommunication();
+                kernel.ReleaseCommunication();
+            }
+        }
+
         [Fact]
         public void Connect_ToAPortWhereNoDriveListens_FailsWithNoConnection()
         {
