@@ -255,8 +255,8 @@ namespace Dtm.Tests.Kernel
         }
 
         /// <summary>
-        /// The DTM whose AGS is 9, downloaded to the drive and connected: its online compare finds no difference, then,
-        /// once another DTM has downloaded its configuration with AGS 5 to that drive (while the first was offline), it reports a difference.
+        /// A drive to which a DTM with AGS 9 was downloaded: a DTM holding the same data, connected, finds no difference in its online
+        /// compare; once another DTM has downloaded its configuration with AGS 5 to that drive, a DTM with AGS 9 reports a difference.
         /// </summary>
         [Theory]
         [InlineData(typeof(ATS48PlusDtmKernel))]
@@ -265,20 +265,24 @@ namespace Dtm.Tests.Kernel
         {
             using (var drive = Drive(Identification[kernelType]))
             {
-                DtmWrapper kernel = Downloaded(kernelType, drive, "9");
-                Connected(kernel, drive);
+                Downloaded(kernelType, drive, "9");
+                Assert.Contains("statusFlag=\"identical\"", ComparedOnline(kernelType, drive, "9"));
 
-                Assert.Contains("statusFlag=\"identical\"", Answering(kernel.Compare));
-
-                kernel.PrepareToReleaseCommunication();
-                kernel.ReleaseCommunication();
                 Downloaded(kernelType, drive, "5");
-                Connected(kernel, drive);
-
-                Assert.Contains("statusFlag=\"different\"", Answering(kernel.Compare));
-                kernel.PrepareToReleaseCommunication();
-                kernel.ReleaseCommunication();
+                Assert.Contains("statusFlag=\"different\"", ComparedOnline(kernelType, drive, "9"));
             }
+        }
+
+        /// <summary>The online compare of a new DTM whose drive's AGS has the value, connected to the drive, then released.</summary>
+        private string ComparedOnline(Type kernelType, DriveProcess drive, string ags)
+        {
+            DtmWrapper kernel = DtmWithItsDrive(kernelType);
+            Assert.True(DriveParameter(kernel, "AGS").ChangeFromString(this, ags, true));
+            Connected(kernel, drive);
+            string compared = Answering(kernel.Compare);
+            kernel.PrepareToReleaseCommunication();
+            kernel.ReleaseCommunication();
+            return compared;
         }
 
         /// <summary>The holding register of the drive stand-in, read as another Modbus TCP client reads it.</summary>
