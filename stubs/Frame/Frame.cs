@@ -13,10 +13,10 @@
 // --load starts the DTM from a property bag file (instead of InitNew), --import imports a file into
 // the new DTM, --save writes the DTM's property bag to a file, --export exports its data set, and
 // --compare loads a second DTM of the same kind from a property bag file and compares the two;
-// --documentation writes the DTM's documentation (GetDocumentation) to a file.
+// --documentation writes the DTM's documentation (GetDocumentation) to a file. These four are done once the windows close.
 // --device sets the DTM's communication (a Modbus TCP channel to the device at HOST:PORT), which
 // takes it online; --online then runs the Connect function, an upload, a download or an online
-// compare, --write writes an item of the DTM's item list, and the communication is released.
+// compare, --write writes an item of the DTM's item list, the windows show, and the communication is released after they close.
 // The window closes after N seconds (3 by default; 0 keeps it open until it is closed).
 using System;
 using System.Collections.Generic;
@@ -195,7 +195,13 @@ namespace Frame
             {
                 return 1;
             }
-            if (options.ContainsKey("device") && !RunOnline(kernel, options))
+            // As a host: the screens show while the communication is held, and the DTM's data are written after they close.
+            int shown = 1;
+            if (!options.ContainsKey("device"))
+            {
+                shown = ShowScreens(kernel, functions, options);
+            }
+            else if (!RunOnline(kernel, options, () => shown = ShowScreens(kernel, functions, options)))
             {
                 return 1;
             }
@@ -218,6 +224,12 @@ namespace Frame
             {
                 return 1;
             }
+            return shown;
+        }
+
+        /// <summary>Prints the functions and shows the function's screen (invokes a function without one) or the main control; 0 when it showed or ran.</summary>
+        private int ShowScreens(DtmWrapper kernel, string functions, Dictionary<string, string> options)
+        {
             XmlDocument document = new XmlDocument();
             document.LoadXml(functions);
             XmlElement[] functionElements = document.GetElementsByTagName("Function").Cast<XmlElement>().ToArray();
@@ -266,9 +278,9 @@ namespace Frame
 
         /// <summary>
         /// Sets the DTM's communication to the device (it goes online), runs the online job and the
-        /// item write asked for, and releases the communication; false when one of them fails.
+        /// item write asked for, then what is to be done online, and releases the communication; false when one of them fails.
         /// </summary>
-        public bool RunOnline(DtmWrapper kernel, Dictionary<string, string> options)
+        public bool RunOnline(DtmWrapper kernel, Dictionary<string, string> options, Action whileOnline = null)
         {
             string[] address = options["device"].Split(':');
             if (!Report("Connect to " + options["device"], kernel.SetCommunication(new FrameCommunication(address[0], int.Parse(address[1], CultureInfo.InvariantCulture)))))
@@ -296,6 +308,10 @@ namespace Frame
             {
                 string[] item = options["write"].Split(new[] { '=' }, 2);
                 Console.WriteLine("Written: " + kernel.Write("<DtmItemList><DtmItem idRef=\"" + SecurityElement.Escape(item[0]) + "\" value=\"" + SecurityElement.Escape(item[1]) + "\" /></DtmItemList>"));
+            }
+            if (done)
+            {
+                whileOnline?.Invoke();
             }
             kernel.PrepareToReleaseCommunication();
             return Report("Release of the communication", kernel.ReleaseCommunication()) && done;

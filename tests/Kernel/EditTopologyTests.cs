@@ -171,6 +171,42 @@ namespace Dtm.Tests.Kernel
             }
         }
 
+        /// <summary>
+        /// The frame's Edit topology with --save: the user chooses a reference, clicks OK and closes the window; the
+        /// bag the frame saved starts a DTM (--load) with that drive, whose documentation names the reference.
+        /// </summary>
+        [Theory]
+        [InlineData(typeof(ATS48PlusDtm.Kernel.ATS48PlusDtmKernel))]
+        [InlineData(typeof(AtsBasicDtm.Kernel.AtsBasicDtmKernel))]
+        public void FramesEditTopologyWithSave_ReferenceAndOk_SavesTheDriveAndItsReference(Type kernelType)
+        {
+            string bag = System.IO.Path.GetTempFileName(), documentation = System.IO.Path.GetTempFileName();
+            string reference = null;
+            using (var user = new Timer { Interval = 100 })
+            {
+                user.Tick += (sender, e) =>
+                {
+                    TopologyHMIPanel panel = Application.OpenForms.Cast<Form>().SelectMany(f => f.Controls.OfType<HMIActiveX>()).Select(c => c.Screen).OfType<TopologyHMIPanel>().FirstOrDefault();
+                    if (panel == null)
+                        return;
+                    user.Stop();
+                    Form window = panel.FindForm();
+                    Step(p => reference = Choose(p, null), "psButtonOK").Item2(panel);
+                    window.Close();
+                };
+                user.Start();
+                Assert.Equal(0, global::Frame.Frame.Main(new[] { kernelType.Name, "--seconds", "0", "--function", "Edit topology", "--save", bag }));
+            }
+
+            DtmWrapper loaded = (DtmWrapper)Activator.CreateInstance(kernelType);
+            Assert.NotNull(new global::Frame.Frame().LoadDtm(loaded, global::Frame.FilePropertyBag.LoadFrom(bag)));
+            Assert.NotNull(DriveParameters(loaded));
+            Assert.True(global::Frame.Frame.WriteDocumentation(loaded, documentation));
+            Assert.Contains("value=\"" + reference + "\"", System.IO.File.ReadAllText(documentation));
+            System.IO.File.Delete(bag);
+            System.IO.File.Delete(documentation);
+        }
+
         [Theory]
         [InlineData(typeof(ATS48PlusDtm.Kernel.ATS48PlusDtmKernel), "MON_Drive", "STT")]
         [InlineData(typeof(AtsBasicDtm.Kernel.AtsBasicDtmKernel), "DISP_Monitoring", "STT")]
