@@ -20,9 +20,11 @@ namespace DevicesDomain
     /// frame set (the device type, the language, the private dialogs' state) and loads the device's
     /// functions model, named by its context, into the functions provider it consumes:
     /// <code>
-    /// &lt;Context&gt;&lt;FunctionsModel modelId="SystemFunctions" path="data\System\Functions.xml" [dependencies="data\System\Dependencies.xml"]/&gt;&lt;/Context&gt;
+    /// &lt;Context&gt;&lt;FunctionsModel modelId="SystemFunctions" path="data\System\Functions.xml" [dependencies="data\System\Dependencies.xml"]&gt;
+    ///   [&lt;FunctionService function="RefreshConfiguration" service="RefreshConfigurationSystem"/&gt;]&lt;/FunctionsModel&gt;&lt;/Context&gt;
     /// </code>
-    /// and hands the dependencies file, over the environment's values, to the dependencies engine.
+    /// registers with it the service each FunctionService names for a function of another name, and
+    /// hands the dependencies file, over the environment's values, to the dependencies engine.
     /// </summary>
     public class DeviceServicesBrick : Brick, IServiceOwner, ILanguagesManager
     {
@@ -43,6 +45,7 @@ namespace DevicesDomain
         private string functionsModelId;
         private string functionsModelPath;
         private string dependenciesPath;
+        private readonly Dictionary<string, string> functionServices = new Dictionary<string, string>();
 
         /// <summary>The symbolic device type (.dtm file) the frame gave with SetDeviceInfo; null before.</summary>
         public string DeviceType { get; set; }
@@ -80,6 +83,10 @@ namespace DevicesDomain
                 functionsModelId = model.GetAttribute("modelId");
                 functionsModelPath = model.GetAttribute("path");
                 dependenciesPath = model.GetAttribute("dependencies");
+                foreach (XmlElement service in model.SelectNodes("FunctionService"))
+                {
+                    functionServices[service.GetAttribute("function")] = service.GetAttribute("service");
+                }
             }
         }
 
@@ -93,6 +100,10 @@ namespace DevicesDomain
             using (StreamReader reader = kernel.FilesManager.BuildStreamReader(functionsModelPath))
             {
                 functionsProvider.LoadFunctionsModelBuffer(functionsModelId, reader.ReadToEnd(), null);
+            }
+            foreach (KeyValuePair<string, string> service in functionServices)
+            {
+                functionsProvider.RegisterFunctionService(functionsModelId, service.Key, service.Value);
             }
             if (!string.IsNullOrEmpty(dependenciesPath) && dependenciesEngine != null)
             {

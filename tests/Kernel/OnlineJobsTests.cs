@@ -273,16 +273,46 @@ namespace Dtm.Tests.Kernel
             }
         }
 
-        /// <summary>The online compare of a new DTM whose drive's AGS has the value, connected to the drive, then released.</summary>
-        private string ComparedOnline(Type kernelType, DriveProcess drive, string ags)
+        /// <summary>A new DTM whose drive's AGS has the value, connected to the drive.</summary>
+        private DtmWrapper ConnectedWithAgs(Type kernelType, DriveProcess drive, string ags)
         {
             DtmWrapper kernel = DtmWithItsDrive(kernelType);
             Assert.True(DriveParameter(kernel, "AGS").ChangeFromString(this, ags, true));
             Connected(kernel, drive);
+            return kernel;
+        }
+
+        /// <summary>The online compare of a new DTM whose drive's AGS has the value, connected to the drive, then released.</summary>
+        private string ComparedOnline(Type kernelType, DriveProcess drive, string ags)
+        {
+            DtmWrapper kernel = ConnectedWithAgs(kernelType, drive, ags);
             string compared = Answering(kernel.Compare);
             kernel.PrepareToReleaseCommunication();
             kernel.ReleaseCommunication();
             return compared;
+        }
+
+        /// <summary>
+        /// A drive to which a DTM with AGS 5 was downloaded: a DTM with AGS 9, connected, compares online (which enables
+        /// "Refresh configuration"), and the function, invoked, reads the drive's configuration into the model.
+        /// </summary>
+        [Theory]
+        [InlineData(typeof(ATS48PlusDtmKernel))]
+        [InlineData(typeof(AtsBasicDtmKernel))]
+        public void RefreshConfiguration_AfterAnOnlineCompare_BringsTheDrivesValueIntoTheModel(Type kernelType)
+        {
+            using (var drive = Drive(Identification[kernelType]))
+            {
+                Downloaded(kernelType, drive, "5");
+                DtmWrapper kernel = ConnectedWithAgs(kernelType, drive, "9");
+                Assert.Contains("statusFlag=\"different\"", Answering(kernel.Compare));
+
+                Assert.True(Answering(() => frame.InvokeFunction(kernel, global::Frame.Frame.FindFunction(kernel, "Refresh configuration"))));
+
+                Assert.Equal("5", DriveParameter(kernel, "AGS").AsString());
+                kernel.PrepareToReleaseCommunication();
+                kernel.ReleaseCommunication();
+            }
         }
 
         /// <summary>The holding register of the drive stand-in, read as another Modbus TCP client reads it.</summary>
