@@ -150,13 +150,13 @@ namespace Dtm.Tests.Kernel
         private static readonly string OptionCardConfiguration = Convert.ToBase64String(new byte[3046].Select((b, i) => i == 0 ? (byte)0x5A : b).ToArray());
 
         /// <summary>A new DTM of that kind with its drive, on ATS48Plus a drive with its Ethernet option card (the topology's Drive_O1CT 1, O1CT ADV).</summary>
-        private DtmWrapper DtmWithItsDrive(global::Frame.Frame frame, Type kernelType)
+        internal static DtmWrapper DtmWithItsDrive(global::Frame.Frame frame, Type kernelType)
         {
             DtmWrapper kernel = FrameDataTests.DtmWithItsDrive(frame, (DtmWrapper)Activator.CreateInstance(kernelType));
             if (kernelType == typeof(ATS48PlusDtmKernel))
             {
                 Assert.True(KernelOf(kernel).ElementsProvider.GetElement<global::ParametersManager.Architecture.ParametersManagerBrick>(KernelOf(kernel).DomainId + "#SystemDeviceModule#SystemDeviceModule.CD.ParameterModel")
-                    .parameterManagerPort.GetAttribute("MDL#Topology|CFG#System_Temp|CFG#Drive_Temp|PRM#Drive_Identification|ATB#Drive_O1CT").ChangeFromString(this, "1", true));
+                    .parameterManagerPort.GetAttribute("MDL#Topology|CFG#System_Temp|CFG#Drive_Temp|PRM#Drive_Identification|ATB#Drive_O1CT").ChangeFromString(frame, "1", true));
                 KernelOf(kernel).ElementsProvider.GetElement<RENLAVO.SysDev.Architecture.SystemDeviceBrick>(KernelOf(kernel).DomainId + "#SystemDeviceModule#SystemDeviceModule.DD.SystemDevice").ApplyTopology(true);
                 Assert.Equal("ADV", DriveParameter(kernel, "O1CT").AsString());
             }

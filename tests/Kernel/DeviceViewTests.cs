@@ -21,7 +21,7 @@ namespace Dtm.Tests.Kernel
         internal static ReferencedPanelContainer Area(PanelContainer view, string panelId) =>
             view.Controls.OfType<ReferencedPanelContainer>().Single(c => c.PSReferencedPanelId.identifierPanel == panelId);
 
-        private static TabControl Tabs(PanelContainer view) =>
+        internal static TabControl Tabs(PanelContainer view) =>
             Assert.IsType<TabsPanel>(Area(view, DeviceViewPanel.TabsPanelId).Controls.Cast<Control>().Single()).Controls.OfType<TabControl>().Single();
 
         private static string[] TabIds(TabControl tabs) => tabs.TabPages.Cast<TabPage>().Select(p => p.Name).ToArray();

@@ -10,6 +10,7 @@ using GUILibraryInterfaces.HMIControlForm;
 using ParametersManager.Architecture;
 using ParametersManager.Valorizations.Attributes;
 using TechnologicalKernel.DtmCore;
+using TechnologicalKernel.Functions;
 using Xunit;
 using static Dtm.Tests.Kernel.FrameStartTests;
 
@@ -185,6 +186,63 @@ namespace Dtm.Tests.Kernel
                 Assert.True(Eventually(() => !KernelOf(kernel).ServicesManager.IsRunning("StatesSynchro") && ConnexionStatus(kernel) == "0"));
                 Assert.Equal("NOCON", Environment(kernel, "PRM#DtmSynchronized|ATB#value").AsString());
                 Assert.False(DisconnectEnabled(kernel));
+                kernel.PrepareToReleaseCommunication();
+                kernel.ReleaseCommunication();
+            }
+        }
+
+        /// <summary>
+        /// Connecting an ATS48Plus DTM whose drive has its Ethernet option card (O1CT ADV): the card's Ethernet signature
+        /// check runs its steps, and the DTM reports no error to the frame.
+        /// </summary>
+        [Fact]
+        public void Connect_WithTheEthernetOptionCard_ReportsNoError()
+        {
+            using (var drive = Drive(string.Empty))
+            {
+                DtmWrapper kernel = ConfigurationPackageTests.DtmWithItsDrive(frame, typeof(ATS48PlusDtmKernel));
+                var services = KernelOf(kernel).ServicesManager;
+                System.IO.TextWriter error = Console.Error;
+                var said = new System.IO.StringWriter();
+                Console.SetError(said);
+                try
+                {
+                    Connected(kernel, drive);
+                    Assert.True(Eventually(() => services.IsRunning("EthernetConfigSignatureService")), said.ToString());
+                    using (var step = new System.Threading.ManualResetEvent(false))
+                    {
+                        services.Continue("EthernetConfigSignatureService", step);
+                        Assert.True(step.WaitOne(10000));
+                    }
+                    Assert.True(services.IsRunning("EthernetConfigSignatureService"));
+                }
+                finally
+                {
+                    Console.SetError(error);
+                }
+                Assert.DoesNotContain("DTM error", said.ToString());
+                kernel.PrepareToReleaseCommunication();
+                kernel.ReleaseCommunication();
+            }
+        }
+
+        /// <summary>The device view's Diagnostics tab, chosen by the user in connected mode, shows the last error (LFT) the drive holds.</summary>
+        [Fact]
+        public void DiagnosticsTab_InConnectedMode_ShowsTheDrivesLastError()
+        {
+            using (var drive = Drive("<Register address='3401' value='3'/>"))
+            {
+                DtmWrapper kernel = DtmWithItsDrive(typeof(ATS48PlusDtmKernel));
+                Connected(kernel, drive);
+                using (Form form = new Form())
+                using (HMIActiveX view = EditTopologyTests.ShownDeviceView(frame, kernel, form))
+                {
+                    TabControl tabs = DeviceViewTests.Tabs(view.Screen);
+                    tabs.SelectedTab = tabs.TabPages["DiagnosticTabPage"];
+
+                    Func<string> lastError = () => tabs.SelectedTab.Controls.Find("ucLastFault", true).OfType<GUILibrary.Utility.SummaryLabelValueControl>().SingleOrDefault()?.LabelValue;
+                    Assert.True(CommandPanelZonesTests.Eventually(() => lastError()?.Contains("[3]") == true), "Last error " + lastError());
+                }
                 kernel.PrepareToReleaseCommunication();
                 kernel.ReleaseCommunication();
             }

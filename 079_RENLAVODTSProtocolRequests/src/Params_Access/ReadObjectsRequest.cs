@@ -5,8 +5,8 @@ namespace RENLAVO.DTSProtocol.Requests.Params_Access
 {
     /// <summary>
     /// Reads objects (the arguments are their ids): count, then each id. The device answers, for
-    /// each, its status, length and bytes. Answers { true, ReadObjectResult[] } in the order asked,
-    /// or { false, null }.
+    /// each, its status, length and bytes. Answers { true, ReadObjectResult[] } in the order asked
+    /// (an object the device refuses has no value, null), or { false, null }.
     /// </summary>
     public class ReadObjectsRequest : DTSRequest
     {
@@ -34,9 +34,10 @@ namespace RENLAVO.DTSProtocol.Requests.Params_Access
                 {
                     return new object[] { false, null };
                 }
-                results[i] = new ReadObjectResult { result = (eReadWriteObj)data[index], value = new byte[data[index + 1]] };
-                System.Array.Copy(data, index + 2, results[i].value, 0, results[i].value.Length);
-                index += 2 + results[i].value.Length;
+                var value = new byte[data[index + 1]];
+                System.Array.Copy(data, index + 2, value, 0, value.Length);
+                results[i] = new ReadObjectResult { result = (eReadWriteObj)data[index], value = data[index] == (byte)eReadWriteObj.OK ? value : null };
+                index += 2 + value.Length;
             }
             return new object[] { true, results };
         }

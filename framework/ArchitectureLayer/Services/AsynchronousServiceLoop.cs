@@ -5,10 +5,13 @@ namespace ArchitectureLayer.Services
     /// <summary>
     /// An asynchronous service that repeats DoOneStep, waiting between two steps, until it calls
     /// Stop itself or the services manager stops it. While paused it waits before the next step.
+    /// A loop that sets no pause of its own (ChangeWaitTime) waits a second between two steps,
+    /// as the monitoring loops that set one mostly do.
     /// </summary>
     public abstract class AsynchronousServiceLoop : AsynchronousService
     {
-        private int waitTime;
+        private const int DefaultWaitTime = 1000;
+        private int waitTime = DefaultWaitTime;
         private volatile bool stopRequested;
 
         protected AsynchronousServiceLoop(string serviceId, IServiceOwner serviceOwner)
