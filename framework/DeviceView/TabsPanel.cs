@@ -13,10 +13,11 @@ namespace DeviceView
 {
     /// <summary>
     /// The tabs of the device view ("DeviceView.TabsPanel"). Its configuration lists the tabs,
-    /// &lt;Tab id="..." device="..." panel="registered panel id" text="..."/&gt;; each page shows the
-    /// panel registered under its panel id, created when the page is first selected, and again
-    /// after the system device applies a topology. The selected tab is the environment's
-    /// ATB#ActiveTab. The tab services (TabStateService) set on it the
+    /// &lt;Tab id="..." device="..." panel="registered panel id" text="..." [dataSet="..."]/&gt;; each
+    /// page shows the panel registered under its panel id, created when the page is first selected,
+    /// and again after the system device applies a topology; a tab's dataSet (the monitoring tab's
+    /// drive monitoring group) is the DATA_SOURCE_DATASET it sets on its panel. The selected tab is
+    /// the environment's ATB#ActiveTab. The tab services (TabStateService) set on it the
     /// shown, enabled and active state of a tab, by device and tab id.
     /// </summary>
     public class TabsPanel : PanelContainer
@@ -24,9 +25,11 @@ namespace DeviceView
         private const string ExtraDataModel = "#SystemDeviceModule#SystemDeviceModule.CD.ExtraData.ParameterModel";
         private const string ActiveTabPath = "MDL#Environment|CFG#States|CFG#ApplicativeStates|ATB#ActiveTab";
         private const string SystemDevicePath = "#SystemDeviceModule#SystemDeviceModule.DD.SystemDevice";
+        private const string DataSourceDataSet = "DATA_SOURCE_DATASET";
 
         private readonly TabControl tabs = new TabControl { Dock = DockStyle.Fill };
         private readonly List<TabPage> pages = new List<TabPage>();
+        private readonly Dictionary<TabPage, string> dataSets = new Dictionary<TabPage, string>();
         private bool layoutBuilt;
 
         public TabsPanel()
@@ -47,6 +50,7 @@ namespace DeviceView
                 var page = new TabPage(tab.GetAttribute("text")) { Name = tab.GetAttribute("id"), Tag = tab.GetAttribute("device") };
                 page.Controls.Add(container);
                 pages.Add(page);
+                dataSets[page] = tab.GetAttribute("dataSet");
                 tabs.TabPages.Add(page);
             }
         }
@@ -142,6 +146,9 @@ namespace DeviceView
                 {
                     GetReferencedPanel(panelId, container);
                     container.BuildLayout(container.PSReferencedPanelId.identifierPanel);
+                    // The group is the drive's: its presenters read it only once a topology holds the drive.
+                    if (dataSets[page].Length > 0 && SystemDevice?.TopologyCreated == true)
+                        container.Controls.OfType<PanelContainer>().SingleOrDefault()?.SetPropertyValue(DataSourceDataSet, dataSets[page]);
                 }
             }
             catch (Exception exception)

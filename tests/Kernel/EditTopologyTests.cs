@@ -108,10 +108,11 @@ namespace Dtm.Tests.Kernel
             KernelOf(kernel).ElementsProvider.GetElement<ParametersManagerBrick>(KernelOf(kernel).DomainId + "#SystemDeviceModule#SystemDeviceModule.CD.ParameterModel")
                 .parameterManagerPort.GetAttribute("MDL#Topology|CFG#System_Temp|CFG#Drive_Temp|PRM#Drive_Identification|ATB#Drive_Reference").AsString();
 
-        /// <summary>The device view the frame opens, shown in the form.</summary>
+        /// <summary>The device view the frame opens, shown in the form, which it fills as in the frame's window.</summary>
         internal static HMIActiveX ShownDeviceView(global::Frame.Frame frame, DtmWrapper kernel, Form form)
         {
             HMIActiveX deviceView = frame.OpenFunction(kernel, "Device view");
+            deviceView.Dock = DockStyle.Fill;
             form.Controls.Add(deviceView);
             form.Show();
             return deviceView;
@@ -137,14 +138,14 @@ namespace Dtm.Tests.Kernel
         [Theory]
         [InlineData(typeof(ATS48PlusDtm.Kernel.ATS48PlusDtmKernel))]
         [InlineData(typeof(AtsBasicDtm.Kernel.AtsBasicDtmKernel))]
-        public void EditTopology_ReferenceAndOk_LoadTheDriveThatTheParametersTabOpenedBeforeListsAndAnExportHolds(Type kernelType)
+        public void EditTopology_ReferenceAndOk_LoadTheDriveThatTheParametersTabOpenedBeforeListsAndEdits_AValueTypedInRangeKept_OutOfRangeOrLettersNot(Type kernelType)
         {
             global::Frame.Frame frame = new global::Frame.Frame();
             DtmWrapper kernel = Started(frame, kernelType);
             string export = System.IO.Path.GetTempFileName();
             try
             {
-                using (Form form = new Form())
+                using (Form form = new Form { Width = 800, Height = 600 })
                 using (HMIActiveX deviceView = ShownDeviceView(frame, kernel, form))
                 {
                     TabControl tabs = (TabControl)TopologyTab(deviceView).Parent.Parent.Parent;
@@ -160,9 +161,19 @@ namespace Dtm.Tests.Kernel
                     tabs.SelectedTab = tabs.TabPages["ParametersListTabPage"];
                     Control[] parameters = tabs.SelectedTab.Controls.Find("flowLayoutPanel1", true).Single().Controls.Cast<Control>().ToArray();
                     Assert.NotEmpty(parameters);
+
+                    // HMIS takes 0 to 11 in the drive's engine; clicking the next row's editor validates what was typed.
+                    foreach (string typed in new[] { "5", "50", "abc" })
+                    {
+                        Control editor = Click(tabs.SelectedTab, "Setting_HMIS");
+                        editor.Text = typed;
+                        Click(tabs.SelectedTab, "Setting_SCAL");
+                        Assert.Equal("5", editor.Text);
+                    }
                     Assert.True(global::Frame.Frame.ExportFile(kernel, export));
                     string exported = System.IO.File.ReadAllText(export);
                     Assert.All(parameters, parameter => Assert.Contains(parameter.Name.Substring("Setting_".Length), exported));
+                    Assert.Contains("PRM#HMIS|ATB#Value\" value=\"5\"", exported);
                 }
             }
             finally
@@ -172,9 +183,9 @@ namespace Dtm.Tests.Kernel
         }
 
         [Theory]
-        [InlineData(typeof(ATS48PlusDtm.Kernel.ATS48PlusDtmKernel), "MON_Drive", "STT")]
-        [InlineData(typeof(AtsBasicDtm.Kernel.AtsBasicDtmKernel), "DISP_Monitoring", "STT")]
-        public void ChosenDrive_MonitoringTabOpenedBefore_ListsTheMonitoredParametersOfTheGroupSelected(Type kernelType, string group, string code)
+        [InlineData(typeof(ATS48PlusDtm.Kernel.ATS48PlusDtmKernel), "STT R1 R2 R3 AO1 AI1A DO1 DO2 DLTS TH1V")]
+        [InlineData(typeof(AtsBasicDtm.Kernel.AtsBasicDtmKernel), "STT R1 R2 DO1 DO2")]
+        public void ChosenDrive_MonitoringTabOpenedBefore_ListsTheMonitoredParametersOfTheDrivesGroupWithTheirValues(Type kernelType, string codes)
         {
             global::Frame.Frame frame = new global::Frame.Frame();
             DtmWrapper kernel = Started(frame, kernelType);
@@ -187,11 +198,26 @@ namespace Dtm.Tests.Kernel
                 EditTopology(deviceView, Step(panel => Choose(panel, null), "psButtonOK"));
 
                 tabs.SelectedTab = tabs.TabPages["MonitoringTabPage"];
-                PanelContainer grid = (PanelContainer)tabs.SelectedTab.Controls[0].Controls.Cast<Control>().Single();
-                grid.SetPropertyValue("DATA_SOURCE_DATASET", group);
-                DataGridView rows = (DataGridView)grid.Controls.Find("dataGridView1", true).Single();
-                Assert.Contains(code, rows.Rows.Cast<DataGridViewRow>().Select(row => (string)row.Cells[0].Value));
+                DataGridView rows = (DataGridView)tabs.SelectedTab.Controls.Find("dataGridView1", true).Single();
+                Assert.Equal(codes.Split(' '), rows.Rows.Cast<DataGridViewRow>().Select(row => (string)row.Cells[0].Value));
+                Assert.All(rows.Rows.Cast<DataGridViewRow>(), row => Assert.Equal(
+                    DriveParameters(kernel).parameterManagerPort.GetAttribute("MDL#DeviceParameters|CFG#RAM|PRM#" + row.Cells[0].Value + "|ATB#Value").AsString(),
+                    ((string)row.Cells["CurrentValue"].Value).Trim()));
             }
+        }
+
+        /// <summary>Clicks the middle of the value editor of a parameter's row, as a user sees it on the page; returns the control the click focused.</summary>
+        private static Control Click(Control page, string parameter)
+        {
+            Control row = page.Controls.Find(parameter, true).Single();
+            Control editor = row.Controls[0].Controls.Cast<Control>().Last();
+            System.Drawing.Point point = editor.PointToScreen(new System.Drawing.Point(editor.Width / 2, editor.Height / 2));
+            Control clicked = page;
+            for (Control child; (child = clicked.GetChildAtPoint(clicked.PointToClient(point), GetChildAtPointSkip.Invisible)) != null;)
+                clicked = child;
+            clicked.Focus();
+            Application.DoEvents();
+            return clicked;
         }
 
         [Fact]

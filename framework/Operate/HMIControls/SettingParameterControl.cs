@@ -16,7 +16,7 @@ namespace Operate.HMIControls
     {
         private const int ValueColumn = 2;
 
-        private readonly TableLayoutPanel table = new TableLayoutPanel { Dock = DockStyle.Fill, ColumnCount = 6, RowCount = 1 };
+        private readonly TableLayoutPanel table = new TableLayoutPanel { AutoSize = true, AutoSizeMode = AutoSizeMode.GrowAndShrink, ColumnCount = 6, RowCount = 1 };
         private readonly System.Windows.Forms.Label codeLabel = new System.Windows.Forms.Label { Dock = DockStyle.Fill, TextAlign = System.Drawing.ContentAlignment.MiddleLeft };
         private readonly System.Windows.Forms.Label longLabel = new System.Windows.Forms.Label { Dock = DockStyle.Fill, TextAlign = System.Drawing.ContentAlignment.MiddleLeft, AutoEllipsis = true };
         private readonly System.Windows.Forms.Label cvMark = new System.Windows.Forms.Label { Text = "CV", AutoSize = true, Visible = false };
@@ -31,6 +31,9 @@ namespace Operate.HMIControls
 
         public SettingParameterControl()
         {
+            // The row takes the size of its cells.
+            AutoSize = true;
+            AutoSizeMode = AutoSizeMode.GrowAndShrink;
             for (int column = 0; column < table.ColumnCount; column++)
                 table.ColumnStyles.Add(new ColumnStyle(SizeType.AutoSize));
             table.Controls.Add(codeLabel, 0, 0);
@@ -283,6 +286,16 @@ namespace Operate.HMIControls
                 {
                     Text = text ?? string.Empty;
                 }
+            }
+
+            /// <summary>
+            /// Shows the value; the next change of the text is the user's typing, also when the
+            /// value's text was already shown (Mono then leaves ChangingText set, and takes the user's first key for its own).
+            /// </summary>
+            protected override void UpdateEditText()
+            {
+                base.UpdateEditText();
+                ChangingText = false;
             }
 
             public override void UpButton()
