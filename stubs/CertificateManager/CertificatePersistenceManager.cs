@@ -1,16 +1,20 @@
 // Stand-in for the certificate manager library's persistence manager
 // (DD.CertificateManager.PersistenceManagement), outside code that cannot be had. It decrypts a
-// DTM's key file: AES-256-CBC under the SHA-256 of the driver's identifier, the 16-byte IV first.
+// DTM's key file: AES-256-CBC under the SHA-256 of the driver's identifier. A file holds a record for
+// each driver sharing it: the SHA-256 of that key, the 16-byte IV, the ciphertext's length (4 bytes,
+// big-endian) and the ciphertext.
 // Only the members the DTM calls are here.
 namespace DD.CertificateManager.PersistenceManagement
 {
     using System.IO;
+    using System.Linq;
     using System.Security.Cryptography;
     using System.Text;
 
     public class CertificatePersistenceManager : ICertificatePersistenceManager
     {
         private const int IV_LENGTH = 16;
+        private const int HASH_LENGTH = 32;
         private string identifier;
 
         /// <summary>Binds the manager to a driver's identifier and its folder; false when the folder is missing.</summary>
@@ -40,28 +44,38 @@ namespace DD.CertificateManager.PersistenceManagement
                 return null;
             }
             byte[] content = File.ReadAllBytes(keyFilePath);
-            if (content.Length <= IV_LENGTH)
-            {
-                return null;
-            }
             using (Aes aes = Aes.Create())
             using (SHA256 sha = SHA256.Create())
             {
                 aes.Key = sha.ComputeHash(Encoding.UTF8.GetBytes(this.identifier));
-                byte[] iv = new byte[IV_LENGTH];
-                System.Array.Copy(content, iv, IV_LENGTH);
-                aes.IV = iv;
-                try
+                byte[] keyHash = sha.ComputeHash(aes.Key);
+                // The records side by side: the SHA-256 of the key, the IV, the ciphertext's length and the ciphertext.
+                for (int at = 0; at + HASH_LENGTH + IV_LENGTH + 4 <= content.Length;)
                 {
-                    using (ICryptoTransform decryptor = aes.CreateDecryptor())
+                    int start = at + HASH_LENGTH + IV_LENGTH + 4;
+                    int length = (content[start - 4] << 24) | (content[start - 3] << 16) | (content[start - 2] << 8) | content[start - 1];
+                    if (length <= 0 || start + length > content.Length)
                     {
-                        return decryptor.TransformFinalBlock(content, IV_LENGTH, content.Length - IV_LENGTH);
+                        return null;
                     }
+                    if (keyHash.SequenceEqual(content.Skip(at).Take(HASH_LENGTH)))
+                    {
+                        aes.IV = content.Skip(at + HASH_LENGTH).Take(IV_LENGTH).ToArray();
+                        try
+                        {
+                            using (ICryptoTransform decryptor = aes.CreateDecryptor())
+                            {
+                                return decryptor.TransformFinalBlock(content, start, length);
+                            }
+                        }
+                        catch (CryptographicException)
+                        {
+                            return null;
+                        }
+                    }
+                    at = start + length;
                 }
-                catch (CryptographicException)
-                {
-                    return null;
-                }
+                return null;
             }
         }
     }

@@ -9,7 +9,6 @@ using ArchitectureLayer.SecureCommunication;
 using ATS48PlusDtm.Kernel;
 using AtsBasicDtm.Kernel;
 using CyberSecurityCodeSignVerifier;
-using DD.CertificateManager.PersistenceManagement;
 using DriveTransportServices.DriveTransportTypes;
 using Dtm.Tests.Parts;
 using RENLAVO.ProtMgr.Architecture;
@@ -58,7 +57,6 @@ namespace Dtm.Tests.Kernel
             /// <summary>The frame's channel set to the drive (which connects), behind the signature check, while the user answers the dialogs.</summary>
             public bool Connect(params Tuple<string, Action<Control>>[] answers)
             {
-                RegisterClientCertificate();
                 return Behind(() => (bool)AnswerInTurn(() => new object[] { Dtm.SetCommunication(new global::Frame.FrameCommunication("127.0.0.1", drive.Port)) }, answers)[0]);
             }
 
@@ -107,26 +105,20 @@ namespace Dtm.Tests.Kernel
                 }
             }
 
-            /// <summary>The client certificate registered by the test, where the kernel registers no certificate service (ATS48Plus).</summary>
-            public void RegisterClientCertificate()
-            {
-                if (Kernel.ServicesManager.SynchronousServiceRegistered("CertificateManagerService") || Kernel.ElementsProvider.ContainsElement("CalCryptographicInfo"))
-                    return;
-                Kernel.ElementsProvider.RegisterElement("CalCryptographicInfo",
-                    new CalCryptographicInfo(new CipherSuiteInfo(new byte[] { 0, 1 }, null), new BCertCertificateInfo(new byte[] { 7 }, new byte[] { 0x00, 0x35, 1, 2 })));
-            }
-
             /// <summary>For each CAL login dialog shown, the error of a refused login that it showed (null for none).</summary>
             public readonly List<string> ErrorShown = new List<string>();
 
-            /// <summary>The answers to the CAL login dialogs: the user ADMIN with each password in turn.</summary>
+            /// <summary>For each CAL login dialog shown, the user name it showed.</summary>
+            public readonly List<string> NameShown = new List<string>();
+
+            /// <summary>The answers to the CAL login dialogs: each password in turn, typed for the user name shown.</summary>
             public Tuple<string, Action<Control>>[] LoginAnswers(params string[] passwords)
             {
                 return passwords.Select(password => Tuple.Create<string, Action<Control>>("btnLogin", panel =>
                 {
                     ErrorShown.Add(panel.Controls.Find("pnIInvalidUsernameOrPwd", true).Single().Visible
                         ? Kernel.ElementsProvider.GetElement<LoginCredentialInfoCollection>("CALLoginCredentials").GetLoginCredentialInfo().ErrorDescription : null);
-                    Type(panel, "txtUserName", "ADMIN");
+                    NameShown.Add(panel.Controls.Find("txtUserName", true).Single().Text);
                     Type(panel, "txtPassword", password);
                 })).ToArray();
             }
@@ -137,13 +129,37 @@ namespace Dtm.Tests.Kernel
             }
         }
 
+        [Theory]
+        [InlineData(typeof(AtsBasicDtmKernel))]
+        [InlineData(typeof(ATS48PlusDtmKernel))]
+        public void GoingOnlineToADriveThatRequiresSecurity_AsksForThePasswordOfTheDrivesUser_AndAParameterReadGoesThroughTheSecuredSession(Type kernelType)
+        {
+            using (var online = new OnlineKernel(SecuredDrive, kernelType, Password))
+            {
+                Assert.Equal(new string[] { null }, online.ErrorShown);
+                Assert.Equal(new[] { "ADMIN" }, online.NameShown);
+                Assert.Equal(150u, online.ReadParameter());
+            }
+        }
+
         [Fact]
-        public void GoingOnlineToADriveThatRequiresSecurity_AsksForTheLogin_AndAParameterReadGoesThroughTheSecuredSession()
+        public void EscapeOnTheLoginDialog_ShowsTheCancelBox_AndTheConnectionIsRefused()
         {
             using (var online = new OnlineKernel(SecuredDrive, typeof(AtsBasicDtmKernel), Password))
             {
-                Assert.Equal(new string[] { null }, online.ErrorShown);
-                Assert.Equal(150u, online.ReadParameter());
+                online.Release();
+                string message = null;
+                Assert.False(online.Connect(
+                    Tuple.Create<string, Action<Control>>(null, panel =>
+                    {
+                        // Escape pressed in the password box (WM_KEYDOWN).
+                        Control box = panel.Controls.Find("txtPassword", true).Single();
+                        var escape = Message.Create(box.Handle, 0x100, (IntPtr)Keys.Escape, IntPtr.Zero);
+                        box.PreProcessMessage(ref escape);
+                    }),
+                    Tuple.Create<string, Action<Control>>("btnOK", panel => message = panel.Controls.Find("lblPasswordChangeMsg", true).Single().Text)));
+                Assert.Equal("Message Authentication", message);
+                Assert.Null(online.ReadParameter());
             }
         }
 
@@ -159,7 +175,7 @@ namespace Dtm.Tests.Kernel
 
         /// <summary>
         /// Answers the dialogs the call opens in turn, on whichever thread shows them: each step
-        /// fills the newest dialog's panel and clicks its button of that name.
+        /// fills the newest dialog's panel and clicks its button of that name (if it names one).
         /// </summary>
         private static object[] AnswerInTurn(Func<object[]> call, params Tuple<string, Action<Control>>[] steps)
         {
@@ -178,7 +194,8 @@ namespace Dtm.Tests.Kernel
                         form.Invoke((Action)(() =>
                         {
                             answer.Item2?.Invoke((Control)form.Panel);
-                            ((Button)((Control)form.Panel).Controls.Find(answer.Item1, true).Single()).PerformClick();
+                            if (answer.Item1 != null)
+                                ((Button)((Control)form.Panel).Controls.Find(answer.Item1, true).Single()).PerformClick();
                         }));
                     }
                 }) { IsBackground = true };

@@ -15,6 +15,7 @@ namespace CommonDtmPanels.SaveRestoreConfig
 
         public ConfigurationConfirmationBox()
         {
+            Size = new Size(400, 130);
             Controls.Add(message);
             Controls.Add(icon);
             message.BringToFront();

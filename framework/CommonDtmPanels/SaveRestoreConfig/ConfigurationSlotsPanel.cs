@@ -1,4 +1,5 @@
 using System;
+using System.Drawing;
 using System.Windows.Forms;
 using CommonDtmShared.CommonEnums;
 using GUILibraryInterfaces.DialogBox;
@@ -22,6 +23,7 @@ namespace CommonDtmPanels.SaveRestoreConfig
         protected ConfigurationSlotsPanel()
         {
             Result = new object[] { ModalResult.Cancel, false };
+            Size = new Size(300, 130);
             commandBar.buttonHelp.Visible = false;
             Controls.Add(configurations);
             Controls.Add(commandBar);

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Drawing;
 using System.Linq;
 using System.Windows.Forms;
 using CommonDtmShared.UnitCustomization;
@@ -23,6 +24,7 @@ namespace CommonDtmPanels.UnitCustomization
         public UnitCustomizationPanel()
         {
             Title = "Units";
+            Size = new Size(320, 130);
             Controls.Add(units);
             units.BringToFront();
         }

@@ -1,10 +1,14 @@
+using System;
 using System.Drawing;
 using System.Windows.Forms;
 using GUILibraryInterfaces.BaseClassContainer;
 
 namespace GUILibraryInterfaces.HMIControlForm
 {
-    /// <summary>The form a dialog box panel is shown in, sized to the panel, with or without border.</summary>
+    /// <summary>
+    /// The form a dialog box panel is shown in, with or without border: sized to the panel, and as
+    /// it shows, to what the panel's controls take as the panel laid them out.
+    /// </summary>
     public class DialogBoxForm : Form
     {
         public DialogBoxForm(PanelContainer panel, bool showBorder)
@@ -22,5 +26,27 @@ namespace GUILibraryInterfaces.HMIControlForm
         }
 
         public PanelContainer Panel { get; }
+
+        protected override void OnLoad(EventArgs e)
+        {
+            base.OnLoad(e);
+            Size needed = Needed(Panel);
+            ClientSize = new Size(Math.Max(ClientSize.Width, needed.Width), Math.Max(ClientSize.Height, needed.Height));
+        }
+
+        /// <summary>A control's size grown to the far right and bottom edges of the visible controls within it.</summary>
+        private static Size Needed(Control control)
+        {
+            Size size = control.Size, frame = control.Size - control.ClientSize;
+            foreach (Control child in control.Controls)
+            {
+                if (!child.Visible)
+                    continue;
+                Size inner = Needed(child);
+                size.Width = Math.Max(size.Width, child.Left + inner.Width + child.Margin.Right + frame.Width);
+                size.Height = Math.Max(size.Height, child.Top + inner.Height + child.Margin.Bottom + frame.Height);
+            }
+            return size;
+        }
     }
 }

@@ -1,3 +1,4 @@
+using System.Linq;
 using ArchitectureLayer.Architecture.ElementsProvider;
 using ArchitectureLayer.SecureCommunication;
 using ArchitectureLayer.Services;
@@ -7,6 +8,7 @@ using ParametersManager.Architecture;
 using ParametersManager.Valorizations;
 using ParametersManager.Valorizations.Attributes;
 using ParametersManager.Valorizations.Configurations;
+using ParametersManager.Valorizations.Parameters;
 using static QuaveFen.ModbusSecurityManager;
 
 namespace RENLAVO.SysDev.System.SecureCommunication
@@ -85,6 +87,10 @@ namespace RENLAVO.SysDev.System.SecureCommunication
                         // the dialog loop early.
                         LoginCredential.ErrorDescription = string.Empty;
 
+                        // The dialog shows the drive's login user, so the user types only the password.
+                        if (string.IsNullOrEmpty(LoginCredential.LoginId))
+                            LoginCredential.LoginId = DriveLoginId();
+
                         // Ask and insert actual login credentials
                         while (!LoginCredential.HasValidCredentials())
                         {
@@ -120,6 +126,15 @@ namespace RENLAVO.SysDev.System.SecureCommunication
             }
 
             return new object[] {result};
+        }
+
+        /// <summary>The login user of the drives' security policy (its LoginId); null when no drive holds one.</summary>
+        private string DriveLoginId()
+        {
+            return SystemDevice.SubDevices.Values
+                .SelectMany(device => device.ParametersManager?.GetModel("DeviceParameters")?.GetConfiguration("SecurityPolicyConfiguration")?.GetParameters() ?? Enumerable.Empty<IParameter>())
+                .OfType<CommonParameterTemplates.CALSecurityPolicyParameters>()
+                .Select(policy => policy.LoginID).FirstOrDefault(login => !string.IsNullOrEmpty(login));
         }
 
         /// <summary>

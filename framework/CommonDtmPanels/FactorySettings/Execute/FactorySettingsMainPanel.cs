@@ -1,3 +1,4 @@
+using System.Drawing;
 using System.Windows.Forms;
 using GUILibraryInterfaces.DialogBox;
 using GUILibraryInterfaces.UIPresenter;
@@ -21,6 +22,7 @@ namespace CommonDtmPanels.FactorySettings.Execute
 
         public FactorySettingsMainPanel()
         {
+            Size = new Size(300, 140);
             var choices = new FlowLayoutPanel { Dock = DockStyle.Fill, FlowDirection = FlowDirection.TopDown };
             choices.Controls.AddRange(new Control[] { checkBoxDriveConfiguration, checkBoxMotorControl, checkBoxCommOption });
             Controls.Add(choices);
