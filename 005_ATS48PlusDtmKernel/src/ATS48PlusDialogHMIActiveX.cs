@@ -270,4 +270,12 @@ namespace ATS48PlusDtm.Kernel
   public class ATS48PlusFileDialogHMIActiveX : HMIActiveX
   {
   }
+
+  [Guid("9EC4C817-39E8-403B-8033-B2E8858F7E7C")]
+  [ProgId("ATS480.RestartDeviceWarningDialog.ActiveX")]
+  [ComVisible(true)]
+  [ClassInterface(ClassInterfaceType.AutoDispatch)]
+  public class ATS48PlusRestartDeviceWarningDialogHMIActiveX : HMIActiveX
+  {
+  }
 }

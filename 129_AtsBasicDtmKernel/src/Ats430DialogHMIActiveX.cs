@@ -206,4 +206,12 @@ namespace AtsBasicDtm.Kernel
     public class Ats430FileDialogHMIActiveX : HMIActiveX
     {
     }
+
+    [Guid("F427AEB4-6C35-4E14-A574-B9B873B21D92")]
+    [ClassInterface(ClassInterfaceType.AutoDispatch)]
+    [ComVisible(true)]
+    [ProgId("ATS430.RestartDeviceWarningDialog.ActiveX")]
+    public class Ats430RestartDeviceWarningDialogHMIActiveX : HMIActiveX
+    {
+    }
 }

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using ATS48PlusDtm.Kernel;
 using CyberSecurityCodeSignVerifier;
@@ -42,6 +43,34 @@ namespace Dtm.Tests.Kernel
                 Assert.True(ConfigurationPackageTests.Invoke(frame, kernel, "Save backup", saved));
 
                 Assert.Equal(image, File.ReadAllBytes(saved));
+                File.Delete(saved);
+                kernel.PrepareToReleaseCommunication();
+                kernel.ReleaseCommunication();
+            }
+        }
+
+        [Fact]
+        public void RestoreBackup_Online_AfterYesToItsWarning_SendsTheChosenFileToTheDrivesBackupFile()
+        {
+            byte[] image = { 0x42, 0x4B, 0x49, 0x07, 0x08 };
+            using (var drive = new DriveProcess("<Drive><Object id='257' hex='0000000000000000'/><File path='/Backup/ConfigurationImage.bki' hex='00'/></Drive>"))
+            {
+                var frame = new global::Frame.Frame();
+                DtmWrapper kernel = FrameDataTests.DtmWithItsDrive(frame, new ATS48PlusDtmKernel());
+                string chosen = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".bki");
+                File.WriteAllBytes(chosen, image);
+                Assert.True(OnlineJobsTests.SetDevice(kernel, drive.Port));
+                Assert.True(frame.InvokeFunction(kernel, global::Frame.Frame.FindFunction(kernel, "Connect")));
+                var messages = new List<string>();
+
+                Assert.True(ConfigurationPackageTests.Invoke(frame, kernel, "Restore backup", chosen, messages));
+
+                // The warning, then the success message.
+                Assert.Equal(new[] { "Restore", "Restore Configuration" }, messages);
+                string saved = chosen + ".saved.bki";
+                Assert.True(ConfigurationPackageTests.Invoke(frame, kernel, "Save backup", saved));
+                Assert.Equal(image, File.ReadAllBytes(saved));
+                File.Delete(chosen);
                 File.Delete(saved);
                 kernel.PrepareToReleaseCommunication();
                 kernel.ReleaseCommunication();

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using System.Net.Sockets;
 using System.Windows.Forms;
@@ -22,6 +23,9 @@ namespace Dtm.Tests.Kernel
     {
         private const ushort CommandRegister = 9001;
         private const ushort StateRegister = 3400;
+
+        private readonly global::Frame.Frame frame = new global::Frame.Frame();
+        private readonly ATS48PlusDtmKernel kernel = new ATS48PlusDtmKernel();
 
         public CommandPanelCommandsTests()
         {
@@ -62,12 +66,10 @@ namespace Dtm.Tests.Kernel
         /// With the command panel shown, online to a drive in the state RDY, takes the control in the
         /// activate zone and hands the zones and the drive to the check once Run is offered.
         /// </summary>
-        private static void WithControlTaken(Action<Control[], DriveProcess> check)
+        private void WithControlTaken(Action<Control[], DriveProcess> check)
         {
             using (var drive = new DriveProcess("<Drive><Register address='3400' value='2'/><Command register='9001'/></Drive>"))
             {
-                var frame = new global::Frame.Frame();
-                var kernel = new ATS48PlusDtmKernel();
                 WithZones(kernel, zones =>
                 {
                     Assert.True(OnlineJobsTests.SetDevice(kernel, drive.Port));
@@ -112,6 +114,20 @@ namespace Dtm.Tests.Kernel
                 ConversionDialogsTests.Answer(() => { Button(zones, "btnInactive").PerformClick(); return null; }, "buttonOk", panel => screen = panel);
                 Assert.IsType<ControlPanelDisableDangerScreen>(screen);
                 Assert.True(Eventually(() => !zones.OfType<ATVRunZone>().Single().Enabled));
+            });
+        }
+
+        [Fact]
+        public void Online_WithControlTaken_DisconnectIsRefusedWithTheCodesMessage()
+        {
+            WithControlTaken((zones, drive) =>
+            {
+                var titles = new HashSet<string>();
+
+                Assert.False(OnlineJobsTests.Answering(() => frame.InvokeFunction(kernel, global::Frame.Frame.FindFunction(kernel, "Disconnect")), titles));
+
+                Assert.Equal(new[] { "Disconnection refused" }, titles);
+                Assert.True(Button(zones, "btnRun").Enabled);
             });
         }
     }

@@ -42,9 +42,9 @@ namespace Dtm.Tests.Kernel
 
         /// <summary>
         /// Runs the call while the user acknowledges each dialog and message box it opens (OK, Yes),
-        /// on the thread that shows it (the transfers show theirs from their own thread).
+        /// on the thread that shows it (the transfers show theirs from their own thread); each title answered goes to the titles given.
         /// </summary>
-        internal static T Answering<T>(Func<T> call)
+        internal static T Answering<T>(Func<T> call, ICollection<string> titles = null)
         {
             using (new System.Threading.Timer(state =>
             {
@@ -55,6 +55,7 @@ namespace Dtm.Tests.Kernel
                         ?? Buttons(form).FirstOrDefault(b => b.Text.Replace("&", string.Empty) == "OK" || b.Text.Replace("&", string.Empty) == "Yes");
                     if (ok != null && form.IsHandleCreated && form.Visible)
                     {
+                        titles?.Add(form.Text);
                         form.BeginInvoke(new Action(ok.PerformClick));
                     }
                 }
@@ -136,7 +137,7 @@ namespace Dtm.Tests.Kernel
 
                 Assert.True(frame.InvokeFunction(kernel, global::Frame.Frame.FindFunction(kernel, "Connect")));
 
-                Assert.Equal("1", ConnexionStatus(kernel));
+                Assert.Equal("ONLINE", ConnexionStatus(kernel));
                 Assert.Equal("SYNCING", Environment(kernel, "PRM#DtmSynchronized|ATB#value").AsString());
                 Assert.Equal("YES", Environment(kernel, "PRM#Synchronized|ATB#value").AsString());
                 Assert.True(KernelOf(kernel).ServicesManager.IsRunning("StatesSynchro"));
@@ -156,7 +157,7 @@ namespace Dtm.Tests.Kernel
 
                 Assert.True(Answering(() => frame.RunOnline(kernel, Device(drive, "connect"))));
 
-                Assert.True(Eventually(() => !KernelOf(kernel).ServicesManager.IsRunning("StatesSynchro") && ConnexionStatus(kernel) == "0"),
+                Assert.True(Eventually(() => !KernelOf(kernel).ServicesManager.IsRunning("StatesSynchro") && ConnexionStatus(kernel) == "OFFLINE"),
                     "StatesSynchro running " + KernelOf(kernel).ServicesManager.IsRunning("StatesSynchro") + ", connexion status " + ConnexionStatus(kernel) + ", monitoring running " + KernelOf(kernel).ServicesManager.IsRunning("Monitoring") + ", presence " + KernelOf(kernel).ServicesManager.IsRunning("CheckForDrivePresence"));
                 Assert.Equal("NOCON", Environment(kernel, "PRM#DtmSynchronized|ATB#value").AsString());
             }
@@ -182,7 +183,7 @@ namespace Dtm.Tests.Kernel
 
                 Assert.True(frame.InvokeFunction(kernel, global::Frame.Frame.FindFunction(kernel, "Disconnect")));
 
-                Assert.True(Eventually(() => !KernelOf(kernel).ServicesManager.IsRunning("StatesSynchro") && ConnexionStatus(kernel) == "0"));
+                Assert.True(Eventually(() => !KernelOf(kernel).ServicesManager.IsRunning("StatesSynchro") && ConnexionStatus(kernel) == "OFFLINE"));
                 Assert.Equal("NOCON", Environment(kernel, "PRM#DtmSynchronized|ATB#value").AsString());
                 Assert.False(DisconnectEnabled(kernel));
                 kernel.PrepareToReleaseCommunication();
@@ -316,6 +317,34 @@ namespace Dtm.Tests.Kernel
                 Assert.True(Answering(() => frame.RunOnline(kernel, options)));
 
                 Assert.Equal(2, ReadRegister(drive, address));
+            }
+        }
+
+        /// <summary>
+        /// Reboot the device asks on its warning (RestartDeviceWarningDialog): No writes nothing, Yes
+        /// writes the restart value to the drive's restart parameter (MODE on ATS48Plus, RP on AtsBasic, both at 3012).
+        /// </summary>
+        [Theory]
+        [InlineData(typeof(ATS48PlusDtmKernel), 21072)]
+        [InlineData(typeof(AtsBasicDtmKernel), 1)]
+        public void RebootTheDevice_Online_AfterNoWritesNothing_AfterYesWritesTheRestartValue(Type kernelType, int restart)
+        {
+            // 8504 (two words): the drive's configuration counter, which the drives' parameter write sets with its values.
+            using (var drive = Drive("<Register address='3012' value='0'/><Register address='8504' value='0'/><Register address='8505' value='0'/>"))
+            {
+                DtmWrapper kernel = DtmWithItsDrive(kernelType);
+                Connected(kernel, drive);
+
+                Assert.True(DeviceFunctionDialogsTests.Invoked(frame, kernel, "Reboot the device", panel => DeviceFunctionDialogsTests.Click(panel, "buttonCancel")));
+                Assert.Equal(0, ReadRegister(drive, 3012));
+                Assert.True(DeviceFunctionDialogsTests.Invoked(frame, kernel, "Reboot the device", panel =>
+                {
+                    Assert.IsType<CommonDtmPanels.DeviceReboot.RestartDeviceWarningDialog>(panel);
+                    DeviceFunctionDialogsTests.Click(panel, "buttonOK");
+                }));
+                Assert.Equal(restart, ReadRegister(drive, 3012));
+                kernel.PrepareToReleaseCommunication();
+                kernel.ReleaseCommunication();
             }
         }
 

@@ -46,7 +46,8 @@ using System.Collections.Generic;
             // Addresses must be known before the first step, since every read in DoOneStep uses
             // them.
             ReadVgpAndVfdData();
-            
+            // One check a second, as the part's other monitoring loops pace theirs.
+            ChangeWaitTime(1000);
             return true;
                                   }
 
