@@ -137,6 +137,8 @@ namespace ControlPanelBusinessPresenter.ATVZones
             switch (infoId)
             {
                 case IS_CONNECTED_STATUS:
+                    // The zone asks as it starts: it is offered at once when the DTM is already online.
+                    NotifyOnlineStateChanged(online);
                     result.Value = isConnected?.value == bool.TrueString;
                     break;
                 case SERVICE_BACKGROUND_RUN:
@@ -152,7 +154,7 @@ namespace ControlPanelBusinessPresenter.ATVZones
         /// <summary>The zone is offered while the DTM is online.</summary>
         public void NotifyOnlineStateChanged(object sender)
         {
-            SendInfoToHMI(ENABLED_ZONE, online.value == Online);
+            SendInfoToHMI(ENABLED_ZONE, online?.value == Online);
         }
 
         public void NotifyConnectedStateChanged(object sender)

@@ -90,6 +90,12 @@ namespace ControlPanelBusinessPresenter.ATVZones
             return true;
         }
 
+        /// <summary>UPDATE_STATUS answers the current status label, which the zone shows as it starts.</summary>
+        protected override KernelInterfaces.Techno.UiResponseMessage GetInfoIdValue(string infoId)
+        {
+            return new UIMessagesLibrary.UISpecificMessages.GetInfoRsp(panelId) { InfoId = infoId, Value = infoId == UPDATE_STATUS ? statusLabel?.value : null };
+        }
+
         public void NotifyCurrentStatusStateChanged(object sender)
         {
             // The handler reads statusLabel without a null check, so a main-label change throws if

@@ -59,8 +59,9 @@ namespace Dtm.Tests.Kernel
         }
 
         /// <summary>
-        /// With the command panel shown, online to a drive in the state RDY, takes the control in the
-        /// activate zone and hands the zones and the drive to the check once Run is offered.
+        /// Online to a drive in the state RDY before the device view shows the command panel (a host's
+        /// order), takes the control in the activate zone and hands the zones and the drive to the
+        /// check once Run is offered.
         /// </summary>
         private static void WithControlTaken(Action<Control[], DriveProcess> check)
         {
@@ -70,8 +71,6 @@ namespace Dtm.Tests.Kernel
                 var kernel = new ATS48PlusDtmKernel();
                 WithZones(kernel, zones =>
                 {
-                    Assert.True(OnlineJobsTests.SetDevice(kernel, drive.Port));
-                    Assert.True(frame.InvokeFunction(kernel, global::Frame.Frame.FindFunction(kernel, "Connect")));
                     Control state = zones.OfType<ATVStateZone>().Single().Controls.Find("lblStatus", true).Single();
                     Control activateZone = zones.OfType<ATVActivateZone>().Single();
                     Assert.True(Eventually(() => state.Text == "RDY" && activateZone.Enabled), state.Text);
@@ -82,7 +81,11 @@ namespace Dtm.Tests.Kernel
                     check(zones, drive);
                     kernel.PrepareToReleaseCommunication();
                     kernel.ReleaseCommunication();
-                }, frame);
+                }, frame, () =>
+                {
+                    Assert.True(OnlineJobsTests.SetDevice(kernel, drive.Port));
+                    Assert.True(frame.InvokeFunction(kernel, global::Frame.Frame.FindFunction(kernel, "Connect")));
+                });
             }
         }
 

@@ -18,11 +18,12 @@ namespace Dtm.Tests.Kernel
     [Collection("TechnoLayer.config.xml")]
     public class CommandPanelZonesTests
     {
-        /// <summary>Opens the device view with the command panel shown and hands its zones to the check.</summary>
-        internal static void WithZones(DtmWrapper kernel, Action<Control[]> check, global::Frame.Frame frame = null)
+        /// <summary>Opens the device view (after goOnline, if given) with the command panel shown and hands its zones to the check.</summary>
+        internal static void WithZones(DtmWrapper kernel, Action<Control[]> check, global::Frame.Frame frame = null, Action goOnline = null)
         {
             frame = frame ?? new global::Frame.Frame();
             FrameDataTests.DtmWithItsDrive(frame, kernel);
+            goOnline?.Invoke();
             using (Form form = new Form())
             using (HMIActiveX control = frame.OpenFunction(kernel, "Device view"))
             {
