@@ -335,7 +335,7 @@ namespace Drive
                     break;
                 case 0x08:
                     reply.Add(session);
-                    reply.Add(0);
+                    reply.Add(1);
                     break;
                 case 0x0D:
                     break;

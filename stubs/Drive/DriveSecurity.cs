@@ -5,7 +5,7 @@
 // 1, as a drive without security.
 //   <Security enabled="1" withPassword="0x3E" withoutPassword="0" passwordRules="000000000008">
 //     <Channel uid="1" slot="1" model="ATS430" protocol="ModbusTCP" />   (the channels listed)
-//     <User login="ADMIN" password="..." role="255" flags="0" />       (role 0 root, 255 admin)
+//     <User login="ADMIN" password="..." role="255" flags="0" />       (role 0 root, 255 admin; flags 2: default password)
 //   </Security>
 // enabled: the channel policy (1: a secured session is required). withPassword / withoutPassword:
 // the masks of the client (CET) ids allowed with and without a password (bit n for id n, the id

@@ -131,6 +131,18 @@ namespace Dtm.Tests.Kernel
                 })).ToArray();
             }
 
+            /// <summary>The dialogs handed to Shown, and their texts and buttons that did not show whole within their window.</summary>
+            public readonly List<string> Dialogs = new List<string>(), OffWindow = new List<string>();
+
+            /// <summary>Notes the dialog, and its shown buttons, labels and text boxes that are not whole within its window, where a user can't click or read them.</summary>
+            public void Shown(Control panel)
+            {
+                Dialogs.Add(panel.Name);
+                IEnumerable<Control> shown(Control parent) => parent.Controls.Cast<Control>().Where(c => c.Visible).SelectMany(c => new[] { c }.Concat(shown(c)));
+                bool within(Control c) => c is Form || (c.Width > 0 && c.Height > 0 && c.Parent.ClientRectangle.Contains(c.Bounds) && within(c.Parent));
+                OffWindow.AddRange(shown(panel).Where(c => (c is ButtonBase || c is Label || c is TextBoxBase) && !within(c)).Select(c => panel.Name + "." + c.Name));
+            }
+
             public void Dispose()
             {
                 drive.Dispose();
@@ -241,14 +253,50 @@ namespace Dtm.Tests.Kernel
         private static void ChangePassword(OnlineKernel online)
         {
             object[] changed = AnswerInTurn(() => new object[] { OnlineKernel.Behind(() => online.Frame.InvokeFunction(online.Dtm, global::Frame.Frame.FindFunction(online.Dtm, "Change password"))) },
+                ChangePasswordAnswers(online));
+            Assert.Equal(true, changed[0]);
+            Assert.Equal(new[] { "CALPasswordChangeConfirmation" }, online.Dialogs);
+            Assert.Empty(online.OffWindow);
+        }
+
+        /// <summary>The answers to the password dialogs: the passwords typed, then OK on the confirmation.</summary>
+        private static Tuple<string, Action<Control>>[] ChangePasswordAnswers(OnlineKernel online)
+        {
+            return new[]
+            {
                 Tuple.Create<string, Action<Control>>("btnChangePassword", panel =>
                 {
                     Type(panel, "txtCurrentPassword", Password);
                     Type(panel, "txtNewPassword", "N3w!password");
                     Type(panel, "txtConfirmPassword", "N3w!password");
                 }),
-                Tuple.Create<string, Action<Control>>("btnOK", null));
-            Assert.Equal(true, changed[0]);
+                Tuple.Create<string, Action<Control>>("btnOK", online.Shown)
+            };
+        }
+
+        /// <summary>The confirmation shows once the drive has taken the new password.</summary>
+        [Fact]
+        public void DefaultPassword_AtLogin_WarnsOnItsDialog_WhoseChangePasswordChangesIt()
+        {
+            using (var online = new OnlineKernel(SecuredDrive.Replace("role='255'", "role='255' flags='2'"), typeof(AtsBasicDtmKernel)))
+            {
+                Assert.True(online.Connect(new[] { Tuple.Create<string, Action<Control>>("buttonOk", null) }.Concat(online.LoginAnswers(Password))
+                    .Concat(new[] { Tuple.Create<string, Action<Control>>("btnChangePassword", online.Shown) }).Concat(ChangePasswordAnswers(online)).ToArray()));
+                Assert.Equal(new[] { "DefaultPasswordChangeWarning", "CALPasswordChangeConfirmation" }, online.Dialogs);
+                Assert.Empty(online.OffWindow);
+            }
+        }
+
+        [Fact]
+        public void DriveThatAllowsNoConnectionOfThisClient_SaysSoOnItsDialog_AndStaysOffline()
+        {
+            using (var online = new OnlineKernel(SecuredDrive.Replace("withPassword='0x3E'", "withPassword='0'"), typeof(AtsBasicDtmKernel)))
+            {
+                Assert.False(online.Connect(Tuple.Create<string, Action<Control>>("buttonOk", null), Tuple.Create<string, Action<Control>>("btnOk", online.Shown)));
+                Assert.Equal(new[] { "ProfinetChannelPolicyChangeDialog" }, online.Dialogs);
+                Assert.Empty(online.OffWindow);
+                Assert.Null(online.ReadParameter());
+            }
         }
 
         [Fact]

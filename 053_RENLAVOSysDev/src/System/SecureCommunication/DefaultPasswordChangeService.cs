@@ -103,11 +103,11 @@ namespace RENLAVO.SysDev.System.SecureCommunication
                                     // dialog that never returns a result blocks here.
                                     if (dialogResult != null)
                                     {
-                                        result = (DialogBoxResult) dialogResult[0] == DialogBoxResult.OK;
+                                        result = (DialogBoxResult) dialogResult[0] == DialogBoxResult.Yes;
 
                                         isDialogDisplayed = true;
 
-                                        // Declining leads to the safety dialog; only OK there ends
+                                        // Declining leads to the safety dialog; only Yes there ends
                                         // the loop, any other answer shows the reset prompt again.
                                         if (!result)
                                         {
@@ -115,7 +115,7 @@ namespace RENLAVO.SysDev.System.SecureCommunication
 
                                             if (resultDialogBox != null)
                                             {
-                                                isDialogDisplayed = (DialogBoxResult) resultDialogBox[0] == DialogBoxResult.OK;
+                                                isDialogDisplayed = (DialogBoxResult) resultDialogBox[0] == DialogBoxResult.Yes;
                                             }
                                         }
                                     }
