@@ -5,9 +5,12 @@ using System.Net.Sockets;
 using System.Windows.Forms;
 using ATS48PlusDtm.Kernel;
 using CyberSecurityCodeSignVerifier;
+using DeviceView;
 using DeviceView.ControlPanel.ATVZones;
 using Dtm.Tests.Parts;
 using GUIDeviceLibrary.SafetyPopup;
+using GUILibraryInterfaces.BaseClassContainer;
+using TechnologicalKernel.Functions;
 using Xunit;
 using static Dtm.Tests.Kernel.CommandPanelZonesTests;
 
@@ -16,7 +19,7 @@ namespace Dtm.Tests.Kernel
     /// <summary>
     /// The command panel's commands, as a user gives them with the panel shown, online to the drive
     /// stand-in behind the signature check that the test sets: the activate zone takes the control
-    /// of the drive, then Run and Stop reach the drive's command register.
+    /// of the drive, then Run and Stop reach the drive's command register (through the frame's start).
     /// </summary>
     [Collection("TechnoLayer.config.xml")]
     public sealed class CommandPanelCommandsTests : IDisposable
@@ -62,24 +65,32 @@ namespace Dtm.Tests.Kernel
             return (Button)zones.SelectMany(zone => zone.Controls.Find(name, true)).Single();
         }
 
+        /// <summary>A drive in the state RDY whose command register is 9001.</summary>
+        private static DriveProcess Drive() => new DriveProcess("<Drive><Register address='3400' value='2'/><Command register='9001'/></Drive>");
+
+        /// <summary>The zones show the drive's state RDY and offer the control; the user takes it in the activate zone, and Run is offered.</summary>
+        private static void TakeControl(Control[] zones)
+        {
+            Control state = zones.OfType<ATVStateZone>().Single().Controls.Find("lblStatus", true).Single();
+            Control activateZone = zones.OfType<ATVActivateZone>().Single();
+            Assert.True(Eventually(() => state.Text == "RDY" && activateZone.Enabled), state.Text);
+
+            Button(zones, "btnActive").PerformClick();
+            Button run = Button(zones, "btnRun");
+            Assert.True(Eventually(() => run.Enabled && run.Parent.Enabled));
+        }
+
         /// <summary>
-        /// Online to a drive in the state RDY before the device view shows the command panel (a host's
-        /// order), takes the control in the activate zone and hands the zones and the drive to the
-        /// check once Run is offered.
+        /// Online to the drive before the device view shows the command panel (a host's order), takes
+        /// the control in the activate zone and hands the zones and the drive to the check once Run is offered.
         /// </summary>
         private void WithControlTaken(Action<Control[], DriveProcess> check)
         {
-            using (var drive = new DriveProcess("<Drive><Register address='3400' value='2'/><Command register='9001'/></Drive>"))
+            using (var drive = Drive())
             {
                 WithZones(kernel, zones =>
                 {
-                    Control state = zones.OfType<ATVStateZone>().Single().Controls.Find("lblStatus", true).Single();
-                    Control activateZone = zones.OfType<ATVActivateZone>().Single();
-                    Assert.True(Eventually(() => state.Text == "RDY" && activateZone.Enabled), state.Text);
-
-                    Button(zones, "btnActive").PerformClick();
-                    Button run = Button(zones, "btnRun");
-                    Assert.True(Eventually(() => run.Enabled && run.Parent.Enabled));
+                    TakeControl(zones);
                     check(zones, drive);
                     kernel.PrepareToReleaseCommunication();
                     kernel.ReleaseCommunication();
@@ -91,21 +102,56 @@ namespace Dtm.Tests.Kernel
             }
         }
 
+        /// <summary>
+        /// The frame as a user runs it, with the drive.bag that its Edit topology saved: --device, --online connect and
+        /// --function "Command panel". In the window the user takes the control, clicks Run, then Stop once the motor
+        /// runs, and closes the window; the frame then releases the communication.
+        /// </summary>
         [Fact]
-        public void Online_WithControlTaken_RunAndStopWriteTheirCommandsToTheDrivesCommandRegister()
+        public void FramesCommandPanelOnline_WithControlTaken_RunAndStopWriteTheirCommandsToTheDrivesCommandRegister()
         {
-            WithControlTaken((zones, drive) =>
+            string bag = System.IO.Path.GetTempFileName();
+            EditTopologyTests.SavedByTheFrame(typeof(ATS48PlusDtmKernel), bag);
+            Exception failure = null;
+            bool stopped = false;
+            using (var drive = Drive())
+            using (var user = new Timer { Interval = 100 })
             {
-                Button(zones, "btnRun").PerformClick();
-                Assert.True(Eventually(() => Register(drive, CommandRegister) == 1));
+                user.Tick += (sender, e) =>
+                {
+                    HMIActiveX view = Application.OpenForms.Cast<Form>().SelectMany(form => form.Controls.OfType<HMIActiveX>()).FirstOrDefault(control => control.Screen is DeviceViewPanel);
+                    ReferencedPanelContainer commandPanel = view == null ? null : DeviceViewTests.Area(view.Screen, DeviceViewPanel.CommandPanelId);
+                    if (commandPanel?.Visible != true)
+                        return;
+                    user.Stop();
+                    try
+                    {
+                        Control[] zones = Zones(commandPanel);
+                        TakeControl(zones);
+                        Button(zones, "btnRun").PerformClick();
+                        Assert.True(Eventually(() => Register(drive, CommandRegister) == 1));
 
-                // The motor accelerates: the drive's state shows it, and Stop is offered.
-                Modbus(drive, 0x06, StateRegister >> 8, StateRegister & 0xFF, 0, 5);
-                Button stop = Button(zones, "btnStop");
-                Assert.True(Eventually(() => stop.Enabled));
-                stop.PerformClick();
-                Assert.True(Eventually(() => Register(drive, CommandRegister) == 0));
-            });
+                        // The motor accelerates: the drive's state shows it, and Stop is offered.
+                        Modbus(drive, 0x06, StateRegister >> 8, StateRegister & 0xFF, 0, 5);
+                        Button stop = Button(zones, "btnStop");
+                        Assert.True(Eventually(() => stop.Enabled));
+                        stop.PerformClick();
+                        stopped = Eventually(() => Register(drive, CommandRegister) == 0);
+                    }
+                    catch (Exception exception)
+                    {
+                        failure = exception;
+                    }
+                    view.FindForm().Close();
+                };
+                user.Start();
+
+                Assert.Equal(0, OnlineJobsTests.Answering(() => global::Frame.Frame.Main(new[] { "ATS48PlusDtmKernel", "--seconds", "0", "--load", bag, "--device", "127.0.0.1:" + drive.Port, "--online", "connect", "--function", "Command panel" })));
+            }
+            System.IO.File.Delete(bag);
+            if (failure != null)
+                throw failure;
+            Assert.True(stopped);
         }
 
         [Fact]

@@ -37,10 +37,13 @@ namespace Dtm.Tests.Kernel
                     System.Threading.Thread.Sleep(50);
                 }
                 Assert.True(commandPanel.Visible);
-                CommandPanel panel = Assert.IsType<CommandPanel>(commandPanel.Controls.Cast<Control>().Single());
-                check(panel.Controls.OfType<ReferencedPanelContainer>().Reverse().Select(zone => zone.Controls.Cast<Control>().Single()).ToArray());
+                check(Zones(commandPanel));
             }
         }
+
+        /// <summary>The zones of the device view's command panel area, from top to bottom.</summary>
+        internal static Control[] Zones(ReferencedPanelContainer commandPanel) =>
+            Assert.IsType<CommandPanel>(commandPanel.Controls.Cast<Control>().Single()).Controls.OfType<ReferencedPanelContainer>().Reverse().Select(zone => zone.Controls.Cast<Control>().Single()).ToArray();
 
         [Theory]
         [InlineData(typeof(ATS48PlusDtm.Kernel.ATS48PlusDtmKernel), new[] { typeof(ATVStateZone), typeof(ATVActivateZone), typeof(ATVRunZone) })]

@@ -106,12 +106,12 @@ namespace Dtm.Tests.Kernel
             return kernel;
         }
 
-        /// <summary>The drive stand-in in a state that lets the DTM go online, with R1 (3201) and its factory settings mode (CGTY, 8003).</summary>
+        /// <summary>The drive stand-in in a state that lets the DTM go online, with R1 (3201), its configuration save (SCS, 8001) and its factory settings mode (CGTY, 8003).</summary>
         private static DriveProcess Drive(int factorySettingsMode) =>
-            new DriveProcess("<Drive><Object id='257' hex='0000000000000000'/><Register address='3201' value='0'/><Register address='8003' value='" + factorySettingsMode + "'/></Drive>");
+            new DriveProcess("<Drive><Object id='257' hex='0000000000000000'/><Register address='3201' value='0'/><Register address='8001' value='0'/><Register address='8003' value='" + factorySettingsMode + "'/></Drive>");
 
         [Fact]
-        public void SaveAndRestoreConfiguration_OfflineAreRefused_OnlineOpenTheirScreens_ACancelledOneChangingNothing_AndRestoreWritesTheSavedValueToTheDrive()
+        public void SaveAndRestoreConfiguration_OfflineAreRefused_OnlineOpenTheirScreens_ACancelledOneChangingNothing_SaveHasTheDriveSaveIt_AndRestoreWritesTheSavedValueToTheDrive()
         {
             CyberSecuritySignVerifier.AcceptedByTest = true;
             try
@@ -125,8 +125,10 @@ namespace Dtm.Tests.Kernel
                     Action<Control> second = panel => ((ListBox)panel.Controls.Find("configurations", true).Single()).SelectedIndex = 1;
                     Assert.False(Invoked(frame, kernel, "Save configuration", panel => { second(panel); Click(panel, "buttonCancel"); }));
                     Assert.False(saved.AsBoolean());
+                    Assert.Equal(0, OnlineJobsTests.ReadRegister(drive, 8001));
                     Assert.True(Invoked(frame, kernel, "Save configuration", panel => { second(panel); Click(panel, "buttonOK"); }));
                     Assert.True(saved.AsBoolean());
+                    Assert.Equal(3, OnlineJobsTests.ReadRegister(drive, 8001));
 
                     Assert.True(DriveParameter(kernel, "R1").ChangeFromString(this, "1", true));
                     Assert.False(Invoked(frame, kernel, "Restore configuration", panel => { second(panel); Click(panel, "buttonCancel"); }));

@@ -192,6 +192,20 @@ namespace Dtm.Tests.Kernel
         public void FramesEditTopologyWithSave_ReferenceAndOk_SavesTheDriveAndItsReference(Type kernelType)
         {
             string bag = System.IO.Path.GetTempFileName(), documentation = System.IO.Path.GetTempFileName();
+            string reference = SavedByTheFrame(kernelType, bag);
+
+            DtmWrapper loaded = (DtmWrapper)Activator.CreateInstance(kernelType);
+            Assert.NotNull(new global::Frame.Frame().LoadDtm(loaded, global::Frame.FilePropertyBag.LoadFrom(bag)));
+            Assert.NotNull(DriveParameters(loaded));
+            Assert.True(global::Frame.Frame.WriteDocumentation(loaded, documentation));
+            Assert.Contains("value=\"" + reference + "\"", System.IO.File.ReadAllText(documentation));
+            System.IO.File.Delete(bag);
+            System.IO.File.Delete(documentation);
+        }
+
+        /// <summary>The frame run with --function "Edit topology" --save to the bag, as the README makes drive.bag: the user chooses the first reference, clicks OK and closes the window; returns the reference.</summary>
+        internal static string SavedByTheFrame(Type kernelType, string bag)
+        {
             string reference = null;
             using (var user = new Timer { Interval = 100 })
             {
@@ -208,14 +222,7 @@ namespace Dtm.Tests.Kernel
                 user.Start();
                 Assert.Equal(0, global::Frame.Frame.Main(new[] { kernelType.Name, "--seconds", "0", "--function", "Edit topology", "--save", bag }));
             }
-
-            DtmWrapper loaded = (DtmWrapper)Activator.CreateInstance(kernelType);
-            Assert.NotNull(new global::Frame.Frame().LoadDtm(loaded, global::Frame.FilePropertyBag.LoadFrom(bag)));
-            Assert.NotNull(DriveParameters(loaded));
-            Assert.True(global::Frame.Frame.WriteDocumentation(loaded, documentation));
-            Assert.Contains("value=\"" + reference + "\"", System.IO.File.ReadAllText(documentation));
-            System.IO.File.Delete(bag);
-            System.IO.File.Delete(documentation);
+            return reference;
         }
 
         [Theory]

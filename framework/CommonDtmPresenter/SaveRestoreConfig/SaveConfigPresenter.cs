@@ -1,5 +1,3 @@
-using CommonDtmShared;
-using CommonParametersManager;
 using GUILibraryInterfaces.UIPresenter;
 using KernelInterfaces.Techno;
 using RENLAVO.SysDev.Architecture;
@@ -10,15 +8,16 @@ namespace CommonDtmPresenter.SaveRestoreConfig
     /// <summary>
     /// The business side of the save configuration dialog ("SaveConfigurationScreen"): the user
     /// picks where the drive's configuration is kept (PerformAction "SaveConfiguration", argument:
-    /// the attribute that holds it, a customer configuration such as "CusConf1Value"); the active
-    /// values are copied there and the device state of that configuration is set. The result is
-    /// true once saved.
+    /// the attribute that holds it, a customer configuration such as "CusConf1Value"); the drive's
+    /// save service saves it (online in the drive too), copying the active values there and setting
+    /// the device state of that configuration. The result is true once saved.
     /// </summary>
     public class SaveConfigPresenter : PSDialogBoxGenericPresenter
     {
         public const string SaveConfigurationAction = "SaveConfiguration";
 
         private const string DeviceBrickPath = "#DEV#Drive#DeviceModule.DD.Device";
+        private const string SaveServiceId = "ConfigurationSaveService";
 
         /// <summary>The drive's device; null when the drive module is not loaded.</summary>
         private DeviceBrick _deviceBrick;
@@ -37,13 +36,12 @@ namespace CommonDtmPresenter.SaveRestoreConfig
             return base.TreatCurrentRequest(request);
         }
 
+        /// <summary>Runs the drive's save service (094's ConfigurationSaveService): online it has the drive save to that configuration, then copies it in the model.</summary>
         private bool Save(string targetConfiguration)
         {
-            if (string.IsNullOrEmpty(targetConfiguration) || !(_deviceBrick?.ParametersManager is IDtmParametersManagerPort port))
-                return false;
-            port.CopyConfiguration(targetConfiguration);
-            new DriveFunctionsUtility().UpdateDeviceStateParamOffline(_deviceBrick, targetConfiguration);
-            return true;
+            object[] saved = string.IsNullOrEmpty(targetConfiguration) || _deviceBrick?.SynchronousServiceExists(SaveServiceId) != true ? null
+                : _deviceBrick.ExecuteSynchronousDeviceService(SaveServiceId, targetConfiguration);
+            return saved != null && saved.Length > 0 && saved[0] is bool done && done;
         }
     }
 }
