@@ -158,9 +158,9 @@ namespace Dtm.Tests.Kernel
 
                 Assert.True(Answering(() => frame.RunOnline(kernel, Device(drive, "connect"))));
 
-                Assert.True(Eventually(() => !KernelOf(kernel).ServicesManager.IsRunning("StatesSynchro") && ConnexionStatus(kernel) == "OFFLINE"),
-                    "StatesSynchro running " + KernelOf(kernel).ServicesManager.IsRunning("StatesSynchro") + ", connexion status " + ConnexionStatus(kernel) + ", monitoring running " + KernelOf(kernel).ServicesManager.IsRunning("Monitoring") + ", presence " + KernelOf(kernel).ServicesManager.IsRunning("CheckForDrivePresence"));
-                Assert.Equal("NOCON", Environment(kernel, "PRM#DtmSynchronized|ATB#value").AsString());
+                // The connected mode's end (NOCON) comes once all its loops have stopped, after the connection's status.
+                Assert.True(Eventually(() => !KernelOf(kernel).ServicesManager.IsRunning("StatesSynchro") && ConnexionStatus(kernel) == "OFFLINE" && Environment(kernel, "PRM#DtmSynchronized|ATB#value").AsString() == "NOCON"),
+                    "StatesSynchro running " + KernelOf(kernel).ServicesManager.IsRunning("StatesSynchro") + ", connexion status " + ConnexionStatus(kernel) + ", synchronized " + Environment(kernel, "PRM#DtmSynchronized|ATB#value").AsString() + ", monitoring running " + KernelOf(kernel).ServicesManager.IsRunning("Monitoring") + ", presence " + KernelOf(kernel).ServicesManager.IsRunning("CheckForDrivePresence"));
             }
         }
 
@@ -184,8 +184,7 @@ namespace Dtm.Tests.Kernel
 
                 Assert.True(frame.InvokeFunction(kernel, global::Frame.Frame.FindFunction(kernel, "Disconnect")));
 
-                Assert.True(Eventually(() => !KernelOf(kernel).ServicesManager.IsRunning("StatesSynchro") && ConnexionStatus(kernel) == "OFFLINE"));
-                Assert.Equal("NOCON", Environment(kernel, "PRM#DtmSynchronized|ATB#value").AsString());
+                Assert.True(Eventually(() => !KernelOf(kernel).ServicesManager.IsRunning("StatesSynchro") && ConnexionStatus(kernel) == "OFFLINE" && Environment(kernel, "PRM#DtmSynchronized|ATB#value").AsString() == "NOCON"));
                 Assert.False(DisconnectEnabled(kernel));
                 kernel.PrepareToReleaseCommunication();
                 kernel.ReleaseCommunication();
