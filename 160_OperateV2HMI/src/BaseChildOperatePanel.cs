@@ -460,6 +460,7 @@ namespace OperateV2.HMI
             this.flowLayoutPanel1.Name = "flowLayoutPanel1";
             this.flowLayoutPanel1.Size = new System.Drawing.Size(720, 435);
             this.flowLayoutPanel1.TabIndex = 2;
+            this.flowLayoutPanel1.WrapContents = false;
             // 
             // BaseChildOperatePanel
             // 

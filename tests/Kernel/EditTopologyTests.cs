@@ -161,6 +161,8 @@ namespace Dtm.Tests.Kernel
                     tabs.SelectedTab = tabs.TabPages["ParametersListTabPage"];
                     Control[] parameters = tabs.SelectedTab.Controls.Find("flowLayoutPanel1", true).Single().Controls.Cast<Control>().ToArray();
                     Assert.NotEmpty(parameters);
+                    // One row a line, so that scrolled sideways no editor stands beside another row's code.
+                    Assert.Single(parameters.Where(parameter => parameter.Visible).Select(parameter => parameter.Left).Distinct());
 
                     // HMIS takes 0 to 11 in the drive's engine; clicking the next row's editor validates what was typed.
                     foreach (string typed in new[] { "5", "50", "abc" })
