@@ -1,4 +1,5 @@
 using System;
+using System.Drawing;
 using System.Linq;
 using System.Windows.Forms;
 using ArchitectureLayer.Kernel;
@@ -52,6 +53,59 @@ namespace Dtm.Tests.Kernel
                 Assert.True(commandPanel.Visible);
                 functions.HideFunctions("CommandPanelDisplay");
                 Assert.False(commandPanel.Visible);
+            }
+        }
+
+        /// <summary>
+        /// The window of the frame's start, on the Topology tab: Edit topology and Export topology stand side by side
+        /// in their box, apart from each other and from the box's title, each on top where a user clicks it.
+        /// </summary>
+        [Fact]
+        public void FramesStart_TopologyTab_ShowsEditAndExportTopologySideBySideUnderTheBoxTitle()
+        {
+            foreach (Type kernelType in new[] { typeof(ATS48PlusDtm.Kernel.ATS48PlusDtmKernel), typeof(AtsBasicDtm.Kernel.AtsBasicDtmKernel) })
+            {
+                string[] names = { "editTopologyButton", "psButtonExportToplogy", "lblTopologyCharacteristics", "grayBorderPanel2" };
+                Rectangle[] shown = null;
+                Control[] clicked = null;
+                int ticks = 0;
+                using (var user = new Timer { Interval = 100 })
+                {
+                    user.Tick += (sender, e) =>
+                    {
+                        DeviceViewPanel view = Application.OpenForms.Cast<Form>().SelectMany(f => f.Controls.OfType<HMIActiveX>()).Select(c => c.Screen).OfType<DeviceViewPanel>().FirstOrDefault();
+                        TabPage tab = view == null ? null : Tabs(view).TabPages["TopologyTabPage"];
+                        Control[] controls = tab?.Controls.Find(names[0], true).Length == 1 ? names.Select(name => tab.Controls.Find(name, true).Single()).ToArray() : null;
+                        // The window closes once the buttons show, or after a minute whatever shows.
+                        if ((controls == null || !controls[0].Visible) && ++ticks < 600)
+                            return;
+                        user.Stop();
+                        if (controls != null)
+                        {
+                            shown = controls.Select(c => c.Visible ? c.RectangleToScreen(c.ClientRectangle) : Rectangle.Empty).Concat(new[] { tab.RectangleToScreen(tab.ClientRectangle) }).ToArray();
+                            // What a click at each button's middle reaches: the deepest control there.
+                            clicked = controls.Take(2).Select(c =>
+                            {
+                                Point middle = c.RectangleToScreen(c.ClientRectangle).Location + new Size(c.Width / 2, c.Height / 2);
+                                Control at = tab, next;
+                                while ((next = at.GetChildAtPoint(at.PointToClient(middle))) != null)
+                                    at = next;
+                                return at;
+                            }).ToArray();
+                        }
+                        Application.OpenForms.Cast<Form>().ToList().ForEach(form => form.Close());
+                    };
+                    user.Start();
+                    Assert.Equal(0, global::Frame.Frame.Main(new[] { kernelType.Name, "--seconds", "0" }));
+                }
+                Assert.NotNull(shown);
+                Rectangle edit = shown[0], export = shown[1], title = shown[2], box = shown[3], page = shown[4];
+                Assert.False(edit.IsEmpty || export.IsEmpty || title.IsEmpty, kernelType.Name);
+                Assert.Equal(edit.Top, export.Top);
+                Assert.True(edit.Right <= export.Left, kernelType.Name + ": " + edit + " " + export);
+                Assert.False(edit.IntersectsWith(title) || export.IntersectsWith(title), kernelType.Name + ": " + title);
+                Assert.True(box.Contains(edit) && box.Contains(export) && page.Contains(box), kernelType.Name + ": " + box + " " + page);
+                Assert.Equal(names.Take(2), clicked.Select(c => c.Name));
             }
         }
 

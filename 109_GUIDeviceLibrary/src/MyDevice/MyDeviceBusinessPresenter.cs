@@ -403,6 +403,7 @@ namespace GUIDeviceLibrary.MyDevice
                         infoResponse.InfoId = infoRequest.InfoId;
                         infoResponse.Value = this.GetDtmVersion();
                         break;
+                    case "GetDriveFamily":
                     case "GetDriveName":
                         infoResponse.InfoId = infoRequest.InfoId;
                         infoResponse.Value = this.GetDriveName();
