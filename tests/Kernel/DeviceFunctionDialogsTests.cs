@@ -47,7 +47,7 @@ namespace Dtm.Tests.Kernel
         internal static void Click(Control panel, string button) => ((Button)panel.Controls.Find(button, true).Single()).PerformClick();
 
         [Fact]
-        public void Units_ShowsTheTwoUnitParameters_AndOkWritesTheChosenUnitToTheModel()
+        public void Units_ShowsTheTwoUnitParametersEachBesideItsLabel_AndOkWritesTheChosenUnitToTheModel()
         {
             global::Frame.Frame frame = new global::Frame.Frame();
             DtmWrapper kernel = FrameDataTests.DtmWithItsDrive(frame, new ATS48PlusDtmKernel());
@@ -57,6 +57,12 @@ namespace Dtm.Tests.Kernel
             {
                 ComboBox[] units = panel.Controls.Find("SUTP", true).Concat(panel.Controls.Find("SUCU", true)).Cast<ComboBox>().ToArray();
                 shown = units.Select(unit => unit.Name + "=" + unit.SelectedItem).ToArray();
+                // Each unit's label stands left of its list, in its row.
+                foreach (ComboBox unit in units)
+                {
+                    Label label = unit.Parent.Controls.OfType<Label>().Single(l => l.Text == unit.Name);
+                    Assert.True(label.Right <= unit.Left && label.Top < unit.Bottom && unit.Top < label.Bottom, unit.Name + ": " + label.Bounds + " beside " + unit.Bounds);
+                }
                 units[0].SelectedItem = "°F";
                 Click(panel, "buttonOK");
             }));

@@ -82,9 +82,17 @@ namespace ArchitectureLayer.Services
             }
         }
 
-        /// <summary>An exception of the run's thread goes to the kernel's errors, not out of the thread.</summary>
+        /// <summary>
+        /// An exception of the run's thread goes to the kernel's errors, not out of the thread. An abort
+        /// that lands outside the service's Run, in AfterRun or the launcher's notice (the services
+        /// manager's, or the end of the program after the release), ends the thread: it is no error.
+        /// </summary>
         private void Report(Exception exception)
         {
+            if (exception is ThreadAbortException)
+            {
+                return;
+            }
             service.kernel?.ServicesManager.NotifyError(ErrorLevel.Error, service.Id + ": " + exception.Message);
         }
 

@@ -53,6 +53,8 @@ namespace CommonDtmPanels.UnitCustomization
                 units.Controls.Add(new Label { Text = unit.UiControl, AutoSize = true, Anchor = AnchorStyles.Left });
                 units.Controls.Add(choice);
             }
+            // An empty last row takes the rest of the table's height, so each label stays in its list's row.
+            units.RowCount = data.Count + 1;
         }
 
         protected override bool ValidateDialog()
