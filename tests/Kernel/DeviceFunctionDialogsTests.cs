@@ -111,9 +111,10 @@ namespace Dtm.Tests.Kernel
             new DriveProcess("<Drive><Object id='257' hex='0000000000000000'/><Register address='3201' value='0'/><Register address='8001' value='0'/><Register address='8003' value='" + factorySettingsMode + "'/></Drive>");
 
         [Fact]
-        public void SaveAndRestoreConfiguration_OfflineAreRefused_OnlineOpenTheirScreens_ACancelledOneChangingNothing_SaveHasTheDriveSaveIt_AndRestoreWritesTheSavedValueToTheDrive()
+        public void SaveAndRestoreConfiguration_OfflineAreRefused_OnlineOpenTheirScreens_ACancelledOneChangingNothing_SaveHasTheDriveSaveIt_AndRestoreInALaterRunOfTheSavedBagWritesTheSavedValueToTheDrive()
         {
             CyberSecuritySignVerifier.AcceptedByTest = true;
+            string bag = System.IO.Path.GetTempFileName();
             try
             {
                 using (DriveProcess drive = Drive(0))
@@ -134,16 +135,34 @@ namespace Dtm.Tests.Kernel
                     Assert.False(Invoked(frame, kernel, "Restore configuration", panel => { second(panel); Click(panel, "buttonCancel"); }));
                     Assert.Equal("1", DriveParameter(kernel, "R1").AsString());
                     Assert.NotEqual(2, OnlineJobsTests.ReadRegister(drive, 3201));
-                    Assert.True(Invoked(frame, kernel, "Restore configuration", panel => { second(panel); Click(panel, "buttonOK"); }));
-                    Assert.Equal("2", DriveParameter(kernel, "R1").AsString());
-                    Assert.Equal(2, OnlineJobsTests.ReadRegister(drive, 3201));
                     kernel.PrepareToReleaseCommunication();
                     kernel.ReleaseCommunication();
+                    global::Frame.Frame.SaveDtm(kernel).SaveTo(bag);
+
+                    // A later run of the frame, as a user runs it: --load of the bag, online; Restore configuration of the second
+                    // configuration, OK, then the user closes the window (after a minute without the dialog, too).
+                    bool chosen = false;
+                    var waited = System.Diagnostics.Stopwatch.StartNew();
+                    using (var user = new Timer { Interval = 100 })
+                    {
+                        user.Tick += (sender, e) =>
+                        {
+                            if ((!chosen && waited.Elapsed.TotalMinutes < 1) || Application.OpenForms.OfType<DialogBoxForm>().Any(form => form.Visible))
+                                return;
+                            user.Stop();
+                            Application.OpenForms.Cast<Form>().FirstOrDefault(form => form.Controls.OfType<TechnologicalKernel.Functions.HMIActiveX>().Any())?.Close();
+                        };
+                        user.Start();
+                        Assert.Equal(0, OnlineJobsTests.Answering(() => global::Frame.Frame.Main(new[] { "AtsBasicDtmKernel", "--seconds", "0", "--load", bag, "--device", "127.0.0.1:" + drive.Port, "--online", "connect", "--function", "Restore configuration" }),
+                            null, panel => { if (panel.Controls.Find("configurations", true).Any()) { second(panel); chosen = true; } }));
+                    }
+                    Assert.Equal(2, OnlineJobsTests.ReadRegister(drive, 3201));
                 }
             }
             finally
             {
                 CyberSecuritySignVerifier.AcceptedByTest = false;
+                System.IO.File.Delete(bag);
             }
         }
 

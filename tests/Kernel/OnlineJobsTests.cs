@@ -43,9 +43,10 @@ namespace Dtm.Tests.Kernel
 
         /// <summary>
         /// Runs the call while the user acknowledges each dialog and message box it opens (OK, Yes),
-        /// on the thread that shows it (the transfers show theirs from their own thread); each title answered goes to the titles given.
+        /// on the thread that shows it (the transfers show theirs from their own thread); each title answered goes to the titles given,
+        /// and what the user chooses on a dialog's panel before OK is the choice given.
         /// </summary>
-        internal static T Answering<T>(Func<T> call, ICollection<string> titles = null)
+        internal static T Answering<T>(Func<T> call, ICollection<string> titles = null, Action<Control> choice = null)
         {
             using (new System.Threading.Timer(state =>
             {
@@ -57,7 +58,7 @@ namespace Dtm.Tests.Kernel
                     if (ok != null && form.IsHandleCreated && form.Visible)
                     {
                         titles?.Add(form.Text);
-                        form.BeginInvoke(new Action(ok.PerformClick));
+                        form.BeginInvoke(new Action(() => { choice?.Invoke(answers); ok.PerformClick(); }));
                     }
                 }
             }, null, 100, 100))

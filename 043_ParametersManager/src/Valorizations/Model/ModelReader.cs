@@ -31,11 +31,14 @@ namespace ParametersManager.Valorizations.Model
     ///   &lt;Group id="All" persistent="true"&gt;&lt;ParameterRef path="CFG#States|PRM#Speed"/&gt;&lt;/Group&gt;
     /// &lt;/Model&gt;
     /// </code>
-    /// Model data holds the saved values: &lt;ModelData modelId="..."&gt;&lt;Attribute path="CFG#..|ATB#.." value=".."/&gt;
+    /// Model data holds the saved values (also of the attributes a parameter's template holds in code, set back through the parameter): &lt;ModelData modelId="..."&gt;&lt;Attribute path="CFG#..|ATB#.." value=".."/&gt;
     /// &lt;Group path="GRP#.."&gt;&lt;ParameterRef path=".."/&gt;&lt;/Group&gt;&lt;/ModelData&gt;.
     /// </summary>
     public sealed class ModelReader
     {
+        /// <summary>What stands between a parameter's path and the id of one of its attributes.</summary>
+        private const string HeldAttributeKey = "|ATB#";
+
         private readonly IDictionary<string, IDataType> dataTypes;
         private readonly Func<ParameterDescriptor, string, Parameter> parameterFactory;
         private readonly Dictionary<string, DataTypeFactory> factories = new Dictionary<string, DataTypeFactory>();
@@ -296,10 +299,16 @@ namespace ParametersManager.Valorizations.Model
             }
             foreach (XmlElement child in data.ChildNodes.OfType<XmlElement>())
             {
-                IElement target = model.Find(child.GetAttribute("path"));
+                string path = child.GetAttribute("path");
+                IElement target = model.Find(path);
+                int held = path.LastIndexOf(HeldAttributeKey, StringComparison.Ordinal);
                 if (child.Name == "Attribute" && target is IAttribute attribute)
                 {
                     attribute.ChangeFromString(model, child.GetAttribute("value"), true);
+                }
+                else if (child.Name == "Attribute" && target == null && held > 0 && model.Find(path.Substring(0, held)) is IParameter holder)
+                {
+                    holder.SetAttributeValue(path.Substring(held + HeldAttributeKey.Length), child.GetAttribute("value"), true);
                 }
                 else if (child.Name == "Group" && target is Group group)
                 {
@@ -318,7 +327,7 @@ namespace ParametersManager.Valorizations.Model
 
         /// <summary>
         /// The values of the persistent configurations (only the listed parameter attributes when
-        /// a configuration lists some) and the content of the persistent groups.
+        /// a configuration lists some, those its template holds among them) and the content of the persistent groups.
         /// </summary>
         public static string SaveData(Model model)
         {
@@ -365,6 +374,17 @@ namespace ParametersManager.Valorizations.Model
                         if (configuration.PersistentParameterAttributes == null || configuration.PersistentParameterAttributes.Contains(attribute.Id))
                         {
                             AddPathElement(root, "Attribute", model, attribute).SetAttribute("value", attribute.AsString());
+                        }
+                    }
+                    // A listed attribute that the parameter's template holds in code (a customer configuration) is saved by its id.
+                    foreach (string id in configuration.PersistentParameterAttributes ?? new string[0])
+                    {
+                        string value = parameter.GetAttribute(id) == null && parameter.HasAttribute(id) ? parameter.GetAttributeValue(id) : null;
+                        if (value != null)
+                        {
+                            XmlElement held = AddPathElement(root, "Attribute", model, parameter);
+                            held.SetAttribute("path", held.GetAttribute("path") + HeldAttributeKey + id);
+                            held.SetAttribute("value", value);
                         }
                     }
                 }
