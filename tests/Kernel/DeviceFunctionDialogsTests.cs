@@ -111,10 +111,10 @@ namespace Dtm.Tests.Kernel
             new DriveProcess("<Drive><Object id='257' hex='0000000000000000'/><Register address='3201' value='0'/><Register address='8001' value='0'/><Register address='8003' value='" + factorySettingsMode + "'/></Drive>");
 
         [Fact]
-        public void SaveAndRestoreConfiguration_OfflineAreRefused_OnlineOpenTheirScreens_ACancelledOneChangingNothing_SaveHasTheDriveSaveIt_AndRestoreInALaterRunOfTheSavedBagWritesTheSavedValueToTheDrive()
+        public void SaveAndRestoreConfiguration_OfflineAreRefused_OnlineOpenTheirScreens_ACancelledOneChangingNothing_SaveHasTheDriveSaveIt_AndRestoreInALaterRunOfTheSavedBagWritesTheSavedValueToTheDrive_ItsExportPacksTheSavedConfiguration()
         {
             CyberSecuritySignVerifier.AcceptedByTest = true;
-            string bag = System.IO.Path.GetTempFileName();
+            string bag = System.IO.Path.GetTempFileName(), package = bag + ".cfg";
             try
             {
                 using (DriveProcess drive = Drive(0))
@@ -157,12 +157,19 @@ namespace Dtm.Tests.Kernel
                             null, panel => { if (panel.Controls.Find("configurations", true).Any()) { second(panel); chosen = true; } }));
                     }
                     Assert.Equal(2, OnlineJobsTests.ReadRegister(drive, 3201));
+
+                    // The DTM loaded from the bag knows the configuration saved: its Export packs it.
+                    DtmWrapper loaded = new AtsBasicDtm.Kernel.AtsBasicDtmKernel();
+                    Assert.NotNull(frame.LoadDtm(loaded, global::Frame.FilePropertyBag.LoadFrom(bag)));
+                    Assert.True(ConfigurationPackageTests.Invoke(frame, loaded, "Export", package));
+                    Assert.Contains("/Custom/Conf2/Consistent.log", ConfigurationPackageTests.Package(package).Keys);
                 }
             }
             finally
             {
                 CyberSecuritySignVerifier.AcceptedByTest = false;
                 System.IO.File.Delete(bag);
+                System.IO.File.Delete(package);
             }
         }
 

@@ -327,7 +327,7 @@ namespace ParametersManager.Valorizations.Model
 
         /// <summary>
         /// The values of the persistent configurations (only the listed parameter attributes when
-        /// a configuration lists some, those its template holds among them) and the content of the persistent groups.
+        /// a configuration lists some, those its template holds among them), those of the parameters marked persisted, and the content of the persistent groups.
         /// </summary>
         public static string SaveData(Model model)
         {
@@ -388,6 +388,11 @@ namespace ParametersManager.Valorizations.Model
                         }
                     }
                 }
+            }
+            // A parameter marked persisted keeps its values in a configuration that is not persistent (a device state a save sets).
+            foreach (IExtendedAttribute attribute in configuration.GetParameters().Where(parameter => parameter.Persisted && !configuration.IsPersistent).SelectMany(parameter => parameter.GetAttributes().Values))
+            {
+                AddPathElement(root, "Attribute", model, attribute).SetAttribute("value", attribute.AsString());
             }
             foreach (Configuration subConfiguration in configuration.GetSubConfigurations().OfType<Configuration>())
             {
