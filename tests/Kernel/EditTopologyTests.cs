@@ -207,22 +207,98 @@ namespace Dtm.Tests.Kernel
         internal static string SavedByTheFrame(Type kernelType, string bag)
         {
             string reference = null;
-            using (var user = new Timer { Interval = 100 })
-            {
-                user.Tick += (sender, e) =>
-                {
-                    TopologyHMIPanel panel = Application.OpenForms.Cast<Form>().SelectMany(f => f.Controls.OfType<HMIActiveX>()).Select(c => c.Screen).OfType<TopologyHMIPanel>().FirstOrDefault();
-                    if (panel == null)
-                        return;
-                    user.Stop();
-                    Form window = panel.FindForm();
-                    Step(p => reference = Choose(p, null), "psButtonOK").Item2(panel);
-                    window.Close();
-                };
-                user.Start();
-                Assert.Equal(0, global::Frame.Frame.Main(new[] { kernelType.Name, "--seconds", "0", "--function", "Edit topology", "--save", bag }));
-            }
+            RunTheFrame<TopologyHMIPanel>(new[] { kernelType.Name, "--seconds", "0", "--function", "Edit topology", "--save", bag }, control => Step(p => reference = Choose(p, null), "psButtonOK").Item2(control.Screen));
             return reference;
+        }
+
+        /// <summary>Runs the frame's Main with the arguments; once a window shows a control whose screen is of that type, the user acts on that control and closes the window.</summary>
+        internal static void RunTheFrame<TScreen>(string[] args, Action<HMIActiveX> user)
+        {
+            Exception failure = null;
+            using (var timer = new Timer { Interval = 100 })
+            {
+                timer.Tick += (sender, e) =>
+                {
+                    HMIActiveX control = Application.OpenForms.Cast<Form>().SelectMany(f => f.Controls.OfType<HMIActiveX>()).FirstOrDefault(c => c.Screen is TScreen);
+                    if (control == null)
+                        return;
+                    timer.Stop();
+                    Form window = control.FindForm();
+                    try
+                    {
+                        user(control);
+                    }
+                    catch (Exception exception)
+                    {
+                        failure = exception;
+                    }
+                    if (!window.IsDisposed)
+                        window.Close();
+                };
+                timer.Start();
+                Assert.Equal(0, global::Frame.Frame.Main(args));
+            }
+            if (failure != null)
+                throw failure;
+        }
+
+        /// <summary>
+        /// The frame started with --load of the bag its Edit topology saved shows the drive as the run that chose it: the
+        /// device view's Monitoring tab lists the drive group's codes with their values, and Edit topology shows the reference as the current one.
+        /// </summary>
+        [Theory]
+        [InlineData(typeof(ATS48PlusDtm.Kernel.ATS48PlusDtmKernel), "STT R1 R2 R3 AO1 AI1A DO1 DO2 DLTS TH1V")]
+        [InlineData(typeof(AtsBasicDtm.Kernel.AtsBasicDtmKernel), "STT R1 R2 DO1 DO2")]
+        public void FramesLoad_OfTheBagItsEditTopologySaved_MonitoringTabListsTheDrivesGroup_EditTopologyShowsTheCurrentReference(Type kernelType, string codes)
+        {
+            string bag = System.IO.Path.GetTempFileName();
+            string reference = SavedByTheFrame(kernelType, bag), shown = null;
+            string[][] rows = null;
+
+            RunTheFrame<DeviceView.DeviceViewPanel>(new[] { kernelType.Name, "--seconds", "0", "--load", bag }, view =>
+            {
+                TabControl tabs = DeviceViewTests.Tabs(view.Screen);
+                tabs.SelectedTab = tabs.TabPages["MonitoringTabPage"];
+                rows = ((DataGridView)tabs.SelectedTab.Controls.Find("dataGridView1", true).Single()).Rows.Cast<DataGridViewRow>()
+                    .Select(row => new[] { (string)row.Cells[0].Value, (string)row.Cells["CurrentValue"].Value }).ToArray();
+                EditTopology(view, Step(panel => shown = panel.Controls.Find("lblReferenceHighlight", true).Single().Text, "psButtonCancel"));
+            });
+
+            System.IO.File.Delete(bag);
+            Assert.Equal(codes.Split(' '), rows.Select(row => row[0]));
+            Assert.All(rows, row => Assert.Matches("^ *-?[0-9]", row[1]));
+            Assert.Equal(reference, shown);
+        }
+
+        /// <summary>
+        /// AtsBasic, from the bag the frame's Edit topology saved: the user types AGS 7 in the Parameters tab and the frame saves;
+        /// started from that bag, the frame's Factory settings, OK, gives AGS its default in the bag the frame saves then.
+        /// </summary>
+        [Fact]
+        public void FramesFactorySettings_OnTheDtmLoadedFromItsBag_ReturnsASavedAgsToItsDefault()
+        {
+            string bag = System.IO.Path.GetTempFileName();
+            SavedByTheFrame(typeof(AtsBasicDtm.Kernel.AtsBasicDtmKernel), bag);
+            RunTheFrame<DeviceView.DeviceViewPanel>(new[] { "AtsBasicDtmKernel", "--seconds", "0", "--load", bag, "--save", bag }, view =>
+            {
+                TabControl tabs = DeviceViewTests.Tabs(view.Screen);
+                tabs.SelectedTab = tabs.TabPages["ParametersListTabPage"];
+                Click(tabs.SelectedTab, "Setting_AGS").Text = "7";
+                Click(tabs.SelectedTab, "Setting_SCAL");
+            });
+            Func<string> savedAgs = () =>
+            {
+                DtmWrapper loaded = new AtsBasicDtm.Kernel.AtsBasicDtmKernel();
+                Assert.NotNull(new global::Frame.Frame().LoadDtm(loaded, global::Frame.FilePropertyBag.LoadFrom(bag)));
+                return DriveParameter(loaded, "AGS").AsString();
+            };
+            Assert.Equal("7", savedAgs());
+
+            RunTheFrame<AtsBasicDrivePanels.FactorySetting.FactorySettingsBasicMainPanel>(new[] { "AtsBasicDtmKernel", "--seconds", "0", "--load", bag, "--function", "Factory settings", "--save", bag },
+                control => DeviceFunctionDialogsTests.Click(control.Screen, "buttonOK"));
+
+            Assert.Equal("0", savedAgs());
+            System.IO.File.Delete(bag);
         }
 
         [Theory]

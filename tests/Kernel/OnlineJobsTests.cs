@@ -435,6 +435,35 @@ namespace Dtm.Tests.Kernel
             }
         }
 
+        /// <summary>
+        /// The frame with --load of the bag its Edit topology saved, --device and --online connect: the device view's
+        /// Monitoring tab shows the value of the monitored R1 that the drive holds (3201).
+        /// </summary>
+        [Theory]
+        [InlineData(typeof(ATS48PlusDtmKernel))]
+        [InlineData(typeof(AtsBasicDtmKernel))]
+        public void FramesLoadConnected_MonitoringTabShowsTheDrivesMonitoredValue(Type kernelType)
+        {
+            string bag = System.IO.Path.GetTempFileName();
+            EditTopologyTests.SavedByTheFrame(kernelType, bag);
+            bool shown = false;
+            using (var drive = Drive("<Register address='3201' value='2'/>"))
+                Answering(() =>
+                {
+                    EditTopologyTests.RunTheFrame<DeviceView.DeviceViewPanel>(new[] { kernelType.Name, "--seconds", "0", "--load", bag, "--device", "127.0.0.1:" + drive.Port, "--online", "connect" }, view =>
+                    {
+                        TabControl tabs = DeviceViewTests.Tabs(view.Screen);
+                        tabs.SelectedTab = tabs.TabPages["MonitoringTabPage"];
+                        DataGridView grid = (DataGridView)tabs.SelectedTab.Controls.Find("dataGridView1", true).Single();
+                        Func<string> r1 = () => ((string)grid.Rows.Cast<DataGridViewRow>().Single(row => (string)row.Cells[0].Value == "R1").Cells["CurrentValue"].Value).Trim();
+                        shown = CommandPanelZonesTests.Eventually(() => r1() == "2");
+                    });
+                    return true;
+                });
+            System.IO.File.Delete(bag);
+            Assert.True(shown);
+        }
+
         [Theory]
         [InlineData(typeof(ATS48PlusDtmKernel))]
         [InlineData(typeof(AtsBasicDtmKernel))]

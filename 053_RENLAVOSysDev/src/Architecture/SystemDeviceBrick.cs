@@ -42,6 +42,10 @@ namespace RENLAVO.SysDev.Architecture
 
         private bool editingNewTopology;
 
+        /// <summary>The devices of a saved DTM's topology (module id, module folder) and the saved data they load with, until the DTM starts.</summary>
+        private Dictionary<string, string> savedDevices;
+        private XmlDocument savedData;
+
         /// <summary>The parameters manager of the device conversion module, while it is loaded.</summary>
         public IParametersManagerPort deviceConversionPMPort;
 
@@ -105,13 +109,13 @@ namespace RENLAVO.SysDev.Architecture
 
         /// <summary>
         /// Unloads the devices that left the edited topology (or all of them for a new topology)
-        /// and loads the ones that joined it, telling the TopologyService before and after;
-        /// then marks the topology created and, when asked, raises TopologyApplied.
+        /// and loads the ones that joined it, as UpdateTopology does.
         /// </summary>
         public void ApplyTopology(bool notifyTopologyApplied)
         {
+            Configuration edited = parametersManager?.GetElement(EditedTopologyPath) as Configuration;
             Dictionary<string, string> devices = new Dictionary<string, string>();
-            ReadTopologyDevices(parametersManager?.GetElement(EditedTopologyPath) as Configuration, string.Empty, devices);
+            ReadTopologyDevices(edited, string.Empty, devices);
 
             Dictionary<string, string> devicesToBeUnloaded = topologyDevices
                 .Where(d => editingNewTopology || !devices.ContainsKey(d.Key) || devices[d.Key] != d.Value)
@@ -119,9 +123,18 @@ namespace RENLAVO.SysDev.Architecture
             Dictionary<string, string> devicesToBeLoaded = devices
                 .Where(d => !topologyDevices.ContainsKey(d.Key) || devicesToBeUnloaded.ContainsKey(d.Key))
                 .ToDictionary(d => d.Key, d => d.Value);
+            UpdateTopology(edited, devicesToBeUnloaded, devicesToBeLoaded, notifyTopologyApplied, null);
+        }
 
+        /// <summary>
+        /// Unloads and loads the devices (with the saved data given), telling the TopologyService before
+        /// and after, the edited topology's values (when one is given) becoming the applied one's in
+        /// between; then marks the topology created and, when asked, raises TopologyApplied.
+        /// </summary>
+        private void UpdateTopology(Configuration edited, Dictionary<string, string> devicesToBeUnloaded, Dictionary<string, string> devicesToBeLoaded, bool notifyTopologyApplied, XmlDocument data)
+        {
             NotifyTopologyService(TopologyServiceType.BeforeTopologyUpdate, devicesToBeUnloaded, devicesToBeLoaded);
-            ApplyEditedValues(parametersManager?.GetElement(EditedTopologyPath) as Configuration);
+            ApplyEditedValues(edited);
             foreach (string moduleId in devicesToBeUnloaded.Keys.OrderByDescending(Depth))
             {
                 ((ArchitectureKernel)kernel).UnloadModule(moduleId);
@@ -129,7 +142,7 @@ namespace RENLAVO.SysDev.Architecture
             }
             foreach (KeyValuePair<string, string> device in devicesToBeLoaded.OrderBy(d => Depth(d.Key)))
             {
-                LoadModule(device.Key, device.Value);
+                LoadModule(device.Key, device.Value, data);
                 topologyDevices[device.Key] = device.Value;
             }
             NotifyTopologyService(TopologyServiceType.AfterTopologyUpdate, devicesToBeUnloaded, devicesToBeLoaded);
@@ -200,8 +213,8 @@ namespace RENLAVO.SysDev.Architecture
             }
         }
 
-        /// <summary>Loads the modules configuration of a module folder under the given module id.</summary>
-        private void LoadModule(string moduleId, string moduleFolder)
+        /// <summary>Loads the modules configuration of a module folder under the given module id, with the saved data given.</summary>
+        private void LoadModule(string moduleId, string moduleFolder, XmlDocument data = null)
         {
             string path = moduleFolder + @"\" + ModulesConfigurationFile;
             XmlDocument modules = new XmlDocument { XmlResolver = null };
@@ -220,18 +233,28 @@ namespace RENLAVO.SysDev.Architecture
             {
                 module.SetAttribute("id", moduleId);
             }
-            ((ArchitectureKernel)kernel).LoadModules(modules);
+            ((ArchitectureKernel)kernel).LoadModules(modules, data);
         }
 
-        /// <summary>A saved DTM gets back the devices of its topology, each module with its saved data.</summary>
+        /// <summary>A saved DTM keeps the devices of its topology and the saved data, which their modules load with as the DTM starts.</summary>
         protected override void LoadingData(XmlElement dataElement)
         {
-            foreach (XmlElement device in dataElement?.SelectNodes("TopologyDevice").Cast<XmlElement>().ToList() ?? new List<XmlElement>())
+            savedDevices = dataElement.SelectNodes("TopologyDevice").Cast<XmlElement>().ToDictionary(device => device.GetAttribute("module"), device => device.GetAttribute("folder"));
+            savedData = dataElement.OwnerDocument;
+        }
+
+        /// <summary>
+        /// A saved DTM gets back the devices of its topology, each module with its saved data, as an
+        /// applied topology loads them: once the system's modules hold their data and services.
+        /// </summary>
+        public override void Start()
+        {
+            if (savedDevices?.Count > 0)
             {
-                LoadModule(device.GetAttribute("module"), device.GetAttribute("folder"));
-                topologyDevices[device.GetAttribute("module")] = device.GetAttribute("folder");
-                IsTopologyInitialized = true;
+                UpdateTopology(null, new Dictionary<string, string>(), savedDevices, true, savedData);
             }
+            savedDevices = null;
+            savedData = null;
         }
 
         protected override void Saving(XmlElement savedDataElement)
