@@ -239,8 +239,8 @@ namespace RENLAVO.SysDev.Architecture
         /// <summary>A saved DTM keeps the devices of its topology and the saved data, which their modules load with as the DTM starts.</summary>
         protected override void LoadingData(XmlElement dataElement)
         {
-            savedDevices = dataElement.SelectNodes("TopologyDevice").Cast<XmlElement>().ToDictionary(device => device.GetAttribute("module"), device => device.GetAttribute("folder"));
-            savedData = dataElement.OwnerDocument;
+            savedDevices = dataElement?.SelectNodes("TopologyDevice").Cast<XmlElement>().ToDictionary(device => device.GetAttribute("module"), device => device.GetAttribute("folder"));
+            savedData = dataElement?.OwnerDocument;
         }
 
         /// <summary>
