@@ -68,36 +68,23 @@ namespace Dtm.Tests.Kernel
                 string[] names = { "editTopologyButton", "psButtonExportToplogy", "lblTopologyCharacteristics", "grayBorderPanel2" };
                 Rectangle[] shown = null;
                 Control[] clicked = null;
-                int ticks = 0;
-                using (var user = new Timer { Interval = 100 })
+                EditTopologyTests.RunTheFrame<DeviceViewPanel>(new[] { kernelType.Name, "--seconds", "0" }, view =>
                 {
-                    user.Tick += (sender, e) =>
+                    TabPage tab = Tabs(view.Screen).TabPages["TopologyTabPage"];
+                    Control[] controls = null;
+                    if (!CommandPanelZonesTests.Eventually(() => tab.Controls.Find(names[0], true).Length == 1 && (controls = names.Select(name => tab.Controls.Find(name, true).Single()).ToArray())[0].Visible))
+                        return;
+                    shown = controls.Select(c => c.Visible ? c.RectangleToScreen(c.ClientRectangle) : Rectangle.Empty).Concat(new[] { tab.RectangleToScreen(tab.ClientRectangle) }).ToArray();
+                    // What a click at each button's middle reaches: the deepest control there.
+                    clicked = controls.Take(2).Select(c =>
                     {
-                        DeviceViewPanel view = Application.OpenForms.Cast<Form>().SelectMany(f => f.Controls.OfType<HMIActiveX>()).Select(c => c.Screen).OfType<DeviceViewPanel>().FirstOrDefault();
-                        TabPage tab = view == null ? null : Tabs(view).TabPages["TopologyTabPage"];
-                        Control[] controls = tab?.Controls.Find(names[0], true).Length == 1 ? names.Select(name => tab.Controls.Find(name, true).Single()).ToArray() : null;
-                        // The window closes once the buttons show, or after a minute whatever shows.
-                        if ((controls == null || !controls[0].Visible) && ++ticks < 600)
-                            return;
-                        user.Stop();
-                        if (controls != null)
-                        {
-                            shown = controls.Select(c => c.Visible ? c.RectangleToScreen(c.ClientRectangle) : Rectangle.Empty).Concat(new[] { tab.RectangleToScreen(tab.ClientRectangle) }).ToArray();
-                            // What a click at each button's middle reaches: the deepest control there.
-                            clicked = controls.Take(2).Select(c =>
-                            {
-                                Point middle = c.RectangleToScreen(c.ClientRectangle).Location + new Size(c.Width / 2, c.Height / 2);
-                                Control at = tab, next;
-                                while ((next = at.GetChildAtPoint(at.PointToClient(middle))) != null)
-                                    at = next;
-                                return at;
-                            }).ToArray();
-                        }
-                        Application.OpenForms.Cast<Form>().ToList().ForEach(form => form.Close());
-                    };
-                    user.Start();
-                    Assert.Equal(0, global::Frame.Frame.Main(new[] { kernelType.Name, "--seconds", "0" }));
-                }
+                        Point middle = c.RectangleToScreen(c.ClientRectangle).Location + new Size(c.Width / 2, c.Height / 2);
+                        Control at = tab, next;
+                        while ((next = at.GetChildAtPoint(at.PointToClient(middle))) != null)
+                            at = next;
+                        return at;
+                    }).ToArray();
+                });
                 Assert.NotNull(shown);
                 Rectangle edit = shown[0], export = shown[1], title = shown[2], box = shown[3], page = shown[4];
                 Assert.False(edit.IsEmpty || export.IsEmpty || title.IsEmpty, kernelType.Name);
