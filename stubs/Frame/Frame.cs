@@ -288,16 +288,17 @@ namespace Frame
                 return false;
             }
             bool done = true;
+            int forms = Application.OpenForms.Count;
             switch (options.ContainsKey("online") ? options["online"] : null)
             {
                 case "connect":
                     done = InvokeFunction(kernel, FindFunction(kernel, "Connect"));
                     break;
                 case "upload":
-                    done = Report("Upload", kernel.UploadRequest("upload", string.Empty) && Finished("upload"));
+                    done = Report("Upload", kernel.UploadRequest("upload", string.Empty) && Finished("upload", forms));
                     break;
                 case "download":
-                    done = Report("Download", kernel.DownloadRequest("download", string.Empty) && Finished("download"));
+                    done = Report("Download", kernel.DownloadRequest("download", string.Empty) && Finished("download", forms));
                     break;
                 case "compare":
                     done = InvokeFunction(kernel, FindFunction(kernel, "Connect"));
@@ -320,12 +321,15 @@ namespace Frame
         /// <summary>The outcomes the DTM reported of the frame's invoked jobs, by invoke id.</summary>
         private readonly Dictionary<string, bool> finished = new Dictionary<string, bool>();
 
-        /// <summary>Waits for the DTM to report the end of the job (a minute at most); true when it succeeded.</summary>
-        private bool Finished(string invokeId)
+        /// <summary>
+        /// Waits for the DTM to report the end of the job: as long as a window opened since the job was asked for
+        /// (more than the forms open then) shows, a dialog of the DTM's that the user answers, and a minute more at most; true when it succeeded.
+        /// </summary>
+        private bool Finished(string invokeId, int forms)
         {
             lock (finished)
             {
-                while (!finished.ContainsKey(invokeId) && System.Threading.Monitor.Wait(finished, 60000))
+                while (!finished.ContainsKey(invokeId) && (System.Threading.Monitor.Wait(finished, 60000) || Application.OpenForms.Count > forms))
                 {
                 }
                 return finished.TryGetValue(invokeId, out bool success) && finished.Remove(invokeId) && success;
@@ -400,7 +404,8 @@ namespace Frame
             }
             string functionId = function.GetAttribute("functionId");
             string invokeId = "invoke-" + functionId;
-            return Report("Function " + function.GetAttribute("label"), kernel.InvokeFunctionRequest(invokeId, FunctionCall(functionId)) && Finished(invokeId));
+            int forms = Application.OpenForms.Count;
+            return Report("Function " + function.GetAttribute("label"), kernel.InvokeFunctionRequest(invokeId, FunctionCall(functionId)) && Finished(invokeId, forms));
         }
 
         /// <summary>Whether the function is disabled in the list GetFunctions gave; the frame then says so.</summary>
