@@ -49,7 +49,8 @@ namespace Dtm.Tests.Kernel
                     Form[] forms;
                     try
                     {
-                        forms = Application.OpenForms.Cast<Form>().Where(f => f.Visible && !(f is DialogBoxForm)).ToArray();
+                        // The frame's window, which holds the DTM's screen, is no dialog the user answers.
+                        forms = Application.OpenForms.Cast<Form>().Where(f => f.Visible && !(f is DialogBoxForm) && !f.Controls.OfType<TechnologicalKernel.Functions.HMIActiveX>().Any()).ToArray();
                     }
                     catch (InvalidOperationException)
                     {

@@ -96,6 +96,44 @@ namespace Dtm.Tests.Kernel
             }
         }
 
+        /// <summary>
+        /// The frame started with --load of the bag its Edit topology saved, Topology tab: Export topology, the file dialog
+        /// cancelled, writes nothing; answered with a file name, writes the drive's reference there and shows its result;
+        /// each time the button is enabled again.
+        /// </summary>
+        [Theory]
+        [InlineData(typeof(ATS48PlusDtm.Kernel.ATS48PlusDtmKernel))]
+        [InlineData(typeof(AtsBasicDtm.Kernel.AtsBasicDtmKernel))]
+        public void FramesLoad_ExportTopology_CancelWritesNothing_SaveWritesTheDrivesReferenceAndShowsTheResult_ButtonEnabledAgain(Type kernelType)
+        {
+            string bag = System.IO.Path.GetTempFileName(), file = System.IO.Path.ChangeExtension(bag, ".xls");
+            string reference = EditTopologyTests.SavedByTheFrame(kernelType, bag);
+            var messages = new System.Collections.Generic.List<string>();
+            var enabledAgain = new System.Collections.Generic.List<bool>();
+            EditTopologyTests.RunTheFrame<DeviceViewPanel>(new[] { kernelType.Name, "--seconds", "0", "--load", bag }, view =>
+            {
+                Control export = Tabs(view.Screen).TabPages["TopologyTabPage"].Controls.Find("psButtonExportToplogy", true).Single();
+                Assert.True(CommandPanelZonesTests.Eventually(() => export.Visible && export.Enabled));
+                foreach (string answer in new[] { null, file })
+                {
+                    using (var user = new ConfigurationPackageTests.User(answer))
+                    {
+                        ((Button)export).PerformClick();
+                        Assert.False(export.Enabled);
+                        enabledAgain.Add(CommandPanelZonesTests.Eventually(() => export.Enabled));
+                        messages.AddRange(user.Messages);
+                    }
+                    Assert.Equal(answer != null, System.IO.File.Exists(file));
+                }
+            });
+            System.IO.File.Delete(bag);
+            using (var engine = new Syncfusion.XlsIO.ExcelEngine())
+                Assert.Equal(reference, engine.Excel.Workbooks.Open(file).Worksheets[0].Range[4, 2].Text);
+            System.IO.File.Delete(file);
+            Assert.Equal(new[] { true, true }, enabledAgain);
+            Assert.Equal(new[] { "Export topology" }, messages);
+        }
+
         private static IAttribute Environment(DtmWrapper kernel, string attribute) => EnvironmentAttribute(kernel, "CFG#States|CFG#ApplicativeStates|" + attribute);
 
         [Fact]

@@ -31,7 +31,7 @@ namespace FortisDtmKernelPresenters.MyDevice
         /// </summary>
         private const string FILE_EXT_XLS = ".xls";
         private const string FILE_EXT_TXT = ".txt";
-        private const string FUNCTION_BRICK_PATH = "FORTIS#FunctionModule#FunctionModule.DD.UserFunctions";
+        private const string FUNCTION_BRICK_PATH = "#FunctionModule#FunctionModule.DD.UserFunctions";
         /// <summary>
         /// Attribute path read once during initialization; IsMCEDrive compares its string value
         /// against "Standard".
@@ -55,7 +55,7 @@ namespace FortisDtmKernelPresenters.MyDevice
         {
             this.panelId = id;
             // get function moduler brick
-            this.functionManager = kernel.ElementsProvider.GetElement<FunctionsManagerBrick>(FUNCTION_BRICK_PATH);
+            this.functionManager = kernel.ElementsProvider.GetElement<FunctionsManagerBrick>(kernel.DomainId + FUNCTION_BRICK_PATH);
             // get system device brick
             if (this.systemDevice == null)
             {
@@ -190,7 +190,7 @@ namespace FortisDtmKernelPresenters.MyDevice
                 object[] returnedValue = this.functionManager.DisplayFileDialogBox(fileDialogSettings);
                 // The dialog returns [button, settings]: index 0 is the pressed button and index 1
                 // the settings with the selected file.
-                if (returnedValue != null && ((MsgBt)returnedValue[0]) == MsgBt.OK)
+                if (returnedValue != null && ((DialogBoxResult)returnedValue[0]) == DialogBoxResult.OK)
                 {
                     return ((FileDialogSettings)returnedValue[1]).SelectedFile;
                 }

@@ -5,13 +5,15 @@ using ParametersManager.Architecture;
 namespace FortisDtmKernelPresenters.Helpers
 {
     /// <summary>
-    /// Reads the current drive of the system device's topology model (MDL#Topology, CFG#Drive_Current
-    /// and the option boards' CFG#OBn_Current) and the device name of the project. Values the model
-    /// does not hold stay null; without a topology model every result is null.
+    /// Reads the current drive of the system device's topology model (MDL#Topology, the applied
+    /// CFG#System_Current's CFG#Drive_Current and its option boards' CFG#OBn_Current) and the
+    /// device name of the project. Values the model does not hold stay null; without a topology
+    /// model every result is null.
     /// </summary>
     public class ReadTopology
     {
-        private const string DriveIdentification = "MDL#Topology|CFG#Drive_Current|PRM#Drive_Identification|ATB#Drive_";
+        private const string CurrentDrive = "MDL#Topology|CFG#System_Current|CFG#Drive_Current|";
+        private const string DriveIdentification = CurrentDrive + "PRM#Drive_Identification|ATB#Drive_";
         private const string DeviceNamePath = "MDL#Environment|CFG#ProjectInformation|ATB#DeviceName";
 
         private readonly IParametersManagerPort topology;
@@ -60,7 +62,7 @@ namespace FortisDtmKernelPresenters.Helpers
             };
             for (int board = 1; board <= 3; board++)
             {
-                string optionBoard = "MDL#Topology|CFG#OB" + board + "_Current|PRM#OB" + board + "_Identification|ATB#OB" + board + "_";
+                string optionBoard = CurrentDrive + "CFG#OB" + board + "_Current|PRM#OB" + board + "_Identification|ATB#OB" + board + "_";
                 string name = topology.GetAttribute(optionBoard + "Name")?.AsString();
                 if (!string.IsNullOrEmpty(name))
                 {

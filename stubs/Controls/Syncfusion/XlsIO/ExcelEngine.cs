@@ -2,6 +2,7 @@
 // engine, application and workbooks hand their work on to ClosedXML, which writes and reads .xlsx files.
 using System;
 using System.Collections.Generic;
+using System.IO;
 using ClosedXML.Excel;
 
 namespace Syncfusion.XlsIO
@@ -29,7 +30,7 @@ namespace Syncfusion.XlsIO
         /// <summary>A new workbook holding the given number of empty worksheets.</summary>
         IWorkbook Create(int worksheetCount);
 
-        /// <summary>The workbook of an existing .xlsx file.</summary>
+        /// <summary>The workbook of an existing file in the .xlsx format.</summary>
         IWorkbook Open(string fileName);
     }
 
@@ -60,7 +61,10 @@ namespace Syncfusion.XlsIO
 
         IWorkbook IWorkbooks.Open(string fileName)
         {
-            return Track(new Workbook(new XLWorkbook(fileName)));
+            using (FileStream file = File.OpenRead(fileName))
+            {
+                return Track(new Workbook(new XLWorkbook(file)));
+            }
         }
 
         private Workbook Track(Workbook workbook)

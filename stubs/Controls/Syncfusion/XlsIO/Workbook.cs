@@ -1,5 +1,7 @@
 // Stand-in for Syncfusion.XlsIO's workbook and worksheet collection (a paid library that cannot be
-// had): a ClosedXML workbook saved to and read from .xlsx files.
+// had): a ClosedXML workbook saved to and read from files in the .xlsx format, whatever their name's
+// extension (an .xls the code names holds that format too).
+using System.IO;
 using ClosedXML.Excel;
 
 namespace Syncfusion.XlsIO
@@ -40,7 +42,10 @@ namespace Syncfusion.XlsIO
 
         public void SaveAs(string fileName)
         {
-            book.SaveAs(fileName);
+            using (FileStream file = File.Create(fileName))
+            {
+                book.SaveAs(file);
+            }
         }
 
         public void Close()
