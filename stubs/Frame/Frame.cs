@@ -288,17 +288,16 @@ namespace Frame
                 return false;
             }
             bool done = true;
-            int forms = Application.OpenForms.Count;
             switch (options.ContainsKey("online") ? options["online"] : null)
             {
                 case "connect":
                     done = InvokeFunction(kernel, FindFunction(kernel, "Connect"));
                     break;
                 case "upload":
-                    done = Report("Upload", kernel.UploadRequest("upload", string.Empty) && Finished("upload", forms));
+                    done = Report("Upload", Finished("upload", () => kernel.UploadRequest("upload", string.Empty)));
                     break;
                 case "download":
-                    done = Report("Download", kernel.DownloadRequest("download", string.Empty) && Finished("download", forms));
+                    done = Report("Download", Finished("download", () => kernel.DownloadRequest("download", string.Empty)));
                     break;
                 case "compare":
                     done = InvokeFunction(kernel, FindFunction(kernel, "Connect"));
@@ -322,11 +321,16 @@ namespace Frame
         private readonly Dictionary<string, bool> finished = new Dictionary<string, bool>();
 
         /// <summary>
-        /// Waits for the DTM to report the end of the job: as long as a window opened since the job was asked for
-        /// (more than the forms open then) shows, a dialog of the DTM's that the user answers, and a minute more at most; true when it succeeded.
+        /// Asks the DTM for the job and waits for it to report the job's end: as long as a window opened since the job was asked for
+        /// (more than the forms open then) shows, a dialog of the DTM's that the user answers, and a minute more at most; true when it accepted and succeeded.
         /// </summary>
-        private bool Finished(string invokeId, int forms)
+        private bool Finished(string invokeId, Func<bool> request)
         {
+            int forms = Application.OpenForms.Count;
+            if (!request())
+            {
+                return false;
+            }
             lock (finished)
             {
                 while (!finished.ContainsKey(invokeId) && (System.Threading.Monitor.Wait(finished, 60000) || Application.OpenForms.Count > forms))
@@ -404,8 +408,7 @@ namespace Frame
             }
             string functionId = function.GetAttribute("functionId");
             string invokeId = "invoke-" + functionId;
-            int forms = Application.OpenForms.Count;
-            return Report("Function " + function.GetAttribute("label"), kernel.InvokeFunctionRequest(invokeId, FunctionCall(functionId)) && Finished(invokeId, forms));
+            return Report("Function " + function.GetAttribute("label"), Finished(invokeId, () => kernel.InvokeFunctionRequest(invokeId, FunctionCall(functionId))));
         }
 
         /// <summary>Whether the function is disabled in the list GetFunctions gave; the frame then says so.</summary>
