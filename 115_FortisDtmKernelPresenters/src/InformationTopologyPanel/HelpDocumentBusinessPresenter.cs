@@ -137,7 +137,7 @@ namespace FortisDtmKernelPresenters.InformationTopologyPanel
             if (this.functionManager != null)
             {
                 object[] returnedValue = this.functionManager.DisplayFileDialogBox(fileDialogSettings);
-                if (returnedValue != null && (MsgBt)returnedValue[0] == MsgBt.OK)
+                if (returnedValue != null && (DialogBoxResult)returnedValue[0] == DialogBoxResult.OK)
                 {
                     return ((FileDialogSettings)returnedValue[1]).SelectedFile;
                 }
