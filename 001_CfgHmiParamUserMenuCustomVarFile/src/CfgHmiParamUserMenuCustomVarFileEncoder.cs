@@ -190,10 +190,10 @@ namespace CfgHmiParamUserMenuCustomVarFileEncoder
                 }
 
                 // The positions are copied only when the buffer extends beyond the full 50-byte
-                // area. The copy itself is not limited to 50 bytes.
+                // area. The copy itself is limited to 50 bytes.
                 if (encodedData.Length > UserMenuElementsIndex + myMenuBytes.Length)
                 {
-                    houseListBytes.ToArray().CopyTo(encodedData, UserMenuElementsIndex);
+                    Array.Copy(houseListBytes.ToArray(), 0, encodedData, UserMenuElementsIndex, Math.Min(houseListBytes.Count, myMenuBytes.Length));
                 }
 
             }
@@ -303,16 +303,15 @@ namespace CfgHmiParamUserMenuCustomVarFileEncoder
                             ushort positionOfTransversalArray = BitConverter.ToUInt16(fileData, UserMenuElementsIndexWork);
                             indexTable.Add(positionOfTransversalArray);
 
-                            // The read index moves forward only after a new position. A repeated
-                            // position is read again on the next pass, so that entry and the ones
-                            // after it are replaced by copies of that position.
+                            // Only a new position is added to the holder. The read index moves
+                            // forward after every entry.
                             if (!panAndPositionHolder.ContainsKey(positionOfTransversalArray))
                             {
                                 panAndPositionHolder.Add(positionOfTransversalArray, "");
-
-                                //Next 2 byte (ushort)
-                                UserMenuElementsIndexWork = UserMenuElementsIndexWork + 2;
                             }
+
+                            //Next 2 byte (ushort)
+                            UserMenuElementsIndexWork = UserMenuElementsIndexWork + 2;
                         }
                     }
 
@@ -332,8 +331,11 @@ namespace CfgHmiParamUserMenuCustomVarFileEncoder
                                 IExtendedAttribute MnemoAttribut = parameter.GetAttribute("Mnemo");
                                 if (MnemoAttribut != null)
                                 {
+                                    if (panAndPositionHolder[hasknowPos] == "")
+                                    {
+                                        found++;
+                                    }
                                     panAndPositionHolder[hasknowPos] = MnemoAttribut.AsString();
-                                    found++;
                                 }                                
                             }
                         }

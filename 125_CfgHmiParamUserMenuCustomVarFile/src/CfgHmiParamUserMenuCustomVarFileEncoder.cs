@@ -206,8 +206,8 @@ namespace CfgHmiParamUserMenuCustomVarFileEncoder
             {
                 const int UserMenus = 25 * 2;
                 byte[] userMenusData = new byte[UserMenus];
-                // Convert.ToByte throws when there are more than 255 items. More than 25 items
-                // would also go beyond the 50-byte menu area.
+                // Convert.ToByte throws when there are more than 255 items. The positions copied
+                // are limited to the 50-byte menu area.
                 byte numberOfMenuItemPersonalized = Convert.ToByte(myMenuParameters.Count);
 
                 List<byte> userMenuElements = new List<byte>();
@@ -222,7 +222,7 @@ namespace CfgHmiParamUserMenuCustomVarFileEncoder
                 // The check uses the full 50-byte area and not the real list length, so the
                 // positions are skipped when the file ends within 103 bytes.
                 if (encodedData.Length > (UserMenuElementsIndex + userMenusData.Length))
-                    userMenuElements.ToArray().CopyTo(encodedData, UserMenuElementsIndex);
+                    Array.Copy(userMenuElements.ToArray(), 0, encodedData, UserMenuElementsIndex, Math.Min(userMenuElements.Count, userMenusData.Length));
             }
         }
 
@@ -321,8 +321,8 @@ namespace CfgHmiParamUserMenuCustomVarFileEncoder
         }
 
         /// <summary>
-        /// Reads little-endian ushort positions starting at index. The index only moves on when a
-        /// position is new, so a repeated position is read again at the same offset.
+        /// Reads little-endian ushort positions starting at index. The index moves on after every
+        /// position; only a new one is added to the dictionary.
         /// </summary>
         private void AddMenuPositions(List<ushort> listOfMenuPositions, byte numberOfMenuItemPersonalized, ref byte[] fileData, Dictionary<int, string> parametersAndMenuPosition, int index)
         {
@@ -335,8 +335,8 @@ namespace CfgHmiParamUserMenuCustomVarFileEncoder
                     if (!parametersAndMenuPosition.ContainsKey(position))
                     {
                         parametersAndMenuPosition.Add(position, "");
-                        index = index + 2;
                     }
+                    index = index + 2;
                 }
             }
         }
