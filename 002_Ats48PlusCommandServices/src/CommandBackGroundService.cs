@@ -57,6 +57,7 @@ namespace Ats48PlusCommandServices
 
                 try
                 {
+                    _deviceStatusHandler?.ReleaseDriveStatusHandler();
                     _deviceStatusHandler = new DeviceStatusHandler(DeviceBrickInstance, SystemDeviceBrickInstance);
                     var driveStatus = _deviceStatusHandler.ReadStatusAndVelocityObject(); 
                     if (driveStatus != null)

@@ -45,8 +45,9 @@ namespace CommonDtmServices
                 };
                 try
                 {
-                    // A new status handler is created on every execution, and EndExecute releases
-                    // only the most recent one.
+                    // A new status handler is created on every execution, after the previous one
+                    // is released; EndExecute releases the last one.
+                    _deviceStatusHandler?.ReleaseDriveStatusHandler();
                     _deviceStatusHandler = new DeviceStatusHandler((IDeviceBrick)DeviceBrickInstance, SystemDeviceBrickInstance);
                     var velocityAndStatus = _deviceStatusHandler?.ReadStatusAndVelocityObject();
                     if (velocityAndStatus != null)
