@@ -137,6 +137,10 @@ namespace Ats48PlusDrivePanelPresenters
                 }
                 _parameterRowsInfoList.Clear();
             }
+            if (_lockUiAttribute != null)
+                _lockUiAttribute.ValueChanged -= LockUiAttributeValueChanged;
+            if (_uploadInProgressAttribute != null)
+                _uploadInProgressAttribute.ValueChanged -= UploadProgressAttributeValueChanged;
             return base.ReleasePresenter();
         }
 

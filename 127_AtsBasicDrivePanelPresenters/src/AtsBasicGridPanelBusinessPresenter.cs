@@ -189,8 +189,10 @@ namespace AtsBasicDrivePanelPresenters
                         parameterRowInformation.ReleaseEventHandlers();
                     }
                     _parameterRowsInfoList.Clear();
-                    // Only the LockUI handler is detached here; if _lockUiAttribute is null this
-                    // throws and the catch swallows it, after the rows are already cleared.
+                    if (_uploadInProgressAttribute != null)
+                        _uploadInProgressAttribute.ValueChanged -= UploadProgressAttributeValueChanged;
+                    // If _lockUiAttribute is null this throws and the catch swallows it, after the
+                    // rows are already cleared.
                     _lockUiAttribute.ValueChanged -= LockUiAttributeValueChanged;
                 }
             }
