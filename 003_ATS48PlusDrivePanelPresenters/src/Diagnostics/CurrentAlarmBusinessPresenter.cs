@@ -175,8 +175,8 @@ namespace Ats48PlusDrivePanelPresenters.Diagnostics
 
         private void ReadCurrentAlarms()
         {
-            // Declared outside the loop, so a parameter without an AlarmOccured attribute takes
-            // the previous alarm's state and can be added as active.
+            // Reset for each parameter, so one without an AlarmOccured attribute is never added
+            // as active.
             bool alarmOccured = false;
             _currentStatusAlarms = new Dictionary<string, AlarmInfo>();
 
@@ -186,6 +186,7 @@ namespace Ats48PlusDrivePanelPresenters.Diagnostics
             {
                 foreach (IParameter alarm in alarms)
                 {
+                    alarmOccured = false;
                     var alarmAttribute = alarm.GetAttribute("AlarmOccured");
 
                     if (alarmAttribute != null)

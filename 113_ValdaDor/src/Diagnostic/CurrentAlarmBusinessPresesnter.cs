@@ -203,6 +203,7 @@ namespace ValdaDor.Diagnostic
             var parameters = this.alrmConfiguration.GetParameters();
             foreach (var parameter in parameters)
             {
+                state = false;
                 var attribute = parameter.GetAttribute(AttributeNames.AtbAlarmOccured);
                 if (attribute != null)
                 {
@@ -210,8 +211,6 @@ namespace ValdaDor.Diagnostic
                     Linker.RegisterLink(parameter.Id, parameter.PMId +"|"+parameter.Path+"|ATB#"+ AttributeNames.AtbAlarmOccured);
                 }
 
-                // state carries over from the previous parameter when this one has no AlarmOccured
-                // attribute.
                 if (state && IsAlarmNew(parameter.Id))
                 {
                     AlarmInfo info = new AlarmInfo();
