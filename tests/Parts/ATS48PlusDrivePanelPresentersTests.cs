@@ -66,10 +66,10 @@ namespace Dtm.Tests.Parts
 
             var summary = (Dictionary<string, string>)Info(presenter, "GetDiagnosticsSummary");
 
-            // The warning groups are the bits 0 to 4 of AGS, a running time unit is 360 s, offline the drive state is not shown.
+            // The warning groups are the bits 0 to 4 of AGS, a running time unit is an hour (3600 s), offline the drive state is not shown.
             Assert.Equal(new[] { "Active", "Inactive", "Active", "Inactive", "Active" },
                 new[] { summary["AlarmGroup1"], summary["AlarmGroup2"], summary["AlarmGroup3"], summary["AlarmGroup4"], summary["AlarmGroup5"] });
-            Assert.Equal("2:30:00", summary["DriveRunningTime"]);
+            Assert.Equal("25:00:00", summary["DriveRunningTime"]);
             Assert.Equal("---", summary["DriveState"]);
             Assert.Null(((GetInfoRsp)presenter.TreatCurrentRequest(new GetInfoRqst(presenter.PanelId) { InfoId = "Other" })).Value);
 

@@ -334,8 +334,10 @@ namespace ATS48PlusDrivePanelPresenters.Diagnostics
                 attribute = _ramConfiguration?.GetParameter(paramId)?.GetAttribute("Value");
                 if (attribute != null)
                 {
-                    // The handler is attached on every call, including repeated calls for the same
-                    // attribute. The list check below only prevents duplicate list entries.
+                    // The handler is detached before it is attached, so repeated calls for the same
+                    // attribute keep a single subscription. The list check below only prevents
+                    // duplicate list entries.
+                    attribute.ValueChanged -= AttributeOnValueChanged;
                     attribute.ValueChanged += AttributeOnValueChanged;
                     if (_attributes?.Contains(attribute) == false)
                     {
@@ -511,7 +513,7 @@ namespace ATS48PlusDrivePanelPresenters.Diagnostics
        
         private string HoursToTime(int hours) 
         {
-            var seconds = hours * 360;
+            var seconds = hours * 3600;
             var timeSpan = new TimeSpan(0, 0, seconds);
             // Total hours are printed without wrapping at 24. For example, a TimeSpan of 90000
             // seconds prints as "25:00:00".
