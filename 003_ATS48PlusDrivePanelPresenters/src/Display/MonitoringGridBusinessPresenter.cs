@@ -80,8 +80,8 @@ namespace ATS48PlusDrivePanelPresenters.Display
                 }
                 else
                 {
-                    // LoadConfiguration reads this dictionary without a null check, so it is only
-                    // usable when this branch ran.
+                    // LoadConfiguration returns a table with no rows while this dictionary is
+                    // unset, so its rows come only when this branch ran.
                     MonitoringParamGrpDict = _devicePm.GetMonitoringParameterDictionary();
                 }
 
@@ -283,7 +283,7 @@ namespace ATS48PlusDrivePanelPresenters.Display
             dataTable.Columns.Add(Minvalue, typeof(string));
             dataTable.Columns.Add(Maxvalue, typeof(string));
 
-            if (MonitoringParamGrpDict.ContainsKey(_currentSelectedNode))
+            if (MonitoringParamGrpDict != null && MonitoringParamGrpDict.ContainsKey(_currentSelectedNode))
             {
                 foreach (var dict in MonitoringParamGrpDict[
                     _currentSelectedNode].Values)
