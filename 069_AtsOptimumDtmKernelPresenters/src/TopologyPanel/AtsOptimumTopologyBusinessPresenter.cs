@@ -386,7 +386,7 @@ namespace AtsOptimumDtmKernelPresenters.TopologyPanel
                     // A board change clears the old board's version, serial number, address and
                     // checksum; an unchanged board keeps them.
                     if (optionBoardAttributeFw != null && !string.IsNullOrEmpty(_currentTopologyModel.CurrentOptionCard)
-                        && _currentTopologyModel.CurrentOptionCard != _currentTopologyModel.PreviousOptionCard)
+                        && _currentTopologyModel.CurrentOptionCard.Split('(')[0].Trim() != _currentTopologyModel.PreviousOptionCard)
                     {
                         string currentOptionBoard = _currentTopologyModel.CurrentOptionCard.Split('(')[0].Trim();
                         optionBoardAttributeFw.ChangeFrom(this, currentOptionBoard, true);

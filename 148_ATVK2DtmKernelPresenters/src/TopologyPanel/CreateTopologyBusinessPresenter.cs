@@ -464,7 +464,7 @@ namespace ATVK2DtmKernelPresenters.TopologyPanel
                     // modify. Writing it clears version, serial number and checksum. Anything from
                     // the first '(' onward is dropped: "Card (x)" is stored as "Card".
                     if (attributeOb1Name != null && !string.IsNullOrEmpty(_currentTopologyModel.CurrentOptionCard)
-                        && _currentTopologyModel.CurrentOptionCard != _currentTopologyModel.PreviousOptionCard)
+                        && _currentTopologyModel.CurrentOptionCard.Split('(')[0].Trim() != _currentTopologyModel.PreviousOptionCard)
                     {
                         var newOptionCardValue = _currentTopologyModel.CurrentOptionCard.Split('(')[0].Trim();
                         attributeOb1Name.ChangeFrom(this, newOptionCardValue, true);

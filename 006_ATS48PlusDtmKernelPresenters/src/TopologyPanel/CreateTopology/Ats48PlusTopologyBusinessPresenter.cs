@@ -531,7 +531,7 @@ namespace ATS48PlusDtmKernelPresenters.TopologyPanel.CreateTopology
                     // mode. Text from the first '(' onward is dropped, so "X (info)" is stored as
                     // "X".
                     if (ob1Attribute != null && !string.IsNullOrEmpty(_currentTopologyModel.CurrentOptionCard)
-                                              && _currentTopologyModel.CurrentOptionCard != _currentTopologyModel.PreviousOptionCard)
+                                              && _currentTopologyModel.CurrentOptionCard.Split('(')[0].Trim() != _currentTopologyModel.PreviousOptionCard)
                     {
                         ob1Attribute.ChangeFrom(this, _currentTopologyModel.CurrentOptionCard.Split('(')[0].Trim(), forceChange: true);
                         // The board's details are cleared only after a new board is written, so
