@@ -177,7 +177,7 @@ namespace ATS48PlusDtmModel.TopologyDataModel {
                     referencesInfo = (from references in firmwareReferenceInfoCollection.FirmwareReferenceInfoCollObj
                                           from referenceValue in references.ListOfReferences
                                           where referenceValue.NCD == ncd && referenceValue.SCAL == scal
-                                          select referenceValue).ToDictionary(key => key.Reference, value => value);
+                                          select referenceValue).GroupBy(key => key.Reference).ToDictionary(group => group.Key, group => group.First());
                 }
             }catch(Exception exception){
                 Debug.Assert(true, "Exception " + exception.Message + " raised in GetMatchingReference API in ReadFirmwareReferenceConfiguration");

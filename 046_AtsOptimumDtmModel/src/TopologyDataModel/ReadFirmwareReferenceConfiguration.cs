@@ -46,10 +46,9 @@ namespace AtsOptimumDtmModel.TopologyDataModel
                 if (firmwareinfocollection != null)
                 {
                     // Collects, across all catalogue entries, every reference whose NCD and SCAL
-                    // both match, keyed by reference. If the same reference appears twice,
-                    // ToDictionary throws, and the catch returns the empty dictionary instead of a
-                    // partial one.
-                    list = firmwareinfocollection.FirmwareReferenceInfoCollObj.SelectMany(references => references.ListOfReferences.Where(referenceValue => referenceValue.NCD == ncd && referenceValue.SCAL == scal)).ToDictionary(key => key.Reference, value => value);
+                    // both match, keyed by reference. A reference that appears twice keeps its
+                    // first entry.
+                    list = firmwareinfocollection.FirmwareReferenceInfoCollObj.SelectMany(references => references.ListOfReferences.Where(referenceValue => referenceValue.NCD == ncd && referenceValue.SCAL == scal)).GroupBy(key => key.Reference).ToDictionary(group => group.Key, group => group.First());
                 }
             }
             catch (Exception)

@@ -264,15 +264,15 @@ namespace K2Dtm.Common.TopologyDataModel
             {
                 if (objCfrLst != null)
                 {
-                    // ToDictionary throws on a duplicate Reference or a null key. The catch below
-                    // then leaves the result empty, so one bad entry empties the whole result.
-                    // Both NCV and VCAL must match exactly.
+                    // A Reference that appears twice keeps its first entry. ToDictionary throws on
+                    // a null key, and the catch below then leaves the result empty. Both NCV and
+                    // VCAL must match exactly.
                     refrencelst=(from firmReferenceInfo in objCfrLst.FirmwareReferenceInfoCollection
                                 from referenceInfo in firmReferenceInfo.ReferenceInfoCollection
                                 where referenceInfo.NCV.Equals(ncv)
                                 && referenceInfo.VCAL.Equals(vcal)
                                 select referenceInfo)
-                                .ToDictionary(referenceInfo => referenceInfo.Reference,referenceInfo => referenceInfo);
+                                .GroupBy(referenceInfo => referenceInfo.Reference).ToDictionary(group => group.Key, group => group.First());
 
                 }
             }

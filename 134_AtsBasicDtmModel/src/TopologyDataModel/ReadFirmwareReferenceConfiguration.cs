@@ -188,12 +188,11 @@ namespace AtsBasicDtmModel.TopologyDataModel
             {
                 if (firmwareReferenceInfoCollectionObj != null)
                 {
-                    // ToDictionary throws on a reference that appears twice among the matches. The
-                    // catch then returns null, not a partial result.
+                    // A reference that appears twice among the matches keeps its first entry.
                     reference = firmwareReferenceInfoCollectionObj.FirmwareReferenceInfoCollObj
                         .SelectMany(references => references.ListOfReferences
                         .Where(referenceValue => referenceValue.NCD == ncd && referenceValue.SCAL == scal))
-                        .ToDictionary(key => key.Reference, value => value);
+                        .GroupBy(key => key.Reference).ToDictionary(group => group.Key, group => group.First());
                 }
             }
             catch (Exception)
