@@ -118,8 +118,8 @@ using System.Collections.Generic;
                         SetCommandState(ATVCommandState_RunAllowed_path, false);
                         SetCommandState(ATVCommandState_RunCommandEnabled_path, false);
 
-                        // Blocks until Running reads false; there is no timeout, so the wait lasts
-                        // as long as the motor keeps running.
+                        // Blocks until Running reads false, unless the link or the attribute is
+                        // lost; while the link holds, the wait lasts as long as the motor keeps running.
                         bool waitOk = WaitTheStateChange(false, ATVCommandState_Running_path);
 
                         if (waitOk)
@@ -338,14 +338,23 @@ using System.Collections.Generic;
             var resultAutoResetEvent = new AutoResetEvent(false);
             var attributeChecker = new AttributeStatusChecker(waitingValue, attributePath, (DeviceBrick)_deviceBrick);
 
-            // First poll after 1 s, then every 250 ms. The method always returns true because it
-            // waits with no timeout.
+            // First poll after 1 s, then every 250 ms. Returns false if the wait ends because the
+            // link times out or the attribute can no longer be read.
             var timer = new System.Threading.Timer(attributeChecker.CheckStatus, resultAutoResetEvent, (int)TimeSpan.FromSeconds(1).TotalMilliseconds, (int)TimeSpan.FromMilliseconds(250).TotalMilliseconds);
-            resultAutoResetEvent.WaitOne();
+            bool changed = resultAutoResetEvent.WaitOne((int)TimeSpan.FromMilliseconds(250).TotalMilliseconds);
+            while (!changed)
+            {
+                if ((_deviceBrick == null) || _deviceBrick.ProtocolsManager.IsInTimeout()
+                    || (((DeviceBrick)_deviceBrick).ExtraDataParametersManager.GetAttribute(attributePath) == null))
+                {
+                    break;
+                }
+                changed = resultAutoResetEvent.WaitOne((int)TimeSpan.FromMilliseconds(250).TotalMilliseconds);
+            }
             // Disposing the timer after the wait ends the polling; a late tick may still run once.
             timer.Dispose();
 
-            return true;
+            return changed;
         }
 
         private bool WaitTheHmisStateChange()

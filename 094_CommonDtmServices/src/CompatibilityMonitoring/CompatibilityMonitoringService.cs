@@ -386,12 +386,17 @@ namespace CommonDtmServices.CompatibilityMonitoring
         {
             var autoEvent = new AutoResetEvent(false);
             var checker = new DTMAttributeStatusChecker(waitingValue, attributePath, (DeviceBrick)_deviceBrick);
-            // Checks after 1 second, then every 250 ms. WaitOne has no timeout, so this blocks
-            // until the value matches, and the method always returns true.
+            // Checks after 1 second, then every 250 ms. Returns false if the wait ends because the
+            // link times out or the attribute can no longer be read.
             var timer = new Timer(checker.CheckStatus, autoEvent, 1000, 250);
-            autoEvent.WaitOne();
+            bool changed = autoEvent.WaitOne(250);
+            while (!changed && _deviceBrick != null && !_deviceBrick.ProtocolsManager.IsInTimeout()
+                && ((DeviceBrick)_deviceBrick).ExtraDataParametersManager.GetAttribute(attributePath) != null)
+            {
+                changed = autoEvent.WaitOne(250);
+            }
             timer.Dispose();
-            return true;
+            return changed;
         }
 
         private bool WaitTheHmisStateChange()
