@@ -242,15 +242,15 @@ namespace Ats48PlusDtmServices.DeviceConfigurationStateService
                 _isSecurityParameterStatePrm?.AsBoolean() == true)
             {
                 // Configuration is not synchronized
-                _dataSetConfigStateAttribute.ChangeFrom(this, true);
-                _dtmSynchronizeAttribute.ChangeFromString(this, _nonSync);
+                _dataSetConfigStateAttribute?.ChangeFrom(this, true);
+                _dtmSynchronizeAttribute?.ChangeFromString(this, _nonSync);
             }
             else
             {
                 // Configuration is synchronized 
                 // device Synchronized Parameter.
-                _dataSetConfigStateAttribute.ChangeFrom(this, false);
-                _dtmSynchronizeAttribute.ChangeFromString(this, _sync);
+                _dataSetConfigStateAttribute?.ChangeFrom(this, false);
+                _dtmSynchronizeAttribute?.ChangeFromString(this, _sync);
 
                 if (!string.IsNullOrEmpty(driveSignatureValue))
                 {

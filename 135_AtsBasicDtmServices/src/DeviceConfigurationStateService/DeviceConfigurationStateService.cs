@@ -206,14 +206,13 @@ namespace AtsBasicDtmServices.DeviceConfigurationStateService
 
             if (isDifferent || (_isSecurityParameterStatePrm?.AsBoolean() ?? false))
             {
-                // No null checks on these attributes here, unlike the other branches.
-                _dataSetConfigStateAttribute.ChangeFrom(this, true, true);
-                _dtmSynchronizeAttribute.ChangeFromString(this, _nonSync, true);
+                _dataSetConfigStateAttribute?.ChangeFrom(this, true, true);
+                _dtmSynchronizeAttribute?.ChangeFromString(this, _nonSync, true);
             }
             else
             {
-                _dataSetConfigStateAttribute.ChangeFrom(this, false, true);
-                _dtmSynchronizeAttribute.ChangeFromString(this, _sync, true);
+                _dataSetConfigStateAttribute?.ChangeFrom(this, false, true);
+                _dtmSynchronizeAttribute?.ChangeFromString(this, _sync, true);
                 if (!string.IsNullOrEmpty(driveSignatureValue))
                 {
                     // An empty signature is never stored, so the last known one is kept.
