@@ -67,12 +67,12 @@ namespace Ats48PlusDtmServices.ImportExport
             try
             {
                 // A null result from the handler leaves the field null rather than empty; any
-                // exception leaves the previous content in place.
+                // exception is passed on to the caller.
                 dictionaryOfFileNameAndData = ConfigurationData.EncodeTheDataToDownload()?.ToDictionary(keyValuePair => keyValuePair.Key, x => x.Value);
             }
             catch (Exception)
             {
-
+                throw;
             }
         }
     }

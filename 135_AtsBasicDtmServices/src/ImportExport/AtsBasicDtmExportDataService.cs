@@ -63,7 +63,7 @@ namespace AtsBasicDtmServices.ImportExport
             }
             catch
             {
-                // Intentionally left blank.
+                throw;
             }
         }
 
