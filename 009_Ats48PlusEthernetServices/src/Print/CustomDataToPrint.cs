@@ -624,10 +624,9 @@ namespace Ats48PlusEthernetServices.Print
                 {
                     string returnvalue = string.Empty;
                     parameterId = "P1" + id.ToString("00");
-                    // Unlike the input loop, this value can be null when the parameter or
-                    // attribute is missing. Dictionary.ContainsKey throws on a null key, and
-                    // DoExecute's catch then returns the empty table instead of a partial report.
-                    deviceParamKey = ramConfiguration.GetParameter(parameterId)?.GetAttribute(Value)?.AsString();
+                    // As in the input loop, a missing parameter or attribute reads as an empty
+                    // string, which matches no entry, so that channel prints no row.
+                    deviceParamKey = GetValue(ramConfiguration, parameterId, Value);
 
                     // The row text is "Code : Description : LogicalAddress", built from the entry
                     // in the I/O scan group.
@@ -731,9 +730,9 @@ namespace Ats48PlusEthernetServices.Print
                 {
                     string returnvalue = string.Empty;
                     parameterId = "P1" + id.ToString("00");
-                    // This value can be null, in which case ContainsKey throws. The exception
-                    // reaches DoExecute, which falls back to the empty table.
-                    deviceParamKey = ramConfiguration.GetParameter(parameterId)?.GetAttribute(Value)?.AsString();
+                    // A missing parameter or attribute reads as an empty string, which matches no
+                    // entry, so that channel prints no row.
+                    deviceParamKey = GetValue(ramConfiguration, parameterId, Value);
 
                     if (ioParameterList.ContainsKey(deviceParamKey))
                     {
@@ -921,7 +920,7 @@ namespace Ats48PlusEthernetServices.Print
 
             if (printDataHandler != null && _sntpAdvancedConfiguration != null)
             {
-                // Two groups are opened here, but only one end call follows.
+                // Two groups are opened here, and two end calls follow.
                 printDataHandler.WriteGroupTable(xmlWriter, "SNTP", 0);
                 printDataHandler.WriteGroupTable(xmlWriter, "SNTP Settings", 1);
 
@@ -930,6 +929,7 @@ namespace Ats48PlusEthernetServices.Print
                 printDataHandler.WriteParameter(xmlWriter, "SecondaryServerIP", "Server 2 IP Address", GetValue(_sntpAdvancedConfiguration, "SntpSecondaryServer", Value));
                 printDataHandler.WriteParameter(xmlWriter, pollingInterval, "Polling Interval (minute)", GetValue(_sntpAdvancedConfiguration, pollingInterval, Value));
 
+                printDataHandler.WriteGroupTableEnd(xmlWriter);
                 printDataHandler.WriteGroupTableEnd(xmlWriter);
             }
         }

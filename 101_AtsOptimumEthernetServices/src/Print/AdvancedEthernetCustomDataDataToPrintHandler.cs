@@ -782,6 +782,7 @@ namespace AtsOptimumEthernetServices.Print
             }
 
             WriteGroupTableEnd(xmlWriter);
+            WriteGroupTableEnd(xmlWriter);
 
         }
 
