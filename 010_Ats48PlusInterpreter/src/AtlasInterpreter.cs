@@ -158,6 +158,7 @@ namespace Ats48PlusInterpreter
 					{
 						LibraryManager.LibraryUnLoader(wrapperDllHandle);
 						wrapperDllHandle = IntPtr.Zero;
+						_wrapperFuncExecutor = null;
 					}
 				}
 			}
@@ -373,6 +374,7 @@ namespace Ats48PlusInterpreter
 			}
 			catch (Exception)
 			{
+				return false;
 			}
 
 			return true;
@@ -434,7 +436,7 @@ namespace Ats48PlusInterpreter
 										UpdateParametersModifiedDuringTheLastWritingParameter();
 										UpdateParameterVisibilityDuringTheLastWritingParameter();
 									}
-									param.CurrentValue = UInt32Value;
+									param.CurrentValue = Unformat(UInt32Value, param);
 								}
 								else
 								{
@@ -609,16 +611,15 @@ namespace Ats48PlusInterpreter
 					lock (accessLock)
 					{
 						// The order matters. The range step sets Type and IsSigned, which the
-						// later steps rely on. The unit is read after the decimal count, so the
-						// decimal suffix is applied to the unit left over from a previous
-						// parameter only when one was set before.
+						// later steps rely on. The unit is read before the decimal count, so the
+						// decimal suffix is applied to it.
 						_currentParameter = new AtlasParameter { Mnemo = sMnemo };
 
 						UpdateMinAndMaxValueParameter(_currentParameter);
+						UpdateUnitNameParameter(_currentParameter);
 						UpdateNbDecimalParameter(_currentParameter);
 						UpdateCurrentValue(_currentParameter);
 						UpdateDefaultValueParameter(_currentParameter);
-						UpdateUnitNameParameter(_currentParameter);
 
 						if (_currentParameter.Type == AtlasParameter.EnumType.TypeList ||
 							_currentParameter.Type == AtlasParameter.EnumType.TypeMixed ||
@@ -1130,7 +1131,7 @@ namespace Ats48PlusInterpreter
 			get
 			{
 				// The executor is created from the first non-zero handle and then kept. The setter
-				// also assigns it only once, so a later reload keeps the first executor.
+				// also assigns it only once, and FinalizePam clears it when the library is unloaded.
 				if (_wrapperFuncExecutor == null && wrapperDllHandle != IntPtr.Zero)
 				{
 					_wrapperFuncExecutor = new WrapperFunctionExecutor(wrapperDllHandle);

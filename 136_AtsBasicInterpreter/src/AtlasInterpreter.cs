@@ -299,6 +299,7 @@ namespace AtsBasicInterpreter
             catch (Exception)
             {
                 // no notation
+                return false;
             }
             return true;
         }
@@ -437,7 +438,7 @@ namespace AtsBasicInterpreter
                                     UpdateParameterVisibilityDuringTheLastWritingParameter();
                                 }
 
-                                param.CurrentValue = uNewValue;
+                                param.CurrentValue = Unformat(uNewValue, param);
                             }
                             else
                             {
@@ -557,10 +558,12 @@ namespace AtsBasicInterpreter
                     // The range is read first because it also sets Type and the signedness; the
                     // unformatting and the list check below depend on them.
                     UpdateMinAndMaxValueParameter(_currentParameter);
+                    // The unit is read before the decimal count, so the decimal suffix is applied
+                    // to it.
+                    UpdateUnitNameParameter(_currentParameter);
                     UpdateNbDecimalParameter(_currentParameter);
                     UpdateCurrentValue(_currentParameter);
                     UpdateDefaultValueParameter(_currentParameter);
-                    UpdateUnitNameParameter(_currentParameter);
 
                     if (_currentParameter.Type == AtlasParameter.EnumType.MappedList || _currentParameter.Type == AtlasParameter.EnumType.MixedList ||
                         _currentParameter.Type == AtlasParameter.EnumType.SpecificList)
