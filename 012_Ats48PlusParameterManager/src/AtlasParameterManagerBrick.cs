@@ -136,9 +136,8 @@ namespace Ats48PlusParameterManager
         /// <param name="dataElement">dataElement</param> 
         protected override void LoadingData(XmlElement dataElement)
         {
-            // Any exception is swallowed. If the base load fails, ProjectLoadingInProgress stays
-            // true and consistency stays disabled, because the steps after the base call never
-            // run.
+            // On any exception, ProjectLoadingInProgress is cleared and consistency is enabled
+            // again when the handler exists; the exception is not passed on.
             try
             {
                 // Consistency is disabled before ProjectLoadingInProgress is set, because
@@ -156,7 +155,8 @@ namespace Ats48PlusParameterManager
             }
             catch (Exception)
             {
-                // ignored
+                ProjectLoadingInProgress = false;
+                ramConfigGpHandler?.GpConsistencyHandler.EnableConsistency();
             }
         }
 
