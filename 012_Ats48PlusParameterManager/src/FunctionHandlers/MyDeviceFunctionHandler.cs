@@ -44,9 +44,9 @@ namespace Ats48PlusParameterManager.FunctionHandlers
             base.UpdateFunctionsOnSynchronization(isOnline);
             // Mirrors the online state into the data-visualization flag before the menus change.
             // Going online disables topology editing even when modification is not allowed. Going
-            // offline enables it without checking whether modification is allowed.
+            // offline enables it only when modification is allowed.
             _deviceVisualizationStateAtb?.ChangeFrom(this, isOnline, true);
-            if (isOnline)
+            if (isOnline || AllowModificationAttribute?.AsBoolean() == false)
             {
                 DisableFunctions();
             }
