@@ -71,6 +71,7 @@ namespace Ats48PlusParameterManager.FunctionHandlers
             if (_isTopologyCreated != null)
             {
                 _isTopologyCreated.ValueChanged += _isTopologyCreated_ValueChanged;
+                _isTopologyCreated_ValueChanged(this, _isTopologyCreated);
             }
         }
 

@@ -93,6 +93,7 @@ namespace CommonDtmComponent.DeviceFunctionHandlers
                 // Subscription is two-stage: the reconcile attribute is watched only after the
                 // topology exists.
                 _isTopologyCreated.ValueChanged += TopologyCreated;
+                TopologyCreated(this, _isTopologyCreated);
             }
         }
 
