@@ -208,7 +208,10 @@ namespace Ats48PlusParameterManager
                                 valueAttribute.ValueChanged += MonitoredValueValueChanged;
                                 // Range checking is turned off so live readings outside the
                                 // configured range are still accepted.
-                                valueAttribute.Range.CheckRangeEnabled = false;
+                                if (valueAttribute.Range != null)
+                                {
+                                    valueAttribute.Range.CheckRangeEnabled = false;
+                                }
                             }
                         }
                         if (monitoringTreeGroup.GetSubgroups().Count > 0)

@@ -207,7 +207,10 @@ namespace AtsOptimumParameterManager
                     valueAttribute.ValueChanged += MonitoredValueValueChanged;
                     // Range checking is turned off so live readings outside the configured range
                     // are still accepted as values.
-                    valueAttribute.Range.CheckRangeEnabled = false;
+                    if (valueAttribute.Range != null)
+                    {
+                        valueAttribute.Range.CheckRangeEnabled = false;
+                    }
                 }
             }
         }

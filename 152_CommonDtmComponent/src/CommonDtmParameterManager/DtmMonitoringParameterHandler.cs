@@ -271,7 +271,10 @@ namespace CommonDtmComponent.CommonDtmParameterManager
                                 att.ValueChanged += MonitoredValueValueChanged;
 
                                 // Disable the IAttribute.Range in order to have the value stored in the dictionary
-                                att.Range.CheckRangeEnabled = false;
+                                if (att.Range != null)
+                                {
+                                    att.Range.CheckRangeEnabled = false;
+                                }
                             }
                         }
 
