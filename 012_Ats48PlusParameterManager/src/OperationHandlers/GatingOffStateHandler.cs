@@ -96,8 +96,8 @@ namespace Ats48PlusParameterManager.OperationHandlers
 		public void UpdateGatingOffStatus()
 		{
 			// Unsubscribing stops attribute changes made below from re-entering this method
-			// through the editing mode event. _editingMode must not be null here.
-			_editingMode.ValueChanged -= _editingMode_ValueChanged;
+			// through the editing mode event. _editingMode is null when the model lacks it.
+			if (_editingMode != null) _editingMode.ValueChanged -= _editingMode_ValueChanged;
 
             var gatingOffStatus = _gatingOffActivated;
 			var localGatingActivated = (_currentInjectionStatus?.AsBoolean() ?? false) || (_motorRunningStatus?.AsBoolean() ?? false);
@@ -135,7 +135,7 @@ namespace Ats48PlusParameterManager.OperationHandlers
 				 _currentOperationLabelAttribute?.ChangeFrom(this, string.Empty);
 				_rollingAttribute?.ChangeFrom(this, false);
 			}
-			_editingMode.ValueChanged += _editingMode_ValueChanged;
+			if (_editingMode != null) _editingMode.ValueChanged += _editingMode_ValueChanged;
 		}
 	}
 }
