@@ -68,8 +68,8 @@ namespace Ats48PlusParameterManager.OperationHandlers
         }
 
         /// <summary>
-        /// Unsubscribes from every event but keeps the list, so a new ApplyGroupPersistence call
-        /// skips groups already in it.
+        /// Unsubscribes from every event and empties the list, so a new ApplyGroupPersistence call
+        /// registers the groups again.
         /// </summary>
         public override void ReleaseHandler()
         {
@@ -83,6 +83,7 @@ namespace Ats48PlusParameterManager.OperationHandlers
                     grp.OnSubGroupRemoved -= SubGroupAddOrRemoved;
                     grp.OnGroupCleared -= GroupCleared;
                 }
+                _persistedGroupList.Clear();
             }
         }
 

@@ -89,8 +89,7 @@ namespace AtsOptimumParameterManager.OperationHandlers
         /// </summary>
         public override void ReleaseHandler()
         {
-            // Unsubscribing leaves the list filled, so a later InitializeHandler skips these
-            // groups and never subscribes them again.
+            // The list is emptied, so a later InitializeHandler subscribes the groups again.
             if (_persistedGroupList != null)
             {
                 foreach (var group in _persistedGroupList)
@@ -102,6 +101,7 @@ namespace AtsOptimumParameterManager.OperationHandlers
                     group.OnSubGroupRemoved -= SubGroupAddOrRemoved;
                     group.OnGroupCleared -= GroupCleared;
                 }
+                _persistedGroupList.Clear();
             }
         }
 

@@ -73,8 +73,7 @@ namespace AtsBasicParameterManager.OperationHandlers
         /// </summary>
         public override void ReleaseHandler()
         {
-            // The list is not cleared, so releasing twice unsubscribes again without effect, and a
-            // later initialization skips groups still in the list.
+            // The list is emptied, so a later initialization subscribes the groups again.
             if (_persistedGroupList != null)
             {
                 foreach (var group in _persistedGroupList)
@@ -85,6 +84,7 @@ namespace AtsBasicParameterManager.OperationHandlers
                     group.OnSubGroupRemoved -= SubGroupAddOrRemoved;
                     group.OnGroupCleared -= GroupCleared;
                 }
+                _persistedGroupList.Clear();
             }
         }
 
