@@ -61,7 +61,7 @@ namespace Ats48PlusParameterManager.OperationHandlers
                 IModel modelObj = _pmBrickObj?.GetModel("DeviceParameters");
                 IConfiguration confObj = _gpHandlerObj?.GetCurrentConfiguration();
                 // Consistency is disabled for the bulk copy and enabled again afterwards; if the
-                // copy throws, the catch below swallows it and consistency stays disabled.
+                // copy throws, the catch below enables it again and rethrows.
                 _gpHandlerObj?.GpConsistencyHandler.DisableConsistency();
 
                 _modelCopier.Reset();
@@ -81,6 +81,8 @@ namespace Ats48PlusParameterManager.OperationHandlers
             }
             catch (Exception exception)
             {
+                _gpHandlerObj?.GpConsistencyHandler.EnableConsistency();
+                throw;
                 
             }
         }
@@ -121,6 +123,8 @@ namespace Ats48PlusParameterManager.OperationHandlers
             }
             catch (Exception exception)
             {
+                _gpHandlerObj?.GpConsistencyHandler.EnableConsistency();
+                throw;
                 
             }
         }
@@ -138,9 +142,8 @@ namespace Ats48PlusParameterManager.OperationHandlers
                 {
                     for (int i = 0; i < nameAsArray.Length; i++)
                     {
-                        // GetParameter is dereferenced directly, so a missing PAN parameter
-                        // throws; RestoreConfiguration catches that.
-                        IAttribute nameParamIAtt = confObj.GetParameter($"PAN{i}").GetAttribute("Value");
+                        // A missing PAN parameter leaves its slot at zero.
+                        IAttribute nameParamIAtt = confObj.GetParameter($"PAN{i}")?.GetAttribute("Value");
                         if (nameParamIAtt != null)
                         {
                             nameAsArray[i] = (ushort)nameParamIAtt.AsObject();

@@ -65,7 +65,14 @@ namespace CommonDtmPresenter.SaveRestoreConfig
                 return false;
             var restored = new Group("RestoreConfiguration", false);
             AddParametersToGroup(model?.GetGroup("AllParameters"), restored);
-            port.RestoreConfiguration(sourceConfiguration);
+            try
+            {
+                port.RestoreConfiguration(sourceConfiguration);
+            }
+            catch (System.Exception)
+            {
+                return false;
+            }
             bool online = _deviceBrick.ExtraDataParametersManager?.GetAttribute(SynchronizedPath)?.AsString() == "YES";
             if (online)
             {
