@@ -126,8 +126,8 @@ namespace Ats48PlusParameterManager.ParameterValueHandlers
                         //// Ex -3 as uint16=65533 as int16=-3.
                         //// the display value of -3 is 0 in PH1. we should expect the same behavior at HMI level to have coherent user values.
                         long longValue = gpHandlerObj.Ps3Interpreter.IsParameterSigned(mnemo) ? (int)parameter.CurrentValue : parameter.CurrentValue;
-                        // The integer branch of GetValue formats parameter.CurrentValue itself, so
-                        // longValue only reaches the Mapping and Bitfield32 conversion.
+                        // longValue reaches both the Mapping and Bitfield32 conversion and the
+                        // integer branch of GetValue.
                         sValue = this.GetValue(deviceParameter, DisplayValueType.Current, longValue);
                     }
                 }
@@ -573,9 +573,9 @@ namespace Ats48PlusParameterManager.ParameterValueHandlers
                         }
                         else if (displayValueType == DisplayValueType.Current || displayValueType == DisplayValueType.None)
                         {
-                            // paramValue is not used here; the current value always comes from the
-                            // interpreter's parameter info.
-                            sValue = parameter.CurrentValue.ToString(CultureInfo.InvariantCulture);
+                            // For a current display the sign-corrected paramValue is shown; for None the
+                            // value comes from the interpreter's parameter info.
+                            sValue = (displayValueType == DisplayValueType.Current ? paramValue : (long)parameter.CurrentValue).ToString(CultureInfo.InvariantCulture);
                         }
 
                         break;
