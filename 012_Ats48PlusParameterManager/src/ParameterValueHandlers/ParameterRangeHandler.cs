@@ -121,10 +121,9 @@ namespace Ats48PlusParameterManager.ParameterValueHandlers
                 numericRange = numericParameterRange.ToString();
             }
 
-            // Possible values are looked up by parameter.Id, not by the linked Mnemo used for min
-            // and max above, so a linked parameter may get its enum part from a different
-            // interpreter entry.
-            foreach (var item in _gpHandlerObj.Ps3Interpreter.GetParameterPossibleValues(parameter.Id).Keys)
+            // Possible values are looked up by the same id used for min and max above, so a
+            // linked parameter gets its enum part from the same interpreter entry.
+            foreach (var item in _gpHandlerObj.Ps3Interpreter.GetParameterPossibleValues(parameterId).Keys)
             {
                 // The builder already holds "+{", so a length above 2 means at least one value was
                 // added and a separator is needed. With keys A and B this gives "+{A§B}"; with no

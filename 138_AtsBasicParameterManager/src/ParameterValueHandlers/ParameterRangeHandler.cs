@@ -122,9 +122,9 @@ namespace AtsBasicParameterManager.ParameterValueHandlers
                 numericRange = rangeBuilder.ToString();
             }
 
-            // Uses parameter.Id, not the mnemo-resolved paramId used for min and max, so linked
-            // parameters may look up possible values under a different key.
-            foreach (var key in this._gpHandlerObj.Ps3Interpreter.GetParameterPossibleValues(parameter.Id).Keys)
+            // Uses the mnemo-resolved paramId used for min and max, so linked parameters look up
+            // possible values under the same key.
+            foreach (var key in this._gpHandlerObj.Ps3Interpreter.GetParameterPossibleValues(paramId).Keys)
             {
                 // The builder starts with "+{" (length 2), so a separator is added only before the
                 // second and later keys.
