@@ -417,50 +417,56 @@ namespace Ats48PlusParameterManager.ParameterValueHandlers
                 if (!gpAccessInProgress)
                 {
                     gpAccessInProgress = true;
-
-                    //An access is made using the paramName with the attribute as key, and the dictionary value is the mnemo of the parameter.
-                    if (ParametersHelper.GetRelatedParameterByAttribute(attribute) != null && gpHandlerObj.DicoParamMnemoByAttribute.ContainsKey(attribute))
+                    try
                     {
-                        string mnemo = gpHandlerObj.DicoParamMnemoByAttribute[attribute];
 
-                        // A mnemo that the interpreter does not know belongs to a parameter that
-                        // exists only in the model, so only its own value attributes are
-                        // refreshed. The guard is cleared here because this path returns early.
-                        if (!gpHandlerObj.Ps3Interpreter.ParameterMnemos.Contains(mnemo))
+                        //An access is made using the paramName with the attribute as key, and the dictionary value is the mnemo of the parameter.
+                        if (ParametersHelper.GetRelatedParameterByAttribute(attribute) != null && gpHandlerObj.DicoParamMnemoByAttribute.ContainsKey(attribute))
                         {
-                            // For device parameters we have no string to indicate the source parameter
-                            // so the attributes will be updated with the own parameter
-                            var currenConfiguration = gpHandlerObj.GetCurrentConfiguration();
-                            var parameterObj = currenConfiguration.GetParameter(mnemo);
-                            gpHandlerObj.ParamValueAttributeHandler.UpdateValueAttributes(parameterObj);
-                            gpAccessInProgress = false;
-                            return;
-                        }
+                            string mnemo = gpHandlerObj.DicoParamMnemoByAttribute[attribute];
 
-                        var value = GetValueFromModel(mnemo, attribute);
-                        if (UpdateParameterValueToGp(mnemo, value))
-                        {
-                            IParameter parameter = gpHandlerObj.DicoParamByMnemo[mnemo];
-                            gpHandlerObj.ParamValueAttributeHandler.UpdateValueAttributes(parameter);
-                            if (gpHandlerObj.GpConsistencyHandler.IsGpConsistencyEnable)
+                            // A mnemo that the interpreter does not know belongs to a parameter that
+                            // exists only in the model, so only its own value attributes are
+                            // refreshed. The guard is cleared here because this path returns early.
+                            if (!gpHandlerObj.Ps3Interpreter.ParameterMnemos.Contains(mnemo))
                             {
-                                // With consistency enabled, the parameters whose values or
-                                // visibility the interpreter changed as a result are pushed back
-                                // to the model.
-                                List<string> listParamToUpdate = gpHandlerObj.Ps3Interpreter.GetParametersThatHaveBeenModified();
-                                gpHandlerObj.ParamHandler.UpdateParameters(sender, listParamToUpdate);
-                                List<string> listParamsVisibilityToUpdate = gpHandlerObj.Ps3Interpreter.GetParametersVisibilityThatHaveBeenModified();
-                                gpHandlerObj.ParamVisibilityHandler.UpdateParametersVisibility(sender, listParamsVisibilityToUpdate);
+                                // For device parameters we have no string to indicate the source parameter
+                                // so the attributes will be updated with the own parameter
+                                var currenConfiguration = gpHandlerObj.GetCurrentConfiguration();
+                                var parameterObj = currenConfiguration.GetParameter(mnemo);
+                                gpHandlerObj.ParamValueAttributeHandler.UpdateValueAttributes(parameterObj);
+                                gpAccessInProgress = false;
+                                return;
+                            }
+
+                            var value = GetValueFromModel(mnemo, attribute);
+                            if (UpdateParameterValueToGp(mnemo, value))
+                            {
+                                IParameter parameter = gpHandlerObj.DicoParamByMnemo[mnemo];
+                                gpHandlerObj.ParamValueAttributeHandler.UpdateValueAttributes(parameter);
+                                if (gpHandlerObj.GpConsistencyHandler.IsGpConsistencyEnable)
+                                {
+                                    // With consistency enabled, the parameters whose values or
+                                    // visibility the interpreter changed as a result are pushed back
+                                    // to the model.
+                                    List<string> listParamToUpdate = gpHandlerObj.Ps3Interpreter.GetParametersThatHaveBeenModified();
+                                    gpHandlerObj.ParamHandler.UpdateParameters(sender, listParamToUpdate);
+                                    List<string> listParamsVisibilityToUpdate = gpHandlerObj.Ps3Interpreter.GetParametersVisibilityThatHaveBeenModified();
+                                    gpHandlerObj.ParamVisibilityHandler.UpdateParametersVisibility(sender, listParamsVisibilityToUpdate);
+                                }
+                            }
+                            else
+                            {
+                                // When the interpreter rejects the value, the parameter is reloaded so
+                                // the model shows the interpreter's value again.
+                                gpHandlerObj.ParamHandler.UpdateParameter(sender, mnemo);
                             }
                         }
-                        else
-                        {
-                            // When the interpreter rejects the value, the parameter is reloaded so
-                            // the model shows the interpreter's value again.
-                            gpHandlerObj.ParamHandler.UpdateParameter(sender, mnemo);
-                        }
                     }
-                    gpAccessInProgress = false;
+                    finally
+                    {
+                        gpAccessInProgress = false;
+                    }
                 }
 
                 // Update the customer configuration XML if needed when we are on the wizard page.

@@ -443,21 +443,25 @@ namespace AtsBasicParameterManager.ParameterValueHandlers
                 && !systemDevice.IsLoadingTranslations)
             {
 
-                    // The flag is not reset if UpdateParameters throws, which would block every
-                    // later UI change.
                     if (!gpAccessInProgress) // To reentrant issue
                     {
                         gpAccessInProgress = true;
-                        if (ParametersHelper.GetRelatedParameterByAttribute(attribute) != null)
+                        try
                         {
-                            if (gpHandlerObj.DicoParamMnemoByAttribute.ContainsKey(attribute))
+                            if (ParametersHelper.GetRelatedParameterByAttribute(attribute) != null)
                             {
-                                var sMnemo = gpHandlerObj.DicoParamMnemoByAttribute[attribute];
-                                // GP MODEL UPDATE UPON UI CHANGES
-                                UpdateParameters(sMnemo, attribute, sender);
+                                if (gpHandlerObj.DicoParamMnemoByAttribute.ContainsKey(attribute))
+                                {
+                                    var sMnemo = gpHandlerObj.DicoParamMnemoByAttribute[attribute];
+                                    // GP MODEL UPDATE UPON UI CHANGES
+                                    UpdateParameters(sMnemo, attribute, sender);
+                                }
                             }
                         }
-                        gpAccessInProgress = false; // To reentrant issue
+                        finally
+                        {
+                            gpAccessInProgress = false; // To reentrant issue
+                        }
                     }
 
                     // During a topology change the edit is also copied into the saved custom

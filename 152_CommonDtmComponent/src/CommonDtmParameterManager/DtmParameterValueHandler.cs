@@ -410,48 +410,54 @@ namespace CommonDtmComponent.CommonDtmParameterManager
                     if (!gpAccessInProgress)
                     {
                         gpAccessInProgress = true;
-                        var parameter = attribute.GetRelatedParameterByAttribute();
-                        if (parameter != null && DicoParamMnemoByAttribute.ContainsKey(attribute))
+                        try
                         {
-                            var sMnemo = DicoParamMnemoByAttribute[attribute];
-                            //To be able to modify the topology we don't modify GP parameters into the protocol model if parameters are not into the protocol model
-                            if (!_baseHandlerManager.DtmInterpreter.ParameterMnemos.Contains(sMnemo))
+                            var parameter = attribute.GetRelatedParameterByAttribute();
+                            if (parameter != null && DicoParamMnemoByAttribute.ContainsKey(attribute))
                             {
-                                var dtmParameter = _baseHandlerManager.GetCurrentConfiguration().GetParameter(sMnemo);
-                                _baseHandlerManager.DtmParameterValueAttributeHandler.UpdateValueAttributes(dtmParameter);
-                                // This path returns early, so the guard must be cleared here or
-                                // every later edit would be ignored.
-                                this.gpAccessInProgress = false;
-                                return;
-                            }
-
-                            var value = GetValueFromModel(sMnemo, attribute);
-                            // When the model refuses the value, the parameter is refreshed from
-                            // the model. This puts the rejected edit back to the model's value.
-                            if (UpdateParameterValueToGp(sMnemo, value))
-                            {
-                                //Warning: if parameter is modified it can be a link to another parameter which will be corrupted
-                                //cf IGF2/2016/00581
-                                
-                                var dtmParameter = this._baseHandlerManager.DtmParameterHandler.DicoParamByMnemo[sMnemo];
-                                _baseHandlerManager.DtmParameterValueAttributeHandler.UpdateValueAttributes(dtmParameter);
-
-                                // Dependent parameters and visibility are re-read only when
-                                // consistency handling is enabled.
-                                if (_baseHandlerManager.GpConsistencyHandler.IsGpConsistencyEnable)
+                                var sMnemo = DicoParamMnemoByAttribute[attribute];
+                                //To be able to modify the topology we don't modify GP parameters into the protocol model if parameters are not into the protocol model
+                                if (!_baseHandlerManager.DtmInterpreter.ParameterMnemos.Contains(sMnemo))
                                 {
-                                    List<string> modifiedParameterMnemos = _baseHandlerManager.DtmInterpreter.GetParametersThatHaveBeenModified();
-                                    _baseHandlerManager.DtmParameterHandler.UpdateParameters(sender, modifiedParameterMnemos);
-                                    List<string> parameterVisibilityHasChanged = _baseHandlerManager.DtmInterpreter.GetParametersVisibilityThatHaveBeenModified();
-                                    _baseHandlerManager.DtmParameterVisibilityHandler.UpdateParametersVisibility(sender, parameterVisibilityHasChanged);
+                                    var dtmParameter = _baseHandlerManager.GetCurrentConfiguration().GetParameter(sMnemo);
+                                    _baseHandlerManager.DtmParameterValueAttributeHandler.UpdateValueAttributes(dtmParameter);
+                                    // This path returns early, so the guard must be cleared here or
+                                    // every later edit would be ignored.
+                                    this.gpAccessInProgress = false;
+                                    return;
+                                }
+
+                                var value = GetValueFromModel(sMnemo, attribute);
+                                // When the model refuses the value, the parameter is refreshed from
+                                // the model. This puts the rejected edit back to the model's value.
+                                if (UpdateParameterValueToGp(sMnemo, value))
+                                {
+                                    //Warning: if parameter is modified it can be a link to another parameter which will be corrupted
+                                    //cf IGF2/2016/00581
+                                
+                                    var dtmParameter = this._baseHandlerManager.DtmParameterHandler.DicoParamByMnemo[sMnemo];
+                                    _baseHandlerManager.DtmParameterValueAttributeHandler.UpdateValueAttributes(dtmParameter);
+
+                                    // Dependent parameters and visibility are re-read only when
+                                    // consistency handling is enabled.
+                                    if (_baseHandlerManager.GpConsistencyHandler.IsGpConsistencyEnable)
+                                    {
+                                        List<string> modifiedParameterMnemos = _baseHandlerManager.DtmInterpreter.GetParametersThatHaveBeenModified();
+                                        _baseHandlerManager.DtmParameterHandler.UpdateParameters(sender, modifiedParameterMnemos);
+                                        List<string> parameterVisibilityHasChanged = _baseHandlerManager.DtmInterpreter.GetParametersVisibilityThatHaveBeenModified();
+                                        _baseHandlerManager.DtmParameterVisibilityHandler.UpdateParametersVisibility(sender, parameterVisibilityHasChanged);
+                                    }
+                                }
+                                else
+                                {
+                                    _baseHandlerManager.DtmParameterHandler.UpdateParameter(sender, sMnemo);
                                 }
                             }
-                            else
-                            {
-                                _baseHandlerManager.DtmParameterHandler.UpdateParameter(sender, sMnemo);
-                            }
                         }
-                        gpAccessInProgress = false;
+                        finally
+                        {
+                            gpAccessInProgress = false;
+                        }
                     }
                     // Runs even when the guard blocked the model write, so nested changes still
                     // reach the saved configurations.
