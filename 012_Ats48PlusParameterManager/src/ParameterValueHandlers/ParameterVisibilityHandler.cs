@@ -143,10 +143,7 @@ namespace Ats48PlusParameterManager.ParameterValueHandlers
                     // model cannot resolve is skipped.
                     if (subGroup.GetSubgroups().Count > 0)
                     {
-                        foreach (var subGroup2 in subGroup.GetSubgroups())
-                        {
-                            InitializeForMonitoringNodesForVisibility(subGroup2.Id);
-                        }
+                        InitializeForMonitoringNodesForVisibility(subGroup.Id);
                     }
                 }
             }

@@ -208,10 +208,7 @@ namespace AtsBasicParameterManager.ParameterValueHandlers
                     // duplicate ids are skipped by the ContainsKey check.
                     if (subgroup.GetSubgroups().Count > 0)
                     {
-                        foreach(var childSubgroup in subgroup.GetSubgroups())
-                        {
-                            InitializeForMonitoringNodesForVisibility(childSubgroup.Id);
-                        }
+                        InitializeForMonitoringNodesForVisibility(subgroup.Id);
                     }
                 }
             }
