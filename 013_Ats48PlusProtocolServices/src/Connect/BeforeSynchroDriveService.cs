@@ -40,11 +40,12 @@ namespace Ats48PlusProtocolServices.Connect
         protected override object[] DoExecute(params object[] arguments)
         {
             bool executeResult = false;
+            IAttribute presentCurrentApplicativeState = null;
             try
             {
                 var commonExtraModelIdPath = kernel.DomainId + "#SystemDeviceModule#SystemDeviceModule.CD.ExtraData.ParameterModel";
                 // Check if commonExtraModelId is exist or not.
-                var presentCurrentApplicativeState = kernel.ElementsProvider.GetElement<ParametersManagerBrick>(commonExtraModelIdPath)?.GetElement("MDL#Environment|CFG#ApplicativeStates|PRM#ConnexionStatus|ATB#value") as IAttribute;
+                presentCurrentApplicativeState = kernel.ElementsProvider.GetElement<ParametersManagerBrick>(commonExtraModelIdPath)?.GetElement("MDL#Environment|CFG#ApplicativeStates|PRM#ConnexionStatus|ATB#value") as IAttribute;
 
                 // Before starting connection, set the connection status value to IN PROGRESS
                 presentCurrentApplicativeState?.ChangeFrom(this, ConnectionInProgress, true);
@@ -98,10 +99,12 @@ namespace Ats48PlusProtocolServices.Connect
             }
             catch (Exception)
             {
+                executeResult = false;
+                presentCurrentApplicativeState?.ChangeFrom(this, ConnectionFailed, true);
             }
 
-            // Any exception is swallowed, so the caller only sees false and the status may be left
-            // in progress.
+            // Any exception is swallowed, so the caller only sees false and the status is set to
+            // failed.
             return new object[] { executeResult };
         }
 
