@@ -94,7 +94,7 @@ namespace Ats48PlusProtocolServices.Connect
                     }
                 }
                 // The enumerator stays null when the environment model or the group is missing;
-                // DoExecute would then fail at MoveNext.
+                // DoExecute then polls nothing.
                 _enumerator = distinctParams.Values.GetEnumerator();
             }
 
@@ -134,7 +134,7 @@ namespace Ats48PlusProtocolServices.Connect
 
                     // We must update all parameters at least once, so do not verify the execution result.
 
-                    if (_enumerator.MoveNext())
+                    if (_enumerator != null && _enumerator.MoveNext())
                     {
                         // The release state is checked again around the fill and connect steps,
                         // because it can change in the middle of a step.
@@ -177,7 +177,7 @@ namespace Ats48PlusProtocolServices.Connect
                     {
                         // After the last parameter this call reads nothing; it rewinds so the next
                         // call starts a new cycle.
-                        _enumerator.Reset();
+                        _enumerator?.Reset();
                     }
                 }
             }

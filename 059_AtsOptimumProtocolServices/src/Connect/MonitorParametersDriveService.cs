@@ -58,7 +58,7 @@ namespace AtsOptimumProtocolServices.Connect
             if (_monitoringGroup != null)
             {
               // Without the environment model or monitoring group, _enumerator stays null and
-              // every DoExecute throws into its catch.
+              // DoExecute polls nothing.
               MonitoringValues();
             }
           }
@@ -141,7 +141,7 @@ namespace AtsOptimumProtocolServices.Connect
 
             // Each call advances one parameter; when the end is reached the call only resets, so
             // one step in every cycle reads nothing.
-            if (_enumerator.MoveNext())
+            if (_enumerator != null && _enumerator.MoveNext())
             {
               if (!_protocolsManager.IsPrepareToReleaseCommunicationInProgress())
               {
@@ -172,7 +172,7 @@ namespace AtsOptimumProtocolServices.Connect
             }
             else
             {
-              _enumerator.Reset();
+              _enumerator?.Reset();
             }
           }
         }
