@@ -268,7 +268,7 @@ namespace Ats48PlusProtocolServices.Connect
                     {
                         // Any Modules path longer than three parts reaches here; index 5 needs at
                         // least six parts.
-                        if (splitFileName[3].Equals("ADV") && splitFileName[5].Equals("Config.eth"))
+                        if (splitFileName[3].Equals("ADV") && (splitFileName.Length > 5) && splitFileName[5].Equals("Config.eth"))
                         {
                             object[] parameters = new object[] { kvp.Value };
                             this.ExecuteEtherNetService("UploadRefreshEthernetService", parameters);
