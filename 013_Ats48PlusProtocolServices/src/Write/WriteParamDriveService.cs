@@ -245,6 +245,7 @@ namespace Ats48PlusProtocolServices.Write
 
             Dictionary<ushort,IParameter> dParamAddresses = new Dictionary<ushort, IParameter>();
             List<ushort> orderedAddress = new List<ushort>();
+            List<IParameter> failedInThisWrite = new List<IParameter>();
 
             if (!_deviceBrick.ProtocolsManager.IsInTimeout())
             {
@@ -324,6 +325,7 @@ namespace Ats48PlusProtocolServices.Write
                             {
                                 strBuilder.Append(parameter.Id + ", ");
                                 parametersFailedToWrite.Add(parameter);
+                                failedInThisWrite.Add(parameter);
                                 var val = parameter.GetAttribute("Value");
                                 if (val != null)
                                 {
@@ -332,12 +334,12 @@ namespace Ats48PlusProtocolServices.Write
                             }
                         }
 
-                        if (parametersFailedToWrite.Count > 0)
+                        if (failedInThisWrite.Count > 0)
                         {
                             // Failed parameters are queued on the async writer for a retry. The
                             // method returns here, so the warning below and the counter update are
                             // both skipped.
-                            _asyncWriter.WriteParametersToDrive(parametersFailedToWrite);
+                            _asyncWriter.WriteParametersToDrive(failedInThisWrite);
                             return result;
                         }
 
