@@ -580,8 +580,9 @@ namespace ATS48PlusServicesCommon
             bool isModificationValid = false;
             try
             {
-                // NO_CHANGE returns false, and so does a missing service or a non-bool result.
-                // Callers cannot tell these cases apart from a refusal by the user.
+                // NO_CHANGE returns true. A missing service or a non-bool result returns false,
+                // and callers cannot tell these cases apart from a refusal by the user.
+                isModificationValid = typeOfDataSetChange == TypeOfDatasetChange.NO_CHANGE;
                 if (typeOfDataSetChange != TypeOfDatasetChange.NO_CHANGE)
                 {
                     const string serviceId = "ParametersManagerServices";
@@ -1043,11 +1044,11 @@ namespace ATS48PlusServicesCommon
             byte[] config = null;
             try
             {
-                // The key is looked up with a leading '/'. Paths decoded from Conf.pck have that
-                // slash removed, so this lookup matches only if a key with the slash was stored.
-                if (DictionaryOfFileNameAndData != null && DictionaryOfFileNameAndData.ContainsKey("/Modules/Conf/A/ADV/IPCL/Config.eth"))
+                // The key is looked up without a leading '/', matching the paths decoded from
+                // Conf.pck, which have that slash removed.
+                if (DictionaryOfFileNameAndData != null && DictionaryOfFileNameAndData.ContainsKey("Modules/Conf/A/ADV/IPCL/Config.eth"))
                 {
-                    byte[] optethernetConfigData = DictionaryOfFileNameAndData["/Modules/Conf/A/ADV/IPCL/Config.eth"];
+                    byte[] optethernetConfigData = DictionaryOfFileNameAndData["Modules/Conf/A/ADV/IPCL/Config.eth"];
                     // The hash is MD5, which always yields 16 bytes. The result stays null when
                     // the file is absent or hashing throws.
                     config = MD5.Create().ComputeHash(optethernetConfigData);

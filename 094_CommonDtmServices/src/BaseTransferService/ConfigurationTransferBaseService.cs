@@ -310,12 +310,12 @@ namespace CommonDtmServices.BaseTransferService
 
         /// <summary>
         /// Asks ParametersManagerServices whether the given dataset change is allowed. Returns
-        /// false for None, when the service is not registered, when the reply is not a boolean, or
-        /// on any exception.
+        /// true for None; false when the service is not registered, when the reply is not a
+        /// boolean, or on any exception.
         /// </summary>
         protected bool ValidateModification(TypeOfDatasetChange typeOfDataSetChange)
         {
-            var dataSetModification = false;
+            var dataSetModification = typeOfDataSetChange == TypeOfDatasetChange.None;
             try
             {
                 if (typeOfDataSetChange != TypeOfDatasetChange.None)

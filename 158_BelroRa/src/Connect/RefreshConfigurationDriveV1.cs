@@ -1571,12 +1571,12 @@ namespace BelroRa.Connect
 
 
         /// <summary>
-        /// Returns false for NONE, when the parameters service is not registered, or when the
+        /// Returns true for NONE; false when the parameters service is not registered, or when the
         /// service returns no boolean. The caller treats false as a user cancel.
         /// </summary>
         private bool ValidateModification(TypeOfDatasetChange typeOfDatasetChange)
         {
-            bool operationDone = false;
+            bool operationDone = typeOfDatasetChange == TypeOfDatasetChange.NONE;
             const string parametersService = "ParametersManagerServices";
             if (typeOfDatasetChange != TypeOfDatasetChange.NONE)
             {

@@ -2150,7 +2150,7 @@ namespace BelroRa.Upload
         private bool ValidateModification(TypeOfDatasetChange typeOfDatasetChange)
         {
             const string parametersManagerServicesServiceUniqueID = "ParametersManagerServices";
-            bool valide = false;
+            bool valide = typeOfDatasetChange == TypeOfDatasetChange.NoChange;
             if (typeOfDatasetChange != TypeOfDatasetChange.NoChange)
             {
                 if (kernel.ServicesManager.SynchronousServiceRegistered(parametersManagerServicesServiceUniqueID))
