@@ -355,7 +355,14 @@ namespace ATS48PlusServicesCommon
                         initialized = true;
                     }
 
-                    IOScanParameters = advanceEthernetData.GetIOScanParametersGroupParameter(ioScanParametersGroup.GetParameters());
+                    if (ioScanParametersGroup != null)
+                    {
+                        IOScanParameters = advanceEthernetData.GetIOScanParametersGroupParameter(ioScanParametersGroup.GetParameters());
+                    }
+                    else
+                    {
+                        IOScanParameters = new Dictionary<string, IParameter>();
+                    }
                 }
             }
         }
