@@ -152,9 +152,8 @@ namespace ATS48PlusServicesCommon
                     ioScanningGroup = parametersModel.GetGroup("IOScanning");
                     ramConfiguration = parametersModel.GetConfiguration("RAM");
                     ioScanParametersGroup = parametersModel.GetGroup("IOScanParametersGroup");
-                    // The IOScanParametersGroup is not part of this check, but it is dereferenced
-                    // just below. A model without that group therefore throws here even after
-                    // initialized has been set.
+                    // The IOScanParametersGroup is not part of this check. A model without that
+                    // group gets an empty dictionary below, so every lookup uses the RAM fallback.
                     if (deviceBrick != null && ramConfiguration != null && ioScanningGroup != null)
                     {
                         initialized = true;
@@ -163,7 +162,9 @@ namespace ATS48PlusServicesCommon
                     // The parameters are keyed by their mbAddress string. Slot values are looked
                     // up by this key first, before falling back to a scan of the RAM
                     // configuration.
-                    scanSupportedParameters = advanceEthernetDataHandler.GetIOScanParametersGroupParameter(ioScanParametersGroup.GetParameters());
+                    scanSupportedParameters = ioScanParametersGroup != null
+                        ? advanceEthernetDataHandler.GetIOScanParametersGroupParameter(ioScanParametersGroup.GetParameters())
+                        : new Dictionary<string, IParameter>();
                 }
             }
         }

@@ -159,9 +159,11 @@ namespace CommonDtmServices
                     {
                         initialized = true;
                     }
-                    // If "IOScanParametersGroup" is absent this throws; BeforeExecute does not
-                    // catch it, while DoExecute swallows it and returns "".
-                    scanSupportedParameters = ethernetDataHandler.GetIOScanParametersGroupParameter(ioScanParametersGroup.GetParameters());
+                    // Without "IOScanParametersGroup" the lookup is empty, so every address is
+                    // searched in the RAM configuration.
+                    scanSupportedParameters = ioScanParametersGroup != null
+                        ? ethernetDataHandler.GetIOScanParametersGroupParameter(ioScanParametersGroup.GetParameters())
+                        : new Dictionary<string, IParameter>();
                 }
             }
         }
