@@ -30,6 +30,7 @@ namespace ATS48PlusSketchViewBusiness.ProtocolAndDriveProfile
     public class AdvancedProtocolsDriveProfilesBusinessPresenter : ProtocolsDriveProfilesBasePresenter
     {
         private IAttribute _attributeEtf;
+        private bool _presetUpdateFailed;
         private const string ats480SolutionDfb = "ATS480DFB";
         private const string Default = "Default";
         private const string Custom = "Custom";
@@ -112,8 +113,9 @@ namespace ATS48PlusSketchViewBusiness.ProtocolAndDriveProfile
 
                         if (btn == MsgBt.Ok)
                         {
+                            _presetUpdateFailed = false;
                             UpdatePresetParameter();
-                            response = new PerformActionRspExt(this.panelId) { Result = true };
+                            response = new PerformActionRspExt(this.panelId) { Result = !_presetUpdateFailed };
                         }
                     }
                 }
@@ -217,7 +219,7 @@ namespace ATS48PlusSketchViewBusiness.ProtocolAndDriveProfile
                                     // one of its enum ids; other parameters keep their current
                                     // value.
                                     var enumIdsAndPossibleValues = atlasParameterManagerBrick.GetEnumIdsAndPossibleValues(paramValue);
-                                    if (enumIdsAndPossibleValues != null && enumIdsAndPossibleValues.TryGetValue(paramRelatedProfile.AsString(), out var value))
+                                    if (enumIdsAndPossibleValues != null && paramRelatedProfile != null && enumIdsAndPossibleValues.TryGetValue(paramRelatedProfile.AsString(), out var value))
                                     {
                                         paramValue?.ChangeFrom(this, value);
                                         attributesList.Add(paramValue);
@@ -236,6 +238,7 @@ namespace ATS48PlusSketchViewBusiness.ProtocolAndDriveProfile
             }
             catch (Exception)
             {
+                _presetUpdateFailed = true;
             }
         }
 

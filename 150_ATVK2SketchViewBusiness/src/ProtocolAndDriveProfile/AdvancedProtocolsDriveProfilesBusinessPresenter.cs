@@ -19,6 +19,8 @@ namespace ATVK2SketchViewBusiness.ProtocolAndDriveProfile
     /// </summary>
     public class AdvancedProtocolsDriveProfilesBusinessPresenter : ProtocolsDriveProfilesBasePresenter
     {
+        private bool _presetUpdateFailed;
+
         #region Overrides of CommonSketchViewBusinessPresenter
 
         protected override string HoldupTimePath
@@ -88,8 +90,9 @@ namespace ATVK2SketchViewBusiness.ProtocolAndDriveProfile
                         // response rather than a failed action.
                         if (msgBt == MsgBt.Yes)
                         {
+                            _presetUpdateFailed = false;
                             UpdatePresetParameter();
-                            returnResponse = new PerformActionRspExt(panelId) { Result = true };
+                            returnResponse = new PerformActionRspExt(panelId) { Result = !_presetUpdateFailed };
                         }
                     }
                 }
@@ -200,7 +203,7 @@ namespace ATVK2SketchViewBusiness.ProtocolAndDriveProfile
             }
             catch (Exception)
             {
-                // ignored
+                _presetUpdateFailed = true;
             }
         }
 
