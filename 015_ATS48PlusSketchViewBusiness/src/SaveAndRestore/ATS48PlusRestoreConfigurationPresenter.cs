@@ -77,6 +77,7 @@ namespace ATS48PlusSketchViewBusiness.SaveAndRestore
             }
             catch (Exception)
             {
+                throw;
             }
         }
 

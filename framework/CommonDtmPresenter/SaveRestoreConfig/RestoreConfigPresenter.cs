@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using System.Linq;
 using CommonParametersManager;
@@ -18,7 +19,8 @@ namespace CommonDtmPresenter.SaveRestoreConfig
     /// user picks a saved configuration (PerformAction "RestoreConfiguration", argument: the
     /// attribute holding it): its values go back into the drive's configuration and, online, the
     /// restored parameters (those AddParametersToGroup gathers from the model's group
-    /// "AllParameters") are written to the drive. The result is true once restored.
+    /// "AllParameters") are written to the drive. The result is true once restored; when gathering
+    /// or restoring them fails, it is false.
     /// </summary>
     public class RestoreConfigPresenter : PSDialogBoxGenericPresenter
     {
@@ -64,12 +66,12 @@ namespace CommonDtmPresenter.SaveRestoreConfig
             if (string.IsNullOrEmpty(sourceConfiguration) || !(_deviceBrick?.ParametersManager is IDtmParametersManagerPort port))
                 return false;
             var restored = new Group("RestoreConfiguration", false);
-            AddParametersToGroup(model?.GetGroup("AllParameters"), restored);
             try
             {
+                AddParametersToGroup(model?.GetGroup("AllParameters"), restored);
                 port.RestoreConfiguration(sourceConfiguration);
             }
-            catch (System.Exception)
+            catch (Exception)
             {
                 return false;
             }
