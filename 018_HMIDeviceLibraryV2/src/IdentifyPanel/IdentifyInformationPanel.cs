@@ -148,15 +148,15 @@ namespace HMIDeviceLibraryV2.IdentifyPanel
         {
             try
             {
-                base.SetPropertyValue(propertyName, propertyValue);
                 if (InvokeRequired)
                 {
                     BeginInvoke(new MethodInvoker(() =>
                                    {
-                                       base.SetPropertyValue(propertyName, propertyValue);
+                                       SetPropertyValue(propertyName, propertyValue);
                                    }));
                     return;
                 }
+                base.SetPropertyValue(propertyName, propertyValue);
                 // Editing mode drives Enabled for the whole panel, including the embedded
                 // sub-panels. Before the handle exists it is stored and replayed in
                 // OnHandleCreated.
