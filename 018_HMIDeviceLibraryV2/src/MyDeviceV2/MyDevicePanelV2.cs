@@ -712,7 +712,7 @@ namespace HMIDeviceLibraryV2.MyDeviceV2
             psButtonExportToplogy.PSToolTip.Operation = OperationValue.None;
             psButtonExportToplogy.PSVisible.AttributeName = "{domainId}#FunctionModule#FunctionModule.CD.ParameterModel|MDL#SystemFunctions|CFG#ExportTopologyDialog|PRM#Status|ATB#hidden";
             psButtonExportToplogy.PSVisible.AttributeType = "";
-            psButtonExportToplogy.PSVisible.Operation = OperationValue.None;
+            psButtonExportToplogy.PSVisible.Operation = OperationValue.Not;
             psButtonExportToplogy.UseVisualStyleBackColor = true;
             psButtonExportToplogy.Click += OnExportTopology;
             // 
@@ -801,7 +801,7 @@ namespace HMIDeviceLibraryV2.MyDeviceV2
             dataVisualizationButton.PSToolTip.Operation = OperationValue.None;
             dataVisualizationButton.PSVisible.AttributeName = "{domainId}#SystemDeviceModule#SystemDeviceModule.CD.ExtraData.ParameterModel|MDL#Environment|CFG#States|CFG#ApplicativeStates|PRM#DataVisualization|ATB#hidden";
             dataVisualizationButton.PSVisible.AttributeType = "";
-            dataVisualizationButton.PSVisible.Operation = OperationValue.None;
+            dataVisualizationButton.PSVisible.Operation = OperationValue.Not;
             dataVisualizationButton.UseVisualStyle = true;
             dataVisualizationButton.UseVisualStyleBackColor = true;
             dataVisualizationButton.EnabledChanged += dataVisualizationButton_Enabled;
