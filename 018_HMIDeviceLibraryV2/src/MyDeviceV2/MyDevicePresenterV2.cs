@@ -87,9 +87,9 @@ namespace HMIDeviceLibraryV2.MyDeviceV2
 
         public string GetDtmVersion()
         {
-            // Unlike the other getters this does not catch, and a missing or null response throws
-            // NullReferenceException.
-            return SendGetInfoRequest("GetDtmVersion").ToString();
+            // Unlike the other getters this does not catch; a missing or null response gives an
+            // empty string.
+            return SendGetInfoRequest("GetDtmVersion")?.ToString() ?? string.Empty;
         }
         protected override void NotifyAsyncRequestFinish(UiResponseMessage[] responseMessages)
         {
