@@ -236,7 +236,7 @@ namespace CommonDtmControls.BruteForceSessionControls
                         }
                         else
                         {
-                            this.SetValidationFlagsAndErrorProvider(sender, true);
+                            this.SetValidationFlagsAndErrorProvider(sender, false);
                         }
                     }
                     else
