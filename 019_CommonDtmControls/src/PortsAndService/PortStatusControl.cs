@@ -109,6 +109,7 @@ namespace CommonDtmControls.PortsAndService
                 // shows no change until this property is set again.
                 this.editImageHolderPanel.BackgroundImage = value ? this.EditImage : null;
                 this.baseControlPanel.Invalidate();
+                this.Invalidate();
             }
         }
 
