@@ -41,8 +41,7 @@ namespace CommonDtmControls.PortsAndService
                     // TabulationCount of 2, the left padding is 30 pixels.
                     this.ServiceLabel.Padding = new Padding(this.TabulationWidth * portService.TabulationCount, 0, 0, 0);
                     this.childServiceStatusToggleControl.Checked = portService.Status;
-                    // Tag keeps the status as loaded, and the change handler derives the new
-                    // status from it.
+                    // Tag keeps the status as loaded; the change handler acts only once it is set.
                     this.childServiceStatusToggleControl.Tag = portService.Status;
                     //Switch is not editable if the service is locked
                     this.ServiceLabel.Enabled = this.childServiceStatusToggleControl.Enabled = !portService.IsServiceLocked;
@@ -57,8 +56,8 @@ namespace CommonDtmControls.PortsAndService
         }
 
         /// <summary>
-        /// The new status is the inverse of Tag, not the toggle's Checked value. Tag is not updated
-        /// here, so it keeps the loaded status until PopulateControl runs again.
+        /// The new status is the toggle's Checked value. Tag is not updated here, so it keeps the
+        /// loaded status until PopulateControl runs again.
         /// </summary>
         private void OnStatusCheckChanged(object sender, EventArgs e)
         {
@@ -66,14 +65,10 @@ namespace CommonDtmControls.PortsAndService
 
             if (toggleButton != null)
             {
-                bool prevStatus;
-
                 if (toggleButton.Tag is bool)
                 {
-                    prevStatus = (bool)toggleButton.Tag;
-
-                    //Invert the user selected status
-                    this._portServiceModel.Status = !prevStatus;
+                    //Apply the user selected status
+                    this._portServiceModel.Status = toggleButton.Checked;
 
                     //Dispatch the OnServiceStatusApplied Event
                     this.OnServiceStatusApplied?.Invoke(this._portServiceModel, this);
