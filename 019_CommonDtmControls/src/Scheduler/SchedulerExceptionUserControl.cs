@@ -230,7 +230,7 @@ namespace CommonDtmControls.Scheduler
 
                 // Written after the picker because its ValueChanged handler first copies the
                 // clamped picker value into _durationDays. The end date uses the argument as
-                // given.
+                // given, except for 29/02, whose duration is forced to 1.
                 this._durationDays = duration;
 
                 // Turned back on before the recalculation so ExceptionValidationCompleted can be
@@ -243,6 +243,7 @@ namespace CommonDtmControls.Scheduler
             catch (Exception)
             {
                 // Suppress errors when duration control is not ready
+                this._suppressValidationNotification = false;
             }
         }
 
@@ -284,6 +285,7 @@ namespace CommonDtmControls.Scheduler
             catch (Exception)
             {
                 // Suppress errors when controls are not ready
+                this._suppressValidationNotification = false;
             }
         }
 
@@ -893,6 +895,7 @@ namespace CommonDtmControls.Scheduler
                         // Raises ValueChanged when the duration was not already 1, which
                         // recalculates the end date.
                         this.DurationNumericUpDown.Value = 1;
+                        this._durationDays = 1;
                         success = true;
                     }
                 }
