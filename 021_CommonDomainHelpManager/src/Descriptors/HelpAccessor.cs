@@ -161,6 +161,10 @@ namespace CommonDomain.HelpManager.Descriptors
             {
 				string language = string.Empty;
                 string[] slicedControl = controlId.Split(new string[] { Common.Constants._HHID_SPLITTER }, StringSplitOptions.None);
+                if (slicedControl.Length < 2)
+                {
+                    return null;
+                }
                 if (slicedControl[1].Contains("_"))
 					language = slicedControl[1].Remove(0, slicedControl[1].LastIndexOf("_", StringComparison.Ordinal) + 1);
 
