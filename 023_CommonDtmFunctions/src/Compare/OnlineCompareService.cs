@@ -51,8 +51,7 @@ namespace CommonDtmFunctions.Compare
 
         /// <summary>
         /// Turns off editing unless ContinueInLockMode is true, then refreshes the parameter set
-        /// with timestamps. Returns false if the EditingMode attribute is missing, but a missing
-        /// attribute throws first, at the ChangeFrom call.
+        /// with timestamps. Returns false if the EditingMode attribute is missing.
         /// </summary>
         public override bool BeforeRun(params object[] arguments)
         {
@@ -72,12 +71,12 @@ namespace CommonDtmFunctions.Compare
             continueInLockMode = systemDevice.ExtraDataParametersManager.GetAttribute(CONTINUE_IN_LOCKMODE);
             if (continueInLockMode != null)
             {
-                if (!continueInLockMode.AsBoolean())
+                if (!continueInLockMode.AsBoolean() && editingMode != null)
                 {
                     editingMode.ChangeFrom(this, false);
                 }
             }
-            else
+            else if (editingMode != null)
             {
                 editingMode.ChangeFrom(this, false);
             }
@@ -103,7 +102,8 @@ namespace CommonDtmFunctions.Compare
         protected override void OnRun(params object[] arguments)
         {
             // Blocks the service thread until the refresh service calls back. Editing and the
-            // refresh function are restored only in NotifyAsynchronousServiceExecutionFinished.
+            // refresh function are restored in NotifyAsynchronousServiceExecutionFinished, or
+            // here if the refresh service cannot be launched.
             if (systemDevice.ProtocolManager.GetActiveProtocol() != null)
             {
                 if (systemDevice.extraDataParametersManager.GetAttribute(SYNCHRONIZED_PARAM_PATH).AsString() == SYNCHRO_ON)
@@ -118,6 +118,14 @@ namespace CommonDtmFunctions.Compare
                         // This waits with no timeout. If the refresh never reports completion, the
                         // thread stays blocked.
                         connectFinishedEvent.WaitOne();
+                    }
+                    else
+                    {
+                        systemDevice.functionManager.EnableFunctions(REFRESH_FUN_ID);
+                        if (editingMode != null)
+                        {
+                            editingMode.ChangeFrom(this, true);
+                        }
                     }
                 }
                 else
