@@ -115,10 +115,9 @@ namespace CommonDtmFunctions.ImportExport
 
         public override bool BeforeRun(params object[] arguments)
         {
-            // The file list is loaded only once per instance. Later runs reuse the same
-            // dictionary, including any safety entries removed by RemoveSafetyModuleTokenExists in
-            // an earlier run.
-            if (this._parametersManagerPort != null && this.dictionaryOfFileNamesAndTheirVersion == null)
+            // The file list is reloaded on every run, so safety entries removed by
+            // RemoveSafetyModuleTokenExists in an earlier run are listed again.
+            if (this._parametersManagerPort != null)
             {
                 this.deviceParameterModel = this._parametersManagerPort.GetModel("DeviceParameters");
                 if (this.deviceParameterModel != null)
@@ -271,7 +270,7 @@ namespace CommonDtmFunctions.ImportExport
                 {
                     // With no safety card, both safety files are dropped, but only when both are
                     // listed. Otherwise, if there is no drive-only card, just the configuration
-                    // file is dropped. Either way, the cached list changes for later runs.
+                    // file is dropped.
                     if (!isSafetyCardPresent && this.dictionaryOfFileNamesAndTheirVersion.ContainsKey("CfgSafetyConfigurationVar") &&
                           this.dictionaryOfFileNamesAndTheirVersion.ContainsKey("CfgSafetyCustomVar"))
                     {
@@ -377,10 +376,7 @@ namespace CommonDtmFunctions.ImportExport
             this.IsCustomConf2Exists = driveFunctions.ReadDeviceStateParamOffline(this.deviceBrick, "CusConf2Value");
             this.IsCustomConf3Exists = driveFunctions.ReadDeviceStateParamOffline(this.deviceBrick, "CusConf3Value");
 
-            if (this.mode == FactorySettingsOptions.FactorySettingsMode.OEM)
-            {
-                this.IsOemMode = true;
-            }
+            this.IsOemMode = this.mode == FactorySettingsOptions.FactorySettingsMode.OEM;
 
             if (this.dictionaryOfFileNamesAndTheirVersion != null)
             {
