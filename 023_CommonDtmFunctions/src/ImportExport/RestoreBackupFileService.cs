@@ -114,8 +114,10 @@ namespace CommonDtmFunctions.ImportExport
                 }
 
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                ShowWaitDialog(false);
+                SetMessage(ex.Message, Resource.RestoreConfigurationTitle, MsgStyle.Btn_OK, MsgIco.Ico_Error);
             }
             return isSuccess;
         }
