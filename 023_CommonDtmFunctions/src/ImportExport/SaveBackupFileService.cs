@@ -160,6 +160,8 @@ namespace CommonDtmFunctions.ImportExport
             }
             catch (Exception)
             {
+                isSuccessful = false;
+                this.ShowWaitDialog(false);
             }
             finally
             {
