@@ -55,7 +55,7 @@ namespace CommonDtmFunctions.MultiConfiguration
 
         public void SetActiveConfiguration()
         {  
-            if (_deviceBrick.ParametersManager.GetElement(_ConfParametersManagerPath) is IParameter && _ramConfiguration != null)
+            if (_ramConfiguration != null && _deviceBrick.ParametersManager.GetElement(_ConfParametersManagerPath) is IParameter)
             {
                 IAttribute activeConfiguration = _ramConfiguration.GetParameter("CNFS").GetAttribute("Value");
                 // A missing Value attribute compares as null, which differs from "CNF3". The
