@@ -708,7 +708,7 @@ namespace ScopeCommon
         /// <summary>
         /// The supported fast Scope trigger parameter group
         /// </summary>
-        public const string SUPPORTED_FAST_SCOPE_TRIGGER_PARAMETER_GROUP = "SlowSupportedTriggerParameters";
+        public const string SUPPORTED_FAST_SCOPE_TRIGGER_PARAMETER_GROUP = "FastSupportedTriggerParameters";
 
         /// <summary>
         /// The current slow Scope trigger parameter group
