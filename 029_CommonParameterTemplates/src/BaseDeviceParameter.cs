@@ -92,7 +92,7 @@ namespace CommonParameterTemplates
             {
                 if (value == null || value == _cusConf1Value) return;
                 // This setter both marks the parameter as modified and raises a notification.
-                // CusConf2Value to OemConf3Value only mark it as modified.
+                // CusConf2Value to OemConf3Value do the same.
                 IsModifiedFromDefault = true;
                 _cusConf1Value = value;
                 NotifyAttributeChanged(CusConf1ValueAtb);
@@ -107,6 +107,7 @@ namespace CommonParameterTemplates
                 if (value == null || value == _cusConf2Value) return;
                 IsModifiedFromDefault = true;
                 _cusConf2Value = value;
+                NotifyAttributeChanged(CusConf2ValueAtb);
             }
         }
 
@@ -118,6 +119,7 @@ namespace CommonParameterTemplates
                 if (value == null || value == _cusConf3Value) return;
                 _cusConf3Value = value;
                 IsModifiedFromDefault = true;
+                NotifyAttributeChanged(CusConf3ValueAtb);
             }
         }
 
@@ -129,6 +131,7 @@ namespace CommonParameterTemplates
                 if (value == null || value == _oemConf0Value) return;
                 _oemConf0Value = value;
                 IsModifiedFromDefault = true;
+                NotifyAttributeChanged(OemConf0ValueAtb);
             }
         }
 
@@ -140,6 +143,7 @@ namespace CommonParameterTemplates
                 if (value == null || value == _oemConf1Value) return;
                 _oemConf1Value = value;
                 IsModifiedFromDefault = true;
+                NotifyAttributeChanged(OemConf1ValueAtb);
             }
         }
 
@@ -151,6 +155,7 @@ namespace CommonParameterTemplates
                 if (value == null || value == _oemConf2Value) return;
                 _oemConf2Value = value;
                 IsModifiedFromDefault = true;
+                NotifyAttributeChanged(OemConf2ValueAtb);
             }
         }
 
@@ -162,6 +167,7 @@ namespace CommonParameterTemplates
                 if (value == null || value == _oemConf3Value) return;
                 _oemConf3Value = value;
                 IsModifiedFromDefault = true;
+                NotifyAttributeChanged(OemConf3ValueAtb);
             }
         }
 
