@@ -785,15 +785,17 @@ namespace CommonParameterTemplates
 					}
 					break;
 				case OptionEthernetSignature:
-					// Unlike the other signatures, this value is always assigned. The method
-					// reports true for every non-null value, even one equal to the current value,
-					// and the notification can fire twice.
-					OptionEthSignature = attributeValue;
+					// Like the other signatures, this value is compared ignoring case and is
+					// assigned only when it differs.
+					if (!String.Equals(OptionEthSignature, attributeValue, StringComparison.InvariantCultureIgnoreCase))
+					{
+						OptionEthSignature = attributeValue;
+						attributeExists = true;
+						NotifyAttributeChanged(OptionEthernetSignature);
+					}
 					if (OptionEthSignature != null)
 					{
 						IsModifiedFromDefault = true;
-						attributeExists = true;
-						NotifyAttributeChanged(OptionEthernetSignature);
 					}
 					break;
 				case Configuration0Name:
