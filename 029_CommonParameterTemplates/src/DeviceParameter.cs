@@ -103,9 +103,8 @@ namespace CommonParameterTemplates
                     modified = _displayedUserFactoryValue != _persistedUserFactoryValue;
                     break;
                 case HiddenAtb:
-                    // The comparison is lifted to bool?, so when there is no baseline yet (null),
-                    // the result is true.
-                    modified = _hidden != _persistedHidden;
+                    // When there is no baseline yet (null), Hidden is not reported as modified.
+                    modified = _persistedHidden != null && _hidden != _persistedHidden.Value;
                     break;
             }
 
@@ -135,8 +134,8 @@ namespace CommonParameterTemplates
         }
 
         /// <summary>
-        /// For Value and UserFactoryValue, the displayed values become the baseline. For Hidden the
-        /// direction is reversed: the baseline is copied into the displayed flag. None of these
+        /// For Value, UserFactoryValue and Hidden, the displayed values become the baseline; Hidden
+        /// only once a baseline exists. None of these
         /// assignments raises a notification.
         /// </summary>
         public override void ApplyAttributeChanges()
@@ -144,7 +143,7 @@ namespace CommonParameterTemplates
             _persistedValue = _displayedValue;
             _persistedUserFactoryValue = _displayedUserFactoryValue;
             if (_persistedHidden != null)
-                _hidden = _persistedHidden.Value;
+                _persistedHidden = _hidden;
         }
 
         /// <summary>
@@ -177,8 +176,8 @@ namespace CommonParameterTemplates
         }
 
         /// <summary>
-        /// Returns true when the displayed values equal their baselines, that is, when nothing
-        /// differs. Hidden counts only once a baseline exists.
+        /// Returns true when a displayed value differs from its baseline. Hidden counts only once a
+        /// baseline exists.
         /// </summary>
         public override bool HasModifiedAttributes()
         {
@@ -188,7 +187,7 @@ namespace CommonParameterTemplates
             if (_persistedHidden != null)
                 unmodified &= _hidden == _persistedHidden.Value;
 
-            return unmodified;
+            return !unmodified;
         }
 
         #endregion
@@ -479,6 +478,10 @@ namespace CommonParameterTemplates
                         _persistedValue = attributeValue;
                     }
                     DisplayedValue = attributeValue;
+                    break;
+
+                case MnemoAtb:
+                    Mnemo = attributeValue;
                     break;
 
                 // Device attributes
