@@ -464,52 +464,58 @@ namespace TechnologicalKernel.Communication
             // released after parsing.
             if (!dtmWrapper.DataSetLockedByFdt && fdt.LockDataSet(this.systemTag))
             {
-                using (XmlReader r = Shared.CommonTools.CreateXmlReader(filesManager, fdtBuffer))
+                try
                 {
-                    string busCategory = null;
-
-                    // Get the FDT element
-                    r.ReadToFollowing("FDT");
-
-                    // Do not need to check validity now, certainly done by FDT before passing the buffer
-                    if (r.ReadToFollowing("DtmDevice"))
+                    using (XmlReader r = Shared.CommonTools.CreateXmlReader(filesManager, fdtBuffer))
                     {
-                        string tag = r.GetAttribute("fdt:tag");
-                        if (tag != null)
-                        {
-                            servicesProvider.ExecuteInternalService("SetDtmTag", tag);
-                            // raiseEvent starts as the tag-change result and is then ORed with
-                            // each protocol's parameter change.
-                            raiseEvent = ((CommunicationDataConvertor)fdtDtmDataConvertor).SetNewTag(tag);
-                        }
+                        string busCategory = null;
 
-                        // Go after the mandatory element
-                        while (r.Read())
+                        // Get the FDT element
+                        r.ReadToFollowing("FDT");
+
+                        // Do not need to check validity now, certainly done by FDT before passing the buffer
+                        if (r.ReadToFollowing("DtmDevice"))
                         {
-                            if (r.IsStartElement() && (r.Name == "BusInformation"))
+                            string tag = r.GetAttribute("fdt:tag");
+                            if (tag != null)
                             {
-                                busCategory = r.GetAttribute("fdt:busCategory");
-                                // Lower-cased for the dictionary lookup; a BusInformation without
-                                // the attribute throws.
-                                busCategory = busCategory.ToLower();
+                                servicesProvider.ExecuteInternalService("SetDtmTag", tag);
+                                // raiseEvent starts as the tag-change result and is then ORed with
+                                // each protocol's parameter change.
+                                raiseEvent = ((CommunicationDataConvertor)fdtDtmDataConvertor).SetNewTag(tag);
+                            }
 
-                                if (this.protocols.ContainsKey(busCategory))
+                            // Go after the mandatory element
+                            while (r.Read())
+                            {
+                                if (r.IsStartElement() && (r.Name == "BusInformation"))
                                 {
-                                    // Returns from the attribute to the element so ReadSubtree
-                                    // covers the whole BusInformation block.
-                                    r.MoveToElement();
-                                    raiseEvent |= this.protocols[busCategory].SetParameters(r.ReadSubtree());
-                                    // True once any BusInformation element names a known protocol;
-                                    // unknown ones are skipped.
-                                    returnValue = true;
+                                    busCategory = r.GetAttribute("fdt:busCategory");
+                                    // Lower-cased for the dictionary lookup; a BusInformation without
+                                    // the attribute throws.
+                                    busCategory = busCategory.ToLower();
+
+                                    if (this.protocols.ContainsKey(busCategory))
+                                    {
+                                        // Returns from the attribute to the element so ReadSubtree
+                                        // covers the whole BusInformation block.
+                                        r.MoveToElement();
+                                        raiseEvent |= this.protocols[busCategory].SetParameters(r.ReadSubtree());
+                                        // True once any BusInformation element names a known protocol;
+                                        // unknown ones are skipped.
+                                        returnValue = true;
+                                    }
                                 }
                             }
                         }
-                    }
 
-                    r.Close();
+                        r.Close();
+                    }
                 }
-                fdt.UnlockDataSet(this.systemTag);
+                finally
+                {
+                    fdt.UnlockDataSet(this.systemTag);
+                }
             }
 
             return returnValue;
