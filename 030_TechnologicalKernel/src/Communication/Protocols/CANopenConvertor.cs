@@ -813,8 +813,8 @@ namespace TechnologicalKernel.Communication.Protocols
                         // in the DeviceParamList.
                         if (value != null)
                         {
-                            //In parameter list, value is in decimal, not in hexadecimal format.
-                            deviceValueToWrite.Add(subIndex.Value, Int32.Parse(value));
+                            //Only the object is needed here, its default value is not used.
+                            deviceValueToWrite.Add(subIndex.Value, 0);
                         }
                     }
                 }
