@@ -781,11 +781,12 @@ namespace TechnologicalKernel
                         {
                             buffer = Encoding.UTF8.GetBytes(content);
                         }
-                        // A write failure is swallowed, and true is still returned below.
+                        // A write or decoding failure makes the export return false.
                         stream.Write(buffer, buffer.Length, System.IntPtr.Zero);
                     }
                     catch (Exception)
                     {
+                        return false;
                     }
 
                     return true;
