@@ -1850,36 +1850,45 @@ namespace TechnologicalKernel.DtmCore
             // saving is not allowed.
             bool lockDataSet = fdtContainer.LockDataSet(systemTag);
 
-            if (changesHaveBeenMade)
+            try
+            {
+                if (changesHaveBeenMade)
+                {
+                    if (lockDataSet)
+                    {
+                        object dataToSave = archiLayer.GetDataToSave();
+                        //write before checking the result
+                        pPropBag.Write(_SAVED_DATA_NAME, ref dataToSave);
+
+                        // An empty string from the architecture layer means no data set was produced.
+                        // Sending OnParameterChanged asks the frame to come back, and the storage
+                        // state stays as it was.
+                        if ((string)dataToSave == String.Empty)
+                        {
+                            //no data to write, PB in SD -> try to generate the error
+                            this.CallOnParameterChanged();
+                        }
+                        else
+                        {
+                            this.ApplyNewStateFromDtmFunction(DtmFunctions.ComSave);
+                            CurrentStorageState = StorageState.Persistent;
+                            coreManager.SaveBeforeRelease = false;
+                            saveRequestNeeded = false;
+
+                            // DataBase saving
+                            if (currentDtmFunctionForSaving == DtmFunctions.UploadRequest)
+                            {
+                                fdtContainer.UnlockDataSet(this.systemTag);
+                                currentDtmFunctionForSaving = DtmFunctions.NoDtmFunction;
+                            }
+                        }
+                    }
+                }
+            }
+            finally
             {
                 if (lockDataSet)
                 {
-                    object dataToSave = archiLayer.GetDataToSave();
-                    //write before checking the result
-                    pPropBag.Write(_SAVED_DATA_NAME, ref dataToSave);
-
-                    // An empty string from the architecture layer means no data set was produced.
-                    // Sending OnParameterChanged asks the frame to come back, and the storage
-                    // state stays as it was.
-                    if ((string)dataToSave == String.Empty)
-                    {
-                        //no data to write, PB in SD -> try to generate the error
-                        this.CallOnParameterChanged();
-                    }
-                    else
-                    {
-                        this.ApplyNewStateFromDtmFunction(DtmFunctions.ComSave);
-                        CurrentStorageState = StorageState.Persistent;
-                        coreManager.SaveBeforeRelease = false;
-                        saveRequestNeeded = false;
-
-                        // DataBase saving
-                        if (currentDtmFunctionForSaving == DtmFunctions.UploadRequest)
-                        {
-                            fdtContainer.UnlockDataSet(this.systemTag);
-                            currentDtmFunctionForSaving = DtmFunctions.NoDtmFunction;
-                        }
-                    }
                     fdtContainer.UnlockDataSet(systemTag);
                 }
             }
@@ -1995,7 +2004,8 @@ namespace TechnologicalKernel.DtmCore
                             break;
 
 
-                        // The case label is compared exactly, including its trailing space.
+                        // The case labels are compared exactly.
+                        case "OnDownloadData":
                         case "OnDownloadData ":
                             string sent = null;
                             string info = arguments[0] as string;
