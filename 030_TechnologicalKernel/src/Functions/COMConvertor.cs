@@ -121,9 +121,8 @@ namespace TechnologicalKernel.Functions
 
         }
         /// <summary>
-        /// The callback's ToString() is used as the key and sent as the async state, so the
-        /// manager's response id must echo it back. Delegates that share the same ToString() share
-        /// one entry, and the first registered callback wins.
+        /// A new unique key is generated for each callback and sent as the async state, so the
+        /// manager's response id must echo it back. Each send keeps its own entry.
         /// </summary>
         private IAsyncResult BeginSendNoComMessages(UiRequestMessage[] requests, Delegate callbackSendComplete,
             Object asyncState)
@@ -132,9 +131,8 @@ namespace TechnologicalKernel.Functions
             if (callbackSendComplete != null)
             {
                 callbackSendCompleteIsNeeded = true;
-                asyncState = callbackSendComplete.ToString();
-                // The key is added only if absent, so a second send with an equal key reuses the
-                // earlier callback.
+                asyncState = System.Guid.NewGuid().ToString("D");
+                // The key is added only if absent.
                 if (!this.noCOMcallBackDico.ContainsKey((string)asyncState))
                 {
                     this.noCOMcallBackDico.Add((string)asyncState, callbackSendComplete);

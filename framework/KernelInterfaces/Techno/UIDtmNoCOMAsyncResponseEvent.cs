@@ -2,7 +2,7 @@ namespace KernelInterfaces.Techno
 {
     /// <summary>
     /// The responses of an asynchronous send, handed to the registered callbacks.
-    /// AsyncResponseId is the asyncState the send was started with, which names the sender's callback.
+    /// AsyncResponseId is the asyncState the send was started with, the key of the sender's callback.
     /// </summary>
     public class UIDtmNoCOMAsyncResponseEvent
     {
