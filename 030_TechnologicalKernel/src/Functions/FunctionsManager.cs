@@ -50,6 +50,7 @@ namespace TechnologicalKernel.Functions
 		private readonly Dictionary<string, string/*invokeId*/> invokeFunctionIds;
 		private DtmCore.DtmWrapper dtmWrapper; //Used for the new FDT specification 1.2
 		private Thread currentThreadApplication;
+		private readonly Dictionary<string, Thread> applicationThreads;
 		/// <summary>
 		/// Not read or written by any of the members below.
 		/// </summary>
@@ -91,6 +92,7 @@ namespace TechnologicalKernel.Functions
 
 			this.invokeFunctionIds = new Dictionary<string, string>();
 			this.windows = new Dictionary<string, DtmCore.ApplicationForm>();
+			this.applicationThreads = new Dictionary<string, Thread>();
 
             // The base class converts through this field, so it must be set before any service or
             // event is handled.
@@ -157,29 +159,34 @@ namespace TechnologicalKernel.Functions
                     this.invokeFunctionIds.Add(functionId, invokeId);
                 }
 
-                string invokeFunctionArgs = this.fdtDtmDataConvertor.FromFdtDtmToPS3(FunctionsFormatId.InvokeFunctionRequestArgs, functionCall);
-                string ps3ArgsRet = this.servicesProvider.ExecuteInternalService("InvokeFunctionRequest", invokeFunctionArgs);
-
-                if (!string.IsNullOrEmpty(ps3ArgsRet))
+                try
                 {
-                    using (XmlReader xmlReader = TechnologicalKernel.Shared.CommonTools.CreateXmlReader(this.filesManager, ps3ArgsRet, true, true, true, Path.Combine(this.filesManager.DataFolderAbsolutePath, @"./data/Schemas/DtmFmk/Interface_DD_TL/DDTechnoInt/Services/Internal/App/InvokeFunctionRet.xsd")))
+                    string invokeFunctionArgs = this.fdtDtmDataConvertor.FromFdtDtmToPS3(FunctionsFormatId.InvokeFunctionRequestArgs, functionCall);
+                    string ps3ArgsRet = this.servicesProvider.ExecuteInternalService("InvokeFunctionRequest", invokeFunctionArgs);
+
+                    if (!string.IsNullOrEmpty(ps3ArgsRet))
                     {
-                        if (xmlReader.ReadToFollowing("InvokeFunctionRequestRet"))
+                        using (XmlReader xmlReader = TechnologicalKernel.Shared.CommonTools.CreateXmlReader(this.filesManager, ps3ArgsRet, true, true, true, Path.Combine(this.filesManager.DataFolderAbsolutePath, @"./data/Schemas/DtmFmk/Interface_DD_TL/DDTechnoInt/Services/Internal/App/InvokeFunctionRet.xsd")))
                         {
-                            // If the attribute is missing or unparsable, TryParse leaves retValue
-                            // false, and the call is then treated as not started.
-                            Boolean.TryParse(xmlReader.GetAttribute("started"), out retValue);
+                            if (xmlReader.ReadToFollowing("InvokeFunctionRequestRet"))
+                            {
+                                // If the attribute is missing or unparsable, TryParse leaves retValue
+                                // false, and the call is then treated as not started.
+                                Boolean.TryParse(xmlReader.GetAttribute("started"), out retValue);
+                            }
                         }
                     }
                 }
-
-                // Removes the mapping when the function did not start, so that no stale entry
-                // blocks a later request for the same function.
-                if (!retValue)
+                finally
                 {
-                    lock (this.invokeFunctionIds)
+                    // Removes the mapping when the function did not start, so that no stale entry
+                    // blocks a later request for the same function.
+                    if (!retValue)
                     {
-                        this.invokeFunctionIds.Remove(functionId);
+                        lock (this.invokeFunctionIds)
+                        {
+                            this.invokeFunctionIds.Remove(functionId);
+                        }
                     }
                 }
             }
@@ -358,11 +365,16 @@ namespace TechnologicalKernel.Functions
 			{
 				try
 				{
-                    if (this.dtmEvents != null)
-                        this.dtmEvents.OnInvokedFunctionFinished(this.invokeFunctionIds[functionId], success);
-
-                    if (this.invokeFunctionIds != null)
-                        this.invokeFunctionIds.Remove(functionId);
+                    try
+                    {
+                        if (this.dtmEvents != null)
+                            this.dtmEvents.OnInvokedFunctionFinished(this.invokeFunctionIds[functionId], success);
+                    }
+                    finally
+                    {
+                        if (this.invokeFunctionIds != null)
+                            this.invokeFunctionIds.Remove(functionId);
+                    }
 				}
 				catch (System.ExecutionEngineException)
 				{                                                               
@@ -777,6 +789,7 @@ namespace TechnologicalKernel.Functions
                 // Create a new window.
                 ApplicationForm newWindow = new ApplicationForm();
                 this.windows.Add(invokeId, newWindow);
+                this.applicationThreads[invokeId] = Thread.CurrentThread;
                 newWindow.Text = windowTitle;
                 newWindow.FormClosed += new FormClosedEventHandler(OnWindowclosed);
                 newWindow.Closing += new CancelEventHandler(newWindow_Closing);
@@ -817,9 +830,16 @@ namespace TechnologicalKernel.Functions
 					windows.Remove(invokeId);
 					retValue = true;
 
-					// Waits for the message loop of the most recently started application to end.
-					// It throws if no thread is recorded.
-					this.currentThreadApplication.Join();
+					// Waits for the message loop of this application to end, unless called from it.
+					Thread appThread;
+					if (this.applicationThreads.TryGetValue(invokeId, out appThread))
+					{
+						this.applicationThreads.Remove(invokeId);
+						if (appThread != Thread.CurrentThread)
+						{
+							appThread.Join();
+						}
+					}
 					this.currentThreadApplication = null;
 				}
 			}
