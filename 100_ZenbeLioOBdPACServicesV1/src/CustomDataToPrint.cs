@@ -221,7 +221,7 @@ namespace ZenbeLio.OB.dPAC.ServicesV1
             if (devicePm != null)
             {
                 deviceModel = devicePm.GetModel(DeviceParametersModel);
-                ramConfiguration = deviceModel.GetConfiguration("RAM");
+                ramConfiguration = deviceModel?.GetConfiguration("RAM");
             }
 
             // default return value

@@ -126,9 +126,9 @@ namespace ZenbeLio.OB.Profinet.CAL.V2.ServicesV1.Print
             {
                 deviceModel = devicePm.GetModel(DeviceParametersModel);
 
-                // The same lookup is repeated inside GetProfinetPrintData; both assume a non-null
-                // deviceModel once devicePm is found.
-                ramConfiguration = deviceModel.GetConfiguration("RAM");
+                // The same lookup is repeated inside GetProfinetPrintData; both run only when a
+                // deviceModel is found.
+                ramConfiguration = deviceModel != null ? deviceModel.GetConfiguration("RAM") : null;
 
             }
             // The empty table is the default result, returned when the argument count is not

@@ -150,7 +150,7 @@ namespace ValriZo.Print
                 this.deviceModel = this.devicePm.GetModel(DeviceParametersModel);
                 // m_RamConfiguration is set only when devicePm exists, and several readers rely on
                 // it being non-null whenever deviceModel is.
-                this.m_RamConfiguration = this.deviceModel.GetConfiguration("RAM");
+                this.m_RamConfiguration = this.deviceModel?.GetConfiguration("RAM");
             }
 
             if (systemDevicePm != null)
