@@ -80,7 +80,7 @@ namespace CommonSafetyEncoder
             IExtendedAttribute sc29Attr = SafetydeviceParametersModel?.GetConfiguration("SafetyParameters")?.GetParameter("SC29")?.GetAttribute("Value") as IExtendedAttribute;
             if (sc29Attr != null)
             {
-                byte[] byteValue = new byte[] { Convert.ToByte(sc29Attr.AsHexString()) };
+                byte[] byteValue = new byte[] { Convert.ToByte(sc29Attr.AsHexString(), 16) };
                 return byteValue;
             }
 
@@ -177,13 +177,14 @@ namespace CommonSafetyEncoder
                     }
                     catch (Exception)
                     {
+                        return new byte[1];
                     }
                     finally
                     {
                         DeviceBrick.ProtocolsManager.ExecuteCommunicationService("CloseSession");
                     }
-                    // Any path that does not return early, including a caught exception, reports {
-                    // 1 }.
+                    // Any path that does not return early reports { 1 }; a caught exception
+                    // reports { 0 }.
                     retContent = new byte[] { 1 };
                 }
                 else if (safstate.Equals((ushort)2))
