@@ -211,6 +211,8 @@ namespace ExtGUILibrary.Controls.Syncfusion.ExtPSGridGrouping.CustomCellModels
             // support styles
             if(e.Style.Tag is NodeButtonStaticInfo)
                 ButtonImage = ((NodeButtonStaticInfo)e.Style.Tag).ButtonImage;
+            else
+                ButtonImage = null;
 		}
 
 		/// <summary>
