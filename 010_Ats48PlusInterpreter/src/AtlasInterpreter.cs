@@ -421,10 +421,9 @@ namespace Ats48PlusInterpreter
 						{
 							// Monitored parameters are only written when they are also in the
 							// monitored settings list. Otherwise the call returns true without
-							// writing. _monitoredParameters must be set before the first write, or
-							// a null reference is swallowed by the catch and the call returns
-							// false.
-							if (!_monitoredParameters.Contains(param.Mnemo) ||
+							// writing. Before _monitoredParameters is set, no parameter counts as
+							// monitored.
+							if (_monitoredParameters == null || !_monitoredParameters.Contains(param.Mnemo) ||
 								_monitoredSettingsParameters.Contains(param.Mnemo))
 							{
 								if (WrapperFunctionExecutor.WriteValue(mParamterManagement, UInt32Value, param.Mnemo))

@@ -164,6 +164,7 @@ namespace AtsOptimumInterpreter
                 // The handle and its storage entry are cleared even if destroy or unload throws.
                 gpDllIDictionary.Remove(mParamterManagement);
                 mParamterManagement = IntPtr.Zero;
+                isWrapperAndGpFilesValid = false;
             }
         }
 
@@ -286,8 +287,8 @@ namespace AtsOptimumInterpreter
                 lock (accessLock)
                 {
                     // If factory reset fails, consistency is cycled off and on, and then an
-                    // exception is thrown; the catch swallows it, so the method always returns
-                    // true.
+                    // exception is thrown; the catch swallows it, and the method returns
+                    // false.
                     if (isWrapperAndGpFilesValid && WrapperFunctions.back_to_factory_settings(mParamterManagement) == false)
                     {
                         // Disable consistency before any parameter write on Factory mode            
@@ -316,6 +317,7 @@ namespace AtsOptimumInterpreter
             catch (Exception)
             {
                 // nothing to do
+                return false;
             }
             
             return true;
@@ -485,7 +487,7 @@ namespace AtsOptimumInterpreter
                             // Monitored parameters are written only when they are also listed as
                             // monitored settings parameters. A settings parameter is written even
                             // when the file check flag is false.
-                            if ((isWrapperAndGpFilesValid && (!_monitoredParameters.Contains(parameter.Mnemo))) ||
+                            if ((isWrapperAndGpFilesValid && (_monitoredParameters == null || !_monitoredParameters.Contains(parameter.Mnemo))) ||
                                 (_monitoredSettingsParameters.Contains(parameter.Mnemo)))
                             {
                                 if (WrapperFunctions.write_value(mParamterManagement, realValue, parameter.Mnemo))
@@ -498,7 +500,7 @@ namespace AtsOptimumInterpreter
                                         UpdateParametersModifiedDuringTheLastWritingParameter();
                                         UpdateParameterVisibilityDuringTheLastWritingParameter();
                                     }
-                                    parameter.CurrentValue = realValue;
+                                    parameter.CurrentValue = Unformat(realValue, parameter);
                                 }
                                 else
                                 {
@@ -639,6 +641,9 @@ namespace AtsOptimumInterpreter
                         // Get parameter min and max value
                         UpdateMinAndMaxValueParameter(_currentParameter);
 
+                        // Get parameter unit
+                        UpdateUnitNameParameter(_currentParameter);
+
                         // Get parameter nb decimal
                         UpdateNbDecimalParameter(_currentParameter);
 
@@ -647,9 +652,6 @@ namespace AtsOptimumInterpreter
 
                         // Get parameter default value
                         UpdateDefaultValueParameter(_currentParameter);
-
-                        // Get parameter unit
-                        UpdateUnitNameParameter(_currentParameter);
 
                         // Get Parameter possible values 
                         if (_currentParameter.Type == AtlasParameter.EnumType.List ||

@@ -142,6 +142,7 @@ namespace AtsBasicInterpreter
             {
                 _gpDllIDictionary.Remove(_mParameterManagement);
                 _mParameterManagement = IntPtr.Zero;
+                isWrapperAndGpFilesValid = false;
             }
         }
 

@@ -48,6 +48,26 @@ namespace Dtm.Tests.Parts
         }
 
         [Fact]
+        public void ANegativeValueWrittenToASignedParameterReadsBackNegative()
+        {
+            var (kernel, _) = Kernel();
+            var ats48Plus = new Ats48PlusInterpreter.AtlasInterpreter(kernel);
+            Assert.True(ats48Plus.InitializePam("ATS48P_GP.dll", 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0));
+            ats48Plus.SetMonitoredParameters(new List<string>());
+            Assert.True(ats48Plus.SetParameterCurrentValue("TH1V", -5));
+            Assert.Equal(-5, ats48Plus.GetParameterInfo("TH1V").CurrentValue);
+            ats48Plus.FinalizePam();
+
+            // The AtsOptimum interpreter writes before any monitored parameters list is set.
+            var atsOptimum = new AtsOptimumInterpreter.AtlasInterpreter(kernel);
+            Assert.True(atsOptimum.InitializePam("ATS_GP.dll", 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0));
+            Assert.True(atsOptimum.SetParameterCurrentValue("TH1V", -5));
+            Assert.Equal(-5, atsOptimum.GetParameterInfo("TH1V").CurrentValue);
+            atsOptimum.FinalizePam();
+            kernel.Release();
+        }
+
+        [Fact]
         public void AtsBasicInterpreterGathersTheWritesMadeWhileConsistencyIsDisabled()
         {
             var (kernel, errors) = Kernel();
