@@ -391,7 +391,7 @@ namespace ParametersManager.Services
                             if (arguments.Length == 3)
                             {
                                 String editModeValue = arguments[2] as String;
-                                returnedArguments = new Object[] { GetRawValueFromDisplayModeValue(relatedAttribute, editModeValue) };
+                                returnedArguments = new Object[] { GetRawValueFromEditModeValue(relatedAttribute, editModeValue) };
                             }
                                 // (PMServicesType, CustomParameter, AttributeId, dmEditValue) 
                             else if (arguments.Length == 4)
@@ -402,7 +402,7 @@ namespace ParametersManager.Services
                                     String attributeId = arguments[2] as String;
                                     String editModeValue = arguments[3] as String;
 
-                                    returnedArguments = new Object[] { GetRawValueFromDisplayModeValue(customParameter, attributeId, editModeValue) };
+                                    returnedArguments = new Object[] { GetRawValueFromEditModeValue(customParameter, attributeId, editModeValue) };
                                 }
                             }
                             break;
