@@ -207,7 +207,7 @@ namespace ParametersManager.Valorizations.Attributes.Ranges
             // rejected.
             if (internalRange != null)
             {
-               lock (internalRange)
+               lock (internalRangelock)
                {
                   foreach (IValueRange forbiddenValue in internalRange.ForbiddenValues)
                   {
