@@ -51,6 +51,7 @@ namespace Dtm.Tests.Encoders
                 "    <Parameter id='PAN0'><Attribute id='Value' type='UInt16' value='" + acc + "'/></Parameter>" +
                 "    <Parameter id='PAN1'><Attribute id='Value' type='UInt16' value='" + (acc + 1) + "'/></Parameter>" +
                 "  </Configuration>" +
+                StormProtection("GenericInformation") + StormProtection("GenericInformationAdvanced") +
                 "  <Configuration id='SecurityPolicyConfiguration'>" +
                 "    <Parameter id='SecurityPolicyPrm' class='CommonParameterTemplates.CALSecurityPolicyParameters'/>" +
                 "  </Configuration>" +
@@ -91,6 +92,9 @@ namespace Dtm.Tests.Encoders
         private static string Params(string id, string encoder) =>
             "<File id='" + id + "' version='V1' encoder='" + encoder + "'>" + FileHeader +
             "<Element path='CFG#RAM|PRM#ACC|ATB#value'/><Element path='CFG#RAM|PRM#DEC|ATB#value'/><Element path='CFG#RAM|PRM#TRM|ATB#value'/></File>";
+
+        private static string StormProtection(string configuration) =>
+            "<Configuration id='" + configuration + "'><Parameter id='StormProtection'><Attribute id='Value' type='UInt16' value='0'/></Parameter></Configuration>";
 
         private static string NotFact(string id, string encoderNamespace) =>
             "<File id='NotFact" + id + "' version='V1' encoder='" + encoderNamespace + ".CfgCommonNotFactVarFileEncoder'>" +
@@ -220,6 +224,25 @@ namespace Dtm.Tests.Encoders
                 Assert.Equal(0x4142.ToString(), fresh.Attribute("PAN0", "Value").AsString());
                 Assert.Equal(0x4143.ToString(), fresh.Attribute("PAN1", "Value").AsString());
                 Assert.Equal(Convert.ToBase64String(data), fresh.Conf.AsString());
+            }
+        }
+
+        /// <summary>The storm protection setting is bits 0 to 2 of its section: an upload stores them as the value's low bits, whatever the value held before.</summary>
+        [Theory]
+        [InlineData("AdvancedEthernet", 3046, "GenericInformationAdvanced")]
+        [InlineData("BasicEthernet", 2440, "GenericInformation")]
+        public void EthernetConfigurationCarriesTheStormProtectionSetting(string file, int size, string configuration)
+        {
+            using (Device device = new Device(0, 0, 0))
+            using (Device fresh = new Device(0, 0, 0))
+            {
+                device.Conf.ChangeFrom(this, Convert.ToBase64String(new byte[size]), true);
+                device.Model.GetConfiguration(configuration).GetParameter("StormProtection").SetAttributeValue("Value", "2", true);
+                fresh.Model.GetConfiguration(configuration).GetParameter("StormProtection").SetAttributeValue("Value", "1", true);
+                byte[] data = device.Model.GetFileContent(file, "V1", "");
+
+                Assert.True(fresh.Model.SetFileContent(file, "V1", data, "", "Upload"));
+                Assert.Equal("2", fresh.Model.GetConfiguration(configuration).GetParameter("StormProtection").GetAttributeValue("Value"));
             }
         }
 

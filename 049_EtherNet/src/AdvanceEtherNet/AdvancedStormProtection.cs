@@ -109,9 +109,8 @@ namespace EtherNet.AdvanceEtherNet
                         if (null != stormProtectionAttribute)
                         {
                             byte[] temp = stormProtectionAttribute.AsBytes();
-                            // The attribute bytes are reversed before bit access. Bits 0 to 2 then
-                            // index the last byte returned by AsBytes, not the first.
-                            Array.Reverse(temp);
+                            // Bits 0 to 2 index the first byte returned by AsBytes, the low byte
+                            // that the encode reads them from.
                             BitArray stormProtectionCurrentConfigBitArray = new(temp);
                             int stormProtectionIndex = stormProtectionSrt;
                             for (int i = 0; stormProtectionIndex <= stormProtectionEnd; stormProtectionIndex++, i++)
