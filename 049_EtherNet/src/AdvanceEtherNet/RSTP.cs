@@ -245,23 +245,23 @@ namespace EtherNet.AdvanceEtherNet
                     encodedBytes += WriteData.Length;
 
                     // Values are copied at whatever length AsBytes returns; if a parameter is
-                    // missing, its bytes are skipped and every later field moves forward and out
-                    // of place.
+                    // missing, its field keeps the bytes copied in from datatoEncode and the
+                    // offset still advances by the field's width.
                     if (bridgePriority != null)
                     {
                         Array.Copy(bridgePriority, 0, Data, encodedBytes, bridgePriority.Length);
-                        encodedBytes += bridgePriority.Length;
                     }
+                    encodedBytes += 2;
                     if (helloTime != null)
                     {
                         Array.Copy(helloTime, 0, Data, encodedBytes, helloTime.Length);
-                        encodedBytes += helloTime.Length;
                     }
+                    encodedBytes += 2;
                     if (maxAgeTime != null)
                     {
                         Array.Copy(maxAgeTime, 0, Data, encodedBytes, maxAgeTime.Length);
-                        encodedBytes += maxAgeTime.Length;
                     }
+                    encodedBytes += 2;
                     // The 6 bytes of the three unused fields are skipped, keeping the bytes copied
                     // in from datatoEncode.
                     encodedBytes += intParameter1.Length;
@@ -271,26 +271,26 @@ namespace EtherNet.AdvanceEtherNet
                     if (port1Priority != null)
                     {
                         Array.Copy(port1Priority, 0, Data, encodedBytes, port1Priority.Length);
-                        encodedBytes += port1Priority.Length;
                     }
+                    encodedBytes += 2;
                     if (uintparam1 != null)
                     {
                         Array.Copy(uintparam1, 0, Data, encodedBytes, uintparam1.Length);
-                        encodedBytes += uintparam1.Length;
                     }
+                    encodedBytes += 4;
                     Array.Copy(port1Select, 0, Data, encodedBytes, port1Select.Length);
                     encodedBytes += port1Select.Length;
 
                     if (port2Priority != null)
                     {
                         Array.Copy(port2Priority, 0, Data, encodedBytes, port2Priority.Length);
-                        encodedBytes += port2Priority.Length;
                     }
+                    encodedBytes += 2;
                     if (uintParam2 != null)
                     {
                         Array.Copy(uintParam2, 0, Data, encodedBytes, uintParam2.Length);
-                        encodedBytes += uintParam2.Length;
                     }
+                    encodedBytes += 4;
 
                     Array.Copy(port2Select, 0, Data, encodedBytes, port2Select.Length);
 
