@@ -197,12 +197,16 @@ namespace EtherNet.AdvancedEtherNet
                 Array.Copy(tempData, 0, Data, offSet, tempData.Length);
                 offSet += tempData.Length;
                 // Each value takes as many bytes as AsBytes returns, and the offset advances by
-                // that length. If a value is missing, its bytes are not skipped, so every later
-                // field moves down.
+                // that length. If a value is missing, its field width is skipped, so its bytes
+                // keep the values copied from the buffer above.
                 if (bridgePriority!=null)
                 {
                     Array.Copy(bridgePriority, 0, Data, offSet, bridgePriority.Length);
                     offSet += bridgePriority.Length;
+                }
+                else
+                {
+                    offSet += 2;
                 }
 
                 if (helloTime!=null)
@@ -210,11 +214,19 @@ namespace EtherNet.AdvancedEtherNet
                     Array.Copy(helloTime, 0, Data, offSet, helloTime.Length);
                     offSet += helloTime.Length;
                 }
+                else
+                {
+                    offSet += 2;
+                }
 
                 if (maxAgeTime!=null)
                 {
                     Array.Copy(maxAgeTime, 0, Data, offSet, maxAgeTime.Length);
                     offSet += maxAgeTime.Length;
+                }
+                else
+                {
+                    offSet += 2;
                 }
 
                 // These 6 bytes are stepped over, not written, so they keep the values copied from
@@ -228,11 +240,19 @@ namespace EtherNet.AdvancedEtherNet
                     Array.Copy(port1priority, 0, Data, offSet, port1priority.Length);
                     offSet += port1priority.Length;
                 }
+                else
+                {
+                    offSet += 2;
+                }
 
                 if (port1PathCost!=null)
                 {
                     Array.Copy(port1PathCost, 0, Data, offSet, port1PathCost.Length);
                     offSet += port1PathCost.Length;
+                }
+                else
+                {
+                    offSet += 4;
                 }
 
                 // The select word is always written, so an absent parameter writes two zero bytes
@@ -245,11 +265,19 @@ namespace EtherNet.AdvancedEtherNet
                     Array.Copy(port2priority, 0, Data, offSet, port2priority.Length);
                     offSet += port2priority.Length;
                 }
+                else
+                {
+                    offSet += 2;
+                }
 
                 if (port2PathCost!=null)
                 {
                     Array.Copy(port2PathCost, 0, Data, offSet, port2PathCost.Length);
                     offSet += port2PathCost.Length;
+                }
+                else
+                {
+                    offSet += 4;
                 }
 
                 // With 2-byte priorities and timers and 4-byte path costs, this field ends at byte
