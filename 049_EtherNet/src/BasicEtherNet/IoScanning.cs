@@ -243,7 +243,7 @@ namespace EtherNet.BasicEtherNet
                     for (int i = _startInputParamNumber; i <= _startInputParamNumber + 31; i++)
                     {
                         // The loop stops at the first differing input word. The output loop then
-                        // continues from the current offset.
+                        // compares only when no input word differed.
                         if (UpdateIoScanningVariables(i, ioScanningInputOuputGroup, ref indexOffsetToIoScanData, out status))
                         {
                             break;
@@ -255,7 +255,7 @@ namespace EtherNet.BasicEtherNet
 
                     for (int i = _startOutputParamNumber; i <= _startOutputParamNumber + 31; i++)
                     {
-                        if (null != ioScanningInputOuputGroup)
+                        if (!status && null != ioScanningInputOuputGroup)
                         {
                             if (UpdateIoScanningVariables(i, ioScanningInputOuputGroup, ref indexOffsetToIoScanData, out status))
                             {
