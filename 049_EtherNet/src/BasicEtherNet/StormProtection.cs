@@ -127,10 +127,8 @@ namespace EtherNet.BasicEtherNet
                         if (extAttribute != null)
                         {
                             var byteArray = extAttribute.AsBytes();
-                            // The bytes are reversed before the bits are merged, so bits 0 to 2
-                            // land in the last byte of the value. With a two-byte value,
-                            // BitConverter then reads them as the high byte.
-                            Array.Reverse(byteArray);
+                            // Bits 0 to 2 are merged into the first byte of the value, the low
+                            // byte that the encode reads them from.
                             var bitArrayStormProtection = new BitArray(byteArray);
 
                             for (int i = iStormProtectionBeginBit, j = 0; i <= iStormProtectionEndBit; i++, j++)
