@@ -88,15 +88,11 @@ namespace AtsOptimumServicesCommon.BaseTransferService
                         if (filename.Contains("CommEmbeddedCfg.cfg"))
                         {
                             object[] objects = new object[] { DictionaryOfFileNameAndData, fileNameDownload, fileVersion };
-                            // When the embedded Ethernet service returns nothing, the loop stops,
-                            // so files later in the version dictionary are not added; the fixed
+                            // When the embedded Ethernet service returns nothing, this file is
+                            // skipped and the loop goes on with the later files; the fixed
                             // files below are still added.
-                            if (ExecuteEtherNetService("EmbeddedEthernetService", objects) != null)
-                            {
-                                continue;
-                            }
-
-                            break;
+                            ExecuteEtherNetService("EmbeddedEthernetService", objects);
+                            continue;
                         }
                         else if (filename.Contains("CommOptionCfg"))
                         {
