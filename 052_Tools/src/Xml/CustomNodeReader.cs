@@ -137,6 +137,12 @@ namespace Tools.Xml
                 if (this.NodeType == XmlNodeType.Element)
                 {
                     ReaderData readerData = this.FindMatchingRegisteredReader();
+                    if (readerData == null)
+                    {
+                        this.ProvidedXmlReader.Skip();
+                        readMore = !this.ProvidedXmlReader.EOF;
+                        continue;
+                    }
                     if (readerData != null)
                     {
                         // ReadSubtree limits the child reader to this element, so the child cannot
@@ -174,7 +180,7 @@ namespace Tools.Xml
                     }
                 }
                 // After the subtree is closed, this Read moves past the child's end. Non-element
-                // nodes, and elements nobody matches, are passed over by this same call.
+                // nodes are passed over by this same call; elements nobody matches are skipped whole above.
                 readMore = this.ProvidedXmlReader.Read();
             }
             if (this.ChildsReadingEnded != null) {
