@@ -49,8 +49,8 @@ namespace RENLAVO.SysDev.System
         private const string CREATE_ONLINE_ACTION = "CreateProjectOnlineAction";
 
         /// <summary>
-        /// Set to true when DtmMode contains BLOCKED_MODE and never reset in the code shown, so it
-        /// persists across later connects.
+        /// Set from DtmMode on each connect where that attribute exists; true when it contains
+        /// BLOCKED_MODE.
         /// </summary>
         private bool isBlockedMode = false;
         private bool isEditingMode = false;
@@ -176,8 +176,7 @@ namespace RENLAVO.SysDev.System
             if (modeAttribute != null)
             {
                 var mode = modeAttribute.AsString();
-                if (mode != null && mode.Contains("BLOCKED_MODE"))
-                    isBlockedMode = true;
+                isBlockedMode = mode != null && mode.Contains("BLOCKED_MODE");
             }
 
             // check that dtm with the same Id is already in sync mode
@@ -276,15 +275,17 @@ namespace RENLAVO.SysDev.System
                                     continueConnect = topologySupported && topologyMatch;
                                     if (topologySupported)
                                     {
-                                        // This casts results[0] to CheckTopologyResponse even in
-                                        // the two-bool case, so it works only for the
-                                        // single-response shape.
-                                        object[] update_topology = systemDevice.ExecuteSynchronousDeviceService("UpdateTopologyFromPhysical", new object[1] { new object[2] { topologyMatch, (CheckTopologyResponse)results[0] } });
+                                        // In the two-bool case there is no CheckTopologyResponse,
+                                        // so null is passed in its place.
+                                        object[] update_topology = systemDevice.ExecuteSynchronousDeviceService("UpdateTopologyFromPhysical", new object[1] { new object[2] { topologyMatch, results[0] as CheckTopologyResponse } });
                                         if (update_topology != null && update_topology.Length > 0)
                                             continueConnect = (bool)update_topology[0];
                                         else
                                             continueConnect = false;
                                     }
+                                    // The flag set above holds only while UpdateTopologyFromPhysical runs.
+                                    if (results.Length == 1 && ((results[0] as CheckTopologyResponse)?.DynamicTopologyUpdateRequired ?? false))
+                                        systemDevice.ModeChangingBetweenStandardAndExpert = false;
                                 }
                                 else
                                     continueConnect = false;
@@ -381,10 +382,15 @@ namespace RENLAVO.SysDev.System
                     checkForDrivePresenceFinished = false;
                     scopeSynchroFinished = false;
 
+                    // The protocol stays locked until every service reports finished, and the lock
+                    // is released in the completion callback.
+                    systemDevice.protocolsManager.LockProtocol();
+
                     // A failed states service aborts the whole connect; servicesStarted stays
                     // false, so the result is false.
                     if (!systemDevice.ExecuteAsynchronousDeviceService(STATES_SYNCHRO_SERVICE_ID, this, new object[] { synchroFrequency }))
                     {
+                        systemDevice.ProtocolManager.ReleaseProtocolLock();
                         synchronizedAtt.ChangeFrom(this, (uint)SynchronizedState.No); // the synchro mode has failed, set back the states to 0
                         dtmSynchronizedAtt.ChangeFromString(this, "NOCON", true);
                         systemDevice.FunctionManager.EnableNotifications(true);
@@ -416,9 +422,6 @@ namespace RENLAVO.SysDev.System
                         scopeSynchroFinished = true;
 
                     servicesStarted = true;
-                    // The protocol stays locked until every service reports finished, and the lock
-                    // is released in the completion callback.
-                    systemDevice.protocolsManager.LockProtocol();
                     systemDevice.FunctionManager.EnableNotifications(true);
                 }
             }
@@ -450,9 +453,11 @@ namespace RENLAVO.SysDev.System
             {
                 foreach (var subDevice in deviceBrick.SubDevices)
                 {
-                    // Each sub-device overwrites both the result and the out brick, so the last
-                    // sub-device visited decides, not the first match.
+                    // Each sub-device overwrites both the result and the out brick until the
+                    // first match is found.
                     scopeSupported = CheckIfScopeSupported(subDevice.Value, out deviceBrickSupportingOscilloscope);
+                    if (scopeSupported)
+                        break;
                 }
             }
             else
@@ -619,7 +624,7 @@ namespace RENLAVO.SysDev.System
 
 
         /// <summary>
-        /// The same scan as in ConnectService; the last sub-device visited decides the result.
+        /// The same scan as in ConnectService; the first supporting brick found decides the result.
         /// </summary>
         private bool CheckIfScopeSupported(IDeviceBrick deviceBrick)
         {
@@ -629,6 +634,8 @@ namespace RENLAVO.SysDev.System
                 foreach (var subDevice in deviceBrick.SubDevices)
                 {
                     scopeSupported = CheckIfScopeSupported(subDevice.Value);
+                    if (scopeSupported)
+                        break;
                 }
             }
             else
