@@ -254,14 +254,22 @@ namespace RENLAVO.SysDev.System
                 XmlDocument testDoc = new XmlDocument();
                 testDoc.XmlResolver = null;
                 // Reparses the root's inner XML so the first child's namespace can be checked.
-                // When the root has no single child element this throws or yields a null
-                // DocumentElement.
-                testDoc.InnerXml = newxmlDoc.DocumentElement.InnerXml;
+                // When the root has no single child element the namespace check is skipped.
+                bool hasSingleChildElement = false;
+                try
+                {
+                    testDoc.InnerXml = newxmlDoc.DocumentElement.InnerXml;
+                    hasSingleChildElement = (testDoc.DocumentElement != null);
+                }
+                catch (XmlException)
+                {
+                    hasSingleChildElement = false;
+                }
 
                 // The loader format is recognised either by its formatId or by the namespace of
                 // the embedded configuration.
                 if ((formatId == MULTILOADER_FORMAT) ||
-                     testDoc.DocumentElement.NamespaceURI.StartsWith("http://schemas.vendor.example/ML/configuration/"))
+                     (hasSingleChildElement && testDoc.DocumentElement.NamespaceURI.StartsWith("http://schemas.vendor.example/ML/configuration/")))
                 {
                     result = MULTILOADER_FORMAT;
                 }
@@ -739,6 +747,9 @@ namespace RENLAVO.SysDev.System
 
         private void LoadParameterModels()
         {
+            topologyModelList = new List<DeviceSavedPMStructure>();
+            deviceModelList = new List<DeviceSavedPMStructure>();
+
             XmlDocument savedModelDocument = new XmlDocument();
             savedModelDocument.XmlResolver = null;
 
