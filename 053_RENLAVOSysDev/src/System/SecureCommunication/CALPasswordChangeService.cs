@@ -44,8 +44,8 @@ namespace RENLAVO.SysDev.System.SecureCommunication
                 {
                     LoginCredentialInfo.ErrorDescription = string.Empty;
                     // The dialog is shown again after every rejected attempt, with
-                    // ErrorDescription set for the failure. A null dialog result repeats the loop
-                    // without any exit.
+                    // ErrorDescription set for the failure. A null dialog result ends the loop
+                    // without success.
                     while (!success)
                     {
                         //Display Modify Password Dialog
@@ -95,6 +95,10 @@ namespace RENLAVO.SysDev.System.SecureCommunication
                                 success = UserCancelsChangePasswordOperation(currentPasswordRequired);
                                 break;
                             }
+                        }
+                        else
+                        {
+                            break;
                         }
                     }
 

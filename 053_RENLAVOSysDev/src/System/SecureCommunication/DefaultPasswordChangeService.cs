@@ -99,8 +99,7 @@ namespace RENLAVO.SysDev.System.SecureCommunication
                                             Resources.Message_Title_PwdPolicyUpdateMsg, Resources.Message_PwdPolicyUpdateMsg);
                                     }
 
-                                    // When a dialog returns null the loop shows it again, so a
-                                    // dialog that never returns a result blocks here.
+                                    // A null dialog result ends the loop without a reset.
                                     if (dialogResult != null)
                                     {
                                         result = (DialogBoxResult) dialogResult[0] == DialogBoxResult.Yes;
@@ -118,6 +117,10 @@ namespace RENLAVO.SysDev.System.SecureCommunication
                                                 isDialogDisplayed = (DialogBoxResult) resultDialogBox[0] == DialogBoxResult.Yes;
                                             }
                                         }
+                                    }
+                                    else
+                                    {
+                                        break;
                                     }
                                 } while (!isDialogDisplayed);
                             }
