@@ -104,7 +104,7 @@ namespace RENLAVO.SysDev.System.SecureCommunication
                                     break;
 
                                 case "SetSecureChannelPolicy":
-                                    if (arguments.Length > 2)
+                                    if (arguments.Length > 1)
                                     {
                                         bool isSecurityEnabled = (bool)arguments[1];
                                         if (arguments.Length > 2)
@@ -116,7 +116,7 @@ namespace RENLAVO.SysDev.System.SecureCommunication
                                     break;
 
                                 case "SetSecureUserPolicy":
-                                    if (arguments.Length > 2)
+                                    if (arguments.Length > 1)
                                     {
                                         CredentialRules credentialRules = arguments[1] as CredentialRules;
                                         if (arguments.Length > 2)
@@ -160,7 +160,7 @@ namespace RENLAVO.SysDev.System.SecureCommunication
                                     break;
 
                                 case "GetSecurityUserPolicy":
-                                    if (arguments.Length > 2)
+                                    if (arguments.Length > 1)
                                     {
                                         CredentialRules credentialRules = arguments[1] as CredentialRules;
                                         if (arguments.Length > 2)
@@ -785,7 +785,10 @@ namespace RENLAVO.SysDev.System.SecureCommunication
                     {
                         var isCertificateAvailable = (bool)certificatesReturnObject[0];
                         BCertCertificateInfo bCertCertificateInfo = certificatesReturnObject[1] as BCertCertificateInfo;
-                        certificatesInfo = new BCertCertificateInfo(bCertCertificateInfo.PrivateCertificateBytes, bCertCertificateInfo.PublicCertificateBytes);
+                        if (isCertificateAvailable)
+                        {
+                            certificatesInfo = new BCertCertificateInfo(bCertCertificateInfo.PrivateCertificateBytes, bCertCertificateInfo.PublicCertificateBytes);
+                        }
                     }
 
                 }
