@@ -309,7 +309,7 @@ namespace RENLAVO.SysDev.System
             return ScopeGUI.Services.DialogService.DisplayMessageDialogBox(
                 new RENLAVO.FM.MsgConf(FM.MsgIco.Exclamation, FM.MsgStyle.YesNo, FM.MsgBt.Yes, Properties.Resources.Message_Title_Warning),
                 kernel,
-                warningMessage) == FM.MsgBt.No;
+                warningMessage) == FM.MsgBt.Yes;
 
         }
 
