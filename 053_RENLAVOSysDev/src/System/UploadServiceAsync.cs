@@ -276,6 +276,10 @@ namespace RENLAVO.SysDev.System
 
                                 success = topologyMatch;
                             }
+                            else if (performUpdateTopology)
+                            {
+                                this.systemDevice.ModeChangingBetweenStandardAndExpert = false;
+                            }
                         }
 
                         // The confirmation is asked only when the reference check passed, and is
@@ -313,9 +317,10 @@ namespace RENLAVO.SysDev.System
 
             if (success)
             {
-                this.LaunchUpload();
+                success = this.LaunchUpload();
             }
-            else
+
+            if (!success)
             {
                 this.NotifyAsynchronousServiceExecutionFinished(
                             string.Empty,
@@ -380,8 +385,7 @@ namespace RENLAVO.SysDev.System
 
         /// <summary>
         /// The protocol lock must be taken before UploadSystem starts; it is released in the finish
-        /// callback. If the lock fails, the return value is ignored by OnRun and no finish notice
-        /// is sent.
+        /// callback. If the lock or the start fails, OnRun sends a false finish notice.
         /// </summary>
         private bool LaunchUpload()
         {
