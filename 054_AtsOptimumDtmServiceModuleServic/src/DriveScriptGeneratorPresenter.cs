@@ -103,7 +103,7 @@ namespace AtsOptimumDtm.ServiceModule.Services
         /// </summary>
         public override string GetOptionIONode()
         {
-            return "MDL#ExtraDataPM|GRP#ParametersList|GRP#ParametersList.TVMenu|GRP#ParametersList.TVMenu.CommunicationNode|GRP#ParametersList.TVMenu.EthernetOptionNode|GRP#ParametersList.TVMenu.ComProtocolsAndProfiles";
+            return "MDL#ExtraDataPM|GRP#ParametersList|GRP#ParametersList.TVMenu|GRP#ParametersList.TVMenu.AtlasOptimumNode|GRP#ParametersList.TVMenu.CommunicationNode|GRP#ParametersList.TVMenu.EthernetOptionNode|GRP#ParametersList.TVMenu.ComProtocolsAndProfiles";
         }
 
         /// <summary>
