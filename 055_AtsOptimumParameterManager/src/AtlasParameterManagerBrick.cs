@@ -242,7 +242,7 @@ namespace AtsOptimumParameterManager
         /// <summary>
         /// The handler initialization order matters here. The RAM configuration handler must exist
         /// before the basic Ethernet and option board handlers, which are built from it. Any
-        /// exception is swallowed, and ModelLoadingInProgress then stays true.
+        /// exception is swallowed, and ModelLoadingInProgress is then cleared.
         /// </summary>
         public override void LoadModelFromResource(string moduleId, string modelFilePath, string modelDataBuffer)
         {
@@ -265,6 +265,7 @@ namespace AtsOptimumParameterManager
             }
             catch (Exception)
             {
+                ModelLoadingInProgress = false;
             }
         }
 
@@ -367,15 +368,21 @@ namespace AtsOptimumParameterManager
                     ramConfigGpHandler.GpConsistencyHandler.DisableConsistency();
                     // While ProjectLoadingInProgress is true, the consistency handler's Disable
                     // and Enable calls do nothing, which keeps external toggles from interfering
-                    // with the load. If base.LoadingData throws, the flag stays true and
-                    // consistency is not re-enabled.
+                    // with the load. If base.LoadingData throws, the flag is still cleared and
+                    // consistency is re-enabled.
                     ProjectLoadingInProgress = true;
-                    base.LoadingData(dataElement);
-                    ProjectLoadingInProgress = false;
-                    // Consistency is enabled again before the persisted, read-only and
-                    // modification states are reset, so those steps act on a model that has
-                    // already been re-checked.
-                    ramConfigGpHandler.GpConsistencyHandler.EnableConsistency();
+                    try
+                    {
+                        base.LoadingData(dataElement);
+                    }
+                    finally
+                    {
+                        ProjectLoadingInProgress = false;
+                        // Consistency is enabled again before the persisted, read-only and
+                        // modification states are reset, so those steps act on a model that has
+                        // already been re-checked.
+                        ramConfigGpHandler.GpConsistencyHandler.EnableConsistency();
+                    }
                     ramConfigGpHandler.ParamHandler.ResetAnyPersistedAttributes();
                     ramConfigGpHandler.ParamHandler.ResetReadOnlyPropertyOfParameters();
                     ramConfigGpHandler.ParamHandler.EndModificationPropertyOfParameters();
