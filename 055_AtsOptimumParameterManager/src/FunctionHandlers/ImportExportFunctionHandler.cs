@@ -28,7 +28,7 @@ namespace AtsOptimumParameterManager.FunctionHandlers
             : base(pmBrick)
         {
             // Null when Kernel is null or the element is not a SystemDeviceBrick. Every later use
-            // except SetImportExportFunctionVisibility checks it for null first.
+            // checks it for null first.
             _systemDeviceBrickInstance = Kernel?.ElementsProvider.GetElement<DeviceBrick>(Kernel.DomainId + "#SystemDeviceModule#SystemDeviceModule.DD.SystemDevice") as SystemDeviceBrick;
         }
 
@@ -210,13 +210,13 @@ namespace AtsOptimumParameterManager.FunctionHandlers
             }
         }
         /// <summary>
-        /// The function is only ever hidden here, never shown again. This method does not check
-        /// _systemDeviceBrickInstance for null, but it is only reached through the TopologyApplied
+        /// The function is only ever hidden here, never shown again. This method checks
+        /// _systemDeviceBrickInstance for null, since it is reached through the TopologyApplied
         /// event of that instance or through a DtmGuiVisible change.
         /// </summary>
         private void SetImportExportFunctionVisibility()
         {
-            if (_systemDeviceBrickInstance.IsPS3FDT())
+            if (_systemDeviceBrickInstance != null && _systemDeviceBrickInstance.IsPS3FDT())
                 GetFunctionsManagerBrick()?.functionsProvider?.HideFunctions("ImportExport");
         }
 

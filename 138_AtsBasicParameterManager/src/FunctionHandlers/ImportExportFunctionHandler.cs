@@ -22,7 +22,7 @@ namespace AtsBasicParameterManager.FunctionHandlers
         public ImportExportFunctionHandler(ParametersManagerBrick pmBrick) : base(pmBrick)
         {
             // The cast yields null when the element is not a SystemDeviceBrick; registration
-            // checks for null, but the visibility methods do not.
+            // and SetImportExportFunctionVisibility check for null.
             _systemDeviceBrickInstance = Kernel.ElementsProvider.GetElement<DeviceBrick>(Kernel.DomainId + SystemDevicePath) as SystemDeviceBrick;
         }
         
@@ -173,7 +173,7 @@ namespace AtsBasicParameterManager.FunctionHandlers
         /// </summary>
         private void SetImportExportFunctionVisibility()
         {
-            if (_systemDeviceBrickInstance.IsPS3FDT())
+            if (_systemDeviceBrickInstance != null && _systemDeviceBrickInstance.IsPS3FDT())
             {
                 this.GetFunctionsManagerBrick()?.functionsProvider?.HideFunctions(new[] { importExportFunctionGroup });
             }
