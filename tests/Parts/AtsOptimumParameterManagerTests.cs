@@ -24,6 +24,7 @@ namespace Dtm.Tests.Parts
             "<FunctionsModel><Functions name='Device' label='Device' help=''>" +
             "<Function name='ImportService' label='Import' help=''><Status checked='false' enabled='true' hidden='false' separator='false'/></Function>" +
             "<Function name='ExportService' label='Export' help=''><Status checked='false' enabled='true' hidden='false' separator='false'/></Function>" +
+            "<Function name='EditTopologyDialog' label='Edit topology' help=''><Status checked='false' enabled='true' hidden='false' separator='false'/></Function>" +
             "</Functions></FunctionsModel>";
 
         private static void WithBrick(Action<ArchitectureKernel, IDtmParametersManagerPort> test)
@@ -112,6 +113,27 @@ namespace Dtm.Tests.Parts
                 Assert.True(synchronized.ChangeFrom(this, "NO"));
                 Assert.Equal(true, functions.GetFunctionState("SystemFunctions", "ImportService", "Status.enabled"));
                 Assert.Equal(true, functions.GetFunctionState("SystemFunctions", "ExportService", "Status.enabled"));
+            });
+        }
+
+        [Fact]
+        public void EditTopologyIsOfferedOfflineOnlyWhileModificationIsAllowed()
+        {
+            WithBrick((kernel, port) =>
+            {
+                var functions = kernel.ElementsProvider.GetElement<FunctionsManagerBrick>("DOM#FunctionModule#FunctionModule.DD.UserFunctions").functionsProvider;
+                var environment = kernel.ElementsProvider.GetElement<ParametersManagerBrick>("DOM#SystemDeviceModule#SystemDeviceModule.CD.ExtraData.ParameterModel").parameterManagerPort;
+                var synchronized = environment.GetAttribute("MDL#Environment|CFG#States|CFG#ApplicativeStates|PRM#Synchronized|ATB#value");
+
+                Assert.True(synchronized.ChangeFrom(this, "YES"));
+                Assert.Equal(false, functions.GetFunctionState("SystemFunctions", "EditTopologyDialog", "Status.enabled"));
+                Assert.True(synchronized.ChangeFrom(this, "NO"));
+                Assert.Equal(true, functions.GetFunctionState("SystemFunctions", "EditTopologyDialog", "Status.enabled"));
+
+                Assert.True(environment.GetAttribute("MDL#Environment|CFG#States|CFG#ApplicativeStates|ATB#AllowModification").ChangeFrom(this, false));
+                Assert.True(synchronized.ChangeFrom(this, "YES"));
+                Assert.True(synchronized.ChangeFrom(this, "NO"));
+                Assert.Equal(false, functions.GetFunctionState("SystemFunctions", "EditTopologyDialog", "Status.enabled"));
             });
         }
     }

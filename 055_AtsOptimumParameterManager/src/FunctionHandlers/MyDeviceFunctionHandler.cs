@@ -97,9 +97,9 @@ namespace AtsOptimumParameterManager.FunctionHandlers
                 // The visualization state follows isOnline before the topology dialog is switched.
                 _deviceVisualizationStateAtb?.ChangeFrom(this, isOnline, true);
 
-               // Topology editing is available only offline, whatever the allow-modification
-               // state.
-               if (isOnline)
+               // Topology editing is available only offline and when modification is
+               // allowed.
+               if (isOnline || AllowModificationAttribute?.AsBoolean() == false)
                 {
                     DisableFunctions(null);
                 }

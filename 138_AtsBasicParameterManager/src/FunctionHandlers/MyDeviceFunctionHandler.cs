@@ -57,7 +57,7 @@ namespace AtsBasicParameterManager.FunctionHandlers
         // toggled.
         _deviceVisualizationStateAtb?.ChangeFrom(this, isOnline, true);
        
-        if (isOnline)
+        if (isOnline || AllowModificationAttribute?.AsBoolean() == false)
         {
           DisableFunctions(null);
         }
