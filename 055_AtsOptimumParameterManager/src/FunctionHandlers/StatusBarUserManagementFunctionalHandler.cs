@@ -187,14 +187,14 @@ namespace AtsOptimumParameterManager.FunctionHandlers
             }
         }
         /// <summary>
-        /// Reads _isSynchronization without a null check; this method is subscribed only after
+        /// Checks _isSynchronization for null; this method is subscribed only after
         /// _isSynchronization was looked up, which may have returned null.
         /// </summary>
         private void ServiceAuthenticatorValueChanged(object sender, IAttribute attribute)
         {
             if (attribute != null && attribute.AsBoolean())
             {
-                if (_isSynchronization.AsString().Equals("YES"))
+                if (_isSynchronization != null && _isSynchronization.AsString().Equals("YES"))
                     ShowUserManagementInStatusBar(false);
             }
         }

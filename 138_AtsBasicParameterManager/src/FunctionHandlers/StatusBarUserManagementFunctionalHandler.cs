@@ -175,7 +175,7 @@ namespace AtsBasicParameterManager.FunctionHandlers
             // Requires Synchronized to read exactly "YES" (case-sensitive) at the time the
             // authenticator becomes true; the later Synchronized change is handled by
             // SynchronizationValueChanged, so either order ends hidden.
-            if (attribute != null && attribute.AsBoolean()&& _isSynchronization.AsString().Equals("YES"))
+            if (attribute != null && attribute.AsBoolean()&& _isSynchronization != null && _isSynchronization.AsString().Equals("YES"))
             {
                 ShowUserManagementInStatusBar(false);
             }

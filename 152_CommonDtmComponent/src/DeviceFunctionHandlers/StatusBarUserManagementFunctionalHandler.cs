@@ -228,7 +228,7 @@ namespace CommonDtmComponent.DeviceFunctionHandlers
 
         private void ServiceAuthenticatorValueChanged(object sender, IAttribute attribute)
         {
-            if (attribute != null && attribute.AsBoolean() && (_isSynchronization.AsString()
+            if (attribute != null && attribute.AsBoolean() && _isSynchronization != null && (_isSynchronization.AsString()
                 .Equals("YES", StringComparison.InvariantCultureIgnoreCase) ||
                                                                _isSynchronization.AsString()
                                                                    .Equals("SYNC", StringComparison.InvariantCultureIgnoreCase) ||
