@@ -99,12 +99,18 @@ namespace FortisParametersManager
             {
                 // Captured before the reset, because the interpreter reset may change MultiConf.
                 string originalMultiConf = _fortisPmBrickInstance.MultiConf;
-                // The in-progress flag and disabled consistency bracket the interpreter reset; an
-                // exception skips the re-enable, since the catch does nothing.
+                // The in-progress flag and disabled consistency bracket the interpreter reset;
+                // consistency is turned back on even if the reset throws.
                 _fortisPmBrickInstance.factorySettingisInProgress = true;
                 _fortisPmBrickInstance.DisableConsistency();
-                _baseHandlerManager.DtmInterpreter.ResetToFactorySettings();
-                _fortisPmBrickInstance.EnableConsistency();
+                try
+                {
+                    _baseHandlerManager.DtmInterpreter.ResetToFactorySettings();
+                }
+                finally
+                {
+                    _fortisPmBrickInstance.EnableConsistency();
+                }
                 // Runs after consistency is turned back on, so rewriting the preset values goes
                 // through normal consistency handling.
                 UpdatePresetParameterFCSValue();

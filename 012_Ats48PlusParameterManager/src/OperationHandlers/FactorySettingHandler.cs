@@ -36,11 +36,17 @@ namespace Ats48PlusParameterManager.OperationHandlers
 		}
         public void ResetToFactorySettings()
 		{
-			// Consistency is turned off for the reset and then turned back on. An exception in the
-			// reset would leave it turned off.
+			// Consistency is turned off for the reset and then turned back on, even if the reset
+			// throws.
 			gpHandlerObj.GpConsistencyHandler.DisableConsistency();
-			gpHandlerObj.Ps3Interpreter.ResetToFactorySettings();
-			gpHandlerObj.GpConsistencyHandler.EnableConsistency();
+			try
+			{
+				gpHandlerObj.Ps3Interpreter.ResetToFactorySettings();
+			}
+			finally
+			{
+				gpHandlerObj.GpConsistencyHandler.EnableConsistency();
+			}
 		}
 		public void UpdateDeviceNameToEnvModel()
 		{

@@ -56,11 +56,16 @@ namespace AtsOptimumParameterManager.OperationHandlers
             try
             {
                 // Consistency is off while the factory values are written, so no rules run on
-                // half-reset values; if the reset throws, EnableConsistency is skipped and
-                // consistency stays off.
+                // half-reset values; consistency is turned back on even if the reset throws.
                 gpHandlerObj.GpConsistencyHandler.DisableConsistency();
-                gpHandlerObj.Ps3Interpreter.ResetToFactorySettings();
-                gpHandlerObj.GpConsistencyHandler.EnableConsistency();
+                try
+                {
+                    gpHandlerObj.Ps3Interpreter.ResetToFactorySettings();
+                }
+                finally
+                {
+                    gpHandlerObj.GpConsistencyHandler.EnableConsistency();
+                }
             }
             catch (Exception)
             {

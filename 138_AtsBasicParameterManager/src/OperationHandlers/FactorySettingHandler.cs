@@ -39,11 +39,17 @@ namespace AtsBasicParameterManager.OperationHandlers
         {
             try
             {
-                // Consistency is turned off during the reset and turned back on afterwards. If the
-                // reset throws, the catch below swallows it and consistency stays disabled.
+                // Consistency is turned off during the reset and turned back on afterwards, even
+                // if the reset throws.
                 this.gpHandlerObj.GpConsistencyHandler.DisableConsistency();
-                this.gpHandlerObj.Ps3Interpreter.ResetToFactorySettings();
-                this.gpHandlerObj.GpConsistencyHandler.EnableConsistency();
+                try
+                {
+                    this.gpHandlerObj.Ps3Interpreter.ResetToFactorySettings();
+                }
+                finally
+                {
+                    this.gpHandlerObj.GpConsistencyHandler.EnableConsistency();
+                }
             }
             catch (Exception)
             {

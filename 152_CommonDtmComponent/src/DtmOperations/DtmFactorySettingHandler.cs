@@ -92,8 +92,14 @@ namespace CommonDtmComponent.DtmOperations
         public virtual void ResetToFactorySettings()
         {
             _baseHandlerManager.GpConsistencyHandler.DisableConsistency();
-            _baseHandlerManager.DtmInterpreter.ResetToFactorySettings();
-            _baseHandlerManager.GpConsistencyHandler.EnableConsistency();
+            try
+            {
+                _baseHandlerManager.DtmInterpreter.ResetToFactorySettings();
+            }
+            finally
+            {
+                _baseHandlerManager.GpConsistencyHandler.EnableConsistency();
+            }
         }
 
         /// <summary>
