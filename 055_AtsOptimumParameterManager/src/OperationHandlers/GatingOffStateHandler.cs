@@ -94,26 +94,32 @@ namespace AtsOptimumParameterManager.OperationHandlers
         public void UpdateGatingOffStatus()
         {
             // The handler is detached during the update so changes made here cannot call back into
-            // it; _editingMode must be set, or this throws.
-            _editingMode.ValueChanged -= _editingMode_ValueChanged;
+            // it, when _editingMode is set.
+            if (_editingMode != null)
+            {
+                _editingMode.ValueChanged -= _editingMode_ValueChanged;
+            }
             // A missing status attribute counts as false.
             bool gatingOffStatus = (_currentInjectionStatus?.AsBoolean() ?? false) || (_motorRunningStatus?.AsBoolean() ??
                                                                                        false);
 
-            // The state is stored only if the status bar attributes exist; without them it never
-            // changes and parameters are never locked.
-            if (_gatingOffActivated != gatingOffStatus && _currentOperationLabelAttribute != null && _rollingAttribute != null)
+            // The state is stored whenever it changes; the status bar attributes are updated only
+            // if they exist.
+            if (_gatingOffActivated != gatingOffStatus)
             {
                 _gatingOffActivated = gatingOffStatus;
                 // The status text and rolling bar are shown only while the parameters are being
                 // updated, then cleared.
-                _currentOperationLabelAttribute.ChangeFrom(this, Resources.Update_GatingOff);
-                _rollingAttribute.ChangeFrom(this, true);
+                _currentOperationLabelAttribute?.ChangeFrom(this, Resources.Update_GatingOff);
+                _rollingAttribute?.ChangeFrom(this, true);
                 UpdateGatingOffStatusForParameters();
-                _currentOperationLabelAttribute.ChangeFrom(this, string.Empty);
-                _rollingAttribute.ChangeFrom(this, false);
+                _currentOperationLabelAttribute?.ChangeFrom(this, string.Empty);
+                _rollingAttribute?.ChangeFrom(this, false);
             }
-            _editingMode.ValueChanged += _editingMode_ValueChanged;
+            if (_editingMode != null)
+            {
+                _editingMode.ValueChanged += _editingMode_ValueChanged;
+            }
         }
 
         private void UpdateGatingOffStatusForParameters()
