@@ -30,8 +30,8 @@ namespace AtsOptimumParameterManager.OperationHandlers
         /// <param name="targetConfName"></param>
         public void SaveConfiguration(string targetConfName)
         {
-            // Consistency is re-enabled only when the copy does not throw. On an exception it
-            // stays disabled.
+            // Consistency is re-enabled after the copy, also when the copy throws; the exception
+            // is then passed on to the caller.
             try
             {
                 if (modelCopier != null)
@@ -43,6 +43,8 @@ namespace AtsOptimumParameterManager.OperationHandlers
             }
             catch (Exception)
             {
+                gpHandlerObj.GpConsistencyHandler.EnableConsistency();
+                throw;
             }
         }
 
@@ -67,6 +69,8 @@ namespace AtsOptimumParameterManager.OperationHandlers
             }
             catch (Exception)
             {
+                gpHandlerObj.GpConsistencyHandler.EnableConsistency();
+                throw;
             }
         }
 
@@ -101,9 +105,8 @@ namespace AtsOptimumParameterManager.OperationHandlers
                 { 
                     for (int i = 0; i < nameArray.Length; i++) 
                     { 
-                        // A missing PANi parameter would throw here, because GetParameter's result
-                        // is not null-checked.
-                        IAttribute attr = gpConfiguration.GetParameter("PAN" + i).GetAttribute("Value"); 
+                        // A missing PANi parameter leaves its slot at zero.
+                        IAttribute attr = gpConfiguration.GetParameter("PAN" + i)?.GetAttribute("Value"); 
                         if (attr != null) 
                         { 
                             // The cast assumes each value is a boxed ushort.

@@ -42,8 +42,7 @@ namespace AtsBasicParameterManager.OperationHandlers
         {
             try
             {
-                // On any failure the exception is swallowed and consistency may stay disabled,
-                // because EnableConsistency is skipped.
+                // On any failure consistency is enabled again and the exception passed on.
                 if (!(modelCopier is null))
                 {
                     // "Value" is the live attribute; saving copies it into the named backup
@@ -54,6 +53,8 @@ namespace AtsBasicParameterManager.OperationHandlers
             }
             catch (Exception)
             {
+                gpHandlerObj.GpConsistencyHandler.EnableConsistency();
+                throw;
             }
         }
 
@@ -74,6 +75,8 @@ namespace AtsBasicParameterManager.OperationHandlers
             }
             catch (Exception)
             {
+                gpHandlerObj.GpConsistencyHandler.EnableConsistency();
+                throw;
             }
         }
 
@@ -92,7 +95,7 @@ namespace AtsBasicParameterManager.OperationHandlers
                 {
                     for (int i = 0; i < nameArray.Length; i++)
                     {
-                        var attributeNameTable = configuration.GetParameter("PAN" + i).GetAttribute("Value");
+                        var attributeNameTable = configuration.GetParameter("PAN" + i)?.GetAttribute("Value");
                         if (attributeNameTable != null)
                         {
                             // A missing attribute leaves that slot at zero, and GetUintToString

@@ -97,7 +97,8 @@ namespace CommonDtmComponent.DtmOperations
             }
             catch (Exception)
             {
-                //Not critical as copy config creates strings for future operation.
+                _baseHandlerManager?.GpConsistencyHandler.EnableConsistency();
+                throw;
             }
         }
         /// <summary>
@@ -155,7 +156,8 @@ namespace CommonDtmComponent.DtmOperations
             }
             catch (Exception)
             {
-                //Not critical as copy config creates strings for future operation.
+                _baseHandlerManager?.GpConsistencyHandler.EnableConsistency();
+                throw;
             }
         }
 
@@ -178,9 +180,8 @@ namespace CommonDtmComponent.DtmOperations
                 {
                     for (int i = 0; i < nameArray.Length; i++)
                     {
-                        // A missing PANi parameter throws here, and the exception reaches
-                        // RestoreConfiguration's catch.
-                        ParametersManager.Valorizations.Attributes.IAttribute valueAttribute = appConf.GetParameter("PAN" + i).GetAttribute(ValueAttribute);
+                        // A missing PANi parameter leaves its slot at zero.
+                        ParametersManager.Valorizations.Attributes.IAttribute valueAttribute = appConf.GetParameter("PAN" + i)?.GetAttribute(ValueAttribute);
 
                         if (valueAttribute != null)
                         {
