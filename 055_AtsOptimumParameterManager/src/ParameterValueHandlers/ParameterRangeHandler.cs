@@ -123,7 +123,7 @@ namespace AtsOptimumParameterManager.ParameterValueHandlers
             StringBuilder autoRezBuilder = new StringBuilder("+{");
 
             // Get GP values
-            var values = this.gpHandlerObj.Ps3Interpreter.GetParameterPossibleValues(parameter.Id);
+            var values = this.gpHandlerObj.Ps3Interpreter.GetParameterPossibleValues(this.GetParameterId(parameter));
 
             // Add values range
             if (values != null)
