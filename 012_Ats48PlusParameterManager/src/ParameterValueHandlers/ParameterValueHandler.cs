@@ -135,7 +135,10 @@ namespace Ats48PlusParameterManager.ParameterValueHandlers
                 if (valueAttribute != null)
                 {
                     long value = GetValueFromModel(mnemo, valueAttribute);
-                    UpdateParameterValueToGp(mnemo, value);
+                    if (long.TryParse(valueAttribute.AsObject()?.ToString(), out long rawValue) && rawValue == value)
+                    {
+                        UpdateParameterValueToGp(mnemo, value);
+                    }
                     gpHandlerObj.ParamValueAttributeHandler.UpdateValueAttributes(parameter);
                 }
             }

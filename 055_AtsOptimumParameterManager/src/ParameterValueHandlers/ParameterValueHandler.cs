@@ -190,11 +190,14 @@ namespace AtsOptimumParameterManager.ParameterValueHandlers
                 if (valueAttribute != null)
                 {
                     // The attribute value is converted to the engine's numeric form; an
-                    // unconvertible value becomes 0 and is still sent.
+                    // unconvertible value becomes 0 and is not sent.
                     long value = this.GetValueFromModel(mnemo, valueAttribute);
 
                     // Update the value back to GP.
-                    this.UpdateParameterValueToGp(mnemo, value);
+                    if (long.TryParse(valueAttribute.AsObject()?.ToString(), out long rawValue) && rawValue == value)
+                    {
+                        this.UpdateParameterValueToGp(mnemo, value);
+                    }
 
                     // Update all dependent attributes
                     this.gpHandlerObj.ParamValueAttributeHandler.UpdateValueAttributes(parameter);
@@ -493,66 +496,71 @@ namespace AtsOptimumParameterManager.ParameterValueHandlers
                     if (this.gpAccessInProgress == false)
                     {
                         this.gpAccessInProgress = true;
-
-                        var relatedAttribute = ParametersHelper.GetRelatedParameterByAttribute(attribute);
-                        if (relatedAttribute != null && this.gpHandlerObj.DicoParamMnemoByAttribute.ContainsKey(attribute))
+                        try
                         {
-                            // Get the parameter mnemonic
-                            string sMnemo = this.gpHandlerObj.DicoParamMnemoByAttribute[attribute];
-                            // #97003 Determine weather currentMnemo is in latest paramModel list
-                            var isCurrentParaExisted = this.gpHandlerObj.Ps3Interpreter.ParameterMnemos.Contains(sMnemo);
-                            // When the mnemonic is no longer known to the engine, nothing is
-                            // written and only the modified flags are refreshed.
-                            if (!isCurrentParaExisted)
+
+                            var relatedAttribute = ParametersHelper.GetRelatedParameterByAttribute(attribute);
+                            if (relatedAttribute != null && this.gpHandlerObj.DicoParamMnemoByAttribute.ContainsKey(attribute))
                             {
-                                // Get Related Device Parameter and Check
-                                var deviceParameter =
-                                    this.gpHandlerObj.GetCurrentConfiguration().GetParameter(sMnemo);
-                                // Update ModfiedCV/FS value attributes for specified parameter.
-                                this.gpHandlerObj.ParamValueAttributeHandler.UpdateValueAttributes(deviceParameter);
-                                this.gpAccessInProgress = false;
-                            }
-                            else
-                            {
-                                // Retrieve the new value
-                                long value = this.GetValueFromModel(sMnemo, attribute);
-                                // The engine may refuse the value; in that case the parameter is
-                                // reread from the engine so the screen shows the accepted value
-                                // and its error.
-                                bool retVal = this.UpdateParameterValueToGp(sMnemo, value);
-                                if (retVal)
+                                // Get the parameter mnemonic
+                                string sMnemo = this.gpHandlerObj.DicoParamMnemoByAttribute[attribute];
+                                // #97003 Determine weather currentMnemo is in latest paramModel list
+                                var isCurrentParaExisted = this.gpHandlerObj.Ps3Interpreter.ParameterMnemos.Contains(sMnemo);
+                                // When the mnemonic is no longer known to the engine, nothing is
+                                // written and only the modified flags are refreshed.
+                                if (!isCurrentParaExisted)
                                 {
                                     // Get Related Device Parameter and Check
-                                    IParameter deviceParameter =
-                                        this.gpHandlerObj.DicoParamByMnemo[sMnemo];
-
+                                    var deviceParameter =
+                                        this.gpHandlerObj.GetCurrentConfiguration().GetParameter(sMnemo);
                                     // Update ModfiedCV/FS value attributes for specified parameter.
                                     this.gpHandlerObj.ParamValueAttributeHandler.UpdateValueAttributes(deviceParameter);
-
-                                    // #107257: GP consistency handling
-                                    if (this.gpHandlerObj.GpConsistencyHandler.IsGpConsistencyEnable)
-                                    {
-                                        // Update related parameters on HMI
-                                        List<string> relatedParameters = this.gpHandlerObj.Ps3Interpreter.GetParametersThatHaveBeenModified();
-                                        // With consistency enabled, values and visibilities that
-                                        // the engine changed as side effects of this write are
-                                        // pulled back into the screen.
-                                        this.gpHandlerObj.ParamHandler.UpdateParameters(sender, relatedParameters);
-                                        // Update related visibilities of parameters on HMI
-                                        List<string> listParamsHmiIdToUpdate = this.gpHandlerObj.Ps3Interpreter.GetParametersVisibilityThatHaveBeenModified();
-                                        this.gpHandlerObj.ParamVisibilityHandler.UpdateParametersVisibility(sender, listParamsHmiIdToUpdate);
-                                    }
+                                    this.gpAccessInProgress = false;
                                 }
                                 else
                                 {
-                                    // #93562: GP did not accept the new value. Update back the parameter value on HMI to show the proper error message.
-                                    this.gpHandlerObj.ParamHandler.UpdateParameter(sender, sMnemo);
+                                    // Retrieve the new value
+                                    long value = this.GetValueFromModel(sMnemo, attribute);
+                                    // The engine may refuse the value; in that case the parameter is
+                                    // reread from the engine so the screen shows the accepted value
+                                    // and its error.
+                                    bool retVal = this.UpdateParameterValueToGp(sMnemo, value);
+                                    if (retVal)
+                                    {
+                                        // Get Related Device Parameter and Check
+                                        IParameter deviceParameter =
+                                            this.gpHandlerObj.DicoParamByMnemo[sMnemo];
+
+                                        // Update ModfiedCV/FS value attributes for specified parameter.
+                                        this.gpHandlerObj.ParamValueAttributeHandler.UpdateValueAttributes(deviceParameter);
+
+                                        // #107257: GP consistency handling
+                                        if (this.gpHandlerObj.GpConsistencyHandler.IsGpConsistencyEnable)
+                                        {
+                                            // Update related parameters on HMI
+                                            List<string> relatedParameters = this.gpHandlerObj.Ps3Interpreter.GetParametersThatHaveBeenModified();
+                                            // With consistency enabled, values and visibilities that
+                                            // the engine changed as side effects of this write are
+                                            // pulled back into the screen.
+                                            this.gpHandlerObj.ParamHandler.UpdateParameters(sender, relatedParameters);
+                                            // Update related visibilities of parameters on HMI
+                                            List<string> listParamsHmiIdToUpdate = this.gpHandlerObj.Ps3Interpreter.GetParametersVisibilityThatHaveBeenModified();
+                                            this.gpHandlerObj.ParamVisibilityHandler.UpdateParametersVisibility(sender, listParamsHmiIdToUpdate);
+                                        }
+                                    }
+                                    else
+                                    {
+                                        // #93562: GP did not accept the new value. Update back the parameter value on HMI to show the proper error message.
+                                        this.gpHandlerObj.ParamHandler.UpdateParameter(sender, sMnemo);
+                                    }
                                 }
                             }
                         }
-                        // Reset on every path out of the guarded block; an exception before this
-                        // line would leave the flag set and block later changes.
-                        this.gpAccessInProgress = false;
+                        finally
+                        {
+                            // Reset on every path out of the guarded block.
+                            this.gpAccessInProgress = false;
+                        }
                     }
 
                     // Topology Handling
