@@ -254,12 +254,8 @@ namespace AtsOptimumParameterManager.ParameterValueHandlers
                     //Get subgroups for the current subgroup
                     if (subGroup.GetSubgroups().Count > 0)
                     {
-                        foreach (var subGroup2 in subGroup.GetSubgroups())
-                        {
-                            // Recursion searches the subgroup's id in the root model, so this
-                            // depends on subgroup ids being reachable as top-level groups.
-                            InitializeForMonitoringNodesForVisibility(subGroup2.Id);
-                        }
+                        // Recursion looks this subgroup up by id and registers its subgroups.
+                        InitializeForMonitoringNodesForVisibility(subGroup.Id);
                     }
                 }
             }
