@@ -43,7 +43,7 @@ namespace CALSecureCommunication.Handshake_Access
                 }
                 else if (response == ModbusSecurityManager.E_SECURITY_CODE.SECURITY_CODE_NO_SECURITY_SERVICES)
                 {
-                    isSupported = true;
+                    isSupported = false;
                 }
             }
             return new object[] { isSupported };
