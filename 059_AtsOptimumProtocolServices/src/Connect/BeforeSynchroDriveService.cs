@@ -44,9 +44,9 @@ namespace AtsOptimumProtocolServices.Connect
           ushort optionBoardCount = 0;
           DeviceConfigStateCounterUtility.CheckForDeviceConfigurationState(_currentDevice, ref deviceCount, ref moduleCount, ref optionBoardCount);
           object[] serviceResult = _protocolsManager?.ExecuteCommunicationService("OpenSession", null);
-          // Only the type of the first result is checked, not its value, so a returned false still
-          // counts as connected.
-          if (null != serviceResult && serviceResult.Length > 0 && serviceResult[0] is bool)
+          // The first result must be a bool whose value is true for the device to count as
+          // connected.
+          if (null != serviceResult && serviceResult.Length > 0 && serviceResult[0] is bool && (bool)serviceResult[0])
           {
             connected = true;
             foreach (string serviceToStart in AtsOptimumDtmConstants.CommonServicesConstants.ServicesToStartAndStop)
