@@ -165,6 +165,10 @@ namespace AtsOptimumProtocolServices.Connect
                     deviceNameDataHandler.UpdateDeviceNameToModel();
                 }
             }
+            else
+            {
+                status = result1.Value;
+            }
             return status;
         }
 
@@ -212,8 +216,9 @@ namespace AtsOptimumProtocolServices.Connect
                         }
                     }
                 }
-                // Neither a mismatch nor identical data leaves the result null, and the upload
-                // goes ahead.
+                // isLCSIdentical holds the services' "go on with the refresh" answer and
+                // isPCNotMatched their "user cancelled"; with neither, the data is equal and the
+                // upload is skipped.
                 if (!isPCNotMatched && !isLCSIdentical)
                 {
                     if (SystemDeviceBrick.IsPS3FDT())

@@ -159,8 +159,9 @@ namespace AtvK2ProtocolServices.Connect
             var dtmSynchronized = SystemDeviceBrick.ExtraDataParametersManager.GetElement("MDL#Environment|CFG#States|CFG#ApplicativeStates|PRM#DtmSynchronized|ATB#value") as IAttribute;
 
             // Only a null result, meaning nothing was decided on the Ethernet side, lets the
-            // upload proceed.
-            if (RefreshDtmIfRequired(dtmSynchronized) == null)
+            // upload proceed; a decided refresh reports its decision.
+            var decision = RefreshDtmIfRequired(dtmSynchronized);
+            if (decision == null)
             {
                 NotifyProgress(Resources.RefreshingData, 0, 0);
 
@@ -191,14 +192,18 @@ namespace AtvK2ProtocolServices.Connect
                     deviceNameDataHandler.UpdateDeviceNameToModel();
                 }
             }
+            else
+            {
+                refreshSucceed = decision.Value;
+            }
             
             return refreshSucceed;
         }
 
         private bool? RefreshDtmIfRequired(IAttribute dtmSynchronized)
         {
-            // Null means continue with the upload; true or false means stop, and the caller treats
-            // both alike.
+            // Null means continue with the upload; true (equal data) or false means stop, and the
+            // caller reports it.
             bool? isRefresedSucceed = null;
             var isIpAddressSameAsModbusTcpEstablishment = false;
             var isIpAddressSameBetweenDtmAndDrive = true;
