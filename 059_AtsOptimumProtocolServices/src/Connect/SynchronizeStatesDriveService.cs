@@ -96,7 +96,7 @@ namespace AtsOptimumProtocolServices.Connect
 
         private void UpdateLastFaultInformation()
         {
-            var faultAndAlarmStatusCfg = _environmentPm.GetElement("MDL#ExtraDataPM|CFG#AlarmAndFaultStatus") as IConfiguration;
+            var faultAndAlarmStatusCfg = _environmentPm?.GetElement("MDL#ExtraDataPM|CFG#AlarmAndFaultStatus") as IConfiguration;
             if (faultAndAlarmStatusCfg != null)
             {
                 var faultLabelAttr = faultAndAlarmStatusCfg.GetAttribute("FaultLabel");

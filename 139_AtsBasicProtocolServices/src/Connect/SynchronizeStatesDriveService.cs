@@ -116,7 +116,7 @@ namespace AtsBasicProtocolServices.Connect
 
         private void UpdateLastFaultInformation()
         {
-            var alarmAndFaultStatus = _environmentPm.GetElement("MDL#ExtraDataPM|CFG#AlarmAndFaultStatus") as IConfiguration;
+            var alarmAndFaultStatus = _environmentPm?.GetElement("MDL#ExtraDataPM|CFG#AlarmAndFaultStatus") as IConfiguration;
             if (alarmAndFaultStatus != null)
             {
                 var faultLabel = alarmAndFaultStatus.GetAttribute("FaultLabel");
