@@ -115,11 +115,12 @@ namespace Ats48PlusProtocolServices
 		/// </summary>
 		public override void EndExecute()
 		{
+			IAttribute attribute = null;
 			try
 			{
 				// UploadInProgress is raised to true for the whole end phase and lowered again
-				// further down.
-				IAttribute attribute = SystemDeviceBrick.ExtraDataParametersManager.GetAttribute("MDL#Environment|CFG#States|CFG#ApplicativeStates|ATB#UploadInProgress");
+				// further down, or in the catch when a step throws.
+				attribute = SystemDeviceBrick.ExtraDataParametersManager.GetAttribute("MDL#Environment|CFG#States|CFG#ApplicativeStates|ATB#UploadInProgress");
                 if (attribute != null)
                 {
                     attribute.ChangeFrom(this, true, true);
@@ -165,6 +166,7 @@ namespace Ats48PlusProtocolServices
 			}
 			catch (Exception)
 			{
+				attribute?.ChangeFrom(this, false, true);
 			}
 			finally
 			{

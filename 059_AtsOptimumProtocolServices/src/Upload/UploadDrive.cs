@@ -145,27 +145,32 @@ namespace AtsOptimumProtocolServices.Upload
                 // cleared, so it spans the consistency re-enable and the signature check.
                 var ucInProgressAttribute = SystemDeviceBrick?.ExtraDataParametersManager?.GetAttribute("MDL#Environment|CFG#States|CFG#ApplicativeStates|ATB#UploadInProgress");
                 ucInProgressAttribute?.ChangeFrom(this, true);
-
-                _atsOptimumParameterManagerPort?.EnableConsistency();
-
-                bool uploadOrRefreshSuccess = false;
-
-                if (_uploadSucceed)
+                try
                 {
-                    uploadOrRefreshSuccess = ValidateDriveSignatureAfterUpload();
+                    _atsOptimumParameterManagerPort?.EnableConsistency();
 
-                    // Config counters are only reset when the package was actually refreshed (not
-                    // on the "equal data" or cancel paths) and the signature check after upload
-                    // passes.
-                    if (_isRefreshExecuted && DeviceBrickInstance != null && uploadOrRefreshSuccess)
-                        DeviceBrickInstance.UpdateDeviceConfigCounters(DeviceConfigStateCounterUtility.StateOperation.Reset);
+                    bool uploadOrRefreshSuccess = false;
+
+                    if (_uploadSucceed)
+                    {
+                        uploadOrRefreshSuccess = ValidateDriveSignatureAfterUpload();
+
+                        // Config counters are only reset when the package was actually
+                        // refreshed (not on the "equal data" or cancel paths) and the signature
+                        // check after upload passes.
+                        if (_isRefreshExecuted && DeviceBrickInstance != null && uploadOrRefreshSuccess)
+                            DeviceBrickInstance.UpdateDeviceConfigCounters(DeviceConfigStateCounterUtility.StateOperation.Reset);
+                    }
+
+                    UpdateCurrentOperationLabel(Properties.Resources.CheckingDriveStatus);
+                    // Needed to display the updated DTM Status attribute on the device module panel 
+                    // Reset label value after firmware refresh...
+                    UpdateCurrentOperationLabel(string.Empty);
                 }
-
-                UpdateCurrentOperationLabel(Properties.Resources.CheckingDriveStatus);
-                // Needed to display the updated DTM Status attribute on the device module panel 
-                // Reset label value after firmware refresh...
-                UpdateCurrentOperationLabel(string.Empty);
-                ucInProgressAttribute?.ChangeFrom(this, false);
+                finally
+                {
+                    ucInProgressAttribute?.ChangeFrom(this, false);
+                }
 
                 EndExecuteSecurityService("UploadSecurityServices");
             }
@@ -258,6 +263,7 @@ namespace AtsOptimumProtocolServices.Upload
                 }
                 catch (Exception exception)
                 {
+                    _uploadSucceed = false;
                     var commentNew = GetMoreInformationMessage(exception.StackTrace, fileAreaFailed);
                     (DeviceBrickInstance as DeviceBrick)?.functionManager?.DisplayComplexDialogBoxNoBorder("ErrorMessageDialog",
                         "Error2001", " ",

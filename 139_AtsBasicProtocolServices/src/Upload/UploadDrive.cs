@@ -148,12 +148,14 @@ namespace AtsBasicProtocolServices.Upload
         /// </summary>
         public override void EndExecute()
         {
+            IAttribute uploadInProgressAttribute = null;
             try
             {
-                IAttribute uploadInProgressAttribute = this.SystemDeviceBrick?.ExtraDataParametersManager?.GetAttribute("MDL#Environment|CFG#States|CFG#ApplicativeStates|ATB#UploadInProgress");
+                uploadInProgressAttribute = this.SystemDeviceBrick?.ExtraDataParametersManager?.GetAttribute("MDL#Environment|CFG#States|CFG#ApplicativeStates|ATB#UploadInProgress");
 
-                // The upload-in-progress flag is set here and cleared further down, so observers
-                // see the whole post-processing as part of the upload.
+                // The upload-in-progress flag is set here and cleared further down (or in the
+                // catch when a step throws), so observers see the whole post-processing as part
+                // of the upload.
                 uploadInProgressAttribute?.ChangeFrom(this, true, true);
 
                 this.atsBasicParameterManagerPort?.EnableConsistency();
@@ -189,12 +191,13 @@ namespace AtsBasicProtocolServices.Upload
             }
             catch (Exception)
             {
+                uploadInProgressAttribute?.ChangeFrom(this, false, true);
                 return;
             }
             finally
             {
-                // The base post-execute runs even when an exception skipped the flag reset or
-                // security service above.
+                // The base post-execute runs even when an exception skipped the security service
+                // above.
                 base.EndExecute();
             }
         }
@@ -220,6 +223,7 @@ namespace AtsBasicProtocolServices.Upload
             }
             catch (Exception exception)
             {
+                this.uploadSucceed = false;
                 // fileFailedArea still names the step or file that was running, and goes into the
                 // error dialog text.
                 this.DeviceBrickInstance?.functionManager?.DisplayComplexDialogBoxNoBorder("ErrorMessageDialog", "Error2001", " ", this.GetMoreInformationMessage(exception.StackTrace, fileFailedArea));
