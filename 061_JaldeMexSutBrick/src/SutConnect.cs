@@ -310,8 +310,8 @@ namespace JaldeMex.SutBrick
             }
         }
         /// <summary>
-        /// With retry it loops until sent: 5-second waits for the first 10 failures, then 60
-        /// seconds each, with no upper limit.
+        /// With retry it loops until sent or the worker is stopped: 5-second waits for the first
+        /// 10 failures, then 60 seconds each, with no upper limit.
         /// </summary>
         private void SetQueueItemOnService(QueueItems qi, bool withRetry)
         {
@@ -319,7 +319,7 @@ namespace JaldeMex.SutBrick
             {
                 bool isSent = false;
                 int retryCount = 0;
-                while (isSent == false)
+                while (isSent == false && (!withRetry || _runEmptySutBrickQueue))
                 {
                     // Upload permission is not rechecked inside the loop, so an item already
                     // retrying keeps retrying after the user opts out.

@@ -424,11 +424,12 @@ namespace JaldeMex.SutBrick
             // although empty function calls as of now we do a last check here
             if (ImprovementProgramWatcher.IsSutUploadAllowed)
             {
-                // With retry, a failing item is retried without limit and blocks all later items,
-                // and the upload flag is not checked again during the retries.
+                // With retry, a failing item is retried until sent or the worker is stopped and
+                // blocks all later items, and the upload flag is not checked again during the
+                // retries.
                 var queueItemSendSuccessful = false;
                 int retryCount = 0;
-                while (!queueItemSendSuccessful)
+                while (!queueItemSendSuccessful && (!withRetry || _runEmptySutBrickQueue))
                 {
                     queueItemSendSuccessful = qi.SetQueueItemOnService();
                     if (!queueItemSendSuccessful)
