@@ -75,10 +75,11 @@ namespace AtsOptimumSecurityServices.Download
             catch (Exception)
             {
                 //ignored
+                retValue = false;
             }
             
             // A single false for the whole batch; which slot or step failed is not reported, and
-            // an exception gives the value reached so far.
+            // an exception gives false.
             return new object[] { retValue };
         }
     }

@@ -109,6 +109,7 @@ namespace Ats48PlusSecurityServices.Download
             }
             catch (Exception ex)
             {
+                result = false;
             }
             return new object[] { result };
         }

@@ -98,10 +98,9 @@ namespace AtsBasicSecurityServices.Download
             }
             catch
             {
-                // ignored
+                result = false;
             }
-            // Returns false only through a reply check. An exception keeps the value reached so
-            // far.
+            // Returns false through a reply check or an exception.
             return new object[] { result };
         }
         #endregion Overriding methods
