@@ -462,11 +462,14 @@ namespace RENLAVO.ProtMgr.Architecture
             else
             {
                 physicalProtocolId = physicalProtocolId.ToLower();
-                // The return value reflects this check alone. The lookups below still throw for an
-                // unknown id.
+                // An unknown id returns false before any lookup is made.
                 if (this.physicalProtocols.ContainsKey(physicalProtocolId))
                 {
                     physicalProtocolSet = true;
+                }
+                else
+                {
+                    return false;
                 }
                 // Selecting a chain clears a pending release request, so LockProtocol grants locks
                 // again.
@@ -746,7 +749,7 @@ namespace RENLAVO.ProtMgr.Architecture
                     {
                         // Example: "protocol_abc" with prefix length 9 gives "abc". The result is
                         // matched against the lower-cased protocol keys.
-                        dataName = dataName.Substring(savePreFixLen, dataName.Length - savePreFixLen);
+                        dataName = dataName.Substring(savePreFixLen, dataName.Length - savePreFixLen).ToLower();
                         if (this.protocols.ContainsKey(dataName))
                         {
                             protocols[dataName].LoadSavedData(dataPiece.InnerText);
@@ -797,8 +800,8 @@ namespace RENLAVO.ProtMgr.Architecture
                 {
                     string dataToSave = protocol.GetDataToSave();
 
-                    // Uses the protocol Id as it is, not lower-cased. ApplyLoadedData looks names
-                    // up by lower-case key, so entries with mixed-case ids are not restored.
+                    // Uses the protocol Id as it is, not lower-cased. ApplyLoadedData lower-cases
+                    // names before looking them up by lower-case key.
                     XmlElement protocolElement = doc.CreateElement(SAVE_PREFIX + protocol.Id);
                     protocolElement.InnerText = dataToSave;
                     managerElement.AppendChild(protocolElement);
