@@ -68,14 +68,24 @@ namespace Dtm.Tests.Kernel
         /// <summary>A drive in the state RDY whose command register is 9001.</summary>
         private static DriveProcess Drive() => new DriveProcess("<Drive><Register address='3400' value='2'/><Command register='9001'/></Drive>");
 
-        /// <summary>The zones show the drive's state RDY and offer the control; the user takes it in the activate zone, and Run is offered.</summary>
-        private static void TakeControl(Control[] zones)
+        /// <summary>Clicks the activate zone's control switch.</summary>
+        private static void ClickSwitch(Control[] zones)
+        {
+            Control controlSwitch = zones.SelectMany(zone => zone.Controls.Find("pbControlSwitch", true)).Single();
+            typeof(Control).GetMethod("OnClick", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).Invoke(controlSwitch, new object[] { EventArgs.Empty });
+        }
+
+        /// <summary>The zones show the drive's state RDY and offer the control; the user takes it in the activate zone (its button or its switch), and Run is offered.</summary>
+        private static void TakeControl(Control[] zones, bool bySwitch = false)
         {
             Control state = zones.OfType<ATVStateZone>().Single().Controls.Find("lblStatus", true).Single();
             Control activateZone = zones.OfType<ATVActivateZone>().Single();
             Assert.True(Eventually(() => state.Text == "RDY" && activateZone.Enabled), state.Text);
 
-            Button(zones, "btnActive").PerformClick();
+            if (bySwitch)
+                ClickSwitch(zones);
+            else
+                Button(zones, "btnActive").PerformClick();
             Button run = Button(zones, "btnRun");
             Assert.True(Eventually(() => run.Enabled && run.Parent.Enabled));
         }
@@ -84,13 +94,13 @@ namespace Dtm.Tests.Kernel
         /// Online to the drive before the device view shows the command panel (a host's order), takes
         /// the control in the activate zone and hands the zones and the drive to the check once Run is offered.
         /// </summary>
-        private void WithControlTaken(Action<Control[], DriveProcess> check)
+        private void WithControlTaken(Action<Control[], DriveProcess> check, bool bySwitch = false)
         {
             using (var drive = Drive())
             {
                 WithZones(kernel, zones =>
                 {
-                    TakeControl(zones);
+                    TakeControl(zones, bySwitch);
                     check(zones, drive);
                     kernel.PrepareToReleaseCommunication();
                     kernel.ReleaseCommunication();
@@ -164,6 +174,21 @@ namespace Dtm.Tests.Kernel
                 Assert.IsType<ControlPanelDisableDangerScreen>(screen);
                 Assert.True(Eventually(() => !zones.OfType<ATVRunZone>().Single().Enabled));
             });
+        }
+
+        [Fact]
+        public void Online_ReleasingTheControlBySwitch_CancelledOnTheDisableScreen_TheSwitchOffersTheReleaseAgain()
+        {
+            WithControlTaken((zones, drive) =>
+            {
+                for (int attempt = 0; attempt < 2; attempt++)
+                {
+                    Control screen = null;
+                    ConversionDialogsTests.Answer(() => { ClickSwitch(zones); return null; }, "buttonCancel", panel => screen = panel);
+                    Assert.IsType<ControlPanelDisableDangerScreen>(screen);
+                }
+                Assert.True(Button(zones, "btnRun").Enabled);
+            }, bySwitch: true);
         }
 
         [Fact]

@@ -146,6 +146,7 @@ namespace DeviceView.ControlPanel.ATVZones
             {
                 ButtonClickedEnabledState(btnInactive, false);
                 pbControlSwitch.Image = Resources.ControlEnable;
+                pbControlSwitch.Tag = "1";
             }
         }
 
