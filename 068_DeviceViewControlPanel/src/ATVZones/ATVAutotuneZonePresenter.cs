@@ -21,6 +21,8 @@ namespace DeviceView.ControlPanel.ATVZones
         private const string MOTOR_RUNNING_STATUS_CHANGE = "MOTOR_RUNNING_STATUS_CHANGE";
         #endregion
         public readonly ATVAutotuneZone atvAutotuneZone;
+        private bool inFault;
+        private bool motorRunning;
 
         public ATVAutotuneZonePresenter(string panelId, ATVAutotuneZone atvAutotuneZone) : base(panelId, atvAutotuneZone)
         {
@@ -54,7 +56,8 @@ namespace DeviceView.ControlPanel.ATVZones
             }
             if (infoId == IN_FAULT_STATUS_CHANGE)
             {
-                atvAutotuneZone.ChangeZoneState((bool)value);
+                inFault = (bool)value;
+                atvAutotuneZone.ChangeZoneState(inFault || motorRunning);
                 return;
             }
             if (infoId == AUTO_TUNE_ALLOWED_VALUE_CHANGE)
@@ -63,11 +66,11 @@ namespace DeviceView.ControlPanel.ATVZones
                 return;
             }
             // Motor running and fault both use ChangeZoneState, so true from either disables the
-            // buttons. The latest event wins, so a false from one re-enables the buttons even
-            // while the other condition still holds.
+            // buttons. The buttons stay disabled while either condition still holds.
             if (infoId == MOTOR_RUNNING_STATUS_CHANGE)
             {
-                atvAutotuneZone.ChangeZoneState((bool)value);
+                motorRunning = (bool)value;
+                atvAutotuneZone.ChangeZoneState(inFault || motorRunning);
             }
         }
     }
