@@ -33,10 +33,9 @@ namespace AtsOptimumDtmKernelPresenters.ReferenceFilterRules.Rules
             var listOfFirmwareVersions = new List<string>();
             foreach (FirmwareReferenceInfo firmwRefInfo in FirmwareRefCollObj.FirmwareReferenceInfoCollObj)
             {
-                // Reverses each entry's version list in place, so every run flips the stored order
-                // again; running this rule twice gives the original order back.
-                firmwRefInfo.ListOfFirmwareVersions.Reverse(0, firmwRefInfo.ListOfFirmwareVersions.Count);
-                listOfFirmwareVersions.AddRange(firmwRefInfo.ListOfFirmwareVersions);
+                // Adds each entry's versions in reverse order without changing the stored list,
+                // so every run gives the same order.
+                listOfFirmwareVersions.AddRange(Enumerable.Reverse(firmwRefInfo.ListOfFirmwareVersions));
             }
 
             // With no versions at all, the previous list and selection are kept rather than

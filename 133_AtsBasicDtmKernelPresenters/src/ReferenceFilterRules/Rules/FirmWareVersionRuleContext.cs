@@ -17,17 +17,15 @@ namespace AtsBasicDtmKernelPresenters.ReferenceFilterRules.Rules
         }
 
         /// <summary>
-        /// Each run reverses every version list in place inside the shared collection, so running
-        /// it twice puts the order back. The first version after the reversal becomes the current
-        /// one.
+        /// Each run takes every version list in reverse order, without changing the shared
+        /// collection. The first version after the reversal becomes the current one.
         /// </summary>
         private void UpdateFirmwareVersions()
         {
             List<string> allFirmwareVersions = new List<string>();
             foreach (FirmwareReferenceInfo firmwareReferenceInfo in FirmwareRefCollObj.FirmwareReferenceInfoCollObj)
             {
-                firmwareReferenceInfo.ListOfFirmwareVersions.Reverse(0, firmwareReferenceInfo.ListOfFirmwareVersions.Count);
-                allFirmwareVersions.AddRange(firmwareReferenceInfo.ListOfFirmwareVersions);
+                allFirmwareVersions.AddRange(Enumerable.Reverse(firmwareReferenceInfo.ListOfFirmwareVersions));
             }
             // When no versions exist, the previous list and selection are left unchanged.
             if (allFirmwareVersions.Count >= 1)

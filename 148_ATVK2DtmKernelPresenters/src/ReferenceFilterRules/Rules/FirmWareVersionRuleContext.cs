@@ -44,7 +44,7 @@ namespace ATVK2DtmKernelPresenters.ReferenceFilterRules.Rules
 
                 if (!string.IsNullOrEmpty(this.CurrentTopologyData.CurrentVoltage) && firmWareReferenceInfo.ReferenceInfoCollection.FirstOrDefault(x => x.ThreePhase.Equals(this.CurrentTopologyData.CurrentVoltage)) != null)
                 {
-                    tempList.AddRange(firmWareReferenceInfo.FirmWareVersionInfo);
+                    tempList.AddRange(Enumerable.Reverse(firmWareReferenceInfo.FirmWareVersionInfo));
                 }
             }
 
@@ -62,10 +62,9 @@ namespace ATVK2DtmKernelPresenters.ReferenceFilterRules.Rules
             List<string> tempList = new List<string>();
             foreach (FirmWareReferenceInfo firmWareReferenceInfo in this.FamilyFirmwareReferenceInfoCollection.FirmwareReferenceInfoCollection)
             {
-                // Reverses the shared collection in place, so each Execute call flips its stored
-                // order again.
-                firmWareReferenceInfo.FirmWareVersionInfo.Reverse(0, firmWareReferenceInfo.FirmWareVersionInfo.Count);
-                tempList.AddRange(firmWareReferenceInfo.FirmWareVersionInfo);
+                // Takes the versions in reverse order without changing the shared collection,
+                // so each Execute call gives the same order.
+                tempList.AddRange(Enumerable.Reverse(firmWareReferenceInfo.FirmWareVersionInfo));
             }
 
             if (tempList.Count >= 1)
