@@ -237,6 +237,10 @@ namespace AtsOptimumDtmKernelPresenters.TopologyPanel
 
         public override bool ReleasePresenter()
         {
+            if (_currentCommProtocolAttribute != null)
+            {
+                _currentCommProtocolAttribute.ValueChanged -= CurrentComProtocol_ValueChanged;
+            }
             base.ReleasePresenter();
 
             return true;

@@ -172,8 +172,7 @@ namespace FortisDtmKernelPresenters.TopologyPanel
                         currentCommProtocolAttribute = environmentPM.GetElement(CURRENT_COMM_PROTOCOL) as IAttribute;
                         if (currentCommProtocolAttribute != null)
                         {
-                            // The handler is attached here but never detached in ReleasePresenter,
-                            // so the attribute keeps a reference to this presenter after release.
+                            // The handler is attached here and detached in ReleasePresenter.
                             currentCommProtocolAttribute.ValueChanged += CurrentComProtocol_ValueChanged;
                         }
 
@@ -204,6 +203,10 @@ namespace FortisDtmKernelPresenters.TopologyPanel
         /// <returns>Presenter Released</returns>
         public override bool ReleasePresenter()
         {
+            if (currentCommProtocolAttribute != null)
+            {
+                currentCommProtocolAttribute.ValueChanged -= CurrentComProtocol_ValueChanged;
+            }
             bool rc = base.ReleasePresenter();
 
             // Only a zipped data folder produces an extracted temporary file, so cleanup and a

@@ -127,6 +127,10 @@ namespace AtsBasicDtmKernelPresenters.TopologyPanel
 
         public override bool ReleasePresenter()
         {
+            if (_currentCommProtocolAttribute != null)
+            {
+                _currentCommProtocolAttribute.ValueChanged -= CurrentComProtocol_ValueChanged;
+            }
             base.ReleasePresenter();
             return true;
         }

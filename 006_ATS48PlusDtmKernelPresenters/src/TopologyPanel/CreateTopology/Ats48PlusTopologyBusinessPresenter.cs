@@ -108,8 +108,6 @@ namespace ATS48PlusDtmKernelPresenters.TopologyPanel.CreateTopology
 
                             if (_currentCommProtocolAttribute != null)
                             {
-                                // This handler is attached here and is never detached in
-                                // ReleasePresenter.
                                 _currentCommProtocolAttribute.ValueChanged += CurrentComProtocol_ValueChanged;
                             }
                         }
@@ -135,6 +133,10 @@ namespace ATS48PlusDtmKernelPresenters.TopologyPanel.CreateTopology
 
         public override bool ReleasePresenter()
         {
+            if (_currentCommProtocolAttribute != null)
+            {
+                _currentCommProtocolAttribute.ValueChanged -= CurrentComProtocol_ValueChanged;
+            }
             base.ReleasePresenter();
             return true;
         }
