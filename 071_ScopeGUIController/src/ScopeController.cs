@@ -718,10 +718,13 @@ namespace ScopeGUI.Controller
             if (ramConfiguration != null && !string.IsNullOrEmpty(paramName))
             {
                 var p = ramConfiguration?.GetParameter(paramName);
-                // The object is built even when GetParameter returns null, so callers get one with
-                // a null Id and parameter.
-                temp = new ChannelParameterInfo(p?.Id, p, attributeMapping);
-                temp.DeviceName = deviceName;
+                // The object is built only when GetParameter finds the parameter; otherwise callers
+                // get null.
+                if (p != null)
+                {
+                    temp = new ChannelParameterInfo(p?.Id, p, attributeMapping);
+                    temp.DeviceName = deviceName;
+                }
             }
 
             return temp;
