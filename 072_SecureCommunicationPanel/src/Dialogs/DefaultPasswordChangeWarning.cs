@@ -35,9 +35,8 @@ namespace SecureCommunicationPanel.Dialogs
             base.BuildLayout(context);
             ((object[])this.Result)[0] = DialogBoxResult.No;
 
-            // Unlike the other dialogs, this cast throws if the host returns null or a non-boolean
-            // value.
-            bool isPs3FDT = (bool)_hmiPresenter.SendGetInfoRequest("IsPS3FDT");
+            // A null or non-boolean value from the host is treated as false.
+            bool isPs3FDT = _hmiPresenter.SendGetInfoRequest("IsPS3FDT") as bool? ?? false;
             btnClose.Visible = isPs3FDT;
         }
 

@@ -18,14 +18,14 @@ namespace SecureCommunicationPanel.Dialogs
 
         /// <summary>
         /// Result starts as Cancel so that closing without a button press reads as a cancel. The
-        /// close button shows only in the IsPS3FDT context; the cast throws unless GetInfo returns
-        /// a bool.
+        /// close button shows only in the IsPS3FDT context; a null or non-boolean value from
+        /// GetInfo counts as false.
         /// </summary>
         public override void BuildLayout(string context)
         {
             base.BuildLayout(context);
             ((object[])this.Result)[0] = DialogBoxResult.Cancel;
-            bool isFdt = (bool)hmiPresenter.GetInfo("IsPS3FDT");
+            bool isFdt = hmiPresenter.GetInfo("IsPS3FDT") as bool? ?? false;
             btnClose.Visible = isFdt;
         }
 
