@@ -23,8 +23,8 @@ namespace SecureCommunicationPanel.Dialogs
         private bool _invalidCharacterInPasswordString;
         private bool _isValidPassword;
         private SecureString _currentPassword;
-        private Dictionary<string, Label> _passwordPolicyLabelDictionary;
-        private Dictionary<string, Regex> _passwordRegexDictionary;
+        private Dictionary<string, Label> _passwordPolicyLabelDictionary = new Dictionary<string, Label>();
+        private Dictionary<string, Regex> _passwordRegexDictionary = new Dictionary<string, Regex>();
         private Regex _whiteListRegex;
         private IContainer components;
         private ErrorProvider errProvider;
@@ -223,7 +223,7 @@ namespace SecureCommunicationPanel.Dialogs
             ((object[])Result)[0] = DialogBoxResult.CancelButton;
             ShowHideTitleAndCloseBar();
             // Must run before AddingPolicyLabelsToPanel, which reads the dictionaries this fills.
-            // If the presenter gives no policy, the dictionaries stay null.
+            // If the presenter gives no policy, the dictionaries stay empty.
             PopulatePasswordPolicyAndLabelsDictionary();
             CheckIfPasswordIsAlreadyValidated();
             AddingPolicyLabelsToPanel();
