@@ -64,6 +64,8 @@ namespace CommonWebApiLibrary.Helper
             }
             catch (Exception)
             {
+                errorDetails.Clear();
+                errorDetails.AddRange(new List<string>() { InformationDialog, Resource.APM_UnexpectedError });
             }
 
             return errorDetails;
