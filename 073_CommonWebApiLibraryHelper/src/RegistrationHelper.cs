@@ -162,9 +162,12 @@ namespace CommonWebApiLibrary.Helper
             catch (WebException WebEx)
             {
                 HttpWebResponse httpResponse = WebEx.Response as HttpWebResponse;
+                if (httpResponse == null)
+                {
+                    ResponseStatus = string.Empty;
+                    return WebEx.Message;
+                }
                 ResponseStatus = string.Format("{0}", (int)Enum.Parse(typeof(HttpStatusCode), httpResponse?.StatusCode.ToString()));
-                // Reading the body assumes the service sent a response; a timeout or DNS failure
-                // leaves WebEx.Response null.
                 string jsonResponse = new System.IO.StreamReader(WebEx.Response.GetResponseStream()).ReadToEnd();
                 RegistrationResponseInfo registrationResponse = JsonConvert.DeserializeObject<RegistrationResponseInfo>(jsonResponse);
                 // Each failure overwrites the previous one, so only the last reason is returned,
