@@ -228,10 +228,8 @@ namespace ControlPanelBusinessPresenter.ATVZones
                         result.Value = isInFault.value == bool.FalseString;
                         break;
                     default:
-                        // The base result is discarded, so for any other id the caller gets a
-                        // response with no value set.
-                        base.GetInfoIdValue(infoId);
-                        break;
+                        // Any other id is answered by the base presenter.
+                        return base.GetInfoIdValue(infoId);
                 }
             }
 
@@ -359,7 +357,7 @@ namespace ControlPanelBusinessPresenter.ATVZones
             // The write counts as a success only when result[0] is a boolean true; a null, empty
             // or non-boolean result falls through to restoring the buttons from the current
             // running state.
-            if (result != null && result[0] is bool && (bool)result[0])
+            if (result != null && result.Length > 0 && result[0] is bool && (bool)result[0])
             {
                 // On success only the running state is written, and its change handler is what
                 // updates the button.
@@ -386,7 +384,7 @@ namespace ControlPanelBusinessPresenter.ATVZones
         {
             // A successful stop changes nothing here; only a failed write restores the buttons
             // from the actual running state.
-            if (result == null || !(result[0] is bool) || !(bool)result[0])
+            if (result == null || result.Length == 0 || !(result[0] is bool) || !(bool)result[0])
             {
                 SendInfoToHMI(ZONE_BUTTON_PRESSED_STATE, (isRuning.value == bool.TrueString));
 
