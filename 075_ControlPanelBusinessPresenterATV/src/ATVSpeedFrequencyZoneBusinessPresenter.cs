@@ -157,20 +157,20 @@ namespace ControlPanelBusinessPresenter.ATVZones
         }
 
         /// <summary>
-        /// Unlike registration, these lines do not null-check, so any path that failed to resolve
-        /// makes release throw a NullReferenceException.
+        /// As in registration, any path that failed to resolve is skipped when the handlers
+        /// are detached.
         /// </summary>
         public override bool ReleasePresenter()
         {
-            isConnected.stateChanged -= NotifyConnectedStateChanged;
-            minValue.stateChanged -= MinValueChanged; 
-            maxValue.stateChanged -= MaxValueChanged;
-            maxValueLabel.stateChanged -= MaxValueLabelChanged;
-            minValueLabel.stateChanged -= MinValueLabelChanged;
-            valueLabel.stateChanged -= ValueLabelChanged;
-            valueAllowed.stateChanged -= NotifyValueAllowedStateChanged;
-            valueCommand.commandChanged -= NotifyWriteValueCommandSuccess;
-            value.stateChanged -= CommandValueChanged;
+            if (isConnected != null) isConnected.stateChanged -= NotifyConnectedStateChanged;
+            if (minValue != null) minValue.stateChanged -= MinValueChanged; 
+            if (maxValue != null) maxValue.stateChanged -= MaxValueChanged;
+            if (maxValueLabel != null) maxValueLabel.stateChanged -= MaxValueLabelChanged;
+            if (minValueLabel != null) minValueLabel.stateChanged -= MinValueLabelChanged;
+            if (valueLabel != null) valueLabel.stateChanged -= ValueLabelChanged;
+            if (valueAllowed != null) valueAllowed.stateChanged -= NotifyValueAllowedStateChanged;
+            if (valueCommand != null) valueCommand.commandChanged -= NotifyWriteValueCommandSuccess;
+            if (value != null) value.stateChanged -= CommandValueChanged;
             
             return true;
         }
