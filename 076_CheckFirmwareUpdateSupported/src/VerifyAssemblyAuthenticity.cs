@@ -22,7 +22,9 @@ namespace CheckFirmwareUpdateSupported
                 AppDomain.CurrentDomain.AssemblyLoad += new AssemblyLoadEventHandler(VerifyLoadedAssemblyEventHandler);
             }
             catch (Exception)
-            { }
+            {
+                ShutDownApplication();
+            }
         }
 
         private void VerifyLoadedAssemblyEventHandler(object sender, AssemblyLoadEventArgs args)
