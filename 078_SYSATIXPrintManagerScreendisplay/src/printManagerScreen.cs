@@ -187,10 +187,25 @@ namespace SYSATIX.PrintManagerScreen.display
         /// </summary>
         protected void ReleasePrintableDatasTreeView()
         {
+            _DetachPrintableDatasTreeViewNodes(printableDatasTreeView.Nodes);
             printableDatasTreeView.Nodes.Clear();
             // The snapshot is dropped here, so any reset has to happen before this call, as
             // DestroyLayout does.
             checkStatusDictionary.Clear();
+        }
+
+        /// <summary>
+        /// Unsubscribe each node data from its element selectedStateChangedEvent
+        /// </summary>
+        /// <param name="nodes">Tree nodes to process recursively</param>
+        private static void _DetachPrintableDatasTreeViewNodes(TreeNodeCollection nodes)
+        {
+            foreach ( TreeNode node in nodes )
+            {
+                PrintableDatasTreeViewNodeData nodeData = (PrintableDatasTreeViewNodeData)node.Tag;
+                nodeData.MyPrintableDataElement.selectedStateChangedEvent -= new PrintableDataElement.SelectedStateChangedHandler(nodeData.UpdateTreeNodeFromPrintableDataElementSelectedState);
+                _DetachPrintableDatasTreeViewNodes(node.Nodes);
+            }
         }
 
         #endregion
