@@ -71,8 +71,8 @@ namespace PrdConfigPackCompatFileEncoder {
                     if(BitConverter.IsLittleEndian) {
                         // Takes the low byteSize bytes, highest first. For example,
                         // {0x34,0x12,0,0} with size 2 gives {0x12,0x34}. If temp is shorter than
-                        // byteSize, nothing is copied and zeros remain.
-                        for(int i = 0, j = byteSize - 1; i < byteSize && j < temp.Length; i++, j--) {
+                        // byteSize, its bytes fill the low end and the high bytes remain zero.
+                        for(int i = byteSize - 1, j = 0; i >= 0 && j < temp.Length; i--, j++) {
                             attributeData[i] = temp[j];
                         }
                     } else {
