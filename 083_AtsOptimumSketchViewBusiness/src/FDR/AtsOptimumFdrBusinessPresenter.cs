@@ -74,6 +74,7 @@ namespace AtsOptimumSketchViewBusiness.FDR
       protected override bool LaunchFDRAction(string actionId)
       {
          var fdrActionResult = false;
+         this._fdrActionResult = false;
          var dialogManager = new PleaseDialogBoxManager(systemDevice);
 
          try
@@ -94,7 +95,7 @@ namespace AtsOptimumSketchViewBusiness.FDR
             var tickStart = Environment.TickCount;
             dialogManager.LaunchWaitDialogBox();
 
-            // If the write fails, no polling is done and the previous result is returned.
+            // If the write fails, no polling is done and false is returned.
             if (WriteParameter(action))
             {
                do
