@@ -160,14 +160,20 @@ namespace Ats48PlusVariableFileEncoder
 												subValueBytes[k] = filteredFileData[j];
 											}
 
-											// The file is big-endian, so bytes are reversed only
-											// when the width matches the attribute exactly. For a
+											// The file is big-endian, so bytes are reversed when
+											// the width matches the attribute exactly; for a
+											// narrower non-string slot only the slot bytes are
+											// reversed, giving the low-order bytes. For a
 											// 4-byte value 0x00000102 stored as 00 00 01 02,
 											// reversing gives 02 01 00 00, which reads as 258 on a
 											// little-endian machine.
 											if (valueBytes.Length == byteSize && BitConverter.IsLittleEndian)
 											{
 												Array.Reverse(subValueBytes);
+											}
+											else if (BitConverter.IsLittleEndian && !(attribute.DataType is DataTypes.StringType) && byteSize < subValueBytes.Length)
+											{
+												Array.Reverse(subValueBytes, 0, byteSize);
 											}
 											UpdateBytesOfAttribute(attribute, subValueBytes, confName, currentUsecase);
 										}
@@ -214,10 +220,13 @@ namespace Ats48PlusVariableFileEncoder
 					{
 						// Different width: takes the low byteSize bytes in reverse. A 4-byte 258
 						// (02 01 00 00) with byteSize 2 gives 01 02. If valueBytes is shorter than
-						// byteSize, j starts out of range and the result stays all zero.
-						for (int i = 0, j = (byteSize - 1); i < byteSize && j < valueBytes.Length; i++, j--)
+						// byteSize, the missing high-order bytes stay zero.
+						for (int i = 0, j = (byteSize - 1); i < byteSize && j >= 0; i++, j--)
 						{
-							attributeBytes[i] = valueBytes[j];
+							if (j < valueBytes.Length)
+							{
+								attributeBytes[i] = valueBytes[j];
+							}
 						}
 					}
 					else

@@ -186,11 +186,10 @@ namespace AtsOptimumVariableFileEncoder
                     {
                         // Takes the low byteSize bytes in reverse, giving big-endian order. For
                         // example, int 0x00001234 with byteSize 2 gives 12 34. If the attribute
-                        // has fewer than byteSize bytes, j starts out of range, the loop never
-                        // runs and the field stays all zeros.
-                        for (int i = 0, j = byteSize - 1; i < byteSize && j < parentValueBytes.Length; i++, j--)
+                        // has fewer than byteSize bytes, the missing high-order bytes stay zero.
+                        for (int i = 0, j = byteSize - 1; i < byteSize && j >= 0; i++, j--)
                         {
-                            valueBytes[i] = parentValueBytes[j];
+                            valueBytes[i] = j < parentValueBytes.Length ? parentValueBytes[j] : (byte)0;
                         }
                     }
                     else
@@ -393,12 +392,16 @@ namespace AtsOptimumVariableFileEncoder
                                 valueBytes[k] = data[j];
                             }
 
-                            // Bytes are reversed only when the field width equals the attribute's
-                            // byte length. Otherwise they sit unreversed at the front of the
-                            // buffer.
+                            // Bytes are reversed when the field width equals the attribute's byte
+                            // length; for a narrower number field only the field bytes are
+                            // reversed, at the front of the buffer.
                             if (originalValueBytes.Length == byteSize && BitConverter.IsLittleEndian)
                             {
                                 Array.Reverse(valueBytes);
+                            }
+                            else if (BitConverter.IsLittleEndian && !(attribute.DataType is StringType) && byteSize < valueBytes.Length)
+                            {
+                                Array.Reverse(valueBytes, 0, byteSize);
                             }
 
                             UpdateBytesOfAttribute(attribute, valueBytes, confName, currentUsecase);

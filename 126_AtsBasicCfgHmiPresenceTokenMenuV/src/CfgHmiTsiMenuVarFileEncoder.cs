@@ -148,13 +148,11 @@ namespace AtsBasicCfgHmiPresenceTokenMenuVarFileEncoder
                         {
                             // Lsb aligned, copy from the end for the little endian
                             int i = 0;
-                            // Starting at byteSize - 1 reads past the source unless the source is
-                            // at least byteSize long, so for shorter values the loop stops at once
-                            // and the result stays all zero.
+                            // For a shorter source the missing high-order bytes stay zero.
                             int j = byteSize - 1;
-                            while (i < byteSize && j < attributeBytes.Length)
+                            while (i < byteSize && j >= 0)
                             {
-                                fileData[i] = attributeBytes[j];
+                                fileData[i] = j < attributeBytes.Length ? attributeBytes[j] : (byte)0;
                                 i++;
                                 j--;
                             }

@@ -183,12 +183,14 @@ namespace AtsBasicVariableFileEncoder
                                             for (int j = enumPosition, o = 0; j < dataBytes.Length && o < enumSize; j++, o++)
                                                 valueBytes[o] = dataBytes[j];
 
-                                            // The file stores numbers big-endian. Only when widths
-                                            // match is the buffer reversed for BitConverter; e.g.
-                                            // file bytes 01 02 for a UInt16 become 02 01, which
-                                            // reads as 0x0102 = 258.
+                                            // The file stores numbers big-endian, so the buffer is
+                                            // reversed for BitConverter; e.g. file bytes 01 02 for a
+                                            // UInt16 become 02 01, which reads as 0x0102 = 258. For a
+                                            // narrower number slot only the slot bytes are reversed.
                                             if (attributeBytes.Length == enumSize && BitConverter.IsLittleEndian)
                                                 Array.Reverse(valueBytes);
+                                            else if (BitConverter.IsLittleEndian && !(attribute.DataType is StringType) && enumSize < valueBytes.Length)
+                                                Array.Reverse(valueBytes, 0, enumSize);
 
                                             UpdateBytesOfAttribute(attribute, valueBytes, confName, currentUsecase);
                                         }
@@ -279,8 +281,8 @@ namespace AtsBasicVariableFileEncoder
                             // Ignore extreme bytes in Big Endian
                             // In Little Endian it works pretty well
 
-                            for (int i = 0, j = byteSize - 1; i < byteSize && j < attributeBytes.Length; i++, j--)
-                                valueBytes[i] = attributeBytes[j];
+                            for (int i = 0, j = byteSize - 1; i < byteSize && j >= 0; i++, j--)
+                                valueBytes[i] = j < attributeBytes.Length ? attributeBytes[j] : (byte)0;
                         }
                         else
                         {

@@ -180,6 +180,22 @@ namespace Dtm.Tests.Encoders
             }
         }
 
+        /// <summary>A 16-bit value in a 4-byte slot keeps its value, most significant first and zero-filled.</summary>
+        [Theory]
+        [InlineData(typeof(global::CfgCommonNotFactVarFileEncoder.CfgCommonNotFactVarFileEncoder))]
+        [InlineData(typeof(AtsBasicCfgCommonNotFactVarFileEncoder.CfgCommonNotFactVarFileEncoder))]
+        [InlineData(typeof(AtsOptimumCfgCommonNotFactVarFileEncoder.CfgCommonNotFactVarFileEncoder))]
+        [InlineData(typeof(AtsBasicCfgHmiPresenceTokenMenuVarFileEncoder.CfgHmiPresenceTokenMenuVarFileEncoder))]
+        [InlineData(typeof(PrdConfigPackCompatFileEncoder.PrdConfigPackCompatEncoder))]
+        public void SixteenBitValueInAFourByteSlotKeepsItsValue(Type encoder)
+        {
+            using (Device device = new Device(258, 0, 0))
+            {
+                object bytes = encoder.GetMethod("GetBytesOfAttribute").Invoke(Activator.CreateInstance(encoder), new object[] { device.Attribute("ACC"), 4 });
+                Assert.Equal(new byte[] { 0, 0, 1, 2 }, bytes);
+            }
+        }
+
         [Fact]
         public void ComOptionFileOfTheConfigurationSizeRoundTripsAndOthersAreRefused()
         {
