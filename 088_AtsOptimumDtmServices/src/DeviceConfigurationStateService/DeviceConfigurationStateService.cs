@@ -210,13 +210,13 @@ namespace AtsOptimumDtmServices.DeviceConfigurationStateService
             // change marks the project as not synchronised.
             if (configCounterValueNotcoherenceWithRam || (_isEthSignatureDifferentAttribute?.AsBoolean() ?? false) || (_isSecurityParameterStatePrm?.AsBoolean() ?? false))
             {
-                _dataSetConfigStateAttribute.ChangeFrom(this, true);
-                _dtmSynchronizeAttribute.ChangeFromString(this, _nonSync);
+                _dataSetConfigStateAttribute?.ChangeFrom(this, true);
+                _dtmSynchronizeAttribute?.ChangeFromString(this, _nonSync);
             }
             else
             {
-                _dataSetConfigStateAttribute.ChangeFrom(this, false);
-                _dtmSynchronizeAttribute.ChangeFromString(this, _sync);
+                _dataSetConfigStateAttribute?.ChangeFrom(this, false);
+                _dtmSynchronizeAttribute?.ChangeFromString(this, _sync);
                 // An empty signature never overwrites the stored one.
                 if (!string.IsNullOrEmpty(driveSignatureValue))
                 {
