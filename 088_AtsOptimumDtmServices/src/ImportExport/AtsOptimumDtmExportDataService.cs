@@ -50,7 +50,7 @@ namespace AtsOptimumDtmServices.ImportExport
             }
             catch (Exception)
             {
-                // ignored
+                throw;
             }
 
         }

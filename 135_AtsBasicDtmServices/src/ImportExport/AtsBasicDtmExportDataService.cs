@@ -45,7 +45,7 @@ namespace AtsBasicDtmServices.ImportExport
         protected override object[] DoExecute(params object[] arguments)
         {
             // Encoding fills dictionaryOfFileNameAndData first, so the package is built after it.
-            // Encoding failures are swallowed and leave the dictionary unchanged.
+            // An encoding failure is passed on to the caller.
             EncodeTheDataToDownload();
             byte[] packageFile = ConfigurationData.PrepareConfPackageFile();
             return new object[] { packageFile };
