@@ -78,6 +78,10 @@ namespace AtsOptimumDrivePanelPresenters
                 {
                     _parameterRowsInfoList.Add(parameterRowInfo);
                 }
+                else
+                {
+                    parameterRowInfo.ReleaseEventHandlers();
+                }
             }
             catch (Exception)
             {

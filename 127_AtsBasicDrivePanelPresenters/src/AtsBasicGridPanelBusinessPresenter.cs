@@ -132,11 +132,14 @@ namespace AtsBasicDrivePanelPresenters
                 var rowInformation = new ParameterRowInformation(rowId, this);
                 rowInformation.Initialise(parameter, cellElements);
                 // List.Contains uses the overridden Equals, so a row that is set up again does not
-                // add a second entry, but the new object has already subscribed to the parameter
-                // through Initialise.
+                // add a second entry; the new object then drops the subscription Initialise made.
                 if (!_parameterRowsInfoList.Contains(rowInformation))
                 {
                     _parameterRowsInfoList.Add(rowInformation);
+                }
+                else
+                {
+                    rowInformation.ReleaseEventHandlers();
                 }
 
             }
