@@ -157,8 +157,8 @@ namespace RENLAVO.EtherNetIPProtocol
         }
 
         /// <summary>
-        /// Returns null when d1max is below d1min. The result has d1max - d1min + 1 slots, but the
-        /// loop fills only d1max - d1min of them, leaving the last slot '\0'.
+        /// Returns null when d1max is below d1min. The result has d1max - d1min + 1 slots, copied
+        /// from charArray[d1min] through charArray[d1max].
         /// </summary>
         public static char[] _CutCharArray(char[] charArray, int d1min, int d1max)
         {
@@ -168,7 +168,7 @@ namespace RENLAVO.EtherNetIPProtocol
             {
                 newArray = new char[d1max - d1min + 1];
 
-                for (int i = 0; i < (d1max - d1min); i++)
+                for (int i = 0; i <= (d1max - d1min); i++)
                 {
                     newArray[i] = charArray[d1min + i];
                 }
