@@ -130,7 +130,7 @@ namespace CommonDtmServices.APMData
         #region Private Methods
         private List<string> GetRegistrationDetails(string[] registrationDataSplit, int index)
         {
-            var registrationInfo = new List<string>(registrationDataSplit[index]?.Split(new[] {"§"}, StringSplitOptions.RemoveEmptyEntries));
+            var registrationInfo = new List<string>(registrationDataSplit[index]?.Split(new[] {"§"}, StringSplitOptions.None));
             return registrationInfo;
 
         }
@@ -223,7 +223,7 @@ namespace CommonDtmServices.APMData
         #endregion
 
         /// <summary>
-        /// Field positions in registration line 0 after empty entries are removed; positions 1, 4
+        /// Field positions in registration line 0, empty fields included; positions 1, 4
         /// and 6 are not read.
         /// </summary>
         public enum DriveDetailIndex
