@@ -50,14 +50,14 @@ namespace CommonDtmServices
         {
             try
             {
-                // All failures during setup are swallowed, so the authorizations may be left
-                // unregistered.
+                // Failures while looking up the dialog attribute are swallowed; the
+                // authorizations are registered regardless.
                 IsCommandInactiveSafetyDialogShownAttribute = systemDevice?.ExtraDataParametersManager.GetElement(IsInactivateSafetyDialogShown) as IAttribute;
-                RegisterCustomizedServiceAuthorization();
             }
             catch (Exception ex)
             {
             }
+            RegisterCustomizedServiceAuthorization();
         }
 
         public void NotifyAsynchronousServiceExecutionFinished(string serviceId, IServiceOwner owner, object[] result)
@@ -362,11 +362,11 @@ namespace CommonDtmServices
 
         protected virtual ServiceResult GetServiceAuthorizationStatus(string serviceId, object[] serviceArgs)
         {
-            ServiceResult serviceResult = ServiceResult.AuthorizeService;
+            ServiceResult serviceResult = ServiceResult.MakeServiceUnauthorized;
             try
             {
                 SetInactivateSafetyDialogShownParam(false);
-                // An exception leaves the result authorized, since the default is authorize.
+                // An exception leaves the result unauthorized, since the default is unauthorize.
                 serviceResult = IsMotorStatusOkToAllowOperation() ? ServiceResult.AuthorizeService : ServiceResult.MakeServiceUnauthorized;
             }
             catch (Exception)
