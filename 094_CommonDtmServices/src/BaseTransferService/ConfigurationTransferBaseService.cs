@@ -86,8 +86,8 @@ namespace CommonDtmServices.BaseTransferService
         /// </summary>
         protected ushort ProgressValue = 1;
         /// <summary>
-        /// Set by UploadFile when the protocol is already in timeout. After that, every later
-        /// upload in this instance shows the interruption screen, because nothing resets it.
+        /// Set by UploadFile when the protocol is already in timeout. It is cleared at the start
+        /// of each upload in UploadConfPackageFile.
         /// </summary>
         private bool timeoutOccured;
         #endregion
@@ -118,6 +118,7 @@ namespace CommonDtmServices.BaseTransferService
             try
             {
                 InitializeMembers();
+                InitializeDictOfFileNamesAndTheirVersions();
                 var uploadStartedAttr = this.SystemDeviceBrick?.ExtraDataParametersManager?.GetAttribute(UploadStarted);
                 uploadStartedAttr?.ChangeFrom(this, true, true);
                 // A null supported-file dictionary blocks execution, even if the base class would
@@ -357,6 +358,7 @@ namespace CommonDtmServices.BaseTransferService
 
                 object[] obj = null;
                 UploadFileExecutionCompleted = false;
+                timeoutOccured = false;
 
                 obj = UploadFile(fileTransferArgs);
 
