@@ -39,6 +39,7 @@ namespace CommonDtmServices.BaseTransferService.Ethernet
         protected string DtmFileName = string.Empty;
         protected string DriveSignatureFileFullPath = string.Empty;
         protected EthernetInfo ProjectEthernetInfo;
+        private EthernetInfo uploadedDeviceEthernetInfo;
         protected IConfiguration EtherNeConfig;
         protected virtual EthernetIdentificationInfo EthernetIdentificationInfo { get; }
         protected virtual string EthernetFileConfiguration
@@ -239,10 +240,10 @@ namespace CommonDtmServices.BaseTransferService.Ethernet
                     stringBuilder = new StringBuilder();
                     using (StringWriter stringWriter = new StringWriter(stringBuilder))
                     {
-                        // Both attributes are filled from ProjectEthernetInfo, so the device
-                        // attribute ends up with the same text as the project one.
+                        // The device attribute is filled from the drive's settings when they
+                        // are known, otherwise from ProjectEthernetInfo.
                         XmlSerializer xml = new XmlSerializer(typeof(EthernetInfo));
-                        xml.Serialize(stringWriter, ProjectEthernetInfo);
+                        xml.Serialize(stringWriter, uploadedDeviceEthernetInfo ?? ProjectEthernetInfo);
                     }
 
                     deviceIpInfoAttribute.ChangeFrom(this,stringBuilder.ToString());
@@ -278,7 +279,9 @@ namespace CommonDtmServices.BaseTransferService.Ethernet
                 // With no captured project info, nothing is shown.
                 if (ProjectEthernetInfo != null && !ProjectEthernetInfo.Equals(ethernetInfo))
                 {
+                    uploadedDeviceEthernetInfo = ethernetInfo;
                     AddObjectToString(projectIpInfoAttribute, deviceIpInfoAttribute, refreshIpInfoAttribute);
+                    uploadedDeviceEthernetInfo = null;
                     // The last dialog argument is true only when the FDT identification contains
                     // "Unity".
                     if (!GetFdtIdentification().AsString().Contains("Unity"))
