@@ -329,7 +329,7 @@ namespace CommonDtmServices.CompatibilityMonitoring
         {
             bool readSuccess = false;
             object[] readParamResult = ReadParameterValue(VgpParameterAddress);
-            if (readParamResult != null && readParamResult.Length >= 2)
+            if (readParamResult != null && readParamResult.Length >= 2 && readParamResult[0] is bool vgpReadOk && vgpReadOk)
             {
                 if (readParamResult[1] is uint vgpresult)
                 {
@@ -343,7 +343,7 @@ namespace CommonDtmServices.CompatibilityMonitoring
         private bool ReadVfdcValue(ref uint vfdcValue)
         {
             object[] readParamResult = ReadParameterValue(VfdParameterAddress);
-            if (readParamResult != null && readParamResult.Length >= 2)
+            if (readParamResult != null && readParamResult.Length >= 2 && readParamResult[0] is bool vfdReadOk && vfdReadOk)
             {
                 if (readParamResult[1] is uint vfdresult)
                 {
