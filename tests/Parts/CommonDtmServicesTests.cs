@@ -41,14 +41,6 @@ namespace Dtm.Tests.Parts
         [Fact]
         public void BeforeConnectedModeFlagsADriveConfigurationTheProjectDoesNotHoldAndConnects()
         {
-            string folder = Path.Combine(Path.GetTempPath(), "CommonDtmServices" + Guid.NewGuid().ToString("N"));
-            Directory.CreateDirectory(Path.Combine(folder, "Protocols"));
-            foreach (Type type in new[] { typeof(ProtocolsManagerBrick), typeof(DtsTestLinkProtocol) })
-            {
-                File.Copy(type.Assembly.Location, Path.Combine(folder, "Protocols", Path.GetFileName(type.Assembly.Location)));
-            }
-            File.WriteAllText(Path.Combine(folder, "environment.xml"), Environment);
-            File.WriteAllText(Path.Combine(folder, "device.xml"), Device);
             var reads = new List<byte[]>();
             // Session 1; ReadObjects answers the counters 1, 2, 3 and a two-byte signature.
             DtsTestLinkProtocol.Drive = frame =>
@@ -62,6 +54,40 @@ namespace Dtm.Tests.Parts
                     default: return new byte[] { frame[0], 1 };
                 }
             };
+            WithDrive((drive, changed, status) =>
+            {
+                Assert.Equal(new object[] { true }, drive.ExecuteSynchronousDeviceService("BeforeConnectedMode"));
+
+                // The counters and the signature objects are read in one request.
+                Assert.Single(reads);
+                Assert.Equal(new byte[] { 2, 0x09, 0xA1, 0x09, 0xA2 }, new ArraySegment<byte>(reads[0], reads[0].Length - 5, 5));
+                Assert.True(changed.AsBoolean());
+                Assert.Equal("1", status.AsString());
+            });
+        }
+
+        [Fact]
+        public void BeforeConnectedModeDoesNotConnectWhenTheDriveOpensNoSession()
+        {
+            // The drive answers the session request with no session.
+            DtsTestLinkProtocol.Drive = frame => frame[0] == 0x06 ? new byte[] { frame[0], 0, 0, 1 } : new byte[] { frame[0], 1 };
+            WithDrive((drive, changed, status) =>
+            {
+                Assert.Equal(new object[] { false }, drive.ExecuteSynchronousDeviceService("BeforeConnectedMode"));
+                Assert.Equal("0", status.AsString());
+            });
+        }
+
+        private static void WithDrive(Action<DeviceBrick, IAttribute, IAttribute> test)
+        {
+            string folder = Path.Combine(Path.GetTempPath(), "CommonDtmServices" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(Path.Combine(folder, "Protocols"));
+            foreach (Type type in new[] { typeof(ProtocolsManagerBrick), typeof(DtsTestLinkProtocol) })
+            {
+                File.Copy(type.Assembly.Location, Path.Combine(folder, "Protocols", Path.GetFileName(type.Assembly.Location)));
+            }
+            File.WriteAllText(Path.Combine(folder, "environment.xml"), Environment);
+            File.WriteAllText(Path.Combine(folder, "device.xml"), Device);
             var modules = new XmlDocument();
             modules.LoadXml(
                 "<Modules><DatabaseValue key='Protocols\\Chains'><Chains><Chain><Protocol id='dts'/><Protocol id='" + DtsTestLinkProtocol.LinkId + "'/></Chain></Chains></DatabaseValue>" +
@@ -89,13 +115,7 @@ namespace Dtm.Tests.Parts
                 var changed = (IAttribute)environment.GetElement("MDL#Environment|CFG#DeviceStates|PRM#DeviceDataSetConfigurationState|ATB#value");
                 var status = (IAttribute)environment.GetElement("MDL#Environment|CFG#ApplicativeStates|PRM#ConnexionStatus|ATB#value");
 
-                Assert.Equal(new object[] { true }, drive.ExecuteSynchronousDeviceService("BeforeConnectedMode"));
-
-                // The counters and the signature objects are read in one request.
-                Assert.Single(reads);
-                Assert.Equal(new byte[] { 2, 0x09, 0xA1, 0x09, 0xA2 }, new ArraySegment<byte>(reads[0], reads[0].Length - 5, 5));
-                Assert.True(changed.AsBoolean());
-                Assert.Equal("1", status.AsString());
+                test(drive, changed, status);
             }
             finally
             {

@@ -45,9 +45,9 @@ namespace CommonDtmServices.Connect
                     // computes is not seen here.
                     DeviceConfigStateCounterUtility.CheckForDeviceConfigurationState(_currentDevice, driveComp, activeDriveComp, deviceComp);
                     var result = _protocolsManager?.ExecuteCommunicationService("OpenSession");
-					// Any bool in the first slot counts as connected, whatever its value, so a
-					// false result still counts as connected.
-					if (result != null && result.Length > 0 && result[0] is bool)
+					// A bool in the first slot counts as connected only when its value is
+					// true.
+					if (result != null && result.Length > 0 && result[0] is bool && (bool)result[0])
 					{
 	                    connected = true;
 	                    if(_currentDevice != null)

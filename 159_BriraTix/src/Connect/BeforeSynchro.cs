@@ -52,10 +52,9 @@ namespace BriraTix.Connect
 
         private void StartRunningServices()
         {
-            // The services are started only when OpenSession returns a bool as its first element.
-            // The value of that bool is not checked.
+            // The services are started only when OpenSession returns true as its first element.
             var executeResult = _protocolsManager?.ExecuteCommunicationService("OpenSession", null);
-            if (executeResult != null && executeResult.Length > 0 && executeResult[0] is bool && _currentDeviceBrick != null)
+            if (executeResult != null && executeResult.Length > 0 && executeResult[0] is bool && (bool)executeResult[0] && _currentDeviceBrick != null)
             {
                 foreach (var serviceId in ServicesConstants.ServicesToStartAndStop)
                 {
