@@ -30,10 +30,10 @@ namespace CommonDtmServices
                     object[] result = ProtocolsManagerPort.ExecuteCommunicationService("GetCommandStatus", null);
                     if (result!= null && result.Length >= 1 && (result[0] is bool))
                     {
-                        // Only the type of the lock reply is checked, not its value, so a false
-                        // reply still counts as success.
+                        // Both the type and the value of the lock reply are checked, so a false
+                        // reply does not count as success.
                         var results = ProtocolsManagerPort.ExecuteCommunicationService("LockDevice", null);
-                        if (results != null && results.Length >= 1 && (results[0] is bool))
+                        if (results != null && results.Length >= 1 && (results[0] is bool) && (bool)results[0])
                         {
                             success = true;
                             if (CommandStatus != null)
