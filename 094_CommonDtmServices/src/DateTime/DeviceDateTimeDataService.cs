@@ -349,7 +349,7 @@ code.Append("00"); //Reserved
 code.Append(Convert.ToString(userDateTime.Minute, 2).PadLeft(minutePadding, '0'));
 // IsDaylightSavingTime evaluates userDateTime in this time zone, so the flag reflects the entered
 // date, not the current one.
-code.Append(utcInfo.IsDaylightSavingTime(userDateTime) ? "1" : "0");
+code.Append(utcInfo.IsDaylightSavingTime(userDateTime) ? "0" : "1");
 code.Append("00"); //action
 code.Append(Convert.ToString(userDateTime.Hour, 2).PadLeft(hourPadding, '0'));
 Array.Copy(GetByteArray(Convert.ToInt64(code.ToString())), 0, result, 4, 2);
