@@ -27,7 +27,7 @@ namespace CommonDtmServices
                 if (ProtocolsManagerPort != null && !ProtocolsManagerPort.IsInTimeout() && IsOnline())
                 {
                     object[] result = ProtocolsManagerPort.ExecuteCommunicationService("UnlockDevice", null);
-                    if (result != null && result.Length >= 1 && (result[0] is bool))
+                    if (result != null && result.Length >= 1 && (result[0] is bool) && (bool)result[0])
                     {
                         if (CommandStatus != null)
                         {
