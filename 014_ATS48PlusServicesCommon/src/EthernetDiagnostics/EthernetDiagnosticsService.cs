@@ -129,9 +129,9 @@ namespace ATS48PlusServicesCommon.EthernetDiagnostics
                 // retried through ChangeFrom, but only when it parses as a ushort (0 to 65535).
                 if (parameter?.GetAttribute("Value") is IEnumerableAttribute)
                 {
-                    if (ushort.TryParse(paramValue, out _))
+                    if (ushort.TryParse(paramValue, out ushort rawValue))
                     {
-                        parameter?.GetAttribute("Value")?.ChangeFrom(this, paramValue, true);
+                        parameter?.GetAttribute("Value")?.ChangeFrom(this, rawValue, true);
                     }
                 }
             }

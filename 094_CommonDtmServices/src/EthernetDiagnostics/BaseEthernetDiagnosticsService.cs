@@ -131,7 +131,7 @@ namespace CommonDtmServices.EthernetDiagnostics
                 ushort assetNumber;
                 if ((parameter?.GetAttribute(ParameterConstants.Value) is IEnumerableAttribute) && ushort.TryParse(paramValue, out assetNumber) && parameter != null)
                 {
-                    parameter.GetAttribute(ParameterConstants.Value).ChangeFrom(this, paramValue, true);
+                    parameter.GetAttribute(ParameterConstants.Value).ChangeFrom(this, assetNumber, true);
                 }
             }
         }
