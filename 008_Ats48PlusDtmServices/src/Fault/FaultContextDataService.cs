@@ -156,14 +156,14 @@ namespace Ats48PlusDtmServices.Fault
                     {
                         foreach (var index in faultObjectIndex)
                         {
-                            // The counter advances only on a non-null value, so after a null value
-                            // the next slot index is paired with the same result again.
+                            // The counter advances for every slot, so a null value is skipped and
+                            // the next slot index is paired with the next result.
                             var objectValueBytes = readObjectResultMultipleResult[i].value;
                             if (objectValueBytes != null)
                             {
                                 UpdateFaultData(objectValueBytes, index);
-                                i += 1;
                             }
+                            i += 1;
                         }
 
                         // True once the pair was received, even when one or both values were null

@@ -151,10 +151,11 @@ namespace CommonDtmServices.Fault
                     dp0?.ChangeFrom(this, 0, true);
                     var faultBytes = new byte[60];
                     UpdateFaultData(faultBytes, "0");
+                    isStatus = true;
                 }
             }
-            // The HMIS branch always returns false, as do any other command values, so the overall
-            // status is false in those cases.
+            // Any other command values return false, so the overall status is false in those
+            // cases.
             return isStatus;
         }
 
@@ -175,8 +176,8 @@ namespace CommonDtmServices.Fault
                 {
                     var readObjectValues = protocolsResult[1] as ReadObjectResult[];
                     // This checks for at least two results but uses only as many as there are
-                    // suffixes; count moves on only when a value is non-null, so a null entry
-                    // makes the next suffix use the same entry again.
+                    // suffixes; count moves on for every suffix, so a null entry is skipped and the
+                    // next suffix uses the next entry.
                     if (readObjectValues != null && readObjectValues.Length >= 2)
                     {
                         foreach (string faultIndex in faultObjectIndex)
@@ -185,8 +186,8 @@ namespace CommonDtmServices.Fault
                             if (value != null)
                             {
                                 UpdateFaultData(value, faultIndex);
-                                count++;
                             }
+                            count++;
                         }
                         // Success is reported once the read returns at least two results, even if
                         // some values were null and skipped.
