@@ -292,8 +292,8 @@ namespace CommonDtmServices.ImportExport
 			IsCustomConf1Exists = _instance.ReadDeviceStateParamOffline(deviceBrick, "CusConf1Value");
 			IsCustomConf2Exists = _instance.ReadDeviceStateParamOffline(deviceBrick, "CusConf2Value");
 			IsCustomConf3Exists = _instance.ReadDeviceStateParamOffline(deviceBrick, "CusConf3Value");
-			// IsOemMode is only ever set here, never cleared, so once it has been set it stays
-			// true on later runs of the same instance.
+			// IsOemMode is cleared on every run and set here only when the current mode is OEM.
+			IsOemMode = false;
 			if (mode == FactorySettingsOptions.FactorySettingsMode.GenerateOemMode)
 			{
 				IsOemMode = true;
@@ -656,9 +656,10 @@ namespace CommonDtmServices.ImportExport
 				catch (System.Exception)
 				{
 					con = false;
+					return packagefilebytes;
 				}
-				// If Start threw, HasExited throws here in turn, because the process was never
-				// started.
+				// If Start threw, the method has already returned null, so the process has
+				// started here.
 				while (!process.HasExited)
 				{
 					process.WaitForExit(5);

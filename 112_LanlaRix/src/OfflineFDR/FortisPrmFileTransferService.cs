@@ -613,10 +613,11 @@ namespace LanlaRix.OfflineFDR
                             catch (Exception)
                             {
                                 isCompletionSuccess = false;
+                                return prmFileBody;
                             }
 
-                            // If Start threw, HasExited is expected to throw as well, because the
-                            // process never started.
+                            // If Start threw, the method has already returned null, so the process
+                            // has started here.
                             while (!process.HasExited)
                             {
                                 process.WaitForExit(5);

@@ -313,9 +313,10 @@ namespace BriraTix.ImportExport
             IsCustomConf1Exists = driveFunctionsUtility.ReadDeviceStateParamOffline(deviceBrick, "CusConf1Value");
             IsCustomConf2Exists = driveFunctionsUtility.ReadDeviceStateParamOffline(deviceBrick, "CusConf2Value");
             IsCustomConf3Exists = driveFunctionsUtility.ReadDeviceStateParamOffline(deviceBrick, "CusConf3Value");
+            // IsOemMode is cleared on every run and set here only when the current mode is OEM.
+            IsOemMode = false;
             if (mode == FactorySettingsOptions.FactorySettingsMode.OEM)
             {
-                // IsOemMode is only set to true here, never reset to false.
                 IsOemMode = true;
             }
 
