@@ -91,8 +91,8 @@ namespace  CommonDtmServices.ImportExport
             importedParameterList = new List<ImportData>();
             importedParametersIdList = new List<string>();
 
-            // Input without any '$' imports nothing, even when it holds a single valid record.
-            if (dtmData.Contains("$"))
+            // Records are separated by '$'; input without any '$' is read as a single record.
+            if (!string.IsNullOrEmpty(dtmData))
             {
                 foreach (var reqData in dtmData.Split('$'))
                 {
