@@ -243,8 +243,8 @@ namespace CommonDtmServices.Operate
                 UploadParameters();
                 ReadIoActiveLevelValues();
                 ReadDioRelayStatus(lstRelayStatusData);
-                // The analog pass reads the same object list as the digital pass, so every object
-                // is fetched twice per cycle.
+                // The two passes walk the same object list: the digital pass skips the analog
+                // entries, the analog pass the digital and DO/relay entries.
                 ReadAnalogIoStatus(lstRelayStatusData);
             }
             catch (Exception)
@@ -371,6 +371,10 @@ namespace CommonDtmServices.Operate
         {
             foreach (RelayIOStatusDataModel relayIOData in lstRelayStatusData)
             {
+                if (relayIOData.EnumerationCode == "CSA" || relayIOData.EnumerationCode == "PSA")
+                {
+                    continue;
+                }
                 object[] result = ExecuteCommunicationService(relayIOData.BitId, ReadObjectsActionId);
 
                 // Test results
@@ -399,6 +403,11 @@ namespace CommonDtmServices.Operate
             // This loops over the field, not the parameter; the two are the same list.
             foreach (RelayIOStatusDataModel relayIOData in lstRelayStatusData)
             {
+                if (relayIOData.EnumerationCode == "CSL" || relayIOData.EnumerationCode == "PSL" ||
+                    relayIOData.BitId.Equals(OidDoStatus) || relayIOData.BitId.Equals(OidRelayStatus))
+                {
+                    continue;
+                }
                 object[] result = ExecuteCommunicationService(relayIOData.BitId, ReadObjectsActionId);
                 // Test results
                 if ((result != null) && (result.Length >= 2) && (result[0] is bool) && ((bool)result[0]))
@@ -476,10 +485,10 @@ namespace CommonDtmServices.Operate
             sizeOfEachDIData += sizeOfIndex;
             for (int index = 0; index < sizeOfDioData; ++index)
             {
+                int recordStart = sizeOfEachDIData;
                 OperateIO aioParameterId = GetAssociatedParameterBasedOnLiType(dIOBytes[sizeOfEachDIData], typeOfLi);
-                // When the index has no mapped parameter, the offset is not moved past that
-                // record, so the following records are read from the wrong position. Parsing stays
-                // in step only when every index byte in the reply is mapped.
+                // When the index has no mapped parameter, the record is skipped by its layout at
+                // the end of the loop, so the following records stay in step.
                 if (aioParameterId != null && !string.IsNullOrEmpty(aioParameterId.ID))
                 {
                     IParameter dioParameter = deviceModel.GetConfiguration(RamConfigurationName).GetParameter(aioParameterId.ID);
@@ -548,6 +557,7 @@ namespace CommonDtmServices.Operate
                         sizeOfEachDIData += 1;
                     }
                 }
+                sizeOfEachDIData = recordStart + 2 + (2 * dIOBytes[recordStart + 1]) + 1;
             }
         }
 
@@ -903,9 +913,8 @@ namespace CommonDtmServices.Operate
         {
             short mbAddress = 0;
 
-            // GetParameter(paramId) is not checked for null. A missing parameter throws, and
-            // BeforeRun catches it and fails.
-            UInt16Attribute ioAttribute = deviceModel.GetConfiguration(RamConfigurationName)?.GetParameter(paramId).GetAttribute("mbAddress") as UInt16Attribute;
+            // A missing parameter gives an address of 0.
+            UInt16Attribute ioAttribute = deviceModel.GetConfiguration(RamConfigurationName)?.GetParameter(paramId)?.GetAttribute("mbAddress") as UInt16Attribute;
 
             if (ioAttribute != null)
             {
