@@ -124,13 +124,13 @@ namespace CommonDtmServices.SecurityPolicy
                     response = true;
                 }
 
-                // Any exception in the dialog or device steps leaves response at false, or at its
-                // value before the throw.
+                // Any exception in the dialog or device steps leaves response at false.
                 response = ApplySecurityResponse(isSecurityOn, response);
             }
             catch (Exception)
             {
                 //Exception do not have operation
+                response = false;
             }
             return response; //Response indicates the whether the security policy is set in device
         }
@@ -197,20 +197,25 @@ namespace CommonDtmServices.SecurityPolicy
 
             // The wait dialog stays open across the set call and all of the confirmation polling.
             ShowWaitDialog(true);
-
-            object[] result = deviceBrick?.ProtocolsManager?.ExecuteCommunicationService(SetSecurityProfile, securityPolicy);
-            if (result != null && result.Length > 0)
+            try
             {
-                if (result[0] is bool data)
+                object[] result = deviceBrick?.ProtocolsManager?.ExecuteCommunicationService(SetSecurityProfile, securityPolicy);
+                if (result != null && result.Length > 0)
                 {
-                    response = data;
+                    if (result[0] is bool data)
+                    {
+                        response = data;
+                    }
                 }
-            }
 
-            // The set result alone is not trusted. The profile counts as applied only once the
-            // device reports it.
-            response = UpdateSecurityPolicyToModel(response);
-            ShowWaitDialog(false);
+                // The set result alone is not trusted. The profile counts as applied only once the
+                // device reports it.
+                response = UpdateSecurityPolicyToModel(response);
+            }
+            finally
+            {
+                ShowWaitDialog(false);
+            }
             return response;
         }
         /// <summary>
