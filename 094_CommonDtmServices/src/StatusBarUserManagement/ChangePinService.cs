@@ -50,8 +50,8 @@ namespace CommonDtmServices.StatusBarUserManagement
                 // The same array is shown again on every pass, so an ErrorDescription set below
                 // appears in the next dialog.
                 var inputArguments = new object[] { isComplexPattern, pinManagementData };
-                // Keeps reopening the dialog until success or until the dialog reports None with a
-                // bool, which ends it early.
+                // Keeps reopening the dialog until success, until the dialog reports None with a
+                // bool, which ends it early, or until no dialog result is returned.
                 while (!passwordChangeSuccessful)
                 {
 					//Display the complex dialog box for changing the PIN.
@@ -141,6 +141,10 @@ namespace CommonDtmServices.StatusBarUserManagement
                                     break;
                             }
                         }
+                    }
+                    else
+                    {
+                        break;
                     }
                 }
             }
