@@ -58,12 +58,13 @@ namespace CommonDtmServices.StatusBarUserManagement
                 // The same array is reused on each pass, so the error text set on
                 // pinManagementData reaches the next dialog.
                 var inputArguments = new object[] { isComplexPattern, pinManagementData };
-                // Repeats until the PIN is set, the dialog ends early with None and a bool, or it
-                // returns int 0.
+                // Repeats until the PIN is set, the dialog ends early with None and a bool, it
+                // returns int 0, or no dialog result is returned.
                 while (!passwordSetSuccessful)
                 {
                     //Display the complex dialog box for setting the PIN.
                     var returnArguments = SystemDevice.FunctionManager?.DisplayComplexDialogBoxNoBorder("SetPinDialog", inputArguments);
+                    if (returnArguments == null) break;
 
                     // Validate the PinManagementData from the result of the DialogBox
                     if (returnArguments != null)
