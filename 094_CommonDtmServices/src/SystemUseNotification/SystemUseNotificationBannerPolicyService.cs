@@ -127,7 +127,7 @@ namespace CommonDtmServices.SystemUseNotification
                 var returnedArguments = kernel?.ServicesManager?.ExecuteInternalService(SecureConnectManagerServiceId, new object[] { GetContentOfHeaderForBannerPolicyId });
                 // Header success needs the first element to equal OK; the content string is then
                 // read from index 1.
-                if (returnedArguments != null && returnedArguments.Length >= 1 && returnedArguments[0].Equals(E_SECURITY_CODE.MODBUS_CODE_OK))
+                if (returnedArguments != null && returnedArguments.Length >= 1 && E_SECURITY_CODE.MODBUS_CODE_OK.Equals(returnedArguments[0]))
                     {
                     serviceDataModel.BannerPolicyHeaderContent = returnedArguments[1] as string;
                     serviceDataModel.HeaderAPIResponse = E_SECURITY_CODE.MODBUS_CODE_OK.ToString();
@@ -167,9 +167,11 @@ namespace CommonDtmServices.SystemUseNotification
                 {
                     //Failing case
                     serviceDataModel.BannerPolicyHeaderContent = string.Empty;
-                    // Also reached with a null or empty reply, where indexing throws; the outer
-                    // catch then returns null.
-                    var securityCodeHeader = (E_SECURITY_CODE)returnedArguments[0];
+                    // Also reached with a null or empty reply or a non-code first element, which
+                    // are reported as a send error.
+                    var securityCodeHeader = returnedArguments != null && returnedArguments.Length != 0 && returnedArguments[0] is E_SECURITY_CODE
+                        ? (E_SECURITY_CODE)returnedArguments[0]
+                        : E_SECURITY_CODE.MODBUS_CODE_DRIVE_SEND_ERROR;
                     switch (securityCodeHeader)
                     {
                         case E_SECURITY_CODE.MODBUS_CODE_INVALID_REPLY:
