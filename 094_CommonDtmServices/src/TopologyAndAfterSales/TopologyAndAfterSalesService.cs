@@ -94,7 +94,10 @@ namespace CommonDtmServices.TopologyAndAfterSales
         private void GetGlobalCurrentStatus(CommonDtmShared.PortsAndServices.Models.ProductConfiguration.Global globalDetails)
         {
             //Fetch Channel ID from ModelID
-            var channelUid = AllChannelDetailsList.Find(channel => channel.ModelId.Equals(globalDetails.ModelId)).ChannelUid;
+            var matchingChannel = AllChannelDetailsList.Find(channel => channel.ModelId.Equals(globalDetails.ModelId));
+            if (matchingChannel == null)
+                return;
+            var channelUid = matchingChannel.ChannelUid;
             // The channel uid picked from the model id selects which device channel the service
             // list is fetched from.
             var returnedArguments = kernel.ServicesManager.ExecuteInternalService(SubServiceId, new object[] { "GetAllServices" ,channelUid});
