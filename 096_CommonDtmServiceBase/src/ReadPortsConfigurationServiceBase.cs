@@ -58,6 +58,11 @@ namespace CommonDtmServiceBase
                         masterConfigurationFileName = arguments[0] as string;
                         masterConfigurationFilePath = arguments[1] as string;
                     }
+                    else
+                    {
+                        masterConfigurationFileName = "ProductCfg.xml";
+                        masterConfigurationFilePath = "Proc:/Drive/Desc/ProductCfg.xml";
+                    }
                     object[] rootFileResults = ReadRootFileConfiguration();
                     if (rootFileResults != null && rootFileResults.Length > 0)
                     {
