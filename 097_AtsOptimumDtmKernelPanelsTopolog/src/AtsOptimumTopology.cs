@@ -157,6 +157,7 @@ namespace AtsOptimumDtmKernelPanels.TopologyPanel
 				else
 				{
 					this.referenceListBox.SelectedItem = null;
+					this._chosenReference = string.Empty;
 				}
 
 				this.CheckForSingleReference(this._currentTopologyObj);
@@ -338,8 +339,8 @@ namespace AtsOptimumDtmKernelPanels.TopologyPanel
 
 		private void comboBoxfwVersion_SelectionChangeCommitted(object sender, EventArgs e)
 		{
-			// Read from Text rather than SelectedItem, so the rule receives the shown string.
-			var selectedValue = this.comboBoxfwVersion.Text;
+			// Read from SelectedItem rather than Text, which still holds the previous item here.
+			var selectedValue = this.comboBoxfwVersion.SelectedItem?.ToString();
 
 			if (this._atsOptimumsTopologyHmiPresenter != null && !this._uiUpdateInProgress)
 			{

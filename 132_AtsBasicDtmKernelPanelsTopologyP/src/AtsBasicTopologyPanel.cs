@@ -306,9 +306,9 @@ namespace AtsBasicDtmKernelPanels.TopologyPanel
 		/// <param name="e"></param>
 		private void comboBoxfwVersion_SelectionChangeCommitted(object sender, EventArgs e)
 		{
-			// The text is read before the guard, but it is only used when the presenter exists and
-			// no UI update is running.
-			string selectedFirmwareValue = comboBoxfwVersion.Text;
+			// The selected item is read before the guard, but it is only used when the presenter
+			// exists and no UI update is running. Text would still hold the previous item here.
+			string selectedFirmwareValue = comboBoxfwVersion.SelectedItem?.ToString();
 			if (_ats430TopologyHmiPresenter != null && !_uiUpdateInProgress)
 			{
 				_ats430TopologyHmiPresenter.ExecuteRuleContext("FirmwareVersionRuleContext", selectedFirmwareValue);
@@ -486,13 +486,14 @@ namespace AtsBasicDtmKernelPanels.TopologyPanel
 				{
 					referenceListBox.SelectedItem = _currentTopologyObj?.CurrentReference;
 					txtBox_Search.Text = _currentTopologyObj?.CurrentReference;
-					// The search text and the chosen reference are only overwritten when the model
-					// has a current reference. Otherwise any earlier values stay as they were.
+					// The search text is only overwritten when the model has a current reference.
+					// Otherwise it stays as it was, and the chosen reference is cleared.
 					_chosenReference = _currentTopologyObj?.CurrentReference;
 				}
 				else
 				{
 					referenceListBox.SelectedItem = null;
+					_chosenReference = string.Empty;
 				}
 
 				// deciding to populate 'Topology' button or not

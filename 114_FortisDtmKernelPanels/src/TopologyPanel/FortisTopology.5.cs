@@ -851,8 +851,9 @@ namespace FortisDtmKernelPanels.TopologyPanel
         private void cmbBoxVersion_SelectionChangeCommitted(object sender, EventArgs e)
         {
             // The version text is saved in Tag so that SelectLatestFermwareVersion can keep it
-            // after the reference changes.
-            cmbBoxVersion.Tag = cmbBoxVersion.Text;
+            // after the reference changes. It is the selected item's: Text still holds the
+            // previous item here.
+            cmbBoxVersion.Tag = cmbBoxVersion.GetItemText(cmbBoxVersion.SelectedItem);
             string[] powerSelected = CheckForSelectionOfPower();
             string[] voltageSelected = CheckForSelectionOfVoltage();
             string familySelected = CheckForSelectionOfFamily();
@@ -868,7 +869,7 @@ namespace FortisDtmKernelPanels.TopologyPanel
 
             // Shadow references take part in the filtering only when one is already involved.
             bool isShadowAllowed = IsLastSelectedShadowReference() || IsReferenceListContainsShadowReference();
-            List<ReferenceInfo> filteredList = referenceFilterUtility.SetReferencesBasedOnFirmware(familySelected, cmbBoxVersion.Text,
+            List<ReferenceInfo> filteredList = referenceFilterUtility.SetReferencesBasedOnFirmware(familySelected, (string)cmbBoxVersion.Tag,
                 voltageSelected[0], voltageSelected[1], powerSelected[0], powerSelected[1], currentSelected, ipSelected, isShadowAllowed);
 
             if (filteredList != null)
