@@ -252,9 +252,8 @@ namespace AtsOptimumDtmKernelPanels.TopologyPanel
         /// </summary>
         public bool IsCommunicationProtocolExists()
         {
-            // Unlike the other requests, no catch here: a failed or unanswered request returns
-            // null, and unboxing null to bool throws NullReferenceException to the caller.
-            return (bool)SendGetInfoRequest("IsCommunicationProtocolExists");
+            // A failed or unanswered request returns null, which is reported as false.
+            return SendGetInfoRequest("IsCommunicationProtocolExists") as bool? ?? false;
         }
 
         /// <summary>
@@ -262,9 +261,8 @@ namespace AtsOptimumDtmKernelPanels.TopologyPanel
         /// </summary>
         public bool GetControlParameterStatus()
         {
-            // Same as above: a null result from SendGetInfoRequest throws here instead of
-            // returning false.
-            return (bool)SendGetInfoRequest("GetControlParameterStatus");
+            // Same as above: a null result from SendGetInfoRequest is reported as false.
+            return SendGetInfoRequest("GetControlParameterStatus") as bool? ?? false;
         }
         #endregion
     }
