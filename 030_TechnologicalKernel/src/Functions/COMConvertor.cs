@@ -132,11 +132,7 @@ namespace TechnologicalKernel.Functions
             {
                 callbackSendCompleteIsNeeded = true;
                 asyncState = System.Guid.NewGuid().ToString("D");
-                // The key is added only if absent.
-                if (!this.noCOMcallBackDico.ContainsKey((string)asyncState))
-                {
-                    this.noCOMcallBackDico.Add((string)asyncState, callbackSendComplete);
-                }
+                this.noCOMcallBackDico.Add((string)asyncState, callbackSendComplete);
 
             }
 

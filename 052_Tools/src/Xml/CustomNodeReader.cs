@@ -137,12 +137,6 @@ namespace Tools.Xml
                 if (this.NodeType == XmlNodeType.Element)
                 {
                     ReaderData readerData = this.FindMatchingRegisteredReader();
-                    if (readerData == null)
-                    {
-                        this.ProvidedXmlReader.Skip();
-                        readMore = !this.ProvidedXmlReader.EOF;
-                        continue;
-                    }
                     if (readerData != null)
                     {
                         // ReadSubtree limits the child reader to this element, so the child cannot
@@ -177,6 +171,12 @@ namespace Tools.Xml
                             }
                             childXmlReader.Close();
                         }
+                    }
+                    else
+                    {
+                        this.ProvidedXmlReader.Skip();
+                        readMore = !this.ProvidedXmlReader.EOF;
+                        continue;
                     }
                 }
                 // After the subtree is closed, this Read moves past the child's end. Non-element

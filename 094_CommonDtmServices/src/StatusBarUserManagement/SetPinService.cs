@@ -64,7 +64,6 @@ namespace CommonDtmServices.StatusBarUserManagement
                 {
                     //Display the complex dialog box for setting the PIN.
                     var returnArguments = SystemDevice.FunctionManager?.DisplayComplexDialogBoxNoBorder("SetPinDialog", inputArguments);
-                    if (returnArguments == null) break;
 
                     // Validate the PinManagementData from the result of the DialogBox
                     if (returnArguments != null)
@@ -152,6 +151,10 @@ namespace CommonDtmServices.StatusBarUserManagement
                                     break;
                             }
                         }
+                    }
+                    else
+                    {
+                        break;
                     }
                 }
             }
