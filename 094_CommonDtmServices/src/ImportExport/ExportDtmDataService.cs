@@ -292,12 +292,7 @@ namespace CommonDtmServices.ImportExport
 			IsCustomConf1Exists = _instance.ReadDeviceStateParamOffline(deviceBrick, "CusConf1Value");
 			IsCustomConf2Exists = _instance.ReadDeviceStateParamOffline(deviceBrick, "CusConf2Value");
 			IsCustomConf3Exists = _instance.ReadDeviceStateParamOffline(deviceBrick, "CusConf3Value");
-			// IsOemMode is cleared on every run and set here only when the current mode is OEM.
-			IsOemMode = false;
-			if (mode == FactorySettingsOptions.FactorySettingsMode.GenerateOemMode)
-			{
-				IsOemMode = true;
-			}
+			IsOemMode = mode == FactorySettingsOptions.FactorySettingsMode.GenerateOemMode;
 			//Adds the file path and its contents into the dictionary.
 			if (dictionaryOfFileNamesAndTheirVersion != null)
 			{

@@ -313,12 +313,7 @@ namespace BriraTix.ImportExport
             IsCustomConf1Exists = driveFunctionsUtility.ReadDeviceStateParamOffline(deviceBrick, "CusConf1Value");
             IsCustomConf2Exists = driveFunctionsUtility.ReadDeviceStateParamOffline(deviceBrick, "CusConf2Value");
             IsCustomConf3Exists = driveFunctionsUtility.ReadDeviceStateParamOffline(deviceBrick, "CusConf3Value");
-            // IsOemMode is cleared on every run and set here only when the current mode is OEM.
-            IsOemMode = false;
-            if (mode == FactorySettingsOptions.FactorySettingsMode.OEM)
-            {
-                IsOemMode = true;
-            }
+            IsOemMode = mode == FactorySettingsOptions.FactorySettingsMode.OEM;
 
             // use GetFileContent function to get data for each file from the Kernel, and take it into the dictionary to be serialized in a stream.
             if (dictionaryOfFileNamesAndTheirVersion != null)
