@@ -64,16 +64,9 @@ namespace Ats48PlusDtmServices.ImportExport
         /// </summary>
         protected override void EncodeTheDataToDownload()
         {
-            try
-            {
-                // A null result from the handler leaves the field null rather than empty; any
-                // exception is passed on to the caller.
-                dictionaryOfFileNameAndData = ConfigurationData.EncodeTheDataToDownload()?.ToDictionary(keyValuePair => keyValuePair.Key, x => x.Value);
-            }
-            catch (Exception)
-            {
-                throw;
-            }
+            // A null result from the handler leaves the field null rather than empty; any
+            // exception is passed on to the caller.
+            dictionaryOfFileNameAndData = ConfigurationData.EncodeTheDataToDownload()?.ToDictionary(keyValuePair => keyValuePair.Key, x => x.Value);
         }
     }
 }

@@ -36,21 +36,13 @@ namespace AtsOptimumDtmServices.ImportExport
 
         protected override void EncodeTheDataToDownload()
         {
-            try
+            if (ConfigurationData != null)
             {
-                if (ConfigurationData != null)
-                {
-                    ConfigurationData.EncodeTheDataToDownload();
-                    // A copy is taken so the base export works on its own dictionary; a null
-                    // source leaves it null.
-                    dictionaryOfFileNameAndData = ConfigurationData.DictionaryOfFileNameAndData?
-                        .ToDictionary(keyValuePair => keyValuePair.Key, x => x.Value);
-                }
-
-            }
-            catch (Exception)
-            {
-                throw;
+                ConfigurationData.EncodeTheDataToDownload();
+                // A copy is taken so the base export works on its own dictionary; a null
+                // source leaves it null.
+                dictionaryOfFileNameAndData = ConfigurationData.DictionaryOfFileNameAndData?
+                    .ToDictionary(keyValuePair => keyValuePair.Key, x => x.Value);
             }
 
         }

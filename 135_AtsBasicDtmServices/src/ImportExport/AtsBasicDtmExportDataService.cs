@@ -56,15 +56,8 @@ namespace AtsBasicDtmServices.ImportExport
         /// </summary>
         protected override void EncodeTheDataToDownload()
         {
-            try
-            {
-                dictionaryOfFileNameAndData =
-                    ConfigurationData.EncodeTheDataToDownload()?.ToDictionary(keyValuePair => keyValuePair.Key, x => x.Value);
-            }
-            catch
-            {
-                throw;
-            }
+            dictionaryOfFileNameAndData =
+                ConfigurationData.EncodeTheDataToDownload()?.ToDictionary(keyValuePair => keyValuePair.Key, x => x.Value);
         }
 
         #endregion
