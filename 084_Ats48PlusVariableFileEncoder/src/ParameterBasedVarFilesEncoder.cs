@@ -258,9 +258,7 @@ namespace Ats48PlusVariableFileEncoder
 					object retValue = null;
 					var currentDataType = attribute.DataType;
 					// Register attributes wrap an inner attribute. The loop unwraps it when the
-					// outer type is not one of the integer types. Decoding is chosen from the type
-					// read before the loop, and the final value is applied to the unwrapped
-					// attribute.
+					// outer type is not one of the integer types, and decodes by the inner type.
 					while (true)
 					{
 					if (currentDataType is DataTypes.UInt16Type || currentDataType is EnumType<ushort> || currentDataType is MixedType<ushort> || currentDataType is DataTypes.RegisterDataTypeTemplate<ushort>)
@@ -282,6 +280,7 @@ namespace Ats48PlusVariableFileEncoder
 					else if (attribute is RegisterBaseAttribute)
 					{
 						attribute = ((RegisterBaseAttribute)attribute).Value;
+						currentDataType = attribute.DataType;
 						continue;
 					}
 					else
@@ -329,7 +328,7 @@ namespace Ats48PlusVariableFileEncoder
 
 		public byte[] GetByteArray(IFileContent fileToEncode)
 		{
-			var byteArray = fileToEncode.GetContent()[0].GetAttribute().AsBytes();
+			var byteArray = GetBytes(fileToEncode.GetContent()[2].GetAttribute().AsString());
 
 			// Falls back to a zeroed image when stored content does not match FileSize.
 			if (_fileSize != byteArray.Length)

@@ -246,6 +246,8 @@ namespace AtsOptimumVariableFileEncoder
                     else if (attribute is RegisterBaseAttribute)
                     {
                         attribute = ((RegisterBaseAttribute)attribute).Value;
+                        UpdateBytesOfAttribute(attribute, valueBytes, confName, currentUsecase);
+                        return;
                     }
                     else
                     {
@@ -315,9 +317,9 @@ namespace AtsOptimumVariableFileEncoder
             byte[] byteArray = null;
             try
             {
-                if (fileContentElements != null && fileContentElements.Count >= 0)
+                if (fileContentElements != null && fileContentElements.Count >= 3)
                 {
-                    byteArray = fileContentElements[0].GetAttribute().AsBytes();
+                    byteArray = GetBytes(fileContentElements[2].GetAttribute().AsString());
                     // As in GetEncodedData, an image whose length is not FileSize is replaced by
                     // zeros.
                     if (_fileSize != byteArray.Length)

@@ -436,12 +436,12 @@ namespace AtsBasicVariableFileEncoder
 
             try
             {
-                // Note: first element is file size
-                if (content != null && content.Count >= 0)
+                // Note: first element is file size; element 2 holds the file image
+                if (content != null && content.Count >= 3)
                 {
-                    dataBytes = content[0].GetAttribute().AsBytes();
+                    dataBytes = GetBytes(content[2].GetAttribute().AsString());
 
-                    // Element 0 is only kept when its byte length equals FileSize; otherwise a
+                    // The image is only kept when its byte length equals FileSize; otherwise a
                     // zeroed buffer of FileSize bytes is returned.
                     if (_fileSize != dataBytes.Length)
                         dataBytes = new byte[(ushort)_fileSize];
