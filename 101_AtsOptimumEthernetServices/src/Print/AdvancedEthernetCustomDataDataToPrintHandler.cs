@@ -480,11 +480,11 @@ namespace AtsOptimumEthernetServices.Print
             var nameTranslated = Resources.Ratesetting;
             // RDS1 and RDS2 are written under the same element name and label. Only their order
             // tells the two rate rows apart.
-            var attribute = GenericInformationAdvancedConfiguration.GetParameter("RDS1").GetAttribute("Value").AsDisplayedValue();
+            var attribute = GenericInformationAdvancedConfiguration?.GetParameter("RDS1")?.GetAttribute("Value").AsDisplayedValue();
 
             WriteParameter(xmlWriter, parameterName, nameTranslated, attribute);
 
-            attribute = GenericInformationAdvancedConfiguration.GetParameter("RDS2").GetAttribute("Value").AsDisplayedValue();
+            attribute = GenericInformationAdvancedConfiguration?.GetParameter("RDS2")?.GetAttribute("Value").AsDisplayedValue();
 
             WriteParameter(xmlWriter, parameterName, nameTranslated, attribute);
         }
@@ -496,7 +496,7 @@ namespace AtsOptimumEthernetServices.Print
         private void WriteStormProtectionSwapWordData(XmlTextWriter xmlWriter)
         {
             // Storm Protection
-            var stormProtection = GenericInformationAdvancedConfiguration.GetParameter("StormProtection").GetAttribute("Value").AsDisplayedValue();
+            var stormProtection = GenericInformationAdvancedConfiguration?.GetParameter("StormProtection")?.GetAttribute("Value").AsDisplayedValue();
             WriteParameter(xmlWriter, "StormProtection", Resources.Print_Storm_Protection, stormProtection);
 
             // Swap Word
@@ -604,10 +604,9 @@ namespace AtsOptimumEthernetServices.Print
                 parameterName = RstpConfiguration.GetParameter(port2SelectTag)?.GetAttribute("Value")
                .AsDisplayedValue();
                 WriteParameter(xmlWriter, port2SelectTag, "Port 2 select", parameterName);
+                WriteGroupTableEnd(xmlWriter);
             }
-            // When the RSTP configuration is present, these close the Ports table and then the
-            // RSTP table.
-            WriteGroupTableEnd(xmlWriter);
+            // The Ports table is closed inside the block above; this closes the RSTP table.
             WriteGroupTableEnd(xmlWriter);
         }
         private void WriteAdvanceFdrInformation(XmlTextWriter xmlWriter)
