@@ -142,8 +142,8 @@ namespace AtsOptimumEthernetServices.Print
             {
                 IGroup generalGroup = DeviceModel.GetGroup("EthernetParameterBasicGroup");
                 WriteGroupTable(xmlWriter, AtsOptimumEthernetServices.Properties.Resources.GenericEthernetSettings, 0);
-                // Two tables are opened here but only one end is written below, so the address
-                // table stays open around the whole generic section.
+                // Two tables are opened here and both are closed at the end of the generic
+                // section.
                 WriteGroupTable(xmlWriter, AtsOptimumEthernetServices.Properties.Resources.IPAddress, 1);
 
                 //Device name
@@ -196,6 +196,7 @@ namespace AtsOptimumEthernetServices.Print
                 value = RamConfiguration.GetParameter("TWOE").GetAttribute("Value").AsDisplayedValue();
                 WriteParameter(xmlWriter, "Swapwordorder", AtsOptimumEthernetServices.Properties.Resources.Swapwordorder, value);
 
+                WriteGroupTableEnd(xmlWriter);
                 WriteGroupTableEnd(xmlWriter);
             }
         }
