@@ -119,7 +119,7 @@ namespace AtsOptimumSecurityServices.Upload
             }
             catch (Exception)
             {
-                // ignored
+                returnValue[0] = false;
             }
 
             return returnValue;

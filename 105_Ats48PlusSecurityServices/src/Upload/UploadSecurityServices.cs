@@ -42,7 +42,7 @@ namespace Ats48PlusSecurityServices.Upload
             _isWatchDogService =
                 arguments.Length >= 2 &&
                 arguments[1] is bool;
-            // Any exception still reports true, so callers cannot tell a failed read from a
+            // Any exception reports false, so callers can tell a failed read from a
             // successful sync.
             try
             {
@@ -81,6 +81,7 @@ namespace Ats48PlusSecurityServices.Upload
             }
             catch (Exception)
             {
+                result = false;
                 return new object[] { result };
             }
             return new object[] { result };

@@ -92,7 +92,7 @@ namespace AtsBasicSecurityServices.Upload
             // Watchdog mode is chosen only by the presence of a bool in the second argument, not
             // by its value. Passing false still selects watchdog mode.
             _isWatchDogService = (arguments.Length >= 2) && (arguments[1] is bool);
-            // The result is always true, even when the argument list is missing or the loop
+            // The result is true when the argument list is missing, and false when the loop
             // throws.
             object[] results = {true};
 
@@ -125,7 +125,7 @@ namespace AtsBasicSecurityServices.Upload
             }
             catch
             {
-                // ignored
+                results[0] = false;
             }
 
             return results;
