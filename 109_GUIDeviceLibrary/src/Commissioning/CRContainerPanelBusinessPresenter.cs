@@ -273,8 +273,8 @@ namespace GUIDeviceLibrary.Commissioning
                 {
                     WizardPageGroup pageSubGroup = new WizardPageGroup()
                     {
-                        SubHeaderId = subGroup.Id,
-                        SubHeaderName = subGroup.GetAttribute("GroupName").AsString()
+                        SubHeaderId = subgroups.Id,
+                        SubHeaderName = subgroups.GetAttribute("GroupName").AsString()
                     };
                     wizardPageGroup.Add(pageSubGroup);
 
