@@ -86,10 +86,9 @@ namespace GUIDeviceLibrary.MyDevice
                 arguments[0] = 1;
             }
 
-            // systemDevice is dereferenced here without a null check, so an initialization where
-            // the device element cannot be found fails at this line, before the id and kernel
-            // checks further down run.
-            var parameterManager = this.systemDevice.ParametersManager;
+            // When the device element cannot be found, the drive identification fields stay null
+            // and the id and kernel checks further down still run.
+            var parameterManager = this.systemDevice?.ParametersManager;
             _driveIdentification = parameterManager?.GetElement("MDL#Topology|CFG#System_Current|CFG#Drive_Current|PRM#Drive_Identification") as IParameter;
             _driveDisplayReference = _driveIdentification?.GetAttribute("Drive_Displayed Reference");
 
