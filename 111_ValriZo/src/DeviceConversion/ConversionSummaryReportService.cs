@@ -538,8 +538,13 @@ namespace ValriZo.DeviceConversion
             string targetValue)
         {
             // A failure is added once per parameter code, so checking the same parameter again in
-            // a later pass does not duplicate it. The lookup requires the configuration to already
-            // have a failure list.
+            // a later pass does not duplicate it. The configuration's failure list is created when
+            // it does not exist yet.
+            if (!_failedConversionData.ContainsKey(confName))
+            {
+                _failedConversionData[confName] = new List<FailedConversionData>();
+            }
+
             if (_failedConversionData[confName].FirstOrDefault(x => x.ParameterCode == parameter.Id) == null)
             {
                 _failedConversionData[confName].Add(new FailedConversionData()
