@@ -135,8 +135,10 @@ namespace ValriZo.DeviceConversion.DeviceModelConversion
                     }
                 }
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                System.Diagnostics.Trace.TraceError(ex.ToString());
+                ParametersManagerPort?.EnableConsistency();
             }
             return finalResult;
         }
