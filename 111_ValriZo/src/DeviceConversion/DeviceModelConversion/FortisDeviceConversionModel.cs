@@ -89,8 +89,11 @@ namespace ValriZo.DeviceConversion.DeviceModelConversion
                                 && Atv71ParametersManager.GetParameterNumberOfDecimal(sourceParameter.Id) != ParametersManagerPort.GetParameterNumberOfDecimal(sourceParameter.Id))
                         {
                             // Scaling the parameter according to the hmi decimals difference between the source and target value
-                            sourceDecimal = ParametersManagerPort.GetParameterNumberOfDecimal(targetParameter.Id) - Atv71ParametersManager.GetParameterNumberOfDecimal(targetParameter.Id);
-                            ConvertedParameter(sourceParameter, attributeName, displayedMinValueTarget, displayedMaxValueTarget1, displayedSource, sourceDecimal);
+                            if (ParametersManagerPort.GetParameterNumberOfDecimal(targetParameter.Id) > Atv71ParametersManager.GetParameterNumberOfDecimal(targetParameter.Id))
+                            {
+                                sourceDecimal = ParametersManagerPort.GetParameterNumberOfDecimal(targetParameter.Id) - Atv71ParametersManager.GetParameterNumberOfDecimal(targetParameter.Id);
+                                ConvertedParameter(sourceParameter, attributeName, displayedMinValueTarget, displayedMaxValueTarget1, displayedSource, sourceDecimal);
+                            }
                         }
                     }
                     else if (!string.IsNullOrEmpty(displayedMaxValueTarget1) && !string.IsNullOrEmpty(displayedMinValueTarget))
