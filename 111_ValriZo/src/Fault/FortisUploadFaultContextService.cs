@@ -71,7 +71,7 @@ namespace ValriZo.Fault
                 var args = new FileTransferArgs();
                 args.FileOpenMode = "r";
                 args.FilePath = "User:/Drive/Log/FaultHistory.csv";
-                args.OperationAborted = true;
+                args.OperationAborted = false;
                 
                 var result = _protocolsManager.ExecuteCommunicationService("UploadFile", args);
                 // result[1] and result[2] are read without a length check once the first element
