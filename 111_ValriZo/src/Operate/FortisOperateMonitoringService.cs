@@ -320,8 +320,11 @@ namespace ValriZo.Operate
         {
             lock (mutex)
             {
-                updateGroup.ClearAllParams();
-                updateGroup.Disconnect();
+                if (updateGroup != null)
+                {
+                    updateGroup.ClearAllParams();
+                    updateGroup.Disconnect();
+                }
             }
 
             operateIOMapping.Clear();
@@ -497,6 +500,7 @@ namespace ValriZo.Operate
 
             for (int paramIterator = 0; paramIterator < numOfParams; paramIterator++)
             {
+                int entryEnd = readIndex + 3 + dIOBytes[readIndex + 1] * 2;
                 operateIO = GetAssociatedParameterBasedOnLiType(dIOBytes[readIndex], typeOfLi);
 
                 if (operateIO != null && operateIO.ID != null && operateIO.ID.Length > 0)
@@ -567,6 +571,7 @@ namespace ValriZo.Operate
                         readIndex += 1;      
                     }
                 }
+                readIndex = entryEnd;
             }
             #endregion
         }
@@ -713,6 +718,7 @@ namespace ValriZo.Operate
 
             for (int paramIterator = 0; paramIterator < numOfParams; paramIterator++)
             {
+                int entryEnd = readIndex + 3 + dIOBytes[readIndex + 1] * 2;
                 operateIO = GetAssociatedParameterBasedOnLiType(dIOBytes[readIndex], typeOfLi);
 
                 if (operateIO != null && operateIO.ID != null && operateIO.ID.Length > 0)
@@ -772,6 +778,7 @@ namespace ValriZo.Operate
                         readIndex += 1;
                     }
                 }
+                readIndex = entryEnd;
             }
             #endregion
         }
