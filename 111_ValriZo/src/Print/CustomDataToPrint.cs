@@ -502,7 +502,7 @@ namespace ValriZo.Print
             // the Drive I/O Profile group and the EtherNet/IP group.
             this.WriteGroupTable(xmlWriter, Resources.Print_Drive_I_O_Profile, 1);
             // The list is built once and then cached in a field. If the IO scan group is missing,
-            // this returns null, and the ContainsKey call below throws.
+            // this returns null, and the channel lookups below do not use it.
             if (this.ioParameterList == null)
             {
                 this.ioParameterList = this.GetIoPrameterList();
@@ -518,7 +518,7 @@ namespace ValriZo.Print
                 groupName = string.Empty;
                 var paramId = "P" + paramIndex.ToString("000");
                 // The value stored in each channel parameter is a Modbus address. If it is null,
-                // ContainsKey throws ArgumentNullException.
+                // the channel is left out.
                 var logicalAddress = this.m_RamConfiguration?.GetParameter(paramId)?.GetAttribute("Value")?.AsString();
                 ushort uintValue = 0;
                 var isValidUint = ushort.TryParse(logicalAddress, out uintValue);
@@ -527,7 +527,7 @@ namespace ValriZo.Print
                 // other nonzero address is looked up across the whole RAM configuration. An
                 // address of 0 or one that cannot be parsed is treated as unassigned and the
                 // channel is left out.
-                if (this.ioParameterList.ContainsKey(logicalAddress))
+                if (logicalAddress != null && this.ioParameterList != null && this.ioParameterList.ContainsKey(logicalAddress))
                 {
                     groupName = string.Format(
                         "{0} : {1} : {2}",
@@ -565,7 +565,7 @@ namespace ValriZo.Print
                 ushort uintValue = 0;
                 var isValidUint = ushort.TryParse(logicalAddress, out uintValue);
 
-                if (this.ioParameterList.ContainsKey(logicalAddress))
+                if (logicalAddress != null && this.ioParameterList != null && this.ioParameterList.ContainsKey(logicalAddress))
                 {
                     groupName = string.Format(
                         "{0} : {1} : {2}",
@@ -628,7 +628,7 @@ namespace ValriZo.Print
                 ushort uintValue = 0;
                 var isValidUint = ushort.TryParse(logicalAddress, out uintValue);
 
-                if (this.ioParameterList.ContainsKey(logicalAddress))
+                if (logicalAddress != null && this.ioParameterList != null && this.ioParameterList.ContainsKey(logicalAddress))
                 {
                     groupName = string.Format(
                         "{0} : {1} : {2}",
@@ -667,7 +667,7 @@ namespace ValriZo.Print
                 ushort uintValue = 0;
                 var isValidUint = ushort.TryParse(logicalAddress, out uintValue);
 
-                if (this.ioParameterList.ContainsKey(logicalAddress))
+                if (logicalAddress != null && this.ioParameterList != null && this.ioParameterList.ContainsKey(logicalAddress))
                 {
                     groupName = string.Format(
                         "{0} : {1} : {2}",
