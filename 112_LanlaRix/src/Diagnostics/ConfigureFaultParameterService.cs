@@ -66,6 +66,7 @@ namespace LanlaRix.Diagnostics
         {
             if (_deviceModel != null)
             {
+                _allParameters.Clear();
                 IGroup configureParamGroup = _deviceModel.GetGroup(FullMenuParamGroup);
                 string groupName = string.Empty;
                 if (configureParamGroup != null)
@@ -106,8 +107,8 @@ namespace LanlaRix.Diagnostics
                                 }
                             }
                         }
-                        // _allParameters is never cleared, so every execution appends the full
-                        // menu again.
+                        // _allParameters is cleared at the start, so each execution lists the full
+                        // menu once.
                         _allParameters.Add(expandableNode);
                     }
                 }
