@@ -38,9 +38,8 @@ namespace LanlaRix.src.MultiConfiguration
                         });
                     }
                     IAttribute driveO2CTAttribute = driveIdenParam.GetAttribute("Drive_O2CT");
-                    // This checks slot 2 with the same code and names, so if both slots hold 133,
-                    // DO11 and DO12 appear twice.
-                    if (driveO2CTAttribute != null && driveO2CTAttribute.AsString().Equals("133"))
+                    // Option code 133 in slot 2 adds the same DO11 and DO12, unless slot 1 already did.
+                    if (driveO2CTAttribute != null && driveO2CTAttribute.AsString().Equals("133") && !relayList.Contains("DO11"))
                     {
                         relayList.AddRange(new List<string>
                         {
