@@ -50,15 +50,15 @@ namespace LanlaRix.QrCode
                     _timeDelayGroupParameters = this.UpdateParameterGroup(TimeDelayGroup);
                     if (_timeDelayGroupParameters != null) _isTimDelayGroupListUpdated = true;
                 }
-                if (parameter != null && _sytmGroupParameters != null && _timeDelayGroupParameters != null)
+                if (parameter != null)
                 {
                     // Bypass membership is checked first, so a parameter in both groups follows
                     // the AP11 rule.
-                    if (_sytmGroupParameters.Contains(parameter?.Id.ToString()))
+                    if (_sytmGroupParameters != null && _sytmGroupParameters.Contains(parameter?.Id.ToString()))
                     {
                         returnValue = GetAp11Value();
                     }
-                    else if (_timeDelayGroupParameters.Contains(parameter?.Id.ToString()))
+                    else if (_timeDelayGroupParameters != null && _timeDelayGroupParameters.Contains(parameter?.Id.ToString()))
                     {
                         // Time-delay parameters are shown whenever the visibility service is
                         // registered, otherwise only when AP25 is 1.
@@ -82,7 +82,7 @@ namespace LanlaRix.QrCode
         {
             var paramsToCheckRo = deviceModel?.GetGroup(groupName)?.GetParametersByLocalId().Select(groupParameter => groupParameter.Value?.Id).Where(parameterId => parameterId != null).ToList();
             // This sets the bypass flag for either group and returns false for an empty list.
-            _issytmGroupListUpdated = paramsToCheckRo.Any();
+            _issytmGroupListUpdated = paramsToCheckRo?.Any() ?? false;
             return paramsToCheckRo;
         }
 
