@@ -289,7 +289,7 @@ namespace ValdaDor.Diagnostic
                 if (op != null && op.Length > 0)
                 {
                     bool.TryParse(op[0].ToString(), out res);
-                    if (res)
+                    if (res && op.Length > 1)
                     {
                         object content = op[1];
                     }
