@@ -108,8 +108,8 @@ namespace ValdaDor.Diagnostics
                 UIMegLib.GetInfoRqst GetReceivedRequest = request as UIMegLib.GetInfoRqst;
                 if(GetReceivedRequest != null)
                 {
-                    // Every MotorRunning query subscribes again. Repeated queries add the handler
-                    // more than once, and each change then raises one event per subscription.
+                    // Every MotorRunning query subscribes again, replacing the previous subscription,
+                    // so each change raises a single event.
                     if(GetReceivedRequest.InfoId == "MotorRunning")
                     {
                         _runningState = SubscribeToMotorRunning();
@@ -135,6 +135,10 @@ namespace ValdaDor.Diagnostics
             ParaBrk.ParametersManagerBrick pBrick = kernel.ElementsProvider.GetElement<ParaBrk.ParametersManagerBrick>(parameterManagerBrickId);
             if (pBrick != null)
             {
+                if (MotorRunningAttribute != null)
+                {
+                    MotorRunningAttribute.ValueChanged -= this.MotorRunningChanged;
+                }
                 MotorRunningAttribute = pBrick.parameterManagerPort.GetAttribute(MotorRunningParamPath);
                 if (MotorRunningAttribute != null)
                 {
