@@ -43,7 +43,7 @@ namespace ValdaDor.Diagnostics
                                                                                     "AG31", "AG32", "AG33", "AG34", "AG35", "AG36", "AG37", "AG38", "AG39",
                                                                                     "AG41", "AG42", "AG43", "AG44", "AG45", "AG46"};
         /// <summary>
-        /// Second batch, sent only after WaitForEPromReadyStatus returns a parseable result. Keep
+        /// Second batch, sent only after WaitForEPromReadyStatus reports the EEPROM ready. Keep
         /// the two lists disjoint so no parameter is written twice.
         /// </summary>
         private readonly IList<string> _alarmSettingParamListSet1 = new List<string>() {"AG47", "AG48", "AG49", "AG51", "AG52", "AG53", "AG54", "AG55", "AG56",
@@ -316,9 +316,9 @@ namespace ValdaDor.Diagnostics
 
                                 if (_serviceResult != null && _serviceResult.Length != 0)
                                 {
-                                    // success only means the first result parsed as a bool. If it
-                                    // parses to "False", the second batch is still sent.
-                                    success = bool.TryParse(_serviceResult[0].ToString(), out _canContinue);
+                                    // success needs the first result to parse as a bool and to be
+                                    // true. If it parses to "False", the second batch is not sent.
+                                    success = bool.TryParse(_serviceResult[0].ToString(), out _canContinue) && _canContinue;
                                 }
 
                                 // Without a usable EEPROM-ready answer the second batch is
