@@ -527,6 +527,12 @@ namespace Ats48PlusDrivePanelPresenters.Diagnostics
 						UpdateAlarmsCollection(alarm, key, true);
 					}
 				}
+				// A group flag of a shown alarm changed: its group cells follow.
+				if (!string.IsNullOrEmpty(groupName))
+				{
+					UpdateDataGrid(alarm, agsBits);
+					NotifyHMIEventOccured(new UiEventMessage[] { new HMIEventMessage(panelId, Reload, AlarmGridSettings.GridData.Copy()) }, false);
+				}
 			}
 		}
 

@@ -416,8 +416,8 @@ namespace ValdaDor.Diagnostics
       string attribKey = BuildFilterKey(attribute.Path);
       Alarm alarm = GetAlarm(attribute.Path);
       // GetGroupName is given the changed attribute's key. An empty result sends the change down
-      // the add or remove branch for the whole row. Any other result only updates the stored group
-      // flag.
+      // the add or remove branch for the whole row. Any other result updates the stored group
+      // flag and the row's group cells.
       string foundGroup = alarm?.GetGroupName(attribKey);
       bool[] agsBits = ReadAGSValue();
       // A false value with an empty group name removes the row and pushes a Reload. The cached
@@ -446,6 +446,12 @@ namespace ValdaDor.Diagnostics
         {
           UpdateAlarmsCollection(alarm, attribKey, true);
         }
+      }
+      // A group flag of a shown alarm changed: its group cells are recomputed and the grid reloaded.
+      if (!string.IsNullOrEmpty(foundGroup))
+      {
+        UpdateDataGrid(alarm, agsBits);
+        NotifyHMIEventOccured(new UiEventMessage[] { new HMIEventMessage(panelId, "Reload", _alarmGridSettings.GridData) }, false);
       }
     }
 
