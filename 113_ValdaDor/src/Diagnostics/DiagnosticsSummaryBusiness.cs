@@ -354,9 +354,10 @@ namespace ValdaDor.Diagnostics
                     valueAttribute = p.GetAttribute(VALUE);
                     if (valueAttribute != null)
                     {
-                        // The handler is attached on every call, including repeated requests and
-                        // PS30 changes, while the list keeps each attribute only once;
-                        // ReleasePresenter detaches it only once per attribute.
+                        // Any earlier subscription is detached before the handler is attached, so
+                        // it stays attached once while the list keeps each attribute only once;
+                        // ReleasePresenter detaches it once per attribute.
+                        valueAttribute.ValueChanged -= AttributeOnValueChanged;
                         valueAttribute.ValueChanged += AttributeOnValueChanged;
                         if (attributes != null && !attributes.Contains(valueAttribute))
                         {
@@ -616,16 +617,17 @@ namespace ValdaDor.Diagnostics
                     break;
                 case LAST_DETECTED_ALARM:
                     lastDetectedAlarm = attribute.AsDisplayedValue() + " [" + attribute.AsString() + "]";
+                    string lastAlarmText = lastDetectedAlarm;
                     if (!string.IsNullOrEmpty(lastDetectedAlarmDate) && !string.IsNullOrEmpty(lastDetectedAlarmTime))
                     {
-                        lastDetectedAlarm = lastDetectedAlarm + "   " + lastDetectedAlarmDate + "   " + lastDetectedAlarmTime;
+                        lastAlarmText = lastDetectedAlarm + "   " + lastDetectedAlarmDate + "   " + lastDetectedAlarmTime;
                     }
-                    _diagnosticsSummaryInfo["LastAlarm"] = lastDetectedAlarm;
+                    _diagnosticsSummaryInfo["LastAlarm"] = lastAlarmText;
                     break;
                 case LAST_DETECTED_ALARM_DATE:
                     lastDetectedAlarmDate = GetDate(attribute);
-                    // The date and time cases rebuild from the stored alarm text, which after an
-                    // alarm change may already include an earlier date and time.
+                    // The date and time cases rebuild from the stored alarm text, which holds no
+                    // date or time.
                     string lastDetectedAlarmWithDate = lastDetectedAlarm + "   " + lastDetectedAlarmDate + "   " + lastDetectedAlarmTime;
                     _diagnosticsSummaryInfo["LastAlarm"] = lastDetectedAlarmWithDate;
 
