@@ -186,9 +186,8 @@ namespace ValdaDor.HierarchicalGrid
                         }
                     }
 
-                    // This id has no format placeholder, so string.Format returns it unchanged and
-                    // the domain id is never inserted.
-                    const string deviceElementId = @"FORTIS#DEV#Drive#DeviceModule.DD.Device";
+                    // The domain id is inserted through the format placeholder.
+                    const string deviceElementId = @"{0}#DEV#Drive#DeviceModule.DD.Device";
                     var deviceBrick = kernel.ElementsProvider.GetElement<DeviceBrick>(string.Format(deviceElementId, kernel.DomainId));
                     // The as cast yields null if the parameter is of another type, and the header
                     // step is then skipped. The brick and the model lookups before it are not
