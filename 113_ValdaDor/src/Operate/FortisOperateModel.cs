@@ -366,8 +366,8 @@ namespace ValdaDor.Operate
             }
 
             //if Io std is unplugged from the O1CT,then remove it from current io parameter, so it wont display in the HMI // 5008940
-            if (o1ctAttribute.AsString() != IOStandardOptionBoard && 
-                o2ctAttribute.AsString() != IOStandardOptionBoard && 
+            if (o1ctAttribute?.AsString() != IOStandardOptionBoard && 
+                o2ctAttribute?.AsString() != IOStandardOptionBoard && 
                 iostandardOptionBoardGroup != null)
             {
                 foreach (IParameter ioParameter in iostandardOptionBoardGroup.GetParameters())
@@ -383,8 +383,8 @@ namespace ValdaDor.Operate
             }
             //if Io Rel is unplugged from the O1CT,then remove it from current io parameter, so it wont display in the HMI // 5008940
 
-            if (o1ctAttribute.AsString() != IORelayOptionBoard && 
-                o2ctAttribute.AsString() != IORelayOptionBoard && 
+            if (o1ctAttribute?.AsString() != IORelayOptionBoard && 
+                o2ctAttribute?.AsString() != IORelayOptionBoard && 
                 iorelayOptionBoardGroup != null)
             {
 
