@@ -213,9 +213,9 @@ namespace ValdaDor.OperateV2
                 // This is going to add all the parameters in the optionboard IO group
                 foreach (var optionBoardparam in optionBoardGroup.GetParameters())
                 {
-                    // Tested against the group id string, so a parameter counts as present when
-                    // its id is a substring of that id.
-                    if (currentIOParameters.Id.Contains(optionBoardparam.Id) == false)
+                    // Tested against the ids of the parameters already in the group, so a fitted
+                    // terminal is added only once.
+                    if (currentIOParameters.GetParameters().Any(p => p.Id == optionBoardparam.Id) == false)
                     {
                         currentIOParameters.AddParameter(optionBoardparam, optionBoardparam.Id);
                     }
