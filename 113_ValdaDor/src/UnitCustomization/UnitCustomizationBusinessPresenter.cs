@@ -95,7 +95,7 @@ namespace ValdaDor.UnitCustomization
                 {
                     object[] parameters;
                     parameters = new object[] { PMServicesType.IsUpdateFromTableFinished, false };
-                    _systemDevice.ExecuteSynchronousDeviceService(
+                    _systemDevice?.ExecuteSynchronousDeviceService(
                         "ParametersManagerServices", parameters);
                 }
 
@@ -118,7 +118,7 @@ namespace ValdaDor.UnitCustomization
                 {
                     object[] parameters;
                     parameters = new object[] { PMServicesType.IsUpdateFromTableFinished, true };
-                    _systemDevice.ExecuteSynchronousDeviceService(
+                    _systemDevice?.ExecuteSynchronousDeviceService(
                         "ParametersManagerServices", parameters);
                 }
                 // Changed parameters go to the connected drive only while synchronized; offline,
