@@ -165,7 +165,7 @@ namespace FortisDtmKernelPanels.InformationTopologyPanel
             lblSoftwareRelease.Text = version.ToString();
             // The assembly version shown in the label is also passed to the presenter as the DTM
             // version.
-            this.topologyInformationHMIPresenter.PerformAction("SetDTMVersion", lblSoftwareRelease.Text);
+            this.topologyInformationHMIPresenter?.PerformAction("SetDTMVersion", lblSoftwareRelease.Text);
             SetSEPInformationPanalVisibility();
         }
 
@@ -774,7 +774,7 @@ namespace FortisDtmKernelPanels.InformationTopologyPanel
         {
             string obCardnameBeforeStringManipulation;
             int indexOfPattern = cardName.IndexOf("(", StringComparison.InvariantCulture);
-            if (indexOfPattern != -1 && cardName.IndexOf("VW", indexOfPattern, StringComparison.InvariantCulture) != -1)
+            if (indexOfPattern != -1 && cardName.IndexOf("VW", StringComparison.InvariantCulture) != -1)
             {
                 obCardnameBeforeStringManipulation = cardName.Substring(0, indexOfPattern).Trim();
             }
