@@ -62,7 +62,7 @@ namespace FortisDtmKernelPanels.TopologyPanel
 
         /// <summary>
         /// Shadow-family references collected during population and firmware filtering. Nothing in
-        /// this class clears the list, so repeated calls keep appending to it.
+        /// this class clears the list, so repeated population calls keep appending to it.
         /// </summary>
         public List<ReferenceInfo> ShadowReferenceInfos { get; private set; }
         public FamilyFirmwareReferenceInfoCollection FamilyFirmWareReferenceInfoMapping
@@ -963,7 +963,17 @@ namespace FortisDtmKernelPanels.TopologyPanel
                     }
                     else
                     {
-                        ShadowReferenceInfos.AddRange(famFwReferenceInfo.ReferenceInfoCollection);
+                        if (ShadowReferenceInfos == null)
+                        {
+                            ShadowReferenceInfos = new List<ReferenceInfo>();
+                        }
+                        foreach (ReferenceInfo shadowRefInfo in famFwReferenceInfo.ReferenceInfoCollection)
+                        {
+                            if (!ShadowReferenceInfos.Contains(shadowRefInfo))
+                            {
+                                ShadowReferenceInfos.Add(shadowRefInfo);
+                            }
+                        }
                         if (isLastSelectedShadowReference)
                         {
                             fwVersionRef.Clear();
@@ -1098,7 +1108,8 @@ namespace FortisDtmKernelPanels.TopologyPanel
 
             foreach (ReferenceInfo refInfo in filteredList)
             {
-                if (refInfo.Current == selectedCurrent || selectedCurrent == string.Empty)
+                if ((refInfo.Current == selectedCurrent || selectedCurrent == string.Empty) &&
+                    (refInfo.IP == selectedIp || selectedIp == string.Empty))
                 {
                     filteCouldVolStateList.Add(refInfo);
                 }
@@ -1174,7 +1185,8 @@ namespace FortisDtmKernelPanels.TopologyPanel
             {
                 foreach (ReferenceInfo refInfo in currentRef)
                 {
-                    if (refInfo.Family == selectedFamily || selectedFamily == string.Empty)
+                    if ((refInfo.Family == selectedFamily || selectedFamily == string.Empty) &&
+                        (refInfo.IP == selectedIp || selectedIp == string.Empty))
                     {
                         filteredList.Add(refInfo);
                     }
