@@ -634,7 +634,11 @@ namespace FortisDtmKernelPresenters.InformationTopologyPanel
                     IAttribute topologyBitmapPathAttribute = parametersManager.GetAttribute(TopologyBitmapPath);
                     if (topologyBitmapPathAttribute != null)
                     {
-                        if (deviceFamily.AsString().Equals("MCECompact"))
+                        if (deviceFamily == null)
+                        {
+                            // No family attribute: the fallback logo is kept.
+                        }
+                        else if (deviceFamily.AsString().Equals("MCECompact"))
                         {
                             bitmapPath = "Bitmaps\\ATV9xx\\CompactDriveSytems.png";
                         }
@@ -677,10 +681,14 @@ namespace FortisDtmKernelPresenters.InformationTopologyPanel
 
             // Runs last, after the parameter links are registered, so the configuration icons and
             // grid column headers reflect the active configuration when the panel opens.
-            this.UpdateTheConfImageIcons(this.systemDevice);
-            // After a topology is applied, the cached drive parameters brick is dropped so that it
-            // is looked up again.
-            this.systemDevice.TopologyApplied += new TopologyApplied(this.systemDevice_TopologyApplied);
+            if (this.systemDevice != null)
+            {
+                this.UpdateTheConfImageIcons(this.systemDevice);
+                // After a topology is applied, the cached drive parameters brick is dropped so that it
+                // is looked up again.
+                this.systemDevice.TopologyApplied += new TopologyApplied(this.systemDevice_TopologyApplied);
+            }
+
             return true;
         }
 
@@ -732,13 +740,27 @@ namespace FortisDtmKernelPresenters.InformationTopologyPanel
             // The two branches must list the same keys.
             this.LinkInformationTopologyInterface(false);
 
-            this.systemDevice.TopologyApplied -= new TopologyApplied(this.systemDevice_TopologyApplied);
+            if (this.systemDevice != null)
+            {
+                this.systemDevice.TopologyApplied -= new TopologyApplied(this.systemDevice_TopologyApplied);
+            }
+
             #region RefreshAPMStatusInHMI
+            if (this.deviceStatusAttribute != null)
+            {
+                this.deviceStatusAttribute.ValueChanged -= new IAttributeValueChangedHandler(this.DevStatAttributeValueChanged);
+            }
+
             if (this.unique4digitAttribute != null)
             {
                 this.unique4digitAttribute.ValueChanged -= new IAttributeValueChangedHandler(this.DevStatAttributeValueChanged);
             }
             #endregion
+
+            if (this.syncAttribute != null)
+            {
+                this.syncAttribute.ValueChanged -= new IAttributeValueChangedHandler(this.SyncAttribute_ValueChanged);
+            }
 
             if (this.oB3SlotVisibleAttr != null)
             {
