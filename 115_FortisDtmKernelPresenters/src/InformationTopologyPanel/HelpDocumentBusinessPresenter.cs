@@ -117,10 +117,10 @@ namespace FortisDtmKernelPresenters.InformationTopologyPanel
                             string helpFilePathInHelpModel = paths[1] as string;
                             bool isSucceed2 = this.CopyHelpFileToDtmLocation(helpFilePathInHelpModel, paths[0] as string);
                             response.Result = isSucceed2;
-                            // The target PDF is opened even if the copy failed, as long as its
-                            // path ends in the PDF extension. An error in Process.Start here is
-                            // not caught.
-                            if (HasPdfExtension(helpFilePathInHelpModel))
+                            // The target PDF is opened even if the copy failed, as long as it
+                            // exists and its path ends in the PDF extension. An error in
+                            // Process.Start here is not caught.
+                            if (HasPdfExtension(helpFilePathInHelpModel) && File.Exists(helpFilePathInHelpModel))
                             {
                                 Process.Start(helpFilePathInHelpModel);
                             }
