@@ -108,7 +108,7 @@ namespace FortisDtmKernelPresenters.MyDevice
                 {
                     // The reply carries true for any drive not reported as "Standard", including
                     // when the family attribute could not be read.
-                    res = new GetInfoRsp(this.panelId) { Value = IsMCEDrive() };                    
+                    res = new GetInfoRsp(this.panelId) { InfoId = getInfoRequest.InfoId, Value = IsMCEDrive() };
                 }
                 else
                 {
@@ -316,8 +316,8 @@ namespace FortisDtmKernelPresenters.MyDevice
 
         /// <summary>
         /// Reports success only when the characteristics section was written. A structure-only
-        /// export returns false even when the file is saved. An IOException during save is
-        /// swallowed, so a locked file can still report true.
+        /// export returns false even when the file is saved. An IOException during save makes it
+        /// return false.
         /// </summary>
         private bool WriteToExcel(string filePath, FortisTopologyInformation topologyInfo)
         {
@@ -433,7 +433,9 @@ namespace FortisDtmKernelPresenters.MyDevice
                     workbook.SaveAs(filePath);
                 }
                 catch (IOException)
-                { }
+                {
+                    execResult = false;
+                }
 
                 workbook.Close();
             }
@@ -443,8 +445,7 @@ namespace FortisDtmKernelPresenters.MyDevice
         }
 
         /// <summary>
-        /// Any exception, including a null DeviceCharacteristics while DeviceStructure is set,
-        /// makes this return false, possibly leaving a partly written file.
+        /// Any exception makes this return false, possibly leaving a partly written file.
         /// </summary>
         private bool WriteToTextFile(string filePath, FortisTopologyInformation topologyInfo)
         {
@@ -463,7 +464,7 @@ namespace FortisDtmKernelPresenters.MyDevice
                     tw.WriteLine();
 
                     // Only when both sections are null is a "not available" line written. If only
-                    // one is null, dereferencing it throws and the export fails.
+                    // one is null, its data is left out.
                     if ((topologyInfo.DeviceStructure == null) && (topologyInfo.DeviceCharacteristics == null))
                     {
                         tw.WriteLine(Properties.Resources.NOT_AVAILABLE);
@@ -471,42 +472,45 @@ namespace FortisDtmKernelPresenters.MyDevice
                     else
                     {
                         #region Characteristics
-                        tw.WriteLine(Properties.Resources.CHARACTERISTICS);
-                        tw.WriteLine("_____________________________________________________________________________________________________________________________");
+                        if (topologyInfo.DeviceCharacteristics != null)
+                        {
+                            tw.WriteLine(Properties.Resources.CHARACTERISTICS);
+                            tw.WriteLine("_____________________________________________________________________________________________________________________________");
 
-                        // Label is left-aligned in 25 characters and value in 20. The trailing \n
-                        // plus WriteLine leaves a blank line after each entry.
-                        line = String.Format("{0,-25}{1,-20}\n",
-                                        Properties.Resources.REFERENCE,
-                                        topologyInfo.DeviceCharacteristics.Reference);
-                        tw.WriteLine(line);
+                            // Label is left-aligned in 25 characters and value in 20. The trailing \n
+                            // plus WriteLine leaves a blank line after each entry.
+                            line = String.Format("{0,-25}{1,-20}\n",
+                                            Properties.Resources.REFERENCE,
+                                            topologyInfo.DeviceCharacteristics.Reference);
+                            tw.WriteLine(line);
 
-                        line = String.Format("{0,-25}{1,-20}\n",
-                                        Properties.Resources.HARDWARE_TYPE,
-                                        topologyInfo.DeviceCharacteristics.HardwareType);
-                        tw.WriteLine(line);
+                            line = String.Format("{0,-25}{1,-20}\n",
+                                            Properties.Resources.HARDWARE_TYPE,
+                                            topologyInfo.DeviceCharacteristics.HardwareType);
+                            tw.WriteLine(line);
 
-                        line = String.Format("{0,-25}{1,-20}\n",
-                                        Properties.Resources.SUPPLY_VOLTAGE,
-                                        topologyInfo.DeviceCharacteristics.Voltage);
-                        tw.WriteLine(line);
+                            line = String.Format("{0,-25}{1,-20}\n",
+                                            Properties.Resources.SUPPLY_VOLTAGE,
+                                            topologyInfo.DeviceCharacteristics.Voltage);
+                            tw.WriteLine(line);
 
-                        line = String.Format("{0,-25}{1,-20}\n",
-                                        Properties.Resources.NOMINAL_POWER,
-                                        topologyInfo.DeviceCharacteristics.Power);
-                        tw.WriteLine(line);
+                            line = String.Format("{0,-25}{1,-20}\n",
+                                            Properties.Resources.NOMINAL_POWER,
+                                            topologyInfo.DeviceCharacteristics.Power);
+                            tw.WriteLine(line);
 
-                        line = String.Format("{0,-25}{1,-20}\n",
-                                        Properties.Resources.NOMINAL_CURRENT,
-                                        topologyInfo.DeviceCharacteristics.Current);
-                        tw.WriteLine(line);
+                            line = String.Format("{0,-25}{1,-20}\n",
+                                            Properties.Resources.NOMINAL_CURRENT,
+                                            topologyInfo.DeviceCharacteristics.Current);
+                            tw.WriteLine(line);
 
-                        line = String.Format("{0,-25}{1,-20}\n",
-                                        Properties.Resources.DEVICE_NAME,
-                                        topologyInfo.DeviceCharacteristics.DeviceName);
-                        tw.WriteLine(line);
-                        tw.WriteLine();
-                        tw.WriteLine();
+                            line = String.Format("{0,-25}{1,-20}\n",
+                                            Properties.Resources.DEVICE_NAME,
+                                            topologyInfo.DeviceCharacteristics.DeviceName);
+                            tw.WriteLine(line);
+                            tw.WriteLine();
+                            tw.WriteLine();
+                        }
 
                         #endregion
 
@@ -522,7 +526,7 @@ namespace FortisDtmKernelPresenters.MyDevice
                         tw.WriteLine(header);
                         tw.WriteLine("_____________________________________________________________________________________________________________________________");
 
-                        foreach (DeviceStructure element in topologyInfo.DeviceStructure)
+                        foreach (DeviceStructure element in topologyInfo.DeviceStructure ?? new List<DeviceStructure>())
                         {
                             string elementLine = String.Format("{0,-25}{1,-25}{2,-20}{3,-20}{4,-20}{5,-20}\n",
                                              element.Card, element.Reference, element.SerialNumber,
