@@ -1204,9 +1204,9 @@ namespace FortisInterpreter
                                             this.UpdateParameterVisibilityDuringTheLastWritingParameter();										
                                         }
                                     }
-                                    // Stores the raw unsigned form. The getters cast it back to
-                                    // int for signed parameters.
-                                    param.CurrentValue = unsignedValue;
+                                    // Stores the value as read back from the raw form, signed
+                                    // for signed parameters.
+                                    param.CurrentValue = unformat(unsignedValue, param);
                                 } 
                                 else 
                                 {
@@ -1683,10 +1683,10 @@ namespace FortisInterpreter
                         currentParameter = new DtmParameter { Mnemo = sMnemo };
                         currentParameter.Mnemo = sMnemo;
                         this.UpdateMinAndMaxValueParameter(this.currentParameter);
-                        this.UpdateNbDecimalParameter(this.currentParameter);
                         this.UpdateCurrentValue(this.currentParameter);
                         this.UpdateDefaultValueParameter(this.currentParameter);
                         this.UpdateUnitNameParameter(this.currentParameter);
+                        this.UpdateNbDecimalParameter(this.currentParameter);
 
                         // Only list-like types query possible values. Other types clear any values
                         // left from a previous selection.
