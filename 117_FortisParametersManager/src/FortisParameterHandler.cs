@@ -201,7 +201,7 @@ namespace FortisParametersManager
                             else
                             {
                                 var attribute = parameter.GetAttribute("Value");
-                                if (attribute != null)
+                                if (attribute != null && gpparameter != null)
                                 {
                                     attribute.ChangeFrom(this, gpparameter.CurrentValue, true);
                                 }
@@ -389,7 +389,7 @@ namespace FortisParametersManager
             // state and the device model are all found.
             if (!bMembersInitialized)
             {
-                if (systemDevice != null || systExtraPMPort != null || systDevicePMPort != null)
+                if (systemDevice != null && systExtraPMPort != null && systDevicePMPort != null)
                 {
                     //Load the Idenfitification File !
                     IModel topologyDevicePMModel = systDevicePMPort.GetModel("Topology");
@@ -555,9 +555,10 @@ namespace FortisParametersManager
                      ICAttributeO1, PCAttributeO1, ICAttributeO2, PCAttributeO2,
                      IndusVerMajorAttribute, sizeValue, occtValue, pwtValue, firmwareVersion, ICAttributeO3, PCAttributeO3, ICAttributeO3VOLT, calibrationAttributeValue, _fortisPmBrickInstance.wrapperDllPath))
                 {
-                    // When initialization fails, an error dialog is shown, but the engine is still
-                    // reset, stored and reported as true.
-                    dtmDeviceBrick.functionManager.DisplayMessageDialogBox(new MsgConf(MsgIco.MsgSymbolError, MsgStyle.MsgBtModal, MsgBt.MsgOK, "Invalid File"),
+                    // When initialization fails, an error dialog is shown if a device brick is
+                    // available, but the engine is still reset, stored and reported as true.
+                    dtmDeviceBrick = _baseHandlerManager.GetDtmDeviceBrick() as DeviceBrick;
+                    dtmDeviceBrick?.functionManager.DisplayMessageDialogBox(new MsgConf(MsgIco.MsgSymbolError, MsgStyle.MsgBtModal, MsgBt.MsgOK, "Invalid File"),
                     new List<string> { Resources.Invalid_Assembly });
                 }
                 //Reset To factory Settings before reading monitoring parameters
