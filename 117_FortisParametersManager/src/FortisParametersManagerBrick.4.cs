@@ -181,9 +181,12 @@ namespace FortisParametersManager
                 IGroup multiConfigExcludedGroup = deviceModel.GetGroup("MultiConfigExcludedParams");
                 modelCopier.groupToExclude = multiConfigExcludedGroup;
                 modelCopier.CopyConfiguration(sourceConf, targetConf, true);
-                EnableConsistency();
             }
             catch (Exception) { }
+            finally
+            {
+                EnableConsistency();
+            }
         }
         /// <summary>
         /// This method is used to copy parameters from value of ram configuration to respective configuration.
@@ -205,12 +208,15 @@ namespace FortisParametersManager
                 IGroup saveRestoreExcludedGroup = deviceModel.GetGroup("SaveRestoreExcludedParams");
                 modelCopier.groupToExclude = saveRestoreExcludedGroup;
                 modelCopier.CopyConfiguration(ramConfiguration, ramConfiguration, true);
+            }
+            catch (Exception) { }
+            finally
+            {
                 if (targetConfName == "Value")
                 {
                     EnableConsistency();
                 }
             }
-            catch (Exception) { }
         }
 
         /// <summary>
@@ -229,12 +235,15 @@ namespace FortisParametersManager
                 modelCopier.AddAttributeToCopy(sourceConfName, "Value");
                 modelCopier.CopyConfiguration(ramConfiguration, ramConfiguration, true);
                 UpdateDeviceNameToEnvModel();
-                EnableConsistency();
-                RestoreConfigurationInProgress = false;
             }
             catch (Exception)
             {
 
+            }
+            finally
+            {
+                EnableConsistency();
+                RestoreConfigurationInProgress = false;
             }
         }
 
