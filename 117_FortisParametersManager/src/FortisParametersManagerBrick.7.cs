@@ -253,6 +253,17 @@ namespace FortisParametersManager
             }
             catch (Exception)
             {
+                if (this.loadingIsInProgress)
+                {
+                    this.loadingIsInProgress = false;
+                    EnableConsistency();
+                    UpdateBrickParameters(false);
+                    if (this.protectionManager != null)
+                    {
+                        protectionManager.UpdateDataSourceStatus();
+                        protectionManager.UpdateLockingStatus();
+                    }
+                }
 
             }
         }
