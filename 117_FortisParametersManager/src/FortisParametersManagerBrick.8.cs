@@ -50,7 +50,7 @@ namespace FortisParametersManager
                 systDevicePMPort = _baseHandlerManager.GetSystemDeviceParameterManagerPort();
                 
                 // Access to attribute value of protocol selection
-                currentComProtocol = systExtraPMPort.GetAttribute(CURRENT_COMM_PROTOCOL);
+                currentComProtocol = systExtraPMPort?.GetAttribute(CURRENT_COMM_PROTOCOL);
 
                 if (systExtraPMPort != null)
                 {
@@ -486,7 +486,7 @@ namespace FortisParametersManager
                 cmd1Attribute = GetAttributeOfParameterFromRAM("CMD1", "Value");
                 cmd2Attribute = GetAttributeOfParameterFromRAM("CMD2", "Value");
                 cmd3Attribute = GetAttributeOfParameterFromRAM("CMD3", "Value");
-                cmd4Attribute = GetAttributeOfParameterFromRAM("CMD5", "Value");
+                cmd4Attribute = GetAttributeOfParameterFromRAM("CMD4", "Value");
 
 
                 // For the BRH parameters, the "editing" attribute is tracked instead of "Value".
