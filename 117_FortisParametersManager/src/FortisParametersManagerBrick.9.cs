@@ -47,103 +47,104 @@ namespace FortisParametersManager
 							// topology branches or do nothing, so only the user's own edit drives
 							// the consistency pass.
 							gpAccessInProgressNotifNotAllowed = true;
-
-							IParameter parameter = ParametersHelper.GetRelatedParameterByAttribute(attribute);
-							if (parameter != null)
+							try
 							{
-								IConfiguration conf = parameter.Parent as IConfiguration;
-								if (conf != null)
+								IParameter parameter = ParametersHelper.GetRelatedParameterByAttribute(attribute);
+								if (parameter != null)
 								{
-									string sConfId = conf.Id;
-									// Throws KeyNotFoundException if the configuration has no
-									// entry; the outer catch then swallows it, so the edit is
-									// ignored without notice.
-									struct_GP gp = dicoGpByConfId[sConfId];
-									if (gp.dicoParamMnemoByAttValue.ContainsKey(attribute))
+									IConfiguration conf = parameter.Parent as IConfiguration;
+									if (conf != null)
 									{
-
-										IFortisInterpreter Ps3Interpreter = gp.ps3Interpreter;
-										string paramMnemo = gp.dicoParamMnemoByAttValue[attribute];
-
-										// Parameters unknown to the interpreter have no
-										// consistency rules. Only their displayed value property
-										// is refreshed before returning.
-										if (!Ps3Interpreter.ParameterMnemos.Contains(paramMnemo))
+										string sConfId = conf.Id;
+										// Throws KeyNotFoundException if the configuration has no
+										// entry; the outer catch then swallows it, so the edit is
+										// ignored without notice.
+										struct_GP gp = dicoGpByConfId[sConfId];
+										if (gp.dicoParamMnemoByAttValue.ContainsKey(attribute))
 										{
-											if (conf != null && attribute != null && !string.IsNullOrEmpty(paramMnemo))
+
+											IFortisInterpreter Ps3Interpreter = gp.ps3Interpreter;
+											string paramMnemo = gp.dicoParamMnemoByAttValue[attribute];
+
+											// Parameters unknown to the interpreter have no
+											// consistency rules. Only their displayed value property
+											// is refreshed before returning.
+											if (!Ps3Interpreter.ParameterMnemos.Contains(paramMnemo))
 											{
-												var list = conf.GetParameter(paramMnemo) as DeviceParameter;
-												UpdateParameterValueProperty(list);
-											}
-											// Reset here as well because this early return skips
-											// the reset at the end of the block.
-											gpAccessInProgressNotifNotAllowed = false;
-											return;
-										}
-
-
-										// Copies the edited parameter into the RAM configuration
-										// before the interpreter sees it. This is skipped during a
-										// configuration change, an upload or initialisation, which
-										// write the RAM configuration themselves.
-										if (!bConfigurationChangeInProgress && !uploadInProgress && !bParameterInitialisationInProgress)
-										{
-											UpdateRamConfigurationParameter(parameter, false);
-
-										}
-										long paramValue = GetParameterValue(paramMnemo, attribute, Ps3Interpreter);
-
-                                        // A false return means the interpreter did not accept the
-                                        // value. In that case only this parameter is redrawn from
-                                        // the interpreter's state (the else branch), so the user's
-                                        // entry is replaced by the current value.
-                                        if (Ps3Interpreter.SetParameterCurrentValue(paramMnemo, paramValue))
-										{
-                                            UpdateParameterValueProperty(gp.dicoParamByMnemo[paramMnemo]);
-
-											if (bConsistencyEnabled)
-											{
-                                                // update current configuration
-                                                var listParamsMnemoToUpdate = monitoredParameters.Contains(paramMnemo) && !(MonitoredSettingsParamList.Contains(paramMnemo)) ? new List<string>(){ paramMnemo} : Ps3Interpreter.GetParametersThatHaveBeenModified();
-                               
-												UpdateParameters(sender, listParamsMnemoToUpdate, gp);
-                                                
-                                                if (!bConfigurationChangeInProgress && !uploadInProgress && !bParameterInitialisationInProgress)
+												if (conf != null && attribute != null && !string.IsNullOrEmpty(paramMnemo))
 												{
-													UpdateRamConfigurationParameter(listParamsMnemoToUpdate);
+													var list = conf.GetParameter(paramMnemo) as DeviceParameter;
+													UpdateParameterValueProperty(list);
 												}
+												return;
+											}
 
-                                                // Visibility is read after the values are updated,
-                                                // so it reflects the new interpreter state.
-                                                List<string> listsVisiParMnemoToUpd = ((IDtmInterpreter)Ps3Interpreter).GetParametersVisibilityThatHaveBeenModified();
-                                                _baseHandlerManager.DtmParameterVisibilityHandler.UpdateParametersVisibility(sender, listsVisiParMnemoToUpd);
-										   	}
+
+											// Copies the edited parameter into the RAM configuration
+											// before the interpreter sees it. This is skipped during a
+											// configuration change, an upload or initialisation, which
+											// write the RAM configuration themselves.
+											if (!bConfigurationChangeInProgress && !uploadInProgress && !bParameterInitialisationInProgress)
+											{
+												UpdateRamConfigurationParameter(parameter, false);
+
+											}
+											long paramValue = GetParameterValue(paramMnemo, attribute, Ps3Interpreter);
+
+	                                        // A false return means the interpreter did not accept the
+	                                        // value. In that case only this parameter is redrawn from
+	                                        // the interpreter's state (the else branch), so the user's
+	                                        // entry is replaced by the current value.
+	                                        if (Ps3Interpreter.SetParameterCurrentValue(paramMnemo, paramValue))
+											{
+	                                            UpdateParameterValueProperty(gp.dicoParamByMnemo[paramMnemo]);
+
+												if (bConsistencyEnabled)
+												{
+	                                                // update current configuration
+	                                                var listParamsMnemoToUpdate = monitoredParameters.Contains(paramMnemo) && !(MonitoredSettingsParamList.Contains(paramMnemo)) ? new List<string>(){ paramMnemo} : Ps3Interpreter.GetParametersThatHaveBeenModified();
+                               
+													UpdateParameters(sender, listParamsMnemoToUpdate, gp);
+                                                
+	                                                if (!bConfigurationChangeInProgress && !uploadInProgress && !bParameterInitialisationInProgress)
+													{
+														UpdateRamConfigurationParameter(listParamsMnemoToUpdate);
+													}
+
+	                                                // Visibility is read after the values are updated,
+	                                                // so it reflects the new interpreter state.
+	                                                List<string> listsVisiParMnemoToUpd = ((IDtmInterpreter)Ps3Interpreter).GetParametersVisibilityThatHaveBeenModified();
+	                                                _baseHandlerManager.DtmParameterVisibilityHandler.UpdateParametersVisibility(sender, listsVisiParMnemoToUpd);
+											   	}
+											}
+											else
+											{
+												UpdateParameter(sender, paramMnemo, gp);
+											}
 										}
-										else
-										{
-											UpdateParameter(sender, paramMnemo, gp);
-										}
-									}
 
-									// Only persisted parameters mark the data set as modified. The
-									// state is changed only when it differs, so an event is not
-									// raised on every edit.
-									if (parameter.Persisted)
-									{
-										if (dataSetState.AsString() != ValidModified)
-											dataSetState.ChangeFromString(this, ValidModified, true);
-
-										if (kernel.DtmMode == DtmMode.Standalone)
+										// Only persisted parameters mark the data set as modified. The
+										// state is changed only when it differs, so an event is not
+										// raised on every edit.
+										if (parameter.Persisted)
 										{
-											this.NotifyToFDTOnParameterChanged();
+											if (dataSetState.AsString() != ValidModified)
+												dataSetState.ChangeFromString(this, ValidModified, true);
+
+											if (kernel.DtmMode == DtmMode.Standalone)
+											{
+												this.NotifyToFDTOnParameterChanged();
+											}
 										}
 									}
 								}
 							}
-							// Must be cleared on every path out of the guarded block. An exception
-							// thrown before this line leaves the flag set, and later edits then
-							// never reach the consistency pass.
-							gpAccessInProgressNotifNotAllowed = false;
+							finally
+							{
+								// Must be cleared on every path out of the guarded block, also when an exception
+								// is thrown, so later edits still reach the consistency pass.
+								gpAccessInProgressNotifNotAllowed = false;
+							}
 
 						}
 						else if (modifyTopologyInProgress && MultiConf != "1")
