@@ -63,6 +63,7 @@ namespace FortisParametersManager
             // The brick id has no format placeholders, so DomainId does not alter it. This also
             // assumes that _systemDevice is non-null.
             dtmDeviceBrick = this._systemDevice.Kernel.ElementsProvider.GetElement<DeviceBrick>(string.Format(deviceBrickId, this._systemDevice.Kernel.DomainId));
+            deviceModel = _fortisPmBrick?.GetModel("DeviceParameters");
         }
         
         public override void OnTopologyApplied()
@@ -85,6 +86,9 @@ namespace FortisParametersManager
                 isAEMCSetRequired = IsAEMCSetRequired();
                 /*Check changes in topology for Slot A board*/
                 obSlotAChangedFromUI = IsOptionBoardSlotAUpdated();
+                obSlotChanged = isOBChanged;
+                obSlotAChanged = obSlotAChangedFromUI;
+                obSlotBChanged = _fortisPmBrick.ActiveGP.ps3Interpreter.GetParameterCurrentValue("O2CT") != _fortisPmBrick.GetIdentificationParameter("Drive_O2CT");
                 if (isRefChanged)
                 {
                     PreReferenceConfigurationIdentification(currentConfiguration);
@@ -149,14 +153,13 @@ namespace FortisParametersManager
                 attri.ChangeFrom(this, true);
             }
 
-            // obSlotChanged is never set in this class, so the board reset depends on it being set
-            // elsewhere.
+            // obSlotChanged is set by the change checks above, so the board reset runs only after
+            // an option-board change.
             if(obSlotChanged && obSlotAChangedFromUI)
             {
                 ResetOptionBoardParameters();
             }
-            // The group rearrangements below read deviceModel. When it has not been assigned, all
-            // of them do nothing.
+            // The group rearrangements below read deviceModel, the device parameter model.
             UpdateOBParameterGroups();
             UpdateCabinetParameterGroups();
             UpdateChannelCabinetParameterGroups();
