@@ -375,38 +375,43 @@ namespace FortisSketchViewBusiness.Services
 
             if (execResult)
             {
-                //Decode the uploaded data
-                byte[] encodedErrorContexts = File.ReadAllBytes(drivePathErrContextFile);
-                File.Delete(drivePathErrContextFile);
-
-                ExtendedErrorHistoryDecoder errContext = new ExtendedErrorHistoryDecoder(this.m_DeviceBrick.ParametersManager, this.kernel);
-                errContext.BinaryData = encodedErrorContexts;
-                // The Decode result is ignored here, so the Excel file is written from whatever
-                // the decoder holds, even after a failed decode. Success is reported as soon as
-                // the upload worked, even though a WriteToExcel exception propagates to the
-                // caller.
-                errContext.Decode();
-                IList<ExtendedErrorHistory> errorContextDataList = errContext.ExtendedErrorContext;
-
-
-                // The output is always an .xls workbook; any other extension is replaced, and the
-                // changed path is the one shown in the result message. A path with no extension
-                // gets an empty string here rather than null, so it also takes the replace branch.
-                string extension = Path.GetExtension(filePath);
-                if (extension != null)
+                try
                 {
-                    if (extension.ToLower() == FILE_EXT_XLS)
+                    //Decode the uploaded data
+                    byte[] encodedErrorContexts = File.ReadAllBytes(drivePathErrContextFile);
+                    File.Delete(drivePathErrContextFile);
+
+                    ExtendedErrorHistoryDecoder errContext = new ExtendedErrorHistoryDecoder(this.m_DeviceBrick.ParametersManager, this.kernel);
+                    errContext.BinaryData = encodedErrorContexts;
+                    // The Decode result is ignored here, so the Excel file is written from whatever
+                    // the decoder holds, even after a failed decode. An exception while reading the
+                    // upload or writing the workbook reports a failed export.
+                    errContext.Decode();
+                    IList<ExtendedErrorHistory> errorContextDataList = errContext.ExtendedErrorContext;
+
+
+                    // The output is always an .xls workbook; any other extension is replaced, and the
+                    // changed path is the one shown in the result message. A path with no extension
+                    // gets an empty string here rather than null, so it also takes the replace branch.
+                    string extension = Path.GetExtension(filePath);
+                    if (extension != null)
                     {
-                        // Write the data into file
-                        WriteToExcel(errorContextDataList, filePath);
-                    }
-                    else
-                    {
-                        filePath = Path.ChangeExtension(filePath, FILE_EXT_XLS);
-                        WriteToExcel(errorContextDataList, filePath);
+                        if (extension.ToLower() == FILE_EXT_XLS)
+                        {
+                            // Write the data into file
+                            WriteToExcel(errorContextDataList, filePath);
+                        }
+                        else
+                        {
+                            filePath = Path.ChangeExtension(filePath, FILE_EXT_XLS);
+                            WriteToExcel(errorContextDataList, filePath);
+                        }
                     }
                 }
-
+                catch (Exception)
+                {
+                    execResult = false;
+                }
             }
             DisplayResultMessage(execResult, filePath, ExportOption.ExtendedErrorHistory);
             return execResult;
@@ -808,11 +813,11 @@ namespace FortisSketchViewBusiness.Services
             workDone = false;
 
             PdfDocument document = null;
-            // The HTML-to-PDF conversion sits outside the try, so a failure there ends the worker
-            // thread with an unhandled exception rather than just leaving workDone false.
-            document = new HtmlToPdfConverter(new PdfSettings(html)).GetDocument();
+            // The HTML-to-PDF conversion sits inside the try, so a failure there just leaves
+            // workDone false.
             try
             {
+                document = new HtmlToPdfConverter(new PdfSettings(html)).GetDocument();
                 //Save 
                 document?.Save(fileName);
 
