@@ -439,13 +439,21 @@ namespace LordeVel
                 // gives 0 with 120 stored, set true gives 120 again.
                 this.lblName.Visible = value;
 
-                if (value && this.LabelWidthStored.HasValue)
+                if (value)
                 {
-                    this.LabelWidth = this.LabelWidthStored.Value;
+                    if (this.LabelWidthStored.HasValue)
+                    {
+                        this.LabelWidth = this.LabelWidthStored.Value;
+                        this.LabelWidthStored = null;
+                    }
                 }
                 else
                 {
-                    this.LabelWidthStored = this.LabelWidth;
+                    if (!this.LabelWidthStored.HasValue)
+                    {
+                        this.LabelWidthStored = this.LabelWidth;
+                    }
+
                     this.LabelWidth = 0;
                 }
             }
