@@ -1363,9 +1363,6 @@ namespace QuaveFen
                         {
                             i += length;
                         }
-                        // After a top-level TLV is handled, the index advances again by the length
-                        // byte last read.
-                        i += length;
                     }
                 }
             }
