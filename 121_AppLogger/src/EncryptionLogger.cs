@@ -113,7 +113,7 @@ namespace AppLogger
             }
         }
 
-        public static string AesDecrypt(string Text)
+        public static string AesDecrypt(string Text, string publicKey = "")
         {
             try
             {
@@ -121,7 +121,7 @@ namespace AppLogger
                 {
                     aesAlg.Mode = CipherMode.CBC;
                     aesAlg.Key = GetAesKey();
-                    aesAlg.IV = Convert.FromBase64String(PublicKey);
+                    aesAlg.IV = Convert.FromBase64String(string.IsNullOrEmpty(publicKey) ? PublicKey : publicKey);
 
                     using (var msEncrypt = new MemoryStream(Convert.FromBase64String(Text)))
                     using (var csEncrypt = new CryptoStream(msEncrypt, aesAlg.CreateDecryptor(), CryptoStreamMode.Read))

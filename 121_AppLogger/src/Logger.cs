@@ -127,7 +127,7 @@ namespace AppLogger
             }
         }
 
-        public string AesDecrypt(string Text)
+        public string AesDecrypt(string Text, string publicKey = "")
         {
             try
             {
@@ -136,7 +136,7 @@ namespace AppLogger
                     aesAlg.Mode = CipherMode.CBC;
                     byte[] keyBytes = Encoding.UTF8.GetBytes(PrivateKey);
                     aesAlg.Key = keyBytes.Length == 32 ? keyBytes : SHA256.Create().ComputeHash(keyBytes);
-                    aesAlg.IV = Convert.FromBase64String("D+/XsdTzdne6L2NR7HLk5g==");
+                    aesAlg.IV = Convert.FromBase64String(string.IsNullOrEmpty(publicKey) ? "D+/XsdTzdne6L2NR7HLk5g==" : publicKey);
 
                     using (var msEncrypt = new MemoryStream(Convert.FromBase64String(Text)))
                     using (var csEncrypt = new CryptoStream(msEncrypt, aesAlg.CreateDecryptor(aesAlg.Key, aesAlg.IV), CryptoStreamMode.Read))
