@@ -282,8 +282,8 @@ namespace AppLogger
                     // Only capture if the current process has focus
                     if (IsActiveWindowOfCurrentProcess())
                     {
-                        var bitmap = CaptureScreenToMemory();
-                        SaveScreenshot(bitmap, request.ComponentName, request.ActionName);
+                        using (var bitmap = CaptureScreenToMemory())
+                            SaveScreenshot(bitmap, request.ComponentName, request.ActionName);
                         _screenshotQueueCount = _screenshotQueueCount + 1;
                     }
                     Thread.Sleep(5000);
