@@ -314,7 +314,7 @@ namespace AtsBasicDrivePanelPresenters.Display
                 dt.Columns.Add(Maxvalue, typeof(string));
 
                 //Load from dictionary
-                if (MonitoringParamGrpDict.ContainsKey(_currentSelectedNode))
+                if (MonitoringParamGrpDict != null && MonitoringParamGrpDict.ContainsKey(_currentSelectedNode))
                 {
                     foreach (IParameter item in MonitoringParamGrpDict[_currentSelectedNode].Values)
                     {
