@@ -502,10 +502,13 @@ namespace AtsOptimumDtmKernelPanels.TopologyPanel
 				this.UpdateReferences();
 				this.UpdateMaxCurrentComboBox();
 				this.UpdateOptionBoardItems();
-				this._uiUpdateInProgress = false;
 			}
 			catch (Exception)
 			{
+			}
+			finally
+			{
+				this._uiUpdateInProgress = false;
 			}
 		}
 		/// <summary>

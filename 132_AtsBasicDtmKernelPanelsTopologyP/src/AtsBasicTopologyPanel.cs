@@ -113,13 +113,15 @@ namespace AtsBasicDtmKernelPanels.TopologyPanel
 				UpdateReferences();
 				UpdateMaxCurrentComboBox();
 
-				// This is only reached when no step throws. The empty catch swallows any
-				// exception, and the flag then stays true, which keeps every handler guarded by it
-				// from reaching the presenter.
-				_uiUpdateInProgress = false;
 			}
 			catch (Exception)
 			{
+			}
+			finally
+			{
+				// The flag is cleared whether or not a step throws. The empty catch swallows any
+				// exception, and every handler guarded by the flag still reaches the presenter.
+				_uiUpdateInProgress = false;
 			}
 		}
 
