@@ -132,9 +132,8 @@ namespace AtsBasicParameterManager
                 //Initialize SecurityParameters
                 InitializeSecurityParameterHandler();
 
-                // If any step above throws, the catch swallows the exception,
-                // ModelLoadingInProgress stays true and _released keeps its old value. Consistency
-                // enable and disable are then skipped while the flag stays set.
+                // If any step above throws, the catch clears ModelLoadingInProgress and rethrows the
+                // exception, and _released keeps its old value.
                 ModelLoadingInProgress = false;
 
                 // Cleared only when every initialization step succeeded, so Released reports false
@@ -143,6 +142,8 @@ namespace AtsBasicParameterManager
             }
             catch (Exception)
             {
+                ModelLoadingInProgress = false;
+                throw;
             }
         }
 
@@ -263,13 +264,19 @@ namespace AtsBasicParameterManager
                 this.ramConfigGpHandler.GpConsistencyHandler.DisableConsistency();
                 ProjectLoadingInProgress = true;
 
-                // Load the config.
-                base.LoadingData(dataElement);
-                // The flag must be cleared before EnableConsistency below. Otherwise the enable
-                // call would be skipped and consistency would stay off.
-                ProjectLoadingInProgress = false;
-                // Enable Consistency checking.
-                this.ramConfigGpHandler.GpConsistencyHandler.EnableConsistency();
+                try
+                {
+                    // Load the config.
+                    base.LoadingData(dataElement);
+                }
+                finally
+                {
+                    // The flag must be cleared before EnableConsistency below. Otherwise the enable
+                    // call would be skipped and consistency would stay off.
+                    ProjectLoadingInProgress = false;
+                    // Enable Consistency checking.
+                    this.ramConfigGpHandler.GpConsistencyHandler.EnableConsistency();
+                }
                 // Persisted attributes and read-only flags are reset only after consistency is
                 // back on, so these resets see the re-evaluated model.
                 ramConfigGpHandler.ParamHandler.ResetAnyPersistedAttributes();
