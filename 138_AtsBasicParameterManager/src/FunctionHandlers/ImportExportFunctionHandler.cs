@@ -98,6 +98,7 @@ namespace AtsBasicParameterManager.FunctionHandlers
         {
             // Cached so ReleaseSubscribedEvents can unsubscribe the same instance.
             _connectionAttb = GetAttributeFromExtraDataPm("MDL#Environment|CFG#States|CFG#ApplicativeStates|PRM#ConnexionStatus|ATB#value");
+            _connectionAttribute = _connectionAttb;
             if (_connectionAttb != null)
             {
                 _connectionAttb.ValueChanged += ConnectionAttributeValueChanged;
