@@ -40,9 +40,9 @@ namespace Ats48PlusParameterManager.OperationHandlers
                 List<string> codeListForMonitoringParams = atlasParameterManagerBrick?.GetMonitoredParameters();
                 Ps3Interpreter.SetMonitoredParameters(codeListForMonitoringParams);
             }
-            catch (Exception exception)
+            catch (Exception)
             {
-                
+                throw;
             }
         }
         

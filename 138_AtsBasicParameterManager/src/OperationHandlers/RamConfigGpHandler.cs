@@ -40,14 +40,15 @@ namespace AtsBasicParameterManager.OperationHandlers
                 // identification values through the system device.
                 TopologyHandlerInstance?.Initialize();
                 // Monitored parameters are passed in only after the interpreter has been created
-                // and loaded. Any exception in this sequence is swallowed, so later steps are
-                // silently skipped.
+                // and loaded. Any exception in this sequence is passed on to the caller.
                 Pretreatments(atlasParameterManagerBrick.ConfigurationLoadingInProgress, atlasParameterManagerBrick.GpDllFilePath);
                 var monitoredParams = atlasParameterManagerBrick?.GetMonitoredParameters();
                 Ps3Interpreter?.SetMonitoredParameters(monitoredParams);
             }
             catch(Exception)
-            { }
+            {
+                throw;
+            }
         }
 
         /// <summary>
