@@ -22,25 +22,24 @@ namespace AtsBasicProtocolServices.Write
             {
                 if (attribute is Int16Attribute)
                 {
-                    // Signed 16-bit values go through Int16 then UInt16, so negative values make
-                    // Convert throw and the method returns false instead of a two's-complement
-                    // word.
-                    writeValue = Convert.ToUInt16(Convert.ToInt16(persistedValue));
+                    // Signed 16-bit values go through Int16 and are written as their
+                    // two's-complement word.
+                    writeValue = unchecked((ushort)Convert.ToInt16(persistedValue));
                     ret = true;
                 }
                 else if (attribute is Int32Attribute)
                 {
-                    writeValue = Convert.ToUInt32(Convert.ToInt32(persistedValue));
+                    writeValue = unchecked((uint)Convert.ToInt32(persistedValue));
                     ret = true;
                 }
                 else if (attribute is Int16MixedAttribute)
                 {
-                    writeValue = Convert.ToUInt16(Convert.ToInt16(persistedValue));
+                    writeValue = unchecked((ushort)Convert.ToInt16(persistedValue));
                     ret = true;
                 }
                 else if (attribute is Int32MixedAttribute)
                 {
-                    writeValue = Convert.ToUInt32(Convert.ToInt32(persistedValue));
+                    writeValue = unchecked((uint)Convert.ToInt32(persistedValue));
                     ret = true;
                 }
                 else
