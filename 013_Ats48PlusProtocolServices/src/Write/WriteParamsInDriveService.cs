@@ -58,9 +58,8 @@ namespace Ats48PlusProtocolServices.Write
         protected override object[] DoExecute(params object[] arguments)
         {
             // Writes directly, only when the environment reports the device as synchronized.
-            // Outcomes are ANDed into one flag, but unlike the other service each argument gets
-            // its own failure list, so oResult[1] holds only the failures of the last argument
-            // that was processed.
+            // Outcomes are ANDed into one flag, and the failures of every argument are gathered in
+            // oResult[1].
             bool isWriteSuccessful = true;
             object[] oResult = new object[2];
 
@@ -79,12 +78,14 @@ namespace Ats48PlusProtocolServices.Write
                         {
                             isWriteSuccessful &= WriteParameters(new List<IParameter>() { arguments[i] as IParameter }, out parametersFailedToWrite);
                             oResult[0] = isWriteSuccessful;
+                            if (oResult[1] is List<IParameter> failedBefore) parametersFailedToWrite.InsertRange(0, failedBefore);
                             oResult[1] = parametersFailedToWrite;
                         }
                         else if (arguments[i] is List<IParameter>)
                         {
                             isWriteSuccessful &= WriteParameters((List<IParameter>)arguments[i], out parametersFailedToWrite);
                             oResult[0] = isWriteSuccessful;
+                            if (oResult[1] is List<IParameter> failedBefore) parametersFailedToWrite.InsertRange(0, failedBefore);
                             oResult[1] = parametersFailedToWrite;
                         }
                         else
@@ -97,6 +98,7 @@ namespace Ats48PlusProtocolServices.Write
                                 {
                                     isWriteSuccessful &= WriteParameters(new List<IParameter>() { param }, out parametersFailedToWrite);
                                     oResult[0] = isWriteSuccessful;
+                                    if (oResult[1] is List<IParameter> failedBefore) parametersFailedToWrite.InsertRange(0, failedBefore);
                                     oResult[1] = parametersFailedToWrite;
                                 }
                             }
@@ -128,6 +130,7 @@ namespace Ats48PlusProtocolServices.Write
                                         }
                                     }
                                     oResult[0] = isWriteSuccessful;
+                                    if (oResult[1] is List<IAttribute> failedAttributesBefore) attrs.InsertRange(0, failedAttributesBefore);
                                     oResult[1] = attrs;
                                 }
                             }

@@ -77,9 +77,8 @@ namespace AtsOptimumProtocolServices.Write
         }
 
         /// <summary>
-        /// Each argument is written separately and overwrites the same result slots, so only the
-        /// outcome of the last matched argument is returned. Arguments of any other type are
-        /// ignored.
+        /// Each argument is written separately, and the status and failures of every argument are
+        /// combined in the same result slots. Arguments of any other type are ignored.
         /// </summary>
         private object[] DownloadStatus(params object[] arguments)
         {
@@ -154,7 +153,8 @@ namespace AtsOptimumProtocolServices.Write
                     writeCompletedAttributes.Add(writeCompletedAttribute);
             }
 
-
+            if (result[statusIndex] is bool previousAttributeStatus) isCompleted &= previousAttributeStatus;
+            if (result[parameterResultsIndex] is List<IAttribute> previousAttributes) writeCompletedAttributes.InsertRange(0, previousAttributes);
             result[statusIndex] = isCompleted;
             result[parameterResultsIndex] = writeCompletedAttributes;
         }
@@ -170,7 +170,8 @@ namespace AtsOptimumProtocolServices.Write
 
             List<IParameter> failedWriteParameter;
             isCompleted &= WriteParameters(parametersCollection, out failedWriteParameter);
-
+            if (result[statusIndex] is bool previousStatus) isCompleted &= previousStatus;
+            if (result[parameterResultsIndex] is List<IParameter> previousFailed) failedWriteParameter.InsertRange(0, previousFailed);
             result[statusIndex] = isCompleted;
             result[parameterResultsIndex] = failedWriteParameter;
         }

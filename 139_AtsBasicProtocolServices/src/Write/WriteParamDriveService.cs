@@ -163,8 +163,8 @@ namespace AtsBasicProtocolServices.Write
                     .AsString();
                 if (isSynchronized == s)
                 {
-                    // Every argument overwrites the same result slots, so the returned status and
-                    // failure list describe only the last argument that was written.
+                    // The status and failure list of every argument are combined in the same
+                    // result slots.
                     for (var i = 0; i < arguments.Length; i++)
                     {
                         var parameter = arguments[i] as IParameter;
@@ -209,6 +209,8 @@ namespace AtsBasicProtocolServices.Write
             const int arrayIndex = 1;
             var parametersFailedToWrite = new List<IParameter>();
             overallStatus &= WriteParameters(parametersCollection, parametersFailedToWrite);
+            if (result[boolIndex] is bool previousStatus) overallStatus &= previousStatus;
+            if (result[arrayIndex] is List<IParameter> previousFailed) parametersFailedToWrite = previousFailed.Concat(parametersFailedToWrite).ToList();
             result[boolIndex] = overallStatus;
             result[arrayIndex] = parametersFailedToWrite;
         }

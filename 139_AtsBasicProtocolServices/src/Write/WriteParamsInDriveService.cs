@@ -56,7 +56,7 @@ namespace AtsBasicProtocolServices.Write
         }
 
         /// <summary>
-        /// Each argument overwrites result, so only the last one is reported. A
+        /// The status and failures of every argument are combined in result. A
         /// List&lt;IAttribute&gt; is written as one batch, and its failures come back as the failed
         /// parameters' "Value" attributes instead of the parameters themselves.
         /// </summary>
@@ -115,6 +115,8 @@ namespace AtsBasicProtocolServices.Write
                                         parameterList1.Add(extendedAttribute);
                                     }
                                 }
+                                if (result[boolIndex] is bool previousAttributeStatus) overallStatus &= previousAttributeStatus;
+                                if (result[arrayIndex] is List<IAttribute> previousAttributes) parameterList1.InsertRange(0, previousAttributes);
                                 result[boolIndex] = overallStatus;
                                 result[arrayIndex] = parameterList1;
                             }
@@ -131,6 +133,8 @@ namespace AtsBasicProtocolServices.Write
             const int boolIndex = 0;
             const int arrayIndex = 1;
             overallStatus &= WriteParameters(parametersCollection, out List<IParameter> parametersFailedToWrite);
+            if (result[boolIndex] is bool previousStatus) overallStatus &= previousStatus;
+            if (result[arrayIndex] is List<IParameter> previousFailed) parametersFailedToWrite.InsertRange(0, previousFailed);
             result[boolIndex] = overallStatus;
             result[arrayIndex] = parametersFailedToWrite;
         }
