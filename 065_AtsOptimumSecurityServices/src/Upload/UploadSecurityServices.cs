@@ -96,6 +96,7 @@ namespace AtsOptimumSecurityServices.Upload
                         {
                             foreach (var securityPolicyParameter in paramValue)
                             {
+                                if (securityPolicyParameter == null) continue;
                                 CompareSecurityStateModelValueAndApply(securityPolicyParameter);
                                 if (!isUpdateOnlyPolicy)
                                 {

@@ -52,6 +52,7 @@ namespace Ats48PlusSecurityServices.Upload
                     {
                         foreach (var securityParam in SecurityParameters)
                         {
+                            if (securityParam == null) continue;
                             CompareSecurityStateModelValueAndApply(securityParam);
 
                             // Credential rules are compared only when the device returned a

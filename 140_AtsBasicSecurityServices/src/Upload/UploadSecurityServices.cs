@@ -106,6 +106,7 @@ namespace AtsBasicSecurityServices.Upload
                     if (securityPolicyParametersList != null)
                         foreach (var securityParameter in securityPolicyParametersList)
                         {
+                            if (securityParameter == null) continue;
                             CompareSecurityStateModelValueAndApply(securityParameter);
                             CredentialRules credentialRules = GetCredentialRules(securityParameter.SlotId);
                             // Rules are compared only when the manager returns a CredentialRules.
