@@ -535,27 +535,25 @@ namespace Ats48PlusProtocolServices.Download
 
       //Zip file path
       processArgs.AppendFormat("\"");
-      // AppendFormat treats braces in the path as format items, so a temp path containing { or }
-      // would throw here.
-      processArgs.AppendFormat(confPackageZippedFilePath);
+      processArgs.Append(confPackageZippedFilePath);
       processArgs.AppendFormat("\" ");
 
       //PrdConfigPackCompat file path
       var tmpFile = Path.Combine(confPackageParentPath, PrdConfigPackCompatCfg);
       processArgs.AppendFormat("\"");
-      processArgs.AppendFormat(tmpFile);
+      processArgs.Append(tmpFile);
       processArgs.AppendFormat("\" ");
 
       //Manifest file path
       tmpFile = Path.Combine(confPackageParentPath, ManifestMf);
       processArgs.AppendFormat("\"");
-      processArgs.AppendFormat(tmpFile);
+      processArgs.Append(tmpFile);
       processArgs.AppendFormat("\" ");
 
         //ConfPackageFile file path
         tmpFile = Path.Combine(confPackageParentPath, "Conf.pck");
         processArgs.AppendFormat("\"");
-      processArgs.AppendFormat(tmpFile);
+      processArgs.Append(tmpFile);
       processArgs.AppendFormat("\" ");
 
       return processArgs;

@@ -347,27 +347,25 @@ namespace ATS48PlusServicesCommon.BaseTransferService
 
             //Adding the file name
             arguments.AppendFormat("\"");
-            // AppendFormat treats braces in the path as format items, so a path that contains { or
-            // } would throw.
-            arguments.AppendFormat(confPackageZippedFilePath);
+            arguments.Append(confPackageZippedFilePath);
             arguments.AppendFormat("\" ");
 
             //Adding it PrdConfigPackCompatCfg.cfg
             string prdFilePath = Path.Combine(confPackageParentPath, PrdConfigPackCompatCfg);
             arguments.AppendFormat("\"");
-            arguments.AppendFormat(prdFilePath);
+            arguments.Append(prdFilePath);
             arguments.AppendFormat("\" ");
 
             //Adding Mainfest.mf
             string manifestPath = Path.Combine(confPackageParentPath, ManifestMf);
             arguments.AppendFormat("\"");
-            arguments.AppendFormat(manifestPath);
+            arguments.Append(manifestPath);
             arguments.AppendFormat("\" ");
 
             //Adding Conf.Pck
             string confPath = Path.Combine(confPackageParentPath, ConfPckFileName);
             arguments.AppendFormat("\"");
-            arguments.AppendFormat(confPath);
+            arguments.Append(confPath);
             arguments.AppendFormat("\" ");
 
             return arguments;

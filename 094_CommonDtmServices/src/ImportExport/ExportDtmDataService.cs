@@ -527,7 +527,7 @@ namespace CommonDtmServices.ImportExport
 				Params.AppendFormat("-j ");
 				Params.AppendFormat("\"", new object[0]);
 
-				Params.AppendFormat(conffilePath, new object[0]);
+				Params.Append(conffilePath);
 
 				Params.AppendFormat("\" ", new object[0]);
 
@@ -535,7 +535,7 @@ namespace CommonDtmServices.ImportExport
 				string confPCompatibilityfilePath = Path.Combine(confPackageParentPath, "PrdConfigPackCompat.cfg");
 				Params.AppendFormat("\"", new object[0]);
 
-				Params.AppendFormat(confPCompatibilityfilePath, new object[0]);
+				Params.Append(confPCompatibilityfilePath);
 
 				Params.AppendFormat("\" ", new object[0]);
 
@@ -547,20 +547,20 @@ namespace CommonDtmServices.ImportExport
 					string presetFilePath = Path.Combine(confPackageParentPath, "ConfPreset.ini");
 
 					Params.AppendFormat("\"", new object[0]);
-					Params.AppendFormat(presetFilePath, new object[0]);
+					Params.Append(presetFilePath);
 					Params.AppendFormat("\" ", new object[0]);
 				}
 
 				string mainfestFilePath = Path.Combine(confPackageParentPath, "MANIFEST.MF");
 
 				Params.AppendFormat("\"", new object[0]);
-				Params.AppendFormat(mainfestFilePath, new object[0]);
+				Params.Append(mainfestFilePath);
 				Params.AppendFormat("\" ", new object[0]);
 
 				string confPackpcFilePath = Path.Combine(confPackageParentPath, "Conf.pck");
 
 				Params.AppendFormat("\"", new object[0]);
-				Params.AppendFormat(confPackpcFilePath, new object[0]);
+				Params.Append(confPackpcFilePath);
 				Params.AppendFormat("\" ", new object[0]);
 
 				List<byte> confPackpcFileData = new List<byte>();

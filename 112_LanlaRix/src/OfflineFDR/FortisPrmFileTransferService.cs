@@ -493,12 +493,12 @@ namespace LanlaRix.OfflineFDR
                 minizipCommand.AppendFormat("-j ");
 
                 minizipCommand.AppendFormat("\"");
-                minizipCommand.AppendFormat(outputFullPathOfPrmFile);
+                minizipCommand.Append(outputFullPathOfPrmFile);
                 minizipCommand.AppendFormat("\" ");
 
                 string prdConfigPackCompat = Path.Combine(temporaryPath, "PrdConfigPackCompat.cfg");
                 minizipCommand.AppendFormat("\"");
-                minizipCommand.AppendFormat(prdConfigPackCompat);
+                minizipCommand.Append(prdConfigPackCompat);
                 minizipCommand.AppendFormat("\" ");
 
                 // ConfPreset.ini is only added to the archive when the model has the preset group
@@ -507,18 +507,18 @@ namespace LanlaRix.OfflineFDR
                 {
                     string confPreset = Path.Combine(temporaryPath, confPresetIni);
                     minizipCommand.AppendFormat("\"");
-                    minizipCommand.AppendFormat(confPreset);
+                    minizipCommand.Append(confPreset);
                     minizipCommand.AppendFormat("\" ");
                 }
 
                 string manifestData = Path.Combine(temporaryPath, "MANIFEST.MF");
                 minizipCommand.AppendFormat("\"");
-                minizipCommand.AppendFormat(manifestData);
+                minizipCommand.Append(manifestData);
                 minizipCommand.AppendFormat("\" ");
 
                 string temporaryConfPack = Path.Combine(temporaryPath, "Conf.pck");
                 minizipCommand.AppendFormat("\"");
-                minizipCommand.AppendFormat(temporaryConfPack);
+                minizipCommand.Append(temporaryConfPack);
                 minizipCommand.AppendFormat("\" ");
                 #endregion
                 #region write to Conf.PCK file

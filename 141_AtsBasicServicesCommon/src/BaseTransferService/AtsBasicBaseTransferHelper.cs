@@ -39,32 +39,32 @@ namespace AtsBasicServicesCommon.BaseTransferService
                 argument.AppendFormat("-j ");
 
                 argument.AppendFormat(@"""");
-                // AppendFormat treats the path as a format string, so a path containing braces
-                // would throw and return the arguments built so far.
-                argument.AppendFormat(confPackageZippedFilePath);
+                // Append copies the path verbatim, so a path containing braces is kept as it is.
+                argument.Append(confPackageZippedFilePath);
                 argument.AppendFormat(@""" ");
 
                 var fileNamePrdConfigCompat = Path.Combine(confPackageParentPath,
                     PrdConfigPackCompatCfg);
                 argument.AppendFormat(@"""");
-                argument.AppendFormat(fileNamePrdConfigCompat);
+                argument.Append(fileNamePrdConfigCompat);
                 argument.AppendFormat(@""" ");
 
                 var fileNameManifest = Path.Combine(confPackageParentPath,
                     ManifestMf);
                 argument.AppendFormat(@"""");
-                argument.AppendFormat(fileNameManifest);
+                argument.Append(fileNameManifest);
                 argument.AppendFormat(@""" ");
 
                 // Conf.pck must already exist in this folder when minizip runs; ConfPreset.ini is
                 // written there but not listed here.
                 var fileNameConf = Path.Combine(confPackageParentPath, "Conf.pck");
                 argument.AppendFormat(@"""");
-                argument.AppendFormat(fileNameConf);
+                argument.Append(fileNameConf);
                 argument.AppendFormat(@""" ");
             }
             catch (Exception)
             {
+                throw;
             }
             return argument;
         }
