@@ -141,9 +141,9 @@ namespace ATS48PlusServicesCommon.BaseTransferService
             }
             catch (Exception)
             {
+                this._dictionaryOfFileNameAndData = null;
             }
-            // Returns a partly filled dictionary when something fails, and null when the file list
-            // was never loaded.
+            // Returns null when something fails, so no partial package is built.
             return this._dictionaryOfFileNameAndData;
         }
 
@@ -160,7 +160,7 @@ namespace ATS48PlusServicesCommon.BaseTransferService
             bool confPackageCreationSucceeded = false;
             try
             {
-                if (this._kernel != null)
+                if (this._kernel != null && this._dictionaryOfFileNameAndData != null)
                 {
                     // minizip.exe must be in the bin folder and match one of the known hashes, or
                     // no package is made and null is returned.

@@ -58,8 +58,7 @@ namespace AtsOptimumServicesCommon.BaseTransferService
         /// <returns></returns>
         public SortedDictionary<string, byte[]> EncodeTheDataToDownload()
         {
-            // Every failure is swallowed, so the returned dictionary can be partly filled; callers
-            // get no error signal.
+            // A failure returns null, so no partial package is built.
             try
             {
                  // Clear the dictionary Content.
@@ -145,6 +144,7 @@ namespace AtsOptimumServicesCommon.BaseTransferService
             }
             catch (Exception)
             {
+                DictionaryOfFileNameAndData = null;
             }
             return DictionaryOfFileNameAndData;
         }
@@ -164,7 +164,7 @@ namespace AtsOptimumServicesCommon.BaseTransferService
             string confPackageParentPath = null;
             try
             {
-                if (_kernel != null)
+                if (_kernel != null && DictionaryOfFileNameAndData != null)
                 {
                     var deviceDtmFullPath = _kernel.GetFullAbsoluteBinPath(string.Empty);
                     var miniZipExecutableFullPath = Path.Combine(deviceDtmFullPath, "minizip.exe");

@@ -94,8 +94,8 @@ namespace AtsBasicServicesCommon.BaseTransferService
                     DownLoadSavedConfigurationData(fileCountData);
 
                     // Added with Add rather than a guarded insert, so a supported file that
-                    // already mapped to this key would throw here and leave the dictionary partly
-                    // filled.
+                    // already mapped to this key would throw here and the whole package is
+                    // discarded.
                     _dictionaryOfFileNameAndData.Add("/Common/CfgBaseNotFactVar.cfg",
                         new byte[] { 0, 1, 7, 16, 0, 3, 0, 1, 0, 61, 60, 15, 23 });
 
@@ -105,6 +105,7 @@ namespace AtsBasicServicesCommon.BaseTransferService
             }
             catch (Exception)
             {
+                _dictionaryOfFileNameAndData = null;
             }
 
             return _dictionaryOfFileNameAndData;
@@ -125,7 +126,7 @@ namespace AtsBasicServicesCommon.BaseTransferService
 
             try
             {
-                if (_kernel != null)
+                if (_kernel != null && _dictionaryOfFileNameAndData != null)
                 {
                     var binFolderPath = _kernel.GetFullAbsoluteBinPath(string.Empty);
                     var minizipPath = Path.Combine(binFolderPath, "minizip.exe");
