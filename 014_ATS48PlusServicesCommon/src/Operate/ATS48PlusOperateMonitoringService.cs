@@ -536,11 +536,11 @@ namespace ATS48PlusServicesCommon.Operate
 			//Looping all the Outputs id
 			for (var idx = 0; idx < numberOfOutputs; idx++)
 			{
+				var entryStart = position;
 				// Find the associated parameter
 				var ioParameter = GetAssociatedParameterBasedOnLiType(dIOBytes[position], typeOfLi);
 
-				// An unmapped id does not advance position, so the remaining IOs in this object
-				// are read from the wrong offset.
+				// An unmapped id is stepped over below, using its assignment count.
 				if ((ioParameter != null) && (!string.IsNullOrEmpty(ioParameter.ID)))
 				{
 					var param = deviceModel.GetConfiguration(RamConfigurationName).GetParameter(ioParameter.ID);
@@ -627,6 +627,11 @@ namespace ATS48PlusServicesCommon.Operate
 
 					}
 				}
+
+				if (position == entryStart)
+				{
+					position = entryStart + 3 + 2 * dIOBytes[entryStart + 1];
+				}
 			}
 		}
 
@@ -654,6 +659,7 @@ namespace ATS48PlusServicesCommon.Operate
 			//Looping all the Outputs id
 			for (var idx = 0; idx < numberOfOutputs; idx++)
 			{
+				var entryStart = position;
 				// Find the associated parameter
 				if (operateIoMapping.TryGetValue((int)analogBytes[position], out var operateIo))
 				{
@@ -781,6 +787,12 @@ namespace ATS48PlusServicesCommon.Operate
 						}
 					}
 				}
+
+				if (position == entryStart)
+				{
+					var codesEnd = entryStart + 2 + 2 * analogBytes[entryStart + 1];
+					position = codesEnd + 5 + analogBytes[codesEnd + 4];
+				}
 			}
 		}
 
@@ -821,6 +833,7 @@ namespace ATS48PlusServicesCommon.Operate
 			//Looping all the Outputs id
 			for(var idx = 0; idx < numberOfOutputs; idx++)
 			{
+				var entryStart = position;
 				// Find the associated parameter
 				var ioParameter = GetAssociatedParameterBasedOnLiType(dIoBytes[position], typeOfLi);
 
@@ -903,6 +916,11 @@ namespace ATS48PlusServicesCommon.Operate
 						position++;
 
 					}
+				}
+
+				if (position == entryStart)
+				{
+					position = entryStart + 3 + 2 * dIoBytes[entryStart + 1];
 				}
 			}
 		}

@@ -575,15 +575,21 @@ namespace CommonDtmServices.Operate
             sizeOfEachDiData += sizeOfIndex;
             for (int groupIndex = 0; groupIndex < sizeOfAnalogData; ++groupIndex)
             {
+                int recordStart = sizeOfEachDiData;
                 // Analog records are looked up only in the Default mapping, whatever LiStatus the
-                // list entry carries. As with the digital data, an unmapped index leaves the
-                // offset unmoved.
+                // list entry carries. As with the digital data, an unmapped index is skipped by
+                // its layout at the end of the loop.
                 if (operateIoMapping.TryGetValue(analogBytes[sizeOfEachDiData], out OperateIO aioParameterId) && !string.IsNullOrEmpty(aioParameterId.ID))
                 {
                     IParameter aioParameter = deviceModel?.GetConfiguration(RamConfigurationName).GetParameter(aioParameterId.ID);
                     // The offset goes by ref so that each record moves the shared read position
                     // forward. The other arguments are per-record scratch values.
                     CalculateSizeOfData(aioParameter, ref sizeOfEachDiData, analogBytes, sizeOfEachAssignment, enumerationCode, assignedCode, aioParameterId, assignedValue, assignedValues, unitLabel);
+                }
+                if (sizeOfEachDiData == recordStart)
+                {
+                    int valueStart = recordStart + 2 + (2 * analogBytes[recordStart + 1]);
+                    sizeOfEachDiData = valueStart + 5 + analogBytes[valueStart + 4];
                 }
             }
         }
@@ -735,6 +741,7 @@ namespace CommonDtmServices.Operate
 
             for (int relayIndex = 0; relayIndex < sizeOfDioData; ++relayIndex)
             {
+                int recordStart = sizeOfEachDIData;
                 OperateIO doParameter = GetAssociatedParameterBasedOnLiType(dIoBytes[sizeOfEachDIData], typeOfLi);
                 if (doParameter != null && (!string.IsNullOrEmpty(doParameter.ID)))
                 {
@@ -796,6 +803,7 @@ namespace CommonDtmServices.Operate
                         sizeOfEachDIData += 1;
                     }
                 }
+                sizeOfEachDIData = recordStart + 2 + (2 * dIoBytes[recordStart + 1]) + 1;
             }
 
         }

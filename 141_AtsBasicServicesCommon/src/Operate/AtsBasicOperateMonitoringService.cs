@@ -339,11 +339,11 @@ namespace AtsBasicServicesCommon.Operate
 
             sizeOfEachDiData = sizeOfEachDiData + sizeOfIO;
 
-            // The cursor only advances inside the matched branch, so an entry whose id has no
-            // mapping or no RAM parameter leaves the cursor in place and the next pass reads the
-            // same bytes again.
+            // An entry whose id has no mapping or no RAM parameter is stepped over using its
+            // assignment count, so the next pass starts at the following id byte.
             for (int index = 0; index < numberOfDI; index++)
             {
+                var entryStart = sizeOfEachDiData;
                 var operateIo = GetAssociatedParameterBasedOnLiType(dIOBytes[sizeOfEachDiData], typeOfLi);
 
                 if (operateIo != null && !string.IsNullOrEmpty(operateIo.ID))
@@ -437,6 +437,11 @@ namespace AtsBasicServicesCommon.Operate
                         sizeOfEachDiData = sizeOfEachDiData + sizeOfIO;
                     }
                 }
+
+                if (sizeOfEachDiData == entryStart)
+                {
+                    sizeOfEachDiData = entryStart + 3 + 2 * dIOBytes[entryStart + 1];
+                }
             }
         }
 
@@ -460,10 +465,11 @@ namespace AtsBasicServicesCommon.Operate
 
             for (int index = 0; index < numberOfAI; index++)
             {
+                var entryStart = sizeOfEachDiData;
                 OperateIO operateIo;
 
-                // As with digital entries, the cursor advances only when the id maps to a
-                // parameter, so unmatched ids are not skipped.
+                // As with digital entries, an id that maps to no parameter is stepped over whole,
+                // value block included.
                 if (operateIoMapping.TryGetValue(analogBytes[sizeOfEachDiData], out operateIo) 
                     && !string.IsNullOrEmpty(operateIo.ID))
                 {
@@ -474,6 +480,12 @@ namespace AtsBasicServicesCommon.Operate
                     // not seen here.
                     CalculateSizeOfData(aioParameter, ref sizeOfEachDiData, analogBytes, sizeOfEachAssignment, enumerationCode, 
                                               assignedCode, operateIo, displayedValue, assignedValues, unitLabel);
+                }
+
+                if (sizeOfEachDiData == entryStart)
+                {
+                    int codesEnd = entryStart + 2 + 2 * analogBytes[entryStart + 1];
+                    sizeOfEachDiData = codesEnd + 5 + analogBytes[codesEnd + 4];
                 }
             }
         }
@@ -617,6 +629,7 @@ namespace AtsBasicServicesCommon.Operate
 
             for (int index = 0; index < numberOfDo; index++)
             {
+                var entryStart = sizeOfEachDiData;
                 var operateIo = GetAssociatedParameterBasedOnLiType(dIoBytes[sizeOfEachDiData], typeOfLi);
 
                 if (operateIo != null && !string.IsNullOrEmpty(operateIo.ID))
@@ -713,6 +726,11 @@ namespace AtsBasicServicesCommon.Operate
                         sizeOfEachDiData = sizeOfEachDiData + sizeOfIO;
                     }
                 }
+
+                if (sizeOfEachDiData == entryStart)
+                {
+                    sizeOfEachDiData = entryStart + 3 + 2 * dIoBytes[entryStart + 1];
+                }
             }
         }
 
@@ -796,14 +814,14 @@ namespace AtsBasicServicesCommon.Operate
                 {
                     // Results are matched by position, which assumes the dictionary enumerates in
                     // the same order as when the address list was built; entries with address 0
-                    // were skipped there yet still advance the index here.
+                    // were skipped there and do not advance the index here.
                     if (nupdKeyVal.Value.Address != 0 && codeResults[index].result == eReadWriteParam.RW_PARAM_OK)
                     {
                         // A read value of 0 means active level true, any other value false.
                         nupdKeyVal.Value.ActiveLevel = codeResults[index].value == 0 ? true : false;
                     }
 
-                    index++;
+                    index += nupdKeyVal.Value.Address != 0 ? 1 : 0;
                 }
                 result = true;
             }
@@ -815,7 +833,7 @@ namespace AtsBasicServicesCommon.Operate
         {
             short oidAddr = 0;
             var opAttr = deviceModel.GetConfiguration(RamConfigurationName)
-                                ?.GetParameter(paramId).GetAttribute("mbAddress") as UInt16Attribute;
+                                ?.GetParameter(paramId)?.GetAttribute("mbAddress") as UInt16Attribute;
 
             if (opAttr != null)
             {
