@@ -268,7 +268,7 @@ namespace ATS48PlusServicesCommon
 
         /// <summary>
         /// The reply must be [bool success, ReadParamResult[]]. Any other shape, or false, returns
-        /// Success with nothing updated. Any exception ends the pass with Success, leaving earlier
+        /// Success with nothing updated. Any exception ends the pass with TimeOut, leaving earlier
         /// entries already updated.
         /// </summary>
         private RefreshResult ReadParameters()
@@ -326,6 +326,7 @@ namespace ATS48PlusServicesCommon
             }
             catch (Exception)
             {
+                result = RefreshResult.TimeOut;
             }
             return result;
         }

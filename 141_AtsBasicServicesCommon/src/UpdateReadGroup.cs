@@ -75,7 +75,7 @@ namespace AtsBasicServicesCommon
         /// read the value of all the parameters of the group from the device
         /// and update the parameters with the values read successfully
         /// </summary>
-        /// <returns>TimeOut if nothing could be read, Success otherwise</returns>
+        /// <returns>TimeOut if nothing could be read or the read failed, Success otherwise</returns>
         private RefreshResult ReadParameters()
         {
             RefreshResult retVal = RefreshResult.Success;
@@ -122,6 +122,7 @@ namespace AtsBasicServicesCommon
             }
             catch (Exception)
             {
+                retVal = RefreshResult.TimeOut;
             }
             return retVal;
         }

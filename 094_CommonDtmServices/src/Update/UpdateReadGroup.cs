@@ -184,6 +184,7 @@ namespace CommonDtmServices.Update
             }
             catch (Exception )
             {
+                res = RefreshResult.TimeOut;
             }
             return res;
         }
