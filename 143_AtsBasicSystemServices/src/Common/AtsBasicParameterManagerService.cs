@@ -194,10 +194,13 @@ namespace AtsBasicSystemServices.Common
             var deviceParameter = customParameter as DeviceParameter;
             if (deviceParameter != null)
             {
-                // Unlike the overload above, this one trims the leftover space. It needs a
-                // non-null UnitLabel and displayModeValue, because String.Replace throws on a null
+                // Unlike the overload above, this one trims the leftover space. The label is only
+                // stripped when it is set, because String.Replace throws on a null or empty
                 // search string.
-                displayModeValue = displayModeValue.Replace(deviceParameter.UnitLabel, string.Empty).Trim();
+                if (!string.IsNullOrEmpty(deviceParameter.UnitLabel))
+                {
+                    displayModeValue = displayModeValue?.Replace(deviceParameter.UnitLabel, string.Empty).Trim();
+                }
                 value = AtsBasicParameterManagerPort?.TransformDisplayedValueToRealValue(deviceParameter, attributeId, displayModeValue);
             }
             return value;
