@@ -169,9 +169,8 @@ namespace AtsBasicSystemServices.Compare
                     if ((arrayResult != null) && (arrayResult.Length > ResultCount) && arrayResult[ResultIndex] is bool)
                     {
                         var result = (bool)arrayResult[ResultIndex];
-                        // Overwritten per device, so only the last answering device decides the
-                        // result.
-                        valuesNotSame = result;
+                        // Any device reporting differing values marks the result as not same.
+                        valuesNotSame = valuesNotSame || result;
                     }
                 }
             }

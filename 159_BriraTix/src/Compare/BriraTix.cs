@@ -52,8 +52,7 @@ namespace BriraTix.Compare
 
         protected override object[] DoExecute(params object[] arguments)
         {
-            // Only the last sub-device that answers sets this flag, because each answer overwrites
-            // the one before.
+            // Set once any sub-device that answers reports differing values.
             bool isCheckSumCompatible = false;
             XmlDocument xDoc = new XmlDocument();
 
@@ -80,7 +79,7 @@ namespace BriraTix.Compare
                                 object[] resultCommand = device.ExecuteSynchronousDeviceService("GetCompareInstanceData", new object[1] { deviceNode.OuterXml });
                                 if (resultCommand != null && resultCommand[0] != null && resultCommand.Length > 0)
                                 {
-                                    isCheckSumCompatible = Convert.ToBoolean(resultCommand[0]);
+                                    isCheckSumCompatible = isCheckSumCompatible || Convert.ToBoolean(resultCommand[0]);
                                 }
                             }
                         }
