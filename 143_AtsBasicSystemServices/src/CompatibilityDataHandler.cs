@@ -61,9 +61,8 @@ namespace AtsBasicSystemServices
             UInt16[] parsedData = null;
             object[] setData = new object[] { (UInt16)0x0090 }; /* COMPATIBILITY_DATA_IDM(0x0090) */
             object[] data = deviceBrickInstance?.ProtocolsManager?.ExecuteCommunicationService("ReadObjects", setData);
-            // A non-empty response with only one element throws an index exception at data[1].
-            // That exception is not caught here.
-            if (data != null && data.Length > 0 && (data[0] is bool bl) && (data[1] is ReadObjectResult[] readObjectResult))
+            // A response with fewer than two elements, or with a false status, is not parsed.
+            if (data != null && data.Length > 1 && (data[0] is bool bl) && bl && (data[1] is ReadObjectResult[] readObjectResult))
             {
                 ReadObjectResult[] readObjectResults = data[1] as ReadObjectResult[];
                 if (readObjectResults != null && readObjectResults.Length == 1 && readObjectResults[0].value != null && readObjectResults[0].value.Length > 0)
@@ -156,6 +155,7 @@ namespace AtsBasicSystemServices
             }
             catch (Exception)
             {
+                valueMatched = false;
             }
             return valueMatched;
         }
@@ -180,8 +180,8 @@ namespace AtsBasicSystemServices
         }
 
         /// <summary>
-        /// Adds a row to both lists for each mismatched word. PWVU has no referenceInfo entry, so
-        /// PrepareCompatibilityData skips it unless that enum value is 9 or 14.
+        /// Adds a row to both lists for each mismatched word. It compares the power type and card 1
+        /// type words, the two entries in referenceInfo.
         /// </summary>
         public void GetInCompatibilityData(ref List<string[]> projectMismatchData, ref List<string[]> driveMismatchData)
         {
@@ -191,7 +191,7 @@ namespace AtsBasicSystemServices
                 UInt16[] ApplicationTopologyInformation = ReadCompatibilityDataFromModel();
                 if (deviceDTMTopologyInformation != null && ApplicationTopologyInformation != null)
                 {
-                    UInt16 pwvuIndex = Convert.ToUInt16(CommonUtilities.CompatibilityEnum.PWVU);
+                    UInt16 pwvuIndex = Convert.ToUInt16(CommonUtilities.CompatibilityEnum.PWT);
                     UInt16 c1ctIndex = Convert.ToUInt16(CommonUtilities.CompatibilityEnum.C1CT);
                     if (ApplicationTopologyInformation[pwvuIndex] != deviceDTMTopologyInformation[pwvuIndex])
                     {
