@@ -13,6 +13,7 @@ namespace AtsBasicSystemServices.Download
     {
         bool _transferSucceeded;
         IDeviceBrick _currentDevice;
+        readonly List<IDeviceBrick> _initialisedDevices = new List<IDeviceBrick>();
         readonly IDeviceBrick _systemDevice;
         SystemDeviceBrick _systemDeviceBrick;
         private const string Unity = "Unity";
@@ -68,7 +69,7 @@ namespace AtsBasicSystemServices.Download
         }
 
         /// <summary>
-        /// Closes the device service left open by the last transfer and reports success to the
+        /// Closes the device services left open by the transfer and reports success to the
         /// user. Always returns an array whose first element is the success flag, or an empty array
         /// if an exception occurred.
         /// </summary>
@@ -77,9 +78,10 @@ namespace AtsBasicSystemServices.Download
             var result = new object[] { };
             try
             {
-                // Only the last sub-device iterated is ended here. Earlier devices were
-                // initialised in the loop but are not ended by this call.
-                _currentDevice?.EndSynchronousDeviceService(DownloadDeviceServiceId, null);
+                // Every sub-device initialised in the loop is ended here.
+                foreach (var device in _initialisedDevices)
+                    device.EndSynchronousDeviceService(DownloadDeviceServiceId, null);
+                _initialisedDevices.Clear();
                 if (_transferSucceeded && _systemDeviceBrick != null && !_systemDeviceBrick.IsPS3FDT())
                 {
                     var fdtIdattribute =
@@ -116,13 +118,14 @@ namespace AtsBasicSystemServices.Download
         }
 
         /// <summary>
-        /// Runs the DownloadDevice service on each sub-device in turn. Each result overwrites
-        /// _transferSucceeded, so only the last device that returned a result decides the overall
-        /// outcome.
+        /// Runs the DownloadDevice service on each sub-device in turn. The overall outcome is a
+        /// success only if every device that returned a result succeeded.
         /// </summary>
         void LaunchTransfer()
         {
             _transferSucceeded = false;
+            _initialisedDevices.Clear();
+            var resultSeen = false;
             if (_systemDevice?.SubDevices != null && _systemDevice.SubDevices.Count > 0)
             {
                 foreach (IDeviceBrick currentDevice in _systemDevice.SubDevices.Values)
@@ -131,13 +134,16 @@ namespace AtsBasicSystemServices.Download
                     if (currentDevice.SynchronousServiceExists(DownloadDeviceServiceId) &&
                         currentDevice.InitSynchronousDeviceService(DownloadDeviceServiceId, null))
                     {
+                        _initialisedDevices.Add(currentDevice);
                         var transferresult =
                             currentDevice.ExecuteSynchronousDeviceService(DownloadDeviceServiceId, null) as object[];
                         if (transferresult != null && transferresult.Length > 0)
                         {
                             // A device whose service returns null or an empty array leaves the
                             // previous value unchanged.
-                            _transferSucceeded = Convert.ToBoolean(transferresult[0]);
+                            _transferSucceeded = (!resultSeen || _transferSucceeded) &&
+                                Convert.ToBoolean(transferresult[0]);
+                            resultSeen = true;
                         }
                     }
                 }

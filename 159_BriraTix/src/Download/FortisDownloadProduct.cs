@@ -27,6 +27,7 @@ namespace BriraTix.Download
         protected bool TranferSuceeded = false;
         protected IDeviceBrick systemDevice;
         private IDeviceBrick currentDevice;
+        private readonly List<IDeviceBrick> initialisedDevices = new List<IDeviceBrick>();
         private SystemDeviceBrick systemDeviceBrick;
 
         public FortisDownloadProduct(IDeviceBrick serviceOwner) : base(DownloadSystemServiceId, serviceOwner)
@@ -73,6 +74,8 @@ namespace BriraTix.Download
         {
             // Reset so that a run with no sub-devices reports failure.
             TranferSuceeded = false;
+            initialisedDevices.Clear();
+            var resultSeen = false;
             if (systemDevice != null && systemDevice.SubDevices != null && systemDevice.SubDevices.Count > 0)
             {
                 foreach (IDeviceBrick subDevice in systemDevice.SubDevices.Values)
@@ -80,13 +83,13 @@ namespace BriraTix.Download
                     currentDevice = subDevice;
                     if (subDevice.SynchronousServiceExists(DownloadDriveServiceId) && subDevice.InitSynchronousDeviceService(DownloadDriveServiceId, null))
                     {
+                        initialisedDevices.Add(subDevice);
                         object[] obj = ((object[])subDevice.ExecuteSynchronousDeviceService(DownloadDriveServiceId, null));
                         if (obj != null && obj.Length > 0)
                         {
-                            // Each sub-device overwrites the flag, so only the last executed
-                            // device's result is reported. An earlier failure can be hidden by a
-                            // later success.
-                            TranferSuceeded = ((bool)obj[0]);
+                            // A success only if every device that returned a result succeeded.
+                            TranferSuceeded = (!resultSeen || TranferSuceeded) && ((bool)obj[0]);
+                            resultSeen = true;
                         }
                     }
                 }
@@ -94,14 +97,15 @@ namespace BriraTix.Download
         }
 
         /// <summary>
-        /// Only the last iterated sub-device's service is ended.
+        /// Every sub-device initialised by the transfer has its service ended.
         /// </summary>
         public override object[] AfterRun(bool interupted, params object[] arguments)
         {
-            if (currentDevice != null)
+            foreach (var device in initialisedDevices)
             {
-                currentDevice.EndSynchronousDeviceService(DownloadDriveServiceId, null);
+                device.EndSynchronousDeviceService(DownloadDriveServiceId, null);
             }
+            initialisedDevices.Clear();
             if (TranferSuceeded)
             {
                 // The success message follows the same dialog-or-notification rule as BeforeRun.
