@@ -123,9 +123,9 @@ namespace AtsBasicSystemServices
                 // one, so the topology always holds a known version.
                 if (maxFirmvwareVersion != null && !maxFirmvwareVersion.Contains(driveFirmware))
                 {
-                    // Sorting is ordinal string order, so for example "V10.1IEXX" comes before
-                    // "V9.1IEXX"; this sorts the configuration's list in place.
-                    maxFirmvwareVersion.Sort();
+                    // Versions are ordered by their numeric major and minor parts in a copy, so
+                    // the configuration's list keeps its own order.
+                    maxFirmvwareVersion = maxFirmvwareVersion.OrderBy(ParseFirmwareVersion).ToList();
                     driveFirmware = maxFirmvwareVersion[maxFirmvwareVersion.Count - 1];
                 }
 
@@ -186,7 +186,7 @@ namespace AtsBasicSystemServices
                 // version given by the drive; otherwise the newer drive is accepted as it is.
                 if (maxValueVgpSupported < compatibleDtmVgpRangeMax)
                 {
-                    object[] result = ((DeviceBrick)_systemDeviceInstance)?.functionManager.DisplayComplexDialogBoxNoBorder("UpwardCompError", new object[] { Resource.MessageDriveFirmware, Resource.CompatibilityErrorMessage, Resource.ForwardCompatibility_Warning });
+                    object[] result = ((DeviceBrick)_systemDeviceInstance)?.functionManager?.DisplayComplexDialogBoxNoBorder("UpwardCompError", new object[] { Resource.MessageDriveFirmware, Resource.CompatibilityErrorMessage, Resource.ForwardCompatibility_Warning });
                     isDtmAndDriveAreConsistent = DisplayDialogboxResult(result, isDtmAndDriveAreConsistent, compatibleDtmVgpRangeMax, maxValueVgpSupported);
                 }
             }
@@ -256,6 +256,13 @@ namespace AtsBasicSystemServices
             }
 
             return dtmAndDriveAreConsistent;
+        }
+
+        private static Version ParseFirmwareVersion(string firmware)
+        {
+            var digits = new string((firmware ?? string.Empty).Where(c => char.IsDigit(c) || c == '.').ToArray());
+            Version version;
+            return Version.TryParse(digits, out version) ? version : new Version(0, 0);
         }
 
         private string ReadDisplayedDeviceFirmwareVersion()

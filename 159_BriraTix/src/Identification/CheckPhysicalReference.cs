@@ -113,8 +113,8 @@ namespace BriraTix.Identification
                     if (supportedFirmware != null && supportedFirmwareList != null)
                     {
                         // Sorting puts the highest version last, which is what is offered to the
-                        // user below; this is an ordinal string sort, not a numeric one.
-                        supportedFirmwareList.Sort();
+                        // user below.
+                        supportedFirmwareList.Sort(IdentificationTools.CompareFirmwareVersions);
                         // Checks for shadow as well
                         if (!supportedFirmwareList.Contains(fw) && !supportedFirmwareList.Contains(fw + ShadowSuffix))
                         {

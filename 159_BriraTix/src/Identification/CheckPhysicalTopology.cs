@@ -488,7 +488,7 @@ namespace BriraTix.Identification
                 }
                 else
                 {
-                    object[] result = (_deviceBrick as RENLAVO.SysDev.Architecture.DeviceBrick)?.functionManager.DisplayComplexDialogBoxNoBorder("UpwardCompError",
+                    object[] result = (_deviceBrick as RENLAVO.SysDev.Architecture.DeviceBrick)?.functionManager?.DisplayComplexDialogBoxNoBorder("UpwardCompError",
                          new object[] { Properties.Resources.MessageDriveFirmware,Properties.Resources.CompatibilityErrorMessage, Properties.Resources.Warning_New });
 
                     // Only an explicit OK triggers the factory reset. A closed or cancelled dialog

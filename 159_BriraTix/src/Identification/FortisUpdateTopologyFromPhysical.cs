@@ -1452,7 +1452,7 @@ namespace BriraTix.Identification
                         // version as read, before this replacement.
                         if (!supportedFirmwareList.Contains(driveVersion) && !supportedFirmwareList.Contains(driveVersion + "_Shadow"))
                         {
-                            supportedFirmwareList.Sort();
+                            supportedFirmwareList.Sort(IdentificationTools.CompareFirmwareVersions);
                             driveVersion = supportedFirmwareList[supportedFirmwareList.Count - 1];
                         }
                     }
@@ -1496,7 +1496,7 @@ namespace BriraTix.Identification
                         // "V1.2IE05" is checked as "1.2" against each supported entry.
                         if (!string.IsNullOrEmpty(controlBoardVersion) && controlBoardVersion.Length >= FOUR && !supportedFirmwareList.Any(x => x.Contains(controlBoardVersion.Substring(ONE, THREE))))
                         {
-                            supportedFirmwareList.Sort();
+                            supportedFirmwareList.Sort(IdentificationTools.CompareFirmwareVersions);
                             controlBoardVersion = supportedFirmwareList[supportedFirmwareList.Count - ONE];
                             // Falling back to a supported version also turns on downgraded
                             // communication, which changes how GetDeviceVgpInformation decides to

@@ -350,6 +350,17 @@ namespace BriraTix.Identification
             return topoloyInfoObj;
         }
 
+        /// <summary>
+        /// Orders firmware versions by their numeric parts, so "V10.1IEXX" comes after "V9.1IEXX";
+        /// equal numbers are ordered as text.
+        /// </summary>
+        public static int CompareFirmwareVersions(string first, string second)
+        {
+            Func<string, Version> parse = firmware => Version.TryParse(new string((firmware ?? string.Empty).Where(c => char.IsDigit(c) || c == '.').ToArray()), out var version) ? version : new Version(0, 0);
+            int compared = parse(first).CompareTo(parse(second));
+            return compared != 0 ? compared : string.CompareOrdinal(first, second);
+        }
+
         public List<string> GetSupportedFirmwareList()
         {
             List<string> firmwareToUpdate = new List<string>();
@@ -455,16 +466,14 @@ namespace BriraTix.Identification
                         var firmwareList = GetSupportedFirmwareList();
                         if (firmwareList != null)
                         {
-                            firmwareList.Sort();
+                            firmwareList.Sort(CompareFirmwareVersions);
                             // Used for Dowload when user reads a firmware that is not in Dtm,and jumps to latest firmware
                             topoloyInfoObj.FWToUpdate = fwVersionString;
                             if (!firmwareList.Contains(fwVersionString) && !firmwareList.Contains(fwVersionString + ShadowSuffix))
                             {
                                 // When the firmware read from the drive is not in the supported
-                                // list, plain or with the shadow suffix, the highest entry after
-                                // an ordinal string sort is used instead. The sort is textual, so
-                                // "V10.0IEXX" sorts before "V2.0IEXX". An empty list would make
-                                // this index -1.
+                                // list, plain or with the shadow suffix, the highest entry is
+                                // used instead. An empty list would make this index -1.
                                 fwVersionString = firmwareList[firmwareList.Count - 1];
                             }
                         }

@@ -110,7 +110,7 @@ namespace BriraTix.ImportExport
               helperTool.UpdateFamilyInfo(powerTemperaturewithUnderLoad);
               // The spreadsheet gives only the version prefix, so "IEXX" is appended to form the
               // list entry. A version that is not in the list falls back to the highest entry
-              // after an ordinal sort.
+              // in version order.
               string firmwareVersionString = obOption1Value + "IEXX";
               var supportedFirmwareList = identificationTools.GetSupportedFirmwareList();
               if (supportedFirmwareList.Contains(firmwareVersionString))
@@ -122,7 +122,7 @@ namespace BriraTix.ImportExport
               }
               else
               {
-                supportedFirmwareList.Sort();
+                supportedFirmwareList.Sort(IdentificationTools.CompareFirmwareVersions);
                 firmwareVersionString = supportedFirmwareList[supportedFirmwareList.Count - 1];
                 helperTool.SetAttributeValue(firmwareVersionParam, firmwareVersionString, true);
               }
