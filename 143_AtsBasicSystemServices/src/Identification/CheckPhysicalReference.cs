@@ -54,10 +54,10 @@ namespace AtsBasicSystemServices.Identification
             }
             catch (Exception)
             {
+                referenceValidationResult = false;
             }
 
-            // An exception leaves the last assigned value, so a failure thrown before any check
-            // completes still reports true.
+            // An exception reports false, since the device could not be fully validated.
             return new object[] { referenceValidationResult };
         }
 
