@@ -26,8 +26,7 @@ namespace AtsBasicSystemServices.Identification
     #region Attributes
 
         /// <summary>
-        /// Instance field, so once set it persists across executions of this service and blocks the
-        /// dynamic-update branch on later runs.
+        /// Instance field, reset at the start of each execution of this service.
         /// </summary>
         private bool isDynamicTopologyUpdateRequired = false;
 
@@ -68,6 +67,7 @@ namespace AtsBasicSystemServices.Identification
         {
             CheckTopologyResponse checkTopologyResponse = new CheckTopologyResponse();
             object[] result = null;
+            isDynamicTopologyUpdateRequired = false;
 
             #region Read compatibility data from drive
 
