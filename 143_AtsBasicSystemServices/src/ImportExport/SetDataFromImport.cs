@@ -108,11 +108,14 @@ namespace AtsBasicSystemServices.ImportExport
           }
         }
 
-        AfterModuleLoad();
       }
       catch (Exception)
       {
         //ignored
+      }
+      finally
+      {
+        AfterModuleLoad();
       }
 
       return new object[] { result };
@@ -280,14 +283,12 @@ namespace AtsBasicSystemServices.ImportExport
 
       if (_parametersManagerPort != null)
       {
-        // The supported-file table is loaded once and reused by later imports.
-        if (_dictionaryOfFileNamesAndTheirVersion == null)
+        // The supported-file table is loaded once per device model and reused by later imports of it.
+        var deviceParameterModel = _parametersManagerPort.GetModel("DeviceParameters");
+        if (_dictionaryOfFileNamesAndTheirVersion == null || deviceParameterModel != _deviceParameterModel)
         {
-          _deviceParameterModel = _parametersManagerPort.GetModel("DeviceParameters");
-          if (_deviceParameterModel != null)
-          {
-            _dictionaryOfFileNamesAndTheirVersion = _deviceParameterModel.GetSupportedFileDetails();
-          }
+          _deviceParameterModel = deviceParameterModel;
+          _dictionaryOfFileNamesAndTheirVersion = _deviceParameterModel?.GetSupportedFileDetails();
         }
 
         // Consistency must stay off while the files are written. AfterModuleLoad turns it back on

@@ -85,15 +85,13 @@ namespace BriraTix.ImportExport
       confCommonFiles.Add("CfgBaseNotFactVar.cfg");
       if (_fortisParametersManagerPort != null)
       {
-        // The supported-file table is read only once per service instance and reused on later
-        // imports.
-        if (dictionaryOfFileNamesAndTheirVersion == null)
+        // The supported-file table is read once per device model and reused on later imports of
+        // it.
+        var currentDeviceParameterModel = _fortisParametersManagerPort.GetModel("DeviceParameters");
+        if (dictionaryOfFileNamesAndTheirVersion == null || currentDeviceParameterModel != deviceParameterModel)
         {
-          deviceParameterModel = _fortisParametersManagerPort.GetModel("DeviceParameters");
-          if (deviceParameterModel != null)
-          {
-            dictionaryOfFileNamesAndTheirVersion = deviceParameterModel.GetSupportedFileDetails();
-          }
+          deviceParameterModel = currentDeviceParameterModel;
+          dictionaryOfFileNamesAndTheirVersion = deviceParameterModel?.GetSupportedFileDetails();
         }
         _fortisParametersManagerPort.DisableConsistency();
       }
