@@ -92,6 +92,11 @@ namespace AtsBasicSystemServices
             try
             {
                 var deviceReference = this.ReadDeviceReference();
+                if (string.IsNullOrEmpty(deviceReference))
+                {
+                    return updated;
+                }
+
                 this._readFirmwareReferenceConfiguration = new ReadFirmwareReferenceConfiguration(this._deviceBrickInstance.Kernel);
                 // The nominal current is looked up by the reference read from the drive, which is
                 // stored both as the reference and as the displayed reference.
