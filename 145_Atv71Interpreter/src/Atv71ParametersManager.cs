@@ -103,39 +103,45 @@ namespace Atv71Interpreter
                     // intermediate combination is not rejected. It is turned on again before
                     // properties are refreshed.
                     _ps3Interpreter.DisableConsistency();
-                    foreach (IParameter parameter in _sourceConfiguration.GetParameters())
+                    try
                     {
-                        string sourceValue = parameter.GetAttributeValue(confName);
-                        Dictionary<int, string> possibleValues = _ps3Interpreter.GetParameterPossibleValues(parameter.Id);
-                        if (possibleValues != null && possibleValues.Any())
+                        foreach (IParameter parameter in _sourceConfiguration.GetParameters())
                         {
-                            // A list value is looked up by its text first. If several codes share
-                            // that text, the lowest-ordered entry from First is taken.
-                            if (possibleValues.ContainsValue(sourceValue))
+                            string sourceValue = parameter.GetAttributeValue(confName);
+                            Dictionary<int, string> possibleValues = _ps3Interpreter.GetParameterPossibleValues(parameter.Id);
+                            if (possibleValues != null && possibleValues.Any())
                             {
-                                int code = possibleValues.First(x => x.Value == sourceValue).Key;
-                                _ps3Interpreter.SetParameterCurrentValue(parameter.Id, code);
+                                // A list value is looked up by its text first. If several codes share
+                                // that text, the lowest-ordered entry from First is taken.
+                                if (possibleValues.ContainsValue(sourceValue))
+                                {
+                                    int code = possibleValues.First(x => x.Value == sourceValue).Key;
+                                    _ps3Interpreter.SetParameterCurrentValue(parameter.Id, code);
+                                }
+                                else
+                                {
+                                    // A value that is not in the list but is numeric is written as a
+                                    // raw code. Any other value is skipped silently.
+                                    if (int.TryParse(sourceValue, out int res))
+                                    {
+                                        _ps3Interpreter.SetParameterCurrentValue(parameter.Id, res);
+                                    }
+                                }
                             }
                             else
                             {
-                                // A value that is not in the list but is numeric is written as a
-                                // raw code. Any other value is skipped silently.
                                 if (int.TryParse(sourceValue, out int res))
                                 {
                                     _ps3Interpreter.SetParameterCurrentValue(parameter.Id, res);
                                 }
                             }
                         }
-                        else
-                        {
-                            if (int.TryParse(sourceValue, out int res))
-                            {
-                                _ps3Interpreter.SetParameterCurrentValue(parameter.Id, res);
-                            }
-                        }
                     }
-                    _ps3Interpreter.EnableConsistency();
-                    _ps3Interpreter.UpdateParametersProperties();
+                    finally
+                    {
+                        _ps3Interpreter.EnableConsistency();
+                        _ps3Interpreter.UpdateParametersProperties();
+                    }
                 }
                 else
                 {
