@@ -481,9 +481,9 @@ namespace Atv71Interpreter
 					Atv71ImportedWrapperMethods.release_family(_mPDictionary, pair.Value);
 				}
 				_mDicoFamiliesByIndex.Clear();
-				// The three index maps are set to null here and are not recreated, so a second
-				// FinalizePam ends in the catch.
-				_mDicoFamiliesByIndex = null;
+				// The three index maps are emptied and replaced here, so a later InitializePam can
+				// fill them again.
+				_mDicoFamiliesByIndex = new Dictionary<int, IntPtr>();
 
 				//Anular el diccionario de bloques.
 				foreach (KeyValuePair<int, IntPtr> pair in _mDicoBlocksByIndex)
@@ -491,7 +491,7 @@ namespace Atv71Interpreter
 					Atv71ImportedWrapperMethods.release_block(_mPDictionary, pair.Value);
 				}
 				_mDicoBlocksByIndex.Clear();
-				_mDicoBlocksByIndex = null;
+				_mDicoBlocksByIndex = new Dictionary<int, IntPtr>();
 
 				//Anular el diccionario de funciones aplicativas
 				foreach (KeyValuePair<int, IntPtr> pair in _mDicoAppFctsByIndex)
@@ -499,7 +499,7 @@ namespace Atv71Interpreter
 					Atv71ImportedWrapperMethods.release_DIC_applicative_function(_mPDictionary, pair.Value);
 				}
 				_mDicoAppFctsByIndex.Clear();
-				_mDicoAppFctsByIndex = null;
+				_mDicoAppFctsByIndex = new Dictionary<int, IntPtr>();
 
 				//Destruir la instancia del gestor de parametros
 				DestroyInstanceGp(_mPParameterManagement);
@@ -1002,13 +1002,13 @@ namespace Atv71Interpreter
 		/// <returns>The deformat value</returns>
 		private int Unformat16(ushort value, Parameter param)
 		{
-			// Both branches return the raw 16-bit value, so results are always 0 to 65535 even for
-			// signed parameters.
+			// Unsigned parameters return the raw 16-bit value; signed parameters are
+			// sign-extended from 16 bits.
 			if (!param.IsSigned)
 			{
 				return value;
 			}
-			return value;
+			return unchecked((short)value);
 		}
 
 		/// <summary>
@@ -1093,7 +1093,7 @@ namespace Atv71Interpreter
 		{
 			var pam = IntPtr.Zero;
 
-			var fullPath = _kernel?.GetFullAbsoluteDataPath(null, gpDllPath);
+			var fullPath = _kernel?.GetFullAbsoluteDataPath(null, gpDllPath) ?? gpDllPath;
 			// The parameter manager DLL is copied into a randomly named file in per-user,
 			// per-assembly isolated storage and loaded from that copy, so the source file is only
 			// read.
