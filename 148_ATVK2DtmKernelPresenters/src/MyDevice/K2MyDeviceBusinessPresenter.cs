@@ -71,8 +71,8 @@ namespace ATVK2DtmKernelPresenters.MyDevice
                 _referenceAttribute.ValueChanged += DriveSizeOrReferenceValueChanged;
             }
 
-            // Called even when an attribute was not found, where AsString on a null attribute
-            // would throw.
+            // Called even when an attribute was not found, in which case an empty path is
+            // sent.
             InitializeBitMapPath();
 
             return true;
@@ -97,7 +97,7 @@ namespace ATVK2DtmKernelPresenters.MyDevice
         /// </summary>
         private void InitializeBitMapPath()
         {
-            string size = _sizeAttribute.AsString();
+            string size = _sizeAttribute?.AsString();
             string deviceType = string.Empty;
 
             foreach (var deviceTypeBySize in _deviceTypeBySizes)
@@ -110,7 +110,7 @@ namespace ATVK2DtmKernelPresenters.MyDevice
 
             // EndsWith here uses the current culture and is case-sensitive, so only an upper-case
             // trailing Z selects the Z pictures.
-            bool referenceHasZSuffix = _referenceAttribute.AsString().EndsWith(ZReferenceSuffix);
+            bool referenceHasZSuffix = _referenceAttribute?.AsString()?.EndsWith(ZReferenceSuffix) == true;
             string bitMapPath = string.Empty;
 
             switch (deviceType)
