@@ -271,7 +271,7 @@ namespace ATVK2DtmKernelPresenters.MyDevice
                 deviceCommunicationData[IndexEmb].Address = newBadrAddress;
                 // Writes the value back into the drive identification attribute, passing this
                 // presenter as the change source.
-                _embeddedCardFieldbusAddress.ChangeFrom(this, newBadrAddress);
+                _embeddedCardFieldbusAddress?.ChangeFrom(this, newBadrAddress);
             }
         }
 
