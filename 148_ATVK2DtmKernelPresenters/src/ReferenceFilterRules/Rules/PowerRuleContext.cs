@@ -41,9 +41,9 @@ namespace ATVK2DtmKernelPresenters.ReferenceFilterRules.Rules
         {
             var refForFirmware = GetListOfReferencesForCurrentFirmware().ToList();
             CurrentTopologyData.AvailablePowerRating.Clear();
-            // The HP list is chosen when either the current or the previous unit is HP, so a
-            // switch away from HP still lists HP values for this pass.
-            var powerValue = (CurrentTopologyData.PowerRatingUnitType == "HP" || CurrentTopologyData.PreviousPowerUnitType == "HP") ?
+            // The HP list is chosen when the current unit is HP, so the list always matches the
+            // unit shown.
+            var powerValue = (CurrentTopologyData.PowerRatingUnitType == "HP") ?
                 refForFirmware.Select(x => x.HP).Where(x => x.EndsWith("HP")).OrderBy(x => GetNumericSortKey(x, PowerRatingUnitLength)).Distinct().ToList()
             : refForFirmware.Select(x => x.Power).Distinct().ToList();
             CurrentTopologyData.AvailablePowerRating.AddRange(powerValue);
