@@ -542,7 +542,7 @@ namespace ATVK2DtmKernelPresenters.TopologyPanel
         private void UpdatePowerValuesToModel(IExtendedAttribute attributePowerUnit, IExtendedAttribute attributePowerInKw, IExtendedAttribute attributePowerInHp, IExtendedAttribute attributeNominalPower)
         {
            // Nominal power is written with PowerRating, but the check is on CurrentPowerRating.
-           // The kW attribute gets CurrentPowerRating whatever the unit.
+           // The kW attribute gets CurrentPowerRating unless the unit is HP.
            if (!string.IsNullOrEmpty(_currentTopologyModel.CurrentPowerRating) && attributeNominalPower != null)
             {
                 attributeNominalPower.ChangeFrom(this, _currentTopologyModel.PowerRating, true);
@@ -553,7 +553,8 @@ namespace ATVK2DtmKernelPresenters.TopologyPanel
                 attributePowerUnit.ChangeFrom(this, _currentTopologyModel.PowerRatingUnitType, true);
             }
 
-            if (!string.IsNullOrEmpty(_currentTopologyModel.CurrentPowerRating) && attributePowerInKw != null)
+            if (!string.IsNullOrEmpty(_currentTopologyModel.CurrentPowerRating) && attributePowerInKw != null
+                && _currentTopologyModel.PowerRatingUnitType != "HP")
             {
                 attributePowerInKw.ChangeFrom(this, _currentTopologyModel.CurrentPowerRating, true);
             }
@@ -646,7 +647,7 @@ namespace ATVK2DtmKernelPresenters.TopologyPanel
                 _currentTopologyModel.PreviousVoltage = _currentTopologyModel.CurrentVoltage = parameterVoltage != null ? parameterVoltage.AsString() : null;
 
                 GetPreviousPowerRatingIpValues(parameter);
-                _currentTopologyModel.DeviceName = _attributeDeviceName.AsString();
+                _currentTopologyModel.DeviceName = _attributeDeviceName?.AsString();
 
                 // Old projects may lack a voltage or IP value. The flag is set only for the time
                 // it takes to run "VoltageIPRule", so that rule can fill them in. It is cleared
