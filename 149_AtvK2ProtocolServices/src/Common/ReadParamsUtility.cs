@@ -126,10 +126,10 @@ namespace AtvK2ProtocolServices.Common
                                 break;
                             }
 
-                            var paramValueAttribute = parametersToUpdate[j].GetAttribute("Value");
+                            var paramValueAttribute = parametersToUpdate[j] != null ? parametersToUpdate[j].GetAttribute("Value") : null;
                             // Entries that failed individually keep their previous stored value,
                             // while the others are still updated.
-                            if (paramResult[j].result == ReadCommunicationResult.Success)
+                            if (paramValueAttribute != null && paramResult[j].result == ReadCommunicationResult.Success)
                             {
                                 var updatedValue = paramResult[j].value;
                                 paramValueAttribute.ChangeFrom(deviceBrick, updatedValue, true);
