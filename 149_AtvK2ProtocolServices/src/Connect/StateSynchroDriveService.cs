@@ -164,7 +164,7 @@ namespace AtvK2ProtocolServices.Connect
 
         private void UpdateLastFaultInformation()
         {
-            var alarmAndFaultStatusConfiguration = _environmentPm.GetElement("MDL#ExtraDataPM|CFG#AlarmAndFaultStatus") as IConfiguration;
+            var alarmAndFaultStatusConfiguration = _environmentPm?.GetElement("MDL#ExtraDataPM|CFG#AlarmAndFaultStatus") as IConfiguration;
 
             if (alarmAndFaultStatusConfiguration != null)
             {
