@@ -314,7 +314,7 @@ namespace AtvK2ProtocolServices
         // upload the files.
         string uploadFailedOrStackTrace = string.Empty;
         // _uploadSucceed is set inside UploadOperation; an exception there or in the encoders
-        // leaves it at its last value and is not reported.
+        // resets it to false.
         try
         {
           // Upload the conf package.
@@ -325,6 +325,7 @@ namespace AtvK2ProtocolServices
         }
         catch (Exception)
         {
+          _uploadSucceed = false;
         }
       }
 
