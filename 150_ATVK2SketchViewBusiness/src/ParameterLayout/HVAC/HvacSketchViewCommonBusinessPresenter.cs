@@ -132,9 +132,8 @@ namespace ATVK2SketchViewBusiness.ParameterLayout.HVAC
 				}
 				else
 				{
-					// The base result is discarded, so unknown info ids get an empty response
-					// carrying only the id.
-					base.GetInfoIdValue(infoId);
+					// Other info ids are answered by the base presenter.
+					return base.GetInfoIdValue(infoId);
 				}
 			}
 			catch (Exception)
@@ -354,15 +353,16 @@ namespace ATVK2SketchViewBusiness.ParameterLayout.HVAC
 		private void HiddenAttribute_ValueChanged(object sender, IAttribute attribute)
 		{
 			var parameter = sender as DeviceParameter;
-			// Lookup is by parameter Id; entries re-keyed by Mnemo in GetSketchViewControlInfo are
-			// never matched here.
-			if (parameter != null && SketchviewControlsInfo.ContainsKey(parameter.Id))
+			// Lookup uses the same key as GetSketchViewControlInfo: Mnemo for parameters with
+			// linked attributes, otherwise the parameter Id.
+			var controlId = parameter != null && parameter.HasLinkedAttributes() && parameter.Mnemo != null ? parameter.Mnemo.ToString() : parameter?.Id;
+			if (parameter != null && SketchviewControlsInfo.ContainsKey(controlId))
 			{
-				SketchviewControlsInfo[parameter.Id].EnumItems = new Collection<string>(GetEnumItems(parameter));
-				SketchviewControlsInfo[parameter.Id].ValueControlEnabled = !parameter.GetAttribute(HiddenAttributeId).AsBoolean();
-				SketchviewControlsInfo[parameter.Id].ModifiedFs = parameter.GetAttribute("Value").GetProperty("ModifiedFS").AsBoolean();
-				SketchviewControlsInfo[parameter.Id].Value = parameter.DisplayedValue;
-				SendInfoToHmi("SetHvacParameterControlState", SketchviewControlsInfo[parameter.Id]);
+				SketchviewControlsInfo[controlId].EnumItems = new Collection<string>(GetEnumItems(parameter));
+				SketchviewControlsInfo[controlId].ValueControlEnabled = !parameter.GetAttribute(HiddenAttributeId).AsBoolean();
+				SketchviewControlsInfo[controlId].ModifiedFs = parameter.GetAttribute("Value").GetProperty("ModifiedFS").AsBoolean();
+				SketchviewControlsInfo[controlId].Value = parameter.DisplayedValue;
+				SendInfoToHmi("SetHvacParameterControlState", SketchviewControlsInfo[controlId]);
 			}
 		}
 
