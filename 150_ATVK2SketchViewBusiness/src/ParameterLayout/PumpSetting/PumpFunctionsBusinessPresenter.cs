@@ -169,9 +169,18 @@ namespace ATVK2SketchViewBusiness.ParameterLayout.PumpSetting
                 if (objectId != null && newValue != null)
                 {
                     var paramCode = objectId.ToString();
+                    if (paramCode.EndsWith("_ModifiedFS", StringComparison.Ordinal))
+                    {
+                        paramCode = paramCode.Substring(0, paramCode.Length - "_ModifiedFS".Length);
+                    }
+                    else if (paramCode.EndsWith("_ReadOnly", StringComparison.Ordinal))
+                    {
+                        paramCode = paramCode.Substring(0, paramCode.Length - "_ReadOnly".Length);
+                    }
+
                     HybridParameterControlInfo param;
-                    // Suffixed ids are not keys of the dictionary, so UpdateParameterInfo returns
-                    // false for them and no update is sent for that notification alone.
+                    // Suffixed ids are mapped back to their parameter code above, so a property
+                    // notification updates and sends the parameter as well.
                     var updated = UpdateParameterInfo(paramCode);
                     if (updated && _parameters.TryGetValue(paramCode, out param))
                     {
