@@ -119,6 +119,21 @@ namespace ATVK2SketchViewBusiness.ParameterLayout.PumpSetting
                 _isEditingAttr.ValueChanged -= IsEditingAttrValueChanged;
             }
 
+            if (parameterDictionary != null)
+            {
+                foreach (IList<DeviceParameter> parameters in parameterDictionary.Values)
+                {
+                    foreach (var parameter in parameters)
+                    {
+                        IAttribute hidden = parameter.GetAttribute("Hidden");
+                        if (hidden != null)
+                        {
+                            hidden.ValueChanged -= HiddenAttribute_ValueChanged;
+                        }
+                    }
+                }
+            }
+
             return base.ReleasePresenter(); 
         }
 
@@ -216,8 +231,8 @@ namespace ATVK2SketchViewBusiness.ParameterLayout.PumpSetting
                 }
                 else
                 {
-                    // Unknown info ids still return this response, carrying only the InfoId.
-                    base.GetInfoIdValue(infoId);
+                    // Unknown info ids are answered by the base class.
+                    return base.GetInfoIdValue(infoId);
                 }
             }
             catch (Exception) { }
@@ -288,9 +303,8 @@ namespace ATVK2SketchViewBusiness.ParameterLayout.PumpSetting
                 _gatingOffStatusAttribute = devicePORT?.GetModel("DeviceParameters").GetConfiguration("UIManagement")?.GetParameter("GatingOffActivated")?.GetAttribute("Value");
                 if (_gatingOffStatusAttribute != null)
                 {
-                    // The starting value is read straight from the flag. Later changes go through
-                    // GetGatingOffStatus.
-                    _gatingOffStatus = _gatingOffStatusAttribute.AsBoolean();
+                    // The starting value and later changes both go through GetGatingOffStatus.
+                    _gatingOffStatus = GetGatingOffStatus();
                     _gatingOffStatusAttribute.ValueChanged += GatingOffValueChanged;
                 }
             }
@@ -452,7 +466,7 @@ namespace ATVK2SketchViewBusiness.ParameterLayout.PumpSetting
                             };
 
                             // Parameters with linked attributes are keyed by Mnemo instead of Id.
-                            // HiddenAttribute_ValueChanged looks entries up by Mnemo.
+                            // HiddenAttribute_ValueChanged looks entries up by the same key.
                             if (parameter.HasLinkedAttributes() && parameter.Mnemo != null)
                             {
                                 sketchViewDisplayControlInfo.Id = parameter.Mnemo.ToString();
@@ -569,9 +583,13 @@ namespace ATVK2SketchViewBusiness.ParameterLayout.PumpSetting
                 foreach (var parameter in parameters)
                 {
                     _hiddenAttribute = parameter.GetAttribute("Hidden");
-                    // Every listed parameter is expected to have a Hidden attribute. A missing one
-                    // throws here and aborts the rest of initialization.
-                    _hiddenAttribute.ValueChanged += HiddenAttribute_ValueChanged;
+                    // Parameters without a Hidden attribute are skipped. An earlier subscription is
+                    // removed first, so handlers do not accumulate.
+                    if (_hiddenAttribute != null)
+                    {
+                        _hiddenAttribute.ValueChanged -= HiddenAttribute_ValueChanged;
+                        _hiddenAttribute.ValueChanged += HiddenAttribute_ValueChanged;
+                    }
                 }
             }
         }
@@ -582,15 +600,16 @@ namespace ATVK2SketchViewBusiness.ParameterLayout.PumpSetting
             {
                 // Only parameters currently in the displayed group are refreshed and pushed to the
                 // HMI. Other hidden-state changes are ignored.
-                if (SketchviewControlsInfo.ContainsKey(parameter.Mnemo))
+                string key = parameter.HasLinkedAttributes() && parameter.Mnemo != null ? parameter.Mnemo.ToString() : parameter.Id;
+                if (SketchviewControlsInfo.ContainsKey(key))
                 {
                     // Enum items, enabled state, FS-modified flag and displayed value are
                     // refreshed together, since a hidden-state change can alter all of them.
-                    this.SketchviewControlsInfo[parameter.Mnemo].EnumItems = new Collection<string>(GetEnumItems(parameter));
-                    this.SketchviewControlsInfo[parameter.Mnemo].ValueControlEnabled = !parameter.GetAttribute("Hidden").AsBoolean();
-                    this.SketchviewControlsInfo[parameter.Mnemo].ModifiedFs = parameter.GetAttribute("Value").GetProperty("ModifiedFS").AsBoolean();
-                    this.SketchviewControlsInfo[parameter.Mnemo].Value = parameter.GetAttribute("Value").AsDisplayedValue();
-                    this.SendInfoToHmi("SetHvacParameterControlState", SketchviewControlsInfo[parameter.Mnemo]);
+                    this.SketchviewControlsInfo[key].EnumItems = new Collection<string>(GetEnumItems(parameter));
+                    this.SketchviewControlsInfo[key].ValueControlEnabled = !parameter.GetAttribute("Hidden").AsBoolean();
+                    this.SketchviewControlsInfo[key].ModifiedFs = parameter.GetAttribute("Value").GetProperty("ModifiedFS")?.AsBoolean() ?? false;
+                    this.SketchviewControlsInfo[key].Value = parameter.GetAttribute("Value").AsDisplayedValue();
+                    this.SendInfoToHmi("SetHvacParameterControlState", SketchviewControlsInfo[key]);
                 }
             }
         }
