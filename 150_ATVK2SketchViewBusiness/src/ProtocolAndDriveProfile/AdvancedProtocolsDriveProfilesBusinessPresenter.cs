@@ -51,15 +51,14 @@ namespace ATVK2SketchViewBusiness.ProtocolAndDriveProfile
 
             try
             {
-                // The info branch is not exclusive: a GetInfoRqst then falls through to the else
-                // below and is re-handled by the base presenter, which overwrites this response.
+                // The info branch is exclusive: a GetInfoRqst is answered here and is not passed
+                // to the base presenter.
                 if (request is GetInfoRqst)
                 {
                     var getInfoRequest = request as GetInfoRqst;
                     returnResponse = GetInfoIdValue(getInfoRequest.InfoId);
                 }
-
-                if (request is PerformActionRqst)
+                else if (request is PerformActionRqst)
                 {
                     var performActionRqst = request as PerformActionRqst;
                     // "Default" and "Custom" succeed at once, with no dialog and no parameter
