@@ -456,7 +456,8 @@ namespace ATVK2SystemServices.Common
             }
             catch (Exception)
             {
-                // do nothing -> default return value will be true
+                // the change is not accepted when the warning could not be shown
+                userAcceptedSafetyWarning = false;
             }
             return userAcceptedSafetyWarning;
         }
@@ -1117,7 +1118,7 @@ namespace ATVK2SystemServices.Common
                 string statementOfConsequence = safetyParameter.Category.StatementOfConsequence;
 
                 // Enum.Parse throws if the category type name has no eSafetyType member.
-                // GetSafetyDialogResult catches it and accepts the change.
+                // GetSafetyDialogResult catches it and rejects the change.
                 SafetyParams safetyParams = new SafetyParams((SafetyParams.eSafetyType)Enum.Parse(typeof(SafetyParams.eSafetyType), safetyParameter.Category.Type.ToString()), safetyParameter.Category.Title, SafetyParams.ePopupButtonType.ErrorConfirmation,
                                             statementOfHazard, statementOfAvoidance, statementOfConsequence, string.Empty);
 
