@@ -161,8 +161,7 @@ namespace ATVK2SystemServices.Compare
         /// <returns>bool</returns>
         private bool CheckForValueSame(XmlDocument doc, ref bool valuesNotSame)
         {
-            // Each matching sub-device overwrites the flag, so only the last sub-device that
-            // returns a bool decides the result; earlier results are lost.
+            // A sub-device that returns true sets the flag; later sub-devices do not clear it.
             foreach (IDeviceBrick subDevice in this._systemDevice.SubDevices.Values)
             {
                 // The device id goes into the XPath unescaped, so an id holding a quote makes the
@@ -181,7 +180,7 @@ namespace ATVK2SystemServices.Compare
                             if (result[Counter] is bool equal)
                             {
                                 bool isEqual = equal;
-                                valuesNotSame = isEqual;
+                                valuesNotSame |= isEqual;
                             }
                         }
                     }
