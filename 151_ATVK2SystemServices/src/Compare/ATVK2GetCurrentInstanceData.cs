@@ -56,8 +56,8 @@ namespace ATVK2SystemServices.Compare
             object[] returnObj = new object[1];
             try
             {
-                // Reset on each call through GetCurInstanceChildData, but the field keeps the
-                // previous value if no sub-device supplies new data.
+                // Reset on each call through GetCurInstanceChildData, so data from an earlier
+                // call is never reused.
                 this.instancedata = GetCurInstanceChildData();
                 XmlDocument doc = new XmlDocument();
                 XmlElement root = doc.CreateElement("DTM");
@@ -100,8 +100,8 @@ namespace ATVK2SystemServices.Compare
         /// <returns>Return xml document</returns>
         private string GetCurInstanceChildData()
         {
-            // No sub-devices returns the current field value, which may be left over from an
-            // earlier call.
+            // The field is cleared first, so no sub-devices returns an empty string.
+            this.instancedata = string.Empty;
             if (this._systemDevice.SubDevices != null)
             {
                 foreach (IDeviceBrick subDevice in this._systemDevice.SubDevices.Values)
