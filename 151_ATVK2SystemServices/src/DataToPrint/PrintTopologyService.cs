@@ -139,6 +139,7 @@ namespace ATVK2SystemServices.DataToPrint
                 _driveIdentification = mainConfiguration.GetParameter("Drive_Identification");
 
                 // Retrieve the option board identification configuration and identification.
+                _optionBoard1Identification = null;
                 var optionBoard1SubConfiguration = mainConfiguration.GetSubConfiguration("OB1_Current");
                 if (optionBoard1SubConfiguration != null)
                 {
@@ -146,9 +147,8 @@ namespace ATVK2SystemServices.DataToPrint
                     var ob1Identification = optionBoard1SubConfiguration.GetParameter("OB1_Identification");
                     if (ob1Identification != null)
                     {
-                        // This field is only ever assigned, never cleared, so an option board seen
-                        // on an earlier read keeps being printed after its sub-configuration
-                        // disappears.
+                        // This field is cleared on every read, so only an option board present
+                        // on the current read is printed.
                         _optionBoard1Identification = ob1Identification;
                     }
                 }
