@@ -21,6 +21,8 @@ namespace ATVK2SystemServices.Download
 
         private IDeviceBrick _currentDevice;
 
+        private readonly List<IDeviceBrick> _initialisedDevices = new List<IDeviceBrick>();
+
         private readonly IDeviceBrick _systemDevice;
 
         private SystemDeviceBrick _systemDeviceBrick;
@@ -97,12 +99,12 @@ namespace ATVK2SystemServices.Download
 
             try
             {
-                // _currentDevice is the last sub device the loop visited, so only its service is
-                // ended here.
-                if (_currentDevice != null)
+                // Every sub device whose service was initialised has that service ended here.
+                foreach (var device in _initialisedDevices)
                 {
-                    _currentDevice.EndSynchronousDeviceService(DownloadDeviceServiceId);
+                    device.EndSynchronousDeviceService(DownloadDeviceServiceId);
                 }
+                _initialisedDevices.Clear();
 
                 // The success message uses the same dialog-versus-NotifyError split as BeforeRun.
                 if (_transferSucceeded && _systemDeviceBrick != null && !_systemDeviceBrick.IsPS3FDT())
@@ -140,6 +142,7 @@ namespace ATVK2SystemServices.Download
             }
             catch (Exception)
             {
+                _transferSucceeded = false;
             }
         }
 
@@ -147,6 +150,8 @@ namespace ATVK2SystemServices.Download
         {
             // Reset so that a run with no sub devices reports failure.
             _transferSucceeded = false;
+            var deviceFailed = false;
+            _initialisedDevices.Clear();
             if (_systemDevice?.SubDevices != null && _systemDevice.SubDevices.Count > minimumSubDevicesCount)
             {
                 // Launch System device serives
@@ -158,6 +163,7 @@ namespace ATVK2SystemServices.Download
                     if (subDevice.SynchronousServiceExists(DownloadDeviceServiceId)
                         && subDevice.InitSynchronousDeviceService(DownloadDeviceServiceId))
                     {
+                        _initialisedDevices.Add(subDevice);
                         // Execute synchronous service
                         var results = subDevice.ExecuteSynchronousDeviceService(DownloadDeviceServiceId) as object[];
                         // A non-array or empty result leaves the previous value unchanged.
@@ -166,10 +172,10 @@ namespace ATVK2SystemServices.Download
                             if (results[0] is bool)
                             {
                                 var transferSucceeded = (bool)results[0];
-                                // Each device overwrites the flag. The final value is that of the
-                                // last device returning a bool, so an earlier false followed by
-                                // true counts as success.
-                                _transferSucceeded = transferSucceeded;
+                                // Once any device returns false, the flag stays false for the
+                                // rest of the run.
+                                deviceFailed |= !transferSucceeded;
+                                _transferSucceeded = transferSucceeded && !deviceFailed;
                             }
                         }
                     }
