@@ -150,7 +150,7 @@ namespace ATVK2SystemServices.IdentificationParameterHandler
         {
             ReadObjectResult[] readResult = null;
             object[] result = protocolsManager?.ExecuteCommunicationService(serviceId, objectIds);
-            if (result != null && result.Length >= 2 && result[0] is bool)
+            if (result != null && result.Length >= 2 && result[0] is bool status && status)
             {
                 if (result[1] is ReadObjectResult[] replyObjectsResult)
                 {
