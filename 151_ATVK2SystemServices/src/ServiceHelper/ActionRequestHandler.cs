@@ -307,7 +307,15 @@ namespace ATVK2SystemServices.ServiceHelper
             }
             catch (Exception)
             {
-                // Added Empty catch block to remove CAT NC
+                // The download did not complete normally; warn the user that the transfer was interrupted.
+                try
+                {
+                    DisplayModalDialogBox("TransferInterruptionDangerScreen", false);
+                }
+                catch (Exception)
+                {
+                    // The warning screen itself could not be shown.
+                }
             }
 
         }
