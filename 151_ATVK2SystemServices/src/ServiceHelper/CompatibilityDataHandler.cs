@@ -265,10 +265,13 @@ namespace ATVK2SystemServices.ServiceHelper
 					// A first element of 1 means the user chose to adopt the drive topology.
 					if (dialogResult != null && dialogResult.Length > 1 && dialogResult[0] is int && (int)dialogResult[0] == 1)
 					{
-						// Scheduler slot parameters are updated from the drive's slot A before the
-						// safety confirmation, so they change even if that dialog is then refused.
-						UpdateSchedulerCommandGroupParameters(driveTopology.SlotA);
-						result = ShowModifyTopologySafetyDialogBox(dtmTopology, driveTopology);
+						// Scheduler slot parameters are updated from the drive's slot A only after
+						// the safety confirmation has been accepted.
+						if (ShowModifyTopologySafetyDialogBox(dtmTopology, driveTopology))
+						{
+							UpdateSchedulerCommandGroupParameters(driveTopology.SlotA);
+							result = true;
+						}
 					}
 				}
 			}
