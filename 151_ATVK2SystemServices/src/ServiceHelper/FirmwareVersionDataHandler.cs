@@ -4,6 +4,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Text;
+using System.Text.RegularExpressions;
 using ATVK2SystemServices.IdentificationParameterHandler;
 using ATVK2SystemServices.Properties;
 using DriveTransportServices.DriveTransportTypes;
@@ -54,8 +55,8 @@ namespace ATVK2SystemServices.ServiceHelper
         /// </summary>
         internal bool ValidateDeviceFirmware()
         {
-            // Starts true, so any exception, a missing function manager or a missing kernel leaves
-            // the firmware accepted.
+            // Starts true, so an exception before the dialog leaves the firmware accepted; an
+            // unsupported firmware is accepted only when the user confirms the dialog.
             bool success = true;
 
             try
@@ -70,22 +71,22 @@ namespace ATVK2SystemServices.ServiceHelper
                 }
                 else
                 {
+                    // Takes the last entry as the highest version without sorting, so this relies
+                    // on the configuration listing versions in ascending order; an empty list
+                    // throws and the method returns true.
+                    var highestFirmwareVersion = supportedFirmwareVersions[supportedFirmwareVersions.Count - 1];
+                    success = false;
                     if (_systemDeviceInstance?.functionManager != null)
                     {
                         if (_deviceBrickInstance?.Kernel != null)
                         {
-                            // Takes the last entry as the highest version without sorting, so this
-                            // relies on the configuration listing versions in ascending order; an
-                            // empty list throws and the method returns true.
-                            var highestFirmwareVersion = supportedFirmwareVersions[supportedFirmwareVersions.Count - 1];
-
                             // We are in case of oponning an old dtm with a new drive. 
                             var result = _systemDeviceInstance.functionManager.DisplayComplexDialogBoxNoBorder(
                                 upwardCompatibilityPanelID, new object[]
                                     {Resources.MessageDriveFirmware, deviceFirmware, highestFirmwareVersion});
 
                             // The OK branch requires more than one element in the dialog result; a
-                            // cancel leaves success unchanged, which is still true.
+                            // cancel leaves success false.
                             if (result != null && result.Length > 1 && (DialogBoxResult) result[0] == DialogBoxResult.OK)
                             {
                                    // Forcing Check Forward Compatibilty parameter to Yes (1) 
@@ -122,9 +123,9 @@ namespace ATVK2SystemServices.ServiceHelper
                 // We are in case of opening a new dtm with an old device
                 if (supportedFirmwareVersions != null && !supportedFirmwareVersions.Contains(deviceFirmware))
                 {
-                    // Sorting is ordinal string order, so with the "V" prefix "V10.1IEXX" sorts
-                    // before "V9.1IEXX"; the last entry is then used as the drive firmware.
-                    supportedFirmwareVersions.Sort();
+                    // Sorting compares the numeric parts of each version, so "V9.1IEXX" sorts
+                    // before "V10.1IEXX"; the last entry is then used as the drive firmware.
+                    supportedFirmwareVersions.Sort(CompareFirmwareVersions);
 
                     deviceFirmware = supportedFirmwareVersions[supportedFirmwareVersions.Count - 1];
                 }
@@ -143,6 +144,25 @@ namespace ATVK2SystemServices.ServiceHelper
             }
 
             return success;
+        }
+
+        /// <summary>
+        /// Compares two firmware versions by their numeric parts, then by ordinal text.
+        /// </summary>
+        private static int CompareFirmwareVersions(string a, string b)
+        {
+            var partsA = Regex.Matches(a ?? string.Empty, @"\d+").Cast<Match>().Select(m => m.Value.TrimStart('0')).ToList();
+            var partsB = Regex.Matches(b ?? string.Empty, @"\d+").Cast<Match>().Select(m => m.Value.TrimStart('0')).ToList();
+            for (int i = 0; i < Math.Min(partsA.Count, partsB.Count); i++)
+            {
+                int cmp = partsA[i].Length.CompareTo(partsB[i].Length);
+                if (cmp == 0)
+                    cmp = string.CompareOrdinal(partsA[i], partsB[i]);
+                if (cmp != 0)
+                    return cmp;
+            }
+            int countCmp = partsA.Count.CompareTo(partsB.Count);
+            return countCmp != 0 ? countCmp : string.CompareOrdinal(a, b);
         }
 
         /// <summary>
