@@ -83,10 +83,10 @@ namespace ATVK2SystemServices.ServiceHelper
                 String dtmReference = GetDtmReference();
 
                 // Validate Reference
-                bool? status = ReadDeviceReference()?.Equals(dtmReference);
+                bool? status = ReadDeviceReference()?.TrimEnd().Equals(dtmReference);
 
                 // A failed read yields an empty string, not null, so this compares with the
-                // topology reference; the comparison is exact and does not trim trailing spaces.
+                // topology reference; trailing padding is removed from the read before the exact comparison.
                 success = status.Value;
             }
             catch (Exception)
@@ -111,6 +111,8 @@ namespace ATVK2SystemServices.ServiceHelper
                 // Trailing padding from the raw ASCII read is removed before the configuration
                 // lookups and attribute writes.
                 deviceReference = deviceReference.TrimEnd();
+                if (String.IsNullOrEmpty(deviceReference))
+                    return success;
                 _readFirmwareReferenceConfiguration = new ReadFirmwareReferenceConfiguration(_deviceBrickInstance.Kernel);
                 String current = _readFirmwareReferenceConfiguration?.GetMaxCurrentForReference(deviceReference);
                 String voltage = _readFirmwareReferenceConfiguration?.GetSupplyVoltageForReference(deviceReference);
