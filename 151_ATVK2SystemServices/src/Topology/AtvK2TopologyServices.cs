@@ -60,10 +60,10 @@ namespace ATVK2SystemServices.Topology
             if (_systemDevice.ModeChangingBetweenStandardAndExpert)
             {
                 var ob1ModuleName = string.Empty;
-                // The path has no System_Temp level, unlike the paths in
+                // The path includes the System_Temp level, like the paths in
                 // AtvK2GetDeviceModuleToLoad. When it does not resolve, the module name stays
                 // empty.
-                var attributeValue = _systemDevice.ParametersManager.GetAttribute("MDL#Topology|CFG#Drive_Temp|CFG#OB1_Temp|ATB#DeviceModuleToLoad") as IAttribute;
+                var attributeValue = _systemDevice.ParametersManager.GetAttribute("MDL#Topology|CFG#System_Temp|CFG#Drive_Temp|CFG#OB1_Temp|ATB#DeviceModuleToLoad") as IAttribute;
                 if (attributeValue != null)
                 {
                     ob1ModuleName = GetModuleName(attributeValue.AsString());
