@@ -137,6 +137,7 @@ namespace CommonDtmComponent.CommonDtmParameterManager
                         dic.Clear();
                     }
                     _dictMonitoringParameterByGroup.Clear();
+                    _dictMonitoringParameterByGroup = null;
                 }
 
                 // After release, a value-change callback that still runs will throw on the null
@@ -159,8 +160,8 @@ namespace CommonDtmComponent.CommonDtmParameterManager
         {
             try
             {
-                // The dictionary is created before it is filled, so an exception while filling
-                // leaves a partial dictionary that is never rebuilt.
+                // The dictionary is created before it is filled; an exception while filling
+                // discards it, so the next request rebuilds it.
                 if (_dictMonitoringParameterByGroup == null)
                 {
                     _dictMonitoringParameterByGroup = new Dictionary<string, Dictionary<string, IParameter>>();
@@ -172,6 +173,9 @@ namespace CommonDtmComponent.CommonDtmParameterManager
 #pragma warning restore 168
             {
                 System.Diagnostics.Debug.WriteLine("Can't get GetMonitoringParameterDictionary");
+                Dictionary<string, Dictionary<string, IParameter>> partialDictionary = _dictMonitoringParameterByGroup;
+                _dictMonitoringParameterByGroup = null;
+                return partialDictionary ?? new Dictionary<string, Dictionary<string, IParameter>>();
             }
             return _dictMonitoringParameterByGroup;
         }
