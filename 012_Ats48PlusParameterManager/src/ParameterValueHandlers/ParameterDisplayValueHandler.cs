@@ -407,7 +407,7 @@ namespace Ats48PlusParameterManager.ParameterValueHandlers
                                 // Rounding to two places and parsing back with the invariant
                                 // culture keeps a dot as decimal separator in the result, e.g.
                                 // 33.33.
-                                if (Double.TryParse(Math.Round(fAttributeValueAsPercentage, 2).ToString(CultureInfo.InvariantCulture), out fAttributeValueAsPercentage))
+                                if (Double.TryParse(Math.Round(fAttributeValueAsPercentage, 2).ToString(CultureInfo.InvariantCulture), NumberStyles.Float, CultureInfo.InvariantCulture, out fAttributeValueAsPercentage))
                                 {
                                     attributeValueAsPercentage = fAttributeValueAsPercentage.ToString(CultureInfo.InvariantCulture);
                                 }

@@ -149,7 +149,8 @@ namespace CommonDtmComponent.CommonDtmParameterManager
 								// culture in both directions, so a decimal comma never appears.
 								if (
 									double.TryParse(
-										Math.Round(doubleValue, 2).ToString(CultureInfo.InvariantCulture), out doubleValue))
+										Math.Round(doubleValue, 2).ToString(CultureInfo.InvariantCulture),
+										NumberStyles.Float, CultureInfo.InvariantCulture, out doubleValue))
 								{
 									ret = doubleValue.ToString(CultureInfo.InvariantCulture);
 								}
