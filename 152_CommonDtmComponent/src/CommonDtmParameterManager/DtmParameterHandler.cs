@@ -405,6 +405,8 @@ namespace CommonDtmComponent.CommonDtmParameterManager
 					// Update all gp values with parameter value of the current configuration
 					UpdateParameterValuesToGp();
 				}
+
+				_isPreTreateMentCompleted = true;
 			}
 		}
 
