@@ -52,6 +52,7 @@ namespace CommonDtmComponent.CommonDtmParameterManager
             // The model flag is cleared only on normal return; an exception from the base load or
             // a handler leaves it true.
             _modelLoadingInProgress = false;
+            _configurationLoadingInProgress = false;
         }
 
         protected override void DoLoadConfiguration(XmlDocument configDocument)
