@@ -94,7 +94,8 @@ namespace CommonDtmComponent.DeviceFunctionHandlers
             {
                 if (string.Equals(_isStateConnected?.AsString(), "True", StringComparison.InvariantCultureIgnoreCase))
                 {
-                    if (string.Equals(_isMotorRunning?.AsString(), "False", StringComparison.InvariantCultureIgnoreCase))
+                    if (string.Equals(_isMotorRunning?.AsString(), "False", StringComparison.InvariantCultureIgnoreCase)
+                        && !string.Equals(isDeviceInFault?.AsString(), "FLT", StringComparison.InvariantCultureIgnoreCase))
                     {
                         EnableFunctions();
                         return;
