@@ -48,9 +48,15 @@ namespace CommonDtmComponent.DeviceFunctionHandlers
                 }
                 else
                 {   
-                     // Offline always enables topology editing here, even when editing is not
-                     // allowed; the allow-modification path applies that restriction on its own.
-                     EnableFunctions();
+                     // Offline enables topology editing only when modification is allowed.
+                     if (AllowModificationAttribute == null || AllowModificationAttribute.AsBoolean())
+                     {
+                         EnableFunctions();
+                     }
+                     else
+                     {
+                         DisableFunctions();
+                     }
                 }
             }
 #pragma warning disable 168
