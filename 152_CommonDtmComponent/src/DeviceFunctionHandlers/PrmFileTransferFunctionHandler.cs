@@ -58,9 +58,16 @@ namespace CommonDtmComponent.DeviceFunctionHandlers
             try
             {
                 base.UpdateFunctionsOnAllowModification(isAllowModification);
-                // Any change in edit permission disables the transfer function, whatever the
-                // permission value is.
-                DisableFunctions();
+                // With edit permission the device parameters decide whether the transfer function
+                // is enabled; without it the function is disabled.
+                if (isAllowModification)
+                {
+                    UpdateOfflineFdrMenu();
+                }
+                else
+                {
+                    DisableFunctions();
+                }
             }
 #pragma warning disable 168
             catch (System.Exception ex)
