@@ -124,6 +124,7 @@ namespace CommonDtmComponent.DtmOperations
         /// </summary>
         public virtual void UpdateGatingOffStatus()
         {
+            bool previousGatingOffActivated = _gatingOffActivated;
             try
             {
                 _editingMode.ValueChanged -= _editingMode_ValueChanged;
@@ -140,24 +141,30 @@ namespace CommonDtmComponent.DtmOperations
                     if (dtmLockUIParam != null)
                     {
                         // The UI is locked while the ReadOnly flags are rewritten and unlocked
-                        // after; an exception in between leaves it locked.
+                        // after, even when an exception occurs in between.
                         dtmLockUIParam.ChangeFrom(this, true, true);
                     }
-                    IExtendedAttribute gatingOffActivated = systemDevice?.ParametersManager?.GetModel("DeviceParameters")?.GetConfiguration("UIManagement")?.GetParameter("GatingOffActivated")?.GetAttribute("Value");
-
-                    //Update GatingOffActivated to BO to avoid flash push of runtime change
-                    gatingOffActivated?.ChangeFrom(this, _gatingOffActivated, true);
-
-                    IConfiguration ramConf = systemDevice?.ParametersManager?.GetModel("DeviceParameters")?.GetConfiguration("RAM");
-                    foreach (string paramHmiId in _dtmParameterManagerBrick.GetMutableParameterIds())
+                    try
                     {
-                        // Makes every mutable RAM parameter read-only while gating off is active
-                        // and writable otherwise; the text is "True" or "False".
-                        ramConf?.GetParameter(paramHmiId)?.GetAttribute("Value")?.GetProperty("ReadOnly")?.ChangeFrom(this, _gatingOffActivated.ToString(), true);
+                        IExtendedAttribute gatingOffActivated = systemDevice?.ParametersManager?.GetModel("DeviceParameters")?.GetConfiguration("UIManagement")?.GetParameter("GatingOffActivated")?.GetAttribute("Value");
+
+                        //Update GatingOffActivated to BO to avoid flash push of runtime change
+                        gatingOffActivated?.ChangeFrom(this, _gatingOffActivated, true);
+
+                        IConfiguration ramConf = systemDevice?.ParametersManager?.GetModel("DeviceParameters")?.GetConfiguration("RAM");
+                        foreach (string paramHmiId in _dtmParameterManagerBrick.GetMutableParameterIds())
+                        {
+                            // Makes every mutable RAM parameter read-only while gating off is active
+                            // and writable otherwise; the text is "True" or "False".
+                            ramConf?.GetParameter(paramHmiId)?.GetAttribute("Value")?.GetProperty("ReadOnly")?.ChangeFrom(this, _gatingOffActivated.ToString(), true);
+                        }
                     }
-                    if (dtmLockUIParam != null)
+                    finally
                     {
-                        dtmLockUIParam.ChangeFrom(this, false, true);
+                        if (dtmLockUIParam != null)
+                        {
+                            dtmLockUIParam.ChangeFrom(this, false, true);
+                        }
                     }
                     _currentOperationLabelAttribute?.ChangeFrom(this, string.Empty, true);
                     _rollingAttribute?.ChangeFrom(this, false, true);
@@ -169,6 +176,7 @@ namespace CommonDtmComponent.DtmOperations
             catch (Exception)
             {
                 // no critical error
+                _gatingOffActivated = previousGatingOffActivated;
             }
         }
         public bool GatingOffActivated { get { return _gatingOffActivated; } }
