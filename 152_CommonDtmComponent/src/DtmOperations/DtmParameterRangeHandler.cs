@@ -165,7 +165,7 @@ namespace CommonDtmComponent.DtmOperations
                 mixedRange.Append("]");
                 rangeValue = mixedRange.ToString();
             }
-            foreach (string item in _baseHandlerMgr.DtmInterpreter.GetParameterPossibleValues(parameter.Id).Keys)
+            foreach (string item in _baseHandlerMgr.DtmInterpreter.GetParameterPossibleValues(parameterId).Keys)
             {
                 if (rangeBuilder.Length > 2)
                 {
