@@ -505,10 +505,7 @@ namespace CommonDtmComponent.DtmOperations
                 // subgroups
                 if (gp.GetSubgroups().Count > 0)
                 {
-                    foreach (IGroup subgp in gp.GetSubgroups())
-                    {
-                        this.InitializeForMonitoringNodesForVisibility(subgp.Id);
-                    }
+                    this.InitializeForMonitoringNodesForVisibility(gp.Id);
                 }
             }
         }
