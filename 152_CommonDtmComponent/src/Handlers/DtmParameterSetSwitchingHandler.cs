@@ -318,9 +318,11 @@ namespace CommonDtmComponent.Handlers
             bool channelActive = false;
             if (registerName != null)
             {
-                // The first two characters of the enumeration code pick the source. A code shorter
-                // than two characters throws here.
-                switch (registerName.Substring(0, 2).ToUpperInvariant())
+                // The first two characters of the enumeration code (three for frequency threshold
+                // codes) pick the source. A code shorter than two characters throws here.
+                switch (registerName.Substring(0,
+                    registerName.StartsWith(Fta, StringComparison.OrdinalIgnoreCase) ||
+                    registerName.StartsWith(F2A, StringComparison.OrdinalIgnoreCase) ? 3 : 2).ToUpperInvariant())
                 {
                     case Li:
                         channelActive = IsLiRegisterBitActive(registerName, _il1RAttribute.AsString());
