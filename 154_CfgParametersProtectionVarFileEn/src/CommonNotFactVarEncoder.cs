@@ -125,10 +125,10 @@ namespace CfgParametersProtectionVarFileEncoder
                         var protectableParameterList = protectableParameterListGroup.GetParameters();
                         if (protectableParameterList != null)
                         {
-                            // The byte count comes from the number of parameters, not the highest
-                            // rank: 10 parameters read 2 bytes, covering ranks 0 to 15 only.
-                            var byteNumber= (protectableParameterList.Count)/ 8;
-                            if ((protectableParameterList.Count) % 8 != 0)
+                            // The byte count comes from the highest rank, matching the bytes the
+                            // encoder wrote: a highest rank of 10 reads 2 bytes.
+                            var byteNumber= (GetMaxValRank(protectableParameterList))/ 8;
+                            if ((GetMaxValRank(protectableParameterList)) % 8 != 0)
                             {
                                 byteNumber++;
                             }
