@@ -73,8 +73,8 @@ namespace FortisCommandServices.Commands
             {
                 IModel model = environment.GetModel("Environment");
 
-                // If the environment model is missing these stay null and DoExecute will throw
-                // when it dereferences them.
+                // If the environment model is missing these stay null; DoExecute then sends a speed
+                // reference of 0 and leaves local forcing unshown.
                 this.commandValue = model.GetConfiguration("ATVCommandState").GetParameter("Command_Value").GetAttribute("command.value");
 
                 this.forcedLocalAttrib = model.GetConfiguration("ATVCommandState").GetParameter("State_LocalForcingActive").GetAttribute("command.state");       
@@ -104,7 +104,7 @@ namespace FortisCommandServices.Commands
                 short value = 0;
                 // A value that fails to parse, or lies outside -32768..32767, sends a speed
                 // reference of 0.
-                Int16.TryParse(commandValue.AsDisplayedValue(), out value);
+                Int16.TryParse(commandValue?.AsDisplayedValue(), out value);
 
                 RENLAVO.ProtMgr.Architecture.IProtocolsManagerPort protocolsManager = serviceTool.GetProtocolsManager(kernel);
                 if (protocolsManager != null)
@@ -143,11 +143,11 @@ namespace FortisCommandServices.Commands
                                     // shown as inactive.
                                     if (serviceTool.IsCommandActive)
                                     {
-                                        this.forcedLocalAttrib.ChangeFrom(this, isForcedLocal, true);
+                                        this.forcedLocalAttrib?.ChangeFrom(this, isForcedLocal, true);
                                     }
                                     else
                                     {
-                                        this.forcedLocalAttrib.ChangeFrom(this, false, true);
+                                        this.forcedLocalAttrib?.ChangeFrom(this, false, true);
                                     }
                                 }
                             }
