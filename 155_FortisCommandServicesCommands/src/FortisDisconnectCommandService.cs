@@ -89,9 +89,10 @@ namespace FortisCommandServices.Commands
 						if( serviceTool != null )
 						{
 							serviceTool.IsCommandActive = false;
-							// Throws if the environment model was missing when this service was
+							// Skipped if the environment model was missing when this service was
 							// built.
-							this.forcedLocalAttrib.ChangeFrom(this, false, true);
+							if( this.forcedLocalAttrib != null )
+								this.forcedLocalAttrib.ChangeFrom(this, false, true);
 						}
 						
 						// If the device is connected and if the command Unlock DV has succeeded
