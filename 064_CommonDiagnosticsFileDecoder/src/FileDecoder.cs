@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Runtime.CompilerServices;
 using System.Text;
 using System.Text.RegularExpressions;
 
@@ -15,6 +16,7 @@ namespace CommonDiagnosticsFileDecoder
         #region Variable
         protected IFileTemplate _iFileTemplate;
         protected byte[] _fileDataBytes;
+        private static readonly ConditionalWeakTable<object, object> _templateIndexes = new ConditionalWeakTable<object, object>();
         #endregion
         
         #region Property to store decoded data
@@ -162,6 +164,7 @@ namespace CommonDiagnosticsFileDecoder
                     {
                         foreach (ParameterDataStructure data in ethernetTemplate.ethernetDiagParameterData)
                         {
+                            uint templateIndex = Convert.ToUInt32(_templateIndexes.GetValue(data, key => data.Index));
                             // Order indexes the flag string from its left end, so Order 1 is the
                             // second character; Order 0 marks a fixed field left in place.
                             if (data.Order != 0 && string.Equals(arrayOfBits[data.Order], "1"))
@@ -170,6 +173,10 @@ namespace CommonDiagnosticsFileDecoder
                                 // next set field gets 26.
                                 data.Index = index;
                                 index = index + data.NumberOfBytes;
+                            }
+                            else
+                            {
+                                data.Index = templateIndex;
                             }
                         }
                     }

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Runtime.CompilerServices;
 using System.Text;
 using System.Text.RegularExpressions;
 
@@ -17,6 +18,7 @@ namespace DiagnosticsFileDecoder
         protected IFileTemplate _iFileTemplate;
         protected byte[] _fileDataBytes;
         protected Dictionary<string, Object> decodedResponse = new Dictionary<string, Object>();
+        private static readonly ConditionalWeakTable<object, object> _templateIndexes = new ConditionalWeakTable<object, object>();
         #endregion
 
         #region Constructor
@@ -135,6 +137,7 @@ namespace DiagnosticsFileDecoder
                     { 
                         foreach (var parameter in ethernetDiagFileTemplate.ethernetDiagParameterData)
                         {
+                            uint templateIndex = Convert.ToUInt32(_templateIndexes.GetValue(parameter, key => parameter.Index));
                             // Order 0 never takes part; a parameter whose flag is 0 keeps its
                             // template Index.
                             if (parameter.Order != 0 && string.Equals(binaryStringFlags[parameter.Order], "1"))
@@ -143,6 +146,10 @@ namespace DiagnosticsFileDecoder
                                 // Each set flag moves the next field along by this one's length:
                                 // 4- and 6-byte fields land at 4 and 8.
                                 index += parameter.NumberOfBytes;
+                            }
+                            else
+                            {
+                                parameter.Index = templateIndex;
                             }
                         }
                     }
