@@ -49,8 +49,8 @@ namespace EtherNet.AdvancedEtherNet
         #endregion // end data
 
         /// <summary>
-        /// Any exception is swallowed, and base.EncodeData is then skipped, so this section may not
-        /// reach the block.
+        /// Any exception is passed on to the caller, and base.EncodeData is then skipped, so this
+        /// section does not reach the block.
         /// </summary>
         public override void EncodeData(ref byte[] datatoEncode)
         {
@@ -139,6 +139,7 @@ namespace EtherNet.AdvancedEtherNet
             }
             catch (Exception)
             {
+                throw;
             }
         }
 
