@@ -217,6 +217,10 @@ namespace EtherNet.EtherNet
             base.DecodeData(ref uploadedData, currentUsecase);
 
             IConfiguration ipConfiguration = GetConfiguration();
+            if (ipConfiguration == null)
+            {
+                return;
+            }
 
             int index = 0;
             // Offsets 6, 14 and 142 mirror EncodeData.
