@@ -339,9 +339,8 @@ namespace EtherNet.EtherNet
                     isDifferenceExists = ValidateDecodeIoScanParamValue(parameterHexSelection, data);
                     if (isDifferenceExists)
                     {
-                        // Stops at the first difference among the inputs, but the output loop
-                        // still runs. Its result overwrites the flag, so an input-only difference
-                        // is lost unless an output also differs.
+                        // Stops at the first difference among the inputs. The output loop then
+                        // keeps the flag set and stops at once.
                         break;
                     }
                 }
@@ -356,7 +355,7 @@ namespace EtherNet.EtherNet
                     this.SwapAlternateBytes(data);
                     string paramName1 = "P" + i.ToString("000");
                     IParameter parameterHexSelection = ioScanInputInputparameters.GetParameter(paramName1);
-                    isDifferenceExists = ValidateDecodeIoScanParamValue(parameterHexSelection, data);
+                    isDifferenceExists = isDifferenceExists || ValidateDecodeIoScanParamValue(parameterHexSelection, data);
                     if (isDifferenceExists)
                     {
                         break;
