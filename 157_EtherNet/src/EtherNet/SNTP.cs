@@ -904,6 +904,10 @@ namespace EtherNet.EtherNet
                             currentTimeDifferenceFromGMT[i] = hourBits[j];
                             j = j + 1;
                         }
+
+                        timeDifferenceFromGMT = BitArrayToByteArray(currentTimeDifferenceFromGMT, 0,
+                                                                    currentTimeDifferenceFromGMT.Length);
+                        Array.Reverse(timeDifferenceFromGMT);
                     }
                 }
             }
