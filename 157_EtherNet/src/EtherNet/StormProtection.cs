@@ -53,9 +53,11 @@ namespace EtherNet.EtherNet
                     IExtendedAttribute attributeStormProtectionValue = parameterStormProtection.GetAttribute("Value");
                     if (attributeStormProtectionValue != null)
                     {
-                        // Bit tempindex 0 is the lowest bit of the first byte that AsBytes
-                        // returns.
-                        BitArray tempBitArray = new BitArray(attributeStormProtectionValue.AsBytes());
+                        // The value bytes are reversed as in DecodeData, so bit tempindex 0 is the
+                        // lowest bit of the low-order byte of the value.
+                        Byte[] tempData = attributeStormProtectionValue.AsBytes();
+                        Array.Reverse(tempData);
+                        BitArray tempBitArray = new BitArray(tempData);
                         for (int index = numStormControlStartBit, tempindex = 0; index <= numStormControlEndBit; index++, tempindex++)
                         {
                             encodedBitArray[index] = tempBitArray[tempindex];
