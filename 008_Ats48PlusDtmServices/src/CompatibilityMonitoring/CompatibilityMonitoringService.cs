@@ -195,8 +195,8 @@ using System.Collections.Generic;
 
         /// <summary>
         /// Index 0 holds VGP and index 1 VFD. A mismatch is reported when both of one side's values
-        /// exceed the other side's VGP, e.g. config {5,6} against drive {4,9} is inconsistent,
-        /// while {4,9} against {4,3} is not.
+        /// exceed the other side's, e.g. config {5,6} against drive {4,5} is inconsistent, while
+        /// {5,6} against {4,9} is not.
         /// </summary>
         private bool DoCompatibilityCheck()
         {
@@ -212,9 +212,9 @@ using System.Collections.Generic;
 
             if (isDriveCompatReadOk && isDeviceCompatReadOk)
             {
-                if ((DeviceCompatData[0] > DriverCompatData[0]) && (DeviceCompatData[1] > DriverCompatData[0]))
+                if ((DeviceCompatData[0] > DriverCompatData[0]) && (DeviceCompatData[1] > DriverCompatData[1]))
                     InconsistenceDetected = true;
-                else if ((DriverCompatData[0] > DeviceCompatData[0]) && (DriverCompatData[1] > DeviceCompatData[0]))
+                else if ((DriverCompatData[0] > DeviceCompatData[0]) && (DriverCompatData[1] > DeviceCompatData[1]))
                     InconsistenceDetected = true;
                 else
                     InconsistenceDetected = false;

@@ -267,14 +267,13 @@ namespace CommonDtmServices.CompatibilityMonitoring
             // link is down.
             if (GetDriveCompatData(ref drive_compData) && GetDeviceCompatData(ref device_compData))
             {
-                // Both device values are compared with the drive's first value, and the reverse
-                // also uses device_compData[0]. Example: device {5,6} with drive {3,9} is an issue
-                // because 5>3 and 6>3.
-                if ((device_compData[0] > drive_compData[0]) && (device_compData[1] > drive_compData[0]))
+                // VGP is compared with VGP and VFD with VFD. Example: device {5,6} with drive {3,4}
+                // is an issue because 5>3 and 6>4; device {5,6} with drive {3,9} is not.
+                if ((device_compData[0] > drive_compData[0]) && (device_compData[1] > drive_compData[1]))
                 {
                     isCompatibilityIssue = true;
                 }
-                else if ((drive_compData[0] > device_compData[0]) && (drive_compData[1] > device_compData[0]))
+                else if ((drive_compData[0] > device_compData[0]) && (drive_compData[1] > device_compData[1]))
                 {
                     isCompatibilityIssue = true;
                 }

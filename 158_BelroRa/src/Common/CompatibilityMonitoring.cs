@@ -444,13 +444,13 @@ namespace BelroRa.Common
                 // Example: tool { 5, 5 } against drive { 3, 3 } gives DEVICE_INCONSISTENT, and
                 // drive { 5, 5 } against tool { 3, 3 } gives DRIVE_INCONSISTENT. Equal values
                 // leave the mode empty.
-                if ((deviceCompatData[0] > driveCompatData[0]) && ((deviceCompatData[1] > driveCompatData[0])))
+                if ((deviceCompatData[0] > driveCompatData[0]) && ((deviceCompatData[1] > driveCompatData[1])))
                 {
                     // Drive Brick is more updated
                     Inconsistent_Mode = _DEVICE_INCONSISTENT;
                    
                 }
-                else if ((driveCompatData[0] > deviceCompatData[0]) && (driveCompatData[1] > deviceCompatData[0]))
+                else if ((driveCompatData[0] > deviceCompatData[0]) && (driveCompatData[1] > deviceCompatData[1]))
                 {
                     // Device Brick is more updated
                    Inconsistent_Mode = _DRIVE_INCONSISTENT;
