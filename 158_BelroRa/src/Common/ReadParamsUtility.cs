@@ -419,7 +419,9 @@ namespace BelroRa.Common
             // Unlike the project version, the device string is returned without trimming NUL
             // characters.
             object[] arguments = { (ushort)CCOTCodes.CCOT_deviceName };
-            object[] service_res = (object[])deviceBrick.ProtocolsManager.ExecuteCommunicationService("ReadObjects", arguments);
+            object[] service_res = (deviceBrick.ProtocolsManager != null && !deviceBrick.ProtocolsManager.IsInTimeout())
+                ? (object[])deviceBrick.ProtocolsManager.ExecuteCommunicationService("ReadObjects", arguments)
+                : null;
             if (service_res != null && service_res.Length == 2 && service_res[0] is bool && service_res[1] is ReadObjectResult[])
             {
                 ReadObjectResult[] paramsResults = (ReadObjectResult[])service_res[1];
