@@ -12,8 +12,8 @@ namespace BelroRa.Connect
 {
     /// <summary>
     /// Runs on disconnect: relocks protection, stops monitoring services, closes the session and
-    /// resets states. Any exception is swallowed, so a failed step skips all later steps with no
-    /// error to the caller.
+    /// resets states. Any exception is swallowed; after a failed step the link is still closed and
+    /// the status reset where possible, with no error to the caller.
     /// </summary>
     class AfterSynchroDriveV1 : SynchronousService
     {
@@ -46,6 +46,8 @@ namespace BelroRa.Connect
 
         protected override object[] DoExecute(params object[] arguments)
         {
+            IAttribute connectionStatus = null;
+            bool disconnected = false;
             try
             {
                 string moduleFullpath = kernel.DomainId + @"#SystemDeviceModule#SystemDeviceModule.CD.ExtraData.ParameterModel";
@@ -54,7 +56,7 @@ namespace BelroRa.Connect
                 _isDtrModeEnabled = _currentDevice.ParentDevice.ExtraDataParametersManager.GetAttribute("MDL#Environment|CFG#ApplicativeStates|ATB#DeviceRecoveryMode").AsBoolean();
 
                 var environment = kernel.ElementsProvider.GetElement<ParametersManager.Architecture.ParametersManagerBrick>(moduleFullpath);
-                var connectionStatus = (IAttribute)environment.GetElement("MDL#Environment|CFG#ApplicativeStates|PRM#ConnexionStatus|ATB#value");
+                connectionStatus = (IAttribute)environment.GetElement("MDL#Environment|CFG#ApplicativeStates|PRM#ConnexionStatus|ATB#value");
                 var motorRunning = (IAttribute)environment.GetElement("MDL#Environment|CFG#DeviceStates|PRM#MotorRunning|ATB#value");
                 var currentInjection = (IAttribute)environment.GetElement("MDL#Environment|CFG#DeviceStates|PRM#CurrentInjection|ATB#value");
                 var localCommandAttribute = (IAttribute)environment.GetElement("MDL#Environment|CFG#ATVCommandState|PRM#State_LocalForcingActive|ATB#command.state");
@@ -127,6 +129,7 @@ namespace BelroRa.Connect
                     _allowModification.ChangeFrom(this, true);
                 }
                 _protocolsManager.Disconnect();
+                disconnected = true;
                 if (_currentDevice != null && (!_isDtrModeEnabled))
                 {
                     var parametersManager = _currentDevice.ParametersManager as CommonParametersManager.IDtmParametersManagerPort;
@@ -148,6 +151,17 @@ namespace BelroRa.Connect
             }
             catch (Exception)
             {
+                try
+                {
+                    if (!disconnected)
+                    {
+                        _protocolsManager?.Disconnect();
+                    }
+                    connectionStatus?.ChangeFrom(this, ConnectionStateDisconnected);
+                }
+                catch (Exception)
+                {
+                }
             }
 
             return new object[] { };
