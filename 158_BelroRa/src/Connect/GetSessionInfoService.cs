@@ -78,7 +78,7 @@ namespace BelroRa.Connect
                     var supportsCc = (bool)result[1];
 
                     // Editing is withdrawn when the session lacks support or editing mode is off.
-                    if (!supportsCc || !_refreshInProgress.AsBoolean())
+                    if (!supportsCc || (_refreshInProgress != null && !_refreshInProgress.AsBoolean()))
                     {
                         if (_allowModification != null)
                         {
