@@ -89,6 +89,7 @@ namespace BelroRa.Connect
       "MDL#Environment|CFG#States|CFG#ApplicativeStates|PRM#FdtToolIdentification|ATB#Name";
 
         private IAttribute cnfsValueBeforeExecute;
+        private string cnfsValueBeforeExecuteText;
 
         private readonly CommunicationHelper _communicationHelper;
 
@@ -239,6 +240,8 @@ namespace BelroRa.Connect
                     }
                 }
 
+                cnfsValueBeforeExecuteText = cnfsValueBeforeExecute != null ? cnfsValueBeforeExecute.AsString() : null;
+
                 // Consistency checks stay off while files are loaded one by one; EndExecute turns
                 // them back on.
                 _fortisParametersManagerPort.DisableConsistency();
@@ -296,6 +299,7 @@ namespace BelroRa.Connect
             // signature is the same afterwards.
             driveSignatureBefore = DeviceConfigStateCounterUtility.GetSignatureFromDrive(deviceBrick);
             IsRefreshExecuted = true;
+            continueWithSafetyTransfer = true;
             if (arguments != null && arguments.Length > 0 && arguments[0] is string)
             {
                 currentUC = arguments[0] as string;
@@ -1130,7 +1134,7 @@ namespace BelroRa.Connect
                             {
                                 if (cnfsValueAfterRefresh != null)
                                 {
-                                    string cnfsValueBefore = cnfsValueBeforeExecute.AsString();
+                                    string cnfsValueBefore = cnfsValueBeforeExecuteText;
                                     string cnfsValueAfter = cnfsValueAfterRefresh.AsString();
 
                                     // The custom configuration is copied only when CNFS is the
