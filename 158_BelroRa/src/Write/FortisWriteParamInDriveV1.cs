@@ -534,9 +534,8 @@ namespace BelroRa.Write
             Dictionary<UInt16, IParameter> parmMappings = new Dictionary<UInt16, IParameter>();
             List<ushort> writingAddresses = new List<ushort>();
 
-            // This replaces the caller's list; failures collected below never reach the caller's
-            // list.
-            parametersFailedToWrite = new List<IParameter>();
+            // Failures of this write are queued for a retry and added to the caller's list.
+            List<IParameter> failedParameters = new List<IParameter>();
 
             if (!device.ProtocolsManager.IsInTimeout())
             {
@@ -647,7 +646,7 @@ namespace BelroRa.Write
                             if (!success && parmMappings.TryGetValue(writingAddresses[i], out IParameter parm))
                             {
                                 failedParmsNameSb.Append(parm.Id + ", ");
-                                parametersFailedToWrite.Add(parm);
+                                failedParameters.Add(parm);
                                 var parmValueAttr = parm.GetAttribute("Value");
                                 if(parmValueAttr != null)
                                 {
@@ -659,11 +658,12 @@ namespace BelroRa.Write
                         }
                         paramNameFailedToWrite = failedParmsNameSb.ToString();
 
-                        if (parametersFailedToWrite.Count > 0)
+                        if (failedParameters.Count > 0)
                         {
+                            parametersFailedToWrite?.AddRange(failedParameters);
                             // Failed parameters are queued for retry and the error report is
                             // skipped; the retry timer starts through the async writer.
-                            asyncWriter.WriteParametersToDrive(parametersFailedToWrite);
+                            asyncWriter.WriteParametersToDrive(failedParameters);
                             return returnValue;
                         }
                         else if(returnValue)
