@@ -323,6 +323,10 @@ namespace BriraTix.Common
                     while (dialogBoxResult != DialogBoxResult.No)
                     {
                         object[] result = ((DeviceBrick)_systemDevice).functionManager?.DisplayComplexDialogBox("EnterPasswordForFCS", message, passwordUI);
+                        if (result == null)
+                        {
+                            break;
+                        }
                         if (result != null)
                         {
                             dialogBoxResult = (DialogBoxResult)result[0];
@@ -546,13 +550,17 @@ namespace BriraTix.Common
                             DriveInFaultAskToContinueDialogBox.ResultDialogBox result = (DriveInFaultAskToContinueDialogBox.ResultDialogBox) resultContinue[0];
                             if (result == DriveInFaultAskToContinueDialogBox.ResultDialogBox.Continue)
                             {
-                                operationAllowedStatus = false;
+                                operationAllowedStatus = true;
                             }
                             else if (result == DriveInFaultAskToContinueDialogBox.ResultDialogBox.ResetToFactorySettings)
                             {
                                 // The operation is allowed only if the factory-settings write
                                 // succeeded.
                                 operationAllowedStatus = ResetFcsParameter();
+                            }
+                            else
+                            {
+                                operationAllowedStatus = false;
                             }
                         }
                     }
