@@ -368,13 +368,20 @@ namespace BriraTix.Common
         private ServiceResult AutotuneLauncherAutorization(string serviceId, object[] serviceArgs)
         {
             ServiceResult serviceResult;
-            // HMIS is read before the synchro-mode test, so _ramConf must already be loaded even
-            // when the result will be DENY.
+            // HMIS is read before the synchro-mode test, so _ramConf is loaded here even when the
+            // result will be DENY.
             string hmiStatus = string.Empty;
+            if (_provider == null)
+            {
+                _provider = kernel.ElementsProvider.GetElement<ParametersManagerBrick>(string.Format(MODEL_PATH, kernel.DomainId));
+            }
+            if (_provider != null && _ramConf == null)
+            {
+                _ramConf = _provider.GetModel(DEVICE_PARAMETERS).GetConfiguration(RAM_CONFIGURATION);
+            }
             if (hmisParameter == null)
             {
-                // Depends on _ramConf having been loaded by one of the IsXxx helpers. This method
-                // never loads it itself.
+                // Loads _ramConf the same way as the IsXxx helpers before reading HMIS.
                 hmisParameter = _ramConf.GetParameter(HMIS_PARAMETER_NAME);
             }
             hmiStatus = hmisParameter?.GetAttribute(VALUE_ATTRIBUTE)?.AsString();
