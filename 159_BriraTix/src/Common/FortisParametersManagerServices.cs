@@ -551,9 +551,8 @@ namespace BriraTix.Common
                 var parent = customParameter as CommonParameterTemplates.DeviceParameter;
                 if (parent != null)
                 {
-                    // This throws when UnitLabel is null, because string.Replace rejects a null
-                    // old value.
-                    displayModeValue = displayModeValue.Replace(parent.UnitLabel, string.Empty).Trim();
+                    // A missing or empty unit label leaves the text as is, apart from trimming.
+                    displayModeValue = (string.IsNullOrEmpty(parent.UnitLabel) ? displayModeValue : displayModeValue.Replace(parent.UnitLabel, string.Empty)).Trim();
                     rawValue = FortisPmPort?.TransformDisplayedValueToRealValue(parent, attributeId, displayModeValue);
                 }
             }
