@@ -64,7 +64,7 @@ namespace BriraTix.Common
                         {
                             deviceName = deviceName.Remove(MAX_LENGTH);
                         }
-                        defaultStandardMode = string.Format(defaultStandardMode, deviceName);
+                        defaultStandardMode = string.Format(defaultStandardMode, System.Security.SecurityElement.Escape(deviceName));
                     }
                 }
                 else
