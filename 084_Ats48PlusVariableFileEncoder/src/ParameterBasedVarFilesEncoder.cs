@@ -154,24 +154,19 @@ namespace Ats48PlusVariableFileEncoder
 											// String types take exactly byteSize bytes. Other
 											// types use the attribute's own width so BitConverter
 											// gets enough bytes even when byteSize is smaller.
-											var subValueBytes = attribute.DataType is DataTypes.StringType ? new byte[byteSize] : new byte[valueBytes.Length];
+											var subValueBytes = attribute.DataType is DataTypes.StringType ? new byte[byteSize] : new byte[Math.Max(byteSize, valueBytes.Length)];
 											for (int j = bytePosition, k = 0; j < filteredFileData.Length && k < byteSize; j++, k++)
 											{
 												subValueBytes[k] = filteredFileData[j];
 											}
 
-											// The file is big-endian, so bytes are reversed when
-											// the width matches the attribute exactly; for a
-											// narrower non-string slot only the slot bytes are
-											// reversed, giving the low-order bytes. For a
+											// The file is big-endian, so the slot bytes of a
+											// number are reversed, giving the low-order bytes
+											// first; strings stay in file order. For a
 											// 4-byte value 0x00000102 stored as 00 00 01 02,
 											// reversing gives 02 01 00 00, which reads as 258 on a
 											// little-endian machine.
-											if (valueBytes.Length == byteSize && BitConverter.IsLittleEndian)
-											{
-												Array.Reverse(subValueBytes);
-											}
-											else if (BitConverter.IsLittleEndian && !(attribute.DataType is DataTypes.StringType) && byteSize < subValueBytes.Length)
+											if (BitConverter.IsLittleEndian && !(attribute.DataType is DataTypes.StringType))
 											{
 												Array.Reverse(subValueBytes, 0, byteSize);
 											}

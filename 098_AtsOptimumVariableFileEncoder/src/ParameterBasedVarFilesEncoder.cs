@@ -383,10 +383,10 @@ namespace AtsOptimumVariableFileEncoder
                         var originalValueBytes = attribute.AsBytes();
                         if (originalValueBytes != null)
                         {
-                            // String fields get a buffer of the field width. Other types keep the
-                            // attribute's own byte length so BitConverter has enough bytes to
-                            // read.
-                            var valueBytes = attribute.DataType is StringType ? new byte[byteSize] : new byte[originalValueBytes.Length];
+                            // String fields get a buffer of the field width. Other types take the
+                            // wider of the field and the attribute's own byte length, so the field
+                            // fits and BitConverter has enough bytes to read.
+                            var valueBytes = attribute.DataType is StringType ? new byte[byteSize] : new byte[Math.Max(byteSize, originalValueBytes.Length)];
                             // Reading stops at the end of data, so a field running past the file
                             // leaves its tail zero.
                             for (int j = bytePosition, k = 0; j < data.Length && k < byteSize; j++, k++)
@@ -394,14 +394,9 @@ namespace AtsOptimumVariableFileEncoder
                                 valueBytes[k] = data[j];
                             }
 
-                            // Bytes are reversed when the field width equals the attribute's byte
-                            // length; for a narrower number field only the field bytes are
-                            // reversed, at the front of the buffer.
-                            if (originalValueBytes.Length == byteSize && BitConverter.IsLittleEndian)
-                            {
-                                Array.Reverse(valueBytes);
-                            }
-                            else if (BitConverter.IsLittleEndian && !(attribute.DataType is StringType) && byteSize < valueBytes.Length)
+                            // The field bytes of a number are reversed, at the front of the buffer;
+                            // strings stay in file order.
+                            if (BitConverter.IsLittleEndian && !(attribute.DataType is StringType))
                             {
                                 Array.Reverse(valueBytes, 0, byteSize);
                             }

@@ -176,20 +176,18 @@ namespace AtsBasicVariableFileEncoder
                                         {
                                             // Copy bytes for updating parameters
 
-                                            var valueBytes = (attribute.DataType is StringType) ? new byte[enumSize] : new byte[attributeBytes.Length];
+                                            var valueBytes = (attribute.DataType is StringType) ? new byte[enumSize] : new byte[Math.Max(enumSize, attributeBytes.Length)];
                                             // Stops at the end of the data, so a truncated file
                                             // leaves the tail of the value zero instead of
                                             // throwing.
                                             for (int j = enumPosition, o = 0; j < dataBytes.Length && o < enumSize; j++, o++)
                                                 valueBytes[o] = dataBytes[j];
 
-                                            // The file stores numbers big-endian, so the buffer is
-                                            // reversed for BitConverter; e.g. file bytes 01 02 for a
-                                            // UInt16 become 02 01, which reads as 0x0102 = 258. For a
-                                            // narrower number slot only the slot bytes are reversed.
-                                            if (attributeBytes.Length == enumSize && BitConverter.IsLittleEndian)
-                                                Array.Reverse(valueBytes);
-                                            else if (BitConverter.IsLittleEndian && !(attribute.DataType is StringType) && enumSize < valueBytes.Length)
+                                            // The file stores numbers big-endian, so the slot bytes
+                                            // are reversed for BitConverter; e.g. file bytes 01 02 for
+                                            // a UInt16 become 02 01, which reads as 0x0102 = 258.
+                                            // Strings are kept in file order.
+                                            if (BitConverter.IsLittleEndian && !(attribute.DataType is StringType))
                                                 Array.Reverse(valueBytes, 0, enumSize);
 
                                             UpdateBytesOfAttribute(attribute, valueBytes, confName, currentUsecase);
