@@ -516,9 +516,8 @@ namespace CommonDtmComponent.CommonDtmParameterManager
                 bool isCustomerConfiguration3Value = functionsUtility.ReadDeviceStateParamOffline(storageDevice, CustomerConfiguration3Value);
 
                 var relatedParameter = attribute.GetRelatedParameterByAttribute();
-                // relatedParameter is dereferenced here without a null check, so the later
-                // null-conditional on it never helps. A null parameter ends in an exception.
-                var parameterItEditorModifiedOrUpdated = this._baseHandlerManager?.GetCurrentConfiguration()?.GetParameter(relatedParameter.Id);
+                // A null relatedParameter leaves nothing to look up, so no saved value is set.
+                var parameterItEditorModifiedOrUpdated = relatedParameter == null ? null : this._baseHandlerManager?.GetCurrentConfiguration()?.GetParameter(relatedParameter.Id);
 
                 var itEditorValueAttribute = parameterItEditorModifiedOrUpdated?.GetAttribute(ModuleConstants.ValueAttribute) as IExtendedAttribute;
                 var valueAttribute = relatedParameter?.GetAttribute(ModuleConstants.ValueAttribute);
