@@ -51,8 +51,7 @@ namespace LanlaRix.OfflineFDR
         /// </summary>
         List<string> confCommonFiles;
         /// <summary>
-        /// Only ever set to true, so once an OEM run has happened, later runs on this instance also
-        /// add the OEM folder.
+        /// Set on each run from the factory settings mode; when true, the OEM folder is added.
         /// </summary>
         bool isOemmode;
 
@@ -184,6 +183,7 @@ namespace LanlaRix.OfflineFDR
             bool isCustomerConfigTwo = driveFunctionUtility.ReadDeviceStateParamOffline(this._deviceBrick, "CusConf2Value");
             bool isCustomerConfigThree = driveFunctionUtility.ReadDeviceStateParamOffline(this._deviceBrick, "CusConf3Value");
 
+            isOemmode = false;
             if (factorySettingsMode == FactorySettingsOptions.FactorySettingsMode.OEM)
             {
                 isOemmode = true;
@@ -246,9 +246,8 @@ namespace LanlaRix.OfflineFDR
                         }
                         else
                         {
-                            // VGPAttribute is not null-checked in this branch, unlike the branch
-                            // above.
-                            if (VGPAttribute.AsString().Equals("0") && !IsShadowDrive())
+                            // A missing VGPAttribute selects EthernetEmbV2 in this branch.
+                            if (VGPAttribute != null && VGPAttribute.AsString().Equals("0") && !IsShadowDrive())
                             {
                                 fileName = "EthernetEmb";
                             }
@@ -452,8 +451,7 @@ namespace LanlaRix.OfflineFDR
             bool isCompletionSuccess = false;
             string prmFileFullPath = null;
             string temporaryPath = null;
-            // Without a kernel, no temp folder or minizip path is set and no error is flagged. The
-            // code below then runs with a null temporaryPath.
+            // Without a kernel, no temp folder or minizip path is set and the error is flagged.
             if (((Brick)_deviceBrick).Kernel != null)
             {
                 string platformBinPath = ((Brick)_deviceBrick).Kernel.GetFullAbsoluteBinPath(string.Empty);
@@ -478,6 +476,10 @@ namespace LanlaRix.OfflineFDR
                 }
                 #endregion
 
+            }
+            else
+            {
+                isUnExpectedError = true;
             }
             if (!isUnExpectedError)
             {
