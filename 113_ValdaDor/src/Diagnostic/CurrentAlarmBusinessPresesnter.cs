@@ -172,7 +172,7 @@ namespace ValdaDor.Diagnostic
                     info.Id = parameter.Id;
                     info.Code = GetAttributeValue(parameter, AttributeNames.AtbCode);
                     info.LongLabel = GetAttributeValue(parameter, AttributeNames.AtbLongLabel); ;
-                    info.ProbableCauseForAlarm = GetAttributeValue(parameter, AttributeNames.AtbRemedy);
+                    info.ProbableCauseForAlarm = GetAttributeValue(parameter, AttributeNames.AtbCause);
                     currentStatusAlarms.Add(info.Id, info);
                     
                     SendInfoToHMI("NewNotification", info);
@@ -217,7 +217,7 @@ namespace ValdaDor.Diagnostic
                     info.Id = parameter.Id;
                     info.Code = GetAttributeValue(parameter, AttributeNames.AtbCode);
                     info.LongLabel = GetAttributeValue(parameter, AttributeNames.AtbLongLabel); ;
-                    info.ProbableCauseForAlarm = GetAttributeValue(parameter, AttributeNames.AtbRemedy);
+                    info.ProbableCauseForAlarm = GetAttributeValue(parameter, AttributeNames.AtbCause);
                     currentStatusAlarms.Add(info.Id, info);
                 }
             }
@@ -288,8 +288,7 @@ namespace ValdaDor.Diagnostic
         }
 
         /// <summary>
-        /// The troubleshoot link is read from the Remedy attribute, the same attribute
-        /// ProbableCauseForAlarm is first filled from.
+        /// The troubleshoot link is read from the Remedy attribute.
         /// </summary>
         private string ReadTroubleShootLink(string id)
         {
