@@ -40,8 +40,8 @@ namespace FortisParametersManager
         IParametersManagerPort _systExtraPmPort;
         private readonly IModel _deviceModel;
         /// <summary>
-        /// Set by IsEthernetParametersUpdationToBeSkipped and cleared after the first Ethernet
-        /// parameter, so skipping applies to one pass only.
+        /// Set by IsEthernetParametersUpdationToBeSkipped and cleared after all Ethernet groups
+        /// are processed, so skipping applies to one pass only.
         /// </summary>
         bool isEthernetParametersUpdationToBeSkipped = false;
         IParametersManagerPort systDevicePMPort;
@@ -138,7 +138,10 @@ namespace FortisParametersManager
             }
             catch (Exception e)
             {
-                
+                if (_fortisPmBrickInstance != null)
+                {
+                    _fortisPmBrickInstance.factorySettingisInProgress = false;
+                }
             }
         }
 
@@ -189,9 +192,9 @@ namespace FortisParametersManager
                                     string mnemo = gp.dicoParamMnemoByAttValue[attribute];
                                     if (!ps3Interpreter.ParameterMnemos.Contains(mnemo))
                                     {
-                                        // Leaves the whole method, not just this parameter, so the
-                                        // batch update below never runs.
-                                        return;
+                                        // Skips only this parameter; the batch update below still
+                                        // runs.
+                                        continue;
                                     }
                                     long currentValue = 0;
                                     if(_fortisPmBrickInstance.presetParamValuePair != null)
@@ -290,12 +293,11 @@ namespace FortisParametersManager
                                 }
                             }
                             UpdateEthernetParameterValueProperty(parameter);
-                            // Cleared after the first parameter, so the skip list takes effect
-                            // only for the first parameter visited.
-                            isEthernetParametersUpdationToBeSkipped =false;
                         }
                     }
                 }
+                // Cleared after all groups are processed, so the skip list applies to one pass only.
+                isEthernetParametersUpdationToBeSkipped =false;
             }
             catch (Exception ex)
             {
