@@ -52,8 +52,7 @@ namespace CfgHmiParamUserMenuCustomVarFileEncoder
 
         /// <summary>
         /// Adds the device name and the menu on top of the base encoding. Any exception is
-        /// swallowed, and the result is then whatever fileData held at that moment, which may be
-        /// null.
+        /// passed on to the caller, so no partly encoded data is returned.
         /// </summary>
         protected override byte[] GetEncodedData(IList<FileContentElement> fileContentElements, UInt16 fileSize, int staringIndex, string confName)
         {
@@ -70,6 +69,7 @@ namespace CfgHmiParamUserMenuCustomVarFileEncoder
             }
             catch (Exception)
             {
+                throw;
             }
             return fileData;
         }
