@@ -595,20 +595,20 @@ namespace Ats48PlusInterpreter
 		[System.Diagnostics.CodeAnalysis.SuppressMessage("Microsoft.Design", "CA1062:Validate arguments of public methods", MessageId = "0")]
 		public AtlasParameter GetParameterInfo(string sMnemo)
 		{
-			try
+			lock (accessLock)
 			{
-				// A single parameter is cached. It is rebuilt only when the mnemonic changes, so
-				// callers share and may change the same instance. Setting Mnemo to empty, or
-				// _currentParameter to null, forces the next call to reread everything.
-				if (_currentParameter?.Mnemo != sMnemo)
+				try
 				{
-					if (ParameterMnemos != null)
+					// A single parameter is cached. It is rebuilt only when the mnemonic changes, so
+					// callers share and may change the same instance. Setting Mnemo to empty, or
+					// _currentParameter to null, forces the next call to reread everything.
+					if (_currentParameter?.Mnemo != sMnemo)
 					{
-						ParameterMnemos.Contains(sMnemo);
-					}
+						if (ParameterMnemos != null)
+						{
+							ParameterMnemos.Contains(sMnemo);
+						}
 
-					lock (accessLock)
-					{
 						// The order matters. The range step sets Type and IsSigned, which the
 						// later steps rely on. The unit is read before the decimal count, so the
 						// decimal suffix is applied to it.
@@ -638,12 +638,12 @@ namespace Ats48PlusInterpreter
 						}
 					}
 				}
-			}
-			catch (Exception)
-			{
-			}
+				catch (Exception)
+				{
+				}
 
-			return _currentParameter;
+				return _currentParameter;
+			}
 		}
 
 		#endregion

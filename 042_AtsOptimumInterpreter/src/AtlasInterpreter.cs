@@ -620,21 +620,21 @@ namespace AtsOptimumInterpreter
 
         public AtlasParameter GetParameterInfo(string sMnemo)
         {
-            try
+            lock (accessLock)
             {
-                // Only one parameter is cached. Asking for a different mnemo rebuilds the cache
-                // from the library, and asking for the same mnemo returns the cached object
-                // without reading from the library again.
-                if (_currentParameter?.Mnemo != sMnemo)
+                try
                 {
-                    if (ParameterMnemos != null)
+                    // Only one parameter is cached. Asking for a different mnemo rebuilds the cache
+                    // from the library, and asking for the same mnemo returns the cached object
+                    // without reading from the library again.
+                    if (_currentParameter?.Mnemo != sMnemo)
                     {
-                        ParameterMnemos.Contains(sMnemo);
-                    }
+                        if (ParameterMnemos != null)
+                        {
+                            ParameterMnemos.Contains(sMnemo);
+                        }
 
                     
-                    lock (accessLock)
-                    {
                         // Create a new parameter
                         _currentParameter = new AtlasParameter {Mnemo = sMnemo};
 
@@ -670,12 +670,12 @@ namespace AtsOptimumInterpreter
                         }
                     }
                 }
+                catch (Exception)
+                {
+                    // nothing to do
+                }
+                 return _currentParameter;
             }
-            catch (Exception)
-            {
-                // nothing to do
-            }
-             return _currentParameter;
         }
 
         /// <summary>

@@ -543,18 +543,18 @@ namespace AtsBasicInterpreter
 
         public AtlasParameter GetParameterInfo (string sMnemo)
         {
-            // Only one parameter is cached, keyed by its mnemonic. Asking for another mnemonic
-            // discards it and reads everything again from the native library. Callers force a
-            // fresh read by clearing Mnemo or nulling the cache.
-            if (_currentParameter?.Mnemo != sMnemo)
+            lock (_accessLock)
             {
-                if (ParameterMnemos != null)
+                // Only one parameter is cached, keyed by its mnemonic. Asking for another mnemonic
+                // discards it and reads everything again from the native library. Callers force a
+                // fresh read by clearing Mnemo or nulling the cache.
+                if (_currentParameter?.Mnemo != sMnemo)
                 {
-                    ParameterMnemos.Contains(sMnemo);
-                }
+                    if (ParameterMnemos != null)
+                    {
+                        ParameterMnemos.Contains(sMnemo);
+                    }
 
-                lock (_accessLock)
-                {
                     _currentParameter = new AtlasParameter { Mnemo = sMnemo };
                     // The range is read first because it also sets Type and the signedness; the
                     // unformatting and the list check below depend on them.
@@ -580,9 +580,9 @@ namespace AtsBasicInterpreter
                             _currentParameter.PossibleValuesDicoName = string.Empty;
                     }
                 }
-            }
 
-            return _currentParameter;
+                return _currentParameter;
+            }
         }
 
         public void UpdateModifiedParameterProperties (List<string> mnemoOfParamToUpdate)
