@@ -22,7 +22,7 @@ namespace Dtm.Tests.Parts
             string ram = "<Parameter id='PAN0'><Attribute id='Value' type='UInt16' value='16724'/></Parameter>" +
                          "<Parameter id='PAN1'><Attribute id='Value' type='UInt16' value='21297'/></Parameter>" +
                          "<Parameter id='ETA'><Attribute id='Mnemo' value='ETA'/><Attribute id='LongLabel' value='Status word'/><Attribute id='mbAddress' value='3201'/></Parameter>";
-            foreach (string parameter in BasicParameters.Concat(new[] { "TWOE=No", "TTOB=2", "ETHL=Freewheel" })
+            foreach (string parameter in BasicParameters.Concat(new[] { "TWOE=No", "TWOC=No", "TTOB=2", "ETHL=Freewheel" })
                          .Concat(Enumerable.Range(1, 82).Select(i => "P" + i.ToString("000") + "=" + (i == 51 ? "3201" : "0"))))
             {
                 ram += "<Parameter id='" + parameter.Split('=')[0] + "'><Attribute id='Value' value='" + parameter.Split('=')[1] + "'/></Parameter>";
@@ -93,6 +93,21 @@ namespace Dtm.Tests.Parts
                 Assert.Equal(new[] { "/Modules/Conf/1/BAS/IPCL/Config.eth", "/Modules/Conf/1/BAS/IPCL/Config.sig" }, packed.Keys);
                 Assert.Equal(MD5.Create().ComputeHash(packed["/Modules/Conf/1/BAS/IPCL/Config.eth"]), packed["/Modules/Conf/1/BAS/IPCL/Config.sig"]);
             }
+        }
+
+        /// <summary>
+        /// Each section of both reports closes the tables it opens, so the last section stands right
+        /// under the table, in the advanced report of a drive without RSTP and generic advanced settings too.
+        /// </summary>
+        [Theory]
+        [InlineData("EmbeddedEthernetCustomPrintData")]
+        [InlineData("OptionEthernetCustomPrintData")]
+        public void EachSectionOfTheReportStandsUnderTheTable(string dataSource)
+        {
+            var table = new XmlDocument();
+            table.LoadXml(Print(false, "Ethernet", dataSource, "Table", null));
+
+            Assert.Equal("ParameterTable", table.SelectSingleNode("//NestedTable[@id='IP Master']").ParentNode.Name);
         }
 
         [Fact]
