@@ -35,6 +35,23 @@ namespace Dtm.Tests.Parts
             kernel.Release();
         }
 
+        /// <summary>An interpreter finalized once reads its dictionary again when initialized anew.</summary>
+        [Fact]
+        public void TheInterpreterStartsAgainAfterItWasFinalized()
+        {
+            var kernel = new ArchitectureKernel("DOM", ".", new FilesManager("Atv71InterpreterTests", null));
+            IPs2InterpreterAtv71 interpreter = new Ps2Interpreter(kernel);
+            string dictionary = kernel.GetFullAbsoluteBinPath("RSXS_InterpretedGp_A6.5IE76#01.xml");
+            string gp = kernel.GetFullAbsoluteBinPath("ATV71_1_GpInterpreter.dll");
+
+            Assert.True(interpreter.InitializePam(dictionary, gp, new Dictionary<string, ushort>()));
+            interpreter.FinalizePam();
+            Assert.True(interpreter.InitializePam(dictionary, gp, new Dictionary<string, ushort>()));
+            Assert.Equal(new Dictionary<int, string> { { 0, "STD" }, { 1, "HDG" }, { 2, "GEN" } }, interpreter.GetParameterPossibleValues("CFG"));
+            interpreter.FinalizePam();
+            kernel.Release();
+        }
+
         [Fact]
         public void OnlyTheShippedEngineFilesPassTheChecksum()
         {
