@@ -110,6 +110,27 @@ namespace Dtm.Tests.Parts
             Assert.Equal(voltage, topology.CurrentVoltage);
         }
 
+        /// <summary>A rating chosen in HP is kept, in kW, when the user switches the unit of a loaded topology to kW.</summary>
+        [Fact]
+        public void SwitchingTheUnitFromHpToKw_KeepsTheChosenRating()
+        {
+            var collection = new FamilyFirmwareReferenceInfoCollection
+            {
+                FirmwareReferenceInfoCollection = new List<FirmWareReferenceInfo>
+                {
+                    new FirmWareReferenceInfo
+                    {
+                        Family = "ATH6xx", FirmWareVersionInfo = new List<string> { "1.0" },
+                        ReferenceInfoCollection = new List<ReferenceInfo> { Reference("ATH600U07N4", "380-480V", "0.75kW") }
+                    }
+                }
+            };
+            var topology = new TopologyModel { CurrentFirmwareVersion = "1.0", PreviousPowerUnitType = "HP", PowerRatingUnitType = "kW", CurrentPowerRating = "1HP" };
+            new ReferenceFilteringRulesFactory(topology, collection).GetRulesManager().ExecuteRuleContext("PowerRuleContextOnChangeOfUnits");
+            Assert.Equal(new List<string> { "0.75kW" }, topology.AvailablePowerRating);
+            Assert.Equal("0.75kW", topology.CurrentPowerRating);
+        }
+
         public void Dispose()
         {
             kernel?.Release();
