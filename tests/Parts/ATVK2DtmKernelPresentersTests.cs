@@ -28,10 +28,10 @@ namespace Dtm.Tests.Parts
         private readonly string folder = Path.Combine(Path.GetTempPath(), "Atvk2DevicePage" + Guid.NewGuid().ToString("N"));
         private ArchitectureKernel kernel;
 
-        private GUIManagerBrick Load()
+        private GUIManagerBrick Load(string topologyModel = TopologyModel)
         {
             Directory.CreateDirectory(folder);
-            File.WriteAllText(Path.Combine(folder, "topology.xml"), TopologyModel);
+            File.WriteAllText(Path.Combine(folder, "topology.xml"), topologyModel);
             var modules = new XmlDocument();
             modules.LoadXml(
                 "<Modules><Module id='SystemDeviceModule'>" +
@@ -76,6 +76,14 @@ namespace Dtm.Tests.Parts
             // A size in neither list gives no picture.
             Change("Drive_SIZE", "9");
             Assert.Equal(string.Empty, picture);
+        }
+
+        /// <summary>A drive identification without a frame size still opens the device page.</summary>
+        [Fact]
+        public void DevicePage_OpensForADriveWithoutAFrameSize()
+        {
+            GUIManagerBrick guiManager = Load(TopologyModel.Replace("<Attribute id='Drive_SIZE' value='2A'/>", string.Empty));
+            Assert.NotNull(guiManager.GetBusinessPresenter("MyDevice"));
         }
 
         private static ReferenceInfo Reference(string reference, string voltage, string power)
