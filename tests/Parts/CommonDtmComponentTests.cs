@@ -92,6 +92,19 @@ namespace Dtm.Tests.Parts
             Assert.True(Enabled("ImportService"));
         }
 
+        [Fact]
+        public void EditTopology_StaysClosedOfflineWhileModificationIsNotAllowed()
+        {
+            functions.LoadFunctionsModelBuffer("MyDevice", "<Functions name='MyDevice'><Function name='EditTopologyDialog'><Status enabled='false'/></Function></Functions>", null);
+            Set("PRM#Synchronized|ATB#value", "YES");
+            Set("ATB#AllowModification", false);
+            Set("PRM#Synchronized|ATB#value", "NO");
+            Assert.False((bool)functions.GetFunctionState("MyDevice", "EditTopologyDialog", "Status.enabled"));
+
+            Set("ATB#AllowModification", true);
+            Assert.True((bool)functions.GetFunctionState("MyDevice", "EditTopologyDialog", "Status.enabled"));
+        }
+
         private bool Set(string path, object value)
         {
             return environment.GetAttribute(States + path).ChangeFrom(this, value, true);
