@@ -72,6 +72,19 @@ namespace Dtm.Tests.Common
         }
 
         [Fact]
+        public void ASecondFileReadsItsUnflaggedFieldsAtTheTemplateIndex()
+        {
+            var template = Template(Param("IP", 6, 4, DataType.IPAddress, 1) + Param("U16", 10, 2, DataType.UInt16, 2), 1);
+            new FileDecoder(template, new byte[] { 0, 0, 0x60, 0x00, 10, 0, 0, 1, 0x12, 0x34 }).DecodeFileData();
+
+            // Only order 2 is flagged now: U16 moves to byte 4 and IP stays at its template index 6.
+            var result = new FileDecoder(template, new byte[] { 0, 0, 0x20, 0x00, 0x56, 0x78, 192, 168, 1, 2 }).DecodeFileData();
+
+            Assert.Equal((ushort)0x5678, result["U16"]);
+            Assert.Equal("192.168.1.2", result["IP"]);
+        }
+
+        [Fact]
         public void FdrCodesAreShownAsTheirResourceText()
         {
             var template = Template(Param("ERR", 0, 2, DataType.FDRError) + Param("ST", 2, 2, DataType.FDRStatus) +
