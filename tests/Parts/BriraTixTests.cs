@@ -12,7 +12,7 @@ namespace Dtm.Tests.Parts
     public class BriraTixTests
     {
         private static string Environment(string tag) =>
-            "<Model id='Environment'><Configuration id='ProjectInformation'><Attribute id='DtmTag' type='String' value='" + tag + "'/></Configuration></Model>";
+            "<Model id='Environment'><Configuration id='ProjectInformation'><Attribute id='DtmTag' type='String' value='" + System.Security.SecurityElement.Escape(tag) + "'/></Configuration></Model>";
 
         private static string Topology(string reference) =>
             "<Model id='Topology'><Configuration id='System_Temp'><Configuration id='Drive_Temp'><Parameter id='Drive_Identification'>" +
@@ -56,6 +56,14 @@ namespace Dtm.Tests.Parts
             XmlDocument document = ControlParameters(string.Empty, "Pump1");
             Assert.Equal("Pump1", Value(document, "EthernetParameters", "DeviceName"));
             Assert.Null(document.SelectSingleNode("//ParameterGroup[@id='TopologyParameters']"));
+        }
+
+        /// <summary>A tag holding XML's special signs still gives well-formed control parameters that name the device by it.</summary>
+        [Fact]
+        public void ATagWithAnAmpersandOrApostropheNamesTheDevice()
+        {
+            XmlDocument document = ControlParameters("ATV-REF-1", "Pump & Fan's");
+            Assert.Equal("Pump & Fan's", Value(document, "EthernetParameters", "DeviceName"));
         }
     }
 }
