@@ -42,6 +42,22 @@ namespace Dtm.Tests.Parts
             kernel.Release();
         }
 
+        /// <summary>A negative value written to a signed parameter is shown negative; a unit carries its step size.</summary>
+        [Fact]
+        public void ShowsASignedValueWrittenNegativeAndTheUnitWithItsStepSize()
+        {
+            var kernel = new ArchitectureKernel("DOM", ".", new FilesManager("FortisInterpreterTests", null));
+            var interpreter = new FortisInterpreter.FortisInterpreter(kernel);
+            Assert.True(Initialize(interpreter, "AtlasWrapper.dll"));
+            interpreter.SetMonitoredParameters(new List<string>());
+
+            Assert.True(interpreter.SetParameterCurrentValue("TH1V", -5));
+            Assert.Equal("-5", interpreter.GetParameterDisplayedCurrentValue("TH1V"));
+            Assert.Equal("s_0_1", interpreter.GetParameterUnitName("ACC"));
+            interpreter.FinalizePam();
+            kernel.Release();
+        }
+
         [Fact]
         public void WithoutItsWrapperLibraryTheInterpreterDoesNotStart()
         {
