@@ -27,6 +27,19 @@ namespace Dtm.Tests.Common
         }
 
         [Fact]
+        public void EncryptedEntryLoggedWithItsOwnKeyReadsBackWithThatKey()
+        {
+            string path = TempLog("app.enc");
+            string publicKey = System.Convert.ToBase64String(EncryptionLogger.GenerateRandomPublicKey());
+
+            new EncryptionLogger(path).Log(LogLevel.Error, "Kernel", "start failed", "detail", publicKey, 7);
+
+            string entry = EncryptionLogger.AesDecrypt(File.ReadAllText(path).Trim(), publicKey);
+            Assert.Matches(@"^7\d\d/\d\d/\d{4} ", entry);
+            Assert.EndsWith(" | Error | Kernel | start failed | detail", entry);
+        }
+
+        [Fact]
         public void XmlLoggerAppendsEachEntryUnderOneRoot()
         {
             string path = TempLog("app.xml");
