@@ -98,6 +98,21 @@ namespace Dtm.Tests.Parts
             }
         }
 
+        /// <summary>A negative signed value is written as its two's-complement word.</summary>
+        [Fact]
+        public void AtsBasicWrite_SendsANegativeSignedValueAsItsTwosComplement()
+        {
+            using (var kernel = new DriveModuleKernel(DriveModuleKernel.DeviceParameters(), Acc.Replace("type='UInt16' value='50'", "type='Int16' value='-5'"), string.Empty,
+                       DriveModuleKernel.Services(typeof(AtsBasicProtocolServices.Write.WriteParamDriveService)),
+                       frame => frame[0] == 0x02 ? new byte[] { 0x02, 0, 2, 0, 0 } : null, Environment))
+            {
+                object[] result = kernel.Drive.ExecuteSynchronousDeviceService("WriteSynchronizedParameter", AccOf(kernel));
+
+                Assert.Equal(true, result[0]);
+                Assert.Equal(new byte[] { 0xFF, 0xFB }, WriteData(kernel, 13).Skip(4).Take(2));
+            }
+        }
+
         /// <summary>A value the drive refuses is reported and goes back to the value last persisted.</summary>
         [Fact]
         public void AtsBasicWrite_AValueTheDriveRefusesGoesBackToItsPersistedValue()
