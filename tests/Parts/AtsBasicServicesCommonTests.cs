@@ -71,5 +71,16 @@ namespace Dtm.Tests.Parts
             Set("CompatibilityMode", "DRIVE_INCONSISTENT");
             Assert.False(handler.CheckForFirmwareCompatibility());
         }
+
+        /// <summary>The zip tool's arguments keep a working folder whose path holds braces as it is.</summary>
+        [Fact]
+        public void PackageArguments_KeepAFolderPathWithBraces()
+        {
+            string folder = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "{0}");
+            string arguments = new AtsBasicServicesCommon.BaseTransferService.AtsBasicBaseTransferHelper()
+                .GetProcessArguments(System.IO.Path.Combine(folder, "ConfPackage.cfg"), folder).ToString();
+
+            Assert.EndsWith("\"" + System.IO.Path.Combine(folder, "Conf.pck") + "\" ", arguments);
+        }
     }
 }
