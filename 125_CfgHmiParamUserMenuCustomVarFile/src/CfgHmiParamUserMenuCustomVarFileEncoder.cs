@@ -57,19 +57,12 @@ namespace CfgHmiParamUserMenuCustomVarFileEncoder
         protected override byte[] GetEncodedData(IList<FileContentElement> fileContentElements, UInt16 fileSize, int staringIndex, string confName)
         {
             byte[] fileData = null;
-            try
-            {
-                fileData = base.GetEncodedData(fileContentElements, fileSize, staringIndex, confName);
+            fileData = base.GetEncodedData(fileContentElements, fileSize, staringIndex, confName);
 
-                if (fileData != null)
-                {
-                    fileData = EnocdeParametersOfVariableFile(fileData, confName);
-
-                }
-            }
-            catch (Exception)
+            if (fileData != null)
             {
-                throw;
+                fileData = EnocdeParametersOfVariableFile(fileData, confName);
+
             }
             return fileData;
         }

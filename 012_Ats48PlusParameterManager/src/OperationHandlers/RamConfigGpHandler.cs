@@ -31,19 +31,12 @@ namespace Ats48PlusParameterManager.OperationHandlers
         /// </summary>
         public override void InitializeHandler()
         {
-            try
-            {
-                // Runs before Pretreatments because InitializeGp needs the topology and
-                // identification data.
-                TopologyHandlerInstance.Initialize();
-                Pretreatments(atlasParameterManagerBrick.ConfigurationLoadingInProgress, atlasParameterManagerBrick.GpDllFilePath);
-                List<string> codeListForMonitoringParams = atlasParameterManagerBrick?.GetMonitoredParameters();
-                Ps3Interpreter.SetMonitoredParameters(codeListForMonitoringParams);
-            }
-            catch (Exception)
-            {
-                throw;
-            }
+            // Runs before Pretreatments because InitializeGp needs the topology and
+            // identification data.
+            TopologyHandlerInstance.Initialize();
+            Pretreatments(atlasParameterManagerBrick.ConfigurationLoadingInProgress, atlasParameterManagerBrick.GpDllFilePath);
+            List<string> codeListForMonitoringParams = atlasParameterManagerBrick?.GetMonitoredParameters();
+            Ps3Interpreter.SetMonitoredParameters(codeListForMonitoringParams);
         }
         
         /// <summary>

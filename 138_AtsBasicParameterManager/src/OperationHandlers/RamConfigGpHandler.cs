@@ -34,21 +34,14 @@ namespace AtsBasicParameterManager.OperationHandlers
         /// </summary>
         public override void InitializeHandler()
         {
-            try
-            {
-                // Topology is set up before Pretreatments, because creating the interpreter reads
-                // identification values through the system device.
-                TopologyHandlerInstance?.Initialize();
-                // Monitored parameters are passed in only after the interpreter has been created
-                // and loaded. Any exception in this sequence is passed on to the caller.
-                Pretreatments(atlasParameterManagerBrick.ConfigurationLoadingInProgress, atlasParameterManagerBrick.GpDllFilePath);
-                var monitoredParams = atlasParameterManagerBrick?.GetMonitoredParameters();
-                Ps3Interpreter?.SetMonitoredParameters(monitoredParams);
-            }
-            catch(Exception)
-            {
-                throw;
-            }
+            // Topology is set up before Pretreatments, because creating the interpreter reads
+            // identification values through the system device.
+            TopologyHandlerInstance?.Initialize();
+            // Monitored parameters are passed in only after the interpreter has been created
+            // and loaded. Any exception in this sequence is passed on to the caller.
+            Pretreatments(atlasParameterManagerBrick.ConfigurationLoadingInProgress, atlasParameterManagerBrick.GpDllFilePath);
+            var monitoredParams = atlasParameterManagerBrick?.GetMonitoredParameters();
+            Ps3Interpreter?.SetMonitoredParameters(monitoredParams);
         }
 
         /// <summary>

@@ -30,42 +30,35 @@ namespace AtsBasicServicesCommon.BaseTransferService
         {
             var argument = new StringBuilder();
 
-            try
-            {
-                argument.AppendFormat("-1 ");
-                argument.AppendFormat("-9 ");
-                // -j drops folder names so the archive holds only file names, not the temporary
-                // path.
-                argument.AppendFormat("-j ");
+            argument.AppendFormat("-1 ");
+            argument.AppendFormat("-9 ");
+            // -j drops folder names so the archive holds only file names, not the temporary
+            // path.
+            argument.AppendFormat("-j ");
 
-                argument.AppendFormat(@"""");
-                // Append copies the path verbatim, so a path containing braces is kept as it is.
-                argument.Append(confPackageZippedFilePath);
-                argument.AppendFormat(@""" ");
+            argument.AppendFormat(@"""");
+            // Append copies the path verbatim, so a path containing braces is kept as it is.
+            argument.Append(confPackageZippedFilePath);
+            argument.AppendFormat(@""" ");
 
-                var fileNamePrdConfigCompat = Path.Combine(confPackageParentPath,
-                    PrdConfigPackCompatCfg);
-                argument.AppendFormat(@"""");
-                argument.Append(fileNamePrdConfigCompat);
-                argument.AppendFormat(@""" ");
+            var fileNamePrdConfigCompat = Path.Combine(confPackageParentPath,
+                PrdConfigPackCompatCfg);
+            argument.AppendFormat(@"""");
+            argument.Append(fileNamePrdConfigCompat);
+            argument.AppendFormat(@""" ");
 
-                var fileNameManifest = Path.Combine(confPackageParentPath,
-                    ManifestMf);
-                argument.AppendFormat(@"""");
-                argument.Append(fileNameManifest);
-                argument.AppendFormat(@""" ");
+            var fileNameManifest = Path.Combine(confPackageParentPath,
+                ManifestMf);
+            argument.AppendFormat(@"""");
+            argument.Append(fileNameManifest);
+            argument.AppendFormat(@""" ");
 
-                // Conf.pck must already exist in this folder when minizip runs; ConfPreset.ini is
-                // written there but not listed here.
-                var fileNameConf = Path.Combine(confPackageParentPath, "Conf.pck");
-                argument.AppendFormat(@"""");
-                argument.Append(fileNameConf);
-                argument.AppendFormat(@""" ");
-            }
-            catch (Exception)
-            {
-                throw;
-            }
+            // Conf.pck must already exist in this folder when minizip runs; ConfPreset.ini is
+            // written there but not listed here.
+            var fileNameConf = Path.Combine(confPackageParentPath, "Conf.pck");
+            argument.AppendFormat(@"""");
+            argument.Append(fileNameConf);
+            argument.AppendFormat(@""" ");
             return argument;
         }
     }
