@@ -481,9 +481,8 @@ namespace Atv71Interpreter
 					Atv71ImportedWrapperMethods.release_family(_mPDictionary, pair.Value);
 				}
 				_mDicoFamiliesByIndex.Clear();
-				// The three index maps are emptied and replaced here, so a later InitializePam can
-				// fill them again.
-				_mDicoFamiliesByIndex = new Dictionary<int, IntPtr>();
+				// The three index maps are emptied here, so a later InitializePam can fill them
+				// again.
 
 				//Anular el diccionario de bloques.
 				foreach (KeyValuePair<int, IntPtr> pair in _mDicoBlocksByIndex)
@@ -491,7 +490,6 @@ namespace Atv71Interpreter
 					Atv71ImportedWrapperMethods.release_block(_mPDictionary, pair.Value);
 				}
 				_mDicoBlocksByIndex.Clear();
-				_mDicoBlocksByIndex = new Dictionary<int, IntPtr>();
 
 				//Anular el diccionario de funciones aplicativas
 				foreach (KeyValuePair<int, IntPtr> pair in _mDicoAppFctsByIndex)
@@ -499,7 +497,6 @@ namespace Atv71Interpreter
 					Atv71ImportedWrapperMethods.release_DIC_applicative_function(_mPDictionary, pair.Value);
 				}
 				_mDicoAppFctsByIndex.Clear();
-				_mDicoAppFctsByIndex = new Dictionary<int, IntPtr>();
 
 				//Destruir la instancia del gestor de parametros
 				DestroyInstanceGp(_mPParameterManagement);

@@ -515,7 +515,6 @@ namespace AtsOptimumParameterManager.ParameterValueHandlers
                                         this.gpHandlerObj.GetCurrentConfiguration().GetParameter(sMnemo);
                                     // Update ModfiedCV/FS value attributes for specified parameter.
                                     this.gpHandlerObj.ParamValueAttributeHandler.UpdateValueAttributes(deviceParameter);
-                                    this.gpAccessInProgress = false;
                                 }
                                 else
                                 {

@@ -650,7 +650,6 @@ namespace CommonDtmServices.ImportExport
 				}
 				catch (System.Exception)
 				{
-					con = false;
 					return packagefilebytes;
 				}
 				// If Start threw, the method has already returned null, so the process has

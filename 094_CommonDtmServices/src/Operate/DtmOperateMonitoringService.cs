@@ -553,8 +553,6 @@ namespace CommonDtmServices.Operate
                         {
                             dIoActivatedAttrib.ChangeFrom(this, valueActivated);
                         }
-                        // This moves past the activated byte to the next record's index byte.
-                        sizeOfEachDIData += 1;
                     }
                 }
                 sizeOfEachDIData = recordStart + 2 + (2 * dIOBytes[recordStart + 1]) + 1;
@@ -800,7 +798,6 @@ namespace CommonDtmServices.Operate
                         {
                             dIoActivatedAttrib.ChangeFrom(this, valueActivated);
                         }
-                        sizeOfEachDIData += 1;
                     }
                 }
                 sizeOfEachDIData = recordStart + 2 + (2 * dIoBytes[recordStart + 1]) + 1;

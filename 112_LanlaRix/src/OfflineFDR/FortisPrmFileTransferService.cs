@@ -614,7 +614,6 @@ namespace LanlaRix.OfflineFDR
                             }
                             catch (Exception)
                             {
-                                isCompletionSuccess = false;
                                 return prmFileBody;
                             }
 

@@ -12,7 +12,6 @@ namespace AtsBasicSystemServices.Download
     public class AtsBasicDownloadProduct : AsynchronousService
     {
         bool _transferSucceeded;
-        IDeviceBrick _currentDevice;
         readonly List<IDeviceBrick> _initialisedDevices = new List<IDeviceBrick>();
         readonly IDeviceBrick _systemDevice;
         SystemDeviceBrick _systemDeviceBrick;
@@ -130,7 +129,6 @@ namespace AtsBasicSystemServices.Download
             {
                 foreach (IDeviceBrick currentDevice in _systemDevice.SubDevices.Values)
                 {
-                    _currentDevice = currentDevice;
                     if (currentDevice.SynchronousServiceExists(DownloadDeviceServiceId) &&
                         currentDevice.InitSynchronousDeviceService(DownloadDeviceServiceId, null))
                     {

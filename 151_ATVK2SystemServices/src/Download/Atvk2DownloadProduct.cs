@@ -19,8 +19,6 @@ namespace ATVK2SystemServices.Download
     {
         private bool _transferSucceeded;
 
-        private IDeviceBrick _currentDevice;
-
         private readonly List<IDeviceBrick> _initialisedDevices = new List<IDeviceBrick>();
 
         private readonly IDeviceBrick _systemDevice;
@@ -157,9 +155,6 @@ namespace ATVK2SystemServices.Download
                 // Launch System device serives
                 foreach (var subDevice in _systemDevice.SubDevices.Values)
                 {
-                    // Set before the exists/init check, so a device without the service can still
-                    // end up as _currentDevice.
-                    _currentDevice = subDevice;
                     if (subDevice.SynchronousServiceExists(DownloadDeviceServiceId)
                         && subDevice.InitSynchronousDeviceService(DownloadDeviceServiceId))
                     {
@@ -175,7 +170,7 @@ namespace ATVK2SystemServices.Download
                                 // Once any device returns false, the flag stays false for the
                                 // rest of the run.
                                 deviceFailed |= !transferSucceeded;
-                                _transferSucceeded = transferSucceeded && !deviceFailed;
+                                _transferSucceeded = !deviceFailed;
                             }
                         }
                     }

@@ -323,10 +323,6 @@ namespace BriraTix.Common
                     while (dialogBoxResult != DialogBoxResult.No)
                     {
                         object[] result = ((DeviceBrick)_systemDevice).functionManager?.DisplayComplexDialogBox("EnterPasswordForFCS", message, passwordUI);
-                        if (result == null)
-                        {
-                            break;
-                        }
                         if (result != null)
                         {
                             dialogBoxResult = (DialogBoxResult)result[0];
@@ -354,6 +350,10 @@ namespace BriraTix.Common
                             {
                                 userValidated = false;
                             }
+                        }
+                        else
+                        {
+                            break;
                         }
                     }
                 }

@@ -26,7 +26,6 @@ namespace BriraTix.Download
         private const string ProcessParameterModifiedAttributePath = "MDL#Environment|CFG#States|CFG#ApplicativeStates|ATB#ProcessParameterModified";
         protected bool TranferSuceeded = false;
         protected IDeviceBrick systemDevice;
-        private IDeviceBrick currentDevice;
         private readonly List<IDeviceBrick> initialisedDevices = new List<IDeviceBrick>();
         private SystemDeviceBrick systemDeviceBrick;
 
@@ -80,7 +79,6 @@ namespace BriraTix.Download
             {
                 foreach (IDeviceBrick subDevice in systemDevice.SubDevices.Values)
                 {
-                    currentDevice = subDevice;
                     if (subDevice.SynchronousServiceExists(DownloadDriveServiceId) && subDevice.InitSynchronousDeviceService(DownloadDriveServiceId, null))
                     {
                         initialisedDevices.Add(subDevice);
