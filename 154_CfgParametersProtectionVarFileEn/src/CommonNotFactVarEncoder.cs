@@ -127,8 +127,9 @@ namespace CfgParametersProtectionVarFileEncoder
                         {
                             // The byte count comes from the highest rank, matching the bytes the
                             // encoder wrote: a highest rank of 10 reads 2 bytes.
-                            var byteNumber= (GetMaxValRank(protectableParameterList))/ 8;
-                            if ((GetMaxValRank(protectableParameterList)) % 8 != 0)
+                            var maxValRank = GetMaxValRank(protectableParameterList);
+                            var byteNumber= maxValRank / 8;
+                            if (maxValRank % 8 != 0)
                             {
                                 byteNumber++;
                             }

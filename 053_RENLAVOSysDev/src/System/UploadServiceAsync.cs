@@ -269,14 +269,10 @@ namespace RENLAVO.SysDev.System
                                     }
                                 }
 
-                                if (performUpdateTopology)
-                                {
-                                    this.systemDevice.ModeChangingBetweenStandardAndExpert = false;
-                                }
-
                                 success = topologyMatch;
                             }
-                            else if (performUpdateTopology)
+
+                            if (performUpdateTopology)
                             {
                                 this.systemDevice.ModeChangingBetweenStandardAndExpert = false;
                             }

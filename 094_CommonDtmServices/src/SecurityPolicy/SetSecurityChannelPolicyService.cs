@@ -129,7 +129,6 @@ namespace CommonDtmServices.SecurityPolicy
             }
             catch (Exception)
             {
-                //Exception do not have operation
                 response = false;
             }
             return response; //Response indicates the whether the security policy is set in device

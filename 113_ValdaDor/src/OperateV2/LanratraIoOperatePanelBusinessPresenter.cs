@@ -215,7 +215,7 @@ namespace ValdaDor.OperateV2
                 {
                     // Tested against the ids of the parameters already in the group, so a fitted
                     // terminal is added only once.
-                    if (currentIOParameters.GetParameters().Any(p => p.Id == optionBoardparam.Id) == false)
+                    if (currentIOParameters.GetParameter(optionBoardparam.Id) == null)
                     {
                         currentIOParameters.AddParameter(optionBoardparam, optionBoardparam.Id);
                     }

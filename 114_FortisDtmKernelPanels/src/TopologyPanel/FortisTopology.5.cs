@@ -537,7 +537,7 @@ namespace FortisDtmKernelPanels.TopologyPanel
             // skipped.
             cmbBoxVersion.Items.Clear();
             cmbBoxVersion.BeginUpdate();
-            foreach (string fw in firmwareList ?? new List<string>())
+            foreach (string fw in firmwareList)
             {
                 if (!cmbBoxVersion.Items.Contains(fw))
                 {
