@@ -181,13 +181,8 @@ namespace CommonParameterTemplates
         /// </summary>
         public override bool HasModifiedAttributes()
         {
-            bool unmodified = _displayedValue == _persistedValue &&
-                              _displayedUserFactoryValue == _persistedUserFactoryValue;
-
-            if (_persistedHidden != null)
-                unmodified &= _hidden == _persistedHidden.Value;
-
-            return !unmodified;
+            return IsAttributeModified(ValueAtb) || IsAttributeModified(UserFactoryValueAtb) ||
+                   IsAttributeModified(HiddenAtb);
         }
 
         #endregion

@@ -430,7 +430,7 @@ namespace Ats48PlusParameterManager.ParameterValueHandlers
 
                             // A mnemo that the interpreter does not know belongs to a parameter that
                             // exists only in the model, so only its own value attributes are
-                            // refreshed. The guard is cleared here because this path returns early.
+                            // refreshed.
                             if (!gpHandlerObj.Ps3Interpreter.ParameterMnemos.Contains(mnemo))
                             {
                                 // For device parameters we have no string to indicate the source parameter
@@ -438,7 +438,6 @@ namespace Ats48PlusParameterManager.ParameterValueHandlers
                                 var currenConfiguration = gpHandlerObj.GetCurrentConfiguration();
                                 var parameterObj = currenConfiguration.GetParameter(mnemo);
                                 gpHandlerObj.ParamValueAttributeHandler.UpdateValueAttributes(parameterObj);
-                                gpAccessInProgress = false;
                                 return;
                             }
 

@@ -30,55 +30,48 @@ namespace ATS48PlusSketchViewBusiness.SaveAndRestore
 
         protected override void AddParametersToGroup(IGroup srcGroup, IGroup destGroup)
         {
-            try
+            //To avoid null pointer exception
+            if (srcGroup == null || destGroup == null)
             {
-                //To avoid null pointer exception
-                if (srcGroup == null || destGroup == null)
-                {
-                    return;
-                }
+                return;
+            }
 
-                // Refilled on each recursive call; ids already present are skipped, so repeated
-                // calls add nothing twice.
-                PopulateRamParams();
+            // Refilled on each recursive call; ids already present are skipped, so repeated
+            // calls add nothing twice.
+            PopulateRamParams();
 
-                //Use pincipal logic to getting parameter and to enable (O_) measure parameters
-                IList<IParameter> parameters = srcGroup.GetParameters();
-                if (parameters.Count != 0)
+            //Use pincipal logic to getting parameter and to enable (O_) measure parameters
+            IList<IParameter> parameters = srcGroup.GetParameters();
+            if (parameters.Count != 0)
+            {
+                foreach (IParameter parameter in parameters)
                 {
-                    foreach (IParameter parameter in parameters)
+                    destGroup.AddParameter(parameter, parameter.Id, false);
+                    // For example, parameter "TOUT" pulls in "O_TOUT" if the RAM configuration
+                    // has one.
+                    string ramParamId = "O_" + parameter.Id;
+                    if (_ramParams.ContainsKey(ramParamId))
                     {
-                        destGroup.AddParameter(parameter, parameter.Id, false);
-                        // For example, parameter "TOUT" pulls in "O_TOUT" if the RAM configuration
-                        // has one.
-                        string ramParamId = "O_" + parameter.Id;
-                        if (_ramParams.ContainsKey(ramParamId))
-                        {
-                            IParameter ramParam = _ramParams[ramParamId];
-                            destGroup.AddParameter(ramParam, ramParamId, false);
-                        }
+                        IParameter ramParam = _ramParams[ramParamId];
+                        destGroup.AddParameter(ramParam, ramParamId, false);
                     }
                 }
-
-                IList<IGroup> subGroups = srcGroup.GetSubgroups();
-                if (subGroups.Count != 0)
-                {
-                    foreach (IGroup subGroup in subGroups)
-                    {
-                        // Subgroups are flattened into the same destination group rather than
-                        // copied as nested groups.
-                        this.AddParametersToGroup(subGroup, destGroup);
-                    }
-                }
-
-                // Must be at the end of method, Principal meth is also added the Icto parameter,
-                // Hence this step is purposefully written at last to made it working
-                base.AddParametersToGroup(srcGroup, destGroup);
             }
-            catch (Exception)
+
+            IList<IGroup> subGroups = srcGroup.GetSubgroups();
+            if (subGroups.Count != 0)
             {
-                throw;
+                foreach (IGroup subGroup in subGroups)
+                {
+                    // Subgroups are flattened into the same destination group rather than
+                    // copied as nested groups.
+                    this.AddParametersToGroup(subGroup, destGroup);
+                }
             }
+
+            // Must be at the end of method, Principal meth is also added the Icto parameter,
+            // Hence this step is purposefully written at last to made it working
+            base.AddParametersToGroup(srcGroup, destGroup);
         }
 
         /// <summary>

@@ -49,7 +49,6 @@ namespace TechnologicalKernel.Functions
 		/// </summary>
 		private readonly Dictionary<string, string/*invokeId*/> invokeFunctionIds;
 		private DtmCore.DtmWrapper dtmWrapper; //Used for the new FDT specification 1.2
-		private Thread currentThreadApplication;
 		private readonly Dictionary<string, Thread> applicationThreads;
 		/// <summary>
 		/// Not read or written by any of the members below.
@@ -757,10 +756,8 @@ namespace TechnologicalKernel.Functions
 			object[] parameters = new object[] { invokeId, functionCall, windowTitle };
 
 			// Runs the OpenNewWindow function on a new thread in order to run application.
-			currentThreadApplication = new Thread(this.StartApplicationAsync);
-			// Only the most recent application thread is kept, so starting a second application
-			// replaces the reference to the first thread.
-			currentThreadApplication.Start(parameters);			
+			var applicationThread = new Thread(this.StartApplicationAsync);
+			applicationThread.Start(parameters);
 
 			// Returns true as soon as the thread starts, before the window exists.
 			return true;
@@ -840,7 +837,6 @@ namespace TechnologicalKernel.Functions
 							appThread.Join();
 						}
 					}
-					this.currentThreadApplication = null;
 				}
 			}
 
