@@ -104,6 +104,10 @@ namespace BriraTix.Connect
                                 }
                             }
                         }
+                        else
+                        {
+                            retry++;
+                        }
                     }
                     else
                     {
