@@ -42,6 +42,7 @@ namespace BriraTix.Connect
                     {
                         // Nested devices are served first. Each successful one overwrites the
                         // result, so the last one wins unless a sub-device runs below.
+                        if (subDevice.SubDevices != null)
                         foreach (var fitLevelDevice in subDevice.SubDevices.Values)
                         {
                             if (fitLevelDevice != null && fitLevelDevice.SynchronousServiceExists(_driveServiceId))
