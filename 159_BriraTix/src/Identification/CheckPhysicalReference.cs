@@ -107,10 +107,10 @@ namespace BriraTix.Identification
                     var supportedFirmwareList = identificationTools.GetSupportedFirmwareList();
                     IAttribute supportedFirmware = _deviceBrick.ParametersManager.GetAttribute(SUPPORTED_FIRMWARE);
 
-                    // Gets drive firmware version
-                    fw = this.BuildFirmwareVersion(strEMFW);
+                    // Gets drive firmware version; an empty reply skips the supported-list check
+                    fw = string.IsNullOrEmpty(strEMFW) ? "" : this.BuildFirmwareVersion(strEMFW);
 
-                    if (supportedFirmware != null && supportedFirmwareList != null)
+                    if (supportedFirmware != null && supportedFirmwareList != null && fw.Length != 0)
                     {
                         // Sorting puts the highest version last, which is what is offered to the
                         // user below.
@@ -323,7 +323,7 @@ namespace BriraTix.Identification
 
         private void UpdateFirmwareToTopolgy(string produtFirmware)
         {
-            var firmwareValue = BuildFirmwareVersion(produtFirmware);
+            var firmwareValue = string.IsNullOrEmpty(produtFirmware) ? "" : BuildFirmwareVersion(produtFirmware);
             // An empty version is written as empty; otherwise the shadow suffix may be appended
             // before saving.
             firmwareValue = string.IsNullOrEmpty(firmwareValue) ? "" : identificationTools?.GetDriveVersionWithSuffixShadow(firmwareValue);
@@ -349,8 +349,8 @@ namespace BriraTix.Identification
             StringBuilder firmware = new StringBuilder("V");
             // Expects at least four characters laid out as major/minor digit pairs, e.g. "0103"
             // becomes "V1.3IEXX" and "1203" becomes "V12.3IEXX". A leading zero in each pair is
-            // dropped. A shorter string, including the empty string left when the drive returns
-            // nothing, throws IndexOutOfRangeException.
+            // dropped. A shorter string throws IndexOutOfRangeException, so callers pass no empty
+            // string.
             if ('0' != version[0])
             {
                 firmware.Append(version[0]);
