@@ -211,7 +211,7 @@ namespace BriraTix.Identification
                                     {
                                         if (forwardCompatibility.AsBoolean())
                                         {
-                                            isFirmwareIncompatible = TestListOfVgpSupported(DriveCompatData);
+                                            isFirmwareIncompatible = !res || TestListOfVgpSupported(DriveCompatData);
                                             // isFirmwareIncompatible keeps the VGP test result; it
                                             // becomes false only when that test fails, and it
                                             // gates the recovery branch below.
@@ -248,11 +248,12 @@ namespace BriraTix.Identification
                         }
                         else
                         {
-                            res = res && TestListOfVgpSupported(DriveCompatData);
+                            isFirmwareIncompatible = !res || TestListOfVgpSupported(DriveCompatData);
+                            res = res && isFirmwareIncompatible;
                         }
 
                         // This branch runs only when the check failed and the
-                        // forward-compatibility VGP test did not fail. Otherwise the success path
+                        // VGP test did not fail. Otherwise the success path
                         // updates the safety module version and the safety password.
                         if (!res && isFirmwareIncompatible)
                         {
@@ -274,11 +275,11 @@ namespace BriraTix.Identification
                             {
                                 syncAttribute = sync;
                             }
-                            // The dynamic-module update needs a current-operation attribute and an
-                            // initialized topology. It is skipped when a power type or card
+                            // The dynamic-module update needs a current-operation attribute, drive
+                            // data and an initialized topology. It is skipped when a power type or card
                             // difference was found, since those go to the inconsistency dialogs
                             // instead.
-                            if (currentOperationAttribute != null && _systemDevice.IsTopologyInitialized && !isIncompatibilityFromUserDialog)
+                            if (currentOperationAttribute != null && DriveCompatData != null && _systemDevice.IsTopologyInitialized && !isIncompatibilityFromUserDialog)
                             {
                                 // When no user-changeable difference exists, false is passed so
                                 // the topology dialog is not shown. Only the slot values are
@@ -367,7 +368,7 @@ namespace BriraTix.Identification
                         else
                         {
                             // Safety module version and password are copied from the drive data
-                            // only when the check passed or the forward-compatibility VGP test
+                            // only when the check passed or the VGP test
                             // failed.
                             UpdateSafetyModuleVersion(DriveCompatData);
                             UpdateSafetyPassword(DriveCompatData);
