@@ -93,7 +93,7 @@ namespace BriraTix.Identification
             "MDL#Topology|CFG#OB2_Temp|PRM#OB2_Identification|ATB#OB2_Name";
 
         private const string SLOTCNAME_PATH =
-            "MDL#Topology|CFG#OB2_Temp|PRM#OB2_Identification|ATB#OB3_Name";
+            "MDL#Topology|CFG#OB3_Temp|PRM#OB3_Identification|ATB#OB3_Name";
 
         private const string SLOTA_REFERENCE_PATH =
             "MDL#Topology|CFG#OB1_Temp|PRM#OB1_Identification|ATB#OB1_Reference";
@@ -453,10 +453,10 @@ namespace BriraTix.Identification
             if (referenceResult != null && ((object[])referenceResult).Length == 2 && ((object[])referenceResult)[0] is bool && ((object[])referenceResult)[1] is ReadObjectResult[])
             {
                 ReadObjectResult[] results = (ReadObjectResult[])((object[])referenceResult)[1];
-                if (results != null && results.Length == 1)
+                if (results != null && results.Length == 1 && results[0].value != null && results[0].value.Length >= 4)
                 {
-                    // This read does not check that the value is non-null or at least four bytes
-                    // long before building the version string.
+                    // This read requires the value to be non-null and at least four bytes long
+                    // before building the version string.
                     string fwVersion = Encoding.ASCII.GetString(results[0].value);
                     string fwVersionString = BuildFirmwareVersion(fwVersion);
                     // When the supported-firmware attribute exists, the version read from the
