@@ -78,7 +78,7 @@ namespace BriraTix.Identification
                                                                               "#DEV#Drive#DeviceModule.CD.ParameterModel"))
                     {
                         _mPs3PmPort = _systemDevice.Kernel.ElementsProvider.GetElement<ParametersManager.Architecture.ParametersManagerBrick>
-                            ("FORTIS#DEV#Drive#DeviceModule.CD.ParameterModel").parameterManagerPort as IDtmParametersManagerPort;
+                            (_systemDevice.Kernel.DomainId + "#DEV#Drive#DeviceModule.CD.ParameterModel").parameterManagerPort as IDtmParametersManagerPort;
                     }
                 }
 
