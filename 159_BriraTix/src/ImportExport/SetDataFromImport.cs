@@ -306,7 +306,7 @@ namespace BriraTix.ImportExport
                         }
                         else
                         {
-                          if (motionInterfaceBoardVgp.AsString().Equals("0")
+                          if ("0".Equals(motionInterfaceBoardVgp?.AsString())
                               && (_identificationTools?.IsShadowDrive() == false))
                           {
                             mappingTableString = "EthernetEmb";
@@ -320,8 +320,11 @@ namespace BriraTix.ImportExport
                       // The version comes from the device's own supported-file table, not from the
                       // package. The mapping may have been changed just above, so the lookup uses
                       // the new key.
-                      deviceParameterModel.SetFileContent(mappingTableString, dictionaryOfFileNamesAndTheirVersion[mappingTableString], keyAndValue.Value,
-                        fileType, "");
+                      if (dictionaryOfFileNamesAndTheirVersion.ContainsKey(mappingTableString))
+                      {
+                        deviceParameterModel.SetFileContent(mappingTableString, dictionaryOfFileNamesAndTheirVersion[mappingTableString], keyAndValue.Value,
+                          fileType, "");
+                      }
                     }
                   }
                   importResult = true;
@@ -338,6 +341,7 @@ namespace BriraTix.ImportExport
 
             if (dictionaryOfFileNameAndData.ContainsKey("Custom/Conf1/CfgCheckCompatNotFactVar.cfg") || dictionaryOfFileNameAndData.ContainsKey("Custom/Conf2/CfgCheckCompatNotFactVar.cfg") || dictionaryOfFileNameAndData.ContainsKey("Custom/Conf3/CfgCheckCompatNotFactVar.cfg")) {
               
+              UtilityClass = UtilityClass ?? new DriveFunctionsUtility();
               if (dictionaryOfFileNameAndData.ContainsKey("Custom/Conf1/CfgCheckCompatNotFactVar.cfg")){
                 UtilityClass.UpdateDeviceStateParamOffline(_deviceBrick, "CusConf1Value");
               }
@@ -380,7 +384,7 @@ namespace BriraTix.ImportExport
       int PANCounter = 8;
       var isExcludeIndex = false;
       StringBuilder deviceName = new StringBuilder();
-      ramConfiguration = _deviceBrick.ParametersManager.GetModel("DeviceParameters").GetConfiguration("RAM");
+      ramConfiguration = _deviceBrick?.ParametersManager.GetModel("DeviceParameters").GetConfiguration("RAM");
 
       try
       {
@@ -591,10 +595,16 @@ namespace BriraTix.ImportExport
                 if (!dictionaryOfUploadedFilesAndData.ContainsKey(fileName))
                 {
                   byte[] fileData = new byte[entryReaderInZipFile.UncompressedSize];
-                  // A single Read call is assumed to fill the whole entry. Any exception stops the
+                  // Read is repeated until the whole entry is filled. Any exception stops the
                   // unzipping and keeps the entries read so far.
-                  zipInputStreamOfUnZippedConfigPackageFile.Read(fileData, 0,
-                    (int)entryReaderInZipFile.UncompressedSize);
+                  int totalRead = 0;
+                  int bytesRead;
+                  while (totalRead < fileData.Length &&
+                         (bytesRead = zipInputStreamOfUnZippedConfigPackageFile.Read(fileData, totalRead,
+                           fileData.Length - totalRead)) > 0)
+                  {
+                    totalRead += bytesRead;
+                  }
                   dictionaryOfUploadedFilesAndData.Add(fileName, fileData);
                 }
               }
