@@ -145,14 +145,18 @@ namespace BriraTix.ImportExport
               //Eaten as this would be unexpected
             }
             // Applied even after a failure so that topology editing is closed. With no sub-device
-            // present, _deviceBrick stays null and the next line throws.
+            // present, _deviceBrick stays null and the import service is skipped.
             _systemDevice.ApplyTopology(true);
+            if (!exists)
+            {
+              return new Object[] { false };
+            }
             foreach (var subDeviceInSystemDevice in _systemDevice.SubDevices.Values)
             {
               _deviceBrick = subDeviceInSystemDevice;
               break;
             }
-            if (_deviceBrick.SynchronousServiceExists(ImportDataFromExcelService))
+            if (_deviceBrick != null && _deviceBrick.SynchronousServiceExists(ImportDataFromExcelService))
             {
               var resultObject = _deviceBrick.ExecuteSynchronousDeviceService(ImportDataFromExcelService,
                   new object[] { compatDataString });
