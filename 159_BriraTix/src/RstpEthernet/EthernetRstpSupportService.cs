@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using ArchitectureLayer.Services;
 using RENLAVO.SysDev.Architecture;
 
@@ -96,10 +97,10 @@ namespace BriraTix.RstpEthernet
         {
             bool isNewRstpSupported = false;
             double ethCardVersion;
-            // Parsed with the current culture; an unparsable or null version counts as not
+            // Parsed with the invariant culture; an unparsable or null version counts as not
             // supported. For example, "1.2" parses to 1.2, which is at least 1.15, so it is
             // supported.
-            if (_ethernetCardVersion != null && double.TryParse(_ethernetCardVersion, out ethCardVersion))
+            if (_ethernetCardVersion != null && double.TryParse(_ethernetCardVersion, NumberStyles.Float, CultureInfo.InvariantCulture, out ethCardVersion))
             {
                 if (ethCardVersion >= EthernetCardVersionSupportNewRstp)
                 {
