@@ -92,7 +92,7 @@ namespace BriraTix.Topology
                         var newConfiguration = _systemDevice?.ParametersManager?.GetAttribute("MDL#Topology|CFG#Drive_New|CFG#OB1_New|ATB#DeviceModuleToLoad");
                         if (tempConfiguration != null && currentConfiguration != null && newConfiguration != null)
                         {
-                            const string value = "data\\FortisDtm.OB.ProfinetCAL";
+                            const string value = "data\\FortisDtm.OB.Profinet.CAL";
                             var values = new List<string> { value };
                             tempConfiguration.ChangeFrom(this, values, true);
                             currentConfiguration.ChangeFrom(this, values, true);
