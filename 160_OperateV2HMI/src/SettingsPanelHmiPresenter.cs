@@ -146,9 +146,10 @@ namespace OperateV2.HMI
             }
             catch (Exception)
             {
+                // A failed request refuses the entry as a rejection (0) does, without ending the
+                // panel's UI thread; the next entry asks again.
+                return new object[] { 0 };
             }
-
-            return null;
         }
 
         /// <summary>
