@@ -44,9 +44,9 @@ namespace OperateV2.Model
         {
             UnRegisterEvents();
             // Unsubscribing must happen before the dictionary is cleared, but it does not depend
-            // on _analogParameters; clearing here assumes PopulateAnalogParameters found the
-            // group.
-            this._analogParameters.Clear();
+            // on _analogParameters; clearing is skipped when PopulateAnalogParameters did not
+            // find the group.
+            this._analogParameters?.Clear();
             this._analogParameters = null;
             return base.ReleasePresenter();
         }
@@ -135,7 +135,7 @@ namespace OperateV2.Model
             {
                 // Membership in the analog dictionary decides the control type; the analog branch
                 // does not set ParameterFullPath here.
-                if (_analogParameters.ContainsKey(parameterObj.Id))
+                if (_analogParameters != null && _analogParameters.ContainsKey(parameterObj.Id))
                 {
                     controlInfo = new IOAnalogParamControlInfo()
                     {
@@ -225,7 +225,7 @@ namespace OperateV2.Model
         private void PopulateAnalogParameters()
         {
             // If the group name is null or does not resolve to a group, _analogParameters stays
-            // null, and later lookups against it depend on it being set.
+            // null, and later lookups treat every terminal as bit.
             if (DevicePmInstance.GetElement(_analogParamGrpName) is IGroup analogParamGrp)
             {
                 _analogParameters = new Dictionary<string, ParametersManager.Valorizations.Parameters.IParameter>();
