@@ -130,8 +130,7 @@ namespace OperateV2.Model
 
             try
             {
-                // Success is set up front and never cleared. An exception thrown by a handler
-                // still yields Success true with no Result.
+                // Success is set up front and cleared again if a handler throws.
                 resp.Success = true;
                 
                 switch (arguments)
@@ -177,7 +176,8 @@ namespace OperateV2.Model
             }
             catch (Exception)
             {
-                // Intentionally nothing.
+                // A failing handler is reported as unsuccessful.
+                resp.Success = false;
             }
             return resp;
         }
