@@ -77,7 +77,7 @@ namespace BriraTix.Compare
                             if (deviceNode != null && device.SynchronousServiceExists("GetCompareInstanceData"))
                             {
                                 object[] resultCommand = device.ExecuteSynchronousDeviceService("GetCompareInstanceData", new object[1] { deviceNode.OuterXml });
-                                if (resultCommand != null && resultCommand[0] != null && resultCommand.Length > 0)
+                                if (resultCommand != null && resultCommand.Length > 0 && resultCommand[0] != null)
                                 {
                                     isCheckSumCompatible = isCheckSumCompatible || Convert.ToBoolean(resultCommand[0]);
                                 }
@@ -141,7 +141,7 @@ namespace BriraTix.Compare
             }
 
             // The result is the inverse of the flag. It is true when no sub-device reported
-            // compatibility, including when the input was rejected.
+            // differing values, including when the input was rejected.
             return new object[] { !isCheckSumCompatible };
         }
     }
