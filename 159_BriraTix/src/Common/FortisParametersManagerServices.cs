@@ -1696,7 +1696,7 @@ namespace BriraTix.Common
             {
                 if (kernel.ElementsProvider.ContainsElement(kernel.DomainId + "#DEV#Drive#DeviceModule.CD.ParameterModel"))
                 {
-                    ParametersManagerBrick nVDdevice = kernel.ElementsProvider.GetElement<ParametersManagerBrick>("FORTIS#DEV#Drive#DeviceModule.CD.ParameterModel");
+                    ParametersManagerBrick nVDdevice = kernel.ElementsProvider.GetElement<ParametersManagerBrick>(kernel.DomainId + "#DEV#Drive#DeviceModule.CD.ParameterModel");
                     if (nVDdevice != null)
                     {
                         IAttribute pan;
@@ -1824,10 +1824,7 @@ namespace BriraTix.Common
                     if (kernel.ElementsProvider != null &&
                         kernel.ElementsProvider.ContainsElement(kernel.DomainId + "#DEV#Drive#DeviceModule.CD.ParameterModel"))
                     {
-                        // The lookup checks for the key built from kernel.DomainId but fetches the
-                        // fixed "FORTIS" key. Both name the same element only while the domain id
-                        // is "FORTIS".
-                        _mPs3PmPort = (IDtmParametersManagerPort)kernel.ElementsProvider.GetElement<ParametersManagerBrick>("FORTIS#DEV#Drive#DeviceModule.CD.ParameterModel").parameterManagerPort;
+                        _mPs3PmPort = (IDtmParametersManagerPort)kernel.ElementsProvider.GetElement<ParametersManagerBrick>(kernel.DomainId + "#DEV#Drive#DeviceModule.CD.ParameterModel").parameterManagerPort;
                     }
                 }
 
