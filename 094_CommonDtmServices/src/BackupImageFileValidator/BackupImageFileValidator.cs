@@ -172,8 +172,12 @@ try
 if (file.Equals(CompatibilityFileName))
 {
 compatibilityData = new byte[entry.UncompressedSize];
-// A single Read is taken as filling the whole buffer, sized from the entry's uncompressed size.
-compressStream.Read(compatibilityData, 0, (int)entry.UncompressedSize);
+// Read is repeated until the buffer, sized from the entry's uncompressed size, is filled.
+int offset = 0, read;
+while (offset < compatibilityData.Length && (read = compressStream.Read(compatibilityData, offset, compatibilityData.Length - offset)) > 0)
+{
+offset += read;
+}
 break;
 }
 }
