@@ -1046,9 +1046,13 @@ namespace BelroRa.Connect
                             if (!dictionaryOfUploadedFilesAndData.ContainsKey(filename))
                             {
                                 // The buffer is sized from the entry header's uncompressed size,
-                                // and a single Read call fills it.
+                                // and Read is repeated until it is filled.
                                 var fileContents = new byte[zipEntry.UncompressedSize];
-                                zipInputStream.Read(fileContents, 0, (int)zipEntry.UncompressedSize);
+                                int offset = 0, read;
+                                while (offset < fileContents.Length && (read = zipInputStream.Read(fileContents, offset, fileContents.Length - offset)) > 0)
+                                {
+                                    offset += read;
+                                }
                                 dictionaryOfUploadedFilesAndData.Add(filename, fileContents);
                             }
                         }
