@@ -1535,7 +1535,11 @@ namespace BelroRa.Upload
                         if (!dictionaryOfUploadedFilesAndData.ContainsKey(extractedFileName))
                         {
                             byte[] extractedFile = new byte[entry.UncompressedSize];
-                            _ = stream.Read(extractedFile, 0, (int)entry.UncompressedSize);
+                            int offset = 0, read;
+                            while (offset < extractedFile.Length && (read = stream.Read(extractedFile, offset, extractedFile.Length - offset)) > 0)
+                            {
+                                offset += read;
+                            }
                             dictionaryOfUploadedFilesAndData.Add(extractedFileName, extractedFile);
                         }
                     }
