@@ -1,3 +1,4 @@
+using System.Globalization;
 using System.Xml;
 using Xunit;
 
@@ -64,6 +65,32 @@ namespace Dtm.Tests.Parts
         {
             XmlDocument document = ControlParameters("ATV-REF-1", "Pump & Fan's");
             Assert.Equal("Pump & Fan's", Value(document, "EthernetParameters", "DeviceName"));
+        }
+        /// <summary>The drive's RSTP support service reads the card version "1.1" as older than 1.15, so it keeps the
+        /// legacy ring protocol (1) even where the machine's culture groups digits with a dot.</summary>
+        [Fact]
+        public void AnOldEthernetCardKeepsTheLegacyRingProtocolUnderAGermanCulture()
+        {
+            string environment = DriveModuleKernel.EnvironmentModel.Replace("<Configuration id='ApplicativeStates'>",
+                "<Configuration id='AdditionnalStates'><Configuration id='CommunicationMode'><Parameter id='SupportRstpFunction'>" +
+                "<Attribute id='value' type='Int32' value='0'/></Parameter></Configuration></Configuration><Configuration id='ApplicativeStates'>");
+            using (var kernel = new DriveModuleKernel(Topology(string.Empty), DriveModuleKernel.DeviceParameters(), string.Empty,
+                                                      "<ConsumedPort id='ExtraDataParametersManager' provider='SystemDeviceModule#ExtraPM' port='ParametersManager'/>" +
+                                                      "<Service type='BriraTix.RstpEthernet.EthernetRstpSupportService'/>", environmentModel: environment))
+            {
+                CultureInfo culture = CultureInfo.CurrentCulture;
+                try
+                {
+                    CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+                    Assert.Equal(true, kernel.Drive.ExecuteSynchronousDeviceService("EthernetRstpSupportService", "1.1", "16", false)[0]);
+                }
+                finally
+                {
+                    CultureInfo.CurrentCulture = culture;
+                }
+                Assert.Equal("1", kernel.Drive.ExtraDataParametersManager.GetAttribute(
+                    "MDL#Environment|CFG#States|CFG#AdditionnalStates|CFG#CommunicationMode|PRM#SupportRstpFunction|ATB#value").AsString());
+            }
         }
     }
 }
