@@ -69,8 +69,7 @@ namespace OperateV2.Model
 
             try
             {
-                // Success is set before the work, so an exception swallowed below still reports
-                // success.
+                // Success is set up front and cleared again if a handler throws.
                 performActionRspExt.Success = true;
                 // Only MonitoringParamControlInfo arguments are handled here; any other argument,
                 // or an unknown action, goes to the base class.
@@ -96,6 +95,8 @@ namespace OperateV2.Model
             }
             catch (Exception ex)
             {
+                // A failing handler is reported as unsuccessful.
+                performActionRspExt.Success = false;
             }
             return performActionRspExt;
         }
