@@ -198,15 +198,6 @@ namespace FortisParametersManager
                                 // update reads the unit label that the previous call may have set.
                                 UpdateParameterRangesAndLabels(parameter, deviceParameter, ignoreEnumParametersForRangeUpdate, paramId);
                             }
-                            else
-                            {
-                                var attribute = parameter.GetAttribute("Value");
-                                if (attribute != null && gpparameter != null)
-                                {
-                                    attribute.ChangeFrom(this, gpparameter.CurrentValue, true);
-                                }
-
-                            }
                         }
                     }
                 }

@@ -56,13 +56,11 @@ namespace CfgHmiParamUserMenuCustomVarFileEncoder
         /// </summary>
         protected override byte[] GetEncodedData(IList<FileContentElement> fileContentElements, UInt16 fileSize, int staringIndex, string confName)
         {
-            byte[] fileData = null;
-            fileData = base.GetEncodedData(fileContentElements, fileSize, staringIndex, confName);
+            byte[] fileData = base.GetEncodedData(fileContentElements, fileSize, staringIndex, confName);
 
             if (fileData != null)
             {
                 fileData = EnocdeParametersOfVariableFile(fileData, confName);
-
             }
             return fileData;
         }

@@ -125,7 +125,7 @@ namespace ATS48PlusServicesCommon.BaseTransferService
                     byte[] fileCountData = new byte[] { 0x00, 0x0E };
 
                     // Uses Add instead of a key check, so a model file with this path would throw;
-                    // the catch below would then return the dictionary as it stood at that point.
+                    // the catch below then returns null.
                     this._dictionaryOfFileNameAndData.Add("/Custom/Conf0/Consistent.log", fileCountData);
 
                     // Runs after Conf0 is filled so that the saved configurations 1 to 3 reuse the
@@ -465,12 +465,8 @@ namespace ATS48PlusServicesCommon.BaseTransferService
             StringBuilder arguments = this.ProcessArguments(confPackageZippedFilePath, confPackageParentPath);
 
             List<byte> pckFileContents = new List<byte>();
-            if (this._dictionaryOfFileNameAndData != null)
-            {
-                this.ValidateTheDictionaryOfFileNameAndData(confPackageParentPath, pckFileContents);
-            }
+            this.ValidateTheDictionaryOfFileNameAndData(confPackageParentPath, pckFileContents);
 
-            // Conf.pck is written even when the dictionary is null; it is then empty.
             using (FileStream fileStream = File.Create(Path.Combine(confPackageParentPath, ConfPckFileName), pckFileContents.Count))
             {
                 fileStream.Write(pckFileContents.ToArray(), 0, pckFileContents.Count);

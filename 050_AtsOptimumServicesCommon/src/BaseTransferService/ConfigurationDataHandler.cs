@@ -310,10 +310,7 @@ namespace AtsOptimumServicesCommon.BaseTransferService
             //Preparing Conf.pck
             var pckFileContents = new List<byte>();
 
-            if (DictionaryOfFileNameAndData != null)
-            {
-                ValidateTheDictionaryOfFileNameAndData(confPackageParentPath, pckFileContents);
-            }
+            ValidateTheDictionaryOfFileNameAndData(confPackageParentPath, pckFileContents);
             // Conf.pck is created even when empty, so the tool always finds the file named in its
             // arguments.
             using (FileStream fileStream = File.Create(Path.Combine(confPackageParentPath, "Conf.pck"), pckFileContents.Count))

@@ -567,8 +567,6 @@ namespace ValriZo.Operate
                         {
                             getActivatedValueAttribute.ChangeFrom(this, activeValue);
                         }
-
-                        readIndex += 1;      
                     }
                 }
                 readIndex = entryEnd;
@@ -774,8 +772,6 @@ namespace ValriZo.Operate
                         {
                             getActivatedValueAttribute.ChangeFrom(this, activeValue);
                         }
-
-                        readIndex += 1;
                     }
                 }
                 readIndex = entryEnd;

@@ -1141,18 +1141,7 @@ namespace FortisDtmKernelPanels.TopologyPanel
                     }
                 }
             }
-            List<ReferenceInfo> ipRef = new List<ReferenceInfo>();
-            if (powerRef != null)
-            {
-                foreach (ReferenceInfo refInfo in powerRef)
-                {
-                    if (refInfo.IP == selectedIp || selectedIp == string.Empty)
-                    {
-                        ipRef.Add(refInfo);
-                    }
-                }
-            }
-            return ipRef;
+            return powerRef;
         }
 
 
@@ -1244,18 +1233,7 @@ namespace FortisDtmKernelPanels.TopologyPanel
                     }
                 }
             }
-            List<ReferenceInfo> ipRef = new List<ReferenceInfo>();
-            if (voltageRef != null)
-            {
-                foreach (ReferenceInfo refInfo in voltageRef)
-                {
-                    if (refInfo.IP == selectedIp || selectedIp == string.Empty)
-                    {
-                        ipRef.Add(refInfo);
-                    }
-                }
-            }
-            return ipRef;
+            return voltageRef;
         }
 
         /// <summary>

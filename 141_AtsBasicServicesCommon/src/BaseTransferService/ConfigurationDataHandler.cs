@@ -250,12 +250,8 @@ namespace AtsBasicServicesCommon.BaseTransferService
                 confPackageParentPath);
             var pckFileContents = new List<byte>();
 
-            if (_dictionaryOfFileNameAndData != null)
-            {
-                ValidateTheDictionaryOfFileNameAndData(confPackageParentPath, pckFileContents);
-            }
+            ValidateTheDictionaryOfFileNameAndData(confPackageParentPath, pckFileContents);
 
-            // Conf.pck is written even when the dictionary is null, giving an empty file.
             using (var fileStream = File.Create(
                 Path.Combine(confPackageParentPath, "Conf.pck"),
                 pckFileContents.Count))

@@ -25,11 +25,6 @@ namespace AtsBasicSystemServices.Identification
     {
     #region Attributes
 
-        /// <summary>
-        /// Instance field, reset at the start of each execution of this service.
-        /// </summary>
-        private bool isDynamicTopologyUpdateRequired = false;
-
         #endregion
 
         #region Constants
@@ -67,7 +62,7 @@ namespace AtsBasicSystemServices.Identification
         {
             CheckTopologyResponse checkTopologyResponse = new CheckTopologyResponse();
             object[] result = null;
-            isDynamicTopologyUpdateRequired = false;
+            bool isDynamicTopologyUpdateRequired = false;
 
             #region Read compatibility data from drive
 
@@ -124,9 +119,8 @@ namespace AtsBasicSystemServices.Identification
 
             #region Get TopologyUpdate and C1CTUpdate flags from drive compatibility data.
 
-            // Reached only for an initialized topology that is neither compatible nor already
-            // flagged for dynamic update.
-            if (_systemDeviceBrick.IsTopologyInitialized && (!forwardCompatibilityAllowed && isOfflineInconsistent) && !isDynamicTopologyUpdateRequired)
+            // Reached only for an initialized topology that is not compatible.
+            if (_systemDeviceBrick.IsTopologyInitialized && (!forwardCompatibilityAllowed && isOfflineInconsistent))
             {
                 if (_systemDeviceBrick != null && (isTopologySupported || isOfflineInconsistent))
                 {

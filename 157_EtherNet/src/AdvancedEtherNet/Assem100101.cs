@@ -54,93 +54,86 @@ namespace EtherNet.AdvancedEtherNet
         /// </summary>
         public override void EncodeData(ref byte[] datatoEncode)
         {
-            try
+            int index = 0;
+            byte[] inputSize = new byte[1];
+            byte[] outputSize = new byte[1];
+            byte[] ioScanParam = new byte[128];
+
+            IGroup groupInput = GetGroup("Input");
+
+            //Assignment 
+            ushort extraOutput = 50;
+            ushort startIndex = 1;
+            if (AdvancedBoardType == AdvancedBoardType.Option)
             {
-                int index = 0;
-                byte[] inputSize = new byte[1];
-                byte[] outputSize = new byte[1];
-                byte[] ioScanParam = new byte[128];
-
-                IGroup groupInput = GetGroup("Input");
-
-                //Assignment 
-                ushort extraOutput = 50;
-                ushort startIndex = 1;
-                if (AdvancedBoardType == AdvancedBoardType.Option)
-                {
-                    startIndex = 101;
-                    extraOutput = 150;
-                }
-
-                int inPutMaxUsedIndex = 0;
-                if (groupInput != null)
-                {
-                    int i = 0;
-                    byte inputSizeBytevalue;
-                    // Each slot always advances i by two, so a missing parameter leaves a zero
-                    // word and later slots keep their place.
-                    for (int j = startIndex; j <= startIndex + 31; j++)
-                    {
-                        string paramInputName = "P" + j.ToString("000");
-                        IParameter paramInput = groupInput != null ? groupInput.GetParameter(paramInputName) : null;
-                        if (paramInput != null)
-                        {
-                            // The size counts up to the last nonzero slot, so unused slots in the
-                            // middle are still included. Example: only the third slot set gives
-                            // size 3.
-                            if (!paramInput.GetAttribute(Value).AsString().Equals("0"))
-                                inPutMaxUsedIndex = j-startIndex;
-                            byte[] ioScanInputParamValue = paramInput.GetAttribute(Value).AsBytes();
-                            // Bytes are stored high first here and swapped pairwise again below,
-                            // so the order in Data is the value's own byte order.
-                            ioScanParam[i] = ioScanInputParamValue[1];
-                            ioScanParam[i + 1] = ioScanInputParamValue[0];
-                        }
-                        i = i + 2;
-                    }
-                    // An all-zero group still reports size 1, since the index starts at 0.
-                    inputSizeBytevalue = Convert.ToByte((inPutMaxUsedIndex + 1));
-                    inputSize[0] = inputSizeBytevalue;
-
-                    //output
-                    IGroup groupOutput = GetGroup("Output");
-                    inPutMaxUsedIndex = 0;
-                    int outPutEmbededStartIndex = extraOutput + 1;
-                    for (int j = outPutEmbededStartIndex; j <= outPutEmbededStartIndex + 31; j++)
-                    {
-                        string paramInputName = "P" + j.ToString("000");
-                        IParameter param = groupOutput != null ? groupOutput.GetParameter(paramInputName) : null;
-                        if (param != null)
-                        {
-                            if (!param.GetAttribute(Value).AsString().Equals("0"))
-                                inPutMaxUsedIndex = j - outPutEmbededStartIndex;
-                            byte[] ioScanOutputParamValue = param.GetAttribute(Value).AsBytes();
-                            ioScanParam[i] = ioScanOutputParamValue[1];
-                            ioScanParam[i + 1] = ioScanOutputParamValue[0];
-                        }
-                        i = i + 2;
-                    }
-                    // Swaps every pair across the whole 128-byte table, inputs and outputs alike.
-                    SwapAlternateBytes(ioScanParam);
-                    inputSizeBytevalue = Convert.ToByte((inPutMaxUsedIndex + 1));
-                    outputSize[0] = inputSizeBytevalue;
-
-                    int index1 = 0;
-                    // Output size goes at offset 0 and input size at offset 1.
-                    Array.Copy(outputSize, 0, Data, index1, outputSize.Length);
-                    index1 += outputSize.Length;
-                    Array.Copy(inputSize, 0, Data, index1, inputSize.Length);
-                    index1 += inputSize.Length;
-
-                    //copy ioscan data
-                    Array.Copy(ioScanParam, 0, Data, index1, ioScanParam.Length);
-                }
-                base.EncodeData(ref datatoEncode);
+                startIndex = 101;
+                extraOutput = 150;
             }
-            catch (Exception)
+
+            int inPutMaxUsedIndex = 0;
+            if (groupInput != null)
             {
-                throw;
+                int i = 0;
+                byte inputSizeBytevalue;
+                // Each slot always advances i by two, so a missing parameter leaves a zero
+                // word and later slots keep their place.
+                for (int j = startIndex; j <= startIndex + 31; j++)
+                {
+                    string paramInputName = "P" + j.ToString("000");
+                    IParameter paramInput = groupInput != null ? groupInput.GetParameter(paramInputName) : null;
+                    if (paramInput != null)
+                    {
+                        // The size counts up to the last nonzero slot, so unused slots in the
+                        // middle are still included. Example: only the third slot set gives
+                        // size 3.
+                        if (!paramInput.GetAttribute(Value).AsString().Equals("0"))
+                            inPutMaxUsedIndex = j-startIndex;
+                        byte[] ioScanInputParamValue = paramInput.GetAttribute(Value).AsBytes();
+                        // Bytes are stored high first here and swapped pairwise again below,
+                        // so the order in Data is the value's own byte order.
+                        ioScanParam[i] = ioScanInputParamValue[1];
+                        ioScanParam[i + 1] = ioScanInputParamValue[0];
+                    }
+                    i = i + 2;
+                }
+                // An all-zero group still reports size 1, since the index starts at 0.
+                inputSizeBytevalue = Convert.ToByte((inPutMaxUsedIndex + 1));
+                inputSize[0] = inputSizeBytevalue;
+
+                //output
+                IGroup groupOutput = GetGroup("Output");
+                inPutMaxUsedIndex = 0;
+                int outPutEmbededStartIndex = extraOutput + 1;
+                for (int j = outPutEmbededStartIndex; j <= outPutEmbededStartIndex + 31; j++)
+                {
+                    string paramInputName = "P" + j.ToString("000");
+                    IParameter param = groupOutput != null ? groupOutput.GetParameter(paramInputName) : null;
+                    if (param != null)
+                    {
+                        if (!param.GetAttribute(Value).AsString().Equals("0"))
+                            inPutMaxUsedIndex = j - outPutEmbededStartIndex;
+                        byte[] ioScanOutputParamValue = param.GetAttribute(Value).AsBytes();
+                        ioScanParam[i] = ioScanOutputParamValue[1];
+                        ioScanParam[i + 1] = ioScanOutputParamValue[0];
+                    }
+                    i = i + 2;
+                }
+                // Swaps every pair across the whole 128-byte table, inputs and outputs alike.
+                SwapAlternateBytes(ioScanParam);
+                inputSizeBytevalue = Convert.ToByte((inPutMaxUsedIndex + 1));
+                outputSize[0] = inputSizeBytevalue;
+
+                int index1 = 0;
+                // Output size goes at offset 0 and input size at offset 1.
+                Array.Copy(outputSize, 0, Data, index1, outputSize.Length);
+                index1 += outputSize.Length;
+                Array.Copy(inputSize, 0, Data, index1, inputSize.Length);
+                index1 += inputSize.Length;
+
+                //copy ioscan data
+                Array.Copy(ioScanParam, 0, Data, index1, ioScanParam.Length);
             }
+            base.EncodeData(ref datatoEncode);
         }
 
         /// <summary>
