@@ -152,8 +152,8 @@ namespace Ats48PlusVariableFileEncoder
 										if (valueBytes != null)
 										{
 											// String types take exactly byteSize bytes. Other
-											// types use the attribute's own width so BitConverter
-											// gets enough bytes even when byteSize is smaller.
+											// types take the wider of byteSize and the attribute's
+											// own width, so BitConverter gets enough bytes.
 											var subValueBytes = attribute.DataType is DataTypes.StringType ? new byte[byteSize] : new byte[Math.Max(byteSize, valueBytes.Length)];
 											for (int j = bytePosition, k = 0; j < filteredFileData.Length && k < byteSize; j++, k++)
 											{

@@ -183,11 +183,7 @@ namespace LanlaRix.OfflineFDR
             bool isCustomerConfigTwo = driveFunctionUtility.ReadDeviceStateParamOffline(this._deviceBrick, "CusConf2Value");
             bool isCustomerConfigThree = driveFunctionUtility.ReadDeviceStateParamOffline(this._deviceBrick, "CusConf3Value");
 
-            isOemmode = false;
-            if (factorySettingsMode == FactorySettingsOptions.FactorySettingsMode.OEM)
-            {
-                isOemmode = true;
-            }
+            isOemmode = factorySettingsMode == FactorySettingsOptions.FactorySettingsMode.OEM;
             if (this.dictionaryOfFileNamesAndTheirVersion != null)
             {
                 //Encode all data to be encoded to MiniZip ready format

@@ -108,7 +108,7 @@ namespace BriraTix.Identification
                     IAttribute supportedFirmware = _deviceBrick.ParametersManager.GetAttribute(SUPPORTED_FIRMWARE);
 
                     // Gets drive firmware version; an empty reply skips the supported-list check
-                    fw = string.IsNullOrEmpty(strEMFW) ? "" : this.BuildFirmwareVersion(strEMFW);
+                    fw = this.BuildFirmwareVersion(strEMFW);
 
                     if (supportedFirmware != null && supportedFirmwareList != null && fw.Length != 0)
                     {
@@ -323,7 +323,7 @@ namespace BriraTix.Identification
 
         private void UpdateFirmwareToTopolgy(string produtFirmware)
         {
-            var firmwareValue = string.IsNullOrEmpty(produtFirmware) ? "" : BuildFirmwareVersion(produtFirmware);
+            var firmwareValue = BuildFirmwareVersion(produtFirmware);
             // An empty version is written as empty; otherwise the shadow suffix may be appended
             // before saving.
             firmwareValue = string.IsNullOrEmpty(firmwareValue) ? "" : identificationTools?.GetDriveVersionWithSuffixShadow(firmwareValue);
@@ -346,11 +346,15 @@ namespace BriraTix.Identification
 
         private string BuildFirmwareVersion(string version)
         {
+            // An empty reply gives an empty version.
+            if (string.IsNullOrEmpty(version))
+            {
+                return string.Empty;
+            }
             StringBuilder firmware = new StringBuilder("V");
             // Expects at least four characters laid out as major/minor digit pairs, e.g. "0103"
             // becomes "V1.3IEXX" and "1203" becomes "V12.3IEXX". A leading zero in each pair is
-            // dropped. A shorter string throws IndexOutOfRangeException, so callers pass no empty
-            // string.
+            // dropped. A shorter non-empty string throws IndexOutOfRangeException.
             if ('0' != version[0])
             {
                 firmware.Append(version[0]);

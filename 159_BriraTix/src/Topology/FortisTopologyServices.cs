@@ -90,18 +90,17 @@ namespace BriraTix.Topology
                         var tempConfiguration = _systemDevice?.ParametersManager?.GetAttribute("MDL#Topology|CFG#Drive_Temp|CFG#OB1_Temp|ATB#DeviceModuleToLoad");
                         var currentConfiguration = _systemDevice?.ParametersManager?.GetAttribute("MDL#Topology|CFG#Drive_Current|CFG#OB1_Current|ATB#DeviceModuleToLoad");
                         var newConfiguration = _systemDevice?.ParametersManager?.GetAttribute("MDL#Topology|CFG#Drive_New|CFG#OB1_New|ATB#DeviceModuleToLoad");
+                        const string value = "data\\FortisDtm.OB.Profinet.CAL";
                         if (tempConfiguration != null && currentConfiguration != null && newConfiguration != null)
                         {
-                            const string value = "data\\FortisDtm.OB.Profinet.CAL";
                             var values = new List<string> { value };
                             tempConfiguration.ChangeFrom(this, values, true);
                             currentConfiguration.ChangeFrom(this, values, true);
                             newConfiguration.ChangeFrom(this, values, true);
                         }
-                        // This string is written to the load dictionary. The string written to the
-                        // three configuration attributes above is a separate constant, so the two
-                        // must be kept in step by hand.
-                        devicesToBeLoaded["DEV#Drive$DEV#OB1"] = "data\\FortisDtm.OB.Profinet.CAL";
+                        // The load dictionary gets the same module as the three configuration
+                        // attributes above.
+                        devicesToBeLoaded["DEV#Drive$DEV#OB1"] = value;
                     }
                 }
                 // Before slot C is replaced, the safety-module version and both passwords of the

@@ -89,9 +89,11 @@ namespace ValriZo.DeviceConversion.DeviceModelConversion
                                 && Atv71ParametersManager.GetParameterNumberOfDecimal(sourceParameter.Id) != ParametersManagerPort.GetParameterNumberOfDecimal(sourceParameter.Id))
                         {
                             // Scaling the parameter according to the hmi decimals difference between the source and target value
-                            if (ParametersManagerPort.GetParameterNumberOfDecimal(targetParameter.Id) > Atv71ParametersManager.GetParameterNumberOfDecimal(targetParameter.Id))
+                            var targetDecimals = ParametersManagerPort.GetParameterNumberOfDecimal(targetParameter.Id);
+                            var sourceDecimals = Atv71ParametersManager.GetParameterNumberOfDecimal(targetParameter.Id);
+                            if (targetDecimals > sourceDecimals)
                             {
-                                sourceDecimal = ParametersManagerPort.GetParameterNumberOfDecimal(targetParameter.Id) - Atv71ParametersManager.GetParameterNumberOfDecimal(targetParameter.Id);
+                                sourceDecimal = targetDecimals - sourceDecimals;
                                 ConvertedParameter(sourceParameter, attributeName, displayedMinValueTarget, displayedMaxValueTarget1, displayedSource, sourceDecimal);
                             }
                         }
