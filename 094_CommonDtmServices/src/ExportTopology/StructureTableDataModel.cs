@@ -37,7 +37,7 @@ namespace CommonDtmServices.ExportTopology
         /// </summary>
         public bool IsFileAssembly { get; set; }
 
-        // IsChild, which indents Material, stands in StructureTableDataModel.2.cs.
+        // IsChild, which indents Material, stands in StructureTableDataModel.TopologyTables.cs.
         #endregion
 
     }
