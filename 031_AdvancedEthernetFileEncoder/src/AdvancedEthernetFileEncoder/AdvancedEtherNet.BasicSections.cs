@@ -63,33 +63,33 @@ namespace AdvancedEtherNetFileEncoder
         {
             
             Initialize();
-            bool flag = false;
+            bool canWrite = false;
             if (fileData.Length == SizeOfConfig)
             {
-                flag = true;
+                canWrite = true;
             }
             else
             {
                 // Looked up only when the size differs; DowngradedCom dereferences this brick, so
                 // a missing ExtraData model would fail here rather than return false.
-                ParametersManagerBrick element =
+                ParametersManagerBrick extraDataPm =
                     kernel.ElementsProvider.GetElement<ParametersManagerBrick>(kernel.DomainId +
                         ExtraDataParametersModelPath);
-                if (DowngradedCom(element))
+                if (DowngradedCom(extraDataPm))
                 {
-                    switch (DowngradedMode(element))
+                    switch (DowngradedMode(extraDataPm))
                     {
                         case _DRIVE_SUP_MODE:
                             if (fileData.Length >= SizeOfConfig)
                             {
-                                flag = true;
+                                canWrite = true;
                             }
 
                             break;
                         case _DRIVE_LESS_MODE:
                             if (fileData.Length <= SizeOfConfig)
                             {
-                                flag = true;
+                                canWrite = true;
                             }
 
                             break;
@@ -97,7 +97,7 @@ namespace AdvancedEtherNetFileEncoder
                 }
             }
 
-            return flag;
+            return canWrite;
         }
 
         /// <summary>
@@ -108,19 +108,19 @@ namespace AdvancedEtherNetFileEncoder
         public override byte[] EncodeContent(IFileContent fileToEncode, string confName)
         {
             Initialize();
-            byte[] array = new byte[SizeOfConfig];
+            byte[] image = new byte[SizeOfConfig];
             IList<FileContentElement> content = fileToEncode.GetContent();
             if (content != null && content.Count > 0)
             {
-                string text = content[0].GetAttribute()?.AsString();
-                if (text != null)
+                string base64Image = content[0].GetAttribute()?.AsString();
+                if (base64Image != null)
                 {
-                    byte[] array2 = Convert.FromBase64String(text);
-                    if (array2.Length == SizeOfConfig)
+                    byte[] storedImage = Convert.FromBase64String(base64Image);
+                    if (storedImage.Length == SizeOfConfig)
                     {
                         // The stored image is used as the base, so bytes that no section encodes
                         // keep their stored values.
-                        array = array2;
+                        image = storedImage;
                         AdvancedFileHeader advancedFileHeader = null;
                         foreach (EtherNetSection etherNetSection in listOfEtherNetSection)
                         {
@@ -132,25 +132,25 @@ namespace AdvancedEtherNetFileEncoder
                             }
                             else
                             {
-                                etherNetSection.EncodeData(ref array);
+                                etherNetSection.EncodeData(ref image);
                             }
                         }
 
                         // The CRC covers everything after the header; with SizeOfConfig 3046 and a
                         // header of, say, 16 bytes, it is computed over 3030 bytes.
-                        byte[] array3 = new byte[array.Length - etherNetConfConstants.FileHeader_DataSize];
-                        Array.Copy(array, etherNetConfConstants.FileHeader_DataSize, array3, 0, array3.Length);
-                        uint cRC = CRC32.CalculateCRC(array3);
+                        byte[] payload = new byte[image.Length - etherNetConfConstants.FileHeader_DataSize];
+                        Array.Copy(image, etherNetConfConstants.FileHeader_DataSize, payload, 0, payload.Length);
+                        uint crc = CRC32.CalculateCRC(payload);
                         if (advancedFileHeader != null)
                         {
-                            advancedFileHeader.SetCRC(cRC);
-                            advancedFileHeader.EncodeData(ref array);
+                            advancedFileHeader.SetCRC(crc);
+                            advancedFileHeader.EncodeData(ref image);
                         }
                     }
                 }
             }
 
-            return array;
+            return image;
         }
 
         /// <summary>
@@ -167,10 +167,10 @@ namespace AdvancedEtherNetFileEncoder
                 if (attribute != null)
                 {
                     string value = Convert.ToBase64String(fileData);
-                    int num = fileData.Length - etherNetConfConstants.FileHeader_DataSize;
-                    byte[] array = new byte[num];
-                    Array.Copy(fileData, etherNetConfConstants.FileHeader_DataSize, array, 0, num);
-                    uint num2 = CRC32.CalculateCRC(array);
+                    int payloadLength = fileData.Length - etherNetConfConstants.FileHeader_DataSize;
+                    byte[] payload = new byte[payloadLength];
+                    Array.Copy(fileData, etherNetConfConstants.FileHeader_DataSize, payload, 0, payloadLength);
+                    uint payloadCrc = CRC32.CalculateCRC(payload);
                     foreach (EtherNetSection etherNetSection in listOfEtherNetSection)
                     {
                         if (etherNetSection is AdvancedFileHeader)
@@ -231,41 +231,41 @@ namespace AdvancedEtherNetFileEncoder
         {
             if (!initialized)
             {
-                ParametersManagerBrick element = kernel.ElementsProvider.GetElement<ParametersManagerBrick>(kernel.DomainId + DeviceParametersModelPath);
-                ParametersManagerBrick element2 = kernel.ElementsProvider.GetElement<ParametersManagerBrick>(kernel.DomainId + ExtraDataParametersModelPath);
-                if (element != null && element2 != null)
+                ParametersManagerBrick deviceParametersPm = kernel.ElementsProvider.GetElement<ParametersManagerBrick>(kernel.DomainId + DeviceParametersModelPath);
+                ParametersManagerBrick extraDataPm = kernel.ElementsProvider.GetElement<ParametersManagerBrick>(kernel.DomainId + ExtraDataParametersModelPath);
+                if (deviceParametersPm != null && extraDataPm != null)
                 {
-                    IModel model = element.GetModel("DeviceParameters");
-                    if (model != null)
+                    IModel deviceParameterModel = deviceParametersPm.GetModel("DeviceParameters");
+                    if (deviceParameterModel != null)
                     {
                         etherNetConfConstants = new EtherNetConfConstants();
                         listOfEtherNetSection = new List<EtherNetSection>();
                         // The order of this list is the order in which sections are encoded,
                         // decoded and validated.
-                        listOfEtherNetSection.Add(new AdvancedFileHeader(model, etherNetConfConstants));
-                        listOfEtherNetSection.Add(new AdvancedSwitchControl(model, etherNetConfConstants));
-                        listOfEtherNetSection.Add(new AdvancedMasterIP(model, etherNetConfConstants));
-                        listOfEtherNetSection.Add(new RSTP(model, etherNetConfConstants));
-                        listOfEtherNetSection.Add(new AdvancedStormProtection(model, etherNetConfConstants));
-                        listOfEtherNetSection.Add(new AdvancedDNS(model, etherNetConfConstants));
-                        listOfEtherNetSection.Add(new AdvancedSNTP(model, etherNetConfConstants));
-                        listOfEtherNetSection.Add(new AdvancedInternetProtocol(model, etherNetConfConstants));
-                        listOfEtherNetSection.Add(new DeviceControl(model, etherNetConfConstants));
-                        listOfEtherNetSection.Add(new AdvancedDeviceName(model, etherNetConfConstants));
-                        listOfEtherNetSection.Add(new AdvancedIPAM(model, etherNetConfConstants));
-                        listOfEtherNetSection.Add(new TCPUDP(model, etherNetConfConstants));
-                        listOfEtherNetSection.Add(new AdvancedFDR(model, etherNetConfConstants));
-                        listOfEtherNetSection.Add(new AdvancedSNMP(model, etherNetConfConstants));
-                        listOfEtherNetSection.Add(new HoldupTime(model, etherNetConfConstants));
-                        listOfEtherNetSection.Add(new Assem100101(model, etherNetConfConstants));
-                        listOfEtherNetSection.Add(new AdvanceIoScanning(model, etherNetConfConstants));
-                        listOfEtherNetSection.Add(new LLDP(model, etherNetConfConstants));
+                        listOfEtherNetSection.Add(new AdvancedFileHeader(deviceParameterModel, etherNetConfConstants));
+                        listOfEtherNetSection.Add(new AdvancedSwitchControl(deviceParameterModel, etherNetConfConstants));
+                        listOfEtherNetSection.Add(new AdvancedMasterIP(deviceParameterModel, etherNetConfConstants));
+                        listOfEtherNetSection.Add(new RSTP(deviceParameterModel, etherNetConfConstants));
+                        listOfEtherNetSection.Add(new AdvancedStormProtection(deviceParameterModel, etherNetConfConstants));
+                        listOfEtherNetSection.Add(new AdvancedDNS(deviceParameterModel, etherNetConfConstants));
+                        listOfEtherNetSection.Add(new AdvancedSNTP(deviceParameterModel, etherNetConfConstants));
+                        listOfEtherNetSection.Add(new AdvancedInternetProtocol(deviceParameterModel, etherNetConfConstants));
+                        listOfEtherNetSection.Add(new DeviceControl(deviceParameterModel, etherNetConfConstants));
+                        listOfEtherNetSection.Add(new AdvancedDeviceName(deviceParameterModel, etherNetConfConstants));
+                        listOfEtherNetSection.Add(new AdvancedIPAM(deviceParameterModel, etherNetConfConstants));
+                        listOfEtherNetSection.Add(new TCPUDP(deviceParameterModel, etherNetConfConstants));
+                        listOfEtherNetSection.Add(new AdvancedFDR(deviceParameterModel, etherNetConfConstants));
+                        listOfEtherNetSection.Add(new AdvancedSNMP(deviceParameterModel, etherNetConfConstants));
+                        listOfEtherNetSection.Add(new HoldupTime(deviceParameterModel, etherNetConfConstants));
+                        listOfEtherNetSection.Add(new Assem100101(deviceParameterModel, etherNetConfConstants));
+                        listOfEtherNetSection.Add(new AdvanceIoScanning(deviceParameterModel, etherNetConfConstants));
+                        listOfEtherNetSection.Add(new LLDP(deviceParameterModel, etherNetConfConstants));
                     }
 
-                    IModel model2 = element2.GetModel("Environment");
+                    IModel environmentModel = extraDataPm.GetModel("Environment");
                     // The ApplicativeStates reconcile flag must be exactly true to set IsUnity; a
                     // missing attribute counts as false.
-                    if (model2 != null && (model2.GetChild("CFG#States|CFG#ApplicativeStates|ATB#IsFrameSupportsReconcile") as IAttribute)?.AsBoolean() == true)
+                    if (environmentModel != null && (environmentModel.GetChild("CFG#States|CFG#ApplicativeStates|ATB#IsFrameSupportsReconcile") as IAttribute)?.AsBoolean() == true)
                     {
                         IsUnity = true;
                     }
