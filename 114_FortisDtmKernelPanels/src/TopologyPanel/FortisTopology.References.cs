@@ -935,18 +935,18 @@ namespace FortisDtmKernelPanels.TopologyPanel
         /// <returns>True if shadow reference present in filtered list else false.</returns>
         private bool IsFilteredListContainsShadowReference(List<ReferenceInfo> filteredList)
         {
-            bool flag = false;
+            bool containsShadowReference = false;
             // All items are scanned even after a match. The result is true if any reference has
             // the prefix.
             foreach (ReferenceInfo item in filteredList)
             {
                 if (item.Reference.StartsWith(ShadowReferencePrefix))
                 {
-                    flag = true;
+                    containsShadowReference = true;
                 }
             }
 
-            return flag;
+            return containsShadowReference;
         }
 
         /// <summary>
@@ -956,8 +956,8 @@ namespace FortisDtmKernelPanels.TopologyPanel
         private bool IsReferenceListContainsShadowReference()
         {
             // This checks the selected list item, not the whole list.
-            bool flag = lstBox.SelectedItem?.ToString().StartsWith(ShadowReferencePrefix) ?? false;
-            return lstBox.Items.Count > 0 && lstBox.SelectedItem != null && flag;
+            bool isShadowReferenceSelected = lstBox.SelectedItem?.ToString().StartsWith(ShadowReferencePrefix) ?? false;
+            return lstBox.Items.Count > 0 && lstBox.SelectedItem != null && isShadowReferenceSelected;
         }
 
         /// <summary>
@@ -1167,19 +1167,19 @@ namespace FortisDtmKernelPanels.TopologyPanel
         /// <returns>False if the firmware matches one of the listed versions or a shadow reference is selected; otherwise true.</returns>
         private bool IsBrivoliaModuletobeDisplayed(string version)
         {
-            var flag = true;
+            var isDisplayed = true;
             // The module is hidden when the version contains any of the entries in versions, or
             // when a shadow reference is selected.
             if (!string.IsNullOrEmpty(version) && versions.Any(version.Contains))
             {
-                flag = false;
+                isDisplayed = false;
             }
             else if (IsReferenceListContainsShadowReference())
             {
-                flag = false;
+                isDisplayed = false;
             }
 
-            return flag;
+            return isDisplayed;
         }
 
         /// <summary>
