@@ -42,14 +42,14 @@ namespace FortisParametersManager
 				// do not re-enter the edit-mode logic. It is re-attached only on the normal path,
 				// so an exception before line 73 leaves it detached.
 				editingMode.ValueChanged -= editingMode_ValueChanged;
-				bool flag = motorRunningStatus.AsBoolean();
-				bool flag2 = currentDCInjection.AsBoolean();
+				bool isMotorRunning = motorRunningStatus.AsBoolean();
+				bool isDcInjectionActive = currentDCInjection.AsBoolean();
 				// Gating off is active while the motor runs or DC injection is on. The work below
 				// runs only on a transition, so repeated calls with an unchanged state cost
 				// nothing.
-				if (gatingOffActivated != (flag || flag2))
+				if (gatingOffActivated != (isMotorRunning || isDcInjectionActive))
 				{
-					gatingOffActivated = (flag || flag2);
+					gatingOffActivated = (isMotorRunning || isDcInjectionActive);
 					if (provider != null)
 					{
 						if (currentOperationLabelAttribute != null)
@@ -63,15 +63,15 @@ namespace FortisParametersManager
 						// The UI is locked for the whole batch of writes and unlocked afterwards.
 						// The unlock is not in a finally block, so an exception inside the loop
 						// leaves LockUI set to true.
-						IAttribute attribute = deviceModel.GetConfiguration("UIManagement").GetParameter("LockUI").GetAttribute("Value");
-						attribute.ChangeFrom(this, true);
-						foreach (IAttribute attribute2 in this.m_MutableParameterList)
+						IAttribute lockUiAttribute = deviceModel.GetConfiguration("UIManagement").GetParameter("LockUI").GetAttribute("Value");
+						lockUiAttribute.ChangeFrom(this, true);
+						foreach (IAttribute mutableAttribute in this.m_MutableParameterList)
 						{
 							// Each mutable attribute receives the gating state as text, which is
 							// "True" or "False" from bool.ToString.
-							attribute2.ChangeFromString(this, gatingOffActivated.ToString());
+							mutableAttribute.ChangeFromString(this, gatingOffActivated.ToString());
 						}
-						attribute.ChangeFrom(this, false);
+						lockUiAttribute.ChangeFrom(this, false);
 						if (currentOperationLabelAttribute != null)
 						{
 							currentOperationLabelAttribute.ChangeFrom(this, string.Empty);
@@ -119,7 +119,7 @@ namespace FortisParametersManager
 				// The device name is held in eight 16-bit words, PAN0 to PAN7. Slots whose
 				// attribute is missing stay 0. The cast throws if the stored value is not a boxed
 				// ushort, and the catch then drops the whole update.
-				ushort[] array = new ushort[8];
+				ushort[] deviceNameWords = new ushort[8];
 				for (int i = 0; i < 8; i++)
 				{
 					if (ramConfiguration != null)
@@ -127,17 +127,17 @@ namespace FortisParametersManager
 						IAttribute attribute = ramConfiguration.GetParameter("PAN" + i.ToString()).GetAttribute("Value");
 						if (attribute != null)
 						{
-							array[i] = (ushort)attribute.AsObject();
+							deviceNameWords[i] = (ushort)attribute.AsObject();
 						}
 					}
 				}
-				string uintToString = GetUintToString(array);
+				string uintToString = GetUintToString(deviceNameWords);
 				if (systExtraPMPort != null)
 				{
-					IAttribute attribute2 = systExtraPMPort.GetAttribute(DeviceNameAttributePath);
-					if (attribute2 != null)
+					IAttribute deviceNameAttribute = systExtraPMPort.GetAttribute(DeviceNameAttributePath);
+					if (deviceNameAttribute != null)
 					{
-						attribute2.ChangeFrom(this, uintToString, true);
+						deviceNameAttribute.ChangeFrom(this, uintToString, true);
 					}
 				}
 			}
@@ -178,13 +178,13 @@ namespace FortisParametersManager
 								if (struct_GP.dicoParamMnemoByAttValue.ContainsKey(relatedAttribute))
 								{
 									IFortisInterpreter ps3Interpreter = struct_GP.ps3Interpreter;
-									string text = struct_GP.dicoParamMnemoByAttValue[relatedAttribute];
-									if (ps3Interpreter.ParameterMnemos.Contains(text))
+									string mnemonic = struct_GP.dicoParamMnemoByAttValue[relatedAttribute];
+									if (ps3Interpreter.ParameterMnemos.Contains(mnemonic))
 									{
 										long value;
 										if (long.TryParse(realValue, NumberStyles.Any, CultureInfo.InvariantCulture, out value))
 										{
-											result = ps3Interpreter.TransformRealValueToDisplayedValue(text, value);
+											result = ps3Interpreter.TransformRealValueToDisplayedValue(mnemonic, value);
 										}
 									}
 									else
@@ -192,24 +192,24 @@ namespace FortisParametersManager
 										// Parameters unknown to the interpreter take the value of
 										// the same attribute id from the configuration's parameter
 										// of that mnemonic.
-										result = configuration.GetParameter(text).GetAttributeValue(relatedAttribute.Id);
+										result = configuration.GetParameter(mnemonic).GetAttributeValue(relatedAttribute.Id);
 									}
 								}
 								else if (relatedAttribute.Id == "Conf0Value")
 								{
-									IFortisInterpreter ps3Interpreter2 = struct_GP.ps3Interpreter;
-									string text2 = relatedAttribute.Parent.Id;
-									if (ps3Interpreter2.ParameterMnemos.Contains(text2))
+									IFortisInterpreter ps3Interpreter = struct_GP.ps3Interpreter;
+									string mnemonic = relatedAttribute.Parent.Id;
+									if (ps3Interpreter.ParameterMnemos.Contains(mnemonic))
 									{
-										long value2;
-										if (long.TryParse(realValue, NumberStyles.Any, CultureInfo.InvariantCulture, out value2))
+										long value;
+										if (long.TryParse(realValue, NumberStyles.Any, CultureInfo.InvariantCulture, out value))
 										{
-											result = ps3Interpreter2.TransformRealValueToDisplayedValue(text2, value2);
+											result = ps3Interpreter.TransformRealValueToDisplayedValue(mnemonic, value);
 										}
 									}
 									else
 									{
-										result = configuration.GetParameter(text2).GetAttributeValue(relatedAttribute.Id);
+										result = configuration.GetParameter(mnemonic).GetAttributeValue(relatedAttribute.Id);
 									}
 								}
 							}
@@ -250,15 +250,15 @@ namespace FortisParametersManager
 								if (struct_GP.dicoParamMnemoByAttValue.ContainsKey(relatedAttribute))
 								{
 									IFortisInterpreter ps3Interpreter = struct_GP.ps3Interpreter;
-									string text = struct_GP.dicoParamMnemoByAttValue[relatedAttribute];
-									if (ps3Interpreter.ParameterMnemos.Contains(text))
+									string mnemonic = struct_GP.dicoParamMnemoByAttValue[relatedAttribute];
+									if (ps3Interpreter.ParameterMnemos.Contains(mnemonic))
 									{
 										try
 										{
 											result = null;
 											if (displayedValue != null)
 											{
-												result = Convert.ToString(ps3Interpreter.TransformDisplayedValueToRealValue(text, displayedValue), CultureInfo.InvariantCulture);
+												result = Convert.ToString(ps3Interpreter.TransformDisplayedValueToRealValue(mnemonic, displayedValue), CultureInfo.InvariantCulture);
 											}
 										}
 										catch
@@ -268,21 +268,21 @@ namespace FortisParametersManager
 									}
 									else
 									{
-										result = configuration.GetParameter(text).GetAttributeValue(relatedAttribute.Id);
+										result = configuration.GetParameter(mnemonic).GetAttributeValue(relatedAttribute.Id);
 									}
 								}
 								else if (relatedAttribute.Id == "Conf0Value")
 								{
 									string mnemonic = relatedAttribute.Parent.Id;
-									IFortisInterpreter ps3Interpreter2 = struct_GP.ps3Interpreter;
-									if (ps3Interpreter2.ParameterMnemos.Contains(mnemonic))
+									IFortisInterpreter ps3Interpreter = struct_GP.ps3Interpreter;
+									if (ps3Interpreter.ParameterMnemos.Contains(mnemonic))
 									{
 										try
 										{
 											result = null;
 											if (displayedValue != null)
 											{
-												result = Convert.ToString(ps3Interpreter2.TransformDisplayedValueToRealValue(mnemonic, displayedValue), CultureInfo.InvariantCulture);
+												result = Convert.ToString(ps3Interpreter.TransformDisplayedValueToRealValue(mnemonic, displayedValue), CultureInfo.InvariantCulture);
 											}
 										}
 										catch
@@ -329,10 +329,10 @@ namespace FortisParametersManager
 							if (struct_GP != null && struct_GP.dicoParamMnemoByAttValue.ContainsKey(attribute))
 							{
 								IFortisInterpreter ps3Interpreter = struct_GP.ps3Interpreter;
-								string text = struct_GP.dicoParamMnemoByAttValue[attribute];
-								if (ps3Interpreter.ParameterMnemos.Contains(text))
+								string mnemonic = struct_GP.dicoParamMnemoByAttValue[attribute];
+								if (ps3Interpreter.ParameterMnemos.Contains(mnemonic))
 								{
-									result = ps3Interpreter.GetParameterPossibleValues(text);
+									result = ps3Interpreter.GetParameterPossibleValues(mnemonic);
 								}
 							}
 						}
@@ -356,54 +356,53 @@ namespace FortisParametersManager
 		/// </summary>
 		public string GetRawValueOfAttribute(ICustomParameter deviceParameter, string attributeId)
 		{
-			string text = null;
+			string rawValue = null;
 			try
 			{
 				if (deviceParameter != null && deviceParameter.Parent is IConfiguration)
 				{
-					string text2 = deviceParameter.Parent.Id;
-					if (this.dicoGpByConfId.ContainsKey(text2))
+					string configurationId = deviceParameter.Parent.Id;
+					if (this.dicoGpByConfId.ContainsKey(configurationId))
 					{
-						FortisParametersManagerBrick.struct_GP struct_GP = this.dicoGpByConfId[text2];
+						FortisParametersManagerBrick.struct_GP struct_GP = this.dicoGpByConfId[configurationId];
 						if (struct_GP != null)
 						{
 							DtmParameter parameterInfo = struct_GP.ps3Interpreter.GetParameterInfo(deviceParameter.Id);
 							if (parameterInfo != null)
 							{
-								string text3 = attributeId;
-								if (!(text3 == "DisplayedValue"))
+								if (!(attributeId == "DisplayedValue"))
 								{
-									if (!(text3 == "DisplayedMinValue"))
+									if (!(attributeId == "DisplayedMinValue"))
 									{
-										if (!(text3 == "DisplayedMaxValue"))
+										if (!(attributeId == "DisplayedMaxValue"))
 										{
-											if (!(text3 == "DisplayedFactoryValue"))
+											if (!(attributeId == "DisplayedFactoryValue"))
 											{
-												text = string.Empty;
+												rawValue = string.Empty;
 											}
 											else
 											{
-												text = parameterInfo.DefaultValue.ToString(CultureInfo.InvariantCulture);
+												rawValue = parameterInfo.DefaultValue.ToString(CultureInfo.InvariantCulture);
 											}
 										}
 										else
 										{
-											text = parameterInfo.MaximumValue.ToString(CultureInfo.InvariantCulture);
+											rawValue = parameterInfo.MaximumValue.ToString(CultureInfo.InvariantCulture);
 										}
 									}
 									else
 									{
-										text = parameterInfo.MinimumValue.ToString(CultureInfo.InvariantCulture);
+										rawValue = parameterInfo.MinimumValue.ToString(CultureInfo.InvariantCulture);
 									}
 								}
 								else
 								{
-									text = parameterInfo.CurrentValue.ToString(CultureInfo.InvariantCulture);
+									rawValue = parameterInfo.CurrentValue.ToString(CultureInfo.InvariantCulture);
 								}
 							}
 							else
 							{
-								text = deviceParameter.GetAttributeValue(attributeId);
+								rawValue = deviceParameter.GetAttributeValue(attributeId);
 							}
 						}
 					}
@@ -412,12 +411,12 @@ namespace FortisParametersManager
 			catch (Exception)
 			{
 			}
-			return text;
+			return rawValue;
 		}
 
 		public string GetEditModeValueOfAttribute(ICustomParameter deviceParameter, string attributeId)
 		{
-			string text = null;
+			string editModeValue = null;
 			try
 			{
 				if (deviceParameter != null)
@@ -425,38 +424,37 @@ namespace FortisParametersManager
 					DeviceParameter deviceParameter2 = deviceParameter as DeviceParameter;
 					if (deviceParameter2 != null)
 					{
-						string mnemonic = deviceParameter.Parent.Id;
+						string configurationId = deviceParameter.Parent.Id;
 						// Parameters with linked attributes under ParameterVisibility are resolved
 						// through the RAM configuration's interpreter instead of their own parent.
 						if (deviceParameter2.HasLinkedAttributes() && string.Equals(deviceParameter2.Parent.Id, "ParameterVisibility", StringComparison.InvariantCultureIgnoreCase))
 						{
-							mnemonic = "RAM";
+							configurationId = "RAM";
 						}
 						string parameterId = GetParameterId(deviceParameter2);
-						if (this.dicoGpByConfId.ContainsKey(mnemonic))
+						if (this.dicoGpByConfId.ContainsKey(configurationId))
 						{
-							FortisParametersManagerBrick.struct_GP struct_GP = this.dicoGpByConfId[mnemonic];
+							FortisParametersManagerBrick.struct_GP struct_GP = this.dicoGpByConfId[configurationId];
 							if (struct_GP != null)
 							{
 								IFortisInterpreter ps3Interpreter = struct_GP.ps3Interpreter;
 								if (ps3Interpreter.ParameterMnemos.Contains(parameterId))
 								{
-									string text2 = attributeId;
-									if (!(text2 == "DisplayedValue"))
+									if (!(attributeId == "DisplayedValue"))
 									{
-										if (!(text2 == "DisplayedConf0Value"))
+										if (!(attributeId == "DisplayedConf0Value"))
 										{
-											if (!(text2 == "DisplayedMinValue"))
+											if (!(attributeId == "DisplayedMinValue"))
 											{
-												if (!(text2 == "DisplayedMaxValue"))
+												if (!(attributeId == "DisplayedMaxValue"))
 												{
-													if (!(text2 == "DisplayedFactoryValue"))
+													if (!(attributeId == "DisplayedFactoryValue"))
 													{
-														if (!(text2 == "Value"))
+														if (!(attributeId == "Value"))
 														{
-															if (!(text2 == "Conf0Value"))
+															if (!(attributeId == "Conf0Value"))
 															{
-																text = deviceParameter.GetAttribute(attributeId).AsString();
+																editModeValue = deviceParameter.GetAttribute(attributeId).AsString();
 															}
 															else
 															{
@@ -467,67 +465,67 @@ namespace FortisParametersManager
 																IExtendedAttribute attribute = deviceParameter.GetAttribute(attributeId);
 																if (attribute != null && !(attribute is AbstractMixedAttribute) && attribute is IEnumerableAttribute)
 																{
-																	text = attribute.AsDisplayedValue();
+																	editModeValue = attribute.AsDisplayedValue();
 																}
 																else
 																{
 																	long value = 0L;
 																	if (attribute != null)
 																	{
-																		text = attribute.AsObject().ToString();
+																		editModeValue = attribute.AsObject().ToString();
 																	}
-																	long.TryParse(text, NumberStyles.Integer, CultureInfo.InvariantCulture, out value);
-																	text = ps3Interpreter.TransformRealValueToDisplayedValue(parameterId, value);
+																	long.TryParse(editModeValue, NumberStyles.Integer, CultureInfo.InvariantCulture, out value);
+																	editModeValue = ps3Interpreter.TransformRealValueToDisplayedValue(parameterId, value);
 																}
 															}
 														}
 														else
 														{
-															IExtendedAttribute attribute2 = deviceParameter.GetAttribute(attributeId);
-															if (attribute2 != null && !(attribute2 is AbstractMixedAttribute) && attribute2 is IEnumerableAttribute)
+															IExtendedAttribute attribute = deviceParameter.GetAttribute(attributeId);
+															if (attribute != null && !(attribute is AbstractMixedAttribute) && attribute is IEnumerableAttribute)
 															{
-																text = attribute2.AsDisplayedValue();
+																editModeValue = attribute.AsDisplayedValue();
 															}
 															else
 															{
-																long value2 = 0L;
-																if (attribute2 != null)
+																long value = 0L;
+																if (attribute != null)
 																{
-																	text = attribute2.AsObject().ToString();
+																	editModeValue = attribute.AsObject().ToString();
 																}
-																long.TryParse(text, NumberStyles.Integer, CultureInfo.InvariantCulture, out value2);
-																text = ps3Interpreter.TransformRealValueToDisplayedValue(parameterId, value2);
+																long.TryParse(editModeValue, NumberStyles.Integer, CultureInfo.InvariantCulture, out value);
+																editModeValue = ps3Interpreter.TransformRealValueToDisplayedValue(parameterId, value);
 															}
 														}
 													}
 													else
 													{
-														text = ps3Interpreter.GetParameterDisplayedDefaultValue(parameterId);
+														editModeValue = ps3Interpreter.GetParameterDisplayedDefaultValue(parameterId);
 													}
 												}
 												else
 												{
-													text = ps3Interpreter.GetParameterDisplayedMaxValue(parameterId);
+													editModeValue = ps3Interpreter.GetParameterDisplayedMaxValue(parameterId);
 												}
 											}
 											else
 											{
-												text = ps3Interpreter.GetParameterDisplayedMinValue(parameterId);
+												editModeValue = ps3Interpreter.GetParameterDisplayedMinValue(parameterId);
 											}
 										}
 										else
 										{
-											text = ps3Interpreter.GetParameterDisplayedCurrentValue(parameterId);
+											editModeValue = ps3Interpreter.GetParameterDisplayedCurrentValue(parameterId);
 										}
 									}
 									else
 									{
-										text = ps3Interpreter.GetParameterDisplayedCurrentValue(parameterId);
+										editModeValue = ps3Interpreter.GetParameterDisplayedCurrentValue(parameterId);
 									}
 								}
 								else
 								{
-									text = deviceParameter.GetAttribute(attributeId).AsString();
+									editModeValue = deviceParameter.GetAttribute(attributeId).AsString();
 								}
 							}
 						}
@@ -537,7 +535,7 @@ namespace FortisParametersManager
 			catch (Exception)
 			{
 			}
-			return text;
+			return editModeValue;
 		}
 
 		/// <summary>
@@ -551,10 +549,10 @@ namespace FortisParametersManager
 			{
 				if (deviceParameter != null && deviceParameter.Parent is IConfiguration)
 				{
-					string text = deviceParameter.Parent.Id;
-					if (this.dicoGpByConfId.ContainsKey(text))
+					string configurationId = deviceParameter.Parent.Id;
+					if (this.dicoGpByConfId.ContainsKey(configurationId))
 					{
-						FortisParametersManagerBrick.struct_GP struct_GP = this.dicoGpByConfId[text];
+						FortisParametersManagerBrick.struct_GP struct_GP = this.dicoGpByConfId[configurationId];
 						if (struct_GP != null)
 						{
 							IDtmInterpreter ps3Interpreter = struct_GP.ps3Interpreter;
@@ -585,7 +583,7 @@ namespace FortisParametersManager
 		/// </summary>
 		public string GetPercentageModeValueOfAttribute(ICustomParameter customParameter, string attributeId)
 		{
-			string text = null;
+			string percentageValue = null;
 			try
 			{
 				DeviceParameter deviceParameter = customParameter as DeviceParameter;
@@ -600,40 +598,40 @@ namespace FortisParametersManager
 							DtmParameter parameterInfo = struct_GP.ps3Interpreter.GetParameterInfo(deviceParameter.Id);
 							if (parameterInfo != null)
 							{
-								long num = parameterInfo.MinimumValue;
-								long num2 = parameterInfo.MaximumValue;
-								string text2 = deviceParameter.DisplayedValue;
+								long minimum = parameterInfo.MinimumValue;
+								long maximum = parameterInfo.MaximumValue;
+								string displayedValue = deviceParameter.DisplayedValue;
 								if (!string.IsNullOrEmpty(deviceParameter.UnitLabel))
 								{
 									// The unit label is stripped so the interpreter sees only the
 									// number.
-									text2 = text2.Replace(deviceParameter.UnitLabel, string.Empty);
+									displayedValue = displayedValue.Replace(deviceParameter.UnitLabel, string.Empty);
 								}
-								long num3;
-								if (long.TryParse(this.TransformDisplayedValueToRealValue(deviceParameter, attributeId, text2), out num3))
+								long realValue;
+								if (long.TryParse(this.TransformDisplayedValueToRealValue(deviceParameter, attributeId, displayedValue), out realValue))
 								{
 									// FRH and RFR are signed. Their range is treated as 0 to |max|
 									// and the value as an absolute value, so -250 with max 500
 									// gives 50.
 									if (deviceParameter.Id.Equals("FRH") || deviceParameter.Id.Equals("RFR"))
 									{
-										num = 0L;
-										if (Math.Sign(num2) == -1)
+										minimum = 0L;
+										if (Math.Sign(maximum) == -1)
 										{
-											num2 = -1L * num2;
+											maximum = -1L * maximum;
 										}
-										if (Math.Sign(num3) == -1)
+										if (Math.Sign(realValue) == -1)
 										{
-											num3 = -1L * num3;
+											realValue = -1L * realValue;
 										}
 									}
-									long num4 = num2 - num;
-									long num5 = num3 - num;
-									if (num4 != 0L)
+									long span = maximum - minimum;
+									long offset = realValue - minimum;
+									if (span != 0L)
 									{
-										double num6 = (double)(num5 * 100L) / (double)num4;
-										num6 = Math.Round(num6, 2);
-										text = num6.ToString(CultureInfo.InvariantCulture);
+										double percentage = (double)(offset * 100L) / span;
+										percentage = Math.Round(percentage, 2);
+										percentageValue = percentage.ToString(CultureInfo.InvariantCulture);
 									}
 								}
 							}
@@ -644,7 +642,7 @@ namespace FortisParametersManager
 			catch (Exception)
 			{
 			}
-			return text;
+			return percentageValue;
 		}
 
 		public void UpdateReadOnlyPropertyOfParameters()
@@ -653,11 +651,11 @@ namespace FortisParametersManager
 			{
 				if (systemDevice != null)
 				{
-					bool flag = motorRunStatusAttribute.AsBoolean();
-					bool flag2 = currentInjectionStatusAttribute.AsBoolean();
-					if (gatingOffActivated != (flag || flag2))
+					bool isMotorRunning = motorRunStatusAttribute.AsBoolean();
+					bool isCurrentInjectionActive = currentInjectionStatusAttribute.AsBoolean();
+					if (gatingOffActivated != (isMotorRunning || isCurrentInjectionActive))
 					{
-						gatingOffActivated = (flag || flag2);
+						gatingOffActivated = (isMotorRunning || isCurrentInjectionActive);
 						foreach (IParameter parameter in ramConfiguration.GetParameters())
 						{
 						}
