@@ -35,7 +35,7 @@ namespace FortisParametersManager
                         {
                             IExtendedAttribute protectablePrmValue = protectablePrm.GetAttribute("Value");
                             if (protectablePrmValue != null)
-                                ((IAttribute)protectablePrmValue).ChangeFrom(this, 0, true);
+                                protectablePrmValue.ChangeFrom(this, 0, true);
                         }
                     }
 
@@ -49,9 +49,9 @@ namespace FortisParametersManager
                             {
                                 // Only parameters currently hidden are changed, which avoids a
                                 // change notification for the others.
-                                if (protectableParam.GetAttribute("Hidden") != null && ((IAttribute)protectableParam.GetAttribute("Hidden")).AsBoolean() == true)
+                                if (protectableParam.GetAttribute("Hidden") != null && protectableParam.GetAttribute("Hidden").AsBoolean() == true)
                                 {
-                                    ((IAttribute)protectableParam.GetAttribute("Hidden")).ChangeFrom(this, "false", true);
+                                    protectableParam.GetAttribute("Hidden").ChangeFrom(this, "false", true);
                                 }
                             }
                         }
@@ -357,7 +357,7 @@ namespace FortisParametersManager
                                     {
                                         IExtendedAttribute pwrcValue = pwrcParameter.GetAttribute("Value");
                                         if (pwrcValue != null)
-                                            ushort.TryParse(((IAttribute)pwrcValue).AsDisplayedValue(), out currentPWRValue);
+                                            ushort.TryParse(pwrcValue.AsDisplayedValue(), out currentPWRValue);
                                     }
 
                                     UpdateValueAttribute("PWRC", currentPWRValue > pwrc ? currentPWRValue : pwrc);
@@ -441,14 +441,14 @@ namespace FortisParametersManager
                     string strCurrentProtocol = currentProtocol.AsString();
                     if (strCurrentProtocol.Equals(MODBUS_TCP_ID, StringComparison.InvariantCultureIgnoreCase))
                     {
-                        ((IAttribute)drvProtocol).ChangeFromString(this, "Modbus", true);
-                        ((IAttribute)drvProtocolFactoryValue).ChangeFrom(this, "Modbus", true);
+                        drvProtocol.ChangeFromString(this, "Modbus", true);
+                        drvProtocolFactoryValue.ChangeFrom(this, "Modbus", true);
 
                     }
                     else if (strCurrentProtocol.Equals(ETHERNET_IP_ID, StringComparison.InvariantCultureIgnoreCase))
                     {
-                        ((IAttribute)drvProtocol).ChangeFromString(this, "EthernetIP", true);
-                        ((IAttribute)drvProtocolFactoryValue).ChangeFrom(this, "EthernetIP", true);
+                        drvProtocol.ChangeFromString(this, "EthernetIP", true);
+                        drvProtocolFactoryValue.ChangeFrom(this, "EthernetIP", true);
 
                     }
                 }
@@ -518,7 +518,7 @@ namespace FortisParametersManager
                         IExtendedAttribute gatingAttr = parameter.GetAttribute("MutableValue");
                         if (valueAttr != null && gatingAttr != null)
                         {
-                            if (((IAttribute)gatingAttr).AsString().Equals(GatingOff))
+                            if (gatingAttr.AsString().Equals(GatingOff))
                             {
                                 IAttribute propertyAttr = valueAttr.GetProperty(PropertyReadonly);
                                 if (propertyAttr != null && propertyAttr.AsBoolean() == true)
@@ -541,19 +541,19 @@ namespace FortisParametersManager
 
         private void BrhParametersOemSettings(IParameter parameter)
         {
-            // num stays 0 when the parameter is missing or the text does not parse, so every bit
+            // brhRegisterValue stays 0 when the parameter is missing or the text does not parse, so every bit
             // then reads as low.
-            int num = 0;
+            int brhRegisterValue = 0;
             int bitPosition = 6;
 
             if(parameter !=null && parameter is DeviceParameter)
             { 
-                int.TryParse(((BaseDeviceParameter)(parameter as DeviceParameter)).CusConf0Value, NumberStyles.Any, CultureInfo.InvariantCulture, out num);
+                int.TryParse((parameter as DeviceParameter).CusConf0Value, NumberStyles.Any, CultureInfo.InvariantCulture, out brhRegisterValue);
             }
 
             // Padding to 16 characters and reversing puts bit 0 at index 0. For example, 5 becomes
             // "0000000000000101", reversed so index 0 and index 2 are '1'.
-            char[] bits = Convert.ToString(num, 2).PadLeft(16, '0').ToCharArray();
+            char[] bits = Convert.ToString(brhRegisterValue, 2).PadLeft(16, '0').ToCharArray();
 
             Array.Reverse(bits);
 
