@@ -130,8 +130,6 @@ namespace FortisParametersManager
             MonitoringGroupPretreatments(group.Id);
             foreach (var param in group.GetParameters())
             {
-                string tmp = param.Id;
-
                 IAttribute attribute = param.GetAttribute("Value");
 
                 if (attribute != null && attribute.Range != null)

@@ -359,21 +359,21 @@ namespace FortisParametersManager
             // Bit n of the drive value, counted from the least significant bit, decides the
             // factory value of BrhParam+n. Example: value 5 gives "0000000000000101", which
             // reversed starts "101", so BRH0 and BRH2 get BrhParamHigh and BRH1 gets BrhParamLow.
-            string b2 = Convert.ToString(value, 2).PadLeft(16, '0');
+            string binaryDigits = Convert.ToString(value, 2).PadLeft(16, '0');
 
-            char[] arr = null;
-            int count = 0, val = 6; //0 to 6 - BRH parameter range.
+            char[] bits = null;
+            int count = 0, lastBitNumber = 6; //0 to 6 - BRH parameter range.
 
-            arr = b2?.ToCharArray();
+            bits = binaryDigits?.ToCharArray();
 
-            if (arr != null)
+            if (bits != null)
             {
-                // The binary string is reversed so that arr[count] is bit number count. For
+                // The binary string is reversed so that bits[count] is bit number count. For
                 // negative values the string is 32 characters long, so PadLeft has no effect and
                 // the low bits still sit at the start.
-                Array.Reverse(arr);
+                Array.Reverse(bits);
 
-                for (; count <= val; count++)
+                for (; count <= lastBitNumber; count++)
                 {
                     string parameter = BrhParam + count.ToString();
                     DeviceParameter deviceParameter = ramConfiguration?.GetParameter(parameter) as DeviceParameter;
@@ -384,8 +384,8 @@ namespace FortisParametersManager
                     if (deviceParameter != null)
                     {
                         // Only bits 0 to 6 are read. The padded string always has at least 16
-                        // characters, so arr[count] stays in range.
-                        if (arr.Length >= count && arr[count].ToString().Equals("1"))
+                        // characters, so bits[count] stays in range.
+                        if (bits.Length >= count && bits[count].ToString().Equals("1"))
                         {
                             deviceParameter.DisplayedFactoryValue = BrhParamHigh;
                         }
