@@ -773,7 +773,7 @@ namespace FortisParametersManager
                         var userFactoryValueAttribute = parameter.GetAttribute("Conf1Value");
                         if (userFactoryValueAttribute != null)
                         {
-                            string userFactoryValueStr = ((IAttribute)userFactoryValueAttribute).AsObject().ToString();
+                            string userFactoryValueStr = userFactoryValueAttribute.AsObject().ToString();
                             // The user factory value (Conf1Value) is displayed only when it
                             // differs from the default. Otherwise the previous display is left
                             // unchanged.

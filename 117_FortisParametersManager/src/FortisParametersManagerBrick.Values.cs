@@ -716,7 +716,7 @@ namespace FortisParametersManager
 			IAttribute attribute = (configuration != null) ? configuration.GetParameter(paramId)?.GetAttribute("Value") : null;
 			// A change in any of the option-slot codes O1CT, O2CT or O3CT against the
 			// interpreter's current value marks the option slot as changed.
-			if (!(attribute == null) && (paramId == "O1CT" || paramId == "O2CT" || paramId == "O3CT") && this.ActiveGP.ps3Interpreter.GetParameterCurrentValue(paramId) != (long)((ulong)this.GetIdentificationParameter("Drive_" + paramId)))
+			if (!(attribute == null) && (paramId == "O1CT" || paramId == "O2CT" || paramId == "O3CT") && this.ActiveGP.ps3Interpreter.GetParameterCurrentValue(paramId) != this.GetIdentificationParameter("Drive_" + paramId))
 			{
 				this.obSlotChanged = true;
 			}
