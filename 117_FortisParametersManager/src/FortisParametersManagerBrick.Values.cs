@@ -680,10 +680,10 @@ namespace FortisParametersManager
 				string parameterUnitId = ActiveGP.ps3Interpreter.GetParameterUnitId(parameter.Id);
 				if (this.dicoUnitParameterById != null && this.dicoUnitParameterById.ContainsKey(parameterUnitId))
 				{
-					IParameter parameter2 = this.dicoUnitParameterById[parameterUnitId];
-					if (parameter2 != null)
+					IParameter unitParameter = this.dicoUnitParameterById[parameterUnitId];
+					if (unitParameter != null)
 					{
-						IExtendedAttribute attribute = parameter2.GetAttribute(FortisParametersManagerBrick.AttributeShortlabel);
+						IExtendedAttribute attribute = unitParameter.GetAttribute(FortisParametersManagerBrick.AttributeShortlabel);
 						if (attribute != null)
 						{
 							result = attribute.AsString();
@@ -776,33 +776,32 @@ namespace FortisParametersManager
 						// returns false.
 						if (_baseHandlerManager.GpConsistencyHandler.DisableConsistency())
 						{
-							object lockAccess = this.LockAccess;
-							lock (lockAccess)
+							lock (this.LockAccess)
 							{
-								bool flag = struct_GP.ps3Interpreter.EnableConsistency();
-								List<string> list = new List<string>(struct_GP.ps3Interpreter.GetParametersMnemo());
-								this.bConsistencyEnabled = (_baseHandlerManager.GpConsistencyHandler.IsGpConsistencyEnable = flag);
+								bool isConsistencyEnabled = struct_GP.ps3Interpreter.EnableConsistency();
+								List<string> mnemonics = new List<string>(struct_GP.ps3Interpreter.GetParametersMnemo());
+								this.bConsistencyEnabled = (_baseHandlerManager.GpConsistencyHandler.IsGpConsistencyEnable = isConsistencyEnabled);
 								// Mnemonics such as P000 to P199 are excluded from the refresh
 								// pushed through UpdateParameters. The regex is unanchored, so it
 								// also matches these patterns inside longer names.
 								Regex regex = new Regex("[P][0-1][0-9][0-9]");
-								List<string> list2 = new List<string>();
-								foreach (string text in list)
+								List<string> excludedMnemonics = new List<string>();
+								foreach (string mnemonic in mnemonics)
 								{
-									if (regex.IsMatch(text))
+									if (regex.IsMatch(mnemonic))
 									{
-										list2.Add(text);
+										excludedMnemonics.Add(mnemonic);
 									}
 								}
-								for (int i = list.Count - 1; i >= 0; i--)
+								for (int i = mnemonics.Count - 1; i >= 0; i--)
 								{
-									if (list2.Contains(list[i]))
+									if (excludedMnemonics.Contains(mnemonics[i]))
 									{
-										list.RemoveAt(i);
-										i = list.Count - 1;
+										mnemonics.RemoveAt(i);
+										i = mnemonics.Count - 1;
 									}
 								}
-								this.UpdateParameters(this, list, struct_GP);
+								this.UpdateParameters(this, mnemonics, struct_GP);
 								foreach (KeyValuePair<string, IParameter> keyValuePair in struct_GP.dicoParamByMnemo)
 								{
 									// Range checks are restored for all parameters except those
@@ -840,19 +839,18 @@ namespace FortisParametersManager
 		public bool DisableConsistency()
 		{
 			bool result = true;
-			bool flag = false;
+			bool isLoading = false;
 			try
 			{
 				if (loadingIsInProgress)
 				{
-					flag = true;
+					isLoading = true;
 				}
-				if (!flag)
+				if (!isLoading)
 				{
 					foreach (FortisParametersManagerBrick.struct_GP struct_GP in this.dicoGpByConfId.Values)
 					{
-						object lockAccess = this.LockAccess;
-						lock (lockAccess)
+						lock (this.LockAccess)
 						{
 							if (!struct_GP.ps3Interpreter.ConsistencyDisabled)
 							{
@@ -893,8 +891,8 @@ namespace FortisParametersManager
 					IParameter parameter = deviceModel.GetConfiguration("RAM").GetParameter(attribute.Parent.Id);
 					if (parameter != null)
 					{
-						IExtendedAttribute attribute2 = parameter.GetAttribute("MutableValue");
-						if (attribute2 != null && attribute2.AsString().Equals("GatingOff"))
+						IExtendedAttribute mutableValueAttribute = parameter.GetAttribute("MutableValue");
+						if (mutableValueAttribute != null && mutableValueAttribute.AsString().Equals("GatingOff"))
 						{
 							result = true;
 						}
