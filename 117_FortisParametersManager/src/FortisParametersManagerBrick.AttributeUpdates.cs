@@ -73,8 +73,8 @@ namespace FortisParametersManager
 											{
 												if (conf != null && attribute != null && !string.IsNullOrEmpty(paramMnemo))
 												{
-													var list = conf.GetParameter(paramMnemo) as DeviceParameter;
-													UpdateParameterValueProperty(list);
+													var deviceParameter = conf.GetParameter(paramMnemo) as DeviceParameter;
+													UpdateParameterValueProperty(deviceParameter);
 												}
 												return;
 											}
