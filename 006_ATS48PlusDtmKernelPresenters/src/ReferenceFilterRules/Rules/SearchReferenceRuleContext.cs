@@ -40,14 +40,14 @@ namespace ATS48PlusDtmKernelPresenters.ReferenceFilterRules.Rules
             // Empty search text leaves the current list and selections untouched.
             if (!string.IsNullOrEmpty(searchData))
             {
-                foreach (ReferenceInfo value in referenceInfoCollection)
+                foreach (ReferenceInfo referenceInfo in referenceInfoCollection)
                 {
                     // StartsWith without a comparison argument is culture-sensitive; Contains
                     // drops references listed more than once. Example: typing "ats480d" becomes
                     // "ATS480D" and keeps every reference with that prefix.
-                    if (value.Reference.StartsWith(searchData) && !filteredReference.Contains(value.Reference))
+                    if (referenceInfo.Reference.StartsWith(searchData) && !filteredReference.Contains(referenceInfo.Reference))
                     {
-                        filteredReference.Add(value.Reference);
+                        filteredReference.Add(referenceInfo.Reference);
                     }
                 }
 
@@ -106,30 +106,30 @@ namespace ATS48PlusDtmKernelPresenters.ReferenceFilterRules.Rules
             /// drive with reactor is sorted in the end while being added
             /// to combobox.
             /// </summary>
-            /// <param name="str1">First string</param>
-            /// <param name="str2">Second string</param>
+            /// <param name="firstReference">First string</param>
+            /// <param name="secondReference">Second string</param>
             /// <returns>int value</returns>
-            public int Compare(string str1, string str2)
+            public int Compare(string firstReference, string secondReference)
             {
                 try
                 {
-                    if (str1 != null && str2 != null)
+                    if (firstReference != null && secondReference != null)
                     {
                         // Takes "ATS480" plus one letter as a group key; when there is no match
                         // the value is the empty string.
-                        Match refA = Regex.Match(str1, @"ATS480[a-zA-Z]");
-                        Match refB = Regex.Match(str2, @"ATS480[a-zA-Z]");
+                        Match firstPrefixMatch = Regex.Match(firstReference, @"ATS480[a-zA-Z]");
+                        Match secondPrefixMatch = Regex.Match(secondReference, @"ATS480[a-zA-Z]");
                         // Only references from different groups get the special ordering; within a
                         // group plain invariant-culture order applies.
-                        if (this._baseComparer.Compare(refA.Value, refB.Value) != 0)
+                        if (this._baseComparer.Compare(firstPrefixMatch.Value, secondPrefixMatch.Value) != 0)
                         {
                             // The group ending in "D" is placed before the other one.
-                            if (refA.ToString().EndsWith("D"))
+                            if (firstPrefixMatch.ToString().EndsWith("D"))
                             {
                                 return -1;
                             }
 
-                            if (refB.ToString().EndsWith("D"))
+                            if (secondPrefixMatch.ToString().EndsWith("D"))
                             {
                                 return 1;
                             }
@@ -137,7 +137,7 @@ namespace ATS48PlusDtmKernelPresenters.ReferenceFilterRules.Rules
 
                         // Also the tiebreak for equal groups, so the order stays consistent for
                         // Sort.
-                        return this._baseComparer.Compare(str1, str2);
+                        return this._baseComparer.Compare(firstReference, secondReference);
                     }
                 }
                 catch (NullReferenceException)
