@@ -430,12 +430,12 @@ namespace Ats48PlusDtmServices.Fault
         /// <returns>Returns integer value.</returns>
         private static int ToInt(ref BitArray binary)
         {
-            var array = new int[1];
+            var packedValue = new int[1];
             // CopyTo into an int array packs at most 32 bits; a longer array is not copied and
             // yields 0.
             if (binary != null && binary.Length <= 32)
-                binary.CopyTo(array, 0);
-            return array[0];
+                binary.CopyTo(packedValue, 0);
+            return packedValue[0];
         }
 
         /// <summary>
