@@ -179,7 +179,7 @@ namespace Ats48PlusEthernetServices.Print
         protected override object[] DoExecute(params object[] arguments)
         {
             // Will hold the xml result
-            string array = string.Empty;
+            string xmlData = string.Empty;
 
             // Any exception raised while building the report is swallowed, and the caller then
             // receives the empty table set below. A failure partway through never produces
@@ -195,7 +195,7 @@ namespace Ats48PlusEthernetServices.Print
                 ramConfiguration = deviceModel?.GetConfiguration("RAM");
 
                 // Invalid XML or nothing to print
-                array = GetXmlEmptyDataTable();
+                xmlData = GetXmlEmptyDataTable();
 
                 // arguments[0] is not used. Index 1 is the title and index 2 is the data source
                 // id. A non-string value at either index throws an InvalidCastException, which is
@@ -214,7 +214,7 @@ namespace Ats48PlusEthernetServices.Print
                         // A fresh handler is created for each run. The Write methods check for a
                         // null handler, so they do nothing if it is never set.
                         printDataHandler = new CustomDataToPrintHandler();
-                        array = GetEtherNetIPModbusTCPCustom();
+                        xmlData = GetEtherNetIPModbusTCPCustom();
 
                     }
                 }
@@ -226,7 +226,7 @@ namespace Ats48PlusEthernetServices.Print
             }
 
             // Returns the loaded data
-            return new object[] { array };
+            return new object[] { xmlData };
         }
 
         #region XML Initial values
