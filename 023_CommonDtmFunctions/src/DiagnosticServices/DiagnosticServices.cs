@@ -123,14 +123,14 @@ namespace CommonDtmFunctions.DiagnosticServices
             }
             if (status)
             {
-                object[] result = this.functionManager.DisplayComplexDialogBox("DiagnosticServicesPasswordDialogBox", new object[] { errorMessage, keyArgs });
+                object[] passwordDialogValues = this.functionManager.DisplayComplexDialogBox("DiagnosticServicesPasswordDialogBox", new object[] { errorMessage, keyArgs });
 
-                // result[0] is cast without any check, so the dialog must always return at least
-                // one element holding a DialogBoxResult.
-                DialogBoxResult? dialogResult = (DialogBoxResult)result[0];
+                // passwordDialogValues[0] is cast without any check, so the dialog must always
+                // return at least one element holding a DialogBoxResult.
+                DialogBoxResult? dialogResult = (DialogBoxResult)passwordDialogValues[0];
                 if (dialogResult == DialogBoxResult.OK)
                 {
-                    object[] userObject = result[1] as object[];
+                    object[] userObject = passwordDialogValues[1] as object[];
 
                     // userObject[0] means the password was accepted and userObject[1] means a
                     // service password must be requested instead. The P branch also reads
@@ -164,8 +164,8 @@ namespace CommonDtmFunctions.DiagnosticServices
                                         argsList = new object[] { versionDetails[0], versionDetails[1], userObject[3] };
                                     }
 
-                                    object[] result1 = this.functionManager.DisplayComplexDialogBoxNoBorder("UserIdentificationDialog", new object[] { errorMessage, keyArgs, argsList });
-                                    dialogResult = (DialogBoxResult)result1[0];
+                                    object[] identificationDialogValues = this.functionManager.DisplayComplexDialogBoxNoBorder("UserIdentificationDialog", new object[] { errorMessage, keyArgs, argsList });
+                                    dialogResult = (DialogBoxResult)identificationDialogValues[0];
                                     if (dialogResult == DialogBoxResult.OK )
                                     {
                                         ActivateSpecificTabPages();
