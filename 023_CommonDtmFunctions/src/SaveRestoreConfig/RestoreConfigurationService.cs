@@ -73,24 +73,24 @@ namespace CommonDtmFunctions.SaveRestoreConfig
                 {
                     CommonDtmFunctions.Properties.Resource.Culture = userUICulture;
                 }
-                bool flag = false;
+                bool factorySettingsOff = false;
                 // Online, the factory settings mode is read from the device. Offline, it is read
                 // from the configuration file.
                 if (IsOnline)
                 {
                     if (utilityClass.GetFactorySettingsModeOnline(deviceBrick) == FactorySettingsOptions.FactorySettingsMode.FACTORY_SETTINGS_OFF)
-                        flag = true;
+                        factorySettingsOff = true;
                 }//offline Function           
                 else
                 {
                     if (utilityClass.GetFactorySettingsModeFromCgty(deviceBrick) == FactorySettingsOptions.FactorySettingsMode.FACTORY_SETTINGS_OFF)
-                        flag = true;
+                        factorySettingsOff = true;
                 }
                 // A restore is allowed only when the factory settings mode is OFF. Otherwise an
                 // info box is shown and the function returns false.
-                if (!flag)
+                if (!factorySettingsOff)
                 {
-                    object[] lstResult = functionManager.DisplayComplexDialogBoxNoBorder("ConfigurationConfirmationBox", Resource.LBL_RESTORE_CONFIG, Resource.LBL_RESTORE_CONFIG_FAIL, "info", "ok");
+                    functionManager.DisplayComplexDialogBoxNoBorder("ConfigurationConfirmationBox", Resource.LBL_RESTORE_CONFIG, Resource.LBL_RESTORE_CONFIG_FAIL, "info", "ok");
                     return false;
                 }
                 object[] results = functionManager.DisplayComplexDialogBox(restoreConfigScreenId, new object());
@@ -104,7 +104,7 @@ namespace CommonDtmFunctions.SaveRestoreConfig
                     else
                     {
                         // Validation failed, so an alert is shown and retVal stays false.
-                        object[] lstResult = functionManager.DisplayComplexDialogBoxNoBorder("ConfigurationConfirmationBox",Resource.LBL_RESTORE_CONFIG, Resource.RESTORE_CONFIG_NOT_DONE, "alert", "ok");
+                        functionManager.DisplayComplexDialogBoxNoBorder("ConfigurationConfirmationBox",Resource.LBL_RESTORE_CONFIG, Resource.RESTORE_CONFIG_NOT_DONE, "alert", "ok");
                     }
 
                 }
