@@ -65,7 +65,7 @@ namespace CommonDtmFunctions.SaveRestoreConfig
         protected override bool ExecuteFunction()
         {
             bool retVal = false;
-            bool flag = false;
+            bool factorySettingsOff = false;
             if (functionManager != null)
             {
                 CultureInfo userUICulture = kernel.ServicesManager.GetUICulture();
@@ -79,17 +79,17 @@ namespace CommonDtmFunctions.SaveRestoreConfig
                 if (IsOnline)
                 {
                     if (utilityClass.GetFactorySettingsModeOnline(deviceBrick) == FactorySettingsOptions.FactorySettingsMode.FACTORY_SETTINGS_OFF)
-                        flag = true;
+                        factorySettingsOff = true;
                 }//offline function
                 else
                 {
                     if (utilityClass.GetFactorySettingsModeFromCgty(deviceBrick) == FactorySettingsOptions.FactorySettingsMode.FACTORY_SETTINGS_OFF)
-                        flag = true;
+                        factorySettingsOff = true;
                 }
 
                 // Saving is allowed only when the factory settings mode is OFF. Otherwise an info
                 // box is shown and the function returns false.
-                if (!flag)
+                if (!factorySettingsOff)
                 {
                     functionManager.DisplayComplexDialogBoxNoBorder("ConfigurationConfirmationBox", Resource.LBL_SAVE_CONFIG, Resource.LBL_SAVE_CONFIG_FAIL_CURRENT_ST, "info", "ok");
                     return false;
@@ -102,8 +102,8 @@ namespace CommonDtmFunctions.SaveRestoreConfig
                     if ((systemDevice != null) && systemDevice.SynchronousServiceExists("ParametersManagerServices"))
                     {
                         // The argument order is service type, operation name, then the flag value.
-                        object[] results1 = { PMServicesType.PMServices, "UpdateSignatureFlag", true };
-                        systemDevice.ExecuteSynchronousDeviceService("ParametersManagerServices", results1);
+                        object[] updateSignatureFlagArguments = { PMServicesType.PMServices, "UpdateSignatureFlag", true };
+                        systemDevice.ExecuteSynchronousDeviceService("ParametersManagerServices", updateSignatureFlagArguments);
                     }
                 }
                 // Expects a ModalResult followed by a bool. The cast of results[0] throws on
