@@ -22,15 +22,15 @@ namespace ParametersManager.Descriptors.DataTypes
 
         public override object ParseStringValue(string valueToParse)
         {
-            bool flag;
-            string text = valueToParse?.Trim();
-            if (bool.TryParse(text, out flag))
+            bool parsed;
+            string trimmed = valueToParse?.Trim();
+            if (bool.TryParse(trimmed, out parsed))
             {
-                return flag;
+                return parsed;
             }
-            if (text == "1" || text == "0")
+            if (trimmed == "1" || trimmed == "0")
             {
-                return text == "1";
+                return trimmed == "1";
             }
             return null;
         }
