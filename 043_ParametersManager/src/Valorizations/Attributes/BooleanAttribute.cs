@@ -26,7 +26,7 @@ namespace ParametersManager.Valorizations.Attributes
 
         protected override string Format(object storedValue)
         {
-            return storedValue is bool flag && flag ? "true" : "false";
+            return storedValue is bool booleanValue && booleanValue ? "true" : "false";
         }
     }
 }
