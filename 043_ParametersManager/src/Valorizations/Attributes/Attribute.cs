@@ -113,12 +113,12 @@ namespace ParametersManager.Valorizations.Attributes
             {
                 return false;
             }
-            string text = newValue as string ?? Convert.ToString(newValue, CultureInfo.InvariantCulture);
-            if (!this.dataType.CanParse(text))
+            string valueText = newValue as string ?? Convert.ToString(newValue, CultureInfo.InvariantCulture);
+            if (!this.dataType.CanParse(valueText))
             {
                 return false;
             }
-            converted = this.dataType.ParseStringValue(text);
+            converted = this.dataType.ParseStringValue(valueText);
             return converted != null;
         }
 
@@ -188,17 +188,17 @@ namespace ParametersManager.Valorizations.Attributes
         public bool AsBoolean()
         {
             object current = this.AsObject();
-            if (current is bool flag)
+            if (current is bool booleanValue)
             {
-                return flag;
+                return booleanValue;
             }
-            string text = this.AsString();
-            if (bool.TryParse(text, out flag))
+            string valueText = this.AsString();
+            if (bool.TryParse(valueText, out booleanValue))
             {
-                return flag;
+                return booleanValue;
             }
             decimal number;
-            return decimal.TryParse(text, NumberStyles.Any, CultureInfo.InvariantCulture, out number) && number != 0;
+            return decimal.TryParse(valueText, NumberStyles.Any, CultureInfo.InvariantCulture, out number) && number != 0;
         }
 
         /// <summary>Bytes of the value in the machine's order; text gives its UTF-8 bytes.</summary>
