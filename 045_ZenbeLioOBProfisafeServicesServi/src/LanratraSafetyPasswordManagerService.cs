@@ -34,7 +34,7 @@ namespace ZenbeLio.OB.ProfisafeServices.Services
         /// <returns>true when succedded, false otherwise</returns>
         public override bool BeforeExecute()
         {
-            var flag = true;
+            var result = true;
             try
             {
                 // The base preparation runs first; any exception from it or from the lookups makes
@@ -45,9 +45,9 @@ namespace ZenbeLio.OB.ProfisafeServices.Services
             }
             catch (Exception ex)
             {
-                flag = false;
+                result = false;
             }
-            return flag;
+            return result;
         }
 
         /// <summary>
