@@ -31,7 +31,7 @@ namespace ZenbeLio.OB.ProfisafeServices.Services
         /// <returns>true when succedded, false otherwise</returns>
         public override bool BeforeExecute()
         {
-            var flag = true;
+            var result = true;
             try
             {
                 base.BeforeExecute();
@@ -43,10 +43,10 @@ namespace ZenbeLio.OB.ProfisafeServices.Services
             }
             catch (Exception ex)
             {
-                flag = false;
+                result = false;
             }
 
-            return flag;
+            return result;
         }
 
         /// <summary>
