@@ -109,7 +109,7 @@ namespace EtherNet.AdvanceEtherNet
                 IConfiguration ipamConfiguration = GetConfiguration();
                 var ipModeBits = new byte[32];
                 int offset = 0;
-                BitArray array = new BitArray(new byte[] { Data[offset], Data[offset + 1] });
+                BitArray firstWordBits = new BitArray(new byte[] { Data[offset], Data[offset + 1] });
                 offset = 2;
                 Array.Copy(Data, offset, ipModeBits, 0, ipModeBits.Length);
                 offset += ipModeBits.Length;
@@ -129,7 +129,7 @@ namespace EtherNet.AdvanceEtherNet
                         int j = 0;
                         for (int i = 2; i <= 3; i++)
                         {
-                            ipModeArray[j] = array[i];
+                            ipModeArray[j] = firstWordBits[i];
                             j++;
                         }
                         short ipMode = (short) this.ToInt(ref ipModeArray);
