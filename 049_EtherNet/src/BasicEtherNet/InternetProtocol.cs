@@ -445,22 +445,22 @@ namespace EtherNet.BasicEtherNet
                     string[] ip = decodedIpAddress.Split('.');
                     if (ip.Length > 3)
                     {
-                        ushort num1 = 0;
-                        ushort num2 = 0;
-                        ushort num3 = 0;
-                        ushort num4 = 0;
+                        ushort parsedOctet1 = 0;
+                        ushort parsedOctet2 = 0;
+                        ushort parsedOctet3 = 0;
+                        ushort parsedOctet4 = 0;
                         // Parsing uses ushort, so parts up to 65535 are accepted and not
                         // range-checked against 255.
-                        if (ushort.TryParse(ip[0], out num1) && ushort.TryParse(ip[1], out num2) && ushort.TryParse(ip[2], out num3) && ushort.TryParse(ip[3], out num4))
+                        if (ushort.TryParse(ip[0], out parsedOctet1) && ushort.TryParse(ip[1], out parsedOctet2) && ushort.TryParse(ip[2], out parsedOctet3) && ushort.TryParse(ip[3], out parsedOctet4))
                         {
                             // In DHCP mode, an all-zero address is not written, so it cannot
                             // overwrite the stored octets. In any other mode, zeros are written.
-                            if (!GetIPMode().Equals(IPMode.DHCP) || num1 != 0 || num2 != 0 || num3 != 0 || num4 != 0)
+                            if (!GetIPMode().Equals(IPMode.DHCP) || parsedOctet1 != 0 || parsedOctet2 != 0 || parsedOctet3 != 0 || parsedOctet4 != 0)
                             {
-                                valueAttributeOfOctet1.ChangeFrom(this, num1, true);
-                                valueAttributeOfOctet2.ChangeFrom(this, num2, true);
-                                valueAttributeOfOctet3.ChangeFrom(this, num3, true);
-                                valueAttributeOfOctet4.ChangeFrom(this, num4, true);
+                                valueAttributeOfOctet1.ChangeFrom(this, parsedOctet1, true);
+                                valueAttributeOfOctet2.ChangeFrom(this, parsedOctet2, true);
+                                valueAttributeOfOctet3.ChangeFrom(this, parsedOctet3, true);
+                                valueAttributeOfOctet4.ChangeFrom(this, parsedOctet4, true);
                             }
                         }
                     }
