@@ -129,7 +129,7 @@ namespace RENLAVO.SysDev.System
 
         private bool SignXmlConfigFile(XmlDocument xmlDocument, string filePath)
         {
-            bool flag = false;
+            bool signed = false;
             try
             {
                 if (xmlDocument != null)
@@ -178,13 +178,13 @@ namespace RENLAVO.SysDev.System
                 }
 
 
-                flag = xmlDocument != null && _Key != null;
+                signed = xmlDocument != null && _Key != null;
             }
             catch (Exception e)
             {
                 
             }
-            return flag;
+            return signed;
         }
         private bool? VerifyXmlConfigFile(string filePath)
         {
