@@ -135,8 +135,8 @@ namespace AtsOptimumProtocolServices.Connect
             // A non-null result means the refresh was decided without uploading: true when the
             // data is already equal, false when the PC does not match. Only null goes on to the
             // upload.
-            var result1 = RefreshDtmIfRequired(dtmSynchronized);
-            if (!result1.HasValue)
+            var decision = RefreshDtmIfRequired(dtmSynchronized);
+            if (!decision.HasValue)
             {
                 NotifyProgress(Resources.RefreshingData, 0, 0);
                 var fileArgs = new FMP.FileTransfert.FileTransferArgs
@@ -167,14 +167,14 @@ namespace AtsOptimumProtocolServices.Connect
             }
             else
             {
-                status = result1.Value;
+                status = decision.Value;
             }
             return status;
         }
 
         private bool? RefreshDtmIfRequired(IAttribute dtmSynchronized)
         {
-            var result = default(bool?);
+            var decision = default(bool?);
             var isPCNotMatched = false;
             var isLCSIdentical = false;
             // The check runs only when the DTM state is not "SYNC" (case ignored) or is missing,
@@ -184,13 +184,10 @@ namespace AtsOptimumProtocolServices.Connect
                 var embeddedIsLCSIdenticalOrPcNotMatchedResult = ExecuteEtherNetService("EmbeddedEthernetService", "ValidateUploadRefresh");
                 if (embeddedIsLCSIdenticalOrPcNotMatchedResult != null && embeddedIsLCSIdenticalOrPcNotMatchedResult.Length >= 2)
                 {
-                    object resultObject;
-                    if ((resultObject = embeddedIsLCSIdenticalOrPcNotMatchedResult[0]) is bool)
+                    if (embeddedIsLCSIdenticalOrPcNotMatchedResult[0] is bool isEmbeddedLcsIdentical)
                     {
-                        var isEmbeddedLcsIdentical = (bool)resultObject;
-                        if ((resultObject = embeddedIsLCSIdenticalOrPcNotMatchedResult[1]) is bool)
+                        if (embeddedIsLCSIdenticalOrPcNotMatchedResult[1] is bool isEmbeddedPcNotMatched)
                         {
-                            var isEmbeddedPcNotMatched = (bool)resultObject;
                             isLCSIdentical = isEmbeddedLcsIdentical;
                             isPCNotMatched = isEmbeddedPcNotMatched;
                         }
@@ -203,13 +200,10 @@ namespace AtsOptimumProtocolServices.Connect
                     var advancedIsLCSIdenticalOrPcNotMatchedResult = ExecuteEtherNetService("AdvancedEthernetService", "ValidateUploadRefresh");
                     if (advancedIsLCSIdenticalOrPcNotMatchedResult != null && advancedIsLCSIdenticalOrPcNotMatchedResult.Length >= 2)
                     {
-                        object resultObject;
-                        if ((resultObject = advancedIsLCSIdenticalOrPcNotMatchedResult[0]) is bool)
+                        if (advancedIsLCSIdenticalOrPcNotMatchedResult[0] is bool isAdvancedLcsIdentical)
                         {
-                            var isAdvancedLcsIdentical = (bool)resultObject;
-                            if ((resultObject = advancedIsLCSIdenticalOrPcNotMatchedResult[1]) is bool)
+                            if (advancedIsLCSIdenticalOrPcNotMatchedResult[1] is bool isAdvancedPcNotMatched)
                             {
-                                var isAdvancedPcNotMatched = (bool)resultObject;
                                 isLCSIdentical = isAdvancedLcsIdentical;
                                 isPCNotMatched = isAdvancedPcNotMatched;
                             }
@@ -237,15 +231,15 @@ namespace AtsOptimumProtocolServices.Connect
                         }
                     }
                     _isRefreshExecuted = false;
-                    result = true;
+                    decision = true;
                 }
                 else if (isPCNotMatched)
                 {
                     _isRefreshExecuted = false;
-                    result = false;
+                    decision = false;
                 }
             }
-            return result;
+            return decision;
         }
         /// <summary>
         /// Encode data
