@@ -100,7 +100,7 @@ namespace CommonFmkBusinessLib.HierarchicalGrid
             {
                 var editing = setInfo.Value as object[];
                 IAttribute editingAttribute = GetRowParameter(editing?.ElementAtOrDefault(0) as string)?.GetAttribute("editing");
-                bool success = editingAttribute != null && editing.ElementAtOrDefault(1) is bool flag && editingAttribute.ChangeFrom(this, flag);
+                bool success = editingAttribute != null && editing.ElementAtOrDefault(1) is bool isEditing && editingAttribute.ChangeFrom(this, isEditing);
                 return new SetInfoRsp(panelId) { InfoId = setInfo.InfoId, Success = success };
             }
             if (request is SetInfoRqst cellValue && cellValue.InfoId == "CellValue")
