@@ -415,9 +415,9 @@ namespace SYSATIX.PrintManagerScreen.display
             ResumeLayout();
         }
 
-        private void HandleCommandBarButtonEvents(bool flag)
+        private void HandleCommandBarButtonEvents(bool subscribe)
         {
-            if (flag)
+            if (subscribe)
             {
                 this.CommandBar.buttonCancel.Click += new System.EventHandler(ButtonCancel_Click);
                 this.CommandBar.buttonOK.Click += new System.EventHandler(ButtonOk_Click);
