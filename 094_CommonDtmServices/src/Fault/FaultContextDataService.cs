@@ -168,7 +168,7 @@ namespace CommonDtmServices.Fault
         protected virtual bool UpdateFaults(object[] faultObjectIds, string[] faultObjectIndex)
         {
             var count = 0;
-            var flag = false;
+            var status = false;
             if (_systemDeviceBrick?.ProtocolsManager != null && !_systemDeviceBrick.ProtocolsManager.IsInTimeout())
             {
                 var protocolsResult = _systemDeviceBrick.ProtocolsManager.ExecuteCommunicationService("ReadObjects", faultObjectIds);
@@ -191,11 +191,11 @@ namespace CommonDtmServices.Fault
                         }
                         // Success is reported once the read returns at least two results, even if
                         // some values were null and skipped.
-                        flag = true;
+                        status = true;
                     }
                 }
             }
-            return flag;
+            return status;
         }
 
         /// <summary>
@@ -514,7 +514,7 @@ namespace CommonDtmServices.Fault
         private bool UpdateFault(ushort faultId, string parameterIndex)
         {
             object[] result = null;
-            var flag = true;
+            var status = true;
             object[] argument = { faultId };
             if (_systemDeviceBrick?.ProtocolsManager != null && !_systemDeviceBrick.ProtocolsManager.IsInTimeout())
             {
@@ -536,10 +536,10 @@ namespace CommonDtmServices.Fault
                 }
                 else
                 {
-                    flag = false;
+                    status = false;
                 }
             }
-            return flag;
+            return status;
 
         }
         /// <summary>
@@ -549,14 +549,14 @@ namespace CommonDtmServices.Fault
         private int ToInt(ref BitArray binary)
         {
             // BitArray.CopyTo into an int array needs no more than 32 bits; a longer array leaves
-            // s[0] at 0. The 16-bit arrays used here fit.
-            var number = 32;
-            var s = new int[1];
-            if (binary != null && binary.Length <= number)
+            // packedValue[0] at 0. The 16-bit arrays used here fit.
+            var maxBits = 32;
+            var packedValue = new int[1];
+            if (binary != null && binary.Length <= maxBits)
             {
-                binary.CopyTo(s, 0);
+                binary.CopyTo(packedValue, 0);
             }
-            return s[0];
+            return packedValue[0];
         }
     }
 }
