@@ -233,8 +233,7 @@ namespace CommonDtmServices.SecureConnectMngService
           string userInput = result[0] as string;
           if (userInput != null)
           {
-            object[] userSelection = result;
-            IsSystemDateTimeUpdateRequired(userSelection);
+            IsSystemDateTimeUpdateRequired(result);
 
             if (userInput == SecurityProfilesOption)
             {
@@ -245,14 +244,12 @@ namespace CommonDtmServices.SecureConnectMngService
                 object[] resultArray = registrationResult[0] as object[];
                 if (resultArray != null)
                 {
-                  object[] result2 = resultArray;
-
-                  object userSelectionObject = result2[0];
+                  object userSelectionObject = resultArray[0];
 
                   if (userSelectionObject is ProfileType)
                   {
                     ProfileType profileType = (ProfileType)userSelectionObject;
-                    isSuccess = UserRegistration(profileType, result2);
+                    isSuccess = UserRegistration(profileType, resultArray);
                   }
                 }
                 else
