@@ -206,36 +206,36 @@ namespace AtsBasicDtm.Kernel
         IEnumerable<byte> second,
         IEqualityComparer<byte> comparer)
         {
-            bool flag = false;
+            bool areEqual = false;
             // A null comparer means plain byte equality.
             if (comparer == null)
                 comparer = EqualityComparer<byte>.Default;
             if (first != null && second != null)
             {
-                using (IEnumerator<byte> enumerator1 = first.GetEnumerator())
+                using (IEnumerator<byte> firstEnumerator = first.GetEnumerator())
                 {
-                    using (IEnumerator<byte> enumerator2 = second.GetEnumerator())
+                    using (IEnumerator<byte> secondEnumerator = second.GetEnumerator())
                     {
                         // Assumed equal until a difference or a length mismatch turns up.
-                        flag = true;
-                        while (enumerator1.MoveNext())
+                        areEqual = true;
+                        while (firstEnumerator.MoveNext())
                         {
                             // If the second sequence runs out first, it is shorter, so the two are
                             // not equal.
-                            if (!enumerator2.MoveNext() || !comparer.Equals(enumerator1.Current, enumerator2.Current))
+                            if (!secondEnumerator.MoveNext() || !comparer.Equals(firstEnumerator.Current, secondEnumerator.Current))
                             {
-                                flag = false;
+                                areEqual = false;
                                 break;
                             }
                         }
                         // After the first sequence ends, anything left in the second means the
                         // second is longer. For example, 01 02 against 01 02 03 gives false.
-                        if (flag)
-                            flag = !enumerator2.MoveNext();
+                        if (areEqual)
+                            areEqual = !secondEnumerator.MoveNext();
                     }
                 }
             }
-            return flag;
+            return areEqual;
         }
     }
 }
