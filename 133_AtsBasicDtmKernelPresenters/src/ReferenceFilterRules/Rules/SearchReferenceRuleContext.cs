@@ -28,11 +28,11 @@ namespace AtsBasicDtmKernelPresenters.ReferenceFilterRules.Rules
             // An empty search leaves the reference list and selection as they were.
             if (!string.IsNullOrEmpty(searchedText))
             {
-                foreach (ReferenceInfo item in deviceReferenceInfoList)
+                foreach (ReferenceInfo referenceInfo in deviceReferenceInfoList)
                 {
-                    if (item.Reference.StartsWith(searchedText) && !searchReferenceList.Contains(item.Reference))
+                    if (referenceInfo.Reference.StartsWith(searchedText) && !searchReferenceList.Contains(referenceInfo.Reference))
                     {
-                        searchReferenceList.Add(item.Reference);
+                        searchReferenceList.Add(referenceInfo.Reference);
                     }
                 }
 
@@ -79,34 +79,34 @@ namespace AtsBasicDtmKernelPresenters.ReferenceFilterRules.Rules
             /// two non-D prefixes compare equal. Identical prefixes fall back to a full
             /// invariant-culture comparison. A null argument gives 0.
             /// </summary>
-            public int Compare(string str1, string str2)
+            public int Compare(string firstReference, string secondReference)
             {
-                int retVal = 0;
+                int result = 0;
 
                 try
                 {
-                    if (str1 != null && str2 != null)
+                    if (firstReference != null && secondReference != null)
                     {
-                        Match match1 = Regex.Match(str1, @"ATS430[a-zA-Z]");
-                        Match match2 = Regex.Match(str2, @"ATS430[a-zA-Z]");
-                        if (_baseComparer.Compare(match1.Value, match2.Value) != 0) // case compare
+                        Match firstPrefixMatch = Regex.Match(firstReference, @"ATS430[a-zA-Z]");
+                        Match secondPrefixMatch = Regex.Match(secondReference, @"ATS430[a-zA-Z]");
+                        if (_baseComparer.Compare(firstPrefixMatch.Value, secondPrefixMatch.Value) != 0) // case compare
                         {
-                            if (match1.ToString().EndsWith("D"))
+                            if (firstPrefixMatch.ToString().EndsWith("D"))
                             {
-                                retVal = -1;
+                                result = -1;
                             }
-                            else if (match2.ToString().EndsWith("D"))
+                            else if (secondPrefixMatch.ToString().EndsWith("D"))
                             {
-                                retVal = 1;
+                                result = 1;
                             }
                             else
                             {
-                                retVal = 0;
+                                result = 0;
                             }
                         }
                         else
                         {
-                            retVal = _baseComparer.Compare(str1, str2);
+                            result = _baseComparer.Compare(firstReference, secondReference);
                         }
                     }
                 }
@@ -117,7 +117,7 @@ namespace AtsBasicDtmKernelPresenters.ReferenceFilterRules.Rules
                 {
                 }
 
-                return retVal;
+                return result;
             }
         }
     }

@@ -33,11 +33,11 @@ namespace ATVK2DtmKernelPresenters.ReferenceFilterRules.Rules
             if (!string.IsNullOrEmpty(searchData))
             {
                 // Prefix match; the check on sortedList drops duplicate references.
-                foreach (var item in databaseReferenceList)
+                foreach (var referenceInfo in databaseReferenceList)
                 {
-                    if (item.Reference.StartsWith(searchData) && !sortedList.Contains(item.Reference))
+                    if (referenceInfo.Reference.StartsWith(searchData) && !sortedList.Contains(referenceInfo.Reference))
                     {
-                        sortedList.Add(item.Reference);
+                        sortedList.Add(referenceInfo.Reference);
                     }
                 }
                 sortedList.Sort(new ReferenceCompare(StringComparer.InvariantCulture));
@@ -116,30 +116,30 @@ namespace ATVK2DtmKernelPresenters.ReferenceFilterRules.Rules
                 _baseComparer = baseComparer;
             }
 
-            public int Compare(string str1, string str2)
+            public int Compare(string firstReference, string secondReference)
             {
 
                 var result = 0;
                 try
                 {
-                    if (str1 != null && str2 != null)
+                    if (firstReference != null && secondReference != null)
                     {
                         // References whose "ATH6" plus one letter part ends in H sort ahead of
                         // others; when both or neither do, plain invariant order applies.
                         const string Pattern = "ATH6[a-zA-Z]";
-                        var matchFirst = Regex.Match(str1, Pattern);
-                        var matchSecond = Regex.Match(str2, Pattern);
+                        var firstPrefixMatch = Regex.Match(firstReference, Pattern);
+                        var secondPrefixMatch = Regex.Match(secondReference, Pattern);
 
                         // When the patterns differ and both end in H, the second check wins and
                         // returns 1.
-                        if (_baseComparer.Compare(matchFirst.Value, matchSecond.Value) != 0)
+                        if (_baseComparer.Compare(firstPrefixMatch.Value, secondPrefixMatch.Value) != 0)
                         {
 
-                            if (matchFirst.ToString().EndsWith("H"))
+                            if (firstPrefixMatch.ToString().EndsWith("H"))
                             {
                                 result = -1;
                             }
-                            if (matchSecond.ToString().EndsWith("H"))
+                            if (secondPrefixMatch.ToString().EndsWith("H"))
                             {
                                 result = 1;
                             }
@@ -147,7 +147,7 @@ namespace ATVK2DtmKernelPresenters.ReferenceFilterRules.Rules
                         }
                         if (result == 0)
                         {
-                            result = _baseComparer.Compare(str1, str2);
+                            result = _baseComparer.Compare(firstReference, secondReference);
                         }
 
                     }
