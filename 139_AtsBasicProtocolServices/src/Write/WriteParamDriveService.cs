@@ -61,29 +61,28 @@ namespace AtsBasicProtocolServices.Write
         /// </summary>
         protected override object[] DoExecute(params object[] arguments)
         {
-            object[] rs = null;
+            object[] result = null;
             try
             {
-                const int num0 = 0;
                 // When nothing is queued the write goes straight to the drive. If anything is
                 // pending, a direct write could overtake queued values, so the parameters are
                 // queued behind them. A null writer compares as not equal to zero and also takes
                 // the queued branch.
-                if (_asyncWriter?.PendingWriteMessageCount == num0)
+                if (_asyncWriter?.PendingWriteMessageCount == 0)
                 {
-                    rs = WriteParametersToDrive(arguments);
+                    result = WriteParametersToDrive(arguments);
                 }
                 else
                 {
                     var parametersCollection = GetParametersToWrite(arguments);
-                    rs = _asyncWriter?.WriteParametersToDrive(parametersCollection);
+                    result = _asyncWriter?.WriteParametersToDrive(parametersCollection);
                 }
             }
             catch (Exception)
             {
                 // ignored
             }
-            return rs;
+            return result;
         }
 
         /// <summary>
@@ -153,7 +152,7 @@ namespace AtsBasicProtocolServices.Write
         /// </summary>
         private object[] WriteParametersToDrive(object[] arguments)
         {
-            const string s = "YES";
+            const string synchronizedValue = "YES";
             var result = new object[2];
             try
             {
@@ -161,7 +160,7 @@ namespace AtsBasicProtocolServices.Write
                     .ExtraDataParametersManager
                     .GetAttribute("MDL#Environment|CFG#ApplicativeStates|PRM#Synchronized|ATB#value")
                     .AsString();
-                if (isSynchronized == s)
+                if (isSynchronized == synchronizedValue)
                 {
                     // The status and failure list of every argument are combined in the same
                     // result slots.
@@ -405,16 +404,16 @@ namespace AtsBasicProtocolServices.Write
         {
             const uint driveIsInService = 1u;
             var isDriveReady = false;
-            var resp = false;
+            var isReadSuccessful = false;
             if (res != null && res.Length >= 2)
             {
                 object firstValue = res[0];
                 if (firstValue is bool)
                 {
-                    resp = (bool)firstValue;
+                    isReadSuccessful = (bool)firstValue;
                 }
             }
-            if (resp)
+            if (isReadSuccessful)
             {
                 var parameterResult = res[1] as ReadParamResult[];
                 if (parameterResult != null)
