@@ -668,13 +668,13 @@ namespace ATVK2SystemServices
                 case "59629A40-285F-11DB-A98B-0800200C9A66":
                     // Serial line: the station address must be stored as ushort, otherwise no
                     // check is made and false is returned.
-                    var add1 = ((IAttribute)ramConfig.GetParameter("ADD").GetAttribute("Value")).AsObject();
-                    if (!(add1 is ushort))
+                    var stationAddressValue = ((IAttribute)ramConfig.GetParameter("ADD").GetAttribute("Value")).AsObject();
+                    if (!(stationAddressValue is ushort))
                         break;
-                    var station_add = (ushort)add1;
+                    var stationAddress = (ushort)stationAddressValue;
                     if (comDtmSettings != null)
                     {
-                        CheckComSettingsForMbSl(comDtmSettings, station_add);
+                        CheckComSettingsForMbSl(comDtmSettings, stationAddress);
                         result = true;
                     }
                     break;
@@ -793,8 +793,7 @@ namespace ATVK2SystemServices
                 currentValues.Add(moduleId, "Modbus Fieldbus");
             }
 
-            currentValues = GetCurrentValues(nonConsecutiveParameterValues, parametersRead, o1CtType, currentValues);
-            return currentValues;
+            return GetCurrentValues(nonConsecutiveParameterValues, parametersRead, o1CtType, currentValues);
         }
 
         private Dictionary<string, string> GetCurrentValues(ReadParamResult[] nonConsecutiveParameterValues, object[] parametersRead, short o1CtType, Dictionary<string, string> currentValues)
@@ -829,10 +828,10 @@ namespace ATVK2SystemServices
                         case 6001:
                             // A zero fieldbus address is reported as "248", the same number used
                             // as the Modbus unit id elsewhere in this class.
-                            string value1 = paramValue == 0 ? invalidFieldbusAddress : paramValue.ToString(CultureInfo.InvariantCulture);
+                            string fieldbusAddress = paramValue == 0 ? invalidFieldbusAddress : paramValue.ToString(CultureInfo.InvariantCulture);
                             if (!currentValues.ContainsKey(busAddressConfigParam))
                             {
-                                currentValues.Add(busAddressConfigParam, value1);
+                                currentValues.Add(busAddressConfigParam, fieldbusAddress);
                             }
                             break;
                         case 6051:
@@ -860,11 +859,11 @@ namespace ATVK2SystemServices
             var option1Parameter = _deviceBrickInstance.ProtocolsManager.ExecuteCommunicationService("ReadObjects", protocolInputParameter1);
             if (option1Parameter != null && option1Parameter.Length >= 2 && option1Parameter[0] is bool)
             {
-                var result1 = option1Parameter[1] as ReadObjectResult[];
+                var readObjectResults = option1Parameter[1] as ReadObjectResult[];
 
-                if ((result1 != null) && (result1 != null) && result1.Length >= 1)
+                if ((readObjectResults != null) && (readObjectResults != null) && readObjectResults.Length >= 1)
                 {
-                    var ipAddress = GetIp(result1[0], 1);
+                    var ipAddress = GetIp(readObjectResults[0], 1);
 
                     // Only the basic card takes its OB1 address from this IP; for other cards the
                     // entry is left unset here.
