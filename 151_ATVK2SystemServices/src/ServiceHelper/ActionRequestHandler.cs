@@ -300,7 +300,7 @@ namespace ATVK2SystemServices.ServiceHelper
                 {
                    // The dialog result is not used; the screen is shown whenever the transfer did
                    // not report success, including when no result came back.
-                   var result2 = DisplayModalDialogBox("TransferInterruptionDangerScreen", false);
+                   DisplayModalDialogBox("TransferInterruptionDangerScreen", false);
 
                 }
 
@@ -508,13 +508,13 @@ namespace ATVK2SystemServices.ServiceHelper
                     {
                         for (int i = 0; i < 8; i++)
                         {
-                            var panPrm = "MDL#DeviceParameters|CFG#RAM|PRM#PAN" + i + "|ATB#Value";
-                            var tmpAttr = _pmBrick.GetElement(panPrm) as IAttribute;
-                            if (tmpAttr != null)
+                            var panAttributePath = "MDL#DeviceParameters|CFG#RAM|PRM#PAN" + i + "|ATB#Value";
+                            var panAttribute = _pmBrick.GetElement(panAttributePath) as IAttribute;
+                            if (panAttribute != null)
                             {
                                 // The unboxing cast throws if the stored object is not a ushort,
                                 // and the exception is caught below.
-                                nameArray[i] = (ushort)tmpAttr.AsObject();
+                                nameArray[i] = (ushort)panAttribute.AsObject();
                             }
                         }
                     }
