@@ -70,21 +70,21 @@ namespace DiagnosticsFileDecoder
             {
                 case DataType.FDRError:
                     // Both bytes are swapped because the file is big-endian: bytes 00 0C give 12.
-                    var value = BitConverter.ToUInt16(new[] {data[1], data[0]}, 0);
-                    // TryGetValue writes null into result1 when the code is absent, so "Unknown"
+                    var errorCode = BitConverter.ToUInt16(new[] {data[1], data[0]}, 0);
+                    // TryGetValue writes null into errorText when the code is absent, so "Unknown"
                     // is never what gets stored.
-                    string result1 = "Unknown";
-                    _fdrErrorDictionary1.TryGetValue((int) value, out result1);
-                    decodedResponse.Add(paramCode, result1);
+                    string errorText = "Unknown";
+                    _fdrErrorDictionary1.TryGetValue(errorCode, out errorText);
+                    decodedResponse.Add(paramCode, errorText);
                     break;
 
                 case DataType.FDRStatus:
-                    var value1 = BitConverter.ToUInt16(new[] { data[1], data[0] }, 0);
-                    string result2 = "";
+                    var statusCode = BitConverter.ToUInt16(new[] { data[1], data[0] }, 0);
+                    string statusText = "";
                     // An unlisted status code stores null, not the empty string.
-                    _fdrClientStatusDictionary.TryGetValue((int)value1, out result2);
+                    _fdrClientStatusDictionary.TryGetValue(statusCode, out statusText);
                     // Dictionary.Add throws if two template parameters share a Code.
-                    decodedResponse.Add(paramCode, result2);
+                    decodedResponse.Add(paramCode, statusText);
                     break;
 
                 default:
