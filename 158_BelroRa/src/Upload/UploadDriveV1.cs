@@ -419,25 +419,25 @@ namespace BelroRa.Upload
 
             if (deviceBrick != null && deviceBrick.SynchronousServiceExists(CheckDeviceStatusServiceId))
             {
-                object[] array = deviceBrick.ExecuteSynchronousDeviceService(CheckDeviceStatusServiceId);
+                object[] deviceStatus = deviceBrick.ExecuteSynchronousDeviceService(CheckDeviceStatusServiceId);
 
-                if (array != null && array.Length > 3)
+                if (deviceStatus != null && deviceStatus.Length > 3)
                 {
-                    int.TryParse(array[0].ToString(), out int apmFamilyValue);
-                    int.TryParse(array[1].ToString(), out int apmElementType);
-                    string ucn = array[3].ToString();
+                    int.TryParse(deviceStatus[0].ToString(), out int apmFamilyValue);
+                    int.TryParse(deviceStatus[1].ToString(), out int apmElementType);
+                    string ucn = deviceStatus[3].ToString();
                     apmLockEnabledAttribute = systemDeviceBrick.ExtraDataParametersManager.GetAttribute("MDL#Environment|CFG#States|CFG#ApplicativeStates|ATB#APMLockEnabled");
                     simModeEnabledAttribute = systemDeviceBrick.ExtraDataParametersManager.GetAttribute("MDL#Environment|CFG#States|CFG#ApplicativeStates|ATB#SimulationModeActive");
 
                     if (Enum.IsDefined(typeof(APMFamily), apmFamilyValue))
                     {
-                        if (array[2].Equals(DeviceStatusDrive.Normal))
+                        if (deviceStatus[2].Equals(DeviceStatusDrive.Normal))
                         {
                             simModeEnabledAttribute?.ChangeFrom(null, false);
                             apmLockEnabledAttribute?.ChangeFrom(null, true);
                         }
 
-                        if (array[2].Equals(DeviceStatusDrive.DanCommunication) || (apmElementType == (apmElementType | (int)RATCHElementAPMDeviceStatus.DrvShadow)))
+                        if (deviceStatus[2].Equals(DeviceStatusDrive.DanCommunication) || (apmElementType == (apmElementType | (int)RATCHElementAPMDeviceStatus.DrvShadow)))
                         {
                             apmLockEnabledAttribute?.ChangeFrom(null, true);
                         }
@@ -596,8 +596,8 @@ namespace BelroRa.Upload
 
         private int GetIntFromBitArray(BitArray bitArray)
         {
-            int b = 0;
-            int n = 1;
+            int value = 0;
+            int bitWeight = 1;
             StringBuilder stringValue = new StringBuilder();
             stringValue.Append(string.Empty);
 
@@ -605,15 +605,15 @@ namespace BelroRa.Upload
             {
                 stringValue.Append((Convert.ToInt16(bitArray[i])).ToString());
             }
-            int _binary = int.Parse(stringValue.ToString());
-            while (_binary > 0)
+            int binaryDigits = int.Parse(stringValue.ToString());
+            while (binaryDigits > 0)
             {
-                int last = _binary % 10;
-                b = (b + last * n);
-                _binary = _binary / 10;
-                n = n * 2;
+                int lastDigit = binaryDigits % 10;
+                value = (value + lastDigit * bitWeight);
+                binaryDigits = binaryDigits / 10;
+                bitWeight = bitWeight * 2;
             }
-            return b;
+            return value;
         }
 
         /// <summary>
