@@ -159,8 +159,7 @@ namespace BriraTix.Identification
 
         public ushort[] GetDeviceCompatibilityDatas()
         {
-            byte[] rawDatasSingle = getDeviceCompatDatas();
-            return parseCompatData(rawDatasSingle);
+            return parseCompatData(getDeviceCompatDatas());
         }
 
         public void UpdateSafetyModuleVersion(ushort[] driveCompatData)
@@ -255,7 +254,7 @@ namespace BriraTix.Identification
             // Fixed 32-word result so callers can index by CompatibilityEnum without a bounds
             // check; a short reply leaves the unread words at zero.
             ushort[] data = new ushort[32];
-            byte[] single = new byte[2];
+            byte[] wordBytes = new byte[2];
             // Only the first 31 words are decoded; index 31 of the 32-word result is always left
             // at zero, and any bytes beyond 62 are ignored. An odd trailing byte is dropped by the
             // integer division.
@@ -268,9 +267,9 @@ namespace BriraTix.Identification
                 // Each pair is swapped before BitConverter because the drive sends words high byte
                 // first and BitConverter reads little-endian on Windows. Example: bytes 0x01, 0x2C
                 // give 0x012C = 300.
-                single[0] = compatData[i * 2 + 1];
-                single[1] = compatData[i * 2];
-                data[i] = BitConverter.ToUInt16(single, 0);
+                wordBytes[0] = compatData[i * 2 + 1];
+                wordBytes[1] = compatData[i * 2];
+                data[i] = BitConverter.ToUInt16(wordBytes, 0);
             }
 
             return data;
@@ -597,11 +596,11 @@ namespace BriraTix.Identification
 
         public ushort[] GetNonConscParametersFromDrive(object[] nonConscParametersToRead)
         {
-            const ushort num = 0x2;
+            const ushort expectedReplyLength = 0x2;
             ushort[] arrayToSend = null;
             object objResponse = _deviceBrick.ProtocolsManager.ExecuteCommunicationService("ReadParamsNonCons", nonConscParametersToRead);
             // Failure returns an empty array, never null, so callers can test Length alone.
-            if (objResponse != null && ((object[])objResponse).Length == num && ((object[])objResponse)[0] is bool && (bool)((object[])objResponse)[0])
+            if (objResponse != null && ((object[])objResponse).Length == expectedReplyLength && ((object[])objResponse)[0] is bool && (bool)((object[])objResponse)[0])
             {
                 ReadParamResult[] results = ((object[])objResponse)[1] as ReadParamResult[];
                 if (results != null && results.Length == nonConscParametersToRead.Length)
@@ -609,8 +608,7 @@ namespace BriraTix.Identification
                     arrayToSend = new ushort[nonConscParametersToRead.Length];
                     for (int i = 0; i < nonConscParametersToRead.Length; i++)
                     {
-                        ushort id = (ushort)(results[i].value);
-                        arrayToSend[i] = id;
+                        arrayToSend[i] = (ushort)(results[i].value);
                     }
                     return arrayToSend;
                 }
@@ -967,12 +965,12 @@ namespace BriraTix.Identification
 
         internal string GetDriveVersionWithSuffixShadow(string driveVersion)
         {
-            var res = GetNonConscParametersFromDrive(new object[] { (ushort)3401 });
-            if (res != null && res.Length > 0)
+            var c1ctValues = GetNonConscParametersFromDrive(new object[] { (ushort)3401 });
+            if (c1ctValues != null && c1ctValues.Length > 0)
             {
                 // Either of the two shadow C1CT codes marks the drive as shadow and adds the
                 // suffix to the version.
-                if (res[0] == ShadowC1Ct || res[0] == ShadowC1CtInternal)// LoweExtension
+                if (c1ctValues[0] == ShadowC1Ct || c1ctValues[0] == ShadowC1CtInternal)// LoweExtension
                 {
                     driveVersion += ShadowSuffix;
                 }
