@@ -181,8 +181,8 @@ namespace BriraTix.ImportExport
                 var absolutePath = Path.Combine(kernel.GetFullAbsoluteBinPath(""), exeName);
                 if (!String.IsNullOrEmpty(absolutePath))
                 {
-                   var result2 = new ValidateDllCheckSum().ValidateChecksum(absolutePath, FortisChecksumManager.FortisChecksumManager.PossibleExeHashKeys);
-                    if (result2 == true)
+                   var isChecksumValid = new ValidateDllCheckSum().ValidateChecksum(absolutePath, FortisChecksumManager.FortisChecksumManager.PossibleExeHashKeys);
+                    if (isChecksumValid == true)
                     {
                         BeforeExecute();
                         // Safety files must be pruned before encoding, because
@@ -298,7 +298,7 @@ namespace BriraTix.ImportExport
         protected override void EncodeTheDataToDownload()
         {
             // Content written to every Consistent.log entry.
-            byte[] dummyData_0 = new byte[] { 0x00, 0x0F };
+            byte[] consistentLogContent = new byte[] { 0x00, 0x0F };
 
             // Clearing first lets the Add calls below for the fixed entries succeed on repeated
             // exports.
@@ -437,10 +437,10 @@ namespace BriraTix.ImportExport
                             // Firmware below 19 uses the C folder for the policy, and 19 or above
                             // uses the A folder. If the model or VGP is null, the entry keeps its
                             // bare name.
-                            object intVGP = deviceParameterModel.GetConfiguration("RAM").GetParameter("VGP").GetAttribute("Value").AsObject();
-                            if (intVGP != null)
+                            object vgpValue = deviceParameterModel.GetConfiguration("RAM").GetParameter("VGP").GetAttribute("Value").AsObject();
+                            if (vgpValue != null)
                             {
-                                if (Convert.ToInt32(intVGP) < ProfinetSecuritySupportFirmwareValue)
+                                if (Convert.ToInt32(vgpValue) < ProfinetSecuritySupportFirmwareValue)
                                 {
                                     fileNameWithExt = "/Security/C/PNT/IOC/securityPolicy.cfg";
                                 }
@@ -484,29 +484,29 @@ namespace BriraTix.ImportExport
 
                 // These fixed paths use Add, so they must not clash with a mapped file name or the
                 // call throws.
-                dictionaryOfFileNameAndData.Add("/Custom/Conf0/Consistent.log", dummyData_0);
+                dictionaryOfFileNameAndData.Add("/Custom/Conf0/Consistent.log", consistentLogContent);
                 if (IsCustomConf1Exists)
                 {
                     BuildConfigDependantFiles("/Custom/Conf1/");
-                    dictionaryOfFileNameAndData.Add("/Custom/Conf1/Consistent.log", dummyData_0);
+                    dictionaryOfFileNameAndData.Add("/Custom/Conf1/Consistent.log", consistentLogContent);
                 }
 
                 if (IsCustomConf2Exists)
                 {
                     BuildConfigDependantFiles("/Custom/Conf2/");
-                    dictionaryOfFileNameAndData.Add("/Custom/Conf2/Consistent.log", dummyData_0);
+                    dictionaryOfFileNameAndData.Add("/Custom/Conf2/Consistent.log", consistentLogContent);
                 }
 
                 if (IsCustomConf3Exists)
                 {
                     BuildConfigDependantFiles("/Custom/Conf3/");
-                    dictionaryOfFileNameAndData.Add("/Custom/Conf3/Consistent.log", dummyData_0);
+                    dictionaryOfFileNameAndData.Add("/Custom/Conf3/Consistent.log", consistentLogContent);
                 }
 
                 if (IsOemMode)
                 {
                     BuildConfigDependantFiles("/OEM/Conf0/");
-                    dictionaryOfFileNameAndData.Add("/OEM/Conf0/Consistent.log", dummyData_0);
+                    dictionaryOfFileNameAndData.Add("/OEM/Conf0/Consistent.log", consistentLogContent);
                     // The content of this entry depends on OEM mode. The two byte sequences are
                     // used as given.
                     dictionaryOfFileNameAndData.Add("/Common/CfgBaseNotFactVar.cfg", new byte[] { 0, 1, 7, 16, 0, 3, 0, 1, 10, 18, 182, 217, 193 });
@@ -516,10 +516,10 @@ namespace BriraTix.ImportExport
                     dictionaryOfFileNameAndData.Add("/Common/CfgBaseNotFactVar.cfg", new byte[] { 0, 1, 7, 16, 0, 3, 0, 1, 0, 61, 60, 15, 23 });
                 }
 
-                var Mvfdata = CommonDtmServices.Properties.Resources.MANIFEST;
+                var manifestData = CommonDtmServices.Properties.Resources.MANIFEST;
 
 
-                dictionaryOfFileNameAndData.Add("MANIFEST.MF", Mvfdata);
+                dictionaryOfFileNameAndData.Add("MANIFEST.MF", manifestData);
             }
         }
 
