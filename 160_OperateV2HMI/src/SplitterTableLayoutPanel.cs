@@ -223,7 +223,7 @@ namespace OperateV2.HMI
         {
             // Runs on every move. With the left button it resizes; otherwise it hit-tests. It
             // returns true while dragging or while over a boundary.
-            bool flag = false;
+            bool showSizingCursor = false;
 
             // NormalizeRowStyles does nothing while _rowHeights is empty. The first move fills
             // _rowHeights below, so normalizing happens on a later move.
@@ -253,7 +253,7 @@ namespace OperateV2.HMI
                     var newHeight = _oldHeight + e.Y - _mouseDownPoint.Y;
                     newHeight = newHeight > _maximumRowHeight ? _maximumRowHeight : newHeight;
                     ReSizeRow(_sizingRow, newHeight);
-                    flag = true;
+                    showSizingCursor = true;
                 }
             }
             else
@@ -269,12 +269,12 @@ namespace OperateV2.HMI
                     }
 
                     _currentRow = i;
-                    flag = true;
+                    showSizingCursor = true;
                     break;
                 }
             }
 
-            return flag;
+            return showSizingCursor;
 
         }
 
@@ -286,7 +286,7 @@ namespace OperateV2.HMI
         /// <returns></returns>
         private bool ApplyColumnSizing(object sender, MouseEventArgs e)
         {
-            bool flag = false;
+            bool showSizingCursor = false;
 
             if (!_isNormalCol)
             {
@@ -312,7 +312,7 @@ namespace OperateV2.HMI
                     var newWidth = _oldWidth + e.X - _mouseDownPoint.X;
                     newWidth = newWidth > _maximumColumnHeight ? _maximumColumnHeight : newWidth;
                     ReSizeColumn(_sizingCol, newWidth);
-                    flag = true;
+                    showSizingCursor = true;
                 }
             }
             else
@@ -324,13 +324,13 @@ namespace OperateV2.HMI
                     if (_tlpCols[i].Contains(e.Location))
                     {
                         _currentCol = i;
-                        flag = true;
+                        showSizingCursor = true;
                         break;
                     }
                 }
             }
 
-            return flag;
+            return showSizingCursor;
         }
 
         /// <summary>
@@ -370,15 +370,15 @@ namespace OperateV2.HMI
         private void GetRowRectangles(float size)
         {
             var delta = size / 2f;
-            float num1 = 0.0f;
+            float boundaryPosition = 0.0f;
             int width = ClientSize.Width;
             var heights = GetRowHeights();
             _tlpRows.Clear();
 
             for (int index = 0; index < heights.Length - 1; ++index)
             {
-                num1 += heights[index];
-                _tlpRows.Add(new RectangleF(0.0f, num1 - delta, width, size));
+                boundaryPosition += heights[index];
+                _tlpRows.Add(new RectangleF(0.0f, boundaryPosition - delta, width, size));
             }
         }
 
@@ -389,15 +389,15 @@ namespace OperateV2.HMI
         private void GetColRectangles(float size)
         {
             var delta = size / 2f;
-            float num1 = 0.0f;
+            float boundaryPosition = 0.0f;
             int height = ClientSize.Height;
-            var heights = GetColumnWidths();
+            var widths = GetColumnWidths();
             _tlpCols.Clear();
 
-            for (int index = 0; index < heights.Length - 1; ++index)
+            for (int index = 0; index < widths.Length - 1; ++index)
             {
-                num1 += heights[index];
-                _tlpCols.Add(new RectangleF(num1 - delta, 0.0f, size, height));
+                boundaryPosition += widths[index];
+                _tlpCols.Add(new RectangleF(boundaryPosition - delta, 0.0f, size, height));
             }
         }
 
@@ -477,8 +477,7 @@ namespace OperateV2.HMI
 
             for (int row = 0; row < RowCount - 1; row++)
             {
-                var rs = new RowStyle(SizeType.Absolute, _rowHeights[row]);
-                RowStyles.Add(rs);
+                RowStyles.Add(new RowStyle(SizeType.Absolute, _rowHeights[row]));
             }
 
             RowStyles.Add(new RowStyle(SizeType.Percent, 100f));
@@ -501,8 +500,7 @@ namespace OperateV2.HMI
 
             for (int col = 0; col < ColumnCount - 1; col++)
             {
-                var cs = new ColumnStyle(SizeType.Absolute, _colWidths[col]);
-                ColumnStyles.Add(cs);
+                ColumnStyles.Add(new ColumnStyle(SizeType.Absolute, _colWidths[col]));
             }
 
             ColumnStyles.Add(new ColumnStyle(SizeType.Percent, 100f));
