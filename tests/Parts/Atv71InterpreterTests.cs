@@ -41,12 +41,12 @@ namespace Dtm.Tests.Parts
         {
             var kernel = new ArchitectureKernel("DOM", ".", new FilesManager("Atv71InterpreterTests", null));
             IPs2InterpreterAtv71 interpreter = new Ps2Interpreter(kernel);
-            string dictionary = kernel.GetFullAbsoluteBinPath("RSXS_InterpretedGp_A6.5IE76#01.xml");
-            string gp = kernel.GetFullAbsoluteBinPath("ATV71_1_GpInterpreter.dll");
+            string dictionaryPath = kernel.GetFullAbsoluteBinPath("RSXS_InterpretedGp_A6.5IE76#01.xml");
+            string gpPath = kernel.GetFullAbsoluteBinPath("ATV71_1_GpInterpreter.dll");
 
-            Assert.True(interpreter.InitializePam(dictionary, gp, new Dictionary<string, ushort>()));
+            Assert.True(interpreter.InitializePam(dictionaryPath, gpPath, new Dictionary<string, ushort>()));
             interpreter.FinalizePam();
-            Assert.True(interpreter.InitializePam(dictionary, gp, new Dictionary<string, ushort>()));
+            Assert.True(interpreter.InitializePam(dictionaryPath, gpPath, new Dictionary<string, ushort>()));
             Assert.Equal(new Dictionary<int, string> { { 0, "STD" }, { 1, "HDG" }, { 2, "GEN" } }, interpreter.GetParameterPossibleValues("CFG"));
             interpreter.FinalizePam();
             kernel.Release();
@@ -56,11 +56,11 @@ namespace Dtm.Tests.Parts
         public void OnlyTheShippedEngineFilesPassTheChecksum()
         {
             string folder = Path.GetDirectoryName(typeof(Ps2Interpreter).Assembly.Location);
-            string gp = Path.Combine(folder, "ATV71_1_GpInterpreter.dll");
+            string gpPath = Path.Combine(folder, "ATV71_1_GpInterpreter.dll");
             string changed = Path.GetTempFileName();
-            File.WriteAllText(changed, File.ReadAllText(gp) + "NSP 9603 num 1500 0..9999\n");
+            File.WriteAllText(changed, File.ReadAllText(gpPath) + "NSP 9603 num 1500 0..9999\n");
 
-            Assert.True(ChecksumValidator.ValidateChecksum(gp, Atv71ChecksumManager.PossibleGHashKeys));
+            Assert.True(ChecksumValidator.ValidateChecksum(gpPath, Atv71ChecksumManager.PossibleGHashKeys));
             Assert.True(ChecksumValidator.ValidateChecksum(Path.Combine(folder, "ATV71PS2Wrapper.dll"), Atv71ChecksumManager.PossibleWHashKeys));
             Assert.False(ChecksumValidator.ValidateChecksum(changed, Atv71ChecksumManager.PossibleGHashKeys));
             File.Delete(changed);
