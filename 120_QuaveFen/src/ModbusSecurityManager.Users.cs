@@ -189,10 +189,9 @@ namespace QuaveFen
                 tlv(E_USER_POLICY_TYPE, policyMode, passwordHistory, specialCharacter, numericCharacter, alphaCharacter, minSize),
                 tlv(E_PIN_POLICY_TYPE, pinPolicyMode, pinMinNumericCharacter, pinActivated),
                 tlv(E_APPLY_POLICY_TYPE, applyPolicy));
-            byte[] serverData;
             return securitySendApplicationData(sendCB,
                 concat(channelHeader((byte)E_CHANNEL_OPERATION_TYPE.CHANNEL_SET_POLICY, channelUID), tlv((byte)E_POLICY_TYPE.POLICY_USER, userPolicy)),
-                out serverData);
+                out _);
         }
 
         /// <summary>Login attempts before a user is locked, the lock duration in seconds and the password attempts.</summary>
@@ -348,9 +347,8 @@ namespace QuaveFen
         public E_SECURITY_CODE SETUserLogin(SendRequestCallback sendCB, UInt32 channelUID, ushort userId, string login,
             UserRole role, bool passwordChangeRequired, bool defaultPassword, bool isUserLocked)
         {
-            List<KeyValuePair<byte, byte[]>> reply;
             return userOperation(sendCB, E_USER_OPERATION_TYPE.USER_SET, channelUID,
-                tlv(TLV_USER, userRecord(userId, login, role, passwordChangeRequired, defaultPassword, isUserLocked)), out reply);
+                tlv(TLV_USER, userRecord(userId, login, role, passwordChangeRequired, defaultPassword, isUserLocked)), out _);
         }
 
         /// <summary>Sets a user's record and password in one operation; the password goes as salt and hash.</summary>
@@ -362,10 +360,9 @@ namespace QuaveFen
             {
                 return E_SECURITY_CODE.MODBUS_CODE_INVALID_PARAMETER;
             }
-            List<KeyValuePair<byte, byte[]>> reply;
             return userOperation(sendCB, E_USER_OPERATION_TYPE.USER_SET, channelUID,
                 concat(tlv(TLV_USER, userRecord(userId, login, role, passwordChangeRequired, defaultPassword, isUserLocked)),
-                       tlv(TLV_SECRET_HASH, secretHash(password, iterationCount))), out reply);
+                       tlv(TLV_SECRET_HASH, secretHash(password, iterationCount))), out _);
         }
 
         public E_SECURITY_CODE SETUserPassword(SendRequestCallback sendCB, UInt32 channelUID, ushort userId, SecureString password,
@@ -382,15 +379,13 @@ namespace QuaveFen
 
         public E_SECURITY_CODE DeleteUser(SendRequestCallback sendCB, UInt32 channelUID, ushort userId)
         {
-            List<KeyValuePair<byte, byte[]>> reply;
-            return userOperation(sendCB, E_USER_OPERATION_TYPE.USER_DELETE, channelUID, tlv(TLV_USER_ID, number(userId, 2)), out reply);
+            return userOperation(sendCB, E_USER_OPERATION_TYPE.USER_DELETE, channelUID, tlv(TLV_USER_ID, number(userId, 2)), out _);
         }
 
         /// <summary>Lifts the lock of a user that too many failed logins locked, on every channel.</summary>
         public E_SECURITY_CODE DisableUserLockAsAdmin(SendRequestCallback sendCB, ushort userId)
         {
-            List<KeyValuePair<byte, byte[]>> reply;
-            return userOperation(sendCB, E_USER_OPERATION_TYPE.USER_UNLOCK, ALL_CHANNELS, tlv(TLV_USER_ID, number(userId, 2)), out reply);
+            return userOperation(sendCB, E_USER_OPERATION_TYPE.USER_UNLOCK, ALL_CHANNELS, tlv(TLV_USER_ID, number(userId, 2)), out _);
         }
 
         /// <summary>Ends the login session of the user on the channel.</summary>
@@ -400,8 +395,7 @@ namespace QuaveFen
             {
                 return E_SECURITY_CODE.MODBUS_CODE_INVALID_PARAMETER;
             }
-            List<KeyValuePair<byte, byte[]>> reply;
-            return userOperation(sendCB, E_USER_OPERATION_TYPE.USER_LOGOUT, channelUID, tlv(TLV_LOGIN, Encoding.UTF8.GetBytes(login)), out reply);
+            return userOperation(sendCB, E_USER_OPERATION_TYPE.USER_LOGOUT, channelUID, tlv(TLV_LOGIN, Encoding.UTF8.GetBytes(login)), out _);
         }
 
         /// <summary>Changes the user's PIN; the server checks the current one.</summary>
@@ -534,8 +528,7 @@ namespace QuaveFen
             {
                 return E_SECURITY_CODE.MODBUS_CODE_INVALID_PARAMETER;
             }
-            List<KeyValuePair<byte, byte[]>> reply;
-            return userOperation(sendCB, E_USER_OPERATION_TYPE.BANNER_SET, ALL_CHANNELS, tlv(TLV_BANNER, concat(new[] { part, flags }, text)), out reply);
+            return userOperation(sendCB, E_USER_OPERATION_TYPE.BANNER_SET, ALL_CHANNELS, tlv(TLV_BANNER, concat(new[] { part, flags }, text)), out _);
         }
 
         #endregion
@@ -561,9 +554,8 @@ namespace QuaveFen
 
         private E_SECURITY_CODE setPolicyValue(SendRequestCallback sendCB, UInt32 channelUID, byte policy, byte[] value)
         {
-            byte[] serverData;
             return securitySendApplicationData(sendCB,
-                concat(channelHeader((byte)E_CHANNEL_OPERATION_TYPE.CHANNEL_SET_POLICY, channelUID), tlv(policy, value)), out serverData);
+                concat(channelHeader((byte)E_CHANNEL_OPERATION_TYPE.CHANNEL_SET_POLICY, channelUID), tlv(policy, value)), out _);
         }
 
         private E_SECURITY_CODE setUserSecret(SendRequestCallback sendCB, E_USER_OPERATION_TYPE operation, UInt32 channelUID,
@@ -573,9 +565,8 @@ namespace QuaveFen
             {
                 return E_SECURITY_CODE.MODBUS_CODE_INVALID_PARAMETER;
             }
-            List<KeyValuePair<byte, byte[]>> reply;
             return userOperation(sendCB, operation, channelUID,
-                concat(tlv(TLV_USER_ID, number(userId, 2)), tlv(TLV_SECRET_HASH, secretHash(secret, iterationCount))), out reply);
+                concat(tlv(TLV_USER_ID, number(userId, 2)), tlv(TLV_SECRET_HASH, secretHash(secret, iterationCount))), out _);
         }
 
         /// <summary>

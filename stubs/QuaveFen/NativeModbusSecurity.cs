@@ -265,8 +265,7 @@ namespace QuaveFen
 
         public uint decode_MdbSecurity_SelectSecurityProfile(byte[] frame, uint frameSize, byte[] key, byte[] signKey, uint signKeyLength)
         {
-            byte[][] fields;
-            return read(frame, frameSize, HANDSHAKE, SECURITY_PROFILE, key, 0, out fields);
+            return read(frame, frameSize, HANDSHAKE, SECURITY_PROFILE, key, 0, out _);
         }
 
         public uint encode_MdbSecurity_ApplicationData(byte[] data, ushort dataLength, byte[] key, byte[] signKey, uint signKeyLength, byte[] frame, ref uint frameSize)

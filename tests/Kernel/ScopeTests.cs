@@ -123,7 +123,7 @@ namespace Dtm.Tests.Kernel
             string file = Path.Combine(folder, "traces.xlsx");
             Assert.Equal(new[] { "Export traces" }, ClickAnswering(panel, ScopeFunctionServiceConstants.ScopeExportService, file));
 
-            ScopePanel other = OpenScope(out DtmWrapper otherKernel);
+            ScopePanel other = OpenScope(out _);
             Assert.Empty(ClickAnswering(other, ScopeFunctionServiceConstants.ScopeImportService, file));
 
             Assert.Equal(new[] { trace.Id }, other.Traces.Keys);

@@ -255,7 +255,7 @@ namespace RENLAVO.SysDev.System
                 testDoc.XmlResolver = null;
                 // Reparses the root's inner XML so the first child's namespace can be checked.
                 // When the root has no single child element the namespace check is skipped.
-                bool hasSingleChildElement = false;
+                bool hasSingleChildElement;
                 try
                 {
                     testDoc.InnerXml = newxmlDoc.DocumentElement.InnerXml;

@@ -550,15 +550,13 @@ namespace RENLAVO.FM.FunctionsManager
                 }
                 serviceId = ServiceOf(function);
             }
-            ServiceResult serviceResult;
-            object[] result = RunService(serviceId, null, out serviceResult);
+            object[] result = RunService(serviceId, null, out _);
             return result != null && result.Length != 0 ? result[0] as string : null;
         }
 
         public bool ExecuteFunctionId(string functionId, IAsynchronousServiceLauncher asynchronousServiceLauncher)
         {
-            ServiceResult serviceResult;
-            return ExecuteFunctionId(functionId, asynchronousServiceLauncher, out serviceResult);
+            return ExecuteFunctionId(functionId, asynchronousServiceLauncher, out _);
         }
 
         /// <summary>

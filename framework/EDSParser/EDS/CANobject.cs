@@ -45,8 +45,7 @@ namespace EDSParser.EDS
 
         public string GetAttribute(string name, uint nodeId)
         {
-            bool dependsOnNodeId;
-            return this.GetAttribute(name, nodeId, out dependsOnNodeId);
+            return this.GetAttribute(name, nodeId, out _);
         }
 
         /// <summary>
