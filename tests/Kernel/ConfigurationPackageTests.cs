@@ -145,7 +145,7 @@ namespace Dtm.Tests.Kernel
         private static string NewFile(string extension) => Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + extension);
 
         private static global::ParametersManager.Valorizations.Attributes.IAttribute ComOption(DtmWrapper kernel) =>
-            (global::ParametersManager.Valorizations.Attributes.IAttribute)DriveModel(kernel).GetConfiguration("Files").GetParameter("ComOption").GetAttribute("Image");
+            DriveModel(kernel).GetConfiguration("Files").GetParameter("ComOption").GetAttribute("Image");
 
         /// <summary>The option card's Ethernet configuration an ATS48Plus drive with its card (O1CT ADV) holds: 3046 bytes, the first 0x5A.</summary>
         private static readonly string OptionCardConfiguration = Convert.ToBase64String(new byte[3046].Select((b, i) => i == 0 ? (byte)0x5A : b).ToArray());

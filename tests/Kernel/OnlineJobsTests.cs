@@ -52,7 +52,7 @@ namespace Dtm.Tests.Kernel
             {
                 foreach (Form form in Application.OpenForms.Cast<Form>().ToArray())
                 {
-                    Control answers = form is DialogBoxForm dialog ? (Control)dialog.Panel : form;
+                    Control answers = form is DialogBoxForm dialog ? dialog.Panel : form;
                     Button ok = answers?.Controls.Find("buttonOk", true).OfType<Button>().FirstOrDefault()
                         ?? Buttons(form).FirstOrDefault(b => b.Text.Replace("&", string.Empty) == "OK" || b.Text.Replace("&", string.Empty) == "Yes");
                     if (ok != null && form.IsHandleCreated && form.Visible)

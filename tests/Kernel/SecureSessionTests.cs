@@ -82,7 +82,7 @@ namespace Dtm.Tests.Kernel
             public uint? ReadParameter()
             {
                 object[] read = Protocols.ExecuteCommunicationService("ReadParamsNonCons", (ushort)3100);
-                return read != null && (bool)read[0] ? ((ReadParamResult[])read[1])[0].value : (uint?)null;
+                return read != null && (bool)read[0] ? ((ReadParamResult[])read[1])[0].value : null;
             }
 
             /// <summary>A subcommand of 053's secure connection service, behind the signature check.</summary>
@@ -203,12 +203,12 @@ namespace Dtm.Tests.Kernel
                             continue;
                         answered = form;
                         Tuple<string, Action<Control>> answer = steps[step++];
-                        form.Invoke((Action)(() =>
+                        form.Invoke(() =>
                         {
-                            answer.Item2?.Invoke((Control)form.Panel);
+                            answer.Item2?.Invoke(form.Panel);
                             if (answer.Item1 != null)
-                                ((Button)((Control)form.Panel).Controls.Find(answer.Item1, true).Single()).PerformClick();
-                        }));
+                                ((Button)form.Panel.Controls.Find(answer.Item1, true).Single()).PerformClick();
+                        });
                     }
                 }) { IsBackground = true };
                 answering.Start();

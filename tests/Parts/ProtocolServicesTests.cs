@@ -24,7 +24,7 @@ namespace Dtm.Tests.Parts
         [InlineData("AtsBasic")]
         public void TheAppliedTopologyLoadsTheDrivesProtocolServices(string domain)
         {
-            DtmWrapper dtm = domain == "AtsBasic" ? (DtmWrapper)new AtsBasicDtm.Kernel.AtsBasicDtmKernel() : new ATS48PlusDtm.Kernel.ATS48PlusDtmKernel();
+            DtmWrapper dtm = domain == "AtsBasic" ? new AtsBasicDtm.Kernel.AtsBasicDtmKernel() : new ATS48PlusDtm.Kernel.ATS48PlusDtmKernel();
             ArchitectureKernel kernel = FrameStartTests.KernelOf(FrameStartTests.StartedKernel(dtm));
             kernel.ElementsProvider.GetElement<RENLAVO.SysDev.Architecture.SystemDeviceBrick>(domain + "#SystemDeviceModule#SystemDeviceModule.DD.SystemDevice").ApplyTopology(true);
 

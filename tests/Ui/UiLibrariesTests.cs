@@ -38,7 +38,7 @@ namespace Dtm.Tests.Ui
             {
                 case GetInfoRqst get when get.InfoId == "IsPS3FDT":
                     return new GetInfoRsp(panelId) { InfoId = get.InfoId, Value = true };
-                case GetInfoRqst get when get.InfoId == "GetNotificationParameterList" && (string)((object[])get.arguments)[0] == "F1":
+                case GetInfoRqst get when get.InfoId == "GetNotificationParameterList" && (string)get.arguments[0] == "F1":
                     return new GetInfoRsp(panelId) { InfoId = get.InfoId, Value = FaultParameters };
                 case SetInfoRqst set:
                     SetInfos.Add(set.InfoId + "=" + set.Value);

@@ -575,7 +575,7 @@ namespace Ats48PlusParameterManager.ParameterValueHandlers
                         {
                             // For a current display the sign-corrected paramValue is shown; for None the
                             // value comes from the interpreter's parameter info.
-                            sValue = (displayValueType == DisplayValueType.Current ? paramValue : (long)parameter.CurrentValue).ToString(CultureInfo.InvariantCulture);
+                            sValue = (displayValueType == DisplayValueType.Current ? paramValue : parameter.CurrentValue).ToString(CultureInfo.InvariantCulture);
                         }
 
                         break;

@@ -79,7 +79,7 @@ namespace CommonFmkHmiLib.FlatGridPanel
                 // The columns stand in the order of their settings' ColIndex; those without settings follow.
                 foreach (DataColumn dataColumn in gridData.Columns.Cast<DataColumn>().OrderBy(ColumnIndex))
                 {
-                    DataGridViewColumn column = dataColumn.DataType == typeof(bool) ? new DataGridViewCheckBoxColumn() : (DataGridViewColumn)new DataGridViewTextBoxColumn();
+                    DataGridViewColumn column = dataColumn.DataType == typeof(bool) ? new DataGridViewCheckBoxColumn() : new DataGridViewTextBoxColumn();
                     column.Name = column.HeaderText = column.DataPropertyName = dataColumn.ColumnName;
                     grid.Columns.Add(column);
                 }

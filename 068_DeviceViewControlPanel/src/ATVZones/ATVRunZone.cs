@@ -40,7 +40,7 @@ namespace DeviceView.ControlPanel.ATVZones
         public override void Initialize()
         {
             SetRunning(false);
-            SetEnable(btnRun, new[] { (object)true, zoneBasePresenter.SendGetInfoRequest(IS_IN_FAULT) ?? false });
+            SetEnable(btnRun, new[] { true, zoneBasePresenter.SendGetInfoRequest(IS_IN_FAULT) ?? false });
             btnStop.Enabled = false;
         }
 

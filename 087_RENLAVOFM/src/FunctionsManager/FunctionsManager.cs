@@ -321,7 +321,7 @@ namespace RENLAVO.FM.FunctionsManager
                 value = ReadState(GetFunction(modelId, functionModelId), attributePath);
             }
             bool boolean;
-            return bool.TryParse(value, out boolean) ? (object)boolean : value;
+            return bool.TryParse(value, out boolean) ? boolean : value;
         }
 
         private void ChangeStates(IEnumerable<XmlElement> functions, string attributePath, bool value)

@@ -36,7 +36,7 @@ namespace GUILibraryInterfaces.DialogBox
         private void ShowFileDialog()
         {
             bool open = settings.FileDialogId != "SaveFileDialog";
-            using (FileDialog dialog = open ? (FileDialog)new OpenFileDialog { Multiselect = settings.MultiSelect } : new SaveFileDialog())
+            using (FileDialog dialog = open ? new OpenFileDialog { Multiselect = settings.MultiSelect } : new SaveFileDialog())
             {
                 dialog.InitialDirectory = settings.InitialDirectory;
                 dialog.FileName = settings.FileName;

@@ -31,7 +31,7 @@ namespace GUILibraryInterfaces.PopUpManager
                     form.Controls.Remove(dialogBox);
                 }
             }
-            return dialogBox.Result as object[];
+            return dialogBox.Result;
         }
     }
 }

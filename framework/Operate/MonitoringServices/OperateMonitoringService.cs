@@ -15,7 +15,7 @@ namespace Operate.MonitoringServices
         public const string OperateMonitoringServiceId = "OperateMonitoringService";
 
         protected OperateMonitoringService(IDeviceBrick serviceOwner)
-            : base(OperateMonitoringServiceId, (IServiceOwner)serviceOwner)
+            : base(OperateMonitoringServiceId, serviceOwner)
         {
         }
 

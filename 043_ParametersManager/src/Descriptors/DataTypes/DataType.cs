@@ -83,10 +83,10 @@ namespace ParametersManager.Descriptors.DataTypes
         {
             switch (minValue)
             {
-                case short _: return new Int16Range((IComparable)minValue, (IComparable)Convert.ToInt16(maxValue, CultureInfo.InvariantCulture));
-                case ushort _: return new UInt16Range((IComparable)minValue, (IComparable)Convert.ToUInt16(maxValue, CultureInfo.InvariantCulture));
-                case int _: return new Int32Range((IComparable)minValue, (IComparable)Convert.ToInt32(maxValue, CultureInfo.InvariantCulture));
-                case uint _: return new UInt32Range((IComparable)minValue, (IComparable)Convert.ToUInt32(maxValue, CultureInfo.InvariantCulture));
+                case short _: return new Int16Range((IComparable)minValue, Convert.ToInt16(maxValue, CultureInfo.InvariantCulture));
+                case ushort _: return new UInt16Range((IComparable)minValue, Convert.ToUInt16(maxValue, CultureInfo.InvariantCulture));
+                case int _: return new Int32Range((IComparable)minValue, Convert.ToInt32(maxValue, CultureInfo.InvariantCulture));
+                case uint _: return new UInt32Range((IComparable)minValue, Convert.ToUInt32(maxValue, CultureInfo.InvariantCulture));
                 default: throw new NotSupportedException("No interval range for values of type " + this.Id);
             }
         }

@@ -22,7 +22,7 @@ namespace ParametersManager.Descriptors.DataTypes
         public override object ParseStringValue(string valueToParse)
         {
             T parsed;
-            return this.TryParse(valueToParse, out parsed) ? (object)parsed : null;
+            return this.TryParse(valueToParse, out parsed) ? parsed : null;
         }
 
         public bool TryParse(string text, out T parsed)
