@@ -203,7 +203,7 @@ namespace QuaveFen
             if (ret == E_SECURITY_CODE.MODBUS_CODE_OK)
             {
                 maxLoginAttempts = (ushort)readNumber(v, 0, 2);
-                lockDuration = readNumber(v, 2, 4);
+                lockDuration = readNumber(v, 2, UInt32_LENGTH);
                 passwordAttempts = (ushort)readNumber(v, 6, 2);
             }
             return ret;
@@ -213,7 +213,7 @@ namespace QuaveFen
             uint lockDuration, ushort passwordAttempts)
         {
             return setPolicyValue(sendCB, channelUID, POLICY_BRUTE_FORCE,
-                concat(number(maxLoginAttempts, 2), number(lockDuration, 4), number(passwordAttempts, 2)));
+                concat(number(maxLoginAttempts, 2), number(lockDuration, UInt32_LENGTH), number(passwordAttempts, 2)));
         }
 
         /// <summary>Minutes of inactivity after which the server closes the session.</summary>
@@ -599,7 +599,7 @@ namespace QuaveFen
 
         private static byte[] channelHeader(byte operation, UInt32 channelUID)
         {
-            return concat(new[] { operation }, tlv((byte)E_POLICY_TYPE.POLICY_CHANNEL, number(channelUID, 4)));
+            return concat(new[] { operation }, tlv((byte)E_POLICY_TYPE.POLICY_CHANNEL, number(channelUID, UInt32_LENGTH)));
         }
 
         /// <summary>Id, role, flags, then the login in UTF-8.</summary>
