@@ -40,7 +40,7 @@ namespace FortisParametersManager
 			{
 				// The handler is detached while mutable parameters are rewritten so these writes
 				// do not re-enter the edit-mode logic. It is re-attached only on the normal path,
-				// so an exception before line 73 leaves it detached.
+				// so an exception before it is re-attached leaves it detached.
 				editingMode.ValueChanged -= editingMode_ValueChanged;
 				bool isMotorRunning = motorRunningStatus.AsBoolean();
 				bool isDcInjectionActive = currentDCInjection.AsBoolean();

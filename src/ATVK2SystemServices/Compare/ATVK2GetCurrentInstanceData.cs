@@ -52,7 +52,7 @@ namespace ATVK2SystemServices.Compare
         /// <returns>Current instance data xml</returns>
         protected override object[] DoExecute(params object[] arguments)
         {
-            // If anything throws before line 302, the single entry stays null.
+            // If anything throws before the document is stored, the single entry stays null.
             object[] returnObj = new object[1];
             try
             {
