@@ -87,6 +87,15 @@ namespace Dtm.Tests.Kernel
             }
         }
 
+        /// <summary>Two dialogs of the AtsBasic panel map with their own ProgIds get their own GUIDs, so each pair names one control.</summary>
+        [Fact]
+        public void PanelMap_GivesDialogsOfOtherProgIdsOtherGuids()
+        {
+            AtsBasicDtmKernel kernel = new AtsBasicDtmKernel();
+            Assert.NotEqual(kernel.GetActiveXProgIdForPanel("SessionTimeOutResetNotificationView"), kernel.GetActiveXProgIdForPanel("SetParameterVisibilityModeDialog"));
+            Assert.NotEqual(kernel.GetActiveXGuidForPanel("SessionTimeOutResetNotificationView"), kernel.GetActiveXGuidForPanel("SetParameterVisibilityModeDialog"));
+        }
+
         [Fact]
         public void FunctionOption_OpensTheScreenOfTheFunctionOfThatLabel()
         {

@@ -102,7 +102,7 @@ namespace AtsBasicDtm.Kernel
             panelProgIdGuid["DiagnosticServicesPasswordDialogBox"] = new PanelProgGuid() { Guid = "33DE74D2-6593-4D26-825E-3FC515586B30", ProgId = "ATS430.DiagnosticServicesPasswordDialogBox.ActiveX" };
             panelProgIdGuid["ServicePasswordRequest"] = new PanelProgGuid() { Guid = "128C0566-6E74-4575-8176-F2EAF0D5D103", ProgId = "ATS430.ServicePasswordRequest.ActiveX" };
             panelProgIdGuid["PriviewOfSafetyBannerView"] = new PanelProgGuid() { Guid = "5CAF82A0-594B-4700-A54D-90660EADD1D1", ProgId = "ATS430.PriviewOfSafetyBannerView.ActiveX" };
-            panelProgIdGuid["SetParameterVisibilityModeDialog"] = new PanelProgGuid() { Guid = "48924631-E958-4678-93CE-CAF2AD6299B6", ProgId = "ATS430.SetParameterVisibilityModeDialog.ActiveX" };
+            panelProgIdGuid["SetParameterVisibilityModeDialog"] = new PanelProgGuid() { Guid = "3F690755-2F72-4202-90C0-1797BDFD031E", ProgId = "ATS430.SetParameterVisibilityModeDialog.ActiveX" };
             panelProgIdGuid["DeviceFirmwareCompatibilityInfomation"] = new PanelProgGuid() { Guid = "924F9B16-F107-491B-B81F-AB622D48A4AF", ProgId = "ATS430.DeviceFirmwareCompatibilityInfomation.ActiveX" };
         }
         /// <summary>
