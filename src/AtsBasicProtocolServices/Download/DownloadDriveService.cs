@@ -51,11 +51,13 @@ namespace AtsBasicProtocolServices.Download
         private readonly UploadCompatibilityHandler _uploadCompatibilityHandlerObject;
 
         /// <summary>
-        /// _atsBasicParameterManagerPort is never assigned before this point, so the compatibility
-        /// handler is always given null as its port.
+        /// The compatibility handler gets a port on the drive's parameter model, built around null
+        /// when the kernel holds no such model.
         /// </summary>
         public DownloadDriveService(IDeviceBrick serviceOwner) : base(DownloadDeviceServiceId, serviceOwner)
         {
+            ParametersManager.Architecture.ParametersManagerBrick dmiTranslater = SystemDeviceBrick.Kernel.ElementsProvider.ContainsElement(SystemDeviceBrick.Kernel.DomainId + ParamModel) ? SystemDeviceBrick.Kernel.ElementsProvider.GetElement<ParametersManager.Architecture.ParametersManagerBrick>(SystemDeviceBrick.Kernel.DomainId + ParamModel) : null;
+            _atsBasicParameterManagerPort = new AtlasParametersManagerPort(dmiTranslater, dmiTranslater);
             _uploadCompatibilityHandlerObject = new UploadCompatibilityHandler(SystemDeviceBrick,
                 (IDtmParametersManagerPort) _atsBasicParameterManagerPort);
         }

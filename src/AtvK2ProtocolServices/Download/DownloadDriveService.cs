@@ -39,8 +39,10 @@ namespace AtvK2ProtocolServices.Download
         /// </summary>
         public DownloadDriveService(IDeviceBrick serviceOwner) : base(DownloadDeviceServiceId, serviceOwner)
         {
-            // The parameters manager port is a readonly field never assigned in this class, so the
-            // handler receives whatever value it holds when the constructor runs.
+            // The port is built around the drive's parameter model, or around null when it is absent.
+            string pmElementId = SystemDeviceBrick.Kernel.DomainId + "#DEV#Drive#DeviceModule.CD.ParameterModel";
+            ParametersManager.Architecture.ParametersManagerBrick atvK2ParameterManagerBrick = SystemDeviceBrick.Kernel.ElementsProvider.ContainsElement(pmElementId) ? SystemDeviceBrick.Kernel.ElementsProvider.GetElement<ParametersManager.Architecture.ParametersManagerBrick>(pmElementId) : null;
+            _k2ParameterManagerPort = new K2ParametersManager.K2ParametersManagerPort(atvK2ParameterManagerBrick, atvK2ParameterManagerBrick);
             _uploadCompatibilityHandlerObject = new UploadCompatibilityHandler(SystemDeviceBrick,
                 (CommonParametersManager.IDtmParametersManagerPort)_k2ParameterManagerPort);
             _configurationDataHandler = new ATVK2ServicesCommon.BaseTransferService.ConfigurationDataHandler(serviceOwner);
