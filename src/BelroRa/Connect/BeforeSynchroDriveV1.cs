@@ -69,7 +69,7 @@ namespace BelroRa.Connect
             }
 
             //Value of ProtocolPhase
-            IAttribute attProtocolPhase = (_ExtraDataParameterModel.GetElement("MDL#Environment|CFG#ApplicativeStates|PRM#ConnexionStatus|ATB#value")) as IAttribute;
+            IAttribute attProtocolPhase = (_ExtraDataParameterModel.GetElement("MDL#Environment|CFG#States|CFG#ApplicativeStates|ATB#CurrentUC")) as IAttribute;
             if (attProtocolPhase != null)
             {
                 sSynchroAttribute = attProtocolPhase;
