@@ -6,6 +6,7 @@ using CommonTools.IO;
 using ParametersManager.Architecture;
 using ParametersManager.Services;
 using ParametersManager.Valorizations.Attributes;
+using ParametersManager.Valorizations.Parameters;
 using Xunit;
 
 namespace Dtm.Tests.ParametersManager
@@ -13,6 +14,34 @@ namespace Dtm.Tests.ParametersManager
     /// <summary>The environment parameters manager, owning the parameters manager services as a device brick does.</summary>
     public class OwningParametersManagerBrick : ParametersManagerBrick, IServiceOwner
     {
+    }
+
+    /// <summary>The services as a product refines them: its own edits of custom parameters are queued, and written through the brick that owns them.</summary>
+    public class CustomParametersManagerServices : ParametersManagerServices
+    {
+        public CustomParametersManagerServices(IServiceOwner serviceOwner) : base(serviceOwner)
+        {
+            DeviceBrickId = "SystemDeviceModule.CD.ExtraData.ParameterModel";
+        }
+
+        public void Edited(ICustomParameter parameter) => ManageBlockedMode(parameter, "Value", true);
+    }
+
+    /// <summary>A device's WriteSynchronizedParameters service that records what it is sent and refuses the parameters it is told to.</summary>
+    public class RecordingWriteService : SynchronousService
+    {
+        public readonly List<ICustomParameter> Written = new List<ICustomParameter>();
+        public List<ICustomParameter> Refused = new List<ICustomParameter>();
+
+        public RecordingWriteService(IServiceOwner serviceOwner) : base("WriteSynchronizedParameters", serviceOwner)
+        {
+        }
+
+        protected override object[] DoExecute(params object[] arguments)
+        {
+            this.Written.AddRange((List<ICustomParameter>)arguments[0]);
+            return new object[] { this.Refused.Count == 0, this.Refused };
+        }
     }
 
     public class ParametersManagerServicesTests
@@ -99,6 +128,41 @@ namespace Dtm.Tests.ParametersManager
             Assert.Equal(false, this.Run(PMServicesType.WriteEditModeValueToAttribute, acc, "500"));
             Assert.Equal(false, this.Run(PMServicesType.IsValueInRangeOfAttribute, acc, "500"));
             Assert.Equal(true, this.Run(PMServicesType.IsValueInRangeOfAttribute, acc, "50"));
+        }
+
+        [Fact]
+        public void OnlineApplyWritesTheEditedCustomParametersAndKeepsARefusedOnePending()
+        {
+            this.brick.parameterManagerPort.LoadModelFromResource(
+                "<Model id='Net'><Configuration id='RAM'>" +
+                "<Parameter id='IPA' class='ParametersManager.Valorizations.Parameters.CustomEthernetParameter'><Attribute id='Value' value='0'/></Parameter>" +
+                "<Parameter id='IPB' class='ParametersManager.Valorizations.Parameters.CustomEthernetParameter'><Attribute id='Value' value='0'/></Parameter>" +
+                "</Configuration></Model>", null);
+            var ipa = (CustomParameter)this.brick.parameterManagerPort.GetModel("Net").GetConfiguration("RAM").GetParameter("IPA");
+            var ipb = (CustomParameter)this.brick.parameterManagerPort.GetModel("Net").GetConfiguration("RAM").GetParameter("IPB");
+            var services = new CustomParametersManagerServices(this.brick);
+            var device = new RecordingWriteService(this.brick) { Refused = new List<ICustomParameter> { ipb } };
+            ((ServicesManager)this.kernel.ServicesManager).RegisterService(services);
+            ((ServicesManager)this.kernel.ServicesManager).RegisterService(device);
+            this.Attribute("CFG#States|CFG#ApplicativeStates|PRM#Synchronized|ATB#value").ChangeFromString(this, "YES", true);
+            foreach (CustomParameter parameter in new[] { ipa, ipb })
+            {
+                Assert.True(parameter.SetAttributeValue("Value", "1", false));
+                services.Edited(parameter);
+            }
+
+            Assert.Equal(false, this.Run(PMServicesType.OnApplyActionRequest));
+            Assert.Equal(new ICustomParameter[] { ipa, ipb }, device.Written);
+            Assert.False(ipa.HasModifiedAttributes());
+            Assert.Equal("1", ipa.GetAttribute("Value").PersistedValueAsString());
+            Assert.True(ipb.HasModifiedAttributes());
+            Assert.True(this.Attribute("CFG#States|CFG#ApplicativeStates|ATB#IsEditing").AsBoolean());
+
+            // Once the device takes it, the refused edit is applied too.
+            device.Refused.Clear();
+            Assert.Equal(true, this.Run(PMServicesType.OnApplyActionRequest));
+            Assert.False(ipb.HasModifiedAttributes());
+            Assert.False(this.Attribute("CFG#States|CFG#ApplicativeStates|ATB#IsEditing").AsBoolean());
         }
 
         [Fact]

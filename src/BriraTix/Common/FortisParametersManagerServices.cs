@@ -1046,8 +1046,8 @@ namespace BriraTix.Common
                         }
                         if (IsOnline())
                         {
-                            // Online, a PM-slot policy is neither applied nor cancelled, so it
-                            // stays in the modified list.
+                            // Online, a PM-slot policy is left to the base apply, which writes it
+                            // to the device with the other modified parameters.
                             if (SlotId != SlotId.PM)
                             {
                                 if (SetChannelAndUserPolicy(SlotId, CALparameter))

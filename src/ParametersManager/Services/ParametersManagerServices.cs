@@ -1365,9 +1365,9 @@ namespace ParametersManager.Services
         {
             bool retour = true;
 
-            // Modified items are grouped by owning device brick so that each device receives a
-            // single WriteSynchronizedParameters call. Items whose owner cannot be resolved are
-            // left out of the writes.
+            // Modified items are grouped by owning device brick so that each device receives one
+            // WriteSynchronizedParameters call for its attributes and one for its custom
+            // parameters. Items whose owner cannot be resolved are left out of the writes.
             Dictionary<IServiceOwner, List<IAttribute>> dicoAttrs = new Dictionary<IServiceOwner, List<IAttribute>>();
             Dictionary<IServiceOwner, List<ICustomParameter>> dicoParams = new Dictionary<IServiceOwner, List<ICustomParameter>>();
 
@@ -1425,12 +1425,34 @@ namespace ParametersManager.Services
                 }
             }
 
+            List<ICustomParameter> wrongParametersList = new List<ICustomParameter>();
+            foreach (var kvp in dicoParams)
+            {
+                List<ICustomParameter> retourWService = WriteParametersToDevice(kvp.Key, kvp.Value);
+
+                if (retourWService != null && retourWService.Count > 0)
+                {
+                    wrongParametersList.AddRange(retourWService);
+                }
+            }
+
             // Apply the attributes that were written to the device
             foreach (IAttribute attribute in listOfModifiedAttributes)
             {
                 if(!wrongAttributesList.Contains(attribute))
                 {
                     attribute.ApplyChanges();
+                }
+            }
+
+            // Apply the parameters that were written to the device
+            foreach (ICustomParameter parameter in listOfModifiedParameters)
+            {
+                IPersist persistantParameter = parameter as IPersist;
+
+                if (persistantParameter != null && !wrongParametersList.Contains(parameter))
+                {
+                    persistantParameter.ApplyAttributeChanges();
                 }
             }
             
@@ -1453,6 +1475,23 @@ namespace ParametersManager.Services
                 // failed, even if the device accepted every write.
                 applyFailed = true;
                 listOfModifiedAttributes.AddRange(tempListAttributes);
+            }
+
+            // Refresh the modified parameters list: a parameter the device refused, or that still
+            // has modified attributes, stays pending and fails the apply as well.
+            List<ICustomParameter> tempListParameters = new List<ICustomParameter>();
+            foreach (ICustomParameter parameter in listOfModifiedParameters)
+            {
+                IPersist persist = parameter as IPersist;
+                if (persist != null && persist.HasModifiedAttributes())
+                    tempListParameters.Add(parameter);
+            }
+
+            listOfModifiedParameters.Clear();
+            if (tempListParameters.Count > 0)
+            {
+                applyFailed = true;
+                listOfModifiedParameters.AddRange(tempListParameters);
             }
 
             // A device write failure takes precedence over a local apply failure, so only one
