@@ -24,6 +24,7 @@ namespace CommonDtmServices.Operate
 
         private const string serviceId = "OperateMonitoringServiceLauncher";
         private bool isRestartRequested;
+        private readonly object _stateLock = new object();
 
         /// <summary>
         /// Initializes a new instance of <see cref="OperateMonitoringServiceLauncher"/> class.
@@ -75,21 +76,27 @@ namespace CommonDtmServices.Operate
         {
             try
             {
-                // The value is read from the attribute field rather than the event argument, so
-                // the call with a null sender and attribute from SubscribeActiveTabValueChange
-                // still sees the current tab.
-                if (string.Equals(_activeTab.AsString(), OperateTab))
+                // State and flag change under the lock, as the pause threads read them.
+                lock (_stateLock)
                 {
-                    ManageOperateService();
-                }
-                else
-                {
-                    if (_serviceState == ServiceState.Started)
+                    // The value is read from the attribute field rather than the event argument, so
+                    // the call with a null sender and attribute from SubscribeActiveTabValueChange
+                    // still sees the current tab.
+                    if (string.Equals(_activeTab.AsString(), OperateTab))
                     {
-                        // Pausing runs on a background thread so the tab change handler returns
-                        // without waiting on the services manager; the state becomes Paused only
-                        // once that thread's pause succeeds.
-                        new Thread(PauseMonitoringService) { IsBackground = true }.Start();
+                        ManageOperateService();
+                    }
+                    else
+                    {
+                        // Leaving the tab again withdraws an earlier return's restart request.
+                        isRestartRequested = false;
+                        if (_serviceState == ServiceState.Started)
+                        {
+                            // Pausing runs on a background thread so the tab change handler returns
+                            // without waiting on the services manager; the state becomes Paused only
+                            // once that thread's pause succeeds.
+                            new Thread(PauseMonitoringService) { IsBackground = true }.Start();
+                        }
                     }
                 }
             }
@@ -136,8 +143,9 @@ namespace CommonDtmServices.Operate
         /// </summary>
         private void ManageOperateService()
         {
-            // A tab change onto Operate either resumes, starts or flags a restart, depending on
-            // what was last recorded.
+            // A tab change onto Operate flags a restart for any pause still in progress, and
+            // resumes or starts the service, depending on what was last recorded.
+            isRestartRequested = true;
             switch (_serviceState)
             {
                 case ServiceState.Paused:
@@ -150,7 +158,6 @@ namespace CommonDtmServices.Operate
                     // The service is already running, so nothing is started again; the flag makes
                     // a pause still in progress from an earlier tab switch resume the service at
                     // once.
-                    isRestartRequested = true;
                     break;
             }
         }
@@ -188,13 +195,16 @@ namespace CommonDtmServices.Operate
             if (_deviceBrickInstance != null && _deviceBrickInstance.AsynchronousServiceExists(OperateMonitoringService))
             {
                 _deviceBrickInstance.Kernel.ServicesManager.Pause(OperateMonitoringService);
-                _serviceState = ServiceState.Paused;
-                // A return to the Operate tab during the pause set this flag, so the service is
-                // resumed instead of staying paused while the user is on the tab.
-                if (isRestartRequested)
+                lock (_stateLock)
                 {
-                    ContinueMonitoringService();
-                    isRestartRequested = false;
+                    _serviceState = ServiceState.Paused;
+                    // A return to the Operate tab during the pause set this flag, so the service is
+                    // resumed instead of staying paused while the user is on the tab. The flag
+                    // stays set until the tab is left, so a later pause thread resumes it too.
+                    if (isRestartRequested)
+                    {
+                        ContinueMonitoringService();
+                    }
                 }
             }
         }
