@@ -284,7 +284,7 @@ namespace AppLogger
                     {
                         using (var bitmap = CaptureScreenToMemory())
                             SaveScreenshot(bitmap, request.ComponentName, request.ActionName);
-                        _screenshotQueueCount = _screenshotQueueCount + 1;
+                        _screenshotQueueCount = _screenshotQueueCount - 1;
                     }
                     Thread.Sleep(5000);
                 }
