@@ -143,9 +143,8 @@ namespace ATS48PlusParameterFileEncoders
 
                         if (shouldEncodeParam)
                         {
-                            // A null result from the lookup skips the parameter without advancing
-                            // the index. The parameters after it then shift towards the start of
-                            // the buffer.
+                            // A null result from the lookup leaves the parameter's slot zero, so
+                            // the parameters after it stay where the decoder reads them.
                             byte[] attributeValueBytes = GetAttributeValue(attribute, confName, is32BitParam);
                             if (attributeValueBytes != null)
                             {
@@ -166,6 +165,10 @@ namespace ATS48PlusParameterFileEncoders
                                     encodedData[indexOfEncodedData + 1] = attributeValueBytes[0];
                                     indexOfEncodedData += 2;
                                 }
+                            }
+                            else
+                            {
+                                indexOfEncodedData += is32BitParam ? 4 : 2;
                             }
                         }
                     }

@@ -300,9 +300,9 @@ namespace AtsBasicParameterFileEncoders
         }
 
         /// <summary>
-        /// Fills a buffer of exactly fileSize bytes. Elements whose type is neither 16- nor 32-bit,
-        /// or whose value comes back null, consume no bytes. The decoder skips the same types, so
-        /// positions stay aligned.
+        /// Fills a buffer of exactly fileSize bytes. Elements whose type is neither 16- nor 32-bit
+        /// consume no bytes, and one whose value comes back null leaves its slot zero. The decoder
+        /// skips the same types, so positions stay aligned.
         /// </summary>
         protected virtual byte[] GetEncodedData(IList<FileContentElement> fileContentElements, ushort fileSize, int startingIndex, string confName)
         {            
@@ -360,6 +360,10 @@ namespace AtsBasicParameterFileEncoders
 
                                     fileDataIndex = fileDataIndex + 2;
                                 }
+                            }
+                            else
+                            {
+                                fileDataIndex = fileDataIndex + (is32Bit ? 4 : 2);
                             }
                         }
                     }

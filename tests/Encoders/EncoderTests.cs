@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using System.Xml;
 using ArchitectureLayer.Kernel;
 using ArchitectureLayer.Services;
@@ -52,10 +53,15 @@ namespace Dtm.Tests.Encoders
                 "    <Parameter id='PAN1'><Attribute id='Value' type='UInt16' value='" + (acc + 1) + "'/></Parameter>" +
                 "  </Configuration>" +
                 StormProtection("GenericInformation") + StormProtection("GenericInformationAdvanced") +
+                "  <Configuration id='Multi'>" +
+                "    <Parameter id='M1' class='CommonParameterTemplates.DeviceParameter'><Attribute id='Value' type='Int32' value='0'/></Parameter>" +
+                "    <Parameter id='M2' class='CommonParameterTemplates.DeviceParameter'><Attribute id='Value' type='UInt16' value='0'/></Parameter>" +
+                "  </Configuration>" +
                 "  <Configuration id='SecurityPolicyConfiguration'>" +
                 "    <Parameter id='SecurityPolicyPrm' class='CommonParameterTemplates.CALSecurityPolicyParameters'/>" +
                 "  </Configuration>" +
                 Params("Ats48Plus", "ATS48PlusFileEncoder") + Params("AtsBasic", "AtsBasicFileEncoder") +
+                Multi("Ats48Plus", "ATS48PlusFileEncoder") + Multi("AtsBasic", "AtsBasicFileEncoder") +
                 NotFact("Ats48Plus", "CfgCommonNotFactVarFileEncoder") + NotFact("AtsBasic", "AtsBasicCfgCommonNotFactVarFileEncoder") +
                 NotFact("AtsOptimum", "AtsOptimumCfgCommonNotFactVarFileEncoder") +
                 "  <File id='ComOption' version='V1' encoder='ComOptionEncoder'><Element path='CFG#Files|PRM#Conf|ATB#value'/></File>" +
@@ -92,6 +98,10 @@ namespace Dtm.Tests.Encoders
         private static string Params(string id, string encoder) =>
             "<File id='" + id + "' version='V1' encoder='" + encoder + "'>" + FileHeader +
             "<Element path='CFG#RAM|PRM#ACC|ATB#value'/><Element path='CFG#RAM|PRM#DEC|ATB#value'/><Element path='CFG#RAM|PRM#TRM|ATB#value'/></File>";
+
+        private static string Multi(string id, string encoder) =>
+            "<File id='" + id + "Multi' version='V1' encoder='" + encoder + "'>" + FileHeader +
+            "<Element path='CFG#Multi|PRM#M1|ATB#Value'/><Element path='CFG#Multi|PRM#M2|ATB#Value'/></File>";
 
         private static string StormProtection(string configuration) =>
             "<Configuration id='" + configuration + "'><Parameter id='StormProtection'><Attribute id='Value' type='UInt16' value='0'/></Parameter></Configuration>";
@@ -193,6 +203,20 @@ namespace Dtm.Tests.Encoders
             {
                 object bytes = encoder.GetMethod("GetBytesOfAttribute").Invoke(Activator.CreateInstance(encoder), new object[] { device.Attribute("ACC"), 4 });
                 Assert.Equal(new byte[] { 0, 0, 1, 2 }, bytes);
+            }
+        }
+
+        /// <summary>In a configuration other than Conf0, a parameter with no value there keeps its slot (zero), so the next one stays where the decoder reads it.</summary>
+        [Theory]
+        [InlineData("Ats48Plus")]
+        [InlineData("AtsBasic")]
+        public void ParameterWithoutAValueInTheConfigurationKeepsItsSlot(string file)
+        {
+            using (Device device = new Device(0, 0, 0))
+            {
+                Assert.True(device.Model.GetConfiguration("Multi").GetParameter("M2").SetAttributeValue("CusConf1Value", "258"));
+                byte[] data = device.Model.GetFileContent(file + "Multi", "V1", "/Custom/Conf1");
+                Assert.Equal(new byte[] { 0, 0, 0, 0, 1, 2, 0, 0 }, data.Skip(8).Take(8));
             }
         }
 
