@@ -267,6 +267,25 @@ namespace Dtm.Tests.Encoders
             }
         }
 
+        /// <summary>A device without an FDR configuration keeps the uploaded synchro cycle (offset 130 of its section) when it encodes.</summary>
+        [Theory]
+        [InlineData("AdvancedEthernet", 3046)]
+        [InlineData("BasicEthernet", 2440)]
+        public void EthernetConfigurationKeepsTheStoredSynchroCycle(string file, int size)
+        {
+            using (Device device = new Device(0, 0, 0))
+            {
+                EtherNet.EtherNetConfConstants constants = new EtherNet.EtherNetConfConstants();
+                int cycle = (file == "BasicEthernet" ? constants.FDR_Basic_DataIndex : constants.FDR_Advanced_DataIndex) + 130;
+                byte[] image = new byte[size];
+                image[cycle] = 0x2C;
+                image[cycle + 1] = 0x01;
+                Assert.True(device.Model.SetFileContent(file, "V1", image, "", "Upload"));
+                byte[] data = device.Model.GetFileContent(file, "V1", "");
+                Assert.Equal(new byte[] { 0x2C, 0x01 }, data.Skip(cycle).Take(2));
+            }
+        }
+
         /// <summary>The storm protection setting is bits 0 to 2 of its section: an upload stores them as the value's low bits, whatever the value held before.</summary>
         [Theory]
         [InlineData("AdvancedEthernet", 3046, "GenericInformationAdvanced")]

@@ -131,8 +131,8 @@ namespace EtherNet.EtherNet
                     if (automaticSynchroCycleParameterAttribute != null)
                     {
                         // For example, "300" gives bytes 0x2C 0x01 on a little-endian host. They
-                        // are reversed to 0x01 0x2C and then passed through SwapAlternateBytes at
-                        // the end of this branch.
+                        // are reversed to 0x01 0x2C and then passed through SwapAlternateBytes
+                        // after this branch.
                         if (UInt16.TryParse(automaticSynchroCycleParameterAttribute.AsString(), out TempData1Value))
                         {
                             tempData = BitConverter.GetBytes(TempData1Value);
@@ -145,11 +145,11 @@ namespace EtherNet.EtherNet
                 }
 
                 // Without an "FDR" configuration, none of this branch runs. The control word is
-                // then written back as read, and tempData keeps its reversed stored bytes without
-                // the swap.
+                // then written back as read.
                 bitArray.CopyTo(data, 0);
-                SwapAlternateBytes(tempData);
             }
+            // The swap undoes the reversal at the start, so stored bytes are written back as they were.
+            SwapAlternateBytes(tempData);
             remainingStorageLength = 0;
             Array.Copy(data, 0, this.data, remainingStorageLength, data.Length);
             remainingStorageLength += data.Length;

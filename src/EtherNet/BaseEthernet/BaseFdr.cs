@@ -298,10 +298,10 @@ namespace EtherNet.BaseEthernet
                 }
 
                 confControlBitArray.CopyTo(controlConfiguration, 0);
-                // This swap runs only when a configuration exists. Without one, the reversed bytes
-                // from the start are written as they are.
-                this.SwapAlternateBytes(synchroCycleDateLSB);
             }
+
+            // The swap undoes the reversal above, so stored bytes are written back as they were.
+            this.SwapAlternateBytes(synchroCycleDateLSB);
 
             arrayToCopyIndex = 0;
             // Writing through _data relies on Data having been read earlier in this method, which
