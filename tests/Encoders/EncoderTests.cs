@@ -12,6 +12,7 @@ using ParametersManager.Services;
 using ParametersManager.Valorizations.Attributes;
 using ParametersManager.Valorizations.Files;
 using ParametersManager.Valorizations.Model;
+using ParametersManager.Valorizations.Parameters;
 using Xunit;
 
 namespace Dtm.Tests.Encoders
@@ -56,6 +57,10 @@ namespace Dtm.Tests.Encoders
                 "  <Configuration id='Multi'>" +
                 "    <Parameter id='M1' class='CommonParameterTemplates.DeviceParameter'><Attribute id='Value' type='Int32' value='0'/></Parameter>" +
                 "    <Parameter id='M2' class='CommonParameterTemplates.DeviceParameter'><Attribute id='Value' type='UInt16' value='0'/></Parameter>" +
+                "  </Configuration>" +
+                "  <Configuration id='EmbeddedWhiteListConfiguration'>" +
+                "    <Parameter id='IPAddress1'><Attribute id='Value' value='10.0.0.1'/></Parameter>" +
+                "    <Parameter id='WhiteList_Access1'><Attribute id='Value' type='UInt16' value='1'/></Parameter>" +
                 "  </Configuration>" +
                 "  <Configuration id='SecurityPolicyConfiguration'>" +
                 "    <Parameter id='SecurityPolicyPrm' class='CommonParameterTemplates.CALSecurityPolicyParameters'/>" +
@@ -283,6 +288,26 @@ namespace Dtm.Tests.Encoders
                 Assert.True(device.Model.SetFileContent(file, "V1", image, "", "Upload"));
                 byte[] data = device.Model.GetFileContent(file, "V1", "");
                 Assert.Equal(new byte[] { 0x2C, 0x01 }, data.Skip(cycle).Take(2));
+            }
+        }
+
+        /// <summary>A whitelisted address is written as its text, in swapped byte pairs; one longer than its 40 bytes fails the section and writes nothing.</summary>
+        [Fact]
+        public void WhiteListedAddressTooLongForItsFieldFailsTheSection()
+        {
+            using (Device device = new Device(0, 0, 0))
+            {
+                EtherNet.EtherNetConfConstants constants = new EtherNet.EtherNetConfConstants();
+                var section = new EtherNet.BasicEtherNet.IPWhiteList(device.Model, constants);
+                byte[] image = new byte[constants.IPWhiteList_Basic_DataIndex + 422];
+                section.EncodeData(ref image);
+                Assert.Equal(System.Text.Encoding.ASCII.GetBytes("010.0.1."), image.Skip(constants.IPWhiteList_Basic_DataIndex + 4).Take(8));
+
+                IParameter address = device.Model.GetConfiguration("EmbeddedWhiteListConfiguration").GetParameter("IPAddress1");
+                Assert.True(address.SetAttributeValue("Value", new string('1', 41)));
+                byte[] before = (byte[])image.Clone();
+                Assert.ThrowsAny<ArgumentException>(() => section.EncodeData(ref image));
+                Assert.Equal(before, image);
             }
         }
 

@@ -34,8 +34,8 @@ namespace EtherNet.BasicEtherNet
             // control bytes and 40 address bytes each (2 + 10 * 42 = 422).
             int dataIndex = 0;
 
-            // Any exception while reading the model is swallowed, so whatever was already written
-            // into the section data is still passed on to the base encoder.
+            // Any exception while reading the model goes on to the caller, and the partly written
+            // section data is not passed on to the base encoder.
             try
             {
                 IConfiguration ipWhiteListConfiguration = this.GetConfiguration();
@@ -103,10 +103,10 @@ namespace EtherNet.BasicEtherNet
             }
             catch (Exception)
             {
+                throw;
             }
 
-            // The base encoder is called on every path, including when the configuration is
-            // missing or an exception was swallowed.
+            // The base encoder is called when the configuration is missing too.
             base.EncodeData(ref dataToEncode);
         }
 
@@ -260,8 +260,7 @@ namespace EtherNet.BasicEtherNet
                 if (ipAddressParameterValue != null && accessParameterValue != null)
                 {
                     // The address is taken as ASCII text, not four numeric bytes; text longer than
-                    // 40 bytes makes Array.Copy throw, and the surrounding catch in EncodeData
-                    // swallows it.
+                    // 40 bytes makes Array.Copy throw, and EncodeData passes it on.
                     byte[] ipAdd = Encoding.ASCII.GetBytes(ipAddressParameterValue.AsString());
 
                     Array.Copy(ipAdd, 0, whiteListedIPAddress, 0, ipAdd.Length);
