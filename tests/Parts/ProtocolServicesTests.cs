@@ -14,7 +14,7 @@ using Xunit;
 
 namespace Dtm.Tests.Parts
 {
-    /// <summary>The drives' protocol services: the online parameter writes of the AtsBasic (139), ATS48Plus (013) and AtsOptimum (059) drives.</summary>
+    /// <summary>The drives' protocol services: the online parameter writes of the AtsBasic (139), ATS48Plus (013), AtsOptimum (059) and ATVK2 (149) drives.</summary>
     [Collection("TechnoLayer.config.xml")]
     public class ProtocolServicesTests
     {
@@ -130,6 +130,34 @@ namespace Dtm.Tests.Parts
                 Assert.Equal(new[] { acc }, (List<IParameter>)result[1]);
                 Assert.Equal(new byte[] { 0, 80 }, WriteData(kernel, 13).Skip(4).Take(2));
                 Assert.Equal("50", acc.GetAttribute("Value").AsString());
+            }
+        }
+
+        /// <summary>
+        /// Two parameters bound to one address go out as one entry, so the drive's statuses stay
+        /// matched to the addresses sent: a refusal of the next address names that parameter.
+        /// </summary>
+        [Theory]
+        [InlineData(typeof(AtsBasicProtocolServices.Write.WriteParamDriveService), "WriteSynchronizedParameter")]
+        [InlineData(typeof(AtsBasicProtocolServices.Write.WriteParamsInDriveService), "WriteSynchronizedParameters")]
+        [InlineData(typeof(AtsOptimumProtocolServices.Write.WriteParamsInDriveService), "WriteSynchronizedParameters")]
+        [InlineData(typeof(Ats48PlusProtocolServices.Write.WriteParamDriveService), "WriteSynchronizedParameter")]
+        [InlineData(typeof(AtvK2ProtocolServices.Write.WriteParamsInDriveService), "WriteSynchronizedParameters")]
+        public void Write_TwoParametersAtOneAddress_ARefusalNamesTheParameterOfTheRefusedAddress(Type service, string serviceId)
+        {
+            string model = Acc.Replace("</Configuration>",
+                "<Parameter id='DEC'><Attribute id='Value' type='UInt16' value='60'/><Attribute id='mbAddress' type='UInt16' value='9001'/></Parameter>" +
+                "<Parameter id='LSP'><Attribute id='Value' type='UInt16' value='70'/><Attribute id='mbAddress' type='UInt16' value='9002'/></Parameter></Configuration>");
+            using (var kernel = new DriveModuleKernel(DriveModuleKernel.DeviceParameters(), model, string.Empty, DriveModuleKernel.Services(service),
+                       frame => frame[0] == 0x02 ? new byte[] { 0x02, 0, 3, 0, 3, 0 } : null, Environment))
+            {
+                IConfiguration ram = kernel.Drive.ParametersManager.GetModel("DeviceParameters").GetConfiguration("RAM");
+                var parameters = new List<IParameter> { ram.GetParameter("ACC"), ram.GetParameter("DEC"), ram.GetParameter("LSP") };
+
+                object[] result = kernel.Drive.ExecuteSynchronousDeviceService(serviceId, parameters);
+
+                Assert.Equal(false, result[0]);
+                Assert.Equal(new[] { parameters[2] }, (List<IParameter>)result[1]);
             }
         }
 

@@ -280,8 +280,7 @@ namespace Ats48PlusProtocolServices.Write
                                 }
 
                                 // When two parameters share an address, only the first value is
-                                // sent, but the address is still added to orderedAddress for every
-                                // parameter.
+                                // sent, and the address is added to orderedAddress once.
                                 if (!writeParamCommands.ContainsKey(address))
                                 {
                                     writeParamCommands.Add(address, new WriteParamArgs() { type = ett, value = writeValue });
@@ -290,12 +289,12 @@ namespace Ats48PlusProtocolServices.Write
                                 if (!dParamAddresses.ContainsKey(address))
                                 {
                                     dParamAddresses.Add(address, parameter);
-                                }
 
-                                // orderedAddress keeps the request order so that each entry in the
-                                // returned status array can be matched to its parameter by
-                                // position.
-                                orderedAddress.Add(address);
+                                    // orderedAddress keeps the request order so that each entry in the
+                                    // returned status array can be matched to its parameter by
+                                    // position.
+                                    orderedAddress.Add(address);
+                                }
                             }
                         }
                     }

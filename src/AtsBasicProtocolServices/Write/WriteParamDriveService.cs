@@ -294,9 +294,8 @@ namespace AtsBasicProtocolServices.Write
                         {
                             var status = parameterResult[i] == eReadWriteParam.NoError;
                             result &= status;
-                            // Addresses repeated in parameterAddress map to the first parameter
-                            // registered for them, so a failure on a duplicate is attributed to
-                            // that parameter.
+                            // An address shared by several parameters maps to the first parameter
+                            // registered for it, so its failure is attributed to that parameter.
                             if (status || !parameterAndTheirAddress.TryGetValue(parameterAddress[i], out var iParam))
                             {
                                 continue;
@@ -335,8 +334,8 @@ namespace AtsBasicProtocolServices.Write
         /// <summary>
         /// Builds three parallel structures. writeParams holds one entry per address, where the
         /// first value wins. parameterAndTheirAddress holds the first parameter per address.
-        /// parameterAddress keeps every address in order, including duplicates, and is matched by
-        /// index against the drive's results.
+        /// parameterAddress keeps each address once, in the order sent, and is matched by index
+        /// against the drive's results.
         /// </summary>
         private void GetParameterType(List<IParameter> parameters, ref Dictionary<ushort, WriteParamArgs> writeParams,
             ref Dictionary<ushort, IParameter> parameterAndTheirAddress, ref List<ushort> parameterAddress)
@@ -373,9 +372,9 @@ namespace AtsBasicProtocolServices.Write
                 {
                     // ReSharper disable once EventExceptionNotDocumented
                     parameterAndTheirAddress.Add(adress, iParam);
+                    // ReSharper disable once EventExceptionNotDocumented
+                    parameterAddress.Add(adress);
                 }
-                // ReSharper disable once EventExceptionNotDocumented
-                parameterAddress.Add(adress);
             }
         }
 

@@ -246,9 +246,9 @@ namespace AtsBasicProtocolServices.Write
                 {
                     // ReSharper disable once EventExceptionNotDocumented
                     parameterAndTheirAddress.Add(adress, iParam);
+                    // ReSharper disable once EventExceptionNotDocumented
+                    parameterAddress.Add(adress);
                 }
-                // ReSharper disable once EventExceptionNotDocumented
-                parameterAddress.Add(adress);
             }
         }
 

@@ -304,10 +304,12 @@ namespace AtsOptimumProtocolServices.Write
                 // required to map the parameter with failed write status
                 // as we can return additional parameters say combined timestamp
                 if (!parameterAndTheirAddress.ContainsKey(parameterAddressValue))
+                {
                     parameterAndTheirAddress.Add(parameterAddressValue, parameter);
 
-                // addition the parameterNames to evaluate the status in case of failure
-                parameterAddress.Add(parameterAddressValue);
+                    // addition the parameterNames to evaluate the status in case of failure
+                    parameterAddress.Add(parameterAddressValue);
+                }
             }
         }
 

@@ -266,8 +266,8 @@ namespace AtvK2ProtocolServices.Write
 
         /// <summary>
         /// Skips parameters with no UInt16 "mbAddress", with address 0, or with a value that cannot
-        /// be converted. For a duplicate address the first parameter's value is written, yet the
-        /// address is listed again each time.
+        /// be converted. For a duplicate address the first parameter's value is written, and the
+        /// address is listed once.
         /// </summary>
         private void GetParameterType(List<IParameter> parameters, ref Dictionary<ushort, WriteParamArgs> writeParams, ref Dictionary<ushort, IParameter> parameterAndTheirAddress, ref List<ushort> parameterAddress)
         {
@@ -296,8 +296,8 @@ namespace AtvK2ProtocolServices.Write
                 if (!parameterAndTheirAddress.ContainsKey(registerAddress))
                 {
                     parameterAndTheirAddress.Add(registerAddress, parameter);
+                    parameterAddress.Add(registerAddress);
                 }
-                parameterAddress.Add(registerAddress);
             }
         }
 
