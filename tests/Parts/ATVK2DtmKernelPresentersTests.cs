@@ -118,6 +118,30 @@ namespace Dtm.Tests.Parts
             Assert.Equal(voltage, topology.CurrentVoltage);
         }
 
+        /// <summary>Each reset of the topology offers the firmware versions in the same order and chooses the same one, whose sort keys tie.</summary>
+        [Fact]
+        public void ResettingTheTopologyTwice_ChoosesTheSameFirmware()
+        {
+            var collection = new FamilyFirmwareReferenceInfoCollection
+            {
+                FirmwareReferenceInfoCollection = new List<FirmWareReferenceInfo>
+                {
+                    new FirmWareReferenceInfo
+                    {
+                        Family = "ATH6xx", FirmWareVersionInfo = new List<string> { "V1.0", "V1.0IE" },
+                        ReferenceInfoCollection = new List<ReferenceInfo> { Reference("ATH600U07N4", "380-480V", "0.75kW") }
+                    }
+                }
+            };
+            var topology = new TopologyModel();
+            var rules = new ReferenceFilteringRulesFactory(topology, collection).GetRulesManager();
+            rules.ExecuteRuleContext("ResetTopologyRuleContext");
+            Assert.Equal("V1.0IE", topology.CurrentFirmwareVersion);
+            rules.ExecuteRuleContext("ResetTopologyRuleContext");
+            Assert.Equal("V1.0IE", topology.CurrentFirmwareVersion);
+            Assert.Equal(new List<string> { "V1.0IE", "V1.0" }, topology.AvailableFirmwareVersions);
+        }
+
         /// <summary>A rating chosen in HP is kept, in kW, when the user switches the unit of a loaded topology to kW.</summary>
         [Fact]
         public void SwitchingTheUnitFromHpToKw_KeepsTheChosenRating()

@@ -106,6 +106,9 @@ namespace Dtm.Tests.Parts
                 ComboBox firmware = Find<ComboBox>(panel, "comboBoxfwVersion");
                 Assert.Equal(new[] { "1.1", "1.2" }, firmware.Items.Cast<string>().OrderBy(version => version));
                 string chosenFirmware = (string)firmware.SelectedItem;
+                // A second reset chooses the same version again.
+                Find<Button>(panel, "btnReset").PerformClick();
+                Assert.Equal(chosenFirmware, (string)firmware.SelectedItem);
                 Assert.Equal(new[] { "ATS430D17", "ATS430D22", "ATS430C11" }, references.Items.Cast<string>());
                 Assert.False(Find<Panel>(panel, "pnlSEPInformatioin").Visible);
 
