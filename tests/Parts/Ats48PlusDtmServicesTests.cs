@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using System.Threading;
 using System.Xml;
 using Ats48PlusDtmServices.MonitoringParameterGridService;
@@ -59,6 +60,32 @@ namespace Dtm.Tests.Parts
             {
                 kernel.Release();
                 Directory.Delete(folder, true);
+            }
+        }
+
+        /// <summary>
+        /// The fault history is read in pairs of objects; a pair whose first object the drive
+        /// refuses still writes the second object's record to its own slot.
+        /// </summary>
+        [Fact]
+        public void AFaultPairWithARefusedFirstObjectStillWritesTheSecondRecord()
+        {
+            string[] slot2 = { "DP2=type='UInt32' value='0'", "HS2=type='UInt32' value='0'", "EP2=type='Int16' value='0'", "IP2=type='Int16' value='0'",
+                               "CMP2=type='Int16' value='0'", "LCP2=type='Int16' value='0'", "OTP2=type='Int16' value='0'", "RTP2=type='Int16' value='0'",
+                               "THP2=type='Int16' value='0'", "DCC2=type='Int16' value='0'", "TSP2=type='Int16' value='0'", "AGP2=type='Int16' value='0'" };
+            string device = DriveModuleKernel.DeviceParameters(slot2).Replace("</Model>",
+                "<Configuration id='FaultTimestamp'><Parameter id='FaultTime2'><Attribute id='Value' value=''/></Parameter></Configuration></Model>");
+            var record = new byte[60];
+            record[59] = 5;
+            // Objects 4610 and 4612: the first refused, the second a record of alarm group 5.
+            Func<byte[], byte[]> drive = frame => frame[0] == 0x03 && frame[frame.Length - 4] == 0x12 && frame[frame.Length - 3] == 0x02
+                ? new byte[] { 0x03, 0, 2, 1, 0, 0, 60 }.Concat(record).ToArray() : null;
+            using (var kernel = new DriveModuleKernel(DriveModuleKernel.DeviceParameters(), device, string.Empty,
+                       DriveModuleKernel.Services(typeof(Ats48PlusDtmServices.Fault.FaultContextDataService)), drive))
+            {
+                kernel.Drive.ExecuteSynchronousDeviceService("FaultContextDataService", "HMIS", "FLT");
+
+                Assert.Equal("5", kernel.Drive.ParametersManager.GetAttribute("MDL#DeviceParameters|CFG#RAM|PRM#AGP2|ATB#Value").AsString());
             }
         }
 
