@@ -10,7 +10,8 @@ namespace Dtm.Tests.Parts
     {
         private static string Print(string assignmentMode, params object[] arguments)
         {
-            string ram = "IPM=value='" + assignmentMode + "'";
+            // A null mode leaves the assignment mode (IPM) out of the model.
+            string ram = (assignmentMode == null ? "NOIPM" : "IPM") + "=value='" + assignmentMode + "'";
             foreach (string prefix in new[] { "IPC", "IPM", "IPG", "IPA", "IPS", "IPT" })
             {
                 for (int octet = 1; octet <= 4; octet++)
@@ -54,10 +55,11 @@ namespace Dtm.Tests.Parts
         }
 
         [Fact]
-        public void AnotherRequestOrNoTitleGivesTheEmptyTable()
+        public void AnotherRequestNoTitleOrAMissingParameterGivesTheEmptyTable()
         {
             Assert.Contains("id=\"Empty\"", Print("0", false, "BACnet", "ProfinetCustomPrintData"));
             Assert.Contains("id=\"Empty\"", Print("0", false, null, "BACnetIPCustomPrintData"));
+            Assert.Contains("id=\"Empty\"", Print(null, false, "BACnet", "BACnetIPCustomPrintData"));
         }
     }
 }

@@ -8,7 +8,8 @@ namespace Dtm.Tests.Parts
     [Collection("ArchitectureKernel")]
     public class ATVK2DtmOBProfinetPrintTests
     {
-        private static string Print(params object[] arguments)
+        /// <summary>The board's table, printed from a model without the parameter named missing (none when null).</summary>
+        private static string Print(string missing, params object[] arguments)
         {
             string ram = "IPM=value='0'|PNU=value='1'|PRFL=value='PPO4'|MAC1=type='UInt16' value='32768'|MAC3=type='UInt16' value='513'";
             foreach (string prefix in new[] { "IPC", "IPM", "IPG" })
@@ -21,7 +22,7 @@ namespace Dtm.Tests.Parts
             string board = "<Module id='DEV#Drive$OB'><Brick id='Device' type='RENLAVO.SysDev.Architecture.DeviceBrick'>" +
                            "<ConsumedPort id='ParametersManager' provider='DEV#Drive#DeviceModule.CD.ParameterModel'/>" +
                            "<Service type='ATVK2Dtm.OB.Profinet.Services.src.Print.CustomDataToPrint'/></Brick></Module>";
-            using (var kernel = new DriveModuleKernel(DriveModuleKernel.DeviceParameters(), DriveModuleKernel.DeviceParameters(ram.Split('|')),
+            using (var kernel = new DriveModuleKernel(DriveModuleKernel.DeviceParameters(), DriveModuleKernel.DeviceParameters(ram.Split('|').Where(p => !p.StartsWith(missing + "=")).ToArray()),
                        string.Empty, string.Empty, null, null, board))
             {
                 return (string)kernel.Drive.SubDevices.Values.Single().ExecuteSynchronousDeviceService("CustomDataToPrint", arguments)[0];
@@ -32,7 +33,7 @@ namespace Dtm.Tests.Parts
         public void TheBoardsAddressProfileAndHardwareAddressArePrintedUnderTheBoardsTable()
         {
             var table = new XmlDocument();
-            table.LoadXml(Print(false, "Profinet", "ProfinetCustomPrintData"));
+            table.LoadXml(Print(null, false, "Profinet", "ProfinetCustomPrintData"));
             string[] rows = table.SelectNodes("/ParameterTable/NestedTable[@id='Profinet']/Parameter").Cast<XmlElement>()
                 .Select(p => p.GetAttribute("id") + "=" + p.SelectSingleNode("Attribute[@colId='CurrentValue']/@value").Value).ToArray();
 
@@ -40,9 +41,10 @@ namespace Dtm.Tests.Parts
         }
 
         [Fact]
-        public void AnotherRequestGivesTheEmptyTable()
+        public void AnotherRequestOrAMissingParameterGivesTheEmptyTable()
         {
-            Assert.Contains("id=\"Empty\"", Print(false, "Profinet", "BACnetIPCustomPrintData"));
+            Assert.Contains("id=\"Empty\"", Print(null, false, "Profinet", "BACnetIPCustomPrintData"));
+            Assert.Contains("id=\"Empty\"", Print("PRFL", false, "Profinet", "ProfinetCustomPrintData"));
         }
     }
 }

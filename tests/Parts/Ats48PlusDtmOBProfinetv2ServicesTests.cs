@@ -56,5 +56,16 @@ namespace Dtm.Tests.Parts
                 Assert.DoesNotContain(kernel.Frames, f => f[0] == 0x01);
             }
         }
+
+        /// <summary>A board whose model lacks a parameter the print table reads prints the empty table.</summary>
+        [Fact]
+        public void AMissingParameterGivesTheEmptyPrintTable()
+        {
+            using (var kernel = new DriveModuleKernel(DriveModuleKernel.DeviceParameters(), DeviceModel, string.Empty, string.Empty, null, null,
+                       OptionBoard.Replace("</Brick>", DriveModuleKernel.Services(typeof(ProfinetCustomPrintService)) + "</Brick>")))
+            {
+                Assert.Contains("id=\"Empty\"", (string)kernel.Drive.SubDevices.Values.Single().ExecuteSynchronousDeviceService("CustomDataToPrint", false, "Profinet", "ProfinetCustomPrintData")[0]);
+            }
+        }
     }
 }

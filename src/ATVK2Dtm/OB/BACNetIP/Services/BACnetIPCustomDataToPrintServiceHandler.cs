@@ -36,7 +36,7 @@ namespace ATVK2Dtm.OB.BACNetIP.Services
         /// <returns>The custom data contents in BACnetIP format</returns>
         public string GetBACnetIPCustomPrintData()
         {
-            // Returned unchanged when writing fails, so callers get an empty string here rather
+            // A failed write is handed on to the caller, which then keeps its empty table rather
             // than partial XML.
             string result = string.Empty;
 
@@ -67,6 +67,7 @@ namespace ATVK2Dtm.OB.BACNetIP.Services
             }
             catch (Exception)
             {
+                throw;
             }
 
             return result;

@@ -251,6 +251,8 @@ namespace Ats48PlusDtm.OB.Profinet.v2.Services
             }
             catch (Exception ex)
             {
+                // DoExecute then keeps its empty table.
+                throw;
             }
             return retVal;
         }

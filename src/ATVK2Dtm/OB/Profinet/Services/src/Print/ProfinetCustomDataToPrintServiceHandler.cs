@@ -38,8 +38,8 @@ namespace ATVK2Dtm.OB.Profinet.Services.src.Print
         /// <returns>XML string contening the value to print for profinet P5 Option board</returns>
         public string GetProfinetCustomPrintData()
         {
-            // Returned unchanged when any write throws, so a failed build yields an empty string
-            // rather than a partial document.
+            // A failed write is handed on to the caller, which then keeps its empty table rather
+            // than a partial document.
             string strXmlResult = string.Empty;
 
             //Creates a string Builder and create a XML string with string Builder
@@ -69,6 +69,7 @@ namespace ATVK2Dtm.OB.Profinet.Services.src.Print
             }
             catch (Exception)
             {
+                throw;
             }
             return strXmlResult;
         }
