@@ -1,4 +1,8 @@
+using System.Linq;
+using System.Windows.Forms;
 using ATVK2SystemServices.Common;
+using ATVK2SystemServices.Download;
+using RENLAVO.FM.Architecture;
 using Xunit;
 
 namespace Dtm.Tests.Parts
@@ -65,6 +69,31 @@ namespace Dtm.Tests.Parts
             using (var kernel = Kernel(statusReadable, fault, mayModify))
             {
                 Assert.Equal(allowed, Allowed(kernel, operation));
+            }
+        }
+
+        /// <summary>The system's download warns first in an OK/Cancel box: OK starts the download, Cancel doesn't.</summary>
+        [Theory]
+        [InlineData("OK", true)]
+        [InlineData("Cancel", false)]
+        public void TheDownloadGoesOnOnlyWhenItsWarningIsAnsweredOk(string button, bool started)
+        {
+            Assert.Equal(started, DownloadStarted(typeof(Atvk2DownloadProduct), button));
+        }
+
+        /// <summary>Starts the system's download of the given product, answering its warning box with the button of that text.</summary>
+        internal static bool DownloadStarted(System.Type product, string button)
+        {
+            string environment = DriveModuleKernel.EnvironmentModel.Replace("</Configuration></Configuration>",
+                "<Parameter id='FdtToolIdentification'><Attribute id='Name' value='Frame'/></Parameter></Configuration></Configuration>");
+            using (var kernel = new DriveModuleKernel(DriveModuleKernel.DeviceParameters(), DriveModuleKernel.DeviceParameters(),
+                       DriveModuleKernel.Services(product), string.Empty, null, environment))
+            using (var answer = new Timer { Interval = 50 })
+            {
+                kernel.SystemDevice.functionManager = new RENLAVO.FM.FunctionsManager.FunctionsManager(new FunctionsManagerBrick());
+                answer.Tick += (sender, e) => Application.OpenForms.Cast<Form>().SelectMany(f => f.Controls.OfType<Button>()).FirstOrDefault(b => b.Text == button)?.PerformClick();
+                answer.Start();
+                return kernel.SystemDevice.ExecuteAsynchronousDeviceService("DownloadSystem", null);
             }
         }
     }

@@ -92,5 +92,14 @@ namespace Dtm.Tests.Parts
                     "MDL#Environment|CFG#States|CFG#AdditionnalStates|CFG#CommunicationMode|PRM#SupportRstpFunction|ATB#value").AsString());
             }
         }
+
+        /// <summary>The Fortis system's download warns first in an OK/Cancel box: OK starts the download, Cancel doesn't.</summary>
+        [Theory]
+        [InlineData("OK", true)]
+        [InlineData("Cancel", false)]
+        public void TheDownloadGoesOnOnlyWhenItsWarningIsAnsweredOk(string button, bool started)
+        {
+            Assert.Equal(started, ATVK2SystemServicesTests.DownloadStarted(typeof(BriraTix.Download.FortisDownloadProduct), button));
+        }
     }
 }

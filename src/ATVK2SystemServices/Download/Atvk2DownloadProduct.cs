@@ -45,8 +45,8 @@ namespace ATVK2SystemServices.Download
         }
 
         /// <summary>
-        /// Returns true unless something throws. The dialog's answer is not read, so the run
-        /// proceeds whichever button is pressed.
+        /// Returns true unless something throws or the user answers the warning dialog with
+        /// Cancel, which stops the download before it starts.
         /// </summary>
         public override bool BeforeRun(params object[] arguments)
         {
@@ -74,7 +74,10 @@ namespace ATVK2SystemServices.Download
                             Properties.Resources.Message_Title_Download_Status);
 
                         var messages = new List<string> { message };
-                        _systemDeviceBrick.FunctionManager.DisplayMessageDialogBox(messageConfigurations, messages);
+                        if (_systemDeviceBrick.FunctionManager.DisplayMessageDialogBox(messageConfigurations, messages) == MsgBt.Cancel)
+                        {
+                            return false;
+                        }
                     }
                     else
                     {

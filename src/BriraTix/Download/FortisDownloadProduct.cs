@@ -34,7 +34,8 @@ namespace BriraTix.Download
             this.systemDevice = serviceOwner;
         }
         /// <summary>
-        /// Always returns true, so the warning never cancels the download.
+        /// Returns true unless the user answers the warning dialog with Cancel, which stops the
+        /// download before it starts.
         /// </summary>
         public override bool BeforeRun(params object[] arguments)
         {
@@ -54,7 +55,10 @@ namespace BriraTix.Download
                 {
                     MsgConf msgConf = new MsgConf(MsgIco.eWarning, MsgStyle.eOKCancel, MsgBt.eOK, Resources.Message_Title_Download_Status);
                     List<string> str = new List<string> { warningMessage };
-                    systemDeviceBrick.FunctionManager.DisplayMessageDialogBox(msgConf, str);
+                    if (systemDeviceBrick.FunctionManager.DisplayMessageDialogBox(msgConf, str) == MsgBt.Cancel)
+                    {
+                        return false;
+                    }
                 }
                 else
                 {
