@@ -1,5 +1,7 @@
 using System.Linq;
 using System.Xml;
+using RENLAVO.SysDev.Architecture;
+using ValriZo.DeviceConfigurationStateService;
 using Xunit;
 
 namespace Dtm.Tests.Parts
@@ -33,6 +35,38 @@ namespace Dtm.Tests.Parts
             Assert.Equal("30", ((XmlElement)table.SelectSingleNode("/ParameterTable/Parameter[@id='ACC']/Attribute[@colId='CurrentValue']")).GetAttribute("value"));
 
             Assert.Empty(Print("MDL#DeviceParameters|GRP#Other").SelectNodes("//FdtMapping|//ColumnHeader"));
+        }
+
+        /// <summary>Steps of the Ethernet signature loop on the test's thread, the one the simulated drive answers.</summary>
+        private sealed class SignatureSteps : EthernetConfigSignatureService
+        {
+            public SignatureSteps(IDeviceBrick drive) : base(drive)
+            {
+                BeforeRun();
+            }
+
+            public void Step()
+            {
+                DoOneStep();
+            }
+        }
+
+        /// <summary>On the drive's firmware that the loop checks, its second step reads the embedded port's signature file from the drive.</summary>
+        [Fact]
+        public void TheSignatureLoopReadsTheEmbeddedPortsSignatureFromTheDrive()
+        {
+            string topology = "<Model id='Topology'><Configuration id='System_Current'><Configuration id='Drive_Current'><Parameter id='Drive_Identification'>" +
+                              "<Attribute id='Drive_Firmware Version' type='String' value='V1.1IEXX'/></Parameter></Configuration></Configuration></Model>";
+            string device = "<Model id='DeviceParameters'><Configuration id='DeviceConfigStateManagement'>" +
+                            "<Parameter id='DeviceConfigStatePrm' class='CommonParameterTemplates.DeviceConfigStateParameters'/></Configuration></Model>";
+            using (var kernel = new DriveModuleKernel(topology, device, string.Empty, string.Empty))
+            {
+                var steps = new SignatureSteps(kernel.Drive);
+                steps.Step();
+                int sent = kernel.Frames.Count;
+                steps.Step();
+                Assert.True(kernel.Frames.Count > sent);
+            }
         }
     }
 }

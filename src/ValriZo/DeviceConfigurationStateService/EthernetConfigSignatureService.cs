@@ -41,7 +41,9 @@ namespace ValriZo.DeviceConfigurationStateService
 
         private IDeviceBrick parentDeviceBrick; 
         private bool communicationCardExists;
-        private bool embeddedEthernetExists;
+        // The drive's embedded Ethernet port (module 1), whose signature the upload and the
+        // refresh store on every drive.
+        private bool embeddedEthernetExists = true;
 
         public EthernetConfigSignatureService(IServiceOwner serviceOwner)
             : base(SERVICE_ID, serviceOwner)
