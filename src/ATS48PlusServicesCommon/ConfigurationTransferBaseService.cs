@@ -851,7 +851,9 @@ namespace ATS48PlusServicesCommon
             }
             catch (Exception)
             {
-                //ignore
+                // The transfer that called this reports the failure; monitoring resumes first.
+                ResumeSecurityWatchDogService("ATS48PlusSecurityMonitoringService");
+                throw;
             }
         }
 

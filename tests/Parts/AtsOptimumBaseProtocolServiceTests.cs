@@ -17,12 +17,14 @@ namespace Dtm.Tests.Parts
     public class SecurityPolicyWriterProbe : SynchronousService
     {
         public static object[] Received;
+        public static bool Fails;
 
         public SecurityPolicyWriterProbe(IServiceOwner serviceOwner) : base("SecurityPolicyWriter", serviceOwner) { }
 
         protected override object[] DoExecute(params object[] arguments)
         {
             Received = arguments;
+            if (Fails) throw new InvalidOperationException("The drive refused the policies.");
             return new object[] { true };
         }
     }
@@ -38,9 +40,9 @@ namespace Dtm.Tests.Parts
             public void Write(string serviceId) => ExecuteSecurityService(serviceId);
         }
 
-        /// <summary>A transfer hands the drive's security service the model's security policy parameters.</summary>
+        /// <summary>A transfer hands the drive's security service the model's security policy parameters, and a failed write reaches the transfer.</summary>
         [Fact]
-        public void ATransferHandsTheSecurityServiceTheModelsSecurityPolicies()
+        public void ATransferHandsTheSecurityServiceTheModelsSecurityPoliciesAndSeesItFail()
         {
             string modelFile = Path.Combine(Path.GetTempPath(), "atsoptimum-base-" + Guid.NewGuid().ToString("N") + ".xml");
             File.WriteAllText(modelFile, "<Model id='DeviceParameters'><Configuration id='RAM'/><Configuration id='SecurityPolicyConfiguration'>" +
@@ -59,14 +61,18 @@ namespace Dtm.Tests.Parts
                 kernel.LoadModules(modules, null);
                 var drive = kernel.ElementsProvider.GetElement<DeviceBrick>("DOM#DEV#Drive#DeviceModule.DD.Device");
                 SecurityPolicyWriterProbe.Received = null;
+                var transfer = new SecurityTransfer(drive);
 
-                new SecurityTransfer(drive).Write("SecurityPolicyWriter");
+                transfer.Write("SecurityPolicyWriter");
 
                 var policies = Assert.IsType<List<CALSecurityPolicyParameters>>(SecurityPolicyWriterProbe.Received.Single());
                 Assert.Equal(new[] { "SecurityPolicyPrmEth", "SecurityPolicyPrmMbSl" }, policies.Select(p => p.Id).OrderBy(id => id));
+                SecurityPolicyWriterProbe.Fails = true;
+                Assert.Throws<InvalidOperationException>(() => transfer.Write("SecurityPolicyWriter"));
             }
             finally
             {
+                SecurityPolicyWriterProbe.Fails = false;
                 kernel.Release();
                 File.Delete(modelFile);
             }

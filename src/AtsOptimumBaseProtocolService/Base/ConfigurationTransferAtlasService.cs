@@ -37,15 +37,15 @@ namespace AtsOptimumBaseProtocolService.Base
         /// <param name="serviceId">The service id.</param>
         protected void ExecuteSecurityService(string serviceId)
         {
-            // Any failure, including a missing service, is swallowed, so callers get no signal
-            // that the write failed.
+            // A missing service is skipped. A failure resumes the monitoring service and is
+            // rethrown, so the transfer that called this reports it.
             try
             {
                 if (DeviceBrickInstance != null && DeviceBrickInstance.SynchronousServiceExists(serviceId))
                 {
-                    // The monitoring service is paused here but resumed only in
-                    // EndExecuteSecurityService, so every call to this method must be paired with
-                    // a call to that one, or monitoring stays paused.
+                    // The monitoring service is paused here and, unless the service fails,
+                    // resumed only in EndExecuteSecurityService, so every call to this method must
+                    // be paired with a call to that one, or monitoring stays paused.
                     PauseSecurityWatchDogService(SecurityMonitoringServiceId);
                     List<CALSecurityPolicyParameters> arg1 = GetSecurityPolicyCustomParameters();
                     
@@ -54,6 +54,8 @@ namespace AtsOptimumBaseProtocolService.Base
             }
             catch (Exception)
             {
+                ResumeSecurityWatchDogService(SecurityMonitoringServiceId);
+                throw;
             }
         }
 
