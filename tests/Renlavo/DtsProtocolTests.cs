@@ -205,5 +205,15 @@ namespace Dtm.Tests.Renlavo
             Assert.Equal(new object[] { false, E_SECURITY_CODE.MODBUS_CODE_INVALID_PARAMETER }, port.ExecuteCommunicationService("PasswordLogin", "", password));
             Assert.Empty(frames);
         }
+
+        [Fact]
+        public void ABannerWriteTheLinkFailsIsNotReportedAsWritten()
+        {
+            IProtocolsManagerPort port = LoadDtsChain(frame => throw new IOException("link lost"));
+            var banner = new Tools.CyberSecurity.SystemUseNotificationDataModel { BannerPolicyHeaderContent = "Authorised use only", BannerPolicyBodyContent = "Activity is logged." };
+
+            Assert.NotEqual(E_SECURITY_CODE.SECURITY_CODE_OK, port.ExecuteCommunicationService("SetContentOfHeaderForBannerPolicy", banner)[0]);
+            Assert.NotEqual(E_SECURITY_CODE.SECURITY_CODE_OK, port.ExecuteCommunicationService("SetContentOfBodyForBannerPolicy", banner)[0]);
+        }
     }
 }

@@ -59,9 +59,8 @@ namespace CALSecureCommunication.SystemUseNotification
                     var valueObj = arguments[0] as SystemUseNotificationDataModel;
                     if (valueObj != null)
                     {
-                        // The default flag and the UTF flag are passed with the content. Any
-                        // exception from this call is swallowed, and the result then stays at its
-                        // last value, which is OK.
+                        // The default flag and the UTF flag are passed with the content. An
+                        // exception from this call is reported as SECURITY_MODBUS_EXCEPTION_CATCHED.
                         setContentOfBodyForBannerPolicy = _modbusSecurityManager.SetContentOfBodyForBannerPolicy(_sendCommunicationCallback, valueObj.BannerPolicyBodyContent,
                             valueObj.IsDefaultBodyBannerPolicy, valueObj.IsUTFBodyContent);
                     }
@@ -69,7 +68,7 @@ namespace CALSecureCommunication.SystemUseNotification
             }
             catch (Exception)
             {
-                //Doing nothing simply return operation result.
+                setContentOfBodyForBannerPolicy = ModbusSecurityManager.E_SECURITY_CODE.SECURITY_MODBUS_EXCEPTION_CATCHED;
             }
             return new object[] { setContentOfBodyForBannerPolicy };
         }

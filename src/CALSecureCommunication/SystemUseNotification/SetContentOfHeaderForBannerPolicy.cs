@@ -60,7 +60,7 @@ namespace CALSecureCommunication.SystemUseNotification
                     if (valueObj != null)
                     {
                         // Only the header fields of the model are used here. An exception from
-                        // this call is swallowed, so the caller still receives OK.
+                        // this call is reported as SECURITY_MODBUS_EXCEPTION_CATCHED.
                         setContentOfHeaderForBannerPolicy = _modbusSecurityManager.SetContentOfHeaderForBannerPolicy(_sendCommunicationCallback, valueObj.BannerPolicyHeaderContent,
                         valueObj.IsDefaultHeaderBannerPolicy, valueObj.IsUTFHeaderContent);
                     }
@@ -68,7 +68,7 @@ namespace CALSecureCommunication.SystemUseNotification
             }
             catch (Exception)
             {
-                //Doing nothing simply return operation result.
+                setContentOfHeaderForBannerPolicy = ModbusSecurityManager.E_SECURITY_CODE.SECURITY_MODBUS_EXCEPTION_CATCHED;
             }
             return new object[] { setContentOfHeaderForBannerPolicy };
         }
