@@ -679,6 +679,8 @@ namespace FortisParametersManager
             }
             catch (Exception)
             {
+                // A failed wiring step leaves normal mode, as the end of the wiring does.
+                isInPretreatmentsMode = false;
             }
         }
 
