@@ -102,10 +102,10 @@ namespace Ats48PlusParameterManager
             }
             catch (Exception)
             {
-
+                returnValue = false;
             }
-            // A false return means the disable failed, and consistency is treated as still
-            // enabled.
+            // A false return means the disable failed or threw, and consistency is treated as
+            // still enabled.
             isGpConsistencyEnable = !returnValue;
             return returnValue;
         }

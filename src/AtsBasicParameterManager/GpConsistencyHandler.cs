@@ -81,9 +81,10 @@ namespace AtsBasicParameterManager
             }
             catch (Exception)
             {
+                result = false;
             }
-            // If the interpreter disable fails, result is false and the flag is set to true,
-            // meaning consistency is still on.
+            // If the interpreter disable fails or throws, result is false and the flag is set to
+            // true, meaning consistency is still on.
             isGpConsistencyEnable = !result;
             return result;
         }

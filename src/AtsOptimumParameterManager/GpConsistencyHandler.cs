@@ -85,9 +85,9 @@ namespace AtsOptimumParameterManager
             }
             catch (Exception)
             {
+                disableConsistency = false;
             }
-            // Also runs after a swallowed exception, so the flag may be set even though the range
-            // changes were only partly applied.
+            // An exception gives false, so the flag then says consistency is still on.
             isGpConsistencyEnable = !disableConsistency;
             return disableConsistency;
         }

@@ -95,10 +95,11 @@ namespace CommonDtmComponent.DtmOperations
             }
             catch (Exception)
             {
+                returnValue = false;
             }
 
-            // Any exception inside the lock is swallowed, so returnValue stays true and the flag
-            // becomes false; the flag mirrors the result rather than the interpreter state.
+            // An exception inside the lock gives false and the flag stays true; the flag mirrors
+            // the result rather than the interpreter state.
             this._isGpConsistencyEnable = !returnValue;
             return returnValue;
         }
