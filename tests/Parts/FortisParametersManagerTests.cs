@@ -18,10 +18,12 @@ namespace Dtm.Tests.Parts
             "<Model id='DeviceParameters'><Configuration id='RAM'>" +
             "<Parameter id='ACC'><Attribute id='Value' type='Int16' value='30'/><Attribute id='MutableValue' value='GatingOff'/></Parameter>" +
             "<Parameter id='DEC'><Attribute id='Value' type='Int16' value='30'/><Attribute id='MutableValue' value='Always'/></Parameter>" +
-            "</Configuration></Model>";
+            "<Parameter id='NST'><Attribute id='Mnemo' value='NST'/></Parameter>" +
+            "</Configuration><Group id='MonitoringParameterList'><ParameterRef path='CFG#RAM|PRM#ACC'/><ParameterRef path='CFG#RAM|PRM#NST'/></Group></Model>";
 
+        /// <summary>A monitored parameter without a value (NST) keeps neither the others nor the monitored settings (RPI) from the interpreter.</summary>
         [Fact]
-        public void TheDriveBrickServesItsModelAndOnlyGatingOffParametersAreMutable()
+        public void TheDriveBrickServesItsModelAndOnlyGatingOffParametersAreMutableAndMonitoredOnesReachTheInterpreter()
         {
             string folder = Path.Combine(Path.GetTempPath(), "fortis-pm-" + Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(folder);
@@ -50,6 +52,8 @@ namespace Dtm.Tests.Parts
                 Assert.True(brick.IsMutableParameter(port.GetAttribute("MDL#DeviceParameters|CFG#RAM|PRM#ACC|ATB#Value")));
                 Assert.False(brick.IsMutableParameter(port.GetAttribute("MDL#DeviceParameters|CFG#RAM|PRM#DEC|ATB#Value")));
                 Assert.False(brick.IsMutableParameter(null));
+                Assert.Contains("ACC", brick.BaseHandlerManager.DtmInterpreter.GetMonitoredParameters());
+                Assert.Contains("RPI", ((FortisInterpreter.FortisInterpreter)brick.BaseHandlerManager.DtmInterpreter).GetMonitoredSettingsParameters());
             }
             finally
             {

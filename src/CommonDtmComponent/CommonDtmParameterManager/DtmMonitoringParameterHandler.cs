@@ -96,16 +96,19 @@ namespace CommonDtmComponent.CommonDtmParameterManager
                 {
                     AddAndSubscribeToMonitoringParameters(descGrp);
                 }
-                // The list is passed only after all groups have been walked, so the interpreter
-                // receives the full set.
-                _baseHandlerManager.DtmInterpreter.SetMonitoredParameters(_monitoredParameters);
-                _baseHandlerManager.DtmInterpreter.SetMonitoredSettingsParameters(ListOfMonitoredSettingsParameters);
             }
 #pragma warning disable 168
             catch (System.Exception ex)
 #pragma warning restore 168
             {
                 System.Diagnostics.Debug.WriteLine("Unable to subscribe to monitored values changed");
+            }
+            finally
+            {
+                // The list is passed once the groups have been walked, so the interpreter receives
+                // the full set, or all that was subscribed before a group failed.
+                _baseHandlerManager.DtmInterpreter.SetMonitoredParameters(_monitoredParameters);
+                _baseHandlerManager.DtmInterpreter.SetMonitoredSettingsParameters(ListOfMonitoredSettingsParameters);
             }
         }
 
