@@ -5,6 +5,7 @@ using System.Xml;
 using ArchitectureLayer.Kernel;
 using CommonTools.IO;
 using ParametersManager.Architecture;
+using ParametersManager.Descriptors.DataTypes;
 using ParametersManager.Valorizations.Attributes;
 using ParametersManager.Valorizations.Attributes.Enum;
 using ParametersManager.Valorizations.Attributes.Mixed;
@@ -188,6 +189,21 @@ namespace Dtm.Tests.ParametersManager
                 Assert.Equal((short)125, speed.AsObject());
                 Assert.True(speed.ChangeFromDisplayedString(this, "Maximum"));
                 Assert.Equal("Max", speed.AsString());
+            }
+        }
+
+        [Fact]
+        public void AnItemsCauseAndRemedyKeepTheirText()
+        {
+            using (LoadedModel loaded = new LoadedModel())
+            {
+                loaded.Port.LoadModelFromResource(
+                    "<Model id='Faults'><DataType id='Fault' type='Enum' base='UInt16'>" +
+                    "<Item id='OHF' value='1' cause='Drive overheated' remedy='Let it cool'/></DataType>" +
+                    "<Configuration id='RAM'><Attribute id='last' type='Fault'/></Configuration></Model>", null);
+                IDataTypeChildAccess fault = (IDataTypeChildAccess)loaded.Port.GetAttribute("MDL#Faults|CFG#RAM|ATB#last").DataType;
+                Assert.Equal("Drive overheated", fault.GetInnerAttribute("OHF_Cause").AsString());
+                Assert.Equal("Let it cool", fault.GetInnerAttribute("OHF_Remedy").AsString());
             }
         }
 

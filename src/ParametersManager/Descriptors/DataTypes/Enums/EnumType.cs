@@ -372,16 +372,15 @@ namespace ParametersManager.Descriptors.DataTypes.Enums
                 if (current.Attributes["cause"] != null)
                 {
                     string causeValue = current.Attributes["cause"].Value;
-                    // The cause is built with the item's id and the value type, so its text must
-                    // parse as that type.
-                    cause = this.internalType.InstantiateAttribute(id, false, causeValue);
+                    // The cause is free text, kept under the key AddItem stores it by.
+                    cause = StringTypeFactory._StringType.InstantiateAttribute(id + "_Cause", false, causeValue);
                 }
 
                 Attribute remedy = null;
                 if (current.Attributes["remedy"] != null)
                 {
                     string remedyValue = current.Attributes["remedy"].Value;
-                    remedy = this.internalType.InstantiateAttribute(id, false, remedyValue);
+                    remedy = StringTypeFactory._StringType.InstantiateAttribute(id + "_Remedy", false, remedyValue);
                 }
 
                 string label = null;
