@@ -207,6 +207,19 @@ namespace Dtm.Tests.ParametersManager
             }
         }
 
+        [Theory]
+        [InlineData("Enums.UInt16EnumType")]
+        [InlineData("Mixed.UInt16MixedType")]
+        public void ACommentAmongAListsItemsIsPassedOver(string typeName)
+        {
+            DataType fault = (DataType)Activator.CreateInstance(typeof(DataType).Assembly.GetType("ParametersManager.Descriptors.DataTypes." + typeName), "Fault");
+            XmlDocument definition = new XmlDocument();
+            definition.LoadXml("<DataType id='Fault'><!-- drive faults --><Item id='OHF' value='1'/><!-- --><Item id='OCF' value='2'/></DataType>");
+            fault.Initialize(definition.DocumentElement);
+            Assert.EndsWith("+{OHF§OCF}", fault.GetRange());
+            Assert.Equal("OHF", fault.GetDefaultValue());
+        }
+
         [Fact]
         public void ParameterNamingATemplateClassIsBuiltAsThatTemplate()
         {

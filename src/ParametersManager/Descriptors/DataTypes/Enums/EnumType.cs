@@ -358,7 +358,7 @@ namespace ParametersManager.Descriptors.DataTypes.Enums
             string myRange = "+{";
 
             bool isFirst = true;
-            foreach (XmlNode current in dataTypeElement.ChildNodes)
+            foreach (XmlNode current in dataTypeElement.SelectNodes("*"))
             {
                 // Id
                 string id = current.Attributes["id"].Value;
@@ -421,7 +421,7 @@ namespace ParametersManager.Descriptors.DataTypes.Enums
             {
                 // Without a defaultValue the first item's id is the default; no children means
                 // this throws.
-                innerDefaultValue = dataTypeElement.FirstChild.Attributes["id"].Value;
+                innerDefaultValue = dataTypeElement.SelectSingleNode("*").Attributes["id"].Value;
             }
             this.SetDefaultValue(innerDefaultValue);
 

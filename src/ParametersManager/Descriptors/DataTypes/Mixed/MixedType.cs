@@ -110,9 +110,9 @@ namespace ParametersManager.Descriptors.DataTypes.Mixed
             string innerDefaultValue = dataTypeElement.GetAttribute("defaultValue");
             if (string.IsNullOrEmpty(innerDefaultValue))
             {
-                // Without a defaultValue attribute the first child's id becomes the default; an
+                // Without a defaultValue attribute the first item's id becomes the default; an
                 // element with no children throws here.
-                innerDefaultValue = dataTypeElement.FirstChild.Attributes["id"].Value;
+                innerDefaultValue = dataTypeElement.SelectSingleNode("*").Attributes["id"].Value;
             }
             this.SetDefaultValue(innerDefaultValue);
         }
