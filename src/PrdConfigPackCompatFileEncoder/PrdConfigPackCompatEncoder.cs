@@ -37,12 +37,12 @@ namespace PrdConfigPackCompatFileEncoder {
                             if(attribute != null && attribute.Parent != null) {
                                 string attrName = attribute.Parent.Id;
                                 // Parent.Id must name a member of both enums. Otherwise Enum.Parse
-                                // throws, and the catch returns the image as filled so far.
+                                // throws, and the catch returns no image.
                                 int byteStartingPosition = (int)Enum.Parse(typeof(PrdConfigPackCompatVar.CfgCommonNotFactVarBytePosition), attrName);
                                 int byteSize = (int)Enum.Parse(typeof(PrdConfigPackCompatVar.CfgCommonNotFactVarByteSize), attrName);
                                 byte[] attributeData = GetBytesOfAttribute(attribute, byteSize);
                                 // Overwrites exactly byteSize bytes at the parameter's offset. The
-                                // offset plus size must fit within fileSize.
+                                // offset plus size must fit within fileSize, else no image is returned.
                                 for(int j = byteStartingPosition, k = 0; j < (byteStartingPosition + byteSize) && k < byteSize; j++, k++) {
                                     data[j] = attributeData[k];
                                 }
@@ -51,6 +51,7 @@ namespace PrdConfigPackCompatFileEncoder {
                     }
                 }
             }catch(Exception) {
+                data = null;
             }
             return data;
         }

@@ -69,6 +69,7 @@ namespace Dtm.Tests.Encoders
                 Multi("Ats48Plus", "ATS48PlusFileEncoder") + Multi("AtsBasic", "AtsBasicFileEncoder") +
                 NotFact("Ats48Plus", "CfgCommonNotFactVarFileEncoder") + NotFact("AtsBasic", "AtsBasicCfgCommonNotFactVarFileEncoder") +
                 NotFact("AtsOptimum", "AtsOptimumCfgCommonNotFactVarFileEncoder") +
+                "  <File id='PrdConfigPackCompat' version='V1' encoder='PrdConfigPackCompatFileEncoder.PrdConfigPackCompatEncoder'>" + FileHeader + "<Element path='CFG#RAM|PRM#ACC|ATB#value'/></File>" +
                 "  <File id='ComOption' version='V1' encoder='ComOptionEncoder'><Element path='CFG#Files|PRM#Conf|ATB#value'/></File>" +
                 "  <File id='AdvancedEthernet' version='V1' encoder='AdvancedEthernetFileEncoder.AdvancedEtherNet'><Element path='CFG#Files|PRM#Conf|ATB#value'/></File>" +
                 "  <File id='BasicEthernet' version='V1' encoder='BasicEthernet'><Element path='CFG#Files|PRM#Conf|ATB#value'/></File>" +
@@ -222,6 +223,16 @@ namespace Dtm.Tests.Encoders
                 Assert.True(device.Model.GetConfiguration("Multi").GetParameter("M2").SetAttributeValue("CusConf1Value", "258"));
                 byte[] data = device.Model.GetFileContent(file + "Multi", "V1", "/Custom/Conf1");
                 Assert.Equal(new byte[] { 0, 0, 0, 0, 1, 2, 0, 0 }, data.Skip(8).Take(8));
+            }
+        }
+
+        /// <summary>A parameter without a place in the compatibility file yields no file rather than a partly filled one.</summary>
+        [Fact]
+        public void CompatibilityFileWithAParameterWithoutAPlaceIsNotEncoded()
+        {
+            using (Device device = new Device(0, 0, 0))
+            {
+                Assert.Null(device.Model.GetFileContent("PrdConfigPackCompat", "V1", ""));
             }
         }
 
