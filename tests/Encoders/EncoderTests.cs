@@ -32,7 +32,7 @@ namespace Dtm.Tests.Encoders
 
         private readonly string modelFile = Path.Combine(Path.GetTempPath(), "encoders-" + Guid.NewGuid().ToString("N") + ".xml");
 
-        public Device(int acc, int dec, int trm)
+        public Device(int acc, int dec, int trm, string configurations = "")
         {
             string compare = "<Attribute id='CompareValue' value=''/><Attribute id='IsDifferentFromValue' type='Boolean' value='false'/>";
             File.WriteAllText(this.modelFile,
@@ -53,7 +53,7 @@ namespace Dtm.Tests.Encoders
                 "    <Parameter id='PAN0'><Attribute id='Value' type='UInt16' value='" + acc + "'/></Parameter>" +
                 "    <Parameter id='PAN1'><Attribute id='Value' type='UInt16' value='" + (acc + 1) + "'/></Parameter>" +
                 "  </Configuration>" +
-                StormProtection("GenericInformation") + StormProtection("GenericInformationAdvanced") +
+                StormProtection("GenericInformation") + StormProtection("GenericInformationAdvanced") + configurations +
                 "  <Configuration id='Multi'>" +
                 "    <Parameter id='M1' class='CommonParameterTemplates.DeviceParameter'><Attribute id='Value' type='Int32' value='0'/></Parameter>" +
                 "    <Parameter id='M2' class='CommonParameterTemplates.DeviceParameter'><Attribute id='Value' type='UInt16' value='0'/></Parameter>" +
@@ -299,6 +299,24 @@ namespace Dtm.Tests.Encoders
                 Assert.True(device.Model.SetFileContent(file, "V1", image, "", "Upload"));
                 byte[] data = device.Model.GetFileContent(file, "V1", "");
                 Assert.Equal(new byte[] { 0x2C, 0x01 }, data.Skip(cycle).Take(2));
+            }
+        }
+
+        /// <summary>The FDR transfer configuration is bit 4 of the section's control word: what a device encodes, an upload reads back.</summary>
+        [Theory]
+        [InlineData("AdvancedEthernet", 3046, "AdvanceFDRConfiguration")]
+        [InlineData("BasicEthernet", 2440, "BasicFDRConfiguration")]
+        public void EthernetConfigurationCarriesTheFdrTransferConfiguration(string file, int size, string configuration)
+        {
+            string fdr = "<Configuration id='" + configuration + "'><Parameter id='TransferConfiguration'><Attribute id='Value' type='Int16' value='{0}'/></Parameter></Configuration>";
+            using (Device device = new Device(0, 0, 0, string.Format(fdr, 1)))
+            using (Device fresh = new Device(0, 0, 0, string.Format(fdr, 0)))
+            {
+                device.Conf.ChangeFrom(this, Convert.ToBase64String(new byte[size]), true);
+                byte[] data = device.Model.GetFileContent(file, "V1", "");
+
+                Assert.True(fresh.Model.SetFileContent(file, "V1", data, "", "Upload"));
+                Assert.Equal("1", fresh.Model.GetConfiguration(configuration).GetParameter("TransferConfiguration").GetAttributeValue("Value"));
             }
         }
 

@@ -111,8 +111,6 @@ namespace EtherNet.BaseEthernet
                 // The cycle value is read directly as little-endian from the section. The copy
                 // made into tsSynchroCycleDateLSB just above is not used afterwards.
                 uint Rcard_tsSynchroCycleDateLSB = BitConverter.ToUInt16(this.Data, arrayToCopyIndex);                
-                // The decode side reads bit 4 for the transfer configuration, while encoding sets
-                // bit 6.
                 const ushort FdrControlTransferConfig = 4;
                 const ushort FdrSynchroDirection = 5;
                 const ushort FaultBreakDown = 8;
@@ -218,8 +216,9 @@ namespace EtherNet.BaseEthernet
             // parses, because a parsed value replaces the array.
             Array.Reverse(synchroCycleDateLSB);
             
+            const ushort FdrControlTransferConfig = 4;
             const ushort FdrSynchroDirection = 5;
-            const ushort FdrControlTransferConfig = 6;
+            const ushort FdrFixedBit = 6;
             const ushort FaultBreakDown = 8;
             const ushort FdrFunctionEnable = 15;
 
@@ -235,7 +234,7 @@ namespace EtherNet.BaseEthernet
                 var automaticSynchroCyclePeriodParameter = configGenInfo.GetParameter(automaticSynchroCyclePeriodParameterName);
 
                 // Bit 6 is always set when a configuration exists, whatever the parameters say.
-                confControlBitArray[FdrControlTransferConfig] = true;
+                confControlBitArray[FdrFixedBit] = true;
                 IExtendedAttribute enableFdrparameterAttr;
                 if (enableFdrparameter != null)
                 {
@@ -271,6 +270,13 @@ namespace EtherNet.BaseEthernet
                             confControlBitArray[FdrSynchroDirection] = true;
                         }
                     }
+                }
+
+                IExtendedAttribute transferModeTypeparameterAttr = transferModeTypeparameter != null ? transferModeTypeparameter.GetAttribute("Value") : null;
+                if (transferModeTypeparameterAttr != null)
+                {
+                    // Bit 4 holds the transfer configuration value 1, as the decode side reads it.
+                    confControlBitArray[FdrControlTransferConfig] = Convert.ToInt16(transferModeTypeparameterAttr.AsObject()) == 1;
                 }
 
                 IExtendedAttribute faultBreakDownAttr;
