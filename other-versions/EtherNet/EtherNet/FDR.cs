@@ -56,9 +56,10 @@ namespace EtherNet.EtherNet
           // reversed above.
           ushort TempData1Value = BitConverter.ToUInt16(Data, remainingStorageLength);
             //MSB To LSB
+            ushort TransferConfigurationBit = 4;
             ushort DTSBit = 5;
-            // Encode uses bit 5 for the direction and bit 6 for the fixed STD bit. DecodeData
-            // reads SynchroDirection from bit 5 and TransferConfiguration from bit 4.
+            // Encode uses bit 4 for the transfer configuration and bit 5 for the direction, the
+            // bits DecodeData reads them from, and bit 6 for the fixed STD bit.
             ushort STDBit = 6;
             ushort EnableDisableFaultBreakDownBit = 8;
             ushort ForwardReverseBit = 15;
@@ -111,6 +112,16 @@ namespace EtherNet.EtherNet
                         {
                             bitArray[DTSBit] = true;// true = DTS
                         }
+                    }
+                }
+
+                //TransferConfiguration
+                if (transferConfigurationParameter != null)
+                {
+                    IExtendedAttribute transferConfigurationParameterAttribute = transferConfigurationParameter.GetAttribute("Value");
+                    if (transferConfigurationParameterAttribute != null)
+                    {
+                        bitArray[TransferConfigurationBit] = Convert.ToInt16(transferConfigurationParameterAttribute.AsObject()) == 1;
                     }
                 }
 
@@ -261,8 +272,7 @@ namespace EtherNet.EtherNet
                     IExtendedAttribute transferConfigurationParameterAttribute = transferConfigurationParameter.GetAttribute("Value");
                     if (transferConfigurationParameterAttribute != null)
                     {
-                        // TransferConfiguration is read from bit 4, a bit that EncodeData leaves
-                        // as read.
+                        // TransferConfiguration is read from bit 4, the bit EncodeData sets for 1.
                         bool temp = bitArray[DTSBit];
                         short tempvalue = 0;
                         if (temp == true)
