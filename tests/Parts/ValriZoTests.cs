@@ -1,7 +1,9 @@
+using System;
 using System.Linq;
 using System.Xml;
 using RENLAVO.SysDev.Architecture;
 using ValriZo.DeviceConfigurationStateService;
+using ValriZo.Operate;
 using Xunit;
 
 namespace Dtm.Tests.Parts
@@ -66,6 +68,37 @@ namespace Dtm.Tests.Parts
                 int sent = kernel.Frames.Count;
                 steps.Step();
                 Assert.True(kernel.Frames.Count > sent);
+            }
+        }
+
+        /// <summary>Steps of the Fortis operate monitoring on the test's thread, the one the simulated drive answers.</summary>
+        private sealed class MonitoringSteps : FortisOperateMonitoringService
+        {
+            public MonitoringSteps(IDeviceBrick drive) : base(drive)
+            {
+                BeforeRun();
+            }
+
+            public void Step()
+            {
+                DoOneStep();
+            }
+        }
+
+        /// <summary>An analog entry whose id no parameter maps is stepped over, so the entry after it is still shown.</summary>
+        [Fact]
+        public void AnAnalogEntryOfAnUnmappedIdDoesNotHideTheNextOne()
+        {
+            string device = "<Model id='DeviceParameters'><Configuration id='RAM'><Parameter id='AI1A'><Attribute id='AnalogValue' type='String' value=''/></Parameter></Configuration>" +
+                            "<Group id='OperateIOAnalogParameters'><ParameterRef path='CFG#RAM|PRM#AI1A'/></Group></Model>";
+            // Object 513: id 9, which no parameter maps, then AI1A (id 0) at 10 V; each with no codes.
+            byte[] analog = { 2, 9, 0, 0, 0, 0, 0, 1, (byte)'V', 0, 0, 0, 10, 0, 0, 1, (byte)'V' };
+            Func<byte[], byte[]> drive = frame => frame[0] == 0x03 && frame[frame.Length - 2] == 0x02 && frame[frame.Length - 1] == 0x01
+                ? new byte[] { 0x03, 0, 1, 0, (byte)analog.Length }.Concat(analog).ToArray() : null;
+            using (var kernel = new DriveModuleKernel(DriveModuleKernel.DeviceParameters(), device, string.Empty, string.Empty, drive))
+            {
+                new MonitoringSteps(kernel.Drive).Step();
+                Assert.Equal("10V", kernel.Drive.ParametersManager.GetModel("DeviceParameters").GetConfiguration("RAM").GetParameter("AI1A").GetAttribute("AnalogValue").AsString());
             }
         }
     }

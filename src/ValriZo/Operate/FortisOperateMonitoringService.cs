@@ -576,9 +576,9 @@ namespace ValriZo.Operate
 
         /// <summary>
         /// Parses an analog IO object. Each entry is an id byte, an alternative count n, and n
-        /// big-endian 16-bit codes. Then, only when the parameter has an AnalogValue attribute, it
-        /// holds a big-endian 16-bit magnitude, a sign byte, a decimals byte, a text length and
-        /// that many ASCII unit characters.
+        /// big-endian 16-bit codes, then a big-endian 16-bit magnitude, a sign byte, a decimals
+        /// byte, a text length and that many ASCII unit characters, read only when the parameter
+        /// has an AnalogValue attribute.
         /// </summary>
         private void UpdateAnalogIOInModel(byte[] analogBytes, string enumerationCode)
         {
@@ -687,6 +687,12 @@ namespace ValriZo.Operate
                         getAnalogValueAttribute.ChangeFrom(this, analogValue);
                         readIndex += len;
                     }
+                }
+                else
+                {
+                    // An id with no mapping is stepped over whole, value block included.
+                    int valueIndex = readIndex + 2 + analogBytes[readIndex + 1] * 2;
+                    readIndex = valueIndex + 5 + analogBytes[valueIndex + 4];
                 }
             }
             #endregion
