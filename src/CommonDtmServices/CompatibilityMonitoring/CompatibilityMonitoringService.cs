@@ -403,11 +403,15 @@ namespace CommonDtmServices.CompatibilityMonitoring
             var autoEvent = new AutoResetEvent(false);
             var checker = new DTMAttributeStatusChecker((DeviceBrick)_deviceBrick);
             // Uses the base checker, which never sets the event, unless the device brick supplies
-            // a derived one.
+            // a derived one. Returns false if the wait ends because the link times out.
             var timer = new Timer(checker.CheckHmisStatus, autoEvent, 1000, 250);
-            autoEvent.WaitOne();
+            bool changed = autoEvent.WaitOne(250);
+            while (!changed && _deviceBrick != null && !_deviceBrick.ProtocolsManager.IsInTimeout())
+            {
+                changed = autoEvent.WaitOne(250);
+            }
             timer.Dispose();
-            return true;
+            return changed;
         }
 
         private void SetIsCommandDisconnectDueToFirmwareInconsistencyAttribute(bool isDueToFirmwareInconsistency)
