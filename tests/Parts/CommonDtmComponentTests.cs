@@ -29,11 +29,13 @@ namespace Dtm.Tests.Parts
         public CommonDtmComponentTests()
         {
             Directory.CreateDirectory(folder);
-            File.WriteAllText(Path.Combine(folder, "device.xml"), "<Model id='DeviceParameters'><Configuration id='RAM'/></Model>");
+            File.WriteAllText(Path.Combine(folder, "device.xml"), "<Model id='DeviceParameters'><Configuration id='RAM'>" +
+                "<Parameter id='O1CT'><Attribute id='Value' type='String' value=''/></Parameter><Parameter id='IM10'><Attribute id='Value' type='String' value=''/></Parameter></Configuration></Model>");
             File.WriteAllText(Path.Combine(folder, "system.xml"), "<Model id='Topology'/>");
             File.WriteAllText(Path.Combine(folder, "functions.xml"), "<Model id='SystemFunctions'/>");
             File.WriteAllText(Path.Combine(folder, "environment.xml"), "<Model id='Environment'><Configuration id='States'><Configuration id='ApplicativeStates'>" +
-                "<Attribute id='AllowModification' type='Boolean' value='true'/>" +
+                "<Attribute id='AllowModification' type='Boolean' value='true'/><Attribute id='TopologyCreated' type='Boolean' value='false'/>" +
+                "<Attribute id='IsFrameSupportsReconcile' type='Boolean' value='false'/>" +
                 "<Parameter id='Synchronized'><Attribute id='value' type='String' value='NO'/></Parameter></Configuration></Configuration></Model>");
             kernel = new ArchitectureKernel("FORTIS", folder, new FilesManager("CommonDtmComponentTests", null));
             var modules = new XmlDocument();
@@ -103,6 +105,21 @@ namespace Dtm.Tests.Parts
 
             Set("ATB#AllowModification", true);
             Assert.True((bool)functions.GetFunctionState("MyDevice", "EditTopologyDialog", "Status.enabled"));
+        }
+
+        [Fact]
+        public void PrmFileTransfer_ShowsWithTheFramesReconcileSupportUntilReleased()
+        {
+            functions.LoadFunctionsModelBuffer("PrmFileTransfer", "<Functions name='PrmFileTransfer'><Function name='PrmFileTransferService'><Status hidden='true'/></Function></Functions>", null);
+            Set("ATB#TopologyCreated", true);
+            Set("ATB#IsFrameSupportsReconcile", true);
+            Assert.False((bool)functions.GetFunctionState("PrmFileTransfer", "PrmFileTransferService", "Status.hidden"));
+
+            // A released manager no longer hides it.
+            var brick = kernel.ElementsProvider.GetElement<ParametersManagerBrick>("FORTIS#DEV#Drive#DeviceModule.CD.ParameterModel");
+            Assert.IsType<FortisParametersManagerBrick>(brick).DeviceFunctionHandlerManager.ReleaseHandler();
+            Set("ATB#IsFrameSupportsReconcile", false);
+            Assert.False((bool)functions.GetFunctionState("PrmFileTransfer", "PrmFileTransferService", "Status.hidden"));
         }
 
         private bool Set(string path, object value)

@@ -39,6 +39,19 @@ namespace Ats48PlusParameterManager.FunctionHandlers
             }
         }
 
+        public override void ReleaseHandler()
+        {
+            if (_isTopologyCreated != null)
+            {
+                _isTopologyCreated.ValueChanged -= _isTopologyCreated_ValueChanged;
+            }
+            if (_isFramSupportsReconsile != null)
+            {
+                _isFramSupportsReconsile.ValueChanged -= IsFrameSupportsReconcileAttributeValueChanged;
+            }
+            base.ReleaseHandler();
+        }
+
         protected override void UpdateFunctionsOnAllowModification(bool isAllowModification)
         {
             try

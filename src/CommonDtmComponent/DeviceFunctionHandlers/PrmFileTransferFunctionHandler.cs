@@ -51,6 +51,28 @@ namespace CommonDtmComponent.DeviceFunctionHandlers
                 System.Diagnostics.Debug.WriteLine("PrmFileTransferFunctionHandler.InitializeHandler exception : " + ex.Message);
             }
         }
+        /// <summary>Releases the PrmFileTransfer handler.</summary>
+        public override void ReleaseHandler()
+        {
+            try
+            {
+                if (_isTopologyCreated != null)
+                {
+                    _isTopologyCreated.ValueChanged -= TopologyCreated;
+                }
+                if (_isFrameSupportsRecoil != null)
+                {
+                    _isFrameSupportsRecoil.ValueChanged -= IsFrameSupportsReconcileAttributeValueChanged;
+                }
+                base.ReleaseHandler();
+            }
+#pragma warning disable 168
+            catch (System.Exception ex)
+#pragma warning restore 168
+            {
+                System.Diagnostics.Debug.WriteLine("PrmFileTransferFunctionHandler.ReleaseHandler exception : " + ex.Message);
+            }
+        }
         /// <summary>Update the display of the functions as function of the AllowModification mode.</summary>
         /// <param name="isAllowModification"> true if the allow modification mode is set </param>
         public override void UpdateFunctionsOnAllowModification(bool isAllowModification)
