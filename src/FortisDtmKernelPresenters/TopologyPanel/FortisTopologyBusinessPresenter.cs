@@ -567,9 +567,7 @@ namespace FortisDtmKernelPresenters.TopologyPanel
                             attributeOptionBoard3.ChangeFrom(this, newValue.OptionBoard3, true);
                             }
 
-                        // Version is read without a null check; a null Version throws here, after
-                        // all the other fields have already been written.
-                        if (newValue.Version.Equals(CalNonCalFirmware) && attributeCalSupported != null)
+                        if (CalNonCalFirmware.Equals(newValue.Version) && attributeCalSupported != null)
                         {
                             attributeCalSupported.ChangeFrom(this, "YES", true);
                          }
