@@ -29,6 +29,7 @@ namespace FortisParametersManager
         private const string deviceBrickId = "FORTIS#DEV#Drive#DeviceModule.DD.Device";
 
         private const string ProcessParameterModifiedAttributePath = "MDL#Environment|CFG#States|CFG#ApplicativeStates|ATB#ProcessParameterModified";
+        private const string SynchronizationStatusAttributPath = "MDL#Environment|CFG#States|CFG#ApplicativeStates|PRM#Synchronized|ATB#value";
 
         private const string cabinetGroupId = "CabIOFunctions"; 
         private const string INRTParameter = "INRT";//Inrush delay relay Start Stop
@@ -60,6 +61,7 @@ namespace FortisParametersManager
             this._systemDevice = systemDevice as SystemDeviceBrick;
             this.systDevicePMPort = _baseHandlerManager.GetSystemDeviceParameterManagerPort();
             systExtraPMPort = _baseHandlerManager.GetExtraDataParameterManagerPort();
+            synchronizationAtt = systExtraPMPort?.GetAttribute(SynchronizationStatusAttributPath);
             // The brick id has no format placeholders, so DomainId does not alter it. This also
             // assumes that _systemDevice is non-null.
             dtmDeviceBrick = this._systemDevice.Kernel.ElementsProvider.GetElement<DeviceBrick>(string.Format(deviceBrickId, this._systemDevice.Kernel.DomainId));
