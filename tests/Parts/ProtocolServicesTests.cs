@@ -161,6 +161,27 @@ namespace Dtm.Tests.Parts
             }
         }
 
+        /// <summary>A value the drive refuses is reported by its parameter's name, though its write is queued again.</summary>
+        [Theory]
+        [InlineData(typeof(AtsBasicProtocolServices.Write.WriteParamDriveService))]
+        [InlineData(typeof(Ats48PlusProtocolServices.Write.WriteParamDriveService))]
+        [InlineData(typeof(BelroRa.Write.FortisWriteParamInDriveV1))]
+        public void Write_AValueTheDriveRefusesIsReportedByName(Type service)
+        {
+            // The Fortis writer reads the synchronised state under the environment's States.
+            string environment = Environment.Replace("</Model>", "<Configuration id='States'><Configuration id='ApplicativeStates'><Parameter id='Synchronized'>" +
+                "<Attribute id='value' type='YesNo' value='YES'/></Parameter></Configuration></Configuration></Model>");
+            using (var kernel = new DriveModuleKernel(DriveModuleKernel.DeviceParameters(), Acc, string.Empty, DriveModuleKernel.Services(service),
+                       frame => frame[0] == 0x02 ? new byte[] { 0x02, 0, 2, 3, 0 } : null, environment))
+            {
+                var errors = new List<string>();
+                ((ServicesManager)kernel.Kernel.ServicesManager).ErrorNotified += (level, message) => errors.Add(message);
+
+                Assert.Equal(false, kernel.Drive.ExecuteSynchronousDeviceService("WriteSynchronizedParameter", AccOf(kernel))[0]);
+                Assert.Contains(errors, e => e.Contains("ACC"));
+            }
+        }
+
         /// <summary>The ATS48Plus writer sends the parameter and the commit word as one word each, and nothing while the DTM is not synchronised.</summary>
         [Fact]
         public void Ats48PlusWrite_SendsTheParameterOnlyWhileSynchronised()

@@ -335,11 +335,9 @@ namespace Ats48PlusProtocolServices.Write
 
                         if (failedInThisWrite.Count > 0)
                         {
-                            // Failed parameters are queued on the async writer for a retry. The
-                            // method returns here, so the warning below and the counter update are
-                            // both skipped.
+                            // Failed parameters are queued on the async writer for a retry, and the
+                            // warning below names them.
                             _asyncWriter.WriteParametersToDrive(failedInThisWrite);
-                            return result;
                         }
 
                         if (result)

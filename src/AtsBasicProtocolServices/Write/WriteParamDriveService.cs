@@ -239,29 +239,25 @@ namespace AtsBasicProtocolServices.Write
                     var parametersNotWritten = new StringBuilder();
                     SaveCounter(res, ref parameterAndTheirAddress, ref parameterAddress, parametersFailedToWrite,
                         ref result, parametersNotWritten);
-                    // Per-parameter failures are reported through the async retry in SaveCounter.
-                    // The critical error is raised only when the overall write failed with no
-                    // individual failure, the link is not in timeout, and the DTM is in normal
+                    // The critical error, naming the parameters the drive refused, is raised only
+                    // when the write failed, the link is not in timeout, and the DTM is in normal
                     // mode.
-                    if (parametersFailedToWrite?.Count <= 0)
+                    if (_systemDeviceBrick?.Kernel != null && !result &&
+                        !_deviceBrick.ProtocolsManager.IsInTimeout() &&
+                        _systemDeviceBrick.Kernel.DtmMode ==
+                        KernelInterfaces.Architecture.DtmMode.DTM_MODE_NORMAL)
                     {
-                        if (_systemDeviceBrick?.Kernel != null && !result &&
-                            !_deviceBrick.ProtocolsManager.IsInTimeout() &&
-                            _systemDeviceBrick.Kernel.DtmMode ==
-                            KernelInterfaces.Architecture.DtmMode.DTM_MODE_NORMAL)
+                        var parametersNot = parametersNotWritten.ToString();
+                        // Strips the trailing ", " left by SaveCounter. For example, "A, B, "
+                        // becomes "A, B".
+                        if (!parametersNot.Equals(string.Empty))
                         {
-                            var parametersNot = parametersNotWritten.ToString();
-                            // Strips the trailing ", " left by SaveCounter. For example, "A, B, "
-                            // becomes "A, B".
-                            if (!parametersNot.Equals(string.Empty))
-                            {
-                                parametersNot = parametersNot.Trim();
-                                parametersNot = parametersNot.TrimEnd(',');
-                            }
-                            kernel.ServicesManager.NotifyError(ErrorLevel.ERROR_CRITICAL,
-                                Properties.Resource.CouldNotWriteParameter + " " + parametersNot + " " +
-                                Properties.Resource.ToDevice);
+                            parametersNot = parametersNot.Trim();
+                            parametersNot = parametersNot.TrimEnd(',');
                         }
+                        kernel.ServicesManager.NotifyError(ErrorLevel.ERROR_CRITICAL,
+                            Properties.Resource.CouldNotWriteParameter + " " + parametersNot + " " +
+                            Properties.Resource.ToDevice);
                     }
                 }
             }

@@ -661,10 +661,9 @@ namespace BelroRa.Write
                         if (failedParameters.Count > 0)
                         {
                             parametersFailedToWrite?.AddRange(failedParameters);
-                            // Failed parameters are queued for retry and the error report is
-                            // skipped; the retry timer starts through the async writer.
+                            // Failed parameters are queued for retry, and reported below; the
+                            // retry timer starts through the async writer.
                             asyncWriter.WriteParametersToDrive(failedParameters);
-                            return returnValue;
                         }
                         else if(returnValue)
                         {
