@@ -1,3 +1,4 @@
+using System;
 using System.Globalization;
 using System.Xml;
 using Xunit;
@@ -90,6 +91,24 @@ namespace Dtm.Tests.Parts
                 }
                 Assert.Equal("1", kernel.Drive.ExtraDataParametersManager.GetAttribute(
                     "MDL#Environment|CFG#States|CFG#AdditionnalStates|CFG#CommunicationMode|PRM#SupportRstpFunction|ATB#value").AsString());
+            }
+        }
+
+        /// <summary>A drive that keeps answering an empty product code, outside recovery mode, is read three times and then given up.</summary>
+        [Fact]
+        public void AnEmptyProductCodeIsReadThreeTimesAtMost()
+        {
+            int reads = 0;
+            // After ten reads the drive names itself, which ends the check however it counts.
+            Func<byte[], byte[]> drive = frame => frame[0] != 0x03 ? null : ++reads < 10 ? new byte[] { 0x03, 0, 1, 0, 0 } : new byte[] { 0x03, 0, 1, 0, 2, (byte)'A', (byte)'T' };
+            using (var kernel = new DriveModuleKernel(Topology(string.Empty), DriveModuleKernel.DeviceParameters(), string.Empty, string.Empty, drive,
+                       "<Model id='Environment'><Configuration id='ApplicativeStates'><Attribute id='DeviceRecoveryMode' type='Boolean' value='false'/></Configuration></Model>"))
+            {
+                var service = (RENLAVO.SysDev.System.CheckForDrivePresenceService)Activator.CreateInstance(
+                    typeof(BriraTix.Download.FortisDownloadProduct).Assembly.GetType("BriraTix.Connect.FortisCheckForDrivePresenceService"), kernel.SystemDevice);
+
+                Assert.Null(service.GetDriveIdentifier());
+                Assert.Equal(3, reads);
             }
         }
 

@@ -61,9 +61,8 @@ namespace BriraTix.Connect
             {                
                 // If there is a communication error, retry reading the product code 3 times.
                 var retry = 0;
-                // Only failed or empty reads count as retries. A well-formed reply with an empty
-                // value does not increment the counter, so that path can loop until a timeout or a
-                // non-empty value.
+                // Failed or empty reads count as retries; in recovery mode an empty product code
+                // answers at once.
                 while (retry < retryCount)
                 {
                     if (m_systemDevice.ProtocolManager.IsInTimeout())
@@ -102,6 +101,8 @@ namespace BriraTix.Connect
                                     // identifier instead of retrying.
                                     return "ATV9";
                                 }
+
+                                retry++;
                             }
                         }
                         else
