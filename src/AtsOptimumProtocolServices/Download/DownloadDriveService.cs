@@ -40,11 +40,14 @@ namespace AtsOptimumProtocolServices.Download
 
         #region Constructor
         /// <summary>
-        /// The handler receives the parameter manager field before any assignment in this
-        /// constructor, so it gets whatever value that field holds at this point.
+        /// The compatibility handler gets a port on the drive's parameter model, built around null
+        /// when the kernel holds no such model.
         /// </summary>
         public DownloadDriveService(IDeviceBrick serviceOwner) : base(DownloadDeviceServiceId, serviceOwner)
         {
+            string parameterModelId = SystemDeviceBrick.Kernel.DomainId + "#DEV#Drive#DeviceModule.CD.ParameterModel";
+            ParametersManager.Architecture.ParametersManagerBrick parametersManagerBrick = SystemDeviceBrick.Kernel.ElementsProvider.ContainsElement(parameterModelId) ? SystemDeviceBrick.Kernel.ElementsProvider.GetElement<ParametersManager.Architecture.ParametersManagerBrick>(parameterModelId) : null;
+            _atsOptimumParameterManagerPort = new AtlasParametersManagerPort(parametersManagerBrick, parametersManagerBrick);
             _uploadCompatibilityHandlerObject = new UploadCompatibilityHandler(SystemDeviceBrick, _atsOptimumParameterManagerPort);
             _configurationDataHandler = new ConfigurationDataHandler(serviceOwner);
         }
