@@ -928,7 +928,8 @@ namespace ATS48PlusServicesCommon
             }
             catch (Exception)
             {
-                //ignore
+                // A failed end still resumes monitoring.
+                ResumeSecurityWatchDogService("ATS48PlusSecurityMonitoringService");
             }
         }
 

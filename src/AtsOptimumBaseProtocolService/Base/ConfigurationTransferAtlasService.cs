@@ -71,13 +71,14 @@ namespace AtsOptimumBaseProtocolService.Base
                 {
                     DeviceBrickInstance.EndSynchronousDeviceService(serviceId, args);
                     // Resume runs only after the device service has ended, and only if the service
-                    // exists on the device; if EndSynchronousDeviceService throws, the catch skips
-                    // it and monitoring stays paused.
+                    // exists on the device; if EndSynchronousDeviceService throws, the catch
+                    // resumes monitoring.
                     ResumeSecurityWatchDogService(SecurityMonitoringServiceId);
                 }
             }
             catch (Exception)
             {
+                ResumeSecurityWatchDogService(SecurityMonitoringServiceId);
             }
         }
 
