@@ -323,8 +323,8 @@ namespace AtsOptimumParameterManager
         
         /// <summary>
         /// The port is created only after the base configuration has been loaded, and it is
-        /// replaced on every configuration load. If the base load throws, the exception is
-        /// swallowed and the previous port is kept.
+        /// replaced on every configuration load. If the load throws, the exception is passed on,
+        /// so the kernel does not keep a brick without its port.
         /// </summary>
         protected override void DoLoadConfiguration(XmlDocument configDocument)
         {
@@ -335,14 +335,14 @@ namespace AtsOptimumParameterManager
                 if (gpDllData?.Attributes != null)
                 {
                     // The indexer returns null when the node has no "file" attribute, so .Value
-                    // then throws. That exception is swallowed by the catch, but the port below is
-                    // not created.
+                    // then throws, and the port below is not created.
                     GpDllFilePath = gpDllData.Attributes[OperationsFileXmlAttributeName].Value;
                 }
                 parameterManagerPort = new AtlasParametersManagerPort(this,this);
             }
             catch (Exception)
             {
+                throw;
             }
         }
 

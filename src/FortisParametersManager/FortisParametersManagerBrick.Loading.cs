@@ -124,8 +124,8 @@ namespace FortisParametersManager
         /// <param name="configDocument">The config document</param>
         protected override void DoLoadConfiguration(XmlDocument configDocument)
         {
-            // Any exception during loading is swallowed, so the later paths and the port may stay
-            // unset.
+            // An exception during loading is passed on, so the kernel does not keep a brick without
+            // its paths and port.
             try
             {
                 // Load the WinPamDTM configuration
@@ -143,6 +143,7 @@ namespace FortisParametersManager
             }
             catch (System.Exception)
             {
+                throw;
             }
         }
 

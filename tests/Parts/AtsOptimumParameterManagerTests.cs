@@ -78,6 +78,24 @@ namespace Dtm.Tests.Parts
         }
 
         [Fact]
+        public void ADriveModelWhoseLibraryNamesNoFileFailsToLoad()
+        {
+            var kernel = new ArchitectureKernel("DOM", ".", new FilesManager("AtsOptimumParameterManagerTests", new object[] { false }));
+            try
+            {
+                var modules = new XmlDocument();
+                modules.LoadXml("<Modules><Module id='DEV#Drive'><Brick id='DeviceModule.CD.ParameterModel' type='AtsOptimumParameterManager.AtlasParameterManagerBrick'>" +
+                    "<BrickDefinition><Ps3PamDll/></BrickDefinition></Brick></Module></Modules>");
+
+                Assert.Throws<NullReferenceException>(() => kernel.LoadModules(modules, null));
+            }
+            finally
+            {
+                kernel.Release();
+            }
+        }
+
+        [Fact]
         public void DriveModelRestoresItsSavedConfigurationAndPassesTheDriveNameToTheEnvironment()
         {
             WithBrick((kernel, port) =>
