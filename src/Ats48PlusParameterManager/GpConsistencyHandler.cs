@@ -159,9 +159,10 @@ namespace Ats48PlusParameterManager
             }
             catch (Exception)
             {
+                isGpConsistencyEnable = false;
             }
             // If the interpreter was already enabled, or the enable call failed, this returns the
-            // unchanged cached flag.
+            // unchanged cached flag; an exception gives false.
             return isGpConsistencyEnable;
         }
         #endregion

@@ -115,7 +115,7 @@ namespace AtsBasicParameterManager
                                     var parametersId = new System.Collections.Generic.List<string>(gpHandlerObj.Ps3Interpreter.GetParametersMnemo());
 
                                     // The flag is set before the parameter updates run. If an
-                                    // update throws afterwards, the method still returns true.
+                                    // update throws afterwards, the catch sets it back to false.
                                     isGpConsistencyEnable = true;
                                     // Parameters are refreshed first, then visibility is updated,
                                     // then range checks are turned back on. This restores what
@@ -135,10 +135,11 @@ namespace AtsBasicParameterManager
             }
             catch (Exception)
             {
+                isGpConsistencyEnable = false;
             }
 
             // Returns the flag rather than the outcome of this call. When loading is in progress
-            // or an exception occurs, the value comes from earlier calls.
+            // the value comes from earlier calls; an exception gives false.
             return isGpConsistencyEnable;
         }
 

@@ -122,9 +122,10 @@ namespace AtsOptimumParameterManager
             }
             catch (Exception)
             {
+                isGpConsistencyEnable = false;
             }
             // This is the cached flag, not the outcome of this call, so a skipped call returns
-            // whatever the previous state was.
+            // whatever the previous state was; an exception gives false.
             return isGpConsistencyEnable;
         }
 

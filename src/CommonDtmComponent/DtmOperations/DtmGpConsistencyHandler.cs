@@ -138,10 +138,11 @@ namespace CommonDtmComponent.DtmOperations
             }
             catch (Exception)
             {
+                this._isGpConsistencyEnable = false;
             }
 
             // This returns the cached flag, which is set to true only by
-            // UpdateParameterOnEnableConsistency.
+            // UpdateParameterOnEnableConsistency and to false when this call throws.
             return this._isGpConsistencyEnable;
         }
 
@@ -176,7 +177,7 @@ namespace CommonDtmComponent.DtmOperations
         public void ReleaseHandler()
         {
             // After release, DisableConsistency and EnableConsistency hit null references, and
-            // those exceptions are swallowed.
+            // both then report false.
             _baseHandlerManager = null;
             _dtmParameterManagerBrick = null;
         }
