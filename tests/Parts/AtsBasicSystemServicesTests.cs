@@ -1,6 +1,7 @@
 using ArchitectureLayer.Kernel;
 using AtsBasicDtm.Kernel;
 using Dtm.Tests.Kernel;
+using ParametersManager.Architecture;
 using ParametersManager.Valorizations.Attributes;
 using RENLAVO.SysDev.Architecture;
 using Xunit;
@@ -47,6 +48,18 @@ namespace Dtm.Tests.Parts
             system.ParametersManager.GetAttribute(DriveTemp + "PRM#Drive_Identification|ATB#Drive_IsStandardMode").ChangeFromString(this, "YES", true);
             system.ExecuteSynchronousDeviceService("GetDevicesModulesToLoad");
             Assert.Equal(string.Empty, system.ParametersManager.GetAttribute(DriveTemp + "ATB#DeviceModuleToLoad").AsString());
+        }
+
+        [Fact]
+        public void CompareCurrentInstanceData_InAProjectCompare_StoresTheComparedProjectsName()
+        {
+            ArchitectureKernel kernel = FrameStartTests.KernelOf(FrameStartTests.StartedKernel(new AtsBasicDtmKernel()));
+            ParametersManagerBrick extraData = kernel.ElementsProvider.GetElement<ParametersManagerBrick>("AtsBasic#SystemDeviceModule#SystemDeviceModule.CD.ExtraData.ParameterModel");
+
+            // The arguments as the system device's CompareInstanceData passes them: data, mode, project name, time-out flag.
+            kernel.ServicesManager.ExecuteInternalService("CompareCurrentInstanceData", "<DTM id='" + kernel.DomainId + "'/>", "PROJECT_COMPARE", "Pump station", 0);
+
+            Assert.Equal("Pump station", ((IAttribute)extraData.GetElement("MDL#Environment|CFG#ConfigurationCompare|PRM#ConfigurationCompare|ATB#ProjectName")).AsString());
         }
     }
 }

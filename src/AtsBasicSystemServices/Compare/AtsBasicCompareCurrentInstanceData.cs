@@ -109,12 +109,12 @@ namespace AtsBasicSystemServices.Compare
             try
             {
                 XmlDocument xmlDocument = new XmlDocument();
-                // Three string arguments are needed: index 0 XML, 1 header value, 2 compare mode;
-                // Length must be greater than 2.
+                // Three string arguments are needed: index 0 XML, 1 compare mode, 2 project name
+                // (the header value); Length must be greater than 2.
                 int count = 2;
                 int valueIndex = 0;  // device
-                int resultIndex = 1; // menudevice
-                int compareModeIndex = 2; // UPLOAD_COMPARE/PROJECT_COMPARE
+                int resultIndex = 2; // project name
+                int compareModeIndex = 1; // UPLOAD_COMPARE/PROJECT_COMPARE
                 if (arguments != null && arguments.Length > count && arguments[valueIndex] is string
                     && arguments[resultIndex] is string && arguments[compareModeIndex] is string)
                 {
@@ -215,8 +215,7 @@ namespace AtsBasicSystemServices.Compare
         private void UpdateCompareConfiguration(params object[] arguments)
         {
             ParametersManagerBrick pm = this._systemDevice?.Kernel?.ElementsProvider?.GetElement<ParametersManagerBrick>(Extradatapm);
-            // Index 2 is also the compare-mode argument, so the name written is the mode string
-            // passed in.
+            // Index 2 is the compared project's name.
             var projectNameArgumentIndex = 2;
 
             if (pm != null)
