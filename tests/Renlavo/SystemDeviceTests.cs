@@ -106,6 +106,21 @@ namespace Dtm.Tests.Renlavo
         }
 
         [Fact]
+        public void SutServiceProviderDispose_WithNoProxyYet_SendsTheQueuedItems()
+        {
+            var provider = new RENLAVO.SysDev.src.System.SutServiceProvider();
+            JaldeMex.SutBrick.SutConnect sut = provider.SutConnectInstance;
+            for (int i = 0; i < 3; i++)
+            {
+                sut.SetProductValue(null, "Counter" + i, "1");
+            }
+
+            provider.Dispose();
+
+            Assert.True(sut.QueueIsEmpty());
+        }
+
+        [Fact]
         public void ConnectIsRefusedWhenCheckIsServiceAuthorizedRefusesIt()
         {
             // No first activation warning was accepted and no dialog box can ask for it: refused.

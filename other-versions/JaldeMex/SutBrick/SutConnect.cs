@@ -688,11 +688,10 @@ namespace JaldeMex.SutBrick
                 if (disposing)
                 {
                     // free resources (managed objects) here
+                    // The queue is flushed whether or not a proxy exists yet; sending creates one.
+                    FlushQueue();
                     if (_proxy != null)
                     {
-                        // The queue is flushed only when a proxy already exists; otherwise items
-                        // still queued are left unsent.
-                        FlushQueue();
                         // this section of code follows MSDN (http://msdn.microsoft.com/en-us/library/aa355056.aspx)
                         var proxyChannel = _proxy as IClientChannel;
                         if (proxyChannel != null)

@@ -487,12 +487,10 @@ namespace JaldeMex.SutBrick
             {
                 if (disposing)
                 {
-                    // Flush happens only while a proxy exists, so items queued after a failed read
-                    // or ping are dropped on dispose.
+                    // The queue is flushed whether or not a proxy exists yet; sending creates one.
+                    this.FlushQueue();
                     if (SutConnect._proxy != null)
                     {
-                        this.FlushQueue();
-
                         // Close can throw; each catch aborts the channel so it is not left half
                         // open.
                         IClientChannel clientChannel = SutConnect._proxy as IClientChannel;
