@@ -24,6 +24,12 @@ namespace AppLogger
 
         private class ScreenshotRequest
         {
+            public ScreenshotRequest(string componentName, string actionName)
+            {
+                ComponentName = componentName;
+                ActionName = actionName;
+            }
+
             public string ComponentName { get; }
             public string ActionName { get; }
         }
@@ -162,14 +168,14 @@ namespace AppLogger
             captureThread.SetApartmentState(ApartmentState.STA);
             captureThread.Start();
             Thread.Sleep(500);
-            CaptureScreen();
+            CaptureScreen(componentName, actionName);
             captureThread.Join();
         }
 
-        public void CaptureScreen()
+        public void CaptureScreen(string componentName, string actionName)
         {
             DeleteOldestFolderIfLimitExceeded();
-            EnqueueScreenshot();
+            EnqueueScreenshot(componentName, actionName);
         }
         private void Timer_Tick(object sender, EventArgs e)
         {
@@ -218,11 +224,11 @@ namespace AppLogger
             }
         }
 
-        public void EnqueueScreenshot()
+        public void EnqueueScreenshot(string componentName, string actionName)
         {
             lock (_queueLock)
             {
-                _screenshotQueue.Enqueue(new ScreenshotRequest());
+                _screenshotQueue.Enqueue(new ScreenshotRequest(componentName, actionName));
                 if (!_screenshotWorkerRunning)
                 {
                     StartScreenshotWorker();
