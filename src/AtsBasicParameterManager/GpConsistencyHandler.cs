@@ -46,7 +46,7 @@ namespace AtsBasicParameterManager
             try
             {
                 // While project or model loading is in progress the call changes nothing and
-                // returns true. The flag below is still set to false.
+                // returns true. The flag below then keeps telling the interpreter's state.
                 if (!gpHandlerObj.IsProjectLoadingInProgress)
                 {
                     lock (accessLock)
@@ -84,8 +84,8 @@ namespace AtsBasicParameterManager
                 result = false;
             }
             // If the interpreter disable fails or throws, result is false and the flag is set to
-            // true, meaning consistency is still on.
-            isGpConsistencyEnable = !result;
+            // true, meaning consistency is still on; so it is when loading left the interpreter on.
+            isGpConsistencyEnable = !result || gpHandlerObj.Ps3Interpreter?.ConsistencyDisabled == false;
             return result;
         }
 

@@ -55,7 +55,7 @@ namespace AtsOptimumParameterManager
             try
             {
                 // During project loading, or model loading inside the lock, nothing is changed,
-                // yet the call still returns true and sets isGpConsistencyEnable to false.
+                // yet the call still returns true; isGpConsistencyEnable keeps the interpreter's state.
                 if (!gpHandlerObj.IsProjectLoadingInProgress)
                 {
                     lock (accessLock)
@@ -87,8 +87,9 @@ namespace AtsOptimumParameterManager
             {
                 disableConsistency = false;
             }
-            // An exception gives false, so the flag then says consistency is still on.
-            isGpConsistencyEnable = !disableConsistency;
+            // An exception gives false, so the flag then says consistency is still on, as it does
+            // when loading left the interpreter on.
+            isGpConsistencyEnable = !disableConsistency || gpHandlerObj.Ps3Interpreter?.ConsistencyDisabled == false;
             return disableConsistency;
         }
 

@@ -73,6 +73,22 @@ namespace Dtm.Tests.Parts
         }
 
         [Fact]
+        public void ConsistencyLeftOnByADisableDuringProjectLoadingIsEnabledAfterIt()
+        {
+            WithBrick((kernel, brick) =>
+            {
+                var port = (IDtmParametersManagerPort)brick.parameterManagerPort;
+                var projectLoading = typeof(AtlasParameterManagerBrick).GetProperty("ProjectLoadingInProgress");
+
+                projectLoading.SetValue(brick, true);
+                Assert.True(port.DisableConsistency());
+                projectLoading.SetValue(brick, false);
+
+                Assert.True(port.EnableConsistency());
+            });
+        }
+
+        [Fact]
         public void MonitoredValuesTakeWhatTheDriveSendsWhileSettingsKeepTheirRange()
         {
             WithBrick((kernel, brick) =>

@@ -98,9 +98,9 @@ namespace CommonDtmComponent.DtmOperations
                 returnValue = false;
             }
 
-            // An exception inside the lock gives false and the flag stays true; the flag mirrors
-            // the result rather than the interpreter state.
-            this._isGpConsistencyEnable = !returnValue;
+            // An exception inside the lock gives false and the flag stays true; so it does when
+            // loading left the interpreter on.
+            this._isGpConsistencyEnable = !returnValue || this._baseHandlerManager.DtmInterpreter?.ConsistencyDisabled == false;
             return returnValue;
         }
 
