@@ -266,8 +266,8 @@ namespace AtsBasicInterpreter
                     {
                         var bResultBack = WrapperFunctions.back_to_factory_settings(_mParameterManagement);
                         // If going back to factory settings fails, consistency is toggled off and
-                        // on, but the method still throws. The catch below swallows it, so this
-                        // method returns true in every case.
+                        // on, but the method still throws. The catch below turns that into a false
+                        // return.
                         if (!bResultBack)
                         {
                             // need to disable and enable the consistency to back to factory settings
