@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Xml;
 using ArchitectureLayer.Kernel;
+using CommonParameterTemplates;
 using CommonTools.IO;
 using FortisParametersManager;
 using ParametersManager.Architecture;
@@ -19,6 +20,7 @@ namespace Dtm.Tests.Parts
             "<Parameter id='ACC'><Attribute id='Value' type='Int16' value='30'/><Attribute id='MutableValue' value='GatingOff'/></Parameter>" +
             "<Parameter id='DEC'><Attribute id='Value' type='Int16' value='30'/><Attribute id='MutableValue' value='Always'/></Parameter>" +
             "<Parameter id='NST'><Attribute id='Mnemo' value='NST'/></Parameter>" +
+            "<Parameter id='TBR' class='CommonParameterTemplates.DeviceParameter'><Attribute id='Value' type='Int16' value='4'/></Parameter>" +
             "</Configuration><Group id='MonitoringParameterList'><ParameterRef path='CFG#RAM|PRM#ACC'/><ParameterRef path='CFG#RAM|PRM#NST'/></Group></Model>";
 
         /// <summary>A monitored parameter without a value (NST) keeps neither the others nor the monitored settings (RPI) from the interpreter.</summary>
@@ -53,7 +55,12 @@ namespace Dtm.Tests.Parts
                 Assert.False(brick.IsMutableParameter(port.GetAttribute("MDL#DeviceParameters|CFG#RAM|PRM#DEC|ATB#Value")));
                 Assert.False(brick.IsMutableParameter(null));
                 Assert.Contains("ACC", brick.BaseHandlerManager.DtmInterpreter.GetMonitoredParameters());
-                Assert.Contains("RPI", ((FortisInterpreter.FortisInterpreter)brick.BaseHandlerManager.DtmInterpreter).GetMonitoredSettingsParameters());
+                var interpreter = (FortisInterpreter.FortisInterpreter)brick.BaseHandlerManager.DtmInterpreter;
+                Assert.Contains("RPI", interpreter.GetMonitoredSettingsParameters());
+                // A list parameter's value, as the monitoring hands it, is shown rather than the engine's (TBR's factory 4).
+                Assert.True(interpreter.InitializePam("ATS48P_GP.dll", 0, 0, 0, 0, 0, 0, 0, 0, 0, "ATV930", 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, "1", 0, 0, 0, 0, "AtlasWrapper.dll"));
+                var tbr = (DeviceParameter)port.GetAttribute("MDL#DeviceParameters|CFG#RAM|PRM#TBR|ATB#Value").Parent;
+                Assert.Equal("1", brick.GetParameterDisplayValue(tbr, 1));
             }
             finally
             {

@@ -157,9 +157,8 @@ namespace Ats48PlusParameterManager.ParameterValueHandlers
                     var mnemo = this.GetParameterId(deviceParameter);
                     if (gpHandlerObj.Ps3Interpreter.GetParameterInfo(mnemo) != null)
                     {
-                        // DisplayValueType.None makes the integer types show the parameter's
-                        // current value, not curValue; only Mapping and Bitfield32 convert
-                        // curValue.
+                        // Mapping and Bitfield32 convert curValue; the integer types show it
+                        // as it is.
                         var value = this.GetValue(deviceParameter, DisplayValueType.None, curValue);
                         retValue = GetValueWithUnit(deviceParameter, value);
                     }
@@ -573,9 +572,9 @@ namespace Ats48PlusParameterManager.ParameterValueHandlers
                         }
                         else if (displayValueType == DisplayValueType.Current || displayValueType == DisplayValueType.None)
                         {
-                            // For a current display the sign-corrected paramValue is shown; for None the
-                            // value comes from the interpreter's parameter info.
-                            sValue = (displayValueType == DisplayValueType.Current ? paramValue : parameter.CurrentValue).ToString(CultureInfo.InvariantCulture);
+                            // For a current display paramValue is the sign-corrected current value;
+                            // for None it is the value the caller gives.
+                            sValue = paramValue.ToString(CultureInfo.InvariantCulture);
                         }
 
                         break;

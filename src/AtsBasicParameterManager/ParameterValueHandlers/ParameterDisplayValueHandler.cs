@@ -135,9 +135,7 @@ namespace AtsBasicParameterManager.ParameterValueHandlers
         }
 
         /// <summary>
-        /// Converts a caller-supplied raw value instead of the stored one. DisplayValueType.None
-        /// makes indexed, managed and boolean parameters show their stored CurrentValue, not
-        /// curValue.
+        /// Converts a caller-supplied raw value instead of the stored one.
         /// </summary>
         internal string GetValue(DeviceParameter deviceParameter, long curValue)
         {
@@ -552,7 +550,7 @@ namespace AtsBasicParameterManager.ParameterValueHandlers
                         }
                         else if (displayValueType == DisplayValueType.Current || displayValueType == DisplayValueType.None)
                         {
-                            displayedValue = parameter.CurrentValue.ToString(CultureInfo.InvariantCulture);
+                            displayedValue = paramValue.ToString(CultureInfo.InvariantCulture);
                         }
 
                         break;

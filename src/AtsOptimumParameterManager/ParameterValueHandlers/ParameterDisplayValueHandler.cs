@@ -146,8 +146,7 @@ namespace AtsOptimumParameterManager.ParameterValueHandlers
                     if (atlasParameter != null)
                     {
                         // None follows the same branch as Current in GetValue, so for non-numeric,
-                        // non-mixed types the supplied curValue is ignored and the parameter's
-                        // current value is used.
+                        // non-mixed types the supplied curValue is shown as it is.
                         string displayValue = this.GetValue(deviceParameter, DisplayValueType.None, curValue);
                         paramValue = this.GetValueWithUnit(deviceParameter, displayValue);
                     }
@@ -530,7 +529,7 @@ namespace AtsOptimumParameterManager.ParameterValueHandlers
 
                         // Attribute mode can be Factory or Current value.
                         // Factory: return the current value from default value
-                        // Current or None: return the current value from current value
+                        // Current or None: return the given value
                         if (displayValueType == DisplayValueType.Default)
                         {
                             // The factory value is read again from ParamValueHandler; the
@@ -539,7 +538,7 @@ namespace AtsOptimumParameterManager.ParameterValueHandlers
                         }
                         else if (displayValueType == DisplayValueType.Current || displayValueType == DisplayValueType.None)
                         {
-                            value = atlasParameter.CurrentValue.ToString(CultureInfo.InvariantCulture);
+                            value = paramValue.ToString(CultureInfo.InvariantCulture);
                         }
 
                         break;

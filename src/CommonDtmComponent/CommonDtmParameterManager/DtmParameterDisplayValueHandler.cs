@@ -455,8 +455,8 @@ namespace CommonDtmComponent.CommonDtmParameterManager
 					case DtmParameter.EnumType.Simple:
 					case DtmParameter.EnumType.Mixed:
 						// Simple and Mixed types get interpreter-formatted text from paramValue.
-						// The other types ignore paramValue and use the interpreter's stored
-						// factory or current value as a raw number.
+						// The other types show paramValue as a raw number, or the stored factory
+						// value for a factory display.
 						ret = _baseHandlerManager.DtmInterpreter.TransformRealValueToDisplayedValue(dtmParameter.Mnemo,
 							paramValue);
 						break;
@@ -471,7 +471,7 @@ namespace CommonDtmComponent.CommonDtmParameterManager
 						}
 						else if (displayValueType == DisplayValueType.Current || displayValueType == DisplayValueType.None)
 						{
-							ret = dtmParameter.CurrentValue.ToString(CultureInfo.InvariantCulture);
+							ret = paramValue.ToString(CultureInfo.InvariantCulture);
 						}
 						break;
 				}
