@@ -262,7 +262,8 @@ namespace FortisParametersManager
                 {
                     IEnumerableAttribute enumAttribute = valueAttribute as IEnumerableAttribute;
                     // A mixed attribute whose code has no enum label is shown as a plain number
-                    // with its unit. Every other enum attribute shows the enum label for the code.
+                    // with its unit. Every other enum attribute shows the enum label for the code,
+                    // and for the factory value that of the default (a default without one as a number).
                     if ((valueAttribute is AbstractMixedAttribute) && (enumAttribute.GetDisplayedValueFromCode
                         (valueAttribute.AsString()) == null))
                     {
@@ -274,10 +275,9 @@ namespace FortisParametersManager
                     {
                         deviceParameter.DisplayedValue = enumAttribute.GetDisplayedValueFromCode
                             (valueAttribute.AsString());
-                        // The displayed factory value uses the code of the current value, not the
-                        // default value.
                         deviceParameter.DisplayedFactoryValue = enumAttribute.GetDisplayedValueFromCode
-                            (valueAttribute.AsString());
+                            (enumAttribute.GetCodeFromValue(gpparameter.DefaultValue.ToString(System.Globalization.CultureInfo.InvariantCulture)))
+                            ?? (gpparameterFactoryValue + " " + unitLabel).TrimEnd();
                     }
                 }
                 else

@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Reflection;
 using System.Xml;
 using ArchitectureLayer.Kernel;
 using CommonParameterTemplates;
@@ -16,7 +17,9 @@ namespace Dtm.Tests.Parts
     public class FortisParametersManagerTests
     {
         private const string Model =
-            "<Model id='DeviceParameters'><Configuration id='RAM'>" +
+            "<Model id='DeviceParameters'><DataType id='Lo1s' type='Enum' base='Int16'><Item id='NO' value='0' label='No'/><Item id='YES' value='1' label='Yes'/></DataType>" +
+            "<Configuration id='ParameterVisibility'><Parameter id='LO1S' class='CommonParameterTemplates.DeviceParameter'><Attribute id='Value' type='Lo1s' value='NO'/></Parameter></Configuration>" +
+            "<Configuration id='RAM'>" +
             "<Parameter id='ACC'><Attribute id='Value' type='Int16' value='30'/><Attribute id='MutableValue' value='GatingOff'/></Parameter>" +
             "<Parameter id='DEC'><Attribute id='Value' type='Int16' value='30'/><Attribute id='MutableValue' value='Always'/></Parameter>" +
             "<Parameter id='NST'><Attribute id='Mnemo' value='NST'/></Parameter>" +
@@ -61,6 +64,14 @@ namespace Dtm.Tests.Parts
                 Assert.True(interpreter.InitializePam("ATS48P_GP.dll", 0, 0, 0, 0, 0, 0, 0, 0, 0, "ATV930", 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, "1", 0, 0, 0, 0, "AtlasWrapper.dll"));
                 var tbr = (DeviceParameter)port.GetAttribute("MDL#DeviceParameters|CFG#RAM|PRM#TBR|ATB#Value").Parent;
                 Assert.Equal("1", brick.GetParameterDisplayValue(tbr, 1));
+                // A list parameter whose value is not its factory one shows the label of each.
+                object handler = brick.BaseHandlerManager.DtmParameterHandler;
+                void Call(string method) => handler.GetType().GetMethod(method, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).Invoke(handler, null);
+                Call("InitializeFromCurrentConfiguration");
+                Assert.True(interpreter.SetParameterCurrentValue("LO1S", 1));
+                Call("InitializeFromLinkedParamConfiguration");
+                var lo1s = (DeviceParameter)port.GetAttribute("MDL#DeviceParameters|CFG#ParameterVisibility|PRM#LO1S|ATB#Value").Parent;
+                Assert.Equal(("Yes", "No"), (lo1s.DisplayedValue, lo1s.DisplayedFactoryValue));
             }
             finally
             {
