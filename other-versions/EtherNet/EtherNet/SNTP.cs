@@ -855,8 +855,8 @@ namespace EtherNet.EtherNet
 
         /// <summary>
         /// Sets the PM flag at bit 15, the minutes at bits 0-7 and the hours at bits 8-12 of the
-        /// GMT offset bits. The bits come from the low end of each attribute's byte order as stored
-        /// at the point of reading.
+        /// GMT offset bits. Both fields take the low bits of their attribute's bytes in AsBytes order,
+        /// as DecodeTimeDifferenceFromGMT reads them back.
         /// </summary>
         private void EncodeTimeDifferenceFromGMT(ref byte[] timeDifferenceFromGMT, IConfiguration sntpConfiguration)
         {
@@ -883,12 +883,9 @@ namespace EtherNet.EtherNet
                         // Bits 13-14 are left as they were in the incoming buffer.
                         currentTimeDifferenceFromGMT[tzPmBit] = pmValue.AsBoolean();
                         byte[] minutesArray = minutesValue.AsBytes();
-
-                        Array.Reverse(minutesArray);
                         BitArray minutesBits = new BitArray(minutesArray);
 
                         byte[] hourArray = hourValue.AsBytes();
-                        Array.Reverse(minutesArray);
                         BitArray hourBits = new BitArray(hourArray);
 
                         int j = 0;
