@@ -103,6 +103,13 @@ namespace Dtm.Tests.Parts
         }
 
         [Fact]
+        public void ARegistrationWithABadUrlReportsItsError()
+        {
+            var helper = new RegistrationHelper("Bearer t", new ApmInfoModel(), "PRE_PRODUCTION", null);
+            Assert.Throws<UriFormatException>(() => helper.PrepareRequest("no url"));
+        }
+
+        [Fact]
         public void AProductHierarchyListsBricksThenAfeModulesThenTheBrakingUnit()
         {
             var model = new ApmInfoModel();

@@ -130,6 +130,7 @@ namespace CommonWebApiLibrary.Helper
             }
             catch (Exception)
             {
+                throw;
             }
         }
 
