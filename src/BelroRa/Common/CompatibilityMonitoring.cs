@@ -606,7 +606,7 @@ namespace BelroRa.Common
                         // run starts while the motor stops.
                         SetCommandState(ATTRIBUTE_COMMAND_RUN_ALLOWED, false); //for domino effect after on run command
                         SetCommandState(ATTRIBUTE_COMMAND_RUNCOMAND_ENABALED, false);//for domino effect after on run command
-                        // This blocks until State_Running is false, with no timeout.
+                        // This blocks until State_Running is false, or until the link times out.
                         disconnect &= WaitTheStateChange(false, "MDL#Environment|CFG#ATVCommandState|PRM#State_Running|ATB#command.state");
                         
                         if (disconnect)
@@ -624,7 +624,8 @@ namespace BelroRa.Common
                                 SetIsCommandDisconnectDueToFirmwareInconsistencyAttribute(true);
 
                                 SetCommandState(ATTRIBUTE_COMMAND_DISCONNECT, true);
-                                // This blocks until State_IsConnected reads false.
+                                // This blocks until State_IsConnected reads false, or until the
+                                // link times out.
                                 disconnect = WaitTheStateChange(false, ATTRIBUTE_COMMAND_IS_CONNECTED);
 
                                 // After the stop and disconnect, the model's HMIS value is reset
@@ -662,13 +663,16 @@ namespace BelroRa.Common
         {
             AutoResetEvent autoEvent = new AutoResetEvent(false);
             // The first check comes after 1000 ms, then every 250 ms on a thread-pool thread.
-            // WaitOne has no timeout, so this returns only once the value is seen, and it always
-            // returns true.
+            // Returns false if the wait ends because the link times out before the value is seen.
             System.Threading.Timer stateTimer = new System.Threading.Timer(new StatusChecker(waitingValue, attributePath, rootDevice).CheckStatus, autoEvent, 1000, 250);
-            autoEvent.WaitOne();
-            // The timer is disposed only after the event is set, so it keeps polling until then.
+            bool changed = autoEvent.WaitOne(250);
+            while (!changed && !rootDevice.ProtocolsManager.IsInTimeout())
+            {
+                changed = autoEvent.WaitOne(250);
+            }
+            // The timer is disposed only after the wait ends, so it keeps polling until then.
             stateTimer.Dispose();
-            return true;
+            return changed;
         }
 
         /// <summary>
@@ -679,7 +683,8 @@ namespace BelroRa.Common
         {
             AutoResetEvent autoEvent = new AutoResetEvent(false);
             // Polls the drive's live HMIS over the protocol, not the model attribute. It has the
-            // same 1000/250 ms timing and unbounded wait as WaitTheStateChange.
+            // same 1000/250 ms timing as WaitTheStateChange; a failed read, as in a link timeout,
+            // ends the wait.
             System.Threading.Timer stateTimer = new System.Threading.Timer(new StatusChecker(currentDevice).CheckHMISStatus, autoEvent, 1000, 250);
             autoEvent.WaitOne();
             stateTimer.Dispose();
