@@ -81,6 +81,13 @@ namespace Dtm.Tests.Parts
             Assert.Equal(started, DownloadStarted(typeof(Atvk2DownloadProduct), button));
         }
 
+        /// <summary>The system's instance data holds each drive that answers with its own Topology group.</summary>
+        [Fact]
+        public void TheInstanceDataHoldsEachDriveWithItsOwnTopology()
+        {
+            BriraTixTests.EachDeviceHoldsItsOwnTopology("ATVK2SystemServices.Compare.ATVK2GetCurrentInstanceData");
+        }
+
         /// <summary>Starts the system's download of the given product, answering its warning box with the button of that text.</summary>
         internal static bool DownloadStarted(System.Type product, string button)
         {

@@ -61,5 +61,11 @@ namespace Dtm.Tests.Parts
 
             Assert.Equal("Pump station", ((IAttribute)extraData.GetElement("MDL#Environment|CFG#ConfigurationCompare|PRM#ConfigurationCompare|ATB#ProjectName")).AsString());
         }
+
+        [Fact]
+        public void GetCurrentInstanceData_HoldsEachDriveWithItsOwnTopology()
+        {
+            BriraTixTests.EachDeviceHoldsItsOwnTopology("AtsBasicSystemServices.Compare.AtsBasicGetCurrentInstanceData");
+        }
     }
 }

@@ -1,5 +1,6 @@
 using System;
 using System.Globalization;
+using System.Linq;
 using System.Xml;
 using Xunit;
 
@@ -119,6 +120,33 @@ namespace Dtm.Tests.Parts
         public void TheDownloadGoesOnOnlyWhenItsWarningIsAnsweredOk(string button, bool started)
         {
             Assert.Equal(started, ATVK2SystemServicesTests.DownloadStarted(typeof(BriraTix.Download.FortisDownloadProduct), button));
+        }
+
+        /// <summary>The Fortis system's instance data holds each drive that answers with its own Topology group.</summary>
+        [Fact]
+        public void TheInstanceDataHoldsEachDriveWithItsOwnTopology()
+        {
+            EachDeviceHoldsItsOwnTopology("BriraTix.Compare.LanratraGetCurrentInstanceData");
+        }
+
+        /// <summary>
+        /// Asks the given system service for the instance data over three drives, Drive and Pump
+        /// answering GetCurrentInstanceChildData, Card not: Drive and Pump each hold one Topology group.
+        /// </summary>
+        internal static void EachDeviceHoldsItsOwnTopology(string service)
+        {
+            string device = "<Brick id='Device' type='RENLAVO.SysDev.Architecture.DeviceBrick'><ConsumedPort id='ParametersManager' provider='DEV#Drive#DeviceModule.CD.ParameterModel'/>";
+            string childData = "<Service type='CommonDtmServices.InstanceData.GetCurrentInstanceChildData'/>";
+            string model = DriveModuleKernel.DeviceParameters("C1CT=type='String' value='12'")
+                .Replace("</Model>", "<Group id='AllParameters'><ParameterRef path='CFG#RAM|PRM#C1CT'/></Group></Model>");
+            using (var kernel = new DriveModuleKernel(DriveModuleKernel.DeviceParameters(), model, "<Service type='" + service + "'/>", childData, null, null,
+                       "<Module id='DEV#Pump'>" + device + childData + "</Brick></Module><Module id='DEV#Card'>" + device + "</Brick></Module>"))
+            {
+                var document = new XmlDocument();
+                document.LoadXml((string)kernel.SystemDevice.ExecuteSynchronousDeviceService("GetCurrentInstanceData", null)[0]);
+                Assert.Equal(new[] { "Drive", "Pump" }, document.SelectNodes("/DTM/device/group[@id='Topology']/parameter[@id='C1CT'][@value='12']")
+                    .Cast<XmlNode>().Select(parameter => ((XmlElement)parameter.ParentNode.ParentNode).GetAttribute("id")));
+            }
         }
     }
 }

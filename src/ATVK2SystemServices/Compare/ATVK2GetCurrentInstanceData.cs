@@ -69,21 +69,11 @@ namespace ATVK2SystemServices.Compare
                 doc.AppendChild(root);
                 if (!string.IsNullOrEmpty(this.instancedata))
                 {
-                    XmlDocument doctemp = new XmlDocument();
                     // Invalid child XML throws and drops the whole result, including the DTM root.
-                    doctemp.LoadXml(this.instancedata);
-
-                    // Import the node into the new doc and add it
-                    if (doctemp.DocumentElement != null)
-                    {
-                        // ImportNode is needed because nodes cannot be appended across documents;
-                        // true copies the whole subtree.
-                        XmlNode deviceNode = doc.ImportNode(doctemp.DocumentElement, true);
-                        root.AppendChild(deviceNode);
-                    }
+                    root.InnerXml = this.instancedata;
                 }
 
-                // Example shape: <DTM id="..."><device id="...">...</device></DTM>, which the
+                // Example shape: <DTM id="..."><device id="...">...</device>...</DTM>, which the
                 // compare service queries by "DTM/device[@id]".
                 returnObj[0] = doc.InnerXml;
             }
@@ -106,6 +96,7 @@ namespace ATVK2SystemServices.Compare
             {
                 foreach (IDeviceBrick subDevice in this._systemDevice.SubDevices.Values)
                 {
+                    string deviceData = null;
                     if (subDevice.SynchronousServiceExists(GetCurrentInstanceChildData))
                     {
                         object[] result = subDevice.ExecuteSynchronousDeviceService(GetCurrentInstanceChildData, null);
@@ -113,16 +104,14 @@ namespace ATVK2SystemServices.Compare
                         {
                             if (result[0] is string instancedata)
                             {
-                                // Each sub-device replaces the data, so with several sub-devices
-                                // only the last one's XML is kept.
-                                this.instancedata = instancedata;
+                                deviceData = instancedata;
                             }
                         }
                     }
 
-                    // Runs for every sub-device, even one without the service, and adds a Topology
-                    // group to whatever data is current at that point.
-                    this.instancedata = this.AppendC1CtValueToCompareInstanceData(subDevice, this.instancedata);
+                    // Each sub-device's XML, with its own Topology group, follows the previous
+                    // one's; a sub-device without the service adds nothing.
+                    this.instancedata += this.AppendC1CtValueToCompareInstanceData(subDevice, deviceData);
                 }
             }
 

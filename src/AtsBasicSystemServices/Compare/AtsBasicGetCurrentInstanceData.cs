@@ -66,16 +66,10 @@ namespace AtsBasicSystemServices.Compare
                 // With no child data the output is only the empty DTM element.
                 if (!string.IsNullOrEmpty(this.instancedata))
                 {
-                    XmlDocument innerXmlDocument = new XmlDocument();
-                    innerXmlDocument.LoadXml(this.instancedata);
-                    if (innerXmlDocument.DocumentElement != null)
-                    {
-                        XmlNode node = xmlDocument.ImportNode(innerXmlDocument.DocumentElement, true);
-                        deviceElement.AppendChild(node);
-                    }
+                    deviceElement.InnerXml = this.instancedata;
                 }
 
-                // If LoadXml throws, the catch leaves returnValue[0] null instead of partial XML.
+                // If the child XML is ill-formed, the catch leaves returnValue[0] null instead of partial XML.
                 returnValue[0] = xmlDocument.InnerXml;
             }
             catch (Exception)
@@ -91,27 +85,28 @@ namespace AtsBasicSystemServices.Compare
         /// <returns>Current instance data.</returns>
         private string GetCurInstanceChildData()
         {
+            this.instancedata = string.Empty;
             if (this._systemDevice.SubDevices != null)
             {
                 foreach (var subDevice in this._systemDevice.SubDevices.Values)
                 {
+                    string deviceData = null;
                     if (subDevice.SynchronousServiceExists(GetCurrentInstanceChildData))
                     {
-                        // When several sub-devices answer, the last one's string wins.
                         object[] result = subDevice.ExecuteSynchronousDeviceService(GetCurrentInstanceChildData, null);
                         if (result != null && result.Length > 0)
                         {
                             var resultString = result[0] as string;
                             if (resultString != null)
                             {
-                                this.instancedata = resultString;
+                                deviceData = resultString;
                             }
                         }
                     }
 
-                    // Runs for every sub-device even without the child service, so each one adds
-                    // its own C1CT group to the current text.
-                    this.instancedata = this.AppendC1CtValueToCompareInstanceData(subDevice, this.instancedata);
+                    // Each sub-device's data, with its own C1CT group, follows the previous one's;
+                    // a sub-device without the child service adds nothing.
+                    this.instancedata += this.AppendC1CtValueToCompareInstanceData(subDevice, deviceData);
                 }
             }
 

@@ -218,7 +218,7 @@ namespace BriraTix.Compare
     /// <summary>
     /// Builds the instance XML that LanratraCompareCurrentInstanceData and
     /// LanratraVerifyCurrentInstanceData later read back. The result is a DTM root with this
-    /// kernel's DomainId and at most one child element.
+    /// kernel's DomainId and one device element for each sub-device that answers.
     /// </summary>
     internal class LanratraGetCurrentInstanceData : SynchronousService
     {
@@ -237,22 +237,20 @@ namespace BriraTix.Compare
             // With no sub-devices, the single returned slot stays null.
             if (_systemDevice.SubDevices != null)
             {
-                // Each sub-device overwrites this string, so only the last sub-device's data ends
-                // up in the document.
+                // Each sub-device's data, with its own Topology group, follows the previous one's.
                 string instanceData = string.Empty;
                 foreach (IDeviceBrick device in _systemDevice.SubDevices.Values)
                 {
+                    string deviceData = null;
                     if (device.SynchronousServiceExists("GetCurrentInstanceChildData"))
                     {
                         var resultCommand = device.ExecuteSynchronousDeviceService("GetCurrentInstanceChildData", null);
                         if (resultCommand != null && resultCommand.Length > 0)
                         {
-                            instanceData = resultCommand[0] as string;
+                            deviceData = resultCommand[0] as string;
                         }
                     }
-                    // This runs even when the child service is missing. The previous device's data
-                    // then gets a second Topology group.
-                    instanceData = AppendC1CtValueToCompareInstanceData(device, instanceData);
+                    instanceData += AppendC1CtValueToCompareInstanceData(device, deviceData);
                 }
 
                 XmlDocument xDoc = new XmlDocument();
@@ -262,13 +260,10 @@ namespace BriraTix.Compare
                 rootElement.Attributes.Append(dtmId);
                 xDoc.AppendChild(rootElement);
 
-                // The child XML must have a single root element, or LoadXml throws.
+                // The devices' elements become the root's children; ill-formed child XML throws.
                 if (!string.IsNullOrEmpty(instanceData))
                 {
-                    XmlDocument tempDoc = new XmlDocument();
-                    tempDoc.LoadXml(instanceData);
-                    XmlNode xmlNode = xDoc.ImportNode(tempDoc.DocumentElement, true);
-                    rootElement.AppendChild(xmlNode);
+                    rootElement.InnerXml = instanceData;
                 }
                 returnValues[0] = xDoc.InnerXml;
             }
