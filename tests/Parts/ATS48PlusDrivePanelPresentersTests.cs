@@ -15,9 +15,11 @@ using ATS48PlusDrivePanelPresenters.Diagnostics;
 using ATS48PlusDtm.Kernel;
 using Ats48PlusDrivePanelPresenters.Diagnostics;
 using DiagnosticCommon;
+using DiagnosticPresenter;
 using KernelInterfaces.Techno;
 using ParametersManager.Architecture;
 using ParametersManager.Valorizations.Attributes;
+using ParametersManager.Valorizations.Groups;
 using RENLAVO.SysDev.Architecture;
 using UIMessagesLibrary.UISpecificMessages;
 using Xunit;
@@ -206,6 +208,35 @@ namespace Dtm.Tests.Parts
             Assert.Equal(false, execute(new[] { false, false, false }));
             Assert.Equal(false, execute(null));
             Assert.Equal(true, execute(new[] { true, false, true }));
+        }
+
+        [Fact]
+        public void FaultHistory_ReleasedFollowsNoFaultOfAnyDataSource()
+        {
+            ArchitectureKernel kernel = StartedKernelWithDrive();
+            var model = (global::ParametersManager.Valorizations.Model.Model)kernel.ElementsProvider
+                .GetElement<ParametersManagerBrick>("ATS48Plus#DEV#Drive#DeviceModule.CD.ParameterModel").GetModel("DeviceParameters");
+            var sources = new Group("FaultDataSources", false);
+            string[] faults = { "AGS", "PTHH" };
+            for (int slot = 0; slot < faults.Length; slot++)
+            {
+                Assert.True(DriveParameter(kernel, faults[slot]).ChangeFrom(this, (ushort)(5 + slot), true));
+                var source = new Group("FaultDataSources.Source" + slot, false);
+                var fault = new Group("FaultDataSources.Source" + slot + ".Fault-0" + slot, false);
+                fault.AddParameter(model.GetConfiguration("RAM").GetParameter(faults[slot]));
+                source.AddSubGroup(fault);
+                sources.AddSubGroup(source);
+            }
+            model.Add(sources);
+            var history = Presenter<FaultHistoryBusinessPresenter>(kernel);
+            Assert.Equal(true, Info(history, "Initialize"));
+            var faultList = (SortedDictionary<int, FaultInfo>)Info(history, "Notification");
+            string firstCode = faultList[0].Code;
+
+            // Released, the presenter no longer follows the fault of the first source.
+            history.ReleasePresenter();
+            Assert.True(DriveParameter(kernel, "AGS").ChangeFrom(this, (ushort)9, true));
+            Assert.Equal(firstCode, faultList[0].Code);
         }
     }
 }

@@ -108,7 +108,10 @@ namespace ATS48PlusDrivePanelPresenters.Diagnostics
                 foreach (IAttribute attribute in _contextGroupAttributeList)
                      attribute.ValueChanged -= contextGroupAttribute_ValueChanged;
 
-            return true;
+            if (_shouldShowFaultUploadProgressAttribute != null)
+                _shouldShowFaultUploadProgressAttribute.ValueChanged -= ShowProgressImage;
+
+            return base.ReleasePresenter();
         }
 
         protected override string GetTroubleshootLink( string id )
@@ -251,13 +254,14 @@ namespace ATS48PlusDrivePanelPresenters.Diagnostics
 
         /// <summary>
         /// Each non-board subgroup gives one FaultInfo. Its slot comes from its fault group, and
-        /// later subgroups reset the attribute lists, so only the last subgroup's attributes are
-        /// unhooked on release.
+        /// the attribute lists gather every subgroup's attributes, so all are unhooked on release.
         /// </summary>
         private void ReadAndRegisterFaultDataSource()
         {
             // Creating the list of fault information present in the device model
             _faultList = new Dictionary<int, FaultInfo>();
+            _faultGroupAttributeList = new List<IAttribute>();
+            _contextGroupAttributeList = new List<IAttribute>();
 
             if (DeviceModel != null && !string.IsNullOrEmpty(FaultDataSourcesGroup))
             {
@@ -271,8 +275,6 @@ namespace ATS48PlusDrivePanelPresenters.Diagnostics
                             // If no fault group is found, the entry keeps slot 1.
                             int faultId = 1;
                             FaultInfo faultInfo = new FaultInfo();
-                            _faultGroupAttributeList = new List<IAttribute>();
-                            _contextGroupAttributeList = new List<IAttribute>();
                             foreach (IGroup subSubGroup in subGroup.GetSubgroups())
                             {
                                 IList<FaultInfo.FaultParameters> faultParameters = new List<FaultInfo.FaultParameters>();
