@@ -216,7 +216,8 @@ namespace AtsOptimumProtocolServices.Download
 
         /// <summary>
         /// Each package is built in its own GUID-named temp folder together with a copy of minizip.
-        /// Any failure while setting up the folder skips packaging and returns null.
+        /// Any failure while setting up the folder, or an encoding that failed (no data), skips
+        /// packaging and returns null.
         /// </summary>
         private byte[] PrepareConfPackageFile()
         {
@@ -224,7 +225,7 @@ namespace AtsOptimumProtocolServices.Download
             var hasError = false;
             string miniZipExecutablePath = null;
             string confPackageParentPath = null;
-            if (kernel != null)
+            if (kernel != null && DictionaryOfFileNameAndData != null)
                 try
                 {
                     var confPackageDirectoryPath = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString());
