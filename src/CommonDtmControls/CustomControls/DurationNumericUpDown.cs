@@ -66,6 +66,13 @@ namespace CommonDtmControls.CustomControls
                 {
                     this.NumericUpDown.Value = value;
                 }
+
+                // On a blank box, as after Clear, an unchanged value raised nothing: it is shown
+                // and reported here.
+                if (string.IsNullOrEmpty(this.DurationTextBox.Text))
+                {
+                    this.DurationNumericUpDown_ValueChanged(this, EventArgs.Empty);
+                }
             }
         }
 

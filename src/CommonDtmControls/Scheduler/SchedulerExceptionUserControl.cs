@@ -188,6 +188,8 @@ namespace CommonDtmControls.Scheduler
         public SchedulerExceptionUserControl()
         {
             this.InitializeComponent();
+            // The designer's Value of 1 shows '1 day'; the duration starts blank.
+            this.DurationNumericUpDown.Clear();
         }
 
         /// <summary>
@@ -218,9 +220,7 @@ namespace CommonDtmControls.Scheduler
                 if (duration > 0)
                 {
                     this.DurationNumericUpDown.Value = duration;
-                    // Needed when the value did not change. After Clear the picker already holds 1
-                    // with blank text, so setting 1 raises no ValueChanged and the text would stay
-                    // empty, which makes HasDurationInput false.
+                    // Returns the picker to its text mode.
                     this.DurationNumericUpDown.RefreshDisplay();
                 }
                 else
